@@ -1,0 +1,77 @@
+using System;
+using ProLink.Core;
+
+using NLog;
+
+namespace ProLink.DA.Modbus
+{
+    /// <summary>
+    /// Sets the external-temperature flag for gas calculation according to the chosen option.
+    /// </summary>
+    public class TemparatureSourceBaseDenWriteHandler : WriteHandlerBase, IWriteHandler
+    {
+        private static readonly Logger log = LogManager.GetCurrentClassLogger();
+        private readonly ClearSlots _ClearTemperatureSlots;
+        public TemparatureSourceBaseDenWriteHandler(IModbusDataSource dataSource)
+            : base(dataSource)
+        {
+            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+        }
+
+        public StatusCode Write(
+          OperationContext context,
+          ItemValue itemToWrite,
+          out ItemResult result,
+          out DiagnosticInfo diagnosticInfo,
+          int address)
+        {
+            throw new NotSupportedException();
+        }
+
+        public StatusCode Write(
+    OperationContext context,
+    ItemValue itemToWrite,
+    out ItemResult result,
+    out DiagnosticInfo diagnosticInfo
+)
+        {
+            var statusCode = StatusCode.Good;
+            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
+            try
+            {
+                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusDataItemDefinition defInput = m_DataSource.ModbusConfiguration.GetDataItemDefinition("EnableExternalTemperatureforGasCalc");
+
+                // Option 1 only enables the flag, without touching the polling slots.
+                if (Convert.ToInt32(itemToWrite.Value) == 1)
+                {
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    result.StatusCode = (StatusCode)writeResult.StatusCode;
+                }
+                // Option 2 clears slots holding code 55 before disabling the flag.
+                if (Convert.ToInt32(itemToWrite.Value) == 2)
+                {
+                    _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)false), out writeResult, out diagnosticInfo);
+                    result.StatusCode = (StatusCode)writeResult.StatusCode;
+                }
+                // Option 0 clears the slots and enables the flag; values above 2 write nothing.
+                if (Convert.ToInt32(itemToWrite.Value) == 0)
+                {
+                    _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    result.StatusCode = (StatusCode)writeResult.StatusCode;
+                }
+            }
+            catch (ConfigurationException ex)
+            {
+                log.Error<ConfigurationException>(ex);
+                result.StatusCode = (StatusCode)ex.StatusCode;
+                diagnosticInfo = ex.DiagnosticInfo;
+            }
+            // Always returns Good; write results are passed back through result.
+            return statusCode;
+        }
+    }
+}

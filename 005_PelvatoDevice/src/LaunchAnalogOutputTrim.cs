@@ -1,0 +1,20 @@
+using ProLink.DeviceUI;
+using System;
+namespace Pelvato.Device
+{
+    public class LaunchAnalogOutputTrim : OperationBase, IOperation, IDisposable
+    {
+        public LaunchAnalogOutputTrim(ProLink.Core.Client.IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
+        {
+        }
+
+        /// <summary>
+        /// Always returns true, whatever the launch does.
+        /// </summary>
+        public bool Execute()
+        {
+            _DeviceWidget.Context.UseCaseController.LaunchUseCase("Task5AnalogTrim");
+            return true;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Device.Pelvato;
+using ProLink.DeviceUI;
+using ProLink.MessageBox;
+using System.Text;
+
+namespace Pelvato.Device
+{
+    /// <summary>
+    /// Starts the totalizer after Yes on the prompt; No or Cancel returns true without writing.
+    /// </summary>
+    internal class TotalizerStartOperation : OperationBase, ProLink.Core.IOperation
+    {
+        public TotalizerStartOperation(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration)
+        {
+        }
+        public bool Execute()
+        {
+            if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerStartWarningmessage"),
+            _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNoCancel, MessageBoxImage.Warning)
+            == MessageBoxResults.Yes)
+            {
+                
+                // Command value 1 on TotalizerControl selects start; stop uses 2 and reset uses 4.
+                StatusCode code = this.Device.Write("TotalizerControl", 1);
+
+                if (StatusCode.IsGood(code))
+                {
+                    return true;
+                }
+                else
+                {
+                    StringBuilder messageBuilder = new StringBuilder();
+                    messageBuilder.Append(_DeviceWidget.ResourceProvider.GetString("TransmitterRejectedValue"));
+                    messageBuilder.Append("\r\n");
+
+                    // An empty message still produces the header and timestamp. Otherwise each
+                    // CRLF-separated key is resolved and indented under the "Device: " label.
+                    if (!string.IsNullOrEmpty(code.Message))
+                    {
+                        string prefix = _DeviceWidget.ResourceProvider.GetString("Device") + ": ";
+                        bool isFrist = true;
+                        foreach (var error in code.Message.Split(new string[] { "\r\n" }, StringSplitOptions.None))
+                        {
+                            messageBuilder.Append(prefix);
+                            messageBuilder.Append(_DeviceWidget.ResourceProvider.GetString(error));
+                            messageBuilder.Append("\r\n");
+
+                            if (isFrist)
+                            {
+                                prefix = new string(' ', prefix.Length);
+                                isFrist = false;
+                            }
+                        }
+                    }
+
+                    messageBuilder.Append(DateTime.Now.ToString());
+
+                    ProlinkMessageBox.Show(messageBuilder.ToString(), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"),
+                    MessageBoxButtons.OK, MessageBoxImage.Error);
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,65 @@
+namespace GALRAVIO.Device
+{
+    using log4net;
+    using ProLink.Core;
+    using ProLink.Core.Client;
+    using System;
+    /// <summary>
+    /// Maps the single value of OutputOptionBoard to one option board name; exactly one of the
+    /// three names can be on at a time, and none for any value above 2.
+    /// </summary>
+    public class OptionBoardFeatureHandler : FeatureBase, IFeature
+    {
+        private static readonly ILog log = LogManager.GetLogger(typeof(FeatureKeyHandler));
+        private uint _optionBoardKey;
+        public OptionBoardFeatureHandler(string value, ClientNDDADevice device)
+            : base(value, device)
+        {
+            Initialize();
+        }
+        internal void Initialize()
+        {
+            IValueContainer valueContainer = _Device.GetOrCreateValueContainer("OutputOptionBoard");
+            valueContainer.ValueChanged += new ValueChangedDelegate(outputOptionBoard_ValueChanged);
+        }
+        /// <summary>
+        /// A null value leaves the previous key in place; a value that does not convert is logged
+        /// and also leaves it unchanged.
+        /// </summary>
+        void outputOptionBoard_ValueChanged(object sender, ValueChangedEventArgs args)
+        {
+            try
+            {
+                if (args != null)
+                {
+                    if (args.Value != null)
+                    {
+                        _optionBoardKey = Convert.ToUInt32(args.Value);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("Exception Captured", ex);
+            }
+        }
+        public bool IsFeatureEnabled(string name)
+        {
+            // A key of 0 reports OptionBoard9, so this board reads as fitted until the first
+            // change notification arrives, since the field starts at zero.
+            if ((name == "OptionBoard9") && (_optionBoardKey == 0))
+            {
+                return true;
+            }
+            if ((name == "OptionBoard14") && (_optionBoardKey == 1))
+            {
+                return true;
+            }
+            if ((name == "OptionBoard15") && (_optionBoardKey == 2))
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

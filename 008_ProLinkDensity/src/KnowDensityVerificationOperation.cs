@@ -1,0 +1,99 @@
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.DeviceUI;
+using System;
+using System.Windows;
+using ProLink.Core.FDI;
+using System.Linq;
+using NLog;
+using ProLink.MessageBox;
+
+namespace ProLink.Density
+{
+    /// <summary>
+    /// Recombines the known-density value and unit into one enumeration value and writes it to the
+    /// device.
+    /// </summary>
+    public class KnowDensityVerificationOperation : OperationBase
+    {
+        readonly Logger log = LogManager.GetCurrentClassLogger();
+
+        public KnowDensityVerificationOperation(IDeviceWidget deviceDataConfiguration)
+            : base(deviceDataConfiguration)
+
+            {
+
+            }
+
+        public bool Execute()
+        {
+            try
+            {
+                var item0010 = _DeviceWidget.GetItem("Elevation_KnownDensity");
+                var item0011 = _DeviceWidget.GetItem("Elevation_KnownDensityUnit");
+                // The write happens only if the user changed either field; otherwise the operation
+                // returns true without writing.
+                var back1 = item0010.IsHot || item0011.IsHot;
+
+                if (back1)
+                {
+                    // Looks up the names for the value and the unit, joins them, and finds the
+                    // combined entry by that name. This is the reverse of the mediator's split.
+                    var item1 = GetItemMatchingValue("Elevation_KnowDensityEnumeration", item0010.Value.ToString());
+                    var item2 = GetItemMatchingValue("Elevation_KnowDensityUnitEnumeration", item0011.Value.ToString());
+                    var itemad = GetItemMatchingName("Elevation_Knw_DensityEnumeration", item1 + item2);
+
+                    var result = Device.Write("Elevation_Knw_Density", itemad);
+                    
+                    if (StatusCode.IsGood(result))
+                    {
+                        _DeviceWidget.ClearAllHotItems();
+                        return true;
+                    }else
+                    {
+                        // On rejection, the message shows the device's write-protection reason and
+                        // the current time.
+                        ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + base.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " \n " + DateTime.Now.ToString(),
+                        _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error);
+                        return false;
+                    }
+                }
+            }
+            catch(Exception e1)
+            {
+                // Any exception is logged, and the operation still returns true.
+                log.Error("Failed to perform operation KnowDensityVerificationOperation", e1);
+            }
+           
+            return true;
+        }
+
+        #region Private methods
+        /// <summary>
+        /// Returns the name of the enumeration entry whose value matches; there is no catch here,
+        /// so a failure reaches Execute's handler.
+        /// </summary>
+        private string GetItemMatchingValue(string Enumaration,string Value)
+        {
+            return Device.NDDADeviceConfiguration.GetEnumeration(Enumaration).GetItemMatchingValue(Value).Name;
+        }
+
+        /// <summary>
+        /// Returns the value of the entry with the matching name, or an empty string if the lookup
+        /// throws.
+        /// </summary>
+        private string GetItemMatchingName(string Enumaration, string Text)
+        {
+            try
+            {
+                return Device.NDDADeviceConfiguration.GetEnumeration(Enumaration).GetItemMatchingName(Text).Value;
+            }
+            catch (Exception e2)
+            {
+                log.Error("Failed to EnumerationDef in GetItemMatchingName from KnowDensityVerificationOperation", e2);
+                return string.Empty;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,32 @@
+using Microsoft.Practices.Unity;
+using ProLink.Core;
+using ProLink.Core.Client;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Switches the measurement-confidence widget to the active alerts view; does nothing if that
+    /// widget is not open or is of another type.
+    /// </summary>
+    public class ActiveAlertShowOperation : OperationBase, IOperation
+    {
+       
+        public ActiveAlertShowOperation(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration) { }
+        public bool Execute()
+        {
+            IDeviceWidget measurementConfidenceWidget = Device.Context.GetWidget("MeasurementConfidenceWidget");
+            if (measurementConfidenceWidget != null)
+            {
+                ProLink.Controls.Gen5MeasurementConfidence gen5MeasurementConfidence = measurementConfidenceWidget.Widget as ProLink.Controls.Gen5MeasurementConfidence;
+                if (gen5MeasurementConfidence != null)
+                {
+                    gen5MeasurementConfidence.WidgetBind("MCActiveAlerts");
+                    gen5MeasurementConfidence.FindAndSelect("MCActiveAlerts");
+                }
+            }           
+            // Always reports success, even when no view was changed.
+            return true;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using ProLink.Core.Client;
+using System;
+using System.Threading.Tasks;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Class AlertWidgetOperation.
+    /// </summary>
+    public class AlertWidgetOperation : OperationBase
+    {
+        #region Constructor
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="AlertWidgetOperation" /> class.
+        /// </summary>
+        /// <param name="deviceDataConfiguration">The device data configuration.</param>
+        public AlertWidgetOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
+        #endregion
+
+        #region Implementation of IOperation
+
+        /// <summary>
+        /// Executes the asynchronous.
+        /// </summary>
+        /// <returns>true on success, false otherwise.</returns>
+        public async Task<bool> ExecuteAsync()
+        {
+            // Always returns true once the launch has finished; a failed launch surfaces only as
+            // an exception.
+            await _DeviceWidget.Context.UseCaseController.LaunchUseCase("AlertWidget");
+            return true;
+        }
+        #endregion
+    }
+}

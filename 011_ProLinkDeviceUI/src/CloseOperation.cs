@@ -1,0 +1,38 @@
+using ProLink.Core;
+using ProLink.Core.AsyncTasks;
+using ProLink.Core.Client;
+
+namespace ProLink.DeviceUI
+{
+    public class CloseOperation : OperationBase, IOperation
+    {
+        #region Constructors
+
+        /// <summary>
+        ///     Constructors/>.
+        /// </summary>
+        /// <param name="DeviceDataConfiguration"></param>
+        public CloseOperation(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration)
+        {
+            
+        }
+
+        #endregion
+
+
+
+        #region Public Methods
+
+        /// <summary>
+        /// Always returns true; when no widget is attached nothing is closed.
+        /// </summary>
+        public bool Execute()
+        {
+
+            _DeviceWidget.Widget?.OnRequestCloseDeviceWidget();
+                return true;
+        }
+
+        #endregion
+    }
+}

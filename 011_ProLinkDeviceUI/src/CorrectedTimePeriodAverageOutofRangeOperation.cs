@@ -1,0 +1,60 @@
+using ProLink.Controls;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.Configuration;
+using ProLink.Core.UI;
+using Microsoft.Practices.Unity;
+using System;
+using System.Windows.Media;
+using NLog;
+using System.Windows;
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// This class contains logic to display the corrected time period average out of range.
+    /// </summary>
+    class CorrectedTimePeriodAverageOutofRangeOperation : OperationBase
+    {
+        /// <summary>
+        /// One logger per class, named after it, so icon failures can be traced to this alert.
+        /// </summary>
+        private readonly Logger log = LogManager.GetCurrentClassLogger();
+        public CorrectedTimePeriodAverageOutofRangeOperation(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration)
+        {
+        }
+
+        public IUnityContainer Container { get; set; }
+
+        /// <summary>
+        /// Performs the operation.
+        /// </summary>
+        /// <returns></returns>
+        public virtual bool Execute()
+        {
+            //Get the control
+            IProLinkControl control = _DeviceWidget.GetControl("CorrectedTimePeriodSignalOutofRange");
+            //Create detailed view
+            AlertDetailedView detailedView = new AlertDetailedView(_DeviceWidget.Context, control.Definition);
+            //Set label
+            detailedView.Title = ResourceProvider.GetString(control.Definition.Label);
+            // A missing or failing application icon resource must not stop the alert window from
+            // opening, so the failure is only logged.
+            try
+            {
+                //Set icon
+                detailedView.Icon = Application.Current.FindResource("ApplicationIcon") as ImageSource;
+            }
+            catch (Exception Ex)
+            {
+                // The exception is logged and the dialog is still shown without the icon.
+                log.Error("Exception Captured in setting icon CorrectedTimePeriodAverageOutofRangeOperation ", Ex);
+            }
+            //Show dialog
+            detailedView.ShowDialog();
+            // Always true, because the window is modal and only displays the alert definition
+            // without writing to the device.
+            return true;
+        }
+    }
+}

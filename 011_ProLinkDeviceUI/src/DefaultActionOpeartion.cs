@@ -1,0 +1,24 @@
+using Microsoft.Practices.Unity;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.DeviceUI.UC_Univ__Cntrl;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Opens the measurement-confidence assistance tool screen.
+    /// </summary>
+    public class DefaultActionOpeartion : OperationBase, IOperation
+    {
+       
+        public DefaultActionOpeartion(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration) { }
+        public bool Execute()
+        {
+            _DeviceWidget.Context.UseCaseController.LaunchUseCase("MCAssistanceToolWidget");
+            // Always returns true; the launch result is not checked.
+            return true;
+        }
+     
+    }
+}

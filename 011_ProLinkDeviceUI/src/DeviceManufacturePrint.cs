@@ -1,0 +1,16 @@
+using System.Text;
+using ProLink.Core;
+
+namespace ProLink.DeviceUI
+{
+    public class DeviceManufacturePrint : PrintScreenItemBase
+    {
+        public override PrintItem GetPrintableItem()
+        {
+            // The same resource string is used for the distributor entry.
+            base.Value = base.Context.ResourceProvider.GetString("ZenbelioInc");
+
+            return base.GetPrintableItem();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using ProLink.Core;
+using ProLink.Core.Client;
+using System;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Contains the operation to be performed for DigitalGauge click
+    /// </summary>
+    public class DigitalGaugeOperation : OperationBase, IOperation, IDisposable
+    {
+        public DigitalGaugeOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
+
+        /// <summary>
+        /// Executes the Operation, Writes into Device DisplayType as Digital
+        /// </summary>
+        /// <returns>Operation is successful or not</returns>
+        public bool Execute()
+        {
+            // This only changes a client-side setting. Nothing is written to the device.
+            Device.Settings.DisplayType = "Digital";
+            return true;
+        }
+    }
+}

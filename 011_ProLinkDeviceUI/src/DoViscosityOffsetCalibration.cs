@@ -1,0 +1,120 @@
+using ProLink.Core.ApplicationCore;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using ProLink.DeviceUI.CalibrationUseCase;
+using ProLink.MessageBox;
+using ProLink.Services;
+using System;
+using System.Text;
+using System.Windows;
+using System.Windows.Forms;
+using ProLink.Core;
+using NLog;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Concrete command for the viscosity offset (intercept) calibration.
+    /// </summary>
+    public class DoViscosityOffsetCalibration : CalibrationOperationBase
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Initializes the local variables.
+        /// </summary>
+        public DoViscosityOffsetCalibration(IDeviceWidget deviceDataConfiguration)
+            : base(deviceDataConfiguration)
+        {
+            // Turned off because StartCalibration writes CalibrationViscosity itself.
+            _WriteHotItems = false;
+        }
+
+        #endregion Constructors
+
+        #region Public Methods
+
+        /// <summary>
+        /// Invokes the new Thread of execution of Viscosity Calibration action(Write values).
+        /// </summary>
+        /// <returns>True if calibration is succeded else false</returns>
+        public override bool Execute()
+        {
+            return base.Execute();
+        }
+
+        #endregion Public Methods
+
+        #region Protected Methods
+
+        /// <summary>
+        /// Starts the calibration.
+        /// </summary>
+        /// <returns>True if write of other values are performed. Else displays the error message</returns>
+        protected override bool StartCalibration()
+        {
+            ItemResultCollection rc;
+            DiagnosticInfoCollection ec;
+            ItemValueCollection values = new ItemValueCollection();
+            // On HART the trim point number 0 is sent in the same write as the viscosity.
+            if (_DeviceWidget.Context.Device.IsFeatureEnabled("IsHart"))
+            {
+                ItemValue trimPointItem = new ItemValue("TrimPointNumber");
+                trimPointItem.Value = 0;
+                values.Add(trimPointItem);
+            }
+            DataItem item = _DeviceWidget.GetItem("CalibrationViscosity");
+            // A widget without the item fails before any write.
+            if (item == null)
+            {
+                return false;
+            }
+            // Clearing the hot flag keeps the value from counting as a pending edit after it is
+            // sent here.
+            item.IsHot = false;
+            // A null value is passed on as is; unlike the slope command there is no null check.
+            values.Add(new ItemValue("CalibrationViscosity", item.Value));
+            if (Device.Write(new OperationContext(), values, out rc, out ec).Code != 0)
+            {
+                ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
+                return false;
+            }
+
+            // Only Modbus needs a separate trigger write, and only after the value write
+            // succeeded.
+            if (_DeviceWidget.Context.Device.IsFeatureEnabled("IsModbus"))
+            {
+                var writeValue = new ItemValue("PerformViscosityInterceptCal", 1);
+                ItemResult rc1 = null;
+                DiagnosticInfo ec1 = null;
+                if (Device.Write(new OperationContext(), writeValue, out rc1, out ec1).Code != 0)
+                {
+                    ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
+                    return false;
+                }
+            }
+
+            // The starting status is set only when both writes passed; a missing status control is
+            // skipped.
+            var _StatusControl = _DeviceWidget.GetControl("CalibrationStatus") as IProLinkStatusControl;
+            if (_StatusControl != null)
+            {
+                _StatusControl.SetStatus("StartingCalibration");
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Checks calibration is completed or not.
+        /// </summary>
+        /// <returns>Returns calibration completed or not.</returns>
+        protected override bool CalibrationCompleted()
+        {
+            // Always reports completion, so the base class does not wait on device state for this
+            // calibration.
+            return true;
+        }
+
+        #endregion Protected Methods
+    }
+}

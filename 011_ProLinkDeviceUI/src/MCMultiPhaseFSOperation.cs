@@ -1,0 +1,33 @@
+using Microsoft.Practices.Unity;
+using ProLink.Core;
+using ProLink.Core.Client;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Switches the measurement-confidence widget to the MCMultiPhaseFS view; does nothing if that
+    /// widget is not open or is of another type.
+    /// </summary>
+    public class MCMultiPhaseFSOperation : OperationBase, IOperation
+    {
+       
+        public MCMultiPhaseFSOperation(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration) { }
+        public bool Execute()
+        {
+            IDeviceWidget measurementConfidenceWidget = Device.Context.GetWidget("MeasurementConfidenceWidget");
+            if (measurementConfidenceWidget != null)
+            {
+                ProLink.Controls.Gen5MeasurementConfidence gen5MeasurementConfidence = measurementConfidenceWidget.Widget as ProLink.Controls.Gen5MeasurementConfidence;
+                if (gen5MeasurementConfidence != null)
+                {
+                    gen5MeasurementConfidence.WidgetBind("MCMultiPhaseFS");
+                    gen5MeasurementConfidence.FindAndSelect("MCMultiPhaseFS");
+                }
+            }
+            // Always reports success, even when no view was changed.
+            return true;
+        }
+
+    }
+}

@@ -1,0 +1,23 @@
+namespace ProLink.DeviceUI.MeterVerification
+{
+  
+    using System.Windows;
+    using System.Windows.Controls;
+    using Microsoft.Practices.Unity;
+    using ProLink.Core;
+    /// <summary>
+    /// Interaction logic for FieldBaselineRunMeterBaseline.xaml
+    /// </summary>
+    public partial class FieldBaselineRunMeterBaseline : UserControl
+    { 
+        /// <summary>
+        /// The wizard hooks Next to the verification run page and Cancel to closing the window.
+        /// </summary>
+        public FieldBaselineRunMeterBaseline()
+        {
+            InitializeComponent();
+        }
+      
+        public IUnityContainer Container { get; set; }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.MessageBox;
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// This class contains logic to reset config inv 6
+    /// </summary>
+    public class ResetConfigInventry6Operation : OperationBase
+    {
+        /// <summary>
+        /// IReset Config Inventry6 Operation
+        /// </summary>
+        /// <param name="deviceWidget"></param>
+        public ResetConfigInventry6Operation(IDeviceWidget deviceWidget) : base(deviceWidget)
+        {
+
+        }
+
+        /// <summary>
+        /// Default execute method; Performs logic to reset Config Inventry6
+        /// </summary>
+        /// <returns></returns>
+        public bool Execute()
+        {
+            //Get the resource provider
+            IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
+            //Declaration
+            string inventry6;
+            //To get dynamic label "Config Inventry6"
+            inventry6 = this.Device.GetDynamicLabel("ConfigInventry6").Trim();
+            //Check propmt
+            MessageBoxResults result = ProlinkMessageBox.Show(String.Format(resourceProvider.GetString("ResetTotalOperation"), inventry6), resourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, System.Windows.MessageBoxImage.Warning);
+            // A closed dialog or a No answer ends the operation before anything is written, so the
+            // counter is only reset after an explicit Yes.
+            if (result == MessageBoxResults.No || result == MessageBoxResults.Cancel)
+            {
+                // Returning false tells the caller that nothing was reset.
+                return false;
+            }
+
+            //Create a item value collection
+            ItemValueCollection itemValuesToReset = new ItemValueCollection();
+            //Create a item value
+            ItemValue itemValueToReset = new ItemValue { Name = "ResetConfigInventory6", Value = true };
+            //Declaration of ErrorsandNotficationCodes
+            ItemResultCollection ErrorsandNotficationCodes = null;
+            //Declaration of Diagnosticinfo
+            DiagnosticInfoCollection Diagnosticinfo = null;
+            //Add value to collection
+            itemValuesToReset.Add(itemValueToReset);
+
+            //Write
+            StatusCode result1 = this.Device.Write(new OperationContext(), itemValuesToReset, out ErrorsandNotficationCodes, out Diagnosticinfo);
+            // Any status that is not good, including a write-protected device, is reported to the
+            // user rather than thrown.
+            if (!StatusCode.IsGood(result1))
+            {
+                //Error Message
+                ProlinkMessageBox.Show(resourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) +" \n " + DateTime.Now, resourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, System.Windows.MessageBoxImage.Stop);
+                // The rejection has already been shown here, so the caller only needs the false
+                // result.
+                return false;
+            }
+            // Only reached on a good status, so this always returns true.
+            return StatusCode.IsGood(result1);
+        }
+    }
+
+}

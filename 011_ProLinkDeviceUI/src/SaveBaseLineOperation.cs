@@ -1,0 +1,38 @@
+using System;
+using ProLink.Core;
+using ProLink.Core.Configuration;
+using ProLink.Core.Client;
+using ProLink.DataEntityLibrary;
+using NLog;
+using ProLink.DeviceUI.Converters;
+using ProLink.DataEntityLibrary.NOC;
+using ProLink.Infrastructure;
+using ProLink.Controls;
+using ProLink.MessageBox;
+using System.Windows;
+using ProLink.DataCoordinator;
+using System.Linq.Expressions;
+using ProLink.Core.Configuration.Discovery;
+using MasterSections = ProLink.Core.MasterSection;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Placeholder operation: Execute always reports failure and writes nothing.
+    /// </summary>
+    public class SaveBaseLineOperation : WriteHotItemsOperation, IOperation, IDisposable
+    {
+        public SaveBaseLineOperation(IDeviceWidget DeviceDataConfiguration)
+            : base(DeviceDataConfiguration)
+        {
+
+        }
+        /// <summary>
+        /// Always false, so callers treat this save as not done.
+        /// </summary>
+        public override bool Execute()
+        {
+            return false;
+        }
+    }
+}

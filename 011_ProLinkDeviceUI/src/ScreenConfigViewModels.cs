@@ -1,0 +1,7 @@
+using System.Runtime.CompilerServices;
+
+namespace ProLink.DeviceUI
+{
+    #region CompositeScreen
+    #endregion
+}

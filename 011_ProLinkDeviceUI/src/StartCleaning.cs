@@ -1,0 +1,37 @@
+using ProLink.Core;
+using ProLink.Core.Client;
+using NLog;
+
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Start Cleaning 
+    /// </summary>
+    public class StartCleaning : OperationBase
+    {
+
+        private readonly Logger log = LogManager.GetCurrentClassLogger();
+
+        public StartCleaning(IDeviceWidget deviceDataConfiguration)
+            : base(deviceDataConfiguration)
+        {
+
+        }
+
+        public bool Execute()
+        {
+            // Write True to Start Cleaning
+            
+            var val = (int)1;
+            // StartStopCleaningOperation is one shared item: 1 starts cleaning and StopCleaning
+            // writes 0.
+            if (!Device.Write("StartStopCleaningOperation", val).IsGood())
+            {
+                log.Error("Fail to Perform - Start cleaning Operation");
+                return false;
+            }
+            else
+                return true;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using ProLink.Infrastructure.Common;
+using Microsoft.Practices.Composite.Regions;
+using Microsoft.Practices.Unity;
+using System.Windows.Controls;
+using Microsoft.Practices.CompositeUI;
+using ProLink.Infrastructure;
+using ProLink.Infrastructure.Diagnostics;
+using ProLink.Core;
+using ProLink.DeviceUI.ViewModels;
+using ProLink.Infrastructure.Helpers;
+namespace ProLink.DeviceUI.Views
+{
+    /// <summary>
+    /// Interaction logic for DiagonsticVarWidget.xaml
+    /// </summary>
+    public partial class DiagonsticVarWidget : UserControl
+    {
+        /// <summary>
+        /// Code-behind for a view with an empty Grid; all content must come from bindings or code,
+        /// since the markup declares no children.
+        /// </summary>
+        public DiagonsticVarWidget()
+        {
+            // Loads the XAML layout; members defined in markup are null until this call completes.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ProLink.Core
+{
+   [Serializable]
+   public class ControlContainerDefinition : ControlDefinition
+   {
+   }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace ProLink.Core
+{
+   [Serializable]
+   public class GroupBoxDefinition : ControlContainerDefinition
+   {
+      public GroupBoxDefinition() {
+         
+      }
+      
+   }
+}

@@ -1,0 +1,15 @@
+namespace ProLink.Core
+{
+    /// <summary>
+    /// A lower number means more urgent: Critical is 1 and Low is 5. No member is 0, so a default
+    /// value is not a named priority.
+    /// </summary>
+    public enum IOPriority
+    {
+        Critical = 1,
+        High = 2,
+        Medium = 3,
+        Normal = 4,
+        Low = 5,
+    }
+}

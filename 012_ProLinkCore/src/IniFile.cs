@@ -1,0 +1,58 @@
+namespace ProLink.Core
+{
+    using System.Runtime.InteropServices;
+    using System.Text;
+
+    /// <summary>
+    /// INI file will allow to read/write any data from/to the file by section
+    /// </summary>
+    public class IniFile
+    {
+        /// <summary>
+        /// Path of the file passed to the Win32 profile API; a relative path is looked up in the
+        /// Windows directory.
+        /// </summary>
+        public string path;
+
+        [DllImport("kernel32")]
+        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+
+        [DllImport("kernel32")]
+        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
+
+        /// <summary>
+        /// This is the constructor to read the ini/cfg file by Path
+        /// </summary>
+        /// <param name="INIPath"></param>
+        public IniFile(string INIPath)
+        {
+            path = INIPath;
+        }
+
+        /// <summary>
+        /// Writes the Given value to the Config file for the given section and key
+        /// </summary>
+        /// <param name="Section"></param>
+        /// <param name="Key"></param>
+        /// <param name="Value"></param>
+        public void WriteValue(string Section, string Key, string Value)
+        {
+            WritePrivateProfileString(Section, Key, Value, path);
+        }
+
+        /// <summary>
+        /// Reads the value from the Config file for the given section and key
+        /// </summary>
+        /// <param name="Section"></param>
+        /// <param name="Key"></param>
+        /// <returns></returns>
+        public string ReadValue(string Section, string Key)
+        {
+            // Values longer than 1023 characters are cut off; a missing key reads as an empty
+            // string.
+            StringBuilder temp = new StringBuilder(1024);
+            GetPrivateProfileString(Section, Key, "", temp, 1024, path);
+            return temp.ToString();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace ProLink.Core
+{
+    /// <summary>
+    /// Carries only the data item attributes.
+    /// </summary>
+    [Serializable]
+    public class OperationsDefinition : DataItemDefinition
+    {
+    }
+}

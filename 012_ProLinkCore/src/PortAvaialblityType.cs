@@ -1,0 +1,9 @@
+namespace ProLink.Core
+{
+    public enum PortAvaialblityType
+    {
+        Available = 0,
+        InUseByServer,
+        InUse
+    }
+}

@@ -1,0 +1,11 @@
+namespace ProLink.Core
+{
+    /// <summary>
+    /// Basic is 0 and is the default of an unset value.
+    /// </summary>
+    public enum ProductTypes
+    {
+        Basic = 0,
+        Professional
+    }
+}

@@ -1,0 +1,62 @@
+namespace ProLink.Controls
+{
+    public enum AxisLocation
+    {
+        Left_Y,
+        Right_Y,
+        None,
+    }
+
+    public enum ControlStyle
+    {
+        Wave,
+        Line,
+        TextUnit,
+        Plain,
+        SelectButton,
+    }
+
+    public enum FileCategory
+    {
+        Drive,
+        Folder,
+        File,
+    }      
+
+    public enum ViewType
+    {
+        DetailedView,
+        ShortView
+    }
+
+    public enum SearchMode
+    {
+        Instant,
+        Delayed
+    }
+
+    public enum FSItemType 
+    {
+        Folder,
+        File
+    }
+
+    public enum SelectionType
+    {
+        /// <summary>
+        /// Selected is 2, not 1; tests that rely on 1 would miss it.
+        /// </summary>
+        NotSelected = 0,
+        Selected = 2
+    }
+
+    public enum StretchDirection
+    {
+        None,
+        Both,
+        UpOnly,
+        DownOnly
+    }
+   
+
+}

@@ -1,0 +1,7 @@
+namespace Prolink.Shell.Connection.Controls
+{
+    /// <summary>
+    /// Handlers take no arguments and receive no sender.
+    /// </summary>
+    public delegate void SwipeLeftEventHandler();
+}
