@@ -415,7 +415,7 @@ namespace SQLiteSamples
             {
                 if (sqlReader.GetString(nameIndex).Equals(columnName))
                 {
-                    return true;
+                    sqlReader.Dispose(); return true;
                 }
             }
             return false;
@@ -474,7 +474,7 @@ namespace SQLiteSamples
                     string sqlProLinkVersion = "SELECT Description FROM DatabaseVersion WHERE MajorVersion = 4";
                     SQLiteCommand sqlProLinkVersionCmd = new SQLiteCommand(sqlProLinkVersion, conn);
                     SQLiteDataReader sqlProLinkVersionReader = sqlProLinkVersionCmd.ExecuteReader();
-                    string ProLinkVersion = sqlProLinkVersionReader["Description"].ToString();
+                    string ProLinkVersion = sqlProLinkVersionReader.Read() ? sqlProLinkVersionReader["Description"].ToString() : "";
 
                     // Backups are read only when MVReport has more than its original eight columns
                     // (ID through IsOffline) and a version description is read for MajorVersion 4,
@@ -662,11 +662,11 @@ namespace SQLiteSamples
             // MVReport and the MVDeviceInfo scans keeps the values from the first call.
             if (!Data32Bit.ContainsKey(reportID))
             {
-                string SensorSerialNumber = MVReportCaphBackUpReader["SensorSerialNumberBackup"].ToString();
-                string HartUniqueId = MVReportCaphBackUpReader["CPHartUniqueIDBackup"].ToString();
-                string TransmitterSerialNumber = MVDeviceInfoCaphBackUpReader["TransmitterSerialNumberBackup"].ToString();
-                string CoreProcessorFinalAssemblyNumber = SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberBackupReader["Value"].ToString();
-                string DeviceModel = MVDeviceInfoCaphBackUpReader["TransmitterModel"].ToString();
+                string SensorSerialNumber = MVReportCaphBackUpReader.Read() ? MVReportCaphBackUpReader["SensorSerialNumberBackup"].ToString() : "";
+                string HartUniqueId = MVReportCaphBackUpReader.HasRows ? MVReportCaphBackUpReader["CPHartUniqueIDBackup"].ToString() : "";
+                string TransmitterSerialNumber = MVDeviceInfoCaphBackUpReader.Read() ? MVDeviceInfoCaphBackUpReader["TransmitterSerialNumberBackup"].ToString() : "";
+                string CoreProcessorFinalAssemblyNumber = SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberBackupReader.Read() ? SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberBackupReader["Value"].ToString() : "";
+                string DeviceModel = MVDeviceInfoCaphBackUpReader.HasRows ? MVDeviceInfoCaphBackUpReader["TransmitterModel"].ToString() : "";
 
                 Data32Bit.Add(reportID, new Records(SensorSerialNumber, TransmitterSerialNumber, CoreProcessorFinalAssemblyNumber, HartUniqueId, DeviceModel));
             }
@@ -715,11 +715,11 @@ namespace SQLiteSamples
             // As in Get32BitDatas, the first call per report ID wins.
             if (!Data24Bit.ContainsKey(reportID))
             {
-                string SensorSerialNumber = MVReportCaphReader["SensorSerialNumber"].ToString();
-                string HartUniqueId = MVReportCaphReader["CPHartUniqueID"].ToString();
-                string TransmitterSerialNumber = MVDeviceInfoCaphReader["TransmitterSerialNumber"].ToString();
-                string CoreProcessorFinalAssemblyNumber = SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberReader["Value"].ToString();
-                string DeviceModel = MVDeviceInfoCaphReader["TransmitterModel"].ToString();
+                string SensorSerialNumber = MVReportCaphReader.Read() ? MVReportCaphReader["SensorSerialNumber"].ToString() : "";
+                string HartUniqueId = MVReportCaphReader.HasRows ? MVReportCaphReader["CPHartUniqueID"].ToString() : "";
+                string TransmitterSerialNumber = MVDeviceInfoCaphReader.Read() ? MVDeviceInfoCaphReader["TransmitterSerialNumber"].ToString() : "";
+                string CoreProcessorFinalAssemblyNumber = SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberReader.Read() ? SQLiteCmdforMVDataCoreProcessorFinalAssemblyNumberReader["Value"].ToString() : "";
+                string DeviceModel = MVDeviceInfoCaphReader.HasRows ? MVDeviceInfoCaphReader["TransmitterModel"].ToString() : "";
 
                 Data24Bit.Add(reportID, new Records(SensorSerialNumber, TransmitterSerialNumber, CoreProcessorFinalAssemblyNumber, HartUniqueId, DeviceModel));
             }
