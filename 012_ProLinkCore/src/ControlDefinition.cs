@@ -570,6 +570,123 @@ namespace ProLink.Core
             get { return _isStatusIconVisible; }
             set { _isStatusIconVisible = value; }
         }
+
+        // Members of ProLink.Core.Configuration.ControlDefinition, the other copy of this class.
+        private int _maxwidth;
+        private string _Interval = "1";
+        private string _Style = "defaultStyle";
+        private int _Minwidth = -1;
+        private string _HorizontalAlignment = "strech";
+        private string _Action;
+        protected int _LabelWidth = -1;
+
+        [ConfigXMLField("keyPadType")]
+        public string KeyPadType { get; set; }
+
+        [ConfigXMLField("minwidth")]
+        public int MinWidth
+        {
+            get { return _Minwidth; }
+            set { _Minwidth = value; }
+        }
+
+        [ConfigXMLField("maxwidth")]
+        public int MaxWidth
+        {
+            get { return _maxwidth; }
+            set { _maxwidth = value; }
+        }
+
+        [ConfigXMLField("tabIndent")]
+        public int TabIndent { get; set; }
+
+        [ConfigXMLField("noTitle")]
+        public bool NoTitle { get; set; }
+
+        [ConfigXMLField("textAlignment")]
+        public string TextAlignment { get; set; }
+
+        [ConfigXMLField("orientation")]
+        public string Orientation { get; set; }
+
+        [ConfigXMLField("verticalAlignment")]
+        public string VerticalAlignment { get; set; }
+
+        [ConfigXMLField("horizontalAlignment")]
+        public string HorizontalAlignment 
+        { 
+            get { return _HorizontalAlignment; }
+            set { _HorizontalAlignment = value; }
+        }
+
+        [ConfigXMLField("navigationEvent")]
+        public bool NavigationEvent { get; set; }
+
+        [ConfigXMLField("navigationWidget")]
+        public string NavigationWidget{ get; set; }
+
+        [ConfigXMLField("isDynamic")]
+        public bool IsDynamic { get; set; }
+
+        [ConfigXMLField("labelwidth")]
+        public int LabelWidth
+        {
+            get { return _LabelWidth; }
+            set
+            {
+                // Shares the flag with Width, so setting only the label width also counts as a
+                // width being given.
+                this.IsWidthMentioned = true;
+                _LabelWidth = value;
+            }
+        }
+
+        [ConfigXMLField("foreground")]
+        public string Foreground { get; set; }
+
+        [ConfigXMLField("minimum")]
+        public string Minimum { get; set; }
+
+        [ConfigXMLField("maximum")]
+        public string Maximum { get; set; }
+
+        [ConfigXMLField("interval")]
+        public string Interval
+        {
+            get { return _Interval; }
+            set { _Interval = value; }
+        }
+
+        [ConfigXMLField("action")]
+        public string Action
+        {
+            get
+            {
+                // Null falls back to Name, while an empty string is kept. This differs from how
+                // DataItem treats empty values.
+                if (_Action == null)
+                    return this.Name;
+                else
+                    return _Action;
+            }
+            set { _Action = value; }
+        }
+
+        [ConfigXMLField("actionType")]
+        public string ActionType { get; set; }
+
+        [ConfigXMLField("alertMessage")]
+        public string AlertMessage { get; set; }
+
+        [ConfigXMLField("preCondition")]
+        public string PreCondition { get; set; }
+
+        [ConfigXMLField("style")]
+        public string Style 
+        {
+            get { return _Style; }
+            set { _Style = value; }
+        }
     }
 
 

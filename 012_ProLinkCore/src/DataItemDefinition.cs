@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ProLink.Core.Configuration;
-using ProLink.Core.DataItem;
 
 namespace ProLink.Core
 {

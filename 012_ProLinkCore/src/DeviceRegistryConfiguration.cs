@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProLink.Core.Configuration;
-using ProLink.Core.Data.Device.Hart;
 using ProLink.Core.Util;
 using NLog;
 #endregion

@@ -1,5 +1,4 @@
 using System;
-using ProLink.Core.DeviceModel;
 using System.ComponentModel;
 
 namespace ProLink.Core

@@ -1,7 +1,5 @@
 using System;
-using ProLink.Core.DataItem;
 using ProLink.Core.Util;
-using ProLink.Core.DeviceModel;
 
 namespace ProLink.Core
 {

@@ -17,6 +17,18 @@ namespace ProLink.Core
     {
         public static readonly int SerialPort = 0;
         public static readonly int USB = 1;
+        public static readonly int Serial = SerialPort;
+    }
+
+    /// <summary>
+    /// The states PortStatusFinder gives a port: free, opened by this program's channel, or held
+    /// by another program.
+    /// </summary>
+    public static class PortAvailability
+    {
+        public static readonly int Available = PortStatus.Available;
+        public static readonly int Occupied = PortStatus.InUseByServer;
+        public static readonly int Locked = PortStatus.InUse;
     }
 
     /// <summary>

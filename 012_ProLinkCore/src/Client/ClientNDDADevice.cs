@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ProLink.Core.Common.Util;
-using ProLink.Core.Communications;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.Core.Util;

@@ -1,5 +1,4 @@
 using NLog;
-using ProLink.Core.DeviceCollection;
 using ProLink.Core.Util;
 using System;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 
 using ProLink.Core.Client;
 using ProLink.Core.Util;
-using ProLink.Core.DataModel;
 
 namespace ProLink.Core.Client
 {

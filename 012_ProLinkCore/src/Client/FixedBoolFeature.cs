@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using ProLink.Core.Client;
-using ProLink.Core.DataModel;
 
 namespace ProLink.Core.Client
 {

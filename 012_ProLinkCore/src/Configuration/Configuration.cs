@@ -82,7 +82,7 @@ namespace ProLink.Core.Configuration
             // C:\App\dev.xml; the first existing file wins.
             foreach (string includeDirectory in _IncludeDirectoryCollection)
             {
-                collection.Add(includeDirectory + "\\" + path);
+                collection.Add(Path.Combine(includeDirectory, path));
             }
             ConfigXmlReader reader = null;
             string filePath = string.Empty;

@@ -1,4 +1,3 @@
-using Wintellect.PowerCollections;
 using InversionOfControl;
 using System;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
 
     /// <summary>
     /// Event data carrying a single data item; subclasses may replace the item but outside callers

@@ -1,8 +1,8 @@
 using System;
-using IxleRia.Core.Configuration;
-using Section = IxleRia.Core.Configuration.Section;
+using ProLink.Core.Configuration;
+using Section = ProLink.Core.Configuration.Section;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
     /// <summary>
     /// Looks up named definitions from configuration sections; every getter returns null when the
     /// section or element is absent or of another type.

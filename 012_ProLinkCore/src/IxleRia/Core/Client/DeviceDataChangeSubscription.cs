@@ -1,8 +1,8 @@
 using System;
-using IxleRia.Core.Client;
+using ProLink.Core.Client;
 using System.Linq;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
     /// <summary>
     /// Reads synchronously and raises the event only for items that are new or whose value changed
     /// since the previous reading.

@@ -1,8 +1,8 @@
 using System;
-using IxleRia.Core.Client;
+using ProLink.Core.Client;
 using System.Threading;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
     /// <summary>
     /// Reads all items asynchronously and hands every reading to listeners, changed or not.
     /// </summary>

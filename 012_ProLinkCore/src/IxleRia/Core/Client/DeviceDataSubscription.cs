@@ -1,9 +1,9 @@
-using IxleRia.Core.Client;
+using ProLink.Core.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
     /// <summary>
     /// Base for subscriptions: holds the item set, the active flag and the timing used to decide
     /// when a read is due.

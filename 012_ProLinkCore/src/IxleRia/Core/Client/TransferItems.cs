@@ -1,6 +1,6 @@
 using System;
 
-namespace IxleRia.Core.Client {
+namespace ProLink.Core.Client {
     /// <summary>
     /// Plain data holder describing one item being transferred; it has no behaviour and no
     /// validation of its values.

@@ -1,0 +1,88 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+using NLog;
+using ProLink.Core.Util;
+
+namespace ProLink.Core.Configuration
+{
+    /// <summary>
+    /// Reads nested add elements into typed definitions: typeof names an entry of typeSection, the
+    /// element's attributes fill the [ConfigXMLField] properties, and XML nesting gives the children.
+    /// typeof="type" makes the TypeDefinition entries of typeSection itself.
+    /// </summary>
+    public class ConfigurationElementSection : Section
+    {
+        private readonly Logger log = LogManager.GetCurrentClassLogger();
+
+        public ConfigurationElementSection(string name, IConfiguration configuration)
+            : base(name, configuration)
+        {
+        }
+
+        public override void Process(ConfigXmlReader reader)
+        {
+            Guard.ArgumentNotNull(reader, "configXmlReader");
+            if (!_Configuration.HasSection(Name))
+            {
+                _Configuration.AddSection(this);
+            }
+            Depth = reader.Depth;
+            IConfigurationElement parent = this;
+            while (reader.Read())
+            {
+                if (!reader.IsStartElement() || reader.Name != "add")
+                {
+                    continue;
+                }
+                string typeOf = reader.GetAttribute("typeof");
+                Type type = typeOf == "type" ? typeof(TypeDefinition)
+                    : string.IsNullOrEmpty(typeOf) ? null : ((Configuration)_Configuration).GetConfigElementType(typeOf);
+                if (type == null)
+                {
+                    log.Error("Unknown typeof " + typeOf + " in " + reader.Filename + " on line " + reader.LineNumber);
+                    continue;
+                }
+                ConfigurationElement element;
+                try
+                {
+                    element = (ConfigurationElement)Activator.CreateInstance(type);
+                    Fill(element, reader);
+                }
+                catch (Exception ex)
+                {
+                    log.Error("Error while reading " + typeOf + " in " + reader.Filename + " on line " + reader.LineNumber, ex);
+                    continue;
+                }
+                element.Depth = reader.Depth;
+                while (parent.Depth >= element.Depth)
+                {
+                    parent = parent.Parent;
+                }
+                element.Parent = parent;
+                parent.AddElement(element);
+                parent = element;
+            }
+        }
+
+        private static void Fill(ConfigurationElement element, ConfigXmlReader reader)
+        {
+            foreach (PropertyInfo propertyInfo in element.GetType().GetProperties())
+            {
+                ConfigXMLFieldAttribute attribute = (ConfigXMLFieldAttribute)Attribute.GetCustomAttribute(propertyInfo, typeof(ConfigXMLFieldAttribute));
+                if (attribute == null || !propertyInfo.CanWrite)
+                {
+                    continue;
+                }
+                string value = reader.GetAttribute(attribute.Name);
+                if (value == null)
+                {
+                    continue;
+                }
+                TypeConverter converter = TypeDescriptor.GetConverter(propertyInfo.PropertyType);
+                propertyInfo.SetValue(element, converter.ConvertFromString(null, CultureInfo.InvariantCulture, value), null);
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace ProLink.Core
+{
+    /// <summary>
+    /// Device type codes the formatters compare with DeviceIdentity.DeviceTypeCode. The 9739 codes
+    /// are Transmitter.TYPE_RFT_9739 and TYPE_MVD_9739; the Gen8 codes are ones no device in the
+    /// registry uses yet.
+    /// </summary>
+    public enum DEVICE_TYPE
+    {
+        G5_ProLink_III_RFT9739 = 21,
+        G5_Core_RFT9739 = 22,
+        Gen8_Core = 100,
+        Gen8_MVD8 = 101,
+        Gen8_MPU7 = 102,
+        Gen8_RFC8 = 103
+    }
+
+    /// <summary>
+    /// Vendor codes compared with DeviceIdentity.VendorCode.
+    /// </summary>
+    public enum VENDOR
+    {
+        VELLEDEX = 31
+    }
+
+    /// <summary>
+    /// The values of an off/on enumeration item.
+    /// </summary>
+    public enum OFF_ON
+    {
+        OFF = 0,
+        ON = 1
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Specialized;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using Microsoft.Practices.Composite.Events;
+using Microsoft.Practices.Composite.Presentation.Events;
+using Microsoft.Practices.Composite.Presentation.Regions;
+using Microsoft.Practices.Composite.Regions;
+using ProLink.Core;
+using ProLink.Core.Util;
+using ProLink.StringProvider;
+using Unity;
+
+namespace ProLink.Shell
+{
+    /// <summary>
+    /// Creates the Unity container and the event aggregator, registers the services the parts
+    /// resolve, sets the statics they read and shows the shell window.
+    /// </summary>
+    public class Bootstrapper
+    {
+        public IUnityContainer Container { get; private set; }
+
+        public void Run(string[] args)
+        {
+            ProLinkPath.Args = args;
+            UIThreadContext.UIContext = SynchronizationContext.Current;
+
+            Container = new UnityContainer();
+            Container.RegisterInstance<IUnityContainer>(Container);
+            Container.RegisterInstance<IEventAggregator>(new EventAggregator());
+
+            var resourceProvider = new ResourceProvider();
+            resourceProvider.SetCurrentUICulture(ProLinkSettings.Language);
+            Container.RegisterInstance<IResourceProvider>(resourceProvider);
+
+            var shell = new Shell();
+            Container.RegisterInstance<Window>("Shell", shell);
+            // The device tabs show the views of the "DeviceRegion" region and select the active one.
+            var regionManager = new RegionManager();
+            var deviceRegion = new Region("DeviceRegion");
+            regionManager.Regions.Add(deviceRegion);
+            shell.DeviceTabs.ItemsSource = deviceRegion.Views;
+            ((INotifyCollectionChanged)deviceRegion.ActiveViews).CollectionChanged +=
+                (sender, e) => shell.DeviceTabs.SelectedItem = deviceRegion.ActiveViews.FirstOrDefault();
+            Container.RegisterInstance<IRegionManager>(regionManager);
+
+            Application.Current.MainWindow = shell;
+            shell.Show();
+        }
+    }
+}
