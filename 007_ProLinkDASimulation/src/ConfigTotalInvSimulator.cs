@@ -113,6 +113,11 @@ namespace ProLink.DA.Simulation
             return Read();
         }
 
+        public void OnDataChanged(string itemName, object value)
+        {
+            throw new NotImplementedException();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)

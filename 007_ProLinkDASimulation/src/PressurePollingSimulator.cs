@@ -1,5 +1,4 @@
 using System;
-using ProLink.DA.Simulation.Utilities;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Configuration;

@@ -1,6 +1,5 @@
 using System;
 
-using ProLink.DA.Simulation.Utilities;
 
 using NLog;
 using ProLink.Core;

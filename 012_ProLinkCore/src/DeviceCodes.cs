@@ -32,3 +32,26 @@ namespace ProLink.Core
         ON = 1
     }
 }
+
+namespace ProLink.Core
+{
+    /// <summary>
+    /// Device type codes compared with DeviceIdentity.DeviceTypeCode. CMFD is type 70; HTG and CMFF
+    /// are the two types (76, 79) whose cleared polling slots take NOT_ASSIGNED instead of NOT_USED.
+    /// </summary>
+    public static class DeviceTypeCodes
+    {
+        public const int CMFD = 70;
+        public const int HTG = 76;
+        public const int CMFF = 79;
+    }
+
+    /// <summary>
+    /// Codes a polled-variable slot holds when it is cleared.
+    /// </summary>
+    public enum PolledVariableCodes
+    {
+        NOT_ASSIGNED = 250,
+        NOT_USED = 251
+    }
+}
