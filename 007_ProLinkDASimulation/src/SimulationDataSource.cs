@@ -662,6 +662,27 @@ namespace ProLink.DA.Simulation
         }
 
         /// <summary>
+        /// Hands a value that was read or written to the simulators whose ValueChangeDefinition names
+        /// the item and whose performOnly is that access ("Read" or "Write").
+        /// </summary>
+        private void NotifyDependents(string itemName, object value, string access)
+        {
+            List<DependencyItem> dependents;
+            if (_DependencyMap == null || !_DependencyMap.TryGetValue(itemName, out dependents))
+            {
+                return;
+            }
+            foreach (var dependent in dependents.Where(d => d.PerfomOnly == access))
+            {
+                IDataSimulator simulator;
+                if (SimulatorMap.TryGetValue(dependent.Name, out simulator))
+                {
+                    simulator.OnDataChanged(itemName, value);
+                }
+            }
+        }
+
+        /// <summary>
         /// Adds the meter verification enable flag. It is shared by every feature-key case that
         /// includes bit 2048.
         /// </summary>
@@ -723,23 +744,27 @@ namespace ProLink.DA.Simulation
                         if (value != null)
                         {
                             resultValue.Value = value;
+                            NotifyDependents(itemToRead.Name, resultValue.Value, "Read");
                             return rc;
                         }
                         else
                         {
                             resultValue.Value = simulator.Read();
+                            NotifyDependents(itemToRead.Name, resultValue.Value, "Read");
                             return rc;
                         }
                     }
                     else
                     {
                         resultValue.Value = simulator.Read();
+                        NotifyDependents(itemToRead.Name, resultValue.Value, "Read");
                         return rc;
                     }
                 }
                 else
                 {
                     resultValue.Value = simulator.Read();
+                    NotifyDependents(itemToRead.Name, resultValue.Value, "Read");
                     return rc;
                 }
 
@@ -1049,6 +1074,10 @@ namespace ProLink.DA.Simulation
                         {
                             result.StatusCode = (StatusCode)0x80890000u;
                         }
+                        else
+                        {
+                            NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
+                        }
                     }
                     catch (Exception e1)
                     {
@@ -1155,7 +1184,8 @@ namespace ProLink.DA.Simulation
                         }
                     }
 
-                    simulator.Write(itemToWrite.Value);
+                    if (simulator.Write(itemToWrite.Value))
+                        NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
                 }
                 catch (Exception e1)
                 {
@@ -1213,7 +1243,8 @@ namespace ProLink.DA.Simulation
                             }
                         }
 
-                        simulator.Write(itemToWrite.Value);
+                        if (simulator.Write(itemToWrite.Value))
+                            NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
                     }
                     catch (Exception e1)
                     {

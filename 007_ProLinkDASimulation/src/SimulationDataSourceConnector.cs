@@ -46,6 +46,9 @@ namespace ProLink.DA.Simulation
             _IsInProgress = true;
             _TimeRemaining = 10000;
 
+            // The registry lookup reads FULLSWVERSION, which the simulation screen does not set; 0
+            // adds nothing to the version, as the HART and offline identities default it.
+            ConnectionProperties.SetValueIfNoExists("FULLSWVERSION", "0");
             var identity = new DeviceIdentity(ConnectionProperties);
             var deviceDefinition = DeviceRegistry.Configuration.GetDeviceDefinition(identity);
             // The data source type is chosen by the identity's connection type inside the device

@@ -33,6 +33,8 @@ namespace ProLink.Shell
             var resourceProvider = new ResourceProvider();
             resourceProvider.SetCurrentUICulture(ProLinkSettings.Language);
             Container.RegisterInstance<IResourceProvider>(resourceProvider);
+            // Connectors and device identities read their status texts through this static.
+            DeviceIdentity.stringProvider = resourceProvider;
 
             var shell = new Shell();
             Container.RegisterInstance<Window>("Shell", shell);
