@@ -8,7 +8,10 @@ namespace ProLink.Core
         Standard = 0,
         VelledexService = 1,
         Modbus = 2,
-        None = 3
+        None = 3,
+        BufferMonitor,
+        DataTrending,
+        Recording
     }
 
     /// <summary>

@@ -16,6 +16,10 @@ namespace ProLink.Core
         /// <summary>
         /// Log in with valid Run license
         /// </summary>
-        Runs
+        Runs,
+        /// <summary>
+        /// Licensed without a licence file (the Basic edition)
+        /// </summary>
+        IsLicensed
     }
 }

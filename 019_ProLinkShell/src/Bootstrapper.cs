@@ -7,9 +7,12 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using Microsoft.Practices.Composite.Regions;
 using ProLink.Core;
+using ProLink.Core.Client.Connection;
 using ProLink.Core.Util;
+using ProLink.Infrastructure;
 using ProLink.StringProvider;
 using Unity;
+using Unity.Lifetime;
 
 namespace ProLink.Shell
 {
@@ -33,6 +36,16 @@ namespace ProLink.Shell
             var resourceProvider = new ResourceProvider();
             resourceProvider.SetCurrentUICulture(ProLinkSettings.Language);
             Container.RegisterInstance<IResourceProvider>(resourceProvider);
+            DeviceIdentity.stringProvider = resourceProvider;
+
+            // The edition's licence service. Basic is the one whose Initialize also gives the message box
+            // its button captions (ProLinkMessageBoxButton) from the resource provider.
+            var licenseService = new BasicLicenseService(Container);
+            licenseService.Initialize();
+            Container.RegisterInstance<ILicenseService>(licenseService);
+            // One connection service keeps the list of connected devices for every view; DeviceFinder and
+            // DeviceConnector hand on to it.
+            Container.RegisterType<IConnectionService, ConnectionService>(new ContainerControlledLifetimeManager());
 
             var shell = new Shell();
             Container.RegisterInstance<Window>("Shell", shell);

@@ -7,7 +7,8 @@ using Microsoft.Practices.Composite.Events;
 using NLog;
 using ProLink.Core;
 using InversionOfControl;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using ProLink.Core.Util;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;
@@ -61,6 +62,7 @@ namespace ProLink.Infrastructure
 
             // Unknown IDs are ignored. The entry is removed from the list before Stop and
             // Disconnect run, so an exception from either still leaves the device out of the list.
+            // DeviceDisconnectedEvent then tells the views that the device is gone.
             if (DeviceList.Contains(deviceID))
             {
                 IDevice device = DeviceList[deviceID];
@@ -68,6 +70,10 @@ namespace ProLink.Infrastructure
                 DeviceList.Remove(deviceID);
                 newDevice.Stop();
                 device.Disconnect();
+                if (EventAggregator != null)
+                {
+                    EventAggregator.GetEvent<DeviceDisconnectedEvent>().Publish(newDevice);
+                }
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client.Connection;
 using NLog;
@@ -154,9 +154,12 @@ namespace ProLink.Infrastructure
 
 
                         }
+                        // After Stop the thread spins until the finder reports it is no longer in
+                        // progress, so the list read below is the stopped finder's last one.
                         if (IsStopPolling)
                         {
                             deviceFind.Stop();
+                            while (deviceFind.IsInProgress()) { }
                         }
                         // Each finder overwrites the result, so the last finder's list is the one
                         // returned.

@@ -1,5 +1,5 @@
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.Client;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;

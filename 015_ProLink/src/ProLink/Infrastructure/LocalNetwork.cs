@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using ProLink.Core;
 using ProLink.Core.Client.Connection;
-using System.Runtime.Remoting;
 using ProLink.Core.Util;
 using ProLink.Core.Client;
 

@@ -1,6 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace ProLink.Infrastructure
 {

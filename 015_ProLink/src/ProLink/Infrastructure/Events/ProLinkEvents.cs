@@ -39,6 +39,21 @@ namespace ProLink.Infrastructure.Events
     }
 
     /// <summary>
+    /// Publishes the device that ConnectionService.DisconnectDevice has just stopped, disconnected and
+    /// taken off its list.
+    /// </summary>
+    public class DeviceDisconnectedEvent : CompositePresentationEvent<ClientNDDADevice>
+    {
+    }
+
+    /// <summary>
+    /// Publishes the loading indicator value a device's UI sets (DeviceUI.PublishLoadingindicator).
+    /// </summary>
+    public class LoadingPopUpVisibility : CompositePresentationEvent<int>
+    {
+    }
+
+    /// <summary>
     /// Event to indicate the start of a UseCase
     /// </summary>
     public class LaunchUseCaseEvent : CompositePresentationEvent<UseCaseInfo>
@@ -50,6 +65,16 @@ namespace ProLink.Infrastructure.Events
     /// </summary>
     public class AlertViewEvent : CompositePresentationEvent<AlertViewType>
     {
+    }
+
+    /// <summary>
+    /// How the alert view is shown: the "Overview" menu item asks for the popup, "DetailedView" for the
+    /// docked view.
+    /// </summary>
+    public enum AlertViewType
+    {
+        Popup,
+        Docked
     }
 
     /// <summary>
@@ -71,5 +96,14 @@ namespace ProLink.Infrastructure.Events
     /// </summary>
     public class ConnectionEvent : CompositePresentationEvent<ConnectionOption>
     {
+    }
+
+    /// <summary>
+    /// The maintenance connection: direct to the device or offline (see PerformOperationEvent).
+    /// </summary>
+    public enum ConnectionOption
+    {
+        Direct,
+        Offline
     }
 }
