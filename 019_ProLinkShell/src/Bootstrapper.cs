@@ -7,9 +7,12 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using Microsoft.Practices.Composite.Regions;
 using ProLink.Core;
+using ProLink.Core.Client.Connection;
 using ProLink.Core.Util;
+using ProLink.Infrastructure;
 using ProLink.StringProvider;
 using Unity;
+using Unity.Lifetime;
 
 namespace ProLink.Shell
 {
@@ -35,6 +38,14 @@ namespace ProLink.Shell
             Container.RegisterInstance<IResourceProvider>(resourceProvider);
             // Connectors and device identities read their status texts through this static.
             DeviceIdentity.stringProvider = resourceProvider;
+            // The edition's licence service. Basic is the one whose Initialize also gives the message box
+            // its button captions (ProLinkMessageBoxButton) from the resource provider.
+            var licenseService = new BasicLicenseService(Container);
+            licenseService.Initialize();
+            Container.RegisterInstance<ILicenseService>(licenseService);
+            // One connection service keeps the list of connected devices for every view; DeviceFinder and
+            // DeviceConnector hand on to it.
+            Container.RegisterType<IConnectionService, ConnectionService>(new ContainerControlledLifetimeManager());
 
             var shell = new Shell();
             Container.RegisterInstance<Window>("Shell", shell);
