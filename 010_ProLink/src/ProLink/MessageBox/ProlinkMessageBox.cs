@@ -18,7 +18,10 @@ namespace ProLink.MessageBox
         Cancel = 7,
         AbortContinue = 10,
         Continue = 8,
-        YesCancel = 9
+        YesCancel = 9,
+        // The spelling many callers use for OK and OKCancel.
+        Ok = OK,
+        OkCancel = OKCancel
     }
     public enum MessageBoxDefaultButton
     {
@@ -40,7 +43,9 @@ namespace ProLink.MessageBox
         No = 7,
         Apply = 8,
         Discard = 9,
-        Continue = 10
+        Continue = 10,
+        // The spelling some callers use for OK.
+        Ok = OK
     }
 
     /// <summary>
