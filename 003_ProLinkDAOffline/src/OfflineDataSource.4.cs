@@ -3,15 +3,10 @@ namespace ProLink.DA.Offline
     using System;
     using System.Linq;
     using DbLinq.Data.Linq;
-    using MessageBox;
     using Core;
     using Core.Configuration;
-    using Core.Diagnostics;
     using Core.Util;
     using DataEntityLibrary;
-    using Offline.Client;
-    using Offline.Client.Wrapper;
-    using Offline.Export;
     using ProLink.UI;
     using sqlmnt = DbLinq.Data.Linq;
  
@@ -217,7 +212,7 @@ namespace ProLink.DA.Offline
                     {
                         // On failure, nothing is returned here. Execution falls through to the
                         // later branches and the database lookup for the same name.
-                        this.log.Error("OfflineDataSource.cs :: OfflineDataSource : ReadFromDB() - " + arg.Message);
+                        log.Error("OfflineDataSource.cs :: OfflineDataSource : ReadFromDB() - " + arg.Message);
                     }
                 }
 
@@ -280,7 +275,7 @@ namespace ProLink.DA.Offline
                     }
                     catch (Exception arg)
                     {
-                        this.log.Error("OfflineDataSource.cs :: OfflineDataSource : ReadFromDB() - " + arg.Message);
+                        log.Error("OfflineDataSource.cs :: OfflineDataSource : ReadFromDB() - " + arg.Message);
                     }
                 }
 
@@ -1208,7 +1203,7 @@ namespace ProLink.DA.Offline
             {
                 // This is because sometime for some of the devices only some non nsvd , non trend devices are accessbiel
                 // So try to simulate the device as much as possible.
-                this.log.Warn("Could not retrive item from DB " + itemToRead.Name, ex);
+                log.Warn("Could not retrive item from DB " + itemToRead.Name, ex);
             }
 
             // Returns the read status, which stays Good on this path unless an earlier branch

@@ -4,14 +4,11 @@ using System.Data;
 using System.Data.Linq;
 using System.Data.SQLite;
 using System.Linq;
-using DbLinq.Util;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.MessageBox;
 using ProLink.DataEntityLibrary;
-using ProLink.DeviceUI;
 using ProLink.Controls;
 
 namespace ProLink.DA.Offline
@@ -60,7 +57,7 @@ namespace ProLink.DA.Offline
         /// added as null and only logged. Either way, a count mismatch makes the whole call return
         /// Bad, even though values still holds every item that was read.
         /// </summary>
-        public override StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
+        public StatusCode Read(OperationContext context, ItemCollection itemsToRead, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo)
         {
              Guard.ArgumentNotNull(context, "context");
             Guard.CollectionNotNullOrEmpty(itemsToRead, "itemsToRead");

@@ -11,7 +11,6 @@ using NLog;
 using ProLink.DA;
 using System.IO.Ports;
 using System.Configuration;
-using ProLink.DeviceUI;
 using System.Xml.Linq;
 
 namespace ProLink.DA.Offline {

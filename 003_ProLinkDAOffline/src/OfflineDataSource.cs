@@ -3,7 +3,6 @@ namespace ProLink.DA.Offline
     using ProLink.Core;
     using ProLink.Core.Configuration;
     using ProLink.DataEntityLibrary;
-    using ProLink.MessageBox;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -7,7 +7,6 @@ using ProLink.DataEntityLibrary;
 using System.Data.SQLite;
 using System.Data;
 using System.Configuration;
-using ProLink.DeviceUI;
 
 namespace ProLink.DA.Offline {
 	/// <summary>
@@ -23,6 +22,12 @@ namespace ProLink.DA.Offline {
 		private ProLinkDBContext _ProLinkDB;
 		protected int _TimeRemaining = 0;
 		private readonly String _DBConnectionString = ConfigurationSettings.AppSettings["DBConnectionString"];
+
+		/// <summary>
+		/// ChannelFactory creates finders without arguments; Initialize then gives the connection properties.
+		/// </summary>
+		public OfflineDeviceFinder() {
+		}
 
 		public OfflineDeviceFinder(NamedProperties connectionProperties) {
 			Guard.CollectionNotNullOrEmpty(connectionProperties, "connectionProperties");

@@ -590,6 +590,12 @@ namespace ProLink.Core
             // Sets only the error bit, so IsError is true and IsUncertain is false.
             get { return new StatusCode(0x80000000); }
         }
+
+        // OPC UA codes the offline data source reports.
+        public static StatusCode BadNoCommunication { get { return new StatusCode(0x80310000); } }
+        public static StatusCode BadNodeIdInvalid { get { return new StatusCode(0x80330000); } }
+        public static StatusCode BadOutOfService { get { return new StatusCode(0x808D0000); } }
+        public static StatusCode BadDataNotAvailable { get { return new StatusCode(0x809B0000); } }
         #endregion
 
         #region Public Members

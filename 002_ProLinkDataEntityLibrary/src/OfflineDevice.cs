@@ -3,7 +3,7 @@ using DbLinq.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.ComponentModel;
 
-namespace IxleRia.DataEntityLibrary
+namespace ProLink.DataEntityLibrary
 {
 	[global::System.Data.Linq.Mapping.TableAttribute(Name="OfflineDevice")]
 	public class OfflineDevice : INotifyPropertyChanging, INotifyPropertyChanged
