@@ -1,8 +1,12 @@
 // Written for the build: the device type, vendor, board and milliamp-source codes that the offline data source
-// names and no part defines. Each value is the number that the same rule uses where the code writes it as a
-// number: Save (OfflineDataSource.6) handles 70-82 and 22, the Orion board types 21-23 and vendor 31 type 61,
-// and the legacy types 36-42, 65 and 361 with numbers in the same places where ReadFromDB and the feature
-// lists use these names; the milliamp codes 55 and 53 are the ones the HART and Save code write.
+// names and no part defines. NetworkDeviceType, VendorCode, OrionBoardType and MilliampInputSource take the numbers
+// that the same rules use where the code writes them as numbers: Save (OfflineDataSource.6) handles types 70-82
+// and 22 where ReadFromDB names the eleven Altus-compatible types (type 78 reads no polled codes like FstIvr; 75,
+// 76 and 79 skip the milliamp input like FSTSefNanoS200, T4THub05 and T4TIMV), the legacy types
+// 37/361/36/42/65/41/39/38 in the order of the H-MV group, and vendor 31 type 61 with boards 23, 21 and 22 for the
+// line temperature source; the milliamp codes 55 and 53 are those the HART and Save code write. PLDeviceType's
+// names have no numeric twin in the code base: its values follow the type-code groups of InitializeParameters and
+// are to be checked when those devices' definitions come in.
 namespace ProLink.DA.Offline
 {
     /// <summary>Network device type codes that ReadFromDB compares with Identity.DeviceTypeCode.</summary>
@@ -53,7 +57,8 @@ namespace ProLink.DA.Offline
         public const int MVD7800 = 78;
         public const int MVD7800_HART = 79;
         public const int MVD7800_SIL3 = 82;
-        // Codes of InitializeParameters' other rules: 40 (CEM), 50 (API MVD), 57 and 59 (isolated meters).
+        // Codes of InitializeParameters' other rules: 40 (CEM), 50 (API MVD), 57 and 59 (isolated meters), and 24,
+        // the sensor-indexed type of Write and Save.
         public const int MVD1500 = 40;
         public const int MVD1500_HART = 50;
         public const int Series1500_SIL3 = 57;
