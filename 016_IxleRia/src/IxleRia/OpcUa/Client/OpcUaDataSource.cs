@@ -4,15 +4,15 @@ using System.IO;
 using System.Linq;
 using Opc.Ua;
 using Opc.Ua.Client;
-using IxleRia.Core;
-using IxleRia.Core.Configuration;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Configuration;
+using ProLink.Core.Util;
 using log4net;
-using StatusCode = IxleRia.Core.StatusCode;
-using DiagnosticInfo = IxleRia.Core.DiagnosticInfo;
-using DiagnosticInfoCollection = IxleRia.Core.DiagnosticInfoCollection;
+using StatusCode = ProLink.Core.StatusCode;
+using DiagnosticInfo = ProLink.Core.DiagnosticInfo;
+using DiagnosticInfoCollection = ProLink.Core.DiagnosticInfoCollection;
 
-namespace IxleRia.OpcUa.Client
+namespace ProLink.OpcUa.Client
 {
     public class OpcUaDataSource : DataSource, IDataSource
     {
@@ -73,6 +73,24 @@ namespace IxleRia.OpcUa.Client
             {
                 return base.DeviceConfiguration;
             }
+        }
+
+        // Members the data source interface asks for, as the other data sources hold them: the address overloads
+        // are not supported.
+        public ItemValueResultCollection ReadonLoadValueResultCollection { get; set; }
+
+        public FloatingPointByteorderSettings FloatingPointByteorderSettings { get; set; }
+
+        public DoubleFloatingPointByteorderSettings DoubleFloatingPointByteorderSettings { get; set; }
+
+        public StatusCode Read(OperationContext context, ItemCollection itemsToRead, ItemValueResult[] values, DiagnosticInfo[] diagnosticInfos, int address)
+        {
+            throw new NotSupportedException();
+        }
+
+        public StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, ItemResult[] results, DiagnosticInfo[] diagnosticInfos, int address)
+        {
+            throw new NotSupportedException();
         }
 
         #endregion
@@ -436,7 +454,7 @@ namespace IxleRia.OpcUa.Client
             // create the results collections
             resultCollection = new ItemResultCollection();
             nddaDiagnosticInfoCollection = new DiagnosticInfoCollection();
-            IxleRia.Core.StatusCode statusCode = IxleRia.Core.StatusCode.Bad;
+            ProLink.Core.StatusCode statusCode = ProLink.Core.StatusCode.Bad;
             lock (_lock)
             {
                 WriteValueCollection nodesToWrite = new WriteValueCollection();
@@ -447,7 +465,7 @@ namespace IxleRia.OpcUa.Client
                     if (node == null)
                     {
                         log.Error(itemToWrite.Name + " Item not found");
-                        statusCode = IxleRia.Core.StatusCode.Bad;
+                        statusCode = ProLink.Core.StatusCode.Bad;
                         return statusCode;
                     }
                     else
@@ -466,7 +484,7 @@ namespace IxleRia.OpcUa.Client
                 // this branch is not reached from the loop above.
                 if (nodesToWrite == null || nodesToWrite.Count == 0)
                 {
-                    statusCode = new IxleRia.Core.StatusCode(0x80AB0000);
+                    statusCode = new ProLink.Core.StatusCode(0x80AB0000);
                     return statusCode;
                 }
 
@@ -479,7 +497,7 @@ namespace IxleRia.OpcUa.Client
                 // validate the response
                 ClientBase.ValidateResponse(results, nodesToWrite);
                 ClientBase.ValidateDiagnosticInfos(diagnosticInfos, nodesToWrite);
-                statusCode = IxleRia.Core.StatusCode.Good;
+                statusCode = ProLink.Core.StatusCode.Good;
                 int ii = 0;
                 foreach (Opc.Ua.StatusCode statusCodeDescription in results)
                 {
@@ -487,7 +505,7 @@ namespace IxleRia.OpcUa.Client
                     result.StatusCode = statusCodeDescription.Code;
                     if (statusCodeDescription.Code != StatusCodes.Good)
                     {
-                        statusCode = new IxleRia.Core.StatusCode(statusCodeDescription.Code);
+                        statusCode = new ProLink.Core.StatusCode(statusCodeDescription.Code);
                     }
                     result.Name = itemToWriteCollection[ii].Name;
                     result.ItemPath = itemToWriteCollection[ii].ItemPath;
@@ -653,7 +671,7 @@ namespace IxleRia.OpcUa.Client
             Guard.ArgumentNotNull(context, "context");
             Guard.CollectionNotNullOrEmpty(itemToReadCollection, "itemToReadCollection");
 
-            IxleRia.Core.StatusCode statusCode = IxleRia.Core.StatusCode.Good;
+            ProLink.Core.StatusCode statusCode = ProLink.Core.StatusCode.Good;
             Dictionary<ReadValueId, int> nodeIndexMap = new Dictionary<ReadValueId, int>();
             lock (_lock)
             {
@@ -770,12 +788,12 @@ namespace IxleRia.OpcUa.Client
         /// results must be at least as long as itemToWriteCollection. Every slot is read back
         /// afterwards, so a longer array with empty slots at the end reports 0x80330000.
         /// </summary>
-        public IxleRia.Core.StatusCode Write(OperationContext context, ItemValueCollection itemToWriteCollection, ItemResult[] results, DiagnosticInfo[] diagnosticInfos)
+        public ProLink.Core.StatusCode Write(OperationContext context, ItemValueCollection itemToWriteCollection, ItemResult[] results, DiagnosticInfo[] diagnosticInfos)
         {
             // Validate the operation
             Guard.ArgumentNotNull(context, "context");
             Guard.CollectionNotNullOrEmpty(itemToWriteCollection, "itemToWriteCollection");
-            IxleRia.Core.StatusCode statusCode = IxleRia.Core.StatusCode.Bad;
+            ProLink.Core.StatusCode statusCode = ProLink.Core.StatusCode.Bad;
             lock (_lock)
             {
                 WriteValueCollection nodesToWrite = new WriteValueCollection();
@@ -818,7 +836,7 @@ namespace IxleRia.OpcUa.Client
                     // validate the response
                     ClientBase.ValidateResponse(statusCodeCollection, nodesToWrite);
                     ClientBase.ValidateDiagnosticInfos(diagnosticInfoCollection, nodesToWrite);
-                    statusCode = IxleRia.Core.StatusCode.Good;
+                    statusCode = ProLink.Core.StatusCode.Good;
                     
                     int ii = 0;
                     foreach (WriteValue nodeToWrite in nodesToWrite)
@@ -869,7 +887,7 @@ namespace IxleRia.OpcUa.Client
                     {
                         if (res.StatusCode != StatusCodes.Good)
                         {
-                            statusCode.Code = res.StatusCode;
+                            statusCode.Code = res.StatusCode.Code;
                             break;
                         }
                     }

@@ -1,14 +1,14 @@
 using System;
 using Opc.Ua;
 using Opc.Ua.Client;
-using IxleRia.Core;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Util;
 using log4net;
 using DiagnosticInfoCollection = Opc.Ua.DiagnosticInfoCollection;
-using DiagnosticInfo = IxleRia.Core.DiagnosticInfo;
-using StatusCode = IxleRia.Core.StatusCode;
+using DiagnosticInfo = ProLink.Core.DiagnosticInfo;
+using StatusCode = ProLink.Core.StatusCode;
 
-namespace IxleRia.OpcUa.Client
+namespace ProLink.OpcUa.Client
 {
     public class OpcUaDataSourceConnector : DataSourceConnectorBase, IDataSourceConnector
     {
@@ -57,6 +57,16 @@ namespace IxleRia.OpcUa.Client
         #region Public Properties
 
         public Session Session { get; set; }
+
+        // Members the connector interface asks for, as the other connectors hold them.
+        public System.ComponentModel.BackgroundWorker ConnectionBackgroundWorker { get; set; }
+
+        public int deviceCount { get; set; }
+
+        public string GetLogInStatus()
+        {
+            return "-1";
+        }
 
         private Uuid _ConnectionId = Uuid.Empty;
         #endregion /Public Properties
@@ -416,7 +426,7 @@ namespace IxleRia.OpcUa.Client
         /// The server returns the error list as serialized text. Missing text or text that fails to
         /// deserialize gives an empty collection rather than an exception.
         /// </summary>
-        public override IxleRia.Core.DiagnosticInfoCollection GetErrors()
+        public override ProLink.Core.DiagnosticInfoCollection GetErrors()
         {
             StatusCode result = StatusCode.Bad;
             var errors = string.Empty;
@@ -425,7 +435,7 @@ namespace IxleRia.OpcUa.Client
             VariantCollection outputVariantCollection;
             DiagnosticInfoCollection diagnosticInfoCollection;
             CallMethod(_ConnectionObjectNodeId, _GetErrorListMethodNodeId, variantInputArgumentCollection, out outputVariantCollection, out diagnosticInfoCollection);
-            IxleRia.Core.DiagnosticInfoCollection collection;
+            ProLink.Core.DiagnosticInfoCollection collection;
 
             if (outputVariantCollection != null && outputVariantCollection.Count > 0)
             {
@@ -438,11 +448,11 @@ namespace IxleRia.OpcUa.Client
 
             try
             {
-                collection = Serializer<IxleRia.Core.DiagnosticInfoCollection>.DeserializeObject(errors);
+                collection = Serializer<ProLink.Core.DiagnosticInfoCollection>.DeserializeObject(errors);
             }
             catch (Exception exception)
             {
-                return new IxleRia.Core.DiagnosticInfoCollection();
+                return new ProLink.Core.DiagnosticInfoCollection();
             }
             
             return collection;

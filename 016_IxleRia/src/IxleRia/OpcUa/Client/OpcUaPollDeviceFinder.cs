@@ -2,14 +2,14 @@ using log4net;
 using Opc.Ua;
 using Opc.Ua.Client;
 using Opc.Ua.Configuration;
-using IxleRia.Core;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Util;
 using System;
-using StatusCode = IxleRia.Core.StatusCode;
-using DiagnosticInfo = IxleRia.Core.DiagnosticInfo;
+using StatusCode = ProLink.Core.StatusCode;
+using DiagnosticInfo = ProLink.Core.DiagnosticInfo;
 using DiagnosticInfoCollection = Opc.Ua.DiagnosticInfoCollection;
 
-namespace IxleRia.OpcUa.Client
+namespace ProLink.OpcUa.Client
 {
 	/// <summary>
 	/// Drives a device poll on the server through remote methods under Objects/System/Network. The
@@ -309,7 +309,7 @@ namespace IxleRia.OpcUa.Client
 
 		//
 		// Get the poll error list from the server.
-		public IxleRia.Core.DiagnosticInfoCollection ErrorInformation()
+		public ProLink.Core.DiagnosticInfoCollection ErrorInformation()
 		{
 			StatusCode code = StatusCode.Bad;
 			string json = string.Empty;
@@ -332,10 +332,10 @@ namespace IxleRia.OpcUa.Client
 			}
 
 			// A null or empty JSON reply yields an empty collection, not null.
-			IxleRia.Core.DiagnosticInfoCollection errors = new IxleRia.Core.DiagnosticInfoCollection();
+			ProLink.Core.DiagnosticInfoCollection errors = new ProLink.Core.DiagnosticInfoCollection();
 			if (!string.IsNullOrEmpty(json))
 			{
-				errors = Serializer<IxleRia.Core.DiagnosticInfoCollection>.DeserializeObject(json);
+				errors = Serializer<ProLink.Core.DiagnosticInfoCollection>.DeserializeObject(json);
 			}
 
 			return errors;
@@ -392,10 +392,10 @@ namespace IxleRia.OpcUa.Client
 				}
 			}
 
-			IxleRia.Core.DiagnosticInfoCollection errors = new IxleRia.Core.DiagnosticInfoCollection();
+			ProLink.Core.DiagnosticInfoCollection errors = new ProLink.Core.DiagnosticInfoCollection();
 			if (!string.IsNullOrEmpty(json))
 			{
-				errors = Serializer<IxleRia.Core.DiagnosticInfoCollection>.DeserializeObject(json);
+				errors = Serializer<ProLink.Core.DiagnosticInfoCollection>.DeserializeObject(json);
 			}
 		}
 
@@ -525,7 +525,7 @@ namespace IxleRia.OpcUa.Client
 		/// <summary>
 		/// Explicit interface members that forward to the base implementation.
 		/// </summary>
-		IxleRia.Core.DiagnosticInfoCollection IDeviceFinder.GetErrors()
+		ProLink.Core.DiagnosticInfoCollection IDeviceFinder.GetErrors()
 		{
 			return base.GetErrors();
 		}

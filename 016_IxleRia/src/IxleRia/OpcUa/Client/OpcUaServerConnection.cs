@@ -1,15 +1,17 @@
 using System;
 using Opc.Ua;
 using Opc.Ua.Client;
+using Opc.Ua.Configuration;
 
-using IxleRia.Core;
-using IxleRia.Core.Client.Connection;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Client.Connection;
+using ProLink.Core.Util;
 
-using StatusCode = IxleRia.Core.StatusCode;
+using StatusCode = ProLink.Core.StatusCode;
+using DiagnosticInfoCollection = Opc.Ua.DiagnosticInfoCollection;
 
 
-namespace IxleRia.OpcUa.Client
+namespace ProLink.OpcUa.Client
 {
     /// <summary>
     /// Represents the connection to a OPC-UA Server

@@ -7,13 +7,13 @@
 //     the code is regenerated.
 // </auto-generated>
 //------------------------------------------------------------------------------
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
 	using System;
 	using System.Collections.Generic;
 	using System.Collections;
 	using Opc.Ua;
-	using IxleRia.OpcUa.Server;
+	using ProLink.OpcUa.Server;
 	
 	
 	/// <summary>

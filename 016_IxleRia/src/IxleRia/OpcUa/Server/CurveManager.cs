@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.CodeDom.Compiler;
 using Opc.Ua;
-using IxleRia.OpcUa.Server;
+using ProLink.OpcUa.Server;
 
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
     #region GetDeviceCommunicationStatusMethodState Class
     #if (!OPCUA_EXCLUDE_GetDeviceCommunicationStatusMethodState)

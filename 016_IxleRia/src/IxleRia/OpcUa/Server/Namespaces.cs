@@ -7,7 +7,7 @@
 //     the code is regenerated.
 // </auto-generated>
 //------------------------------------------------------------------------------
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
 	using System;
     using System.Reflection;

@@ -1,4 +1,4 @@
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
     #pragma warning disable 1591
 

@@ -1,4 +1,4 @@
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
     /// <summary>
     /// A class that declares constants for all ObjectTypes in the model.

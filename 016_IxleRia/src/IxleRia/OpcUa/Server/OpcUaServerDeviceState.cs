@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using Opc.Ua;
 using Opc.Ua.Server;
-using IxleRia.Core;
-using IxleRia.Core.Configuration;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Configuration;
+using ProLink.Core.Util;
 using log4net;
 using StatusCode = Opc.Ua.StatusCode;
 
-namespace IxleRia.OpcUa.Server
+namespace ProLink.OpcUa.Server
 {
     /// <summary>
     /// A device instance exposed as an object in the server address space.

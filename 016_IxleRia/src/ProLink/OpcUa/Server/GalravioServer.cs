@@ -12,6 +12,7 @@ using Opc.Ua.Server;
 using log4net;
 using ProLink.Core;
 using ProLink.Core.Util;
+using DiagnosticInfoCollection = Opc.Ua.DiagnosticInfoCollection;
 
 namespace ProLink.OpcUa.Server
 {
@@ -362,7 +363,7 @@ namespace ProLink.OpcUa.Server
             portStatusList = null;
             // The port status list is filled through the out parameter, and ToXmlString turns it
             // into the string returned to the client.
-            finder.GetPortStatus(new ProLink.Core.OperationContext(), out portStatusList);
+            finder.GetPortStatus(new ProLink.Core.OperationContext(), out portStatusList, PortStatusFinder._StringProvider);
             portStatus = ProLink.Core.PortStatusList.ToXmlString(portStatusList);
 
             return ServiceResult.Good;

@@ -8,8 +8,6 @@ using Opc.Ua;
 using Opc.Ua.Server;
 
 using ProLink.Core;
-using ProLink.Core.Type;
-using ProLink.Core.DataTransferObject;
 using ProLink.Core.Util;
 using System.Timers;
 using System.Security.AccessControl;
@@ -17,9 +15,6 @@ using System.Security.AccessControl;
 using log4net;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using ProLink.Core.Data;
-using ProLink.Core.Command;
-using ProLink.Core.Data.Discovery;
 
 namespace ProLink.OpcUa.Server
 {
@@ -349,15 +344,15 @@ namespace ProLink.OpcUa.Server
                         // the caller.
                         if (valueResult!= null && valueResult.Value == null)
                         {
-                            value.StatusCode = valueResult.StatusCode;
-                            errors[item.Index] = new ServiceResult(valueResult.StatusCode);                            
+                            value.StatusCode = valueResult.StatusCode.Code;
+                            errors[item.Index] = new ServiceResult(valueResult.StatusCode.Code);                            
                             continue;
                         }                        
 
                         value.Value = valueResult.Value;
-                        errors[item.Index] = new ServiceResult(valueResult.StatusCode);
+                        errors[item.Index] = new ServiceResult(valueResult.StatusCode.Code);
 
-                        ProLink.Core.StatusCode.IsError(new ProLink.Core.StatusCode(valueResult.StatusCode));
+                        ProLink.Core.StatusCode.IsError(new ProLink.Core.StatusCode(valueResult.StatusCode.Code));
                     }
                 }
             }
@@ -490,15 +485,15 @@ namespace ProLink.OpcUa.Server
                     // treated as Good.
                     if (valueResult != null && valueResult.Value == null)
                     {
-                        value.StatusCode = valueResult.StatusCode;
-                        errors[item.Index] = new ServiceResult(valueResult.StatusCode);
+                        value.StatusCode = valueResult.StatusCode.Code;
+                        errors[item.Index] = new ServiceResult(valueResult.StatusCode.Code);
                         continue;
                     }
 
                     value.Value = valueResult.Value;
-                    errors[item.Index] = new ServiceResult(valueResult.StatusCode);
+                    errors[item.Index] = new ServiceResult(valueResult.StatusCode.Code);
 
-                    ProLink.Core.StatusCode.IsError(new ProLink.Core.StatusCode(valueResult.StatusCode));
+                    ProLink.Core.StatusCode.IsError(new ProLink.Core.StatusCode(valueResult.StatusCode.Code));
                 }
             }
         }
@@ -668,7 +663,7 @@ namespace ProLink.OpcUa.Server
 
                         // The source's status code is passed through unchanged as the write
                         // result.
-                        errors[item.Index] = new ServiceResult(result.StatusCode);
+                        errors[item.Index] = new ServiceResult(result.StatusCode.Code);
                     }
                 }
             }
