@@ -142,8 +142,6 @@ namespace Opc.Ua
 
         public NamespaceTable() { m_strings.Add(Namespaces.OpcUa); }
 
-        public int Count { get { return m_strings.Count; } }
-
         public int Append(string value)
         {
             m_strings.Add(value);
@@ -157,8 +155,6 @@ namespace Opc.Ua
             int index = GetIndex(value);
             return (ushort)(index >= 0 ? index : Append(value));
         }
-
-        public string GetString(uint index) { return index < m_strings.Count ? m_strings[(int)index] : null; }
     }
 
     public static class Namespaces
@@ -174,10 +170,8 @@ namespace Opc.Ua
 
         public static bool IsGood(StatusCode code) { return (code.Code & 0xC0000000) == 0; }
         public static bool IsBad(StatusCode code) { return (code.Code & 0x80000000) != 0; }
-        public static bool IsNotGood(StatusCode code) { return !IsGood(code); }
 
         public static implicit operator StatusCode(uint code) { return new StatusCode(code); }
-        public static explicit operator uint(StatusCode code) { return code.Code; }
 
         public override string ToString() { return string.Format("0x{0:X8}", Code); }
     }
@@ -212,9 +206,6 @@ namespace Opc.Ua
 
         public StatusCode StatusCode { get; private set; }
         public string LocalizedText { get; private set; }
-
-        public static bool IsGood(ServiceResult result) { return result == null || StatusCode.IsGood(result.StatusCode); }
-        public static bool IsBad(ServiceResult result) { return result != null && StatusCode.IsBad(result.StatusCode); }
 
         public override string ToString() { return StatusCode + (LocalizedText == null ? "" : " " + LocalizedText); }
     }
@@ -328,19 +319,7 @@ namespace Opc.Ua
     /// <summary>Numeric ids of the standard objects.</summary>
     public static class Objects
     {
-        public const uint RootFolder = 84;
         public const uint ObjectsFolder = 85;
-    }
-
-    public static class ObjectIds
-    {
-        public static readonly NodeId ObjectsFolder = new NodeId(Objects.ObjectsFolder);
-    }
-
-    public static class ReferenceTypeIds
-    {
-        public static readonly NodeId HierarchicalReferences = new NodeId(33u);
-        public static readonly NodeId HasComponent = new NodeId(47u);
     }
 
     public static class DataTypeIds
@@ -348,11 +327,8 @@ namespace Opc.Ua
         public static readonly NodeId Boolean = new NodeId(1u);
         public static readonly NodeId Byte = new NodeId(3u);
         public static readonly NodeId Int16 = new NodeId(4u);
-        public static readonly NodeId UInt16 = new NodeId(5u);
         public static readonly NodeId Int32 = new NodeId(6u);
-        public static readonly NodeId UInt32 = new NodeId(7u);
         public static readonly NodeId Float = new NodeId(10u);
-        public static readonly NodeId Double = new NodeId(11u);
         public static readonly NodeId String = new NodeId(12u);
         public static readonly NodeId Guid = new NodeId(14u);
     }
@@ -380,11 +356,8 @@ namespace Opc.Ua
             if (dataType == DataTypeIds.Boolean) return false;
             if (dataType == DataTypeIds.Byte) return (byte)0;
             if (dataType == DataTypeIds.Int16) return (short)0;
-            if (dataType == DataTypeIds.UInt16) return (ushort)0;
             if (dataType == DataTypeIds.Int32) return 0;
-            if (dataType == DataTypeIds.UInt32) return 0u;
             if (dataType == DataTypeIds.Float) return 0f;
-            if (dataType == DataTypeIds.Double) return 0d;
             if (dataType == DataTypeIds.Guid) return Uuid.Empty;
             return null;
         }

@@ -24,16 +24,12 @@ namespace Opc.Ua.Client
         public INode Find(ExpandedNodeId nodeId) { return nodeId == null ? null : new Node { NodeId = nodeId }; }
     }
 
-    public class Session : IDisposable
+    public class Session
     {
         public Session(ApplicationConfiguration configuration, ConfiguredEndpoint endpoint)
         {
-            Configuration = configuration;
-            Endpoint = endpoint;
         }
 
-        public ApplicationConfiguration Configuration { get; private set; }
-        public ConfiguredEndpoint Endpoint { get; private set; }
         public int KeepAliveInterval { get; set; }
         public DiagnosticsMasks ReturnDiagnostics { get; set; }
         public virtual bool KeepAliveStopped { get { return false; } }
@@ -94,8 +90,6 @@ namespace Opc.Ua.Client
             SessionClosing?.Invoke(this, EventArgs.Empty);
             return StatusCodes.Good;
         }
-
-        public void Dispose() { Close(); }
 
         private static ServiceResultException NotConnected()
         {

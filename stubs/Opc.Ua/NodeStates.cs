@@ -21,8 +21,6 @@ namespace Opc.Ua
     {
         NodeId SessionId { get; }
         NamespaceTable NamespaceUris { get; }
-        object SystemHandle { get; }
-        INodeIdFactory NodeIdFactory { get; }
     }
 
     public class SystemContext : ISystemContext
@@ -376,7 +374,7 @@ namespace Opc.Ua
                     arguments.DataType = new NodeId(296u);
                     arguments.ValueRank = ValueRanks.OneDimension;
                     arguments.Value = childElement.Elements("Argument").Select(a => new Argument(
-                        (string)a.Attribute("Name"), ReadDataType((string)a.Attribute("DataType")), ValueRanks.Scalar, null)).ToArray();
+                        (string)a.Attribute("Name"), ReadDataType((string)a.Attribute("DataType")))).ToArray();
                     if (name == "InputArguments") method.InputArguments = arguments; else method.OutputArguments = arguments;
                     continue;
                 }

@@ -6,17 +6,15 @@ using System.Linq;
 
 namespace Opc.Ua.Server
 {
-    public enum RequestType { Unknown, Read, Write, Call, Browse, ActivateSession, CloseSession }
+    public enum RequestType { Call, ActivateSession, CloseSession }
 
     public class OperationContext : IOperationContext
     {
         public OperationContext(RequestHeader requestHeader, RequestType requestType)
         {
-            RequestType = requestType;
             SessionId = requestHeader == null ? null : requestHeader.AuthenticationToken;
         }
 
-        public RequestType RequestType { get; private set; }
         public NodeId SessionId { get; private set; }
     }
 
@@ -31,14 +29,11 @@ namespace Opc.Ua.Server
     {
         public ServerSystemContext(IServerInternal server) { NamespaceUris = server.NamespaceUris; }
 
-        public OperationContext OperationContext { get; private set; }
-
         public ServerSystemContext Copy() { return (ServerSystemContext)MemberwiseClone(); }
 
         public ServerSystemContext Copy(OperationContext context)
         {
             ServerSystemContext copy = Copy();
-            copy.OperationContext = context;
             copy.SessionId = context == null ? null : context.SessionId;
             return copy;
         }
@@ -97,8 +92,6 @@ namespace Opc.Ua.Server
                 m_namespaceIndexes = m_namespaceUris.Select(uri => Server.NamespaceUris.GetIndexOrAppend(uri)).ToArray();
             }
         }
-
-        public ushort[] NamespaceIndexes { get { return m_namespaceIndexes; } }
 
         protected bool IsNodeIdInNamespace(NodeId nodeId)
         {

@@ -22,7 +22,6 @@ namespace Opc.Ua
     {
         public NodeId NodeId { get; set; }
         public uint AttributeId { get; set; }
-        public string IndexRange { get; set; }
         public NumericRange ParsedIndexRange { get; set; }
         public QualifiedName DataEncoding { get; set; }
         /// <summary>Set by the node manager that handles the entry.</summary>
@@ -56,7 +55,6 @@ namespace Opc.Ua
     public class CallMethodResult
     {
         public StatusCode StatusCode { get; set; }
-        public StatusCodeCollection InputArgumentResults { get; set; } = new StatusCodeCollection();
         public VariantCollection OutputArguments { get; set; } = new VariantCollection();
     }
 
@@ -78,13 +76,8 @@ namespace Opc.Ua
 
     public class ReferenceDescription
     {
-        public NodeId ReferenceTypeId { get; set; }
-        public bool IsForward { get; set; } = true;
         public ExpandedNodeId NodeId { get; set; }
         public QualifiedName BrowseName { get; set; }
-        public LocalizedText DisplayName { get; set; }
-        public NodeClass NodeClass { get; set; }
-        public ExpandedNodeId TypeDefinition { get; set; }
     }
 
     public class ReferenceDescriptionCollection : List<ReferenceDescription> { }
@@ -92,7 +85,6 @@ namespace Opc.Ua
     public class BrowseResult
     {
         public StatusCode StatusCode { get; set; }
-        public byte[] ContinuationPoint { get; set; }
         public ReferenceDescriptionCollection References { get; set; } = new ReferenceDescriptionCollection();
     }
 
@@ -100,38 +92,28 @@ namespace Opc.Ua
 
     public interface IReference
     {
-        NodeId ReferenceTypeId { get; }
-        bool IsInverse { get; }
-        ExpandedNodeId TargetId { get; }
     }
 
     /// <summary>A node as a client sees it.</summary>
     public interface INode
     {
         ExpandedNodeId NodeId { get; }
-        QualifiedName BrowseName { get; }
-        NodeClass NodeClass { get; }
     }
 
     public class Node : INode
     {
         public ExpandedNodeId NodeId { get; set; }
-        public QualifiedName BrowseName { get; set; }
-        public NodeClass NodeClass { get; set; }
     }
 
     public class Argument
     {
-        public Argument() { }
-        public Argument(string name, NodeId dataType, int valueRank, string description)
+        public Argument(string name, NodeId dataType)
         {
-            Name = name; DataType = dataType; ValueRank = valueRank; Description = description;
+            Name = name; DataType = dataType;
         }
 
         public string Name { get; set; }
         public NodeId DataType { get; set; }
-        public int ValueRank { get; set; } = ValueRanks.Scalar;
-        public string Description { get; set; }
     }
 
     public class SignatureData { }
@@ -143,7 +125,6 @@ namespace Opc.Ua
     {
         public string EndpointUrl { get; set; }
         public MessageSecurityMode SecurityMode { get; set; }
-        public string SecurityPolicyUri { get; set; }
         public byte SecurityLevel { get; set; }
     }
 
@@ -163,11 +144,10 @@ namespace Opc.Ua
     {
         public ConfiguredEndpoint(ConfiguredEndpointCollection collection, EndpointDescription description, EndpointConfiguration configuration)
         {
-            Description = description; Configuration = configuration;
+            Description = description;
         }
 
         public EndpointDescription Description { get; private set; }
-        public EndpointConfiguration Configuration { get; private set; }
     }
 
     /// <summary>
