@@ -597,6 +597,10 @@ namespace ProLink.OpcUa.Server
         {
             IDataSourceConnector deviceConnector = _DeviceConnectionMap[connectionID];
             deviceConnector.DeviceSetup = this;
+            // The connectors report their progress through a worker and divide it by the device count, as the
+            // connection views hand them on; one device is connected per connection id.
+            deviceConnector.ConnectionBackgroundWorker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+            deviceConnector.deviceCount = 1;
 
             // Each call starts a new thread, and nothing checks whether a connect is already
             // running for the same connection id. The method returns Good before the connect
