@@ -22,6 +22,14 @@ namespace ProLink.Core
         /// <summary>
         /// The highest value; keep it last when more are added.
         /// </summary>
-        UnknownError = 13
+        UnknownError = 13,
+        // States the Modbus file transfer handler reports.
+        Ready = 14,
+        Working = 15,
+        TransferCompletedSuccessfuly = 16,
+        TransferStopped = 17,
+        DeviceDisconnected = 18,
+        FileAccessError = 19,
+        ProtocolError = 20
     }
 }

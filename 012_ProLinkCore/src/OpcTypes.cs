@@ -592,6 +592,28 @@ namespace ProLink.Core
         }
         #endregion
 
+        #region Named codes
+        // Codes the data-access parts report; OPC UA's values where OPC UA has the code.
+        public const uint GoodCode = 0;
+        public const uint BadCode = 0x80000000;
+        public const uint BadCommunicationCode = 0x80050000;
+        public const uint BadTimeoutCode = 0x800A0000;
+        public const uint ChannelTimeoutCode = 0x80850000;
+        public const uint BadInsufficientDataCode = 0x80110000;
+        public const uint BadResponseWriteFailedCode = 0x80120000;
+
+        public static StatusCode GoodValue { get { return new StatusCode(GoodCode); } }
+        public static StatusCode BadCommunicationError { get { return new StatusCode(BadCommunicationCode); } }
+        public static StatusCode BadTimeout { get { return new StatusCode(BadTimeoutCode); } }
+        public static StatusCode BadResponseWriteFailed { get { return new StatusCode(BadResponseWriteFailedCode); } }
+        public static StatusCode BadConfigurationError { get { return new StatusCode(0x80890000); } }
+        public static StatusCode BadNodeIdUnknown { get { return new StatusCode(0x80340000); } }
+        public static StatusCode Bad_TypeMismatch { get { return new StatusCode(0x80740000); } }
+
+        /// <summary>The code, as a plain value.</summary>
+        public UInt32 Value { get { return code; } }
+        #endregion
+
         #region Public Members
 
         public static bool IsGood(StatusCode code)

@@ -1,4 +1,4 @@
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     using System.Linq;
     using Core.Configuration;
@@ -63,7 +63,7 @@ namespace IxleRia.DA.Modbus
 
                 // Placeholders are added before any I/O so every input item has an entry even if
                 // its group fails; those entries stay Bad.
-                values.Add(new ItemValueResult(item.Name, StatusCode.Bad));
+                values.Add(new ItemValueResult(item.Name, (uint)StatusCode.Bad));
                 diagnosticInfoCollection.Add(new DiagnosticInfo(StatusCode.Bad));
             }
 
@@ -271,7 +271,7 @@ namespace IxleRia.DA.Modbus
 
                 dictItems[index].Add(item);
 
-                values.Add(new ItemValueResult(item.Name, StatusCode.Bad));
+                values.Add(new ItemValueResult(item.Name, (uint)StatusCode.Bad));
                 diagnosticInfoCollection.Add(new DiagnosticInfo(StatusCode.Bad));
             }
             try

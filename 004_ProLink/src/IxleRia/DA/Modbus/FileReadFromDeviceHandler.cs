@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using NLog;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     public class FileReadFromDeviceHandler : WriteHandlerBase, IWriteHandler
     {
@@ -274,7 +274,7 @@ namespace IxleRia.DA.Modbus
                     if (!StatusCode.IsGood(readResult))
                     {
                         var communicationStatus = m_DataSource.GetCommunicationStatus();
-                        if (communicationStatus == CommunicationStatus.Disconnected)
+                        if (communicationStatus == ConnectionStatus.NotConnected)
                         {
                             OperationStatus = FileTransferStatus.DeviceDisconnected;
                         }
@@ -416,7 +416,7 @@ namespace IxleRia.DA.Modbus
                     DiagnosticInfo diagnosticInfo = null;
 
                     var communicationStatus = m_DataSource.GetCommunicationStatus();
-                    if (communicationStatus == CommunicationStatus.Disconnected)
+                    if (communicationStatus == ConnectionStatus.NotConnected)
                     {
                         OperationStatus = FileTransferStatus.DeviceDisconnected;
                         m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);

@@ -1,4 +1,4 @@
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     using Core.Configuration;
 
@@ -42,7 +42,7 @@ namespace IxleRia.DA.Modbus
                 // Each result starts as Bad and only becomes good after a successful exchange and
                 // conversion, so any early exit leaves a Bad entry rather than a missing one.
                 DiagnosticInfo diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
-                ItemValueResult value = new ItemValueResult(new ItemIdentifier(item.Name), StatusCode.Bad);
+                ItemValueResult value = new ItemValueResult(new ItemIdentifier(item.Name), (uint)StatusCode.Bad);
                 value.ClientHandle = item.ClientHandle;
                 value.ServerHandle = item.ServerHandle;
 
@@ -157,7 +157,7 @@ namespace IxleRia.DA.Modbus
             foreach (Item item in itemsToRead)
             {
                 DiagnosticInfo diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
-                ItemValueResult value = new ItemValueResult(new ItemIdentifier(item.Name), StatusCode.Bad);
+                ItemValueResult value = new ItemValueResult(new ItemIdentifier(item.Name), (uint)StatusCode.Bad);
                 value.ClientHandle = item.ClientHandle;
                 value.ServerHandle = item.ServerHandle;
 

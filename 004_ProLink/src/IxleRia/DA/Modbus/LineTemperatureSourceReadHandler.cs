@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Same tri-state result as the gas-calc handler, keyed on the modulus-compensation enable

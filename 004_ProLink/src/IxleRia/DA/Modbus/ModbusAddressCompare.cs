@@ -1,7 +1,7 @@
 using NLog;
 using System.Collections.Generic;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
 
     public class ModbusAddressCompare : IComparer<ModbusItem>

@@ -1,6 +1,6 @@
-using IxleRia.Core.Configuration;
+using ProLink.Core.Configuration;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     public class ModbusAlarmDataItemDefinition : ModbusAlarmIndexedDataItemDefinition
     {

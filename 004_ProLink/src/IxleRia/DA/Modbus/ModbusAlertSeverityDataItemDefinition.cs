@@ -1,4 +1,4 @@
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     public class ModbusAlertSeverityDataItemDefinition : ModbusDataItemDefinition
     {

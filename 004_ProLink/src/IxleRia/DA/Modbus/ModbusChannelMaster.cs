@@ -3,10 +3,10 @@ using System.Threading;
 using System.ComponentModel;
 using log4net;
 
-using IxleRia.Core;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Util;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
 	public abstract class ModbusChannelMaster : ModbusChannelBase, IChannel
 	{
@@ -156,7 +156,7 @@ namespace IxleRia.DA.Modbus
 				log.Error(msg, e);
 				statusCode = new StatusCode(0x80050000u);
 				diagnosticInfo = new DiagnosticInfo(	statusCode, 
-																IxleRiaNamespace.Connection, 
+																ProLinkNamespace.Connection, 
 																SerialPortErrors.SerialPortNotOpen,
 																msg);
 				diagnosticInfo.PropertyString = _ConnectionProperties.ToString();

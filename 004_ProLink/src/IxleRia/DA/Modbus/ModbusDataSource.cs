@@ -4,12 +4,12 @@ using System.IO;
 using System.Linq;
 using Ninject;
 using NLog;
-using IxleRia.Core;
-using IxleRia.Core.Configuration;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Configuration;
+using ProLink.Core.Util;
 using Convert = System.Convert;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     public class ModbusDataSource : DataSource, IModbusDataSource, IDataSource, IDisposable
     {
@@ -230,7 +230,7 @@ namespace IxleRia.DA.Modbus
             }
             catch (ConfigurationException e)
             {
-                log.Error(e + itemToWrite.Name);
+                log.Error(e.ToString() + itemToWrite.Name);
                 diagnosticInfo = e.DiagnosticInfo;
             }
             catch (Exception e)
@@ -258,7 +258,7 @@ namespace IxleRia.DA.Modbus
             }
             catch (ConfigurationException e)
             {
-                log.Error(e + itemToWrite.Name);
+                log.Error(e.ToString() + itemToWrite.Name);
                 diagnosticInfo = e.DiagnosticInfo;
             }
             catch (Exception e)
@@ -1332,7 +1332,7 @@ namespace IxleRia.DA.Modbus
             }
             catch (ConfigurationException e)
             {
-                log.Error(e + reqFrame.Address);
+                log.Error(e.ToString() + reqFrame.Address);
                 diagnosticInfo = e.DiagnosticInfo;
                 return (StatusCode)e.StatusCode;
             }
@@ -1372,7 +1372,7 @@ namespace IxleRia.DA.Modbus
                         }
                         catch (ConfigurationException e)
                         {
-                            log.Error(e + reqFrame.Address);
+                            log.Error(e.ToString() + reqFrame.Address);
                             diagnosticInfo = e.DiagnosticInfo;
                             return (StatusCode)e.StatusCode;
                         }
@@ -2218,7 +2218,7 @@ namespace IxleRia.DA.Modbus
                 {
                     // Each frame is serialised with the read or write builder according to its
                     // IOType. Both arrays must be the same length.
-                    byte[] message = (requestTypes[iterator] == IOType.Input) ?
+                    byte[] message = (requestTypes[iterator] == IOType.Read) ?
                                              m_ReadMessageBuilder.BuildMessage(requestItems[iterator]) :
                                              m_WriteMessageBuilder.BuildMessage(requestItems[iterator]);
                     cng.BulkData.Add(message);
@@ -2315,7 +2315,7 @@ namespace IxleRia.DA.Modbus
             {
                 for (int iterator = 0; iterator < requestItems.Length; iterator++)
                 {
-                    byte[] message = (requestTypes[iterator] == IOType.Input) ?
+                    byte[] message = (requestTypes[iterator] == IOType.Read) ?
                                              m_ReadMessageBuilder.BuildMessage(requestItems[iterator]) :
                                              m_WriteMessageBuilder.BuildMessage(requestItems[iterator]);
                     cng.BulkData.Add(message);

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using IxleRia.Core;
-using IxleRia.Core.Configuration;
+using ProLink.Core;
+using ProLink.Core.Configuration;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Represents a request/response pair.

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.IO;
-using IxleRia.Core.Util;
+using ProLink.Core.Util;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Builds Modbus read request messages.

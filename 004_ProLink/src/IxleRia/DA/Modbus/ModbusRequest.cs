@@ -1,22 +1,22 @@
 using System;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Represents a request to be submitted to a ModbusProtocol.
     /// </summary>
     public class ModbusRequest : IComparable<ModbusRequest>
     {
-        private IxleRia.Core.ChannelQuery _Query;
+        private ProLink.Core.ChannelQuery _Query;
         private int _MaxRetry;
-        private IxleRia.Core.AsyncQueryResult _AsyncResult;
+        private ProLink.Core.AsyncQueryResult _AsyncResult;
 
 
         /// <summary>
         /// Gets or sets the IO Priority of this request. 
         /// </summary>
         /// <remarks>High priority requests are processed before lower priority requests.</remarks>
-        public IxleRia.Core.IOPriority Priority { get; set; }
+        public ProLink.Core.IOPriority Priority { get; set; }
 
 
         /// <summary>
@@ -24,8 +24,8 @@ namespace IxleRia.DA.Modbus
         /// </summary>
         public ModbusRequest()
         {
-            // Requests default to BelowNormal unless a priority is given.
-            this.Priority = IxleRia.Core.IOPriority.BelowNormal;
+            // Requests default to Low unless a priority is given.
+            this.Priority = ProLink.Core.IOPriority.Low;
         }
 
 
@@ -35,7 +35,7 @@ namespace IxleRia.DA.Modbus
         /// <param name="query">the query for this modbus request</param>
         /// <param name="maxRetry">the maximum number of times to try this query if there is no response</param>
         /// <param name="asyncRequest">asynchronous result object that will be signalled when the query is complete</param>
-        public ModbusRequest(IxleRia.Core.ChannelQuery query, int maxRetry, IxleRia.Core.AsyncQueryResult asyncRequest)
+        public ModbusRequest(ProLink.Core.ChannelQuery query, int maxRetry, ProLink.Core.AsyncQueryResult asyncRequest)
         {
             _Query = query;
             // MaxRetry is stored as given; no range is enforced here.
@@ -43,7 +43,7 @@ namespace IxleRia.DA.Modbus
             _AsyncResult = asyncRequest;
 
             // Same default priority as the parameterless constructor.
-            this.Priority = IxleRia.Core.IOPriority.BelowNormal;
+            this.Priority = ProLink.Core.IOPriority.Low;
         }
 
 
@@ -54,7 +54,7 @@ namespace IxleRia.DA.Modbus
         /// <param name="maxRetry">The maximum number of times to try this query if there is no response</param>
         /// <param name="asyncRequest">Asynchronous result object that will be signalled when the query is complete</param>
         /// <param name="priority">The I/O Priority of this request</param>
-        public ModbusRequest(IxleRia.Core.ChannelQuery query, int maxRetry, IxleRia.Core.AsyncQueryResult asyncRequest, IxleRia.Core.IOPriority priority)
+        public ModbusRequest(ProLink.Core.ChannelQuery query, int maxRetry, ProLink.Core.AsyncQueryResult asyncRequest, ProLink.Core.IOPriority priority)
         {
             _Query = query;
             _MaxRetry = maxRetry;
@@ -69,7 +69,7 @@ namespace IxleRia.DA.Modbus
         /// <value>
         /// The query for this modbus request.
         /// </value>
-        public IxleRia.Core.ChannelQuery Query
+        public ProLink.Core.ChannelQuery Query
         {
             get { return _Query; }
             set { _Query = value; }
@@ -95,7 +95,7 @@ namespace IxleRia.DA.Modbus
         /// <value>
         /// Asynchronous result object that will be signalled when the query is complete.
         /// </value>
-        public IxleRia.Core.AsyncQueryResult AsyncResult
+        public ProLink.Core.AsyncQueryResult AsyncResult
         {
             get { return _AsyncResult; }
             set { _AsyncResult = value; }

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using IxleRia.Core.Util;
+using ProLink.Core.Util;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Parses Modbus response messages.

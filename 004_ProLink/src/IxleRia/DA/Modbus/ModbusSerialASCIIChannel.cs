@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using NLog;
-using IxleRia.Core;
+using ProLink.Core;
 using Ninject;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// This class implements the Modbus Serial Master Channel (ASCII transmission mode).
@@ -38,8 +38,8 @@ namespace IxleRia.DA.Modbus
                     // left out. A frame shorter than 2 bytes gives a negative length.
                     byte[] asciiBytes = ModbusHelper.ConvertRtuToAscii(query.Data, 0, query.Data.Length - 2);
 
-                    // The LRC is computed over the hex characters, not over the original binary
-                    // bytes. The receive side checks it the same way.
+                    // The LRC is taken from the hex characters (the bytes their pairs stand for).
+                    // The receive side checks it the same way.
                     int lrc = ModbusHelper.ModbusComputeASCIILRC(asciiBytes, 0, asciiBytes.Length) & 0xFF;
 
                     MemoryStream ms = new MemoryStream();

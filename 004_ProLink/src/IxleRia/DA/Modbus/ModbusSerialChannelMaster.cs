@@ -2,10 +2,10 @@ using System;
 using System.IO.Ports;
 using System.Threading;
 using NLog;
-using IxleRia.Core;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Util;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Serial master channel: a worker thread takes queued requests one at a time, writes each
@@ -207,7 +207,7 @@ namespace IxleRia.DA.Modbus
                 statusCode = new StatusCode(0x80050000u);
 
                 diagnosticInfo = new DiagnosticInfo(statusCode,
-                                            IxleRiaNamespace.Connection,
+                                            ProLinkNamespace.Connection,
                                             SerialPortErrors.SerialPortNotOpen,
                                             configurationError);
 

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 #endregion
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// The ModbusSerialPort class represents a communication port

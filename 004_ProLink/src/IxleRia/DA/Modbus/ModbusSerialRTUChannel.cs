@@ -1,9 +1,9 @@
 using System;
-using IxleRia.DA.Modbus;
-using IxleRia.Core;
+using ProLink.DA.Modbus;
+using ProLink.Core;
 using Ninject;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Implements the modbus serial RTU protocol of the Modbus protocol.

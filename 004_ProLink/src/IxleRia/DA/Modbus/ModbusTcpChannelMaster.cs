@@ -4,11 +4,11 @@ using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using Ninject;
-using IxleRia.Core;
-using IxleRia.Core.Util;
+using ProLink.Core;
+using ProLink.Core.Util;
 using NLog;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     public class ModbusTcpChannelMaster : ModbusChannelBase, IChannel
     {
@@ -73,7 +73,7 @@ namespace IxleRia.DA.Modbus
 
             // The timeout is read from settings on every connect, so a change takes effect on the
             // next connect or reconnect.
-            _TimeoutPeriod = IxleRiaSettings.Connection.ModbusTCPTimeout;
+            _TimeoutPeriod = ProLinkSettings.Connection.ModbusTCPTimeout;
             // Startup returns only after the worker thread has begun running, so requests queued
             // after Connect are picked up.
             Startup();
@@ -254,7 +254,7 @@ namespace IxleRia.DA.Modbus
                                 _Reader = new BinaryReader(_Stream);
                                 _Writer = new BinaryWriter(_Stream);
 
-                                _TimeoutPeriod = IxleRiaSettings.Connection.ModbusTCPTimeout;
+                                _TimeoutPeriod = ProLinkSettings.Connection.ModbusTCPTimeout;
                             }
                             // Write errors are logged inside Send and not rethrown, so this catch
                             // only sees reconnect and stream setup failures.

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Reference-viscosity variant of the tri-state result: 2 when the viscosity enable flag is

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Determine what slot the temperature is assigned

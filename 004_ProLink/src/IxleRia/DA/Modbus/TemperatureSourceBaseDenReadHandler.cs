@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Reports 2 when gas-calc external temperature is disabled, 1 when it is enabled and any

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using IxleRia.Core;
+using ProLink.Core;
 
-namespace IxleRia.DA.Modbus
+namespace ProLink.DA.Modbus
 {
     /// <summary>
     /// Reports 1 or 0 for whether any slot holds code 55, but only when at least one of the four

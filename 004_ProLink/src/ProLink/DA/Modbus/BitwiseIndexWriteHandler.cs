@@ -27,7 +27,7 @@ namespace ProLink.DA.Modbus
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
             StatusCode retVal = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Bad);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
             ModbusItemValueResult readResult = null;
             ModbusItemResult writeResult = null;

@@ -1,6 +1,5 @@
 using System;
 
-using ProLink.Utility;
 using ProLink.Core;
 
 namespace ProLink.DA.Modbus

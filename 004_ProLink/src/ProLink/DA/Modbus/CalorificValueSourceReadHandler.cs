@@ -6,7 +6,6 @@ namespace ProLink.DA.Modbus
 
     using ProLink.Core;
     using ProLink.Core.Configuration;
-    using ProLink.Core.Generic;
 
     /// <summary>
     /// Derives where the heating-value input comes from, using the polling slot settings and the

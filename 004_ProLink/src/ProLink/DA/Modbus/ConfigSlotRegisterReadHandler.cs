@@ -6,7 +6,6 @@ namespace ProLink.DA.Modbus
     using NLog;
     using ProLink.Core;
     using ProLink.Core.Configuration;
-    using ProLink.Core.Generic;
     using ProLink.Core.Util;
 
     /// <summary>

@@ -35,7 +35,7 @@ namespace ProLink.DA.Modbus
         {
             StatusCode status = StatusCode.Good;
             ElementDefinition elementDefn = null;
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Bad);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 
             try

@@ -27,7 +27,7 @@ namespace ProLink.DA.Modbus
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo, int address)
         {
             StatusCode retVal = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Bad);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 
             try
@@ -44,7 +44,7 @@ namespace ProLink.DA.Modbus
 
                 // Both frames are write-only, and the index frame must come first so the value
                 // goes into the selected slot.
-                IOType[] ioTypes = new IOType[] { IOType.WRITE_ONLY, IOType.WRITE_ONLY };
+                IOType[] ioTypes = new IOType[] { IOType.Write, IOType.Write };
                 ModbusFrame[] dtuFrames = new ModbusFrame[2];
                 ModbusFrame[] responseFrames = new ModbusFrame[2];
                 result = new ItemResult();
@@ -83,7 +83,7 @@ namespace ProLink.DA.Modbus
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
             StatusCode retVal = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Bad);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 
             try
@@ -98,7 +98,7 @@ namespace ProLink.DA.Modbus
                 ModbusDataItemDefinition itemDefinition1 = m_DataSource.ModbusConfiguration.GetDataItemDefinition(readIndexDefiniton.Value);
                 ModbusDataItemDefinition itemDefinition2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition(writeIndexDefinition.Value);
 
-                IOType[] ioTypes = new IOType[] { IOType.WRITE_ONLY, IOType.WRITE_ONLY };
+                IOType[] ioTypes = new IOType[] { IOType.Write, IOType.Write };
                 ModbusFrame[] dtuFrames = new ModbusFrame[2];
                 ModbusFrame[] responseFrames = new ModbusFrame[2];
                 result = new ItemResult();

@@ -7,9 +7,7 @@ using System.Linq;
 using ProLink.Core.Configuration;
 using System.Text;
 using System.ComponentModel;
-using ProLink.Core.Errors;
 using NLog;
-using ProLink.Core.Convert;
 
 namespace ProLink.DA.Modbus
 {
@@ -431,7 +429,7 @@ namespace ProLink.DA.Modbus
             StatusCode s;
             do
             {
-                s = ((IDataSource)m_Source).Read(new OperationContext(IOPriority.Max), item, out readResult, out diag);
+                s = ((IDataSource)m_Source).Read(new OperationContext(IOPriority.Critical), item, out readResult, out diag);
             } while (!timer.IsExpired && !StatusCode.IsGood(s));
             if (readResult != null)
                 deviceInfo.VendorCode = Convert.ToInt32(readResult.Value);

@@ -449,7 +449,7 @@ namespace ProLink.DA.Modbus
 
             do
             {
-                s = m_Source.Read(new OperationContext(IOPriority.Level1), vendorCodeItem, out vendorValue,
+                s = m_Source.Read(new OperationContext(IOPriority.Critical), vendorCodeItem, out vendorValue,
                                         out diagnosticInfo);
             } while (!tm.IsExpired && !StatusCode.IsGood(s));
 

@@ -2,7 +2,6 @@ using System;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.Data.Types;
 
 namespace ProLink.DA.Modbus
 {
@@ -29,7 +28,7 @@ namespace ProLink.DA.Modbus
             diagnosticInfo = null;
 
             DiagnosticInfo diagnostics = new DiagnosticInfo(StatusCode.Bad);
-            ItemValueResult itemResult = new ItemValueResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Bad);
+            ItemValueResult itemResult = new ItemValueResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             itemResult.ClientHandle = itemToWrite.ClientHandle;
             itemResult.ServerHandle = itemToWrite.ServerHandle;
 
@@ -50,7 +49,7 @@ namespace ProLink.DA.Modbus
 
                 // All three frames are write-only, and their order matters: the device must see
                 // row and column selected before the value frame lands in that cell.
-                IOType[] ioType = new IOType[] { IOType.WRITE_ONLY, IOType.WRITE_ONLY, IOType.WRITE_ONLY };
+                IOType[] ioType = new IOType[] { IOType.Write, IOType.Write, IOType.Write };
                 ModbusFrame[] dtuFrames=new ModbusFrame[3];
                 ModbusFrame[] responseFrames = new ModbusFrame[3];
                 result = new ItemResult();

@@ -1,8 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Util;
-using ProLink.DA.Modbus.Data;
-using ProLink.DA.Modbus.Instructions;
 using System;
 using System.Linq;
 

@@ -41,7 +41,7 @@ namespace ProLink.DA.Modbus
             diagnosticInfoCollection = new DiagnosticInfoCollection();
             // When the rate is missing, null or converts to false, the result is left with no
             // value and a Good status.
-            ItemValueResult value = new ItemValueResult(((ItemIdentifier)itemsToRead[0]).Name, StatusCodes.Good);
+            ItemValueResult value = new ItemValueResult(((ItemIdentifier)itemsToRead[0]).Name, StatusCode.GoodCode);
             newitemsToRead.Add(new Item(ProtocolItemName.DSPBasicCalcUpdateRate.ToString()));
             var status = base.Read(context, newitemsToRead, out newvalues, out newdiagnosticInfoCollection);
 

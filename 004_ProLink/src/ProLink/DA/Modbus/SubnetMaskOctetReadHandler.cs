@@ -1,6 +1,4 @@
 using ProLink.Core;
-using ProLink.DA.Modbus.Data;
-using ProLink.DA.Modbus.Instructions;
 
 namespace ProLink.DA.Modbus
 {

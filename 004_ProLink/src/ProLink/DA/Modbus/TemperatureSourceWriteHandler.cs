@@ -33,7 +33,7 @@ namespace ProLink.DA.Modbus
             StatusCode retVal = StatusCode.Good;
             // The result starts Good, so a value other than 0, 1 or 2 writes nothing and reports
             // success.
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.Good);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Good);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
 
             try

@@ -1,4 +1,3 @@
-using ProLink.DA.Modbus.Data;
 
 namespace ProLink.DA.Modbus
 {
