@@ -50,9 +50,41 @@ namespace ProLink.Core
         {
             // Values longer than 1023 characters are cut off; a missing key reads as an empty
             // string.
+            if (!System.OperatingSystem.IsWindows())
+            {
+                return ReadValueFromFile(Section, Key);
+            }
             StringBuilder temp = new StringBuilder(1024);
             GetPrivateProfileString(Section, Key, "", temp, 1024, path);
             return temp.ToString();
+        }
+
+        /// <summary>
+        /// Where the Win32 profile API is missing: the value of Key in [Section] (names compared
+        /// without regard to case), or "" when the file, section or key is missing.
+        /// </summary>
+        private string ReadValueFromFile(string Section, string Key)
+        {
+            if (!System.IO.File.Exists(path))
+            {
+                return "";
+            }
+            string current = null;
+            foreach (string raw in System.IO.File.ReadAllLines(path))
+            {
+                string line = raw.Trim();
+                int equals = line.IndexOf('=');
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    current = line.Substring(1, line.Length - 2).Trim();
+                }
+                else if (equals > 0 && string.Equals(current, Section, System.StringComparison.OrdinalIgnoreCase)
+                         && string.Equals(line.Substring(0, equals).Trim(), Key, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return line.Substring(equals + 1).Trim();
+                }
+            }
+            return "";
         }
     }
 }

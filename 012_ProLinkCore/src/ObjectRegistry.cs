@@ -45,9 +45,12 @@ namespace ProLink.Core
             return list;
         }
 
+        /// <summary>
+        /// Null when nothing is registered under the name, so callers create and register it.
+        /// </summary>
         public static object GetComponent(string name, Type type)
         {
-            return _Container.Resolve(name, type);
+            return _Container.HasComponent(name) ? _Container.Resolve(name, type) : null;
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace ProLink.Core
         /// </summary>
         static ProLinkSettings()
         {
-            iniFile = new IniFile(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\Settings.ini");
+            iniFile = new IniFile(System.IO.Path.Combine(ProLink.Core.Util.ProLinkPath.ApplicationPath, "Settings.ini"));
             lstTempFile = new List<string>();
         }
 

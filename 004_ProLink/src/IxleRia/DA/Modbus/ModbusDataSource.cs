@@ -1345,7 +1345,7 @@ namespace ProLink.DA.Modbus
                         log.Error("Device returned null data during write");
                         statusCode = new StatusCode(StatusCode.BadCommunicationCode);
                     }
-                    else if (chRsp.Data != null && chRsp.Data.Length <= 3)
+                    else if (chRsp.Data != null && chRsp.Data.Length < 3)
                     {
                         log.Error("Device returned insufficient data during write Response length : " + chRsp.Data.Length);
                         statusCode = new StatusCode(StatusCode.BadInsufficientDataCode);
