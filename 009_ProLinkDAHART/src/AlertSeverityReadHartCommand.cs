@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.Core.Constants;
 using ProLink.Core.Util;
 using System;
 using System.Linq;

@@ -17,5 +17,19 @@ namespace ProLink.DA.HART
         public static readonly string ADDRESS = "ADDRESS";
         public static readonly string TOGGLES_RTS = "TOGGLES_RTS";
         public static readonly string MASTER_TYPE = "MASTER_TYPE";
+        public static readonly string BAUDRATE = "BAUDRATE";
+        public static readonly string CONNECTION_TYPE = "CONNECTION_TYPE";
+    }
+
+    /// <summary>
+    /// The identity keys HartDeviceIdentity checks for (the keys DeviceIdentity stores them under).
+    /// </summary>
+    public static class ConnectionParameters
+    {
+        public const string ADDRESS = "ADDRESS";
+        public const string DEVICE_TYPE_CODE = "DEVICE_TYPE_CODE";
+        public const string VENDOR = "VENDOR";
+        public const string VERSION = "VERSION";
+        public const string FULLSWVERSION = "FULLSWVERSION";
     }
 }

@@ -38,7 +38,7 @@ namespace ProLink.DA.HART
            
             foreach (Item itemToRead in itemsToRead)
             {
-                itemValueResult = new ItemValueResult(itemToRead.Name, StatusCode.Good);
+                itemValueResult = new ItemValueResult(itemToRead.Name, (uint)StatusCode.Good);
                 itemValueResult.Value = ax.Address;
                 values.Add(itemValueResult);        
 

@@ -1,7 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.Core.Diagnostics;
 
 namespace ProLink.DA.HART
 {

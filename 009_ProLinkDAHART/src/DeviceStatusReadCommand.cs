@@ -2,7 +2,6 @@ using System;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.Core.Diagnostics;
 using System.Linq;
 using Ninject;
 

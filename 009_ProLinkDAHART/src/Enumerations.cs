@@ -1,50 +1,6 @@
 namespace ProLink.DA.HART
 {
-	/// <summary>
-	/// Enumerates the different access modes to the underlying data.
-	/// </summary>
-	public enum AccessType
-	{
-		/// <summary>
-		/// Data is read-only.
-		/// </summary>
-		Read,
-		/// <summary>
-		/// Data is write-only.
-		/// </summary>
-		Write,
-		/// <summary>
-		/// Data is read-write.
-		/// </summary>
-		ReadWrite
-	}
-
-	/// <summary>
-	/// Enumerates the supported connection types.
-	/// </summary>
-	public enum ConnectionType
-	{
-		/// <summary>
-		/// Connection type is Modbus RTU
-		/// </summary>
-		MODBUS_RTU,
-		/// <summary>
-		/// Connection type is Modbus ASCII
-		/// </summary>
-		MODBUS_ASCII,
-		/// <summary>
-		/// Connection type is Modbus Service
-		/// </summary>
-		MODBUS_SERVICE,
-		/// <summary>
-		/// Connection type is HART (RS-485)
-		/// </summary>
-		HART_RS485,
-		/// <summary>
-		/// Connection type is HART (BEL-202)
-		/// </summary>
-		HART_BEL202
-	}
+	// AccessType and ConnectionType are ProLink.Core's (one copy each).
 
 	/// <summary>
 	/// Enumerates the supported data source types.

@@ -1,8 +1,6 @@
 using Ninject;
 using NLog;
 using ProLink.Core;
-using ProLink.Core.Constants;
-using ProLink.Core.MetaData;
 using ProLink.Core.Util;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using Ninject;
 using NLog;
 using ProLink.Core;
-using ProLink.Core.Constants;
 using ProLink.Core.Util;
 using System.Collections.Generic;
 

@@ -221,7 +221,7 @@ namespace ProLink.DA.HART
                         break;
                     case HartFrameState.ByteCount:
                         _ResponseFrame.CommandDataLength = _ReadBuffer[_ProcessCursorPosition];
-                        _ResponseFrame.DataSize = (int)_ResponseFrame.CommandDataLength;
+                        _ResponseFrame.DataSize = _ResponseFrame.CommandDataLength;
                         _ResponseFrame.AllocDataBuffer();
                         _ProcessCursorPosition++;
                         if (_ResponseFrame.CommandDataLength == 0)

@@ -34,6 +34,29 @@ namespace ProLink.DA.HART
         /// </summary>
         protected HartDataSource ax;
 
+        #region The data source under the names the commands use
+
+        /// <summary>
+        /// The commands reach their data source (ax) under these names too; ClearSlots and
+        /// ModbusOverHartReadCommand set it through theirs.
+        /// </summary>
+        protected HartDataSource _hartDataSource { get { return ax; } set { ax = value; DataSource = value; } }
+        protected HartDataSource _device { get { return ax; } set { ax = value; DataSource = value; } }
+        protected HartDataSource _dataSource { get { return ax; } }
+        protected HartDataSource _datasource { get { return ax; } }
+        protected HartDataSource dataSource { get { return ax; } }
+        protected HartDataSource _identityChannel { get { return ax; } }
+        protected HartDataSource _HartCommand { get { return ax; } }
+        protected HartDataSource _impl { get { return ax; } }
+        protected HartDataSource Ux { get { return ax; } }
+        protected HartDataSource HartDataSource { get { return ax; } }
+
+        protected IHartDataSource GetIndexChannel() { return DataSource; }
+        protected object GetIndexItemValue(string name) { return DataSource.GetIndexItemValue(name); }
+        protected void SetIndexItemValue(string name, object value) { DataSource.SetIndexItemValue(name, value); }
+
+        #endregion
+
         /// <summary>
         /// Passed to the channel as the retry count for each query.
         /// </summary>
@@ -93,20 +116,24 @@ namespace ProLink.DA.HART
             _name = _tag.Name;
         }
 
-        public abstract StatusCode Read(OperationContext context,
+        /// <summary>
+        /// A command overrides the operations it supports; the others throw, as read-only and
+        /// write-only commands do.
+        /// </summary>
+        public virtual StatusCode Read(OperationContext context,
             ItemCollection itemsToRead,
             out ItemValueResultCollection values,
-            out DiagnosticInfoCollection diagnosticInfo);
+            out DiagnosticInfoCollection diagnosticInfo) => throw new NotSupportedException();
        
-        public abstract StatusCode Write(OperationContext context,
+        public virtual StatusCode Write(OperationContext context,
             ItemValueCollection itemsToWrite,
             out ItemResultCollection results,
-            out DiagnosticInfoCollection diagnosticInfo);
+            out DiagnosticInfoCollection diagnosticInfo) => throw new NotSupportedException();
 
-        public abstract StatusCode Write(OperationContext context,
+        public virtual StatusCode Write(OperationContext context,
             ItemValue itemToWrite,
             out ItemResult result,
-            out DiagnosticInfo diagnosticInfo);
+            out DiagnosticInfo diagnosticInfo) => throw new NotSupportedException();
 
         /// <summary>
         /// Return the parameters that this read will return
@@ -172,7 +199,7 @@ namespace ProLink.DA.HART
             // bad.
             if (aar.Response.Data == null)
             {
-                DataSource.SetCommunicationStatus(ConnectionStatus.CommFailure);
+                DataSource.SetCommunicationStatus(ConnectionStatus.NotConnected);
 
                 status.Code = StatusCodes.BadNotConnected;
                 return status;

@@ -7,7 +7,6 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 using ProLink.DA.Modbus;
-using ProLink.Core.ScannedDevices;
 
 
 namespace ProLink.DA.HART
@@ -49,7 +48,7 @@ namespace ProLink.DA.HART
         /// </summary>
         public HartDataSource()
         {
-            _CommunicationStatus = StatusCode.Good;
+            _CommunicationStatus = ConnectionStatus.Connected;
             FloatingPointByteorderSettings = new FloatingPointByteorderSettings();
             DoubleFloatingPointByteorderSettings = new DoubleFloatingPointByteorderSettings();
         }
@@ -60,7 +59,7 @@ namespace ProLink.DA.HART
         public HartDataSource(NamedProperties connectionProperties)
         {
             Guard.CollectionNotNullOrEmpty(connectionProperties, "connectionProperties");
-            _CommunicationStatus = StatusCode.Good;
+            _CommunicationStatus = ConnectionStatus.Connected;
 
             ConnectionProperties = connectionProperties;
 
@@ -104,7 +103,7 @@ namespace ProLink.DA.HART
         public void Initialize()
         {
             DiagnosticInfo diagnosticInfo = null;
-            _CommunicationStatus = StatusCode.Good;
+            _CommunicationStatus = ConnectionStatus.Connected;
             AlarmIndexCode = 10;
             FCFVerificationDataSetIndex = 0;
             FCFVDatalog_Index = 0;
@@ -151,12 +150,12 @@ namespace ProLink.DA.HART
         /// </summary>
         public override void SetCommunicationStatus(int status)
         {
-            if (status == StatusCode.Good)
+            if (status == ConnectionStatus.Connected)
             {
                 _CommunicationStatus = status;
                 _FailCount = 0;
             }
-            if (status != StatusCode.Good)
+            if (status != ConnectionStatus.Connected)
             {
                 // The check runs before the increment, so the first four failures are absorbed.
                 // The counter keeps growing while the link is down, and every later failure

@@ -16,5 +16,20 @@ namespace ProLink.DA.HART
         public const string Float = "Float";
         public const string Packed = "Packed";
         public const string String = "String";
+
+        /// <summary>
+        /// Codes of the ModbusOverHartDataType item, as the commands' GetDataTypeValue gives them.
+        /// </summary>
+        public const int K_BOOL = 1;
+        public const int K_UINT16 = 2;
+        public const int K_UINT32 = 3;
+        public const int K_FLOAT = 4;
+    }
+
+    /// <summary>
+    /// The name HartParameter reads the data type names under.
+    /// </summary>
+    public abstract class HartBaseDataTypes : HartDataType
+    {
     }
 }

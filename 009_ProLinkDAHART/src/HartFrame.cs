@@ -429,7 +429,7 @@ namespace ProLink.DA.HART
         private void PackAddress()
         {
             _Address = 0;
-            if (_FrameType == HartFrameType.LongFrame)
+            if (_FrameType == HartFrameType.Long)
             {
                 if (_masterType == HartMasterType.PrimaryMaster)
                 {

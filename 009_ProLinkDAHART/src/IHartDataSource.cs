@@ -13,5 +13,16 @@ namespace ProLink.DA.HART
 		/// Gets or sets the current device Address
 		/// </summary>
 		int Address { get; set; }
+
+		/// <summary>
+		/// Index values cached from earlier writes, by item name.
+		/// </summary>
+		void SetIndexItemValue(string name, object value);
+		object GetIndexItemValue(string name);
+
+		/// <summary>
+		/// Writes the items, one result per item.
+		/// </summary>
+		StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo);
 	}
 }

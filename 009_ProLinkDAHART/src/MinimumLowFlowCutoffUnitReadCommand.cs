@@ -1,4 +1,5 @@
 using ProLink.Core;
+using Util = ProLink.Core.Util;
 
 namespace ProLink.DA.HART
 {

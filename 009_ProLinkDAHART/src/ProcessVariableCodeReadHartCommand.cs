@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Util;
-using CompactContainer;
 
 namespace ProLink.DA.HART
 {

@@ -104,7 +104,7 @@ namespace ProLink.DA.HART
             // same summary.
             foreach (Item _it in itemsToRead)
             {
-                Item _def = Configuration.GetDataItemDefinition(_it.Name);
+                var _def = Configuration.GetDataItemDefinition(_it.Name);
                 ItemValueResult _value = new ItemValueResult(new ItemIdentifier(_it.Name));
 
                 foreach (ItemValueResult _test in _values)
@@ -146,7 +146,7 @@ namespace ProLink.DA.HART
                 }
                 // The status is good even when the underlying read did not succeed; check the
                 // returned status for that.
-                _value.StatusCode = (uint)StatusCode.Code.Good;
+                _value.StatusCode = (uint)StatusCode.Good.Code;
                 values.Add(_value);
             }
 

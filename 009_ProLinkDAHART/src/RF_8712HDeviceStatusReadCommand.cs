@@ -89,7 +89,7 @@ namespace ProLink.DA.HART
             // The flags are shared across all requested items, so each gets the same value.
             foreach (Item _it in itemsToRead)
             {
-                Item _def = Configuration.GetDataItemDefinition(_it.Name);
+                var _def = Configuration.GetDataItemDefinition(_it.Name);
                 ItemValueResult _value = new ItemValueResult(new ItemIdentifier(_it.Name));
 
                 foreach (ItemValueResult _test in _values)
@@ -130,7 +130,7 @@ namespace ProLink.DA.HART
                 }
                 // Always good for each summary item; read failures show only in the returned
                 // status.
-                _value.StatusCode = (uint)StatusCode.Code.Good;
+                _value.StatusCode = (uint)StatusCode.Good.Code;
                 values.Add(_value);
             }
 

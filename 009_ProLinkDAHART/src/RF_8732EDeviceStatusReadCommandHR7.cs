@@ -141,7 +141,7 @@ namespace ProLink.DA.HART
             // item gets the same summary.
             foreach (Item _it in itemsToRead)
             {
-                Item _def = Configuration.GetDataItemDefinition(_it.Name);
+                var _def = Configuration.GetDataItemDefinition(_it.Name);
                 ItemValueResult _value = new ItemValueResult(new ItemIdentifier(_it.Name));
 
                 foreach (ItemValueResult _test in _values)
@@ -183,7 +183,7 @@ namespace ProLink.DA.HART
                 }
                 // Each summary item is marked good whatever the device read returned; that read's
                 // status is only passed back through the return value.
-                _value.StatusCode = (uint)StatusCode.Code.Good;
+                _value.StatusCode = (uint)StatusCode.Good.Code;
                 values.Add(_value);
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ProLink.Core;
+using Util = ProLink.Core.Util;
 
 namespace ProLink.DA.HART
 {

@@ -121,7 +121,7 @@ namespace ProLink.DA.HART
 
             foreach (Item _it in itemsToRead)
             {
-                Item _def = Configuration.GetDataItemDefinition(_it.Name);
+                var _def = Configuration.GetDataItemDefinition(_it.Name);
                 ItemValueResult _value = new ItemValueResult(new ItemIdentifier(_it.Name));
 
 
@@ -168,7 +168,7 @@ namespace ProLink.DA.HART
                 }
                 // Each result is marked good regardless of the read; the read's status is the
                 // method's return value.
-                _value.StatusCode = (uint)StatusCode.Code.Good;
+                _value.StatusCode = (uint)StatusCode.Good.Code;
                 values.Add(_value);
             }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.Core.Diagnostics;
 using System.Linq;
 
 namespace ProLink.DA.HART

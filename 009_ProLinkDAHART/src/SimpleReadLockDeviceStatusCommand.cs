@@ -1,5 +1,6 @@
 using System;
 using ProLink.Core;
+using Util = ProLink.Core.Util;
 
 namespace ProLink.DA.HART
 {

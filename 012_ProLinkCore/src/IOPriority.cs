@@ -11,5 +11,11 @@ namespace ProLink.Core
         Medium = 3,
         Normal = 4,
         Low = 5,
+        /// <summary>
+        /// Named urgencies that fall on the steps above.
+        /// </summary>
+        AboveNormal = Medium,
+        BelowNormal = Low,
+        InUserCommand = High,
     }
 }
