@@ -314,7 +314,13 @@ namespace ProLink.DA.HART
                 if (_MasterType == HartMasterType.PrimaryMaster && _ResponseFrame.IsResponseToPrimaryMaster ||
                     _MasterType == HartMasterType.SecondaryMaster && !_ResponseFrame.IsResponseToPrimaryMaster)
                 {
-                    if (_RetryCount < MAX_RETRIES && ((_ResponseFrame.Status1 & CommErrorCode.ERR_BUSY) == CommErrorCode.ERR_BUSY))
+                    // A frame whose check byte does not match is not taken: the request is sent again
+                    // until its retries run out.
+                    if (_ResponseFrame.CheckSumError)
+                    {
+                        log.Info("HartChannelMaster2 :: ProcessFrame() : check byte error, the request is sent again");
+                    }
+                    else if (_RetryCount < MAX_RETRIES && ((_ResponseFrame.Status1 & CommErrorCode.ERR_BUSY) == CommErrorCode.ERR_BUSY))
                     {
                         log.Info("HartChannelMaster.cs :: ProcessFrame() : Retry count error while connecting with HART Connection !");
                     }
@@ -323,7 +329,6 @@ namespace ProLink.DA.HART
                         if (m_CurrentRequest != null)
                         {
                             m_CurrentRequest.AsyncResult.Response.Data = _ResponseFrame.Data;
-                            m_CurrentRequest.AsyncResult.IsCompleted = true;
                         }
                         _SendState = DataSendState.None;
                         byte[] respBuffer = new byte[_ProcessCursorPosition - _FrameStart];
@@ -338,6 +343,8 @@ namespace ProLink.DA.HART
                         if (m_CurrentRequest != null)
                         {
                             m_CurrentRequest.AsyncResult.Response.Data = respBuffer;
+                            // Completed only once the whole frame is in place for the waiting caller.
+                            m_CurrentRequest.AsyncResult.IsCompleted = true;
                         }
                         _Timer.Start(MasterWaitTime);
                     }
@@ -475,7 +482,7 @@ namespace ProLink.DA.HART
         {
             Console.WriteLine("Running on Thread");
             _Timer.Start(RT1);
-            _FrameState = HartFrameState.Ready;
+            _FrameState = HartFrameState.None;
 
             while (!StopMaster)
             {
@@ -606,6 +613,7 @@ namespace ProLink.DA.HART
             hartRequest.AsyncResult = asyncResult;
             hartRequest.Priority = priority;
             m_CurrentRequest = hartRequest;
+            _RetryCount = 0;
             _SendState = DataSendState.Ready;
             m_RequestQueue.Enqueue(hartRequest);
 

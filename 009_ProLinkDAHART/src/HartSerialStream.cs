@@ -101,16 +101,24 @@ namespace ProLink.DA.HART
         }
 
         /// <summary>
-        /// The number of received bytes waiting to be read.
+        /// The number of received bytes waiting to be read; 0 once the port is closed (the master's
+        /// thread may still ask after ReleaseChannel has closed it).
         /// </summary>
         public int ReadBufferQueueLength()
         {
-            return _Port.IsOpen ? _Port.BytesToRead : 0;
+            try
+            {
+                return _Port.IsOpen ? _Port.BytesToRead : 0;
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is IOException)
+            {
+                return 0;
+            }
         }
 
         /// <summary>
         /// Reads what is waiting, up to count bytes, into buffer + offset; waits up to the read
-        /// timeout for the first byte and gives 0 when none comes.
+        /// timeout for the first byte and gives 0 when none comes or the port has been closed.
         /// </summary>
         public unsafe int Read(byte* buffer, int offset, int count)
         {
@@ -124,7 +132,7 @@ namespace ProLink.DA.HART
             {
                 read = _Port.Read(received, 0, Math.Max(1, Math.Min(count, _Port.BytesToRead)));
             }
-            catch (TimeoutException)
+            catch (Exception e) when (e is TimeoutException || e is InvalidOperationException || e is IOException)
             {
                 return 0;
             }

@@ -1,0 +1,133 @@
+using System.ComponentModel;
+using ProLink.Core;
+using ProLink.DA.HART;
+using ProLink.StringProvider;
+using Xunit;
+
+namespace ProLink.Tests.HART
+{
+    /// <summary>
+    /// HART through the program's join: DeviceRegistry.xml's galravio.hart.serial.* channel types,
+    /// ChannelFactory, the HART device finder and connector and the command definitions of
+    /// ConfigFiles/HART, against the meter stand-in on a socat serial pair (polling address 2).
+    /// </summary>
+    public class HartTests
+    {
+        private const int PollingAddress = 2;
+
+        private static IDataSourceConnector Connect(HartStandIn standIn)
+        {
+            // As the start sets it, with Settings.ini's language.
+            var resourceProvider = new ResourceProvider();
+            resourceProvider.SetCurrentUICulture("en-US");
+            DeviceIdentity.stringProvider = resourceProvider;
+
+            NamedProperties properties = standIn.ConnectionProperties(PollingAddress.ToString());
+            properties["ADDRESS"] = PollingAddress.ToString();
+            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
+            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
+            // As ProLink.Infrastructure's DeviceConnector hands them on.
+            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
+            connector.deviceCount = 1;
+            Assert.True(StatusCode.IsGood(connector.Connect()));
+            Assert.True(connector.IsConnected);
+            return connector;
+        }
+
+        private static ItemValueResult Read(IDataSource source, string name)
+        {
+            StatusCode status = source.Read(new OperationContext(), new Item(name), out ItemValueResult result, out DiagnosticInfo diagnosticInfo);
+            Assert.True(StatusCode.IsGood(status), name + ": " + status.Code.ToString("X8"));
+            return result;
+        }
+
+        private static StatusCode Write(IDataSource source, string name, object value)
+        {
+            return source.Write(new OperationContext(), new ItemValue(name, value), out ItemResult result, out DiagnosticInfo diagnosticInfo);
+        }
+
+        [Fact]
+        public void Finder_FindsTheMeterAtItsPollingAddressAndReadsItsIdentity()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            NamedProperties properties = standIn.ConnectionProperties(PollingAddress.ToString());
+
+            IDeviceFinder finder = ChannelFactory.GetDeviceFinder(properties);
+            finder.Initialize(properties);
+            finder.Find();
+
+            var meter = Assert.IsType<HartDeviceIdentity>(Assert.Single(finder.GetDeviceList()));
+            Assert.Equal(PollingAddress, meter.Address);
+            Assert.Equal(31, meter.VendorCode);                 // command 0
+            Assert.Equal(54, meter.DeviceTypeCode);
+            Assert.Equal(6, meter.SoftwareRevision);
+            Assert.Equal(0x0A0B0C, meter.HartDeviceID);
+            Assert.Equal("HartTransmitter", meter.DeviceModel); // DeviceRegistry's device information
+            Assert.Equal("FT-101", meter.DeviceTag);            // command 13, packed ASCII
+        }
+
+        [Fact]
+        public void Connector_ReadsTheProcessVariableAndItsUnit()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            IDataSource source = Connect(standIn).DataSource;
+            try
+            {
+                // Command 1 with the meter's unique address: kg/s (73) and 1234.5 g/s.
+                Assert.Equal((byte)73, Read(source, "MassFlowUnit").Value);
+                Assert.Equal(1.2345f, Read(source, "MassFlowRate").Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void Write_UnitReadsBack_AndAUnitTheMeterRefusesIsTheCommandsError()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            IDataSource source = Connect(standIn).DataSource;
+            try
+            {
+                Assert.True(StatusCode.IsGood(Write(source, "MassFlowUnit", 75)));   // command 44, kg/h
+                Assert.Equal((byte)75, Read(source, "MassFlowUnit").Value);
+                Assert.Equal(4444.2f, (float)Read(source, "MassFlowRate").Value, 2);
+
+                // Response code 2 (invalid selection) is in command 44's Status table.
+                StatusCode refused = Write(source, "MassFlowUnit", 99);
+                Assert.True(StatusCode.IsError(refused));
+                Assert.Equal("HART_InvalidSelection", refused.Message);
+                Assert.Equal((byte)75, Read(source, "MassFlowUnit").Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void AnswerWithABadCheckByte_IsAskedForAgain_AndWhenEveryAnswerIsBadTheReadFails()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            IDataSource source = Connect(standIn).DataSource;
+            try
+            {
+                standIn.CorruptNextAnswers(1);
+                Assert.Equal(1.2345f, Read(source, "MassFlowRate").Value);
+
+                // All three tries answered with a bad check byte: no answer reaches the command.
+                standIn.CorruptNextAnswers(3);
+                StatusCode status = source.Read(new OperationContext(), new Item("MassFlowRate"), out ItemValueResult result, out DiagnosticInfo diagnosticInfo);
+                Assert.Equal(0x808A0000u, status.Code);
+                Assert.Null(result.Value);
+
+                Assert.Equal(1.2345f, Read(source, "MassFlowRate").Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+    }
+}
