@@ -24,7 +24,7 @@ namespace Pelvato.Device
         /// Acknowledges the smart diagnostics alarms
         /// </summary>
         /// <returns>Execution status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Acknowledging events
             if (Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline"))

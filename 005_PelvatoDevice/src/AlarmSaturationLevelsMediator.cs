@@ -1,5 +1,6 @@
 using System;
-using Microsoft.Practices.Unity;
+using ResultCode = ProLink.Core.StatusCode;
+using Unity;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

@@ -2,7 +2,6 @@ namespace Pelvato.Device
 {
     using System;
     using ProLink.Core;
-    using ProLink.Core.AbstractRepresentation;
     using ProLink.Core.Client;
     using ProLink.Core.Configuration;
     using ProLink.Core.UI;
@@ -27,7 +26,7 @@ namespace Pelvato.Device
         /// Executes this instance. 
         /// </summary>
         /// <returns> true if success full.</returns> 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

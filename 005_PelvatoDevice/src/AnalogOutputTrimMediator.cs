@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using ProLink.Controls;
 using ProLink.Core;
-using ProLink.Core.Api.PelvatoMeters.Device.StandardCommand;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;

@@ -3,7 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
-using Pelvato.DeviceInterface;
 
 namespace Pelvato.Device
 {

@@ -17,7 +17,7 @@ namespace Pelvato.Device
         /// Checks every trim flag in order, so more than one wizard can be launched when several
         /// flags are true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             string[] wizardItems = new string[]{ "AnalogOutputTrimWizard",
                 "ScaledAnalogTrimWizard",

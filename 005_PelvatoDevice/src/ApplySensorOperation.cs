@@ -16,7 +16,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem SerialNumberDataItem = base._DeviceWidget.GetItem("flow_sensor_serial_number");
             // Out-of-range values only show a rejection message; the method still returns true.

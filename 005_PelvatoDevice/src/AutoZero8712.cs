@@ -7,7 +7,6 @@ using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DataEntity;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 using System.Threading;
@@ -45,7 +44,7 @@ namespace Pelvato.Device
         /// Returns false only when the device rejects the start request; an exception is logged and
         /// still returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

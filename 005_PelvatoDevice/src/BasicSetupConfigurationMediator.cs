@@ -3,6 +3,7 @@ using System.Linq;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
 using NLog;
+using ProLink.Controls;
 using ProLink.Core;
 
 namespace Pelvato.Device
@@ -303,19 +304,19 @@ namespace Pelvato.Device
                 {
                     if (value)
                     {
-                        wizWidget.SetButtonState(btnUpdate: false, btnBack: false, btnNext: false);
+                        wizWidget.SetButtonState(FinishButtonState: false, BackButtonState: false, NextButtonState: false);
                     }
                     else
                     {
                         IDeviceWidget processAndMeterWidget = Device.Context.GetWidget("ProcessAndMeterWidget");
                         if (processAndMeterWidget != null)
                         {
-                            wizWidget.SetButtonState(btnUpdate: true, btnBack: false, btnNext: true);
+                            wizWidget.SetButtonState(FinishButtonState: true, BackButtonState: false, NextButtonState: true);
                         }
                         else
                         {
                             if (deviceSetupWidget.Name != "Task1DeviceSetupWizard")
-                                wizWidget.SetButtonState(btnUpdate: false, btnBack: false, btnNext: true);
+                                wizWidget.SetButtonState(FinishButtonState: false, BackButtonState: false, NextButtonState: true);
                         }
                     }
                 }

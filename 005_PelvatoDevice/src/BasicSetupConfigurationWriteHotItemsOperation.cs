@@ -20,7 +20,7 @@ namespace Pelvato.Device
         /// <summary>
         /// Writes every pending edit, then clears the pending list only when all writes succeeded.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
             // The confirmation step runs only when there is something to write; if it returns

@@ -1,4 +1,5 @@
 using ProLink.Core.Client;
+using ProLink.Core;
 using ProLink.DeviceUI;
 
 

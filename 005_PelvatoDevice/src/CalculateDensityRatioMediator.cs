@@ -43,7 +43,7 @@ namespace Pelvato.Device
                 {
                     // Update and Next are enabled and Back is disabled before each read, so the
                     // user can always move on from this step.
-                    wizWidget.SetButtonState(btnUpdate: true, btnBack: false, btnNext: true);
+                    wizWidget.SetButtonState(FinishButtonState: true, BackButtonState: false, NextButtonState: true);
                 }
             }
         }

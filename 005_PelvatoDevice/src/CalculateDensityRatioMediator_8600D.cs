@@ -42,7 +42,7 @@ namespace Pelvato.Device
                 {
                     // Before each read, Update and Next are enabled and Back is disabled, so the
                     // step can always be left.
-                    wizWidget.SetButtonState(btnUpdate: true, btnBack: false, btnNext: true);
+                    wizWidget.SetButtonState(FinishButtonState: true, BackButtonState: false, NextButtonState: true);
                 }
             }
         }

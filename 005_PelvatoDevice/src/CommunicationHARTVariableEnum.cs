@@ -5,7 +5,6 @@ using ProLink.Core.Configuration;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using ProLink.Controls;
-using ProLink.Core.Utility;
 
 
 

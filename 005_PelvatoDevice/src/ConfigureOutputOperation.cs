@@ -1,8 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
-using ProLink.Extensibility.Common;
-using ProLink.Extensibility.Logging;
 using ProLink.MessageBox;
 using System;
 using System.Windows;
@@ -28,7 +26,7 @@ namespace Pelvato.Device
 		/// Opens the setup wizard for whichever output is currently selected. Always returns true,
 		/// because launch failures are not reported back.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			// A missing "AnalogOutput_CW" item throws a NullReferenceException here. A null Value
 			// converts to false and so opens the pulse wizard.

@@ -3,7 +3,6 @@ using System.Linq;
 using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.DeviceUI;
-using ProLink.DataEntity;
 namespace Pelvato.Device
 {
     /// <summary>

@@ -21,7 +21,7 @@ namespace Pelvato.Device
         public DensityTestCalculation1Operation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             Device.IsFeatureEnabled("Is8800DHR7_v116");
 

@@ -16,7 +16,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Launches the density test use case and always returns true, without checking any
             // result.

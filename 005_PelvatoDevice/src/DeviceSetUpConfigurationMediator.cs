@@ -7,7 +7,7 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.DataEntityLibrary;
 namespace Pelvato.Device
 {

@@ -23,7 +23,7 @@ namespace Pelvato.Device
         /// Overridden Method
         /// </summary>
         /// <returns>true.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             ////Write Signal Processing configurations.
             DataItemDefinition signalProcessingSettingChange = this.Device.GetDataItemDefinition("DSPStatusEnabled");

@@ -23,7 +23,7 @@ namespace Pelvato.Device
 
         /// <summary>Executes this instance.</summary>
         /// <returns>Returns <see cref="bool" />value.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Declining the prompt still returns true and nothing is written.
             if (ProlinkMessageBox.Show(base._DeviceWidget.ResourceProvider.GetString("ElapsedResetWarningmessage"), base._DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Warning) == MessageBoxResults.Yes)

@@ -17,7 +17,7 @@ namespace Pelvato.Device
         /// number and flow units held on Device. All three writes are attempted, and the method
         /// returns false if any of them is not good.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = null;
             Device.Read("DIGITAL_TRIM_FAILURE", out value);

@@ -22,7 +22,7 @@ namespace Pelvato.Device
             : base(deviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem calibrationNumber = _DeviceWidget.GetItem("flow_tube_calibration_number");
             DataItem accelerationValue = _DeviceWidget.GetItem("coil_drive_frequency");

@@ -2,6 +2,7 @@ using NLog;
 using ProLink.Controls;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using ProLink.Core;
 using ProLink.DeviceUI;
 
 namespace Pelvato.Device

@@ -33,7 +33,7 @@ namespace Pelvato.Device
          /// <summary>
          /// Execute the Exit Action and return the transmitter to normal flow measurement.
          /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
 
             int SimulationEnable = Device.ReadValue<int>("SimulationEnable");

@@ -23,7 +23,7 @@ namespace Pelvato.Device
         /// Overridden Method
         /// </summary>
         /// <returns>true if success.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The Task3 wizard is preferred. If neither wizard is in the context, nothing opens
             // and the result is still true.

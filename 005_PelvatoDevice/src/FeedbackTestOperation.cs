@@ -41,7 +41,7 @@ namespace Pelvato.Device
         /// INTRODUCTION - This method does execute action of scheduled task feedback test.
         /// </summary>
         /// <returns>Bool value.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object anyobject;
             // Reading this item starts the feedback test on the device. Only the returned status

@@ -21,7 +21,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The screen value is copied into DigitalFilterStatus on the widget only, and nothing
             // is written to the device here. The hot flag moves across so that a later apply sends

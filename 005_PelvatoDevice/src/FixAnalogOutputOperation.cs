@@ -27,7 +27,7 @@ namespace Pelvato.Device
             DeviceDataConfiguration = deviceDataConfiguration;
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var statusControl = default(IProLinkStatusControl);            
             var result = false;            

@@ -5,7 +5,6 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
-using ProLink.DataEntityLibrary.Common;
 
 namespace Pelvato.Device
 {
@@ -29,7 +28,7 @@ namespace Pelvato.Device
         /// Execute operation to fix analog output value
         /// </summary>
         /// <returns>fix analog output execution status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Simulated and offline devices get a range check and local writes of the output and
             // fixed-status items. A live HART device gets only the transmitter write.

@@ -38,7 +38,7 @@ namespace Pelvato.Device
         /// Executes the operation within.
         /// </summary>
         /// <returns>true if operation succeeded. Otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // pulse_output_test1 holds the value being edited; pulse_output_test is what is sent
             // to the device, and pulse_output_value is the stored output.

@@ -1,8 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
-using ProLink.Extensibility.Common;
-using ProLink.Extensibility.Logging;
 using ProLink.MessageBox;
 using System;
 using System.Text;
@@ -26,7 +24,7 @@ namespace Pelvato.Device
 
         #region IOperation Members
 
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem poMode = (this._DeviceWidget.GetItem("po_mode"));
 

@@ -10,7 +10,7 @@ namespace Pelvato.Device
             : base(deviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             // Only requests the widget by name. The result is not used, and this always returns
             // true.

@@ -1,5 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.Core.Configuration;
 using ProLink.MessageBox;
@@ -322,7 +323,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             switch (OperationDefinition.Name)
             {
@@ -355,7 +356,7 @@ namespace Pelvato.Device
         /// Opens the configuration screen for the current burst command. Command 48 and unlisted
         /// commands open nothing.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var burstResult = _DeviceWidget.GetItem("burst_command_number");
             // burstResult is dereferenced without a null check, so the burst command item must

@@ -25,7 +25,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Starts as Good, so an operation name that is not listed falls through with no write
             // and returns true.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ProLink.Core;
 using ProLink.Core.Client;
-using Pelvato.UICore.Constant;
 
 namespace Pelvato.Device
 {

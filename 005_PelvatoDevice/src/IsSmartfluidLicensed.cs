@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
-using Pelvato.UICore.Constant;
 
 namespace Pelvato.Device
 {

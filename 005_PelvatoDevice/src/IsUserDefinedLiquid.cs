@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using Pelvato.UICore.Constant;
 
 namespace Pelvato.Device
 {

@@ -1,3 +1,4 @@
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 namespace Pelvato.Device
@@ -11,7 +12,7 @@ namespace Pelvato.Device
         /// <summary>
         /// Always returns true, whatever the launch does.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("Task5AnalogTrim");
             return true;

@@ -29,7 +29,7 @@ namespace Pelvato.Device
         /// Executes the operation within.
         /// </summary>
         /// <returns>true if operation succeeded. Otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             ItemValueCollection hotItems = this._DeviceWidget.GetHotItems();
             // Only the flow_tube_size entry of the pending writes is changed; every other hot item

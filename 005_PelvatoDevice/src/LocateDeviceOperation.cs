@@ -37,7 +37,7 @@ namespace Pelvato.Device
         /// Checks Code to Locate Device
         /// </summary>
         /// <returns>Device locate status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             // Reading "SquawkControlCode" is the request that sets off the locate action. Only its

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.Device;
 using ProLink.DeviceUI;
 using System.Threading;
 using ProLink.MessageBox;
@@ -27,7 +26,7 @@ namespace Pelvato.Device
 		/// <summary>
 		/// Executes this instance.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			if (this.OperationDefinition.Name == "LocateDeviceStart")
 			{

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

@@ -30,7 +30,7 @@ namespace Pelvato.Device
         /// Executes this scenario.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
           
             // Writes the hot Mass Compensation items; an empty set is treated as success without

@@ -28,7 +28,7 @@ namespace Pelvato.Device
         /// Does the start and processes of Master reset.
         /// </summary>        
         /// <returns>true if Related operation was sucessful else false.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Only OK is offered, so the reset runs only when ProlinkMessageBox reports that press
             // as Yes. Otherwise nothing is sent and the method returns true.

@@ -1,5 +1,6 @@
 namespace Pelvato.Device
 {
+    using System.Windows;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.DeviceUI;

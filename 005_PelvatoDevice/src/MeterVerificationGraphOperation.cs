@@ -16,7 +16,7 @@ namespace Pelvato.Device
         /// Shows the verification report modally, then hides the progress controls and re-enables
         /// starting a new verification.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             RFMVReportViewer report = new RFMVReportViewer() { DeviceWidget = _DeviceWidget, Context = _DeviceWidget.Context };
             report.Initialize();

@@ -3,9 +3,7 @@ using ProLink.Controls;
 using ProLink.DeviceUI;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DataModel;
 using ProLink.Core.UI;
-using ProLink.Core.DataModel;
 
 namespace Pelvato.Device
 {

@@ -30,7 +30,7 @@ namespace Pelvato.Device
 
         /// <summary>Executes this instance.</summary>
         /// <returns>Returns <see cref="bool" /> true if successful.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

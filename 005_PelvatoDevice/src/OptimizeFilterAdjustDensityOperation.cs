@@ -24,7 +24,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem item = _DeviceWidget.GetItem("FilterAdjustDensity_Screen");
             // The item is used without a null check, so the screen must define

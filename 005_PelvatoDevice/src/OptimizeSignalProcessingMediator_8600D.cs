@@ -1,13 +1,9 @@
 using System;
 using System.Text;
 using ProLink.Controls;
-using ProLink.DeviceDataModel;
-using ProLink.DeviceService;
-using ProLink.DeviceService.Enum;
 using ProLink.DeviceUI;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DataModel;
 using System.Windows.Threading;
 namespace Pelvato.Device
 {

@@ -21,7 +21,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Opens the auto zero selection widget and always reports success.
             Device.Context.UseCaseController.LaunchUseCase("AutoZeroSelectionWidget");

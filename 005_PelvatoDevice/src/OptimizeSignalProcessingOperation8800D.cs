@@ -20,7 +20,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Opens the first optimize signal screen and always returns true, whatever the launch
             // outcome.

@@ -25,7 +25,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             string[] taskWizardCollection = _taskWizardCollection;
             foreach (string text in taskWizardCollection)

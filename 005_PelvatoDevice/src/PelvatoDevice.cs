@@ -4,10 +4,9 @@ using System.Text;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Controls;
-using ProLink.Core.Package;
 using NLog;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Regions;
 

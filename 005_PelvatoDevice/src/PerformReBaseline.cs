@@ -38,7 +38,7 @@ namespace Pelvato.Device
         /// Returns false when the selection write is rejected, and true once the write succeeds and
         /// the polling thread has been started.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             //Find which baseline option is selected
             string SensorBaseline = string.Empty;

@@ -78,7 +78,7 @@ namespace Pelvato.Device
             ProLinkGroupControl pInputGrp = _DeviceWidget.GetControl("PressureInput") as ProLinkGroupControl;
             ProLinkGroupControl pDataGrp = _DeviceWidget.GetControl("PressureData") as ProLinkGroupControl;
             ProLinkGroupControl failuremode = _DeviceWidget.GetControl("ExternalPressureFailureModeGroup") as ProLinkGroupControl;
-            ComboBoxControl atmosphericPressureCntrl = _DeviceWidget.GetControl("AtmosphericPressureUnit") as ComboBoxControl;
+            SelectControl atmosphericPressureCntrl = _DeviceWidget.GetControl("AtmosphericPressureUnit") as SelectControl;
 
             // A measurement type change only toggles AtmosphericPressure. Its unit field is left
             // alone here.

@@ -1,5 +1,6 @@
 using System;
 using ProLink.Core.Client;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 

@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.DataFilters;
 using  NLog;
 
 namespace Pelvato.Device

@@ -16,7 +16,7 @@ namespace Pelvato.Device
         /// Closes the pulse output wizard if it is open; when it is absent or is not a WizardWidget
         /// nothing happens and the result is still true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget widget = this.Device.Context.GetWidget("PulseOutputModeWizard");
             if (widget != null && widget.Widget is WizardWidget)

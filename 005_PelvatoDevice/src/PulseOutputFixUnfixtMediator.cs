@@ -1,6 +1,5 @@
 using System.Windows;
 using ProLink.Core;
-using ProLink.Core.Api.PelvatoMeters.Device.StandardCommand;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;

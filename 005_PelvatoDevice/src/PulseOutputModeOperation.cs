@@ -10,7 +10,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Opens the wizard where the pulse output mode is picked.
             this.LaunchWizard("PulseOutputModeWizard");

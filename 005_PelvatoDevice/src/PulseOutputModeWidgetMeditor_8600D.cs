@@ -5,7 +5,6 @@ using ProLink.Core;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.DataEntity;
 
 
 namespace Pelvato.Device
@@ -103,11 +102,11 @@ namespace Pelvato.Device
                 {
                     if (value)
                     {
-                        wizardWidget.SetButtonState(visibleWhenDisabled: false, enableFirstNavBtn: true, enableLastNavBtn: false);
+                        wizardWidget.SetButtonState(BackButtonState: false, NextButtonState: true, FinishButtonState: false);
                     }
                     else
                     {
-                        wizardWidget.SetButtonState(visibleWhenDisabled: false, enableFirstNavBtn: false, enableLastNavBtn: true);
+                        wizardWidget.SetButtonState(BackButtonState: false, NextButtonState: false, FinishButtonState: true);
                     }
                 }
             }

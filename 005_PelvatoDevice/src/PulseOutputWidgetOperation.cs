@@ -21,7 +21,7 @@ namespace Pelvato.Device
         {
         }             
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool Status = true;
             try

@@ -25,7 +25,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Starts true, so if no radio button is checked, no case matches and nothing is
             // written, the method still reports success.

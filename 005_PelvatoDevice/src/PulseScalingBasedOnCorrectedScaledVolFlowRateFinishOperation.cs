@@ -24,7 +24,7 @@ namespace Pelvato.Device
         public PulseScalingBasedOnCorrectedScaledVolFlowRateFinishOperation(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration)
         { }
-        public bool Execute()
+        public override bool Execute()
         {
             ItemValueCollection screenValues;
             ItemValueCollection hotItems;

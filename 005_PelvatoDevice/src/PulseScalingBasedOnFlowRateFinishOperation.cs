@@ -27,7 +27,7 @@ namespace Pelvato.Device
         #endregion
 
         #region Execute
-        public bool Execute()
+        public override bool Execute()
         {
             // Both items are read by name; a missing item yields whatever GetItem returns, and the
             // parse below would then use its converted value.

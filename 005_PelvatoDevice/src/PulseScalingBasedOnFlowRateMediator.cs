@@ -5,7 +5,6 @@ using ProLink.Core;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.DataEntity;
 
 
 namespace Pelvato.Device
@@ -202,7 +201,7 @@ namespace Pelvato.Device
                 if (wizardWidget != null)
                 {
 
-                    wizardWidget.SetButtonState(visibleWhenDisabled: true, enableFirstNavBtn: false, enableLastNavBtn: true);
+                    wizardWidget.SetButtonState(BackButtonState: true, NextButtonState: false, FinishButtonState: true);
 
                     
                  

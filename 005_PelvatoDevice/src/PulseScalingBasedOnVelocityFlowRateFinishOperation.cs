@@ -27,7 +27,7 @@ namespace Pelvato.Device
         #endregion
 
         #region Execute
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem flow = _DeviceWidget.GetItem("SetVelocityFlowRatePulse");
             DataItem fre = _DeviceWidget.GetItem("SetVelocityFrequencyPulse");           

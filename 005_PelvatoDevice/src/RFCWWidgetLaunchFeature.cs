@@ -1,7 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Properties;
 
 namespace Pelvato.Device
 {

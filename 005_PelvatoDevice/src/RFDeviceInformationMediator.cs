@@ -3,7 +3,6 @@ using ProLink.DeviceUI;
 using NLog;
 using ProLink.Controls;
 using NetworkData = ProLink.Core.Client.DataItem;
-using Pelvato.DeviceInterface;
 
 namespace Pelvato.Device
 {

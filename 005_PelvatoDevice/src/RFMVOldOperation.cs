@@ -1,6 +1,7 @@
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.Core.Configuration;
 using ProLink.DeviceUI;
 using System;
@@ -16,7 +17,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // OperationDefinition.Value must be convertible to a date; a bad value throws here.
             RFMVReportViewer viewer = new RFMVReportViewer("OldReport", Convert.ToDateTime(OperationDefinition.Value));
@@ -46,7 +47,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             RFMeterVerificationContext rfMeterVerificationBase = new RFMeterVerificationContext();
             System.Data.DataTable ProviderData;
@@ -73,7 +74,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             RFMVReportViewer viewer = new RFMVReportViewer("LatestReport", Convert.ToDateTime(OperationDefinition.Value));
             viewer.Context = base._DeviceWidget.Context;

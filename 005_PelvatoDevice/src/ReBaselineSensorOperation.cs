@@ -20,7 +20,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Opens the meter verification widget, despite the class name, and always returns
             // true.

@@ -25,7 +25,7 @@ namespace Pelvato.Device
 
         #region Public Methods
 
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("RecallLastBaselineWarningMessage"),
                 _DeviceWidget.ResourceProvider.GetString(ProLinkDataIds.ProLinkIII), 

@@ -1,7 +1,7 @@
 using System;
+using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using System.Text;
@@ -22,7 +22,7 @@ namespace Pelvato.Device
         /// <summary>
         /// Execute
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             StringBuilder messageBuilder = new StringBuilder();
             messageBuilder.Append(_DeviceWidget.ResourceProvider.GetString("RecallFactoryTrim_WarningMessage"));

@@ -22,7 +22,7 @@ namespace Pelvato.Device
         /// Executes the operation within.
         /// </summary>
         /// <returns>true if operation succeeded. Otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // This does nothing and always reports success.
             return true;

@@ -24,7 +24,7 @@ namespace Pelvato.Device
         /// Execute write operation for MV178/64 parameter.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object reset;
             Device.Read("ResetCalibrationStatus", out reset);

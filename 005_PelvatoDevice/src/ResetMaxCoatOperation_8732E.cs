@@ -1,7 +1,6 @@
 using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 
@@ -18,7 +17,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             object Code;
             // This read runs on every protocol before the Modbus branch, and its status is not

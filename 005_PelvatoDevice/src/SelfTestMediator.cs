@@ -2,6 +2,7 @@ using NLog;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 

@@ -26,7 +26,7 @@ namespace Pelvato.Device
         /// The SelfTest control stays disabled for the whole run, including the blocking sleep and
         /// polls, and every exit path re-enables it.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             object message;
             StatusCode result = Device.Read("SelfTest", out message);

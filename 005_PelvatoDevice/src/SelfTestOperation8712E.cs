@@ -48,7 +48,7 @@ namespace Pelvato.Device
         /// Starts self test and handle its processes.
         /// </summary>        
         /// <returns>true if self test operation was sucessful else false.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Any exception is logged and reported as true, so a caller cannot tell a thrown
             // failure from success.

@@ -61,7 +61,7 @@ namespace Pelvato.Device
         /// Performs Self test status check for looptest
         /// </summary>
         /// <returns>Self Test status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value;
             // The self-test read is the trigger. A null status message is taken to mean it was

@@ -24,7 +24,7 @@ namespace Pelvato.Device
         /// Returns false only when the device rejects the start command. Busy-timeout, failure and
         /// success all return true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             object message;
             StatusCode result = Device.Read("SelfTest", out message);

@@ -6,7 +6,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using Logger = NLog.Logger;
@@ -31,7 +30,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

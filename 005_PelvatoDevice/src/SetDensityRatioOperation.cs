@@ -16,7 +16,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             ProLink.Core.DataItemDefinition Ratio = base.Device.GetDataItemDefinition("IsCalculateDensityRatio");
             string[] strArray = new string[2]

@@ -15,7 +15,7 @@ namespace Pelvato.Device
         /// Reading "TransmitterCalibrate" starts the calibration. The status is ignored, and this
         /// always returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             object obj = new object();
             Device.Read("TransmitterCalibrate", out obj);

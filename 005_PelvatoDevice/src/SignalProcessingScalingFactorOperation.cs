@@ -22,7 +22,7 @@ namespace Pelvato.Device
         /// <returns>
         ///   Always <c>true</c>.
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {            
             return true;
            

@@ -2,6 +2,7 @@ namespace Pelvato.Device
 {
     using System;
     using System.Text;
+    using System.Windows;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.DeviceUI;
@@ -25,7 +26,7 @@ namespace Pelvato.Device
         /// Executes the operation within.
         /// </summary>
         /// <returns>true if operation succeeded. Otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             bool status = true;
             // 0 selects the high alarm and 1 the low alarm. Any other value leaves alarmvalue at 0

@@ -19,7 +19,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // This is read from the device before the mode is checked, so the read happens in
             // simulation and offline mode too.
@@ -95,7 +95,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             float value;
             var alarmDirection = Device.ReadValue<int>("AlarmDirection");

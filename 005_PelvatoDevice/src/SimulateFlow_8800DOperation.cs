@@ -1,3 +1,4 @@
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 namespace Pelvato.Device
@@ -12,7 +13,7 @@ namespace Pelvato.Device
         /// <summary>
         /// Always returns true; the wizard's own result is not checked.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("Task3SimulateFlowWizard");
             return true;

@@ -22,7 +22,7 @@ namespace Pelvato.Device
         }
 
         /// <inheritdoc/>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem normalFlowYesSelection = this._DeviceWidget.GetItem("NormalFlowMeasurement_Yes");
             DataItem normalFlowNoSelection = this._DeviceWidget.GetItem("NormalFlowMeasurement_No");

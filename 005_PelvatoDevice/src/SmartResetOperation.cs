@@ -32,7 +32,7 @@ namespace Pelvato.Device
         /// Resets events for Smart diagnostics view.
         /// </summary>
         /// <returns>Status of execution</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             //Resetting events
             StatusCode code = this.Device.Write("smartDiagCounterReset", 1);

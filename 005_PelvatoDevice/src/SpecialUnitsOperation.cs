@@ -22,7 +22,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             LaunchWizard("SpecialUnitsWizard");
             return (true);

@@ -29,7 +29,7 @@ namespace Pelvato.Device
         /// before executing
         /// </summary>
 
-        public bool Execute()
+        public override bool Execute()
         {
 
             // In simulation or offline mode nothing is written and the step succeeds.

@@ -1,6 +1,7 @@
 namespace Pelvato.Device
 {
     using NLog;
+    using System.Windows;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.DeviceUI;
@@ -36,7 +37,7 @@ namespace Pelvato.Device
         /// Whether the operation was executed successfully <c>true</c> or not
         /// <c>false</c>.
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

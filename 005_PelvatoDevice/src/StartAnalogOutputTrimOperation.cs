@@ -25,7 +25,7 @@ namespace Pelvato.Device
             DeviceDataConfiguration = deviceDataConfiguration;
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool retVal = true;
 

@@ -6,12 +6,11 @@ namespace Pelvato.Device
 	using ProLink.Controls;
 	using ProLink.DeviceUI;
     using System;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Linq;
     using System.Text;
     using System.Threading;
     using System.Windows.Controls;
-    using ProLink.Core.AbstractRepresentation;
     using System.Windows.Threading;
     using System.Windows;
     using ProLink.MessageBox;
@@ -43,7 +42,7 @@ namespace Pelvato.Device
         /// <returns>
         ///   <c>false</c> if the device rejected the auto zero request; otherwise, <c>true</c>.
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

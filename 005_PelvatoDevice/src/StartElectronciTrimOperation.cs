@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Threading;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Controls;
 using ProLink.Core;
@@ -40,7 +40,7 @@ namespace Pelvato.Device
         /// INTRODUCTION - This method does execute the electronic trim operation.
         /// </summary>
         /// <returns>Bool value.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object responseCode = null;
             StatusCode code = null;

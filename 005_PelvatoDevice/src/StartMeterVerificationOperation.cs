@@ -73,7 +73,7 @@ namespace Pelvato.Device
         /// Execute Meter verification operation from MeterVerifictionWizard
         /// </summary>
         /// <returns>Status value</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             
 

@@ -28,7 +28,7 @@ namespace Pelvato.Device
         }
         #region Public Methods
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool status = true;
             // The separator comes from the current culture so the pattern matches what the user

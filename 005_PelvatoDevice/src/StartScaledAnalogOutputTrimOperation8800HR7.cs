@@ -54,7 +54,7 @@ namespace Pelvato.Device
         /// Whether the operation was executed successfully <c>true</c> or not
         /// <c>false</c>.
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The only false results come from the early returns below; reaching the end, even
             // after a caught exception, always yields true.

@@ -26,7 +26,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
 
             StatusCode statusCode = null;

@@ -20,7 +20,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             // The base widget is redirected to the task selection screen for the rest of this

@@ -2,7 +2,6 @@ using ProLink.DeviceUI;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using ProLink.Core;
-using ProLink.DataEntity;
 using ProLink.Controls;
 
 namespace Pelvato.Device
@@ -29,7 +28,7 @@ namespace Pelvato.Device
         /// <returns>
         /// true or false
         ///</returns> 
-        public bool Execute()
+        public override bool Execute()
         {
             //By design the user should enter the status and hit run to go to next page. 
             //Hence we are forcing the user to be set

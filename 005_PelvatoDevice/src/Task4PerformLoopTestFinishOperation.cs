@@ -21,7 +21,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Marks Task4 as Completed unconditionally, whatever the individual outputs reached.
             setStatus("Completed");

@@ -3,7 +3,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
-using Pelvato.DeviceInterface;
 
 namespace Pelvato.Device
 {

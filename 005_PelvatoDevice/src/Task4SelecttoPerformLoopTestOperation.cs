@@ -21,7 +21,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The shared definition's value records the choice: "1" for analog, "2" for pulse. If
             // both are set, pulse is written last and wins.

@@ -27,7 +27,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Unsaved (hot) edits block the status check. The user is warned and nothing is
             // recorded.

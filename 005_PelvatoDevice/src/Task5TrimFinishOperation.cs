@@ -25,7 +25,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <returns>True</returns>
         /// <returns>False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Loaded first, because SetStatusInTask5PerformLoopTestWizard records the per-trim
             // flags into this object.

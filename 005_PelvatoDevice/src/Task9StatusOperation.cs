@@ -19,7 +19,7 @@ namespace Pelvato.Device
 
         /// <summary>Executes this instance.</summary>
         /// <returns>Returns <see cref="bool" />value true if successful.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Does nothing when the wizard widget or its task item is absent, and still returns
             // true.

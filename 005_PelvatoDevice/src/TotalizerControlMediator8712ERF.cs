@@ -6,8 +6,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
 using ProLink.DeviceUI;
-using ProLink.DeviceUI.BaseClasses;
-using ProLink.DeviceUI.Services.Interfaces;
 using ProLink.MessageBox;
 using ProLink.Core.UI;
 

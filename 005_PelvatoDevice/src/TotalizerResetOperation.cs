@@ -1,7 +1,7 @@
 using System;
+using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using System.Text;
@@ -19,7 +19,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerResetWarningmessage"),
             _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OKCancel, MessageBoxImage.Warning)

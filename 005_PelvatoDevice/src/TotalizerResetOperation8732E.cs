@@ -4,7 +4,6 @@ namespace Pelvato.Device
 	using System.Linq;
 	using System.Text;
 	using ProLink.Core;
-	using ProLink.Core.AbstractRepresentation;
 	using ProLink.Core.Client;
 	using ProLink.Core.Configuration;
 	using ProLink.Core.UI;
@@ -27,7 +26,7 @@ namespace Pelvato.Device
         /// Asks the user for confirmation and resets the totalizer.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Any answer other than Yes leaves the device untouched and still returns true, so
             // declining is not reported as a failure.

@@ -22,7 +22,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool status = false;
             ItemResultCollection result;

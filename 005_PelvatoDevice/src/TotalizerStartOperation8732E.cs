@@ -1,7 +1,7 @@
 using ProLink.Controls;
+using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using System;
@@ -28,7 +28,7 @@ namespace Pelvato.Device
         /// Execute
         /// </summary>
         /// <returns>True/False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The prompt uses the "ALL" warning text. Any answer other than Yes returns true
             // without touching the device.

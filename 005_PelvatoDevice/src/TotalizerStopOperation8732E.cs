@@ -1,8 +1,8 @@
 using System;
 using System.Text;
+using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 
@@ -26,7 +26,7 @@ namespace Pelvato.Device
         /// Execute
         /// </summary>
         /// <returns>True/False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The prompt uses the "ALL" warning text. Any answer other than Yes returns true
             // without touching the device.

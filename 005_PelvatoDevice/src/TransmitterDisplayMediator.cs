@@ -1,4 +1,5 @@
 using System;
+using ResultCode = ProLink.Core.StatusCode;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;

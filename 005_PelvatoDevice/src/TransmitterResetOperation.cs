@@ -1,7 +1,7 @@
 using System;
+using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Device.Pelvato;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 
@@ -18,7 +18,7 @@ namespace Pelvato.Device
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("ResetTransmitterWarningmessage"),
             _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Warning)

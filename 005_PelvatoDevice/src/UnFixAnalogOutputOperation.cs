@@ -19,7 +19,7 @@ namespace Pelvato.Device
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             return FixAnalogOutput(0);
         }

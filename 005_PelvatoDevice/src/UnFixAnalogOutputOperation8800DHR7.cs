@@ -26,7 +26,7 @@ namespace Pelvato.Device
         /// Execute operation to unfix analog output
         /// </summary>
         /// <returns>UnFix analog output status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Zero is the release value written to "PVFixedCurrent".
             return this.FixAnalogOutput(0);

@@ -1,8 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
-using ProLink.Extensibility.Common;
-using ProLink.Extensibility.Logging;
 using ProLink.MessageBox;
 using System;
 using System.Text;
@@ -24,7 +22,7 @@ namespace Pelvato.Device
         /// Releases the fixed pulse output by writing 0. Execute always returns false, even after a
         /// successful write, so callers cannot use the result to detect success.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode status = null;
             bool isExecutedSuccessfully = false;

@@ -27,7 +27,7 @@ namespace Pelvato.Device
         /// Executes the operation within.
         /// </summary>
         /// <returns>true if operation succeeded. Otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode Code1 = null;
             bool Result = false;

@@ -1,8 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DeviceUI;
-using ProLink.Extensibility.Common;
-using ProLink.Extensibility.Logging;
 using ProLink.MessageBox;
 using System;
 using System.Text;
@@ -21,7 +19,7 @@ namespace Pelvato.Device
         /// Releases the fixed pulse output by writing 0 to pulse_output_test. Always returns false,
         /// whatever the outcome of the write.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode status = null;
             bool isExecutedSuccessfully = false;

@@ -4,7 +4,6 @@ using System.Text;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DataEntity;
 using ProLink.DeviceUI;
 using ProLink.MessageBox;
 using ProLink.Controls;
@@ -41,7 +40,7 @@ namespace Pelvato.Device
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem StartAutoTrim= _DeviceWidget.GetItem("auto_trim_value_Screen");
             IProLinkControl autoTrimProgressControl = _DeviceWidget.GetControl("UniversalTrimProgressBar");

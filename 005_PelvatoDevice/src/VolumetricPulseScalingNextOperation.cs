@@ -23,7 +23,7 @@ namespace Pelvato.Device
         /// Overridden method
         /// </summary>
         /// <returns>true if success.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItemDefinition dataItemDefination = this.Device.GetDataItemDefinition("PulseScale");
             string[] pluseOutputOption = { "PulseScalingBasedOnFlowRate", "PulseScalingBasedOnFlowUnit" };

@@ -18,7 +18,7 @@ namespace Pelvato.Device
         /// Returns true only when the key was written and the pending value cleared; false on a
         /// blank entry, a cancelled confirmation or a rejected write.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem item = _DeviceWidget.GetItem("license_key_code");
 
@@ -95,7 +95,7 @@ namespace Pelvato.Device
         /// Returns false only when the device rejects the reset. Declining the confirmation also
         /// returns true, so a true result does not mean the total was reset.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerAResetWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -155,7 +155,7 @@ namespace Pelvato.Device
         /// Same flow as the Totalizer A reset, but it writes to the second reset parameter.
         /// Declining also returns true here.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
 
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerBResetWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
@@ -211,7 +211,7 @@ namespace Pelvato.Device
         /// Same flow as the Totalizer A reset, but it writes to the third reset parameter.
         /// Declining also returns true here.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerCResetWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -268,7 +268,7 @@ namespace Pelvato.Device
         /// One write resets all totals. This parameter takes a boolean, while the single-total
         /// resets write the integer 1.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizeAllResetWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -325,7 +325,7 @@ namespace Pelvato.Device
         /// Starts totalizing by writing true to the first enable parameter only. No other enable
         /// parameter is written, even though the confirmation text speaks of all totals.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerStartALLWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -380,7 +380,7 @@ namespace Pelvato.Device
         /// Stops totalizing by writing false to the same enable parameter that the start operation
         /// sets to true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerStopALLWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -436,7 +436,7 @@ namespace Pelvato.Device
         /// Start for this model goes through one "total_control" parameter whose written value
         /// picks the action: 1 starts, 2 stops and 4 resets, as used by these three operations.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerStartALLWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -508,7 +508,7 @@ namespace Pelvato.Device
         /// Writes 2 to "total_control". Unlike the start operation, the looked-up control is not
         /// checked for null before SetStatus is called on it.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerStopALLWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {
@@ -565,7 +565,7 @@ namespace Pelvato.Device
     {
         public TotalizerResetOperation8712E(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             if (ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("TotalizerResetWarningmessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Exclamation) == MessageBoxResults.Yes)
             {

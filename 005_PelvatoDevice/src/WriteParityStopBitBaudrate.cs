@@ -1,6 +1,7 @@
 namespace Pelvato.Device
 {
     using ProLink.Core;
+    using ProLink.Core.Client;
     using ProLink.DeviceUI;
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace Pelvato.Device
         public WriteUnitValueOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         { }
 
-        public bool Execute()
+        public override bool Execute()
         {
 
             ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
@@ -130,7 +130,7 @@ namespace Pelvato.Device
         private StatusCode Code = null;
         public WriteCompensationValueOperation_8800D(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         { }
-        public bool Execute()
+        public override bool Execute()
         {
 
             ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
@@ -279,7 +279,7 @@ namespace Pelvato.Device
         public DensityTestCalculationOperation_8600D(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         { }
 
-        public bool Execute()
+        public override bool Execute()
         {
 
             if (Device.IsFeatureEnabled("IsWriteProtected"))

@@ -3,7 +3,6 @@ using ProLink.MessageBox;
 using System;
 using System.Windows;
 using ProLink.Core;
-using ProLink.Core.Api.PelvatoMeters.Device.StandardCommand;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
