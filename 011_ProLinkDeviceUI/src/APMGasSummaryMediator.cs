@@ -9,7 +9,6 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using ProLink.DeviceUI.CommissionUtility;
 using GALRAVIO.Device;
 
 namespace ProLink.DeviceUI

@@ -5,8 +5,6 @@ namespace ProLink.DeviceUI
     using ProLink.Controls;
     using ProLink.Core.Configuration;
     using ProLink.MessageBox;
-    using GALRAVIO.Resource.Provider;
-    using GALRAVIO.Resource.Provider.ResourceLibraryEnums;
 
     /// <summary>
     /// Abort implementation

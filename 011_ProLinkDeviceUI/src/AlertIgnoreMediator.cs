@@ -3,8 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using Microsoft.Practices.Composite;
 using Microsoft.Practices.Composite.Events;
-using ProLink.Core.MessageService;
-using ProLink.Core.OperationService;
 using NLog;
 using ProLink.MessageBox;
 

@@ -6,9 +6,6 @@ using System.Windows;
 
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Controller;
-using ProLink.Core.Controller.Utilities;
-using ProLink.Core.Controller.UpgradeOperation;
 using ProLink.MessageBox;
 
 namespace ProLink.DeviceUI

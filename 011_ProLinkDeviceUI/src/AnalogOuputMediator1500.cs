@@ -1,7 +1,5 @@
 using log4net;
 using NLog;
-using Microsoft.Practices.EnterpriseLibrary.Logging;
-using ProLink.DataEntityLibrary.Filter;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;

@@ -1,7 +1,6 @@
 using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Debugging;
 using ProLink.MessageBox;
 
 namespace ProLink.DeviceUI

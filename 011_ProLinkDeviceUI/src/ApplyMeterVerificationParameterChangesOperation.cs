@@ -6,7 +6,6 @@ using ProLink.Core.UI;
 using ProLink.MessageBox;
 using ProLink.Core;
 using ProLink.Controls;
-using ProLink.Core.Discovery;
 
 namespace ProLink.DeviceUI
 {

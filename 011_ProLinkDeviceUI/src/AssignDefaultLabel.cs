@@ -2,7 +2,6 @@ namespace ProLink.DeviceUI
 {
     using ProLink.Core;
     using ProLink.Core.Client;
-    using ProLink.Core.DataAccess;
 
     /// <summary>
     /// This Operation is used to assign back the Default totalizer and Inventory Label

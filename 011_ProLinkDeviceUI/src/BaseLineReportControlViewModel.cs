@@ -12,7 +12,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Antlr.StringTemplate;
 using Microsoft.Reporting.WinForms;
 using NLog;
 using ProLink.Core;
@@ -20,8 +19,6 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 using ProLink.DataEntityLibrary;
-using ProLink.DeviceUI.ViewModels;
-using ProLink.DeviceUI.Views.MeterVerification;
 
 namespace ProLink.DeviceUI
 {

@@ -5,7 +5,6 @@ namespace ProLink.DeviceUI
 {
     using ProLink.Core;
     using ProLink.Core.Client;
-    using ProLink.Core.DA;
     using ProLink.Core.UI;
 
     using PLog = global::PLog;

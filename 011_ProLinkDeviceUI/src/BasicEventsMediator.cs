@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DataEntity;
 using System;
 
 namespace ProLink.DeviceUI

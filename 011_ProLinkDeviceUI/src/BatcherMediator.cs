@@ -3,9 +3,7 @@ using System.Linq;
 using System.Text;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Services;
 using NLog;
-using ProLink.Core.Variables;
 namespace ProLink.DeviceUI
 {
     /// <summary>

@@ -1,11 +1,8 @@
 namespace ProLink.DeviceUI
 {
-    using DataEntityLibrary;
     using global::ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;
-    using ProLink.Core.Infrastructure;
-    using ProLink.Core.Modbus;
     using ProLink.Core.UI;
     using System;
 

@@ -1,7 +1,6 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Services;
 using ProLink.Controls;
 using ProLink.Core.UI;
 

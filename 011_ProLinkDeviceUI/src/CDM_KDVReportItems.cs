@@ -16,10 +16,8 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.Environment;
 using ProLink.DataEntityLibrary;
 using ProLink.Controls;
-using ProLink.Core.Operations;
 
 using Microsoft.Reporting.WinForms;
 

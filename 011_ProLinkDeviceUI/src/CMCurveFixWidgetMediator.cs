@@ -3,10 +3,6 @@ using System.Text;
 using ProLink.Core.Client;
 using NLog;
 using ProLink.Core;
-using ProLink.Utility;
-using ProLink.Core.Calculations;
-using ProLink.Core.Data;
-using ProLink.Core.ApplicationAdapter;
 using ProLink.Core.UI;
 using ProLink.Controls;
 

@@ -1,7 +1,6 @@
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DAL;
 using ProLink.Core.Util;
 using System;
 using System.Collections.Generic;

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using NLog;
 using ProLink.Core.Client;
-using ProLink.Utility;
-using ProLink.Core.Data;
-using ProLink.Core.ApplicationAdapter;
 using ProLink.Core;
 
 namespace ProLink.DeviceUI

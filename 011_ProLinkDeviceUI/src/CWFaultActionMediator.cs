@@ -6,7 +6,6 @@ using GALRAVIO.Device;
 using System.Windows.Controls;
 using System.Windows;
 using ProLink.Infrastructure;
-using ProLink.Core.Client.FlowCal;
 
 namespace ProLink.DeviceUI
 {

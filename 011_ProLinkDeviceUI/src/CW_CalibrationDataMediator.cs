@@ -1,10 +1,6 @@
 using ProLink.Core.Client;
 using ProLink.Core;
-using ProLink.Core.Sensors;
-using ProLink.Core.Health;
 using ProLink.Controls;
-using ProLink.Core.Events;
-using ProLink.DeviceUI.Properties;
 using ProLink.Core.Configuration;
 using System.Windows;
 using ProLink.Core.UI;

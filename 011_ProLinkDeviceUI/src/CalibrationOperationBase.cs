@@ -11,7 +11,6 @@ using ProLink.Core.Util;
 using GALRAVIO.Device;
 using ProLink.MessageBox;
 using NLog;
-using ProLink.Infrastructure.Framework;
 using ProLink.Core.UI;
 using ProLink.Controls;
 

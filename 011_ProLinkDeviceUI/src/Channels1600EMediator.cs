@@ -3,11 +3,7 @@ using System.Security.Cryptography;
 using System.Security;
 using NLog;
 using ProLink.Core.Client;
-using ProLink.Utility;
-using ProLink.Core.Data;
 using ProLink.Core;
-using ProLink.Core.Calculations;
-using ProLink.Core.ApplicationAdapter;
 using ProLink.Core.UI;
 using ProLink.Controls;
 

@@ -1,11 +1,9 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Services;
 using ProLink.Controls;
 using ProLink.Core.UI;
 using NLog;
-using ProLink.Core.Variables;
 
 namespace ProLink.DeviceUI
 {

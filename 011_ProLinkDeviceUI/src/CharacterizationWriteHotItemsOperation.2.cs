@@ -7,7 +7,6 @@ using ProLink.Core.Client;
 using ProLink.MessageBox;
 using ProLink.Controls;
 using ProLink.Core.Configuration;
-using Xamarin.Forms;
 
 namespace ProLink.DeviceUI
 {

@@ -1,11 +1,9 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Controller.UpgradeOperation;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
-using ProLink.Controls.BasicController;
 using ProLink.Controls;
 using System.Windows;
 using System.Windows.Controls;

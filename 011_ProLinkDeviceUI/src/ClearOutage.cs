@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using System.Windows;
 using NLog;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.Resources;
 
 namespace ProLink.DeviceUI
 {

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.Core.AsyncTasks;
 using ProLink.Core.Client;
 
 namespace ProLink.DeviceUI

@@ -2,7 +2,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.CommissionUtility;
 using System.Windows.Controls;
 
 namespace ProLink.DeviceUI

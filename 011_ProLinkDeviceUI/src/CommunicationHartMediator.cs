@@ -5,20 +5,9 @@ using ProLink.Controls;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using System.Windows.Controls;
-using ProLink.Core.UI.Notify;
-using ProLink.DeviceUI.BulkDataCollection;
-using ProLink.Common.Extensions;
-using ProLink.DeviceUI.Models.Cache.DeviceType;
-using ProLink.Core.Client.Communication;
 using System.Collections.Generic;
 using ProLink.DA;
-using ProLink.DeviceUI.Views.QualityCheck;
 using System.Windows;
-using ProLink.Core.Client.EventViewer;
-using ProLink.IO;
-using ProLink.XmlSchema.DeviceConfiguration;
-using ProLink.Security;
-using ProLink.DeviceUI.GenericMethod;
 using NLog;
 
 namespace ProLink.DeviceUI

@@ -1,4 +1,3 @@
-using ProLink.Common;
 using ProLink.Core;
 using System;
 

@@ -5,13 +5,10 @@ using ProLink.Core.Client;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core.UI;
-using ProLink.Core.Solitons;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using Microsoft.Practices.Composite.Regions;
 using ProLink.DataEntityLibrary;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.UserAccess;
-using ProLink.Core.EventArgsUtilities;
 using GALRAVIO.Device;
 using ProLink.Controls;
 

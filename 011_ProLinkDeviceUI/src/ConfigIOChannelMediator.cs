@@ -5,7 +5,6 @@ namespace ProLink.DeviceUI
     using ProLink.Core.Client;
     using ProLink.Core.Configuration;
     using ProLink.Core.UI;
-    using ProLink.Mediators;
     using System;
     using System.Windows.Input;
 

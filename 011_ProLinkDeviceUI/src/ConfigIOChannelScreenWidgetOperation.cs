@@ -1,13 +1,10 @@
 namespace ProLink.DeviceUI
 {
-    using DataEntityLibrary;
     using global::ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;
     using System;
-    using ProLink.Core.Infrastructure;
-    using ProLink.Core.Modbus;
 
     /// <summary>
     /// Writes the channel B and C types for the checked button of the eight on the I/O channel

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ProLink.DeviceUI.Framework;
 using ProLink.DataEntityLibrary;
 using System.Text.RegularExpressions;
 using ProLink.MessageBox;

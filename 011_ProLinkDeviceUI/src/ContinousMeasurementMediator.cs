@@ -2,7 +2,6 @@ namespace ProLink.DeviceUI
 {
     using ProLink.Core.Client;
     using ProLink.Core;
-    using ProLink.Core.Variable;
     using System;
     using ProLink.Core.UI;
 

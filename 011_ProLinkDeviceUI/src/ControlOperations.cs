@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
-using ProLink.Util;
 using System;
 using System.Linq;
 using System.Text;

@@ -3,7 +3,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows.Media;
 using NLog;

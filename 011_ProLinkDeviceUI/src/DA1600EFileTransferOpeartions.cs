@@ -1,11 +1,8 @@
 using Microsoft.Practices.Composite.Logging;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Resources;
 using ProLink.Core.UI;
 using ProLink.DA.Modbus;
-using ProLink.DA.Modbus.Data;
-using ProLink.DeviceUI.Client;
 using ProLink.MessageBox;
 using System;
 using System.Threading;

@@ -1,11 +1,10 @@
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Util;
 using System.Windows.Controls;
 using NLog;
 using System.Threading;
-using ProLink.Infrastructure.UIThreadContext;
 using System;
 
 namespace ProLink.DeviceUI

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
@@ -10,9 +10,7 @@ using NLog;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using ProLink.Infrastructure.Events;
-using ProLink.Infrastructure.Services.Device;
 using ProLink.Core.Client;
-using ProLink.Infrastructure.UIThreadContext;
 using System.Threading;
 
 namespace ProLink.DeviceUI

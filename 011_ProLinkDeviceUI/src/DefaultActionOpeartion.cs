@@ -1,7 +1,6 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.UC_Univ__Cntrl;
 
 namespace ProLink.DeviceUI
 {

@@ -1,10 +1,8 @@
-using Prolink.DeviceUI.Resources.Localization;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
 
 namespace ProLink.DeviceUI
 {

@@ -1,4 +1,3 @@
-using ProLink.Interface.UI;
 using ProLink.MessageBox;
 using System;
 using System.Threading.Tasks;

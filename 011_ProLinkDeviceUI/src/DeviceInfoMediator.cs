@@ -1,7 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using GALRAVIO.Device;
-using StateMap99;
 using System.Collections.Generic;
 using System;
 

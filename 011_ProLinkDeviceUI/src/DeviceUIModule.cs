@@ -7,7 +7,7 @@ using ProLink.Infrastructure.Events;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace ProLink.DeviceUI

@@ -1,10 +1,7 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using System.Windows;
-using ProLink.Core.Controller;
 using ProLink.Controls;
-using ProLink.Core.Controller.UpgradeOperation;
-using ProLink.Core.Controller.Utilities;
 
 
 namespace ProLink.DeviceUI

@@ -6,7 +6,6 @@ using ProLink.Core.UI;
 using System;
 using System.IO.Ports;
 using System.Windows;
-using ProLink.DataEntity;
 
 namespace ProLink.DeviceUI
 {

@@ -1,5 +1,4 @@
 using System;
-using Device;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;

@@ -9,9 +9,6 @@ using ProLink.Controls;
 using ProLink.MessageBox;
 using ProLink.Core.UI;
 using System.Windows;
-using ProLink.Services;
-using Captain.Common.Utilities;
-using ProLink.Core.Consumables;
 using NLog;
 
 namespace ProLink.DeviceUI

@@ -10,9 +10,6 @@ using ProLink.MessageBox;
 using System.Threading;
 using ProLink.Core.UI;
 using System.Windows;
-using ProLink.Services;
-using Captain.Common.Utilities;
-using ProLink.Core.Consumables;
 using NLog;
 
 namespace ProLink.DeviceUI

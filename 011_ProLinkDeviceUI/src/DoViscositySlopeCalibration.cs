@@ -1,9 +1,6 @@
-using ProLink.Core.ApplicationCore;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.CalibrationUseCase;
 using ProLink.MessageBox;
-using ProLink.Services;
 using System;
 using System.Text;
 using System.Windows;

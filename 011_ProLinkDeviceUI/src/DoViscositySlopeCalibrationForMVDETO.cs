@@ -1,6 +1,4 @@
-using ProLink.Core.ApplicationCore;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.CalibrationUseCase;
 using ProLink.MessageBox;
 using System;
 using System.Text;

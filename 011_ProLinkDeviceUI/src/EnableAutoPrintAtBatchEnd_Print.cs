@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.NDD;
 
 namespace ProLink.DeviceUI
 {

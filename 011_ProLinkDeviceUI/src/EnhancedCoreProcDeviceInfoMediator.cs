@@ -1,15 +1,8 @@
 using System;
 using ProLink.Core.Client;
-using ProLink.Mvvm;
 using ProLink.Core.UI;
-using ProLink.RuntimeServices;
-using ProLink.Core.Client.Operations;
-using ProLink.Core.DeviceConfig;
 using System.Timers;
 using ProLink.Core;
-using ProLink.Core.Private;
-using ProLink.Core.Client.Private;
-using ProLink.Core.DeviceConfig.Private;
 #pragma warning disable CS0618 // Type or member is obsolete
 #pragma warning disable CS0067
 

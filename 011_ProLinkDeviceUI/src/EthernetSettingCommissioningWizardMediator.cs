@@ -7,12 +7,10 @@ using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Registry;
 using ProLink.Core.UI;
 
 using ProLink.Controls;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Commands;
 using System.Windows.Forms;
 
 

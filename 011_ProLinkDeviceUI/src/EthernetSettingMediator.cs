@@ -11,13 +11,11 @@ using ProLink.DA.HART;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Registry;
 using ProLink.Core.UI;
 
 using ProLink.Controls;
 using ProLink.DataEntityLibrary;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Commands;
 using ProLink.MessageBox;
 using System.Windows.Forms;
 

@@ -6,7 +6,6 @@ namespace ProLink.DeviceUI
     using ProLink.Core.Client;
     using ProLink.Core.UI;
     using ProLink.Infrastructure;
-    using ProLink.Infrastructure.Common;
     using NLog;
 
     /// <summary>

@@ -9,15 +9,11 @@ using ProLink.DataEntityLibrary;
 using NLog;
 using System.IO;
 using System.Data;
-using ProLink.DeviceUI.Converters;
-using ProLink.DataEntityLibrary.NOC;
 using ProLink.Infrastructure;
 using ProLink.Controls;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DataCoordinator;
 using System.Linq.Expressions;
-using ProLink.Core.Configuration.Discovery;
 using ProLink.DA.Modbus;
 using MasterSections = ProLink.Core.MasterSection;
 

@@ -1,11 +1,9 @@
-using Prolink.DeviceUI.Resources.Localization;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DA.Modbus;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
 using System;
 
 namespace ProLink.DeviceUI

@@ -1,6 +1,5 @@
 using log4net;
 using NLog;
-using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;

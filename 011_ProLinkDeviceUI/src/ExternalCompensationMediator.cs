@@ -1,7 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DeviceConfig;
-using ProLink.Mvvm;
 
 namespace ProLink.DeviceUI
 {

@@ -1,5 +1,4 @@
 using System;
-using Prism.Events;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;

@@ -2,8 +2,6 @@ using System;
 
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DataAccess;
-using ProLink.Core.Services;
 using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI

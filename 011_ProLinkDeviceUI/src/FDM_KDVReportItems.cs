@@ -9,9 +9,7 @@ using System.Globalization;
 using System.Linq;
 using ProLink.Core.Util;
 
-using ProLink.Core.Resources;
 using ProLink.DataEntityLibrary;
-using ProLink.Reports;
 using System.Windows;
 
 using NLog;

@@ -1,8 +1,7 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.CustomDashboards;
 using System;
 using System.Diagnostics;
 using System.Threading;

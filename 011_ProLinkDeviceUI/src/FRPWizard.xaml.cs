@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.UI;

@@ -5,11 +5,7 @@ using NLog;
 using ProLink.Core.Client;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.Core.DataAdapter;
 using ProLink.Core;
-using ProLink.Core.DataAdapter.Modbus;
-using ProLink.Core.DataAdapter.Protocol;
-using ProLink.Core.DataAdapter.ModbusOverTCP;
 using GALRAVIO.Device;
 
 namespace ProLink.DeviceUI

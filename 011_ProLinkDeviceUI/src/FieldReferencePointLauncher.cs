@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
 using ProLink.Core.UI;
 

@@ -3,20 +3,14 @@ using System.Linq.Expressions;
 using System.Text;
 using ProLink.Core.Client;
 using ProLink.Core;
-using ProLink.Core.Controller;
 using ProLink.Core.UI;
-using ProLink.Controls.BasicController;
 using ProLink.Core.Configuration;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO.Ports;
-using ProLink.Core.Controller.Obj;
-using ProLink.Core.Controller.UpgradeOperation;
-using ProLink.Core.Controller.Utilities;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
 using ProLink.Controls;
-using ProLink.Controls.MeterVerification;
 
 
 namespace ProLink.DeviceUI

@@ -11,10 +11,6 @@ using ProLink.Core.UI;
 using ProLink.Controls;
 using ProLink.Core.Util;
 using ExcelDataReader;
-using ProLink.Core.DataAdapter;
-using ProLink.Core.DataAdapter.Modbus;
-using ProLink.Core.DataAdapter.Protocol;
-using ProLink.Core.DataAdapter.ModbusOverTCP;
 using System.Data;
 
 namespace ProLink.DeviceUI

@@ -2,7 +2,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Device;
-using ProLink.Interface.Common;
 using System;
 
 namespace ProLink.DeviceUI

@@ -3,12 +3,10 @@ using System.Windows;
 using System.Text.RegularExpressions;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.IO;
 using ProLink.Core.UI;
 using StatusCode = ProLink.Core.StatusCode;
 using ProLink.MessageBox;
 using System.Globalization;
-using ProLink.Core.Service;
 
 
 namespace ProLink.DeviceUI

@@ -1,7 +1,6 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DataAccess;
 using ProLink.DataEntityLibrary;
 using ProLink.Core.Configuration;
 using ProLink.MessageBox; 

@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Controls;
 using ProLink.Core;
 using NLog;
-using ProLink.Core.Client.Configuration;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using System.Windows;

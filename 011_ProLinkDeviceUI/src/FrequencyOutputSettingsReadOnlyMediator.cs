@@ -1,5 +1,4 @@
 using System;
-using State;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Controls;

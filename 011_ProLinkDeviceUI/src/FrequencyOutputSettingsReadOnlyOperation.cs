@@ -5,8 +5,6 @@ using ProLink.Core;
 using ProLink.MessageBox;
 using System.Windows;
 using ProLink.Core.Configuration;
-using State;
-using Device;
 using ProLink.Controls;
 
 namespace ProLink.DeviceUI

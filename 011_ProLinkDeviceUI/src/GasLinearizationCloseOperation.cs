@@ -1,14 +1,9 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Mvvm;
-using ProLink.DeviceUI.Views.Gas_Linearization;
 using ProLink.Core.UI;
 using System.Windows.Controls;
-using ProLink.DeviceUI.Properties;
 using System.Timers;
-using ProLink.Core.Private;
 using System.Text;
-using ProLink.Core.DeviceConfig;
 using ProLink.MessageBox;
 using System.Windows;
 

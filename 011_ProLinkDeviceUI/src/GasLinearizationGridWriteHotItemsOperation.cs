@@ -1,18 +1,12 @@
 using System;
 using System.Windows;
 using ProLink.Core;
-using ProLink.Mvvm;
-using ProLink.DeviceUI.Views.MainView;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using ProLink.Core.UI;
-using ProLink.Core.Private;
 using ProLink.Core.Client;
-using ProLink.RuntimeServices;
 using System.Text;
-using ProLink.DeviceUI.Properties;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.Views.Gas_Linearization;
 using NLog;
 
 namespace ProLink.DeviceUI

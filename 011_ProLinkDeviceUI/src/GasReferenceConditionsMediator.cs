@@ -4,7 +4,6 @@ using ProLink;
 using GALRAVIO.Device;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.Core.Logger;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;

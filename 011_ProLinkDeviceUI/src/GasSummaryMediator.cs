@@ -3,7 +3,6 @@ using System.Windows;
 using GALRAVIO.Device;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.Core.Logger;
 using NLog;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;

@@ -5,8 +5,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using ProLink.Security;
-using ProLink.Core.Logger;
 using NLog;
 
 namespace ProLink.DeviceUI

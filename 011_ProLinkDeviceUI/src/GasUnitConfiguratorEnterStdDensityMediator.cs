@@ -4,7 +4,6 @@ using GALRAVIO.Device;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Logger;
 using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI

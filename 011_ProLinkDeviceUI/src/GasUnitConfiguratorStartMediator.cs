@@ -10,7 +10,6 @@
 #endregion
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Model;
 
 namespace ProLink.DeviceUI
 {    

@@ -3,9 +3,7 @@ using NLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Logger;
 using ProLink.Core.UI;
-using ProLink.Security;
 using ProLink.Core.Configuration;
 
 namespace ProLink.DeviceUI

@@ -6,7 +6,6 @@ using ProLink.Core.Configuration;
 using GALRAVIO.Device;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
-using ProLink.Security;
 
 namespace ProLink.DeviceUI
 {

@@ -1,10 +1,7 @@
 using System;
 using NLog;
 using ProLink.Core.Client;
-using ProLink.Utility;
-using ProLink.Core.Data;
 using ProLink.Core;
-using ProLink.Core.ApplicationAdapter;
 
 
 namespace ProLink.DeviceUI

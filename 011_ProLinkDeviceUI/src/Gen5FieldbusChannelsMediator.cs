@@ -1,9 +1,6 @@
 using NLog;
 using ProLink.Core.Client;
-using ProLink.Utility;
-using ProLink.Core.Data;
 using ProLink.Core;
-using ProLink.Core.ApplicationAdapter;
 
 namespace ProLink.DeviceUI
 {

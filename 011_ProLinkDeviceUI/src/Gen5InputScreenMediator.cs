@@ -4,13 +4,10 @@ using System.Windows.Forms;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
-using ProLink.Library.DataRepository;
 using ProLink.MessageBox;
 using System.Windows;
 using System.Linq.Expressions;
 using NLog;
-using ProLink.Infrastructure.HelpViewer;
-using ProLink.Library.HartUniversalCmdEnums;
 
 
 namespace ProLink.DeviceUI

@@ -1,9 +1,7 @@
 using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Extensions;
 using ProLink.Core.UI;
-using ProLink.Infrastructure.Extensions;
 
 namespace ProLink.DeviceUI
 {

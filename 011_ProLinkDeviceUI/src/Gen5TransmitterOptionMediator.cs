@@ -3,10 +3,8 @@ using ProLink.MessageBox;
 using GALRAVIO.Device;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
-using ProLink.DeviceUI.Framework;
 using ProLink.Core;
 using System.Windows;
-using ProLink.DA.Hart;
 
 namespace ProLink.DeviceUI
 {

@@ -1,12 +1,10 @@
 using System;
 using System.Text;
-using ProLink.DeviceUI.Framework;
 using ProLink.Core;
 using ProLink.Core.Client;
 using GALRAVIO.Device;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DA.Hart;
 
 namespace ProLink.DeviceUI
 {

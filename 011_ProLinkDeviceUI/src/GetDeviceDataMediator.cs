@@ -2,7 +2,6 @@ using ProLink.Core.Client;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.UI;
-using ProLink.Core.ItemHandler.Device;
 namespace ProLink.DeviceUI
 {
     /// <summary>

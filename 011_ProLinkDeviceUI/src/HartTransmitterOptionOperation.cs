@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Windows;
-using ProLink.DeviceUI.Framework;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using ProLink.DataEntityLibrary;

@@ -1,7 +1,6 @@
 using System;
 using ProLink.Core.Client;
 using ProLink.Core;
-using ProLink.Core.Views;
 using ProLink.Controls;
 using System.Collections.Generic;
 using System.Text;

@@ -8,15 +8,10 @@ using System.Windows.Forms;
 
 using NLog;
 
-using ProLink.Client.PlutoCommonItems;
-using ProLink.Client.PlutoProduct;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Consumables;
 using ProLink.Core.UI;
-using ProLink.DbLinq.ProLink.Xml;
-using ProLink.Services;
 
 using ComboBoxItem = ProLink.DeviceUI.Properties.ComboBoxItem;
 using Control = System.Windows.Controls.Control;

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Controls;
-using Xamarin.Forms;
 using ProLink.MessageBox;
 using PLog;
 

@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
     /// Common state for operations: the device, resources and widget, which is injected through the
     /// constructor.
     /// </summary>
-    public class OperationBase : IDisposable
+    public class OperationBase : IOperation, IDisposable
     {
         /// <summary>
         /// This will contain the Client Device
@@ -65,6 +65,14 @@ namespace ProLink.DeviceUI
                 isDeathByStupidity = true;
             }
             return isDeathByStupidity;
+        }
+        /// <summary>
+        /// Runs the operation when the widget's definition calls it through IOperation; each
+        /// operation overrides it with its own work.
+        /// </summary>
+        public virtual bool Execute()
+        {
+            return true;
         }
         /// <summary>
         /// Dispose OperationBase object

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Resources;
 
 namespace ProLink.DeviceUI
 {

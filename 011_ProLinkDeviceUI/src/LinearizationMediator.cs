@@ -3,8 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Core.Configuration;
-using ProLink.Core.Data;
-using ProLink.Core.Event;
 
 namespace ProLink.DeviceUI
 {

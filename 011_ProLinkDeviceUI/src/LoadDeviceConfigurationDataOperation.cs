@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GALRAVIO.Device;
 using ProLink.Controls;
-using ProLink.Controls.ViewModels.UploadDownloadModel;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;

@@ -1,13 +1,8 @@
 using System.Windows;
-using ProLink.Core.Analog;
 using ProLink.Core.Client;
-using ProLink.Core.Services;
-using ProLink.DeviceUI.Properties;
 using ProLink.Core;
-using ProLink.Core.Events;
 using ProLink.Core.Configuration;
 using ProLink.Controls;
-using ProLink.Core.Communications;
 
 
 

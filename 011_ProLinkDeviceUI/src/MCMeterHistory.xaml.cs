@@ -8,7 +8,7 @@ using ProLink.Core;
 using System.Timers;
 using ProLink.Core.Client;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.MessageBox;
 using System.Drawing;
 using NLog;

@@ -1,6 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 

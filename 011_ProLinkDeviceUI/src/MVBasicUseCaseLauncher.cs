@@ -1,13 +1,10 @@
-using ProLinkIII.MVSupport;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
-using MVContractor.Actions.Device.View;
 using ProLink.Core;
 using System.Windows;
 
-using ProLink.Core.Properties;
 
 namespace ProLink.DeviceUI
 {

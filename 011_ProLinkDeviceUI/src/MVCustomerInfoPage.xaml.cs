@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Threading;
 using ProLink.Core.UI;
 using System.Collections.Generic;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.DataEntityLibrary;
 using System.Linq;
 using ProLink.Core;

@@ -6,17 +6,12 @@ using ProLink.Core;
 using NLog;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
-using ProLink.Core.Groups;
-using ProLink.Core.Client.Methods;
 using ProLink.DataEntityLibrary;
-using ProLink.Core.UnitReference;
 using System.Windows;
-using ProLink.Core.Peripherals;
 using ProLink.Infrastructure;
 using GALRAVIO.Device;
 using System.Data;
 using ProLink.MessageBox;
-using ProLink.Core.Io;
 using ProLink.DA.Modbus;
 
 namespace ProLink.DeviceUI

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Resources;
 using ProLink.Core.Configuration;
 using ProLink.Infrastructure;
 using ProLink.DeviceUI;

@@ -4,13 +4,7 @@ using log4net;
 using ProLink.Core;
 using System.Windows.Automation;
 using ProLink.Core.Client;
-using ProLink.Core.Exceptions;
-using ProLink.Interfaces;
-using ProLink.Core.Authentication;
-using ProLink.Core.RuleEngine;
 using Microsoft.Practices.Composite.Events;
-using ProLink.ApplicationWorkflow;
-using ProLink.Interfaces.Events;
 using System.Windows;
 
 namespace ProLink.DeviceUI

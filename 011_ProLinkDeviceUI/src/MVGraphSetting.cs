@@ -3,7 +3,6 @@ using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
-using SplashDemo;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
 using ProLink.Controls;
@@ -13,9 +13,6 @@ using System.Windows.Navigation;
 using ProLink.Core.Util;
 using ProLink.Core;
 using System.Windows.Controls.Primitives;
-using ProLink.Core.Services;
-using ProLink.Core.Services.Devices;
-using ProLink.Core.Security;
 using ProLink.MessageBox;
 using System.IO;
 using NLog;

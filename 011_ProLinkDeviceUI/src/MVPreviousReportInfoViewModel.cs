@@ -1,4 +1,3 @@
-using ProLink.Core.Shared;
 using ProLink.DataEntityLibrary;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,6 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.ViewEngine;
-using ProLink.DataEntity;
-using ProLink.DataEntityLibrary.AppMessages;
 using System;
 using System.Collections.Generic;
 using System.Windows;

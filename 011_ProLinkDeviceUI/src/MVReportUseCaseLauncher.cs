@@ -1,17 +1,14 @@
 using System;
 using NLog;
 using System.Windows;
-using ProLinkIII.MVSupport;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
-using MVContractor.Actions.Device.View;
 using ProLink.Core;
 using System.Windows.Media;
 using System.Globalization;
 using System.Threading;
-using ProLink.Resources;
 using System.Linq;
 using System.IO;
 

@@ -2,24 +2,14 @@ using System;
 using System.Linq;
 using ProLink.Core.UI;
 using System.Timers;
-using ProLink.Core.Communication;
 using ProLink.Core.Client;
-using ProLink.Core.Controller.ViewModels.Device;
-using ProLink.Core.Controller.ViewModels.Diagnostic;
 using System.Collections.Generic;
 using ProLink.Core.Configuration;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.Device.Server;
-using ProLink.Infrastructure.EventBroker;
 using System.Windows;
-using ProLink.Core.UI.Resources;
-using ProLink.UI.Controls.ActivityBar;
-using ProLink.Core.Faults;
 using ProLink.Core;
-using ProLink.Infrastructure.ViewModel;
-using ProLink.Core.UI.Faults;
-using ProLink.Core.Controller.UI.DeviceWidget;
 namespace ProLink.DeviceUI
 {
     public class MVSchedulerViewModel : DeviceWidget, IMVBindableWidget

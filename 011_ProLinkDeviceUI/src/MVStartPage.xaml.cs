@@ -6,25 +6,21 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Data;
-using ProLink.Core.Services.AlertManager;
 using System.Windows.Media;
 using System.Data.SqlTypes;
 using DbLinq.Data.Linq;
-using DbLinq.Factory;
 using NLog;
 using ProLink.Controls.UserControls;
 using ProLink.DataEntityLibrary;
 using ProLink.Core;
-using ProLink.Core.ADUnits;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.Client;
 using ProLink.Controls;
 using Microsoft.Practices.Composite.Events;
 using ProLink.MessageBox;
 using ProLink.Core.Configuration;
-using ProLink.Core.DeviceConfig.Controls;
 
 namespace ProLink.DeviceUI
 {

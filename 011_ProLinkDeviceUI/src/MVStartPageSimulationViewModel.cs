@@ -1,9 +1,7 @@
 namespace ProLink.DeviceUI
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
-    using ProLink.Core.ItemGroup;
-    using ProLink.Core.Service.Utility;
     using ProLink.Core.UI;
     using ProLink.DataEntityLibrary;
     using ProLink.Infrastructure;

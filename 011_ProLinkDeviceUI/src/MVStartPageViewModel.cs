@@ -9,7 +9,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;

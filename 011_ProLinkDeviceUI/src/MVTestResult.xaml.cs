@@ -17,15 +17,13 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Gigasoft.ProEssentials;
 using Gigasoft.ProEssentials.Enums;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ComponentModel;
 using NLog;
-using ProLink.Core.PropertySearch;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Threading;
 using System.Data.Linq;
-using DbLinq.Factory;
 using ViewModel = ProLink.DeviceUI.MVCutomerInfoViewModel;
 using DbLinq.Data.Linq;
 

@@ -4,8 +4,6 @@ using ProLink.Core;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.MessageBox;
-using ProLink.Resources;
-using ProLinkIII.MVSupport;
 using System;
 using System.IO;
 using System.Text;

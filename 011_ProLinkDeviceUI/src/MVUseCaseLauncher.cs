@@ -1,12 +1,9 @@
-using ProLinkIII.MVSupport;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
-using MVContractor.Actions.Device.View;
 using ProLink.Core;
 using System.Windows;
-using ProLink.Core.Properties;
 using System.IO;
 
 namespace ProLink.DeviceUI

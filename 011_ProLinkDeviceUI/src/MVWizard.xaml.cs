@@ -7,8 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Navigation;
-using ProLink.DataEntityLibrary.Models;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
 using ProLink.Core;
@@ -17,26 +16,12 @@ using ProLink.Core.Client;
 using ProLink.Core.Util;
 using ProLink.Controls;
 using ProLink.UI;
-using ProLink.UI.Massbatching;
-using ProLink.CommunicationLayer.MDCP;
-using ProLink.CommunicationLayer.MDCP.ENUM;
 using System.Windows.Threading;
-using ProLink.DataManager;
 using System.IO;
-using ProLink.CommonModels;
 using System.ComponentModel;
-using ProLink.Core.Modbus;
 using System.Windows.Automation.Peers;
-using ProLink.DeviceUI.Massbatching;
-using ProLink.Core.UI.Grids;
-using ProLink.MessageBoxControl;
-using ProLink.UI.Setup;
-using ProLink.Core.Controller;
 using GALRAVIO.Device;
 using ProLink.MessageBox;
-using ProLink.UI.Common;
-using ProLink.Utilities;
-using ProLink.UI.FlowDataModel;
 
 namespace ProLink.DeviceUI
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using GALRAVIO.Device;
-using GALRAVIO.Device.DataClient;
-using GALRAVIO.Device.Datalink;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

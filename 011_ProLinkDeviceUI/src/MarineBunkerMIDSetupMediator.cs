@@ -1,4 +1,3 @@
-using GALRAVIO.Device.Datalink;
 using NLog;
 using ProLink.Controls;
 using ProLink.Core;

@@ -4,7 +4,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Diagnostics;
 using System.Windows.Controls;
 using System.Windows.Threading;
 

@@ -9,13 +9,12 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Services;
 using ProLink.MessageBox;
 using log4net;
 using ICSharpCode.SharpZipLib.Zip;
@@ -23,7 +22,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 using System.Runtime.InteropServices;
-using ProLink.Core.Alarms;
 
 
 namespace ProLink.DeviceUI

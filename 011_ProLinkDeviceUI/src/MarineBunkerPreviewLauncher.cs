@@ -4,7 +4,6 @@ namespace ProLink.DeviceUI
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Configuration;
-    using System.Data.Services.Client;
     using System.Linq;
     using System.Windows;
     using System.Windows.Input;
@@ -12,7 +11,7 @@ namespace ProLink.DeviceUI
     using log4net;
 
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using ProLink.Controls;
 

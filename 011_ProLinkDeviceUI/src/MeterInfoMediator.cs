@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ProLink.Controls.GALRAVIO.Device;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.MessageBox.ViewModel;
 using ProLink.MessageBox;
 
 namespace ProLink.DeviceUI

@@ -1,4 +1,3 @@
-using ProLink.Core.ApplicationCore;
 using ProLink.Core.Client;
 
 namespace ProLink.DeviceUI

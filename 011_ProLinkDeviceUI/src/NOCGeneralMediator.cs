@@ -4,9 +4,7 @@ using ProLink.Core;
 using ProLink.Core.Common;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
-using GALRAVIO.Common.Help;
 using System.Collections.Generic;
-using ProLink.Framework;
 using System.Linq;
 
 namespace ProLink.DeviceUI

@@ -4,8 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Common;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
-using GALRAVIO.Common.Help;
-using ProLink.Framework;
 
 namespace ProLink.DeviceUI
 {

@@ -1,4 +1,3 @@
-using ProLink.Configuration;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

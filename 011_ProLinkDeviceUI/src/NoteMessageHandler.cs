@@ -4,9 +4,7 @@ namespace ProLink.DeviceUI
     using ProLink.Core;
     using ProLink.Core.Configuration;
     using ProLink.Core.Client;
-    using ProLink.Core.Data;
     using ProLink.Core.UI;
-    using ProLink.DA.Comm;
     using ProLink.Controls;
 
     /// <summary>

@@ -6,7 +6,6 @@ using NLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Formatting;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 

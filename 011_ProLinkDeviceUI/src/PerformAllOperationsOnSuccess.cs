@@ -1,7 +1,7 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Controls;
 

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.Resources;
 using System;
 using System.Windows;
 using NLog;

@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Client.Configuration;
 using ProLink.MessageBox;
 using System.Windows;
 using NLog;

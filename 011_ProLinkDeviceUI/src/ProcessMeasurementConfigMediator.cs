@@ -2,9 +2,7 @@ using System;
 using ProLink.MessageBox;
 
 using ProLink.Core;
-using ProLink.Core.Application;
 using ProLink.Core.Client;
-using ProLink.Core.Services;
 using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI

@@ -1,9 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.ItemHandler.Device;
-using ProLink.Core.MessageQueue;
 using ProLink.Core.UI;
-using ProLink.Resources;
 using ProLink.MessageBox;
 using System.Windows;
 using System.Windows.Threading;

@@ -5,14 +5,41 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using ProLink.Core.UI.Popups;
 using ProLink.DataEntityLibrary;
 using ProLink.MessageBox;
-using ProLink.Resources;
 using System.Windows;
 
 namespace ProLink.DeviceUI
 {
+    /// <summary>
+    /// The Apply of a property-grid screen: after the user confirms, writes the widget's pending
+    /// items, drops the screen's own pending items, shows the rejection when the device refuses and
+    /// refreshes the screen. Execute returns true when nothing is pending or the write is good.
+    /// </summary>
+    public class PropertyGridWriteHotItemsOperation : WriteHotItemsOperation, IOperation, IDisposable
+    {
+        public PropertyGridWriteHotItemsOperation(IDeviceWidget deviceDataConfiguration)
+            : base(deviceDataConfiguration)
+        {
+        }
+
+        public override bool Execute()
+        {
+            ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
+            ItemValueCollection screenHotItems = _DeviceWidget.GetHotItemsBySource("Screen");
+            if (hotItems != null && screenHotItems != null && hotItems.Count == 0 && screenHotItems.Count == 0)
+                return true;
+            if (!DeathByStupidity())
+                return false;
+            _DeviceWidget.ClearHotItemsBySource("Screen");
+            bool isWriteSuccessful = StatusCode.IsGood(_DeviceWidget.WriteHotItems(hotItems));
+            if (!isWriteSuccessful)
+                ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " \n " + DateTime.Now.ToString(), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Hand);
+            _DeviceWidget.RefreshAsync();
+            return isWriteSuccessful;
+        }
+    }
+
     /// <summary>
     /// Writes pending items for property-grid screens, reports rejected writes with batch-state
     /// detail, and fills zero pressure-correction factors with recommended values.

@@ -1,6 +1,5 @@
 namespace ProLink.DeviceUI
 {
-    using DataEntityLibrary;
     using global::ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;

@@ -12,7 +12,7 @@ using Gigasoft.ProEssentials.Enums;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
-using Microsoft.Practices.Unity;
+using Unity;
 using DataItemDefinition = ProLink.Core.DataItemDefinition;
 using System.Xml.Linq;
 using Application = System.Windows.Application;

@@ -11,12 +11,8 @@ using System.Windows.Input;
 using System.Threading;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.DeviceUI.Communication;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
-using ProLink.Core.Data;
-using ProLink.Core.BasicServices;
-using ProLink.Core.Exceptions;
 using NLog;
 using System.Windows.Media;
 

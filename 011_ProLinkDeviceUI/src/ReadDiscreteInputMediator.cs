@@ -2,7 +2,6 @@ using System;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.Csm;
 
 namespace ProLink.DeviceUI
 {

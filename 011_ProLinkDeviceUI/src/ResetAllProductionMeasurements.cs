@@ -2,7 +2,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using NLog;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.Resources;
 using System.Windows;
 
 namespace ProLink.DeviceUI

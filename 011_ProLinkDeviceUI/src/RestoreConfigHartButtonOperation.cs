@@ -5,7 +5,6 @@ namespace ProLink.DeviceUI
     using ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;
-    using ProLink.Core.IO;
     using ProLink.Core.UI;
     using ProLink.Infrastructure;
     using ProLink.MessageBox;

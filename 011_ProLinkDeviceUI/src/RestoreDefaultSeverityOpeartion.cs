@@ -1,5 +1,4 @@
 using System.Text;
-using ProLink.Core.OperationService;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using ProLink.Core;

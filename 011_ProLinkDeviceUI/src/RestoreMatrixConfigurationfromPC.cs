@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using DbLinq.Schema.Dbml;
 using ExcelDataReader;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DataEntity;
 using ProLink.MessageBox;
 
 using System.Windows.Threading;

@@ -1,7 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.ItemHandler.Common;
-using ProLink.Core.ItemHandler.Device;
 using ProLink.Core.UI;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 namespace ProLink.DeviceUI
 {
-    using ProLink.Client;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

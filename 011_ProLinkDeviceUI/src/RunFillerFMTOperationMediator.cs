@@ -5,7 +5,6 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 
 using NLog;
-using ProLink.Core.Utilities;
 
 
 namespace ProLink.DeviceUI

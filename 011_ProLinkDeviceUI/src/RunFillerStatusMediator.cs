@@ -2,7 +2,6 @@ using ProLink;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.Core.Utilities;
 
 using System.Collections.Generic;
 

@@ -3,22 +3,13 @@ namespace ProLink.DeviceUI
     using System;
     using System.Windows;
     using NLog;
-    using ProLink.BurnIO;
     using ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;
-    using ProLink.Core.WriteProtection;
-    using ProLink.DataBaseOps;
     using ProLink.DataEntityLibrary;
-    using ProLink.DataEntityLibrary.Extensions;
-    using ProLink.Infrastructure.Helper;
-    using ProLink.Infrastructure.Services;
-    using ProLink.Infrastructure.Views;
     using ProLink.MessageBox;
-    using DataEntityLibrary.Mv;
     using System.Windows.Controls;
-    using ProLink.Infrastructure.Constants;
     using static DataEntityLibrary.Constants.MvEnums;
 
     /// <summary>

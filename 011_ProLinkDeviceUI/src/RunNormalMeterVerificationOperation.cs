@@ -3,9 +3,6 @@ namespace ProLink.DeviceUI
     using System;
     using System.Windows;
     using System.Windows.Threading;
-    using GALRAVIO.Resource.Provider;
-    using GALRAVIO.Resource.Provider.ResourceLibraryEnums;
-    using DataLayer;
     using ProLink.Core;
     using ProLink.Core.Configuration;
     using ProLink.Core.Client;

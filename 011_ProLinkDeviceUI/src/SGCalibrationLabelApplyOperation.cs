@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
-using ProLink.Infrastructure.Factory.Communication;
 
 namespace ProLink.DeviceUI
 {

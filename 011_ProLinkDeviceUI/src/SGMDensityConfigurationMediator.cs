@@ -1,9 +1,7 @@
-using Prolink.DeviceUI.Resources.Localization;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
 using System;
 
 namespace ProLink.DeviceUI

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.ItemHandler.Device;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
 using Excel = Microsoft.Office.Interop.Excel;

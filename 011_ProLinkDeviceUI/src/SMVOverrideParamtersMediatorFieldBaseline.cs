@@ -3,12 +3,9 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using ProLink.Core.Client;
 using ProLink.Core;
-using ProLink.Core.Events;
 using ProLink.Controls;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.Properties;
 using ProLink.Core.Configuration;
-using ProLink.DeviceUI.Widget;
 
 
 namespace ProLink.DeviceUI

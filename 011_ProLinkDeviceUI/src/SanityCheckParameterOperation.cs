@@ -12,7 +12,6 @@ using Excel = Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.Core.ItemHandler.Device;
 
 namespace ProLink.DeviceUI
 {

@@ -4,15 +4,11 @@ using ProLink.Core.Configuration;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
 using NLog;
-using ProLink.DeviceUI.Converters;
-using ProLink.DataEntityLibrary.NOC;
 using ProLink.Infrastructure;
 using ProLink.Controls;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DataCoordinator;
 using System.Linq.Expressions;
-using ProLink.Core.Configuration.Discovery;
 using MasterSections = ProLink.Core.MasterSection;
 
 namespace ProLink.DeviceUI

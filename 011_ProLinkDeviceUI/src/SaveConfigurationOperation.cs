@@ -8,7 +8,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DataEntity;
 using ProLink.MessageBox;
 using System.Windows.Threading;
 using System.Windows;

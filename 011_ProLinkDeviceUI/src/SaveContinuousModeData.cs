@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.Resources;
 using ProLink.MessageBox;
 using System.Windows;
 using NLog;

@@ -1,6 +1,5 @@
 using ProLink.Controls;
 using ProLink.Core;
-using ProLink.DataEntity;
 using ProLink.MessageBox;
 using System.Windows;
 using NLog;

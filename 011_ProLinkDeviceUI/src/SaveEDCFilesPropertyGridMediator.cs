@@ -1,12 +1,9 @@
 using System;
 using System.Windows.Controls;
-using ProLink.Cluster;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.CommandInfo;
 using ProLink.Core.Configuration;
-using ProLink.Core.Report;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
 

@@ -6,8 +6,6 @@ namespace ProLink.DeviceUI
     using ProLink.Core.Configuration;
     using ProLink.MessageBox;
     using System.Windows;
-    using GALRAVIO.Resource.Provider;
-    using GALRAVIO.Resource.Provider.ResourceLibraryEnums;
 
     /// <summary>
     /// Save Factory Configuration information.

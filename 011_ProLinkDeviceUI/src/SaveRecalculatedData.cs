@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.Resources;
 using ProLink.MessageBox;
 using System.Windows;
 

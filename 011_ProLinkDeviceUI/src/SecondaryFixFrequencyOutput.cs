@@ -1,10 +1,6 @@
 using NLog;
 using ProLink.Core;
-using ProLink.core.Common;
 using ProLink.Core.Client;
-using ProLink.Core.Hart;
-using ProLink.Core.Hart.Commands;
-using ProLink.Extensions;
 using System;
 
 namespace ProLink.DeviceUI

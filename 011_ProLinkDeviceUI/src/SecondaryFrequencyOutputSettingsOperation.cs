@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Device;
 using ProLink.MessageBox;
 using System.Windows;
 

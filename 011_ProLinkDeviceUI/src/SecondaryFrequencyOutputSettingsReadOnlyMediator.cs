@@ -1,6 +1,4 @@
 using System;
-using Device;
-using State;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Controls;

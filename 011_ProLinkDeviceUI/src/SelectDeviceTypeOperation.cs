@@ -1,6 +1,4 @@
 using ProLink.Core;
-using ProLink.Core.DataAccess;
-using ProLink.Core.DataModel;
 using ProLink.DataEntityLibrary;
 using ProLink.Core.Configuration;
 using ProLink.Core.Client; 

@@ -5,7 +5,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.MessageBox;
-using ProLink.Resources;
 
 namespace ProLink.DeviceUI
 {

@@ -3,7 +3,6 @@ namespace ProLink.DeviceUI
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;
-    using ProLink.Mediators;
     using System;
 
     /// <summary>

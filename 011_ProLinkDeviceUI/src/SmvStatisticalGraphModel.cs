@@ -5,7 +5,6 @@ using SciChart.Charting.Visuals.Axes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SplashDemo;
 using System.Windows;
 using System.Windows.Threading;
 using SciChart.Charting.Model.DataSeries;

@@ -2,7 +2,6 @@ using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.Resources;
 using ProLink.MessageBox;
 using System;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.DeviceUI.Resources;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using NLog;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DeviceUI.Resources;
 
 namespace ProLink.DeviceUI
 {

@@ -2,13 +2,9 @@ using System;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.SafetyManager;
-using ProLink.Core.Tables;
 using ProLink.Core.UI;
 using ProLink.Controls;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.TableBuilder;
-using ProLink.Core.CommandInfo;
 
 namespace ProLink.DeviceUI
 {

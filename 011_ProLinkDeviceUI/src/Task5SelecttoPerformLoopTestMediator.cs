@@ -3,7 +3,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.DeviceUI.Properties;
 
 namespace ProLink.DeviceUI
 {

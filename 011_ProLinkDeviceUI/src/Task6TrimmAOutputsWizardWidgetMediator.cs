@@ -5,10 +5,8 @@ using System.Text;
 using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.DeviceUI;
-using ProLink.Core.Analog;
 using ProLink.Core.UI;
 using ProLink.Controls;
-using ProLink.DeviceUI.Widget;
 
 namespace ProLink.DeviceUI
 {

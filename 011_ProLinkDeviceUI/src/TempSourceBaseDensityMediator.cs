@@ -3,8 +3,6 @@ using PLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.UserValue;
-using Xamarin.Forms;
 using TypeConverter = ProLink.Core.UserValue.TypeConverter;
 
 namespace ProLink.DeviceUI

@@ -3,8 +3,6 @@ using PLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Units;
-using Xamarin.Forms;
 
 namespace ProLink.DeviceUI
 {

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Interface.Controls;
 
 namespace ProLink.DeviceUI
 {

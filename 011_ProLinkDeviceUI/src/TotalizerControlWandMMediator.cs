@@ -1,8 +1,6 @@
 using log4net;
 using NLog;
-using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ProLink.DataEntityLibrary;
-using ProLink.DataEntityLibrary.Filter;
 using ProLink.Core.Client;
 using ProLink.Controls;
 using ProLink.Infrastructure;

@@ -3,7 +3,6 @@ using NLog;
 
 using ProLink.Core.Client;                                   
 using ProLink.Core;
-using ProLinkIII.Properties;
 using System.Windows;
 using ProLink.Controls;
 using ProlinkMessageBox = ProLink.MessageBox.ProlinkMessageBox;

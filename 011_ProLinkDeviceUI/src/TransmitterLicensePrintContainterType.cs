@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ProLink.Core.Configuration;
-using ProLink.Common;
 using ProLink.Core;
 
 namespace ProLink.DeviceUI

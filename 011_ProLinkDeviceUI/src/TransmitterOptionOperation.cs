@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ProLink.DeviceUI.Framework;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
@@ -10,7 +9,6 @@ using ProLink.DataEntityLibrary;
 using  GALRAVIO.Device ;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DA.Hart;
 
 namespace ProLink.DeviceUI
 {

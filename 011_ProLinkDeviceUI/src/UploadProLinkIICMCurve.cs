@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading;
 using log4net;
-using ProLink.Core.Model;
 using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.Controls;

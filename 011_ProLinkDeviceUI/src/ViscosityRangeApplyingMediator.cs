@@ -1,9 +1,7 @@
-using Prolink.DeviceUI.Resources.Localization;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
 using System;
 using System.Text;
 using ProLink.Controls;

@@ -1,7 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Factory;
 using System;
 
 namespace ProLink.DeviceUI

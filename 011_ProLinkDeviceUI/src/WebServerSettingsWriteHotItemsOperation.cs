@@ -2,7 +2,6 @@ using System.Text;
 using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.MessageBox.ViewModel;
 using System;
 namespace ProLink.DeviceUI
 {

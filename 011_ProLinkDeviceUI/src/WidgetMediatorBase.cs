@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using System;
@@ -9,7 +9,7 @@ namespace ProLink.DeviceUI
     /// Base for device screen mediators. Every hook is a virtual no-op, so subclasses override only
     /// the events they need.
     /// </summary>
-    public class WidgetMediatorBase : IDisposable
+    public class WidgetMediatorBase : IWidgetMediator, IDisposable
     {
         protected string _Name;
         protected WidgetDefinition _WidgetDefinition;

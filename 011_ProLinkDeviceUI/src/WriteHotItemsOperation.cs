@@ -9,10 +9,8 @@ using ProLink.MessageBox;
 using System.Windows;
 using System.Windows.Controls;
 using System.Text;
-using ProLink.DeviceUI.Properties;
 using ProLink.DA.Modbus;
 using System.IO.Ports;
-using ProLink.DataEntity.Library;
 using ProLink.DA.HART;
 
 

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Editor;
 using ProLink.Core.UI;
 using System;
 using ProLink.Controls;

@@ -1,5 +1,3 @@
-using ProLink.Anticipation;
-using ProLink.Configuration;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using GALRAVIO.Device;
 using NLog;
 using ProLink.Controls;

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.MessageBox.ViewModel;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 

@@ -5,8 +5,6 @@ namespace ProLink.DeviceUI
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.Configuration;
-    using ProLink.Core.Data;
-    using ProLink.Core.Event;
     using ProLink.Core.UI;
 
     /// <summary>

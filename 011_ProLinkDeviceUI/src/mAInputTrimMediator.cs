@@ -1,6 +1,5 @@
 namespace ProLink.DeviceUI
 {
-    using GALRAVIO.Device.Employee.Toolkit;
     using NLog;
     using ProLink.Core;
     using ProLink.Core.Client;

@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Infrastructure;
 using ProLink.Controls;
-using ProLink.Controls.Validators;
 using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GALRAVIO.Device.Employee.Toolkit;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;

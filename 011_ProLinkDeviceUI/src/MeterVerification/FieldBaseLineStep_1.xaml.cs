@@ -2,7 +2,7 @@ namespace ProLink.DeviceUI.MeterVerification
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

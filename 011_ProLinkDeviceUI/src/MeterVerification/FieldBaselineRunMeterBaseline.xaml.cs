@@ -3,7 +3,7 @@ namespace ProLink.DeviceUI.MeterVerification
   
     using System.Windows;
     using System.Windows.Controls;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     /// <summary>
     /// Interaction logic for FieldBaselineRunMeterBaseline.xaml

@@ -1,6 +1,6 @@
 namespace ProLink.DeviceUI.MeterVerification
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

@@ -6,7 +6,7 @@ namespace ProLink.DeviceUI.MeterVerification
     using System.Windows;
     using System.Windows.Navigation;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Controls;
     using ProLink.Core;
     using ProLink.Core.Client;

@@ -1,13 +1,8 @@
-using ProLink.Infrastructure.Common;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Controls;
-using Microsoft.Practices.CompositeUI;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Diagnostics;
 using ProLink.Core;
-using ProLink.DeviceUI.ViewModels;
-using ProLink.Infrastructure.Helpers;
 namespace ProLink.DeviceUI.Views
 {
     /// <summary>

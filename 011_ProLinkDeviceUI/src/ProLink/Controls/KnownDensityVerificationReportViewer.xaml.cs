@@ -17,8 +17,6 @@ namespace ProLink.Controls
     using ProLink.Core.Util;
     using ProLink.DataEntityLibrary;
     using ProLink.DeviceUI;
-    using ProLink.Extensibility.Messages;
-    using ProLink.OutMessages;
     using Microsoft.Reporting.WinForms;
     using NLog;
     using ProLink.Core.UI;
