@@ -20,6 +20,7 @@ using ProLink.DataEntityLibrary;
 using ProLink.Controls;
 
 using Microsoft.Reporting.WinForms;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {

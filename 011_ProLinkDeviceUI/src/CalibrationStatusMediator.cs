@@ -7,6 +7,7 @@ using System.Data;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.DeviceUI
 {

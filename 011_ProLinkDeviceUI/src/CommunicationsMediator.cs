@@ -11,6 +11,7 @@ using ProLink.DataEntityLibrary;
 using ProLink.Infrastructure;
 using GALRAVIO.Device;
 using ProLink.Controls;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 
 

@@ -10,7 +10,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using DAEnums = ProLink.DA.Modbus.Data.Enums;
 
 namespace ProLink.DeviceUI
 {

@@ -12,6 +12,7 @@ using ProLink.Core.Configuration;
 using System.ComponentModel;
 using System.Data;
 using System.Windows;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 
 namespace ProLink.DeviceUI

@@ -3,7 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
-using PLog = ProLink.Log;
 
 namespace ProLink.DeviceUI
 {

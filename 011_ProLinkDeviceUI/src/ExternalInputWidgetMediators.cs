@@ -2,7 +2,6 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Device;
 using System;
 
 namespace ProLink.DeviceUI

@@ -14,6 +14,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {

@@ -1,7 +1,6 @@
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Device;
 using System;
 
 namespace ProLink.DeviceUI

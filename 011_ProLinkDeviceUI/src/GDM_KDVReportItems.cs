@@ -15,6 +15,7 @@ using ProLink.Core.Client;
 using ProLink.Controls;
 using System.Collections.Generic;
 using System.Globalization;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 namespace ProLink.DeviceUI
 {
     class GDM_KDVReportItems

@@ -39,7 +39,7 @@ namespace ProLink.DeviceUI
         /// StartCalibration - Write zero to below variable to start zero calibration
         /// </summary>
         /// <returns></returns>
-        protected override Task<bool> StartCalibration()
+        protected override bool StartCalibration()
         {
             // Writing 0 to this item starts the zero. Success depends only on the status of this
             // write, not on the in-progress flag read next.
@@ -47,9 +47,9 @@ namespace ProLink.DeviceUI
             var flag = Device.ReadValue<bool>("StatusCalibrationInProgress", new OperationContext(IOPriority.Medium));
             if (!StatusCode.IsGood(status))
             {
-                return Task.FromResult(false);
+                return false;
             }
-            return Task.FromResult(true);
+            return true;
         }
     }
 }

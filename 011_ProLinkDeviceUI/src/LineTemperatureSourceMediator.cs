@@ -1,5 +1,4 @@
 using System;
-using PLog = ProLink.Log;
 using ProLink.Core;
 using ProLink.Core.Client;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.Device.Server;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Events;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using ProLink.Core.Configuration;
 using System.Windows.Threading;
 using Unity;
-using ProLink.Core.Device.Server;
 using System.Windows;
 using ProLink.Core;
 namespace ProLink.DeviceUI

@@ -19,6 +19,7 @@ using System.Windows.Threading;
 using System.Data;
 using System.ComponentModel;
 using System.Drawing;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {
@@ -583,6 +584,16 @@ namespace ProLink.DeviceUI
 
         public void SetConfigChanged(bool bChanged, string m_strCfgChangeDetails)
         {
+        }
+
+        /// <summary>
+        /// The simulation keeps no zero or configuration changes (the two setters above do
+        /// nothing), so neither is reported as changed.
+        /// </summary>
+        public void GetChangedStatus(out bool zeroChanged, out bool configChanged)
+        {
+            zeroChanged = false;
+            configChanged = false;
         }
 
         #endregion

@@ -21,6 +21,7 @@ using ProLink.Controls;
 using Microsoft.Practices.Composite.Events;
 using ProLink.MessageBox;
 using ProLink.Core.Configuration;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {

@@ -3,7 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using System;
-using ProLink.Core.Device;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

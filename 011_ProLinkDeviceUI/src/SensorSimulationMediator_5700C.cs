@@ -6,6 +6,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Controls;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.DeviceUI
 {

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.DeviceUI
 {
