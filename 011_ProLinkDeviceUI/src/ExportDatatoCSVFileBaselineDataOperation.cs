@@ -15,7 +15,6 @@ using ProLink.MessageBox;
 using System.Windows;
 using System.Linq.Expressions;
 using ProLink.DA.Modbus;
-using MasterSections = ProLink.Core.MasterSection;
 
 
 namespace ProLink.DeviceUI

@@ -1,7 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using System.Windows.Threading;
-using PTOQMF = ProLink.DataEntityLibrary.Models.PTOQMF;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core.UI;

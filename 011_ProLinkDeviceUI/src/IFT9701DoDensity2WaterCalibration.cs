@@ -15,7 +15,6 @@ using ProLink.Core.UI;
 
 using ComboBoxItem = ProLink.DeviceUI.Properties.ComboBoxItem;
 using Control = System.Windows.Controls.Control;
-using ListBoxItem = ProLink.DeviceUI.Properties.ListBoxItem;
 
 #endregion
 

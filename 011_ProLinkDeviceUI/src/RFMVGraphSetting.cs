@@ -18,7 +18,6 @@ using System.Xml.Linq;
 using Application = System.Windows.Application;
 using ProLink.Infrastructure;
 using System.Globalization;
-using DataItemUsageModeType = ProLink.Core.DataItemUsageModeType;
 using NLog;
 #endregion
 

@@ -3,7 +3,6 @@ using PLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using TypeConverter = ProLink.Core.UserValue.TypeConverter;
 
 namespace ProLink.DeviceUI
 {

@@ -15,7 +15,6 @@ using System.IO;
 using GALRAVIO.Device;
 using NLog;
 using ProLink.MessageBox;
-using ProlinkInterface = ProLink.Core.DataInterface;
 namespace ProLink.DeviceUI
 {
     class RestoreConfigPCHARTButtonOperation : WriteHotItemsOperation, IOperation

@@ -9,7 +9,6 @@ using ProLink.Controls;
 using ProLink.MessageBox;
 using System.Windows;
 using System.Linq.Expressions;
-using MasterSections = ProLink.Core.MasterSection;
 
 namespace ProLink.DeviceUI
 {
