@@ -590,6 +590,34 @@ namespace ProLink.Core
             // Sets only the error bit, so IsError is true and IsUncertain is false.
             get { return new StatusCode(0x80000000); }
         }
+
+        // OPC UA codes the offline data source reports.
+        public static StatusCode BadNoCommunication { get { return new StatusCode(0x80310000); } }
+        public static StatusCode BadNodeIdInvalid { get { return new StatusCode(0x80330000); } }
+        public static StatusCode BadOutOfService { get { return new StatusCode(0x808D0000); } }
+        public static StatusCode BadDataNotAvailable { get { return new StatusCode(0x809B0000); } }
+        #endregion
+
+        #region Named codes
+        // Codes the data-access parts report; OPC UA's values where OPC UA has the code.
+        public const uint GoodCode = 0;
+        public const uint BadCode = 0x80000000;
+        public const uint BadCommunicationCode = 0x80050000;
+        public const uint BadTimeoutCode = 0x800A0000;
+        public const uint ChannelTimeoutCode = 0x80850000;
+        public const uint BadInsufficientDataCode = 0x80110000;
+        public const uint BadResponseWriteFailedCode = 0x80120000;
+
+        public static StatusCode GoodValue { get { return new StatusCode(GoodCode); } }
+        public static StatusCode BadCommunicationError { get { return new StatusCode(BadCommunicationCode); } }
+        public static StatusCode BadTimeout { get { return new StatusCode(BadTimeoutCode); } }
+        public static StatusCode BadResponseWriteFailed { get { return new StatusCode(BadResponseWriteFailedCode); } }
+        public static StatusCode BadConfigurationError { get { return new StatusCode(0x80890000); } }
+        public static StatusCode BadNodeIdUnknown { get { return new StatusCode(0x80340000); } }
+        public static StatusCode Bad_TypeMismatch { get { return new StatusCode(0x80740000); } }
+
+        /// <summary>The code, as a plain value.</summary>
+        public UInt32 Value { get { return code; } }
         #endregion
 
         #region Public Members

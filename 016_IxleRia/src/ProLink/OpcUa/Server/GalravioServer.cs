@@ -12,6 +12,7 @@ using Opc.Ua.Server;
 using log4net;
 using ProLink.Core;
 using ProLink.Core.Util;
+using DiagnosticInfoCollection = Opc.Ua.DiagnosticInfoCollection;
 
 namespace ProLink.OpcUa.Server
 {
@@ -362,7 +363,7 @@ namespace ProLink.OpcUa.Server
             portStatusList = null;
             // The port status list is filled through the out parameter, and ToXmlString turns it
             // into the string returned to the client.
-            finder.GetPortStatus(new ProLink.Core.OperationContext(), out portStatusList);
+            finder.GetPortStatus(new ProLink.Core.OperationContext(), out portStatusList, PortStatusFinder._StringProvider);
             portStatus = ProLink.Core.PortStatusList.ToXmlString(portStatusList);
 
             return ServiceResult.Good;
@@ -596,6 +597,10 @@ namespace ProLink.OpcUa.Server
         {
             IDataSourceConnector deviceConnector = _DeviceConnectionMap[connectionID];
             deviceConnector.DeviceSetup = this;
+            // The connectors report their progress through a worker and divide it by the device count, as the
+            // connection views hand them on; one device is connected per connection id.
+            deviceConnector.ConnectionBackgroundWorker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+            deviceConnector.deviceCount = 1;
 
             // Each call starts a new thread, and nothing checks whether a connect is already
             // running for the same connection id. The method returns Good before the connect
