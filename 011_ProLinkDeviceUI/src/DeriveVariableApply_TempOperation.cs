@@ -1,5 +1,6 @@
 using ProLink.Core;
 using System.Text;
+using ProLink.Core.Client;
 
 namespace ProLink.DeviceUI
 {

@@ -2,6 +2,7 @@ namespace ProLink.DeviceUI
 {
     using ProLink.Core;
     using ProLink.Core.Client;
+    using ProLink.DataEntityLibrary;
     using ProLink.Core.Util;
     using ProLink.MessageBox;
     using System;

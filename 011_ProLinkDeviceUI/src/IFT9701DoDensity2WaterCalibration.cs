@@ -13,7 +13,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 
-using ComboBoxItem = ProLink.DeviceUI.Properties.ComboBoxItem;
 using Control = System.Windows.Controls.Control;
 
 #endregion

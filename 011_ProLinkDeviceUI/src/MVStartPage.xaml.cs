@@ -642,7 +642,7 @@ namespace ProLink.DeviceUI
                 Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun = true;
             }
         }
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
 
         private void btnConUnchanged_Click(object sender, EventArgs e)

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
 
         public DeviceDashboardView MainView { get; set; }
 
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         public void LaunchTabWidget(LaunchTabWidgetDefinition launchWidgetDefinition)
         {

@@ -1,6 +1,7 @@
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using System;
+using ProLink.Core;
 namespace ProLink.DeviceUI
 {
     /// <summary>

@@ -3,6 +3,7 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
 using ProLink.Controls;
+using ProLink.Core;
 
 namespace ProLink.DeviceUI
 {

@@ -10,12 +10,12 @@ namespace ProLink.DeviceUI
     public class OperationGroupBase : IDisposable
     {
         protected OperationDefinition _operationDefinition = null;
-        private Microsoft.Practices.Unity.IUnityContainer _Container;
+        private Unity.IUnityContainer _Container;
         private IDeviceWidget DeviceDataConfiguration { get; set; }
         /// <summary>
         /// Unity Container
         /// </summary>
-        public Microsoft.Practices.Unity.IUnityContainer Container
+        public Unity.IUnityContainer Container
         {
             get { return _Container; }
             set { _Container = value; }

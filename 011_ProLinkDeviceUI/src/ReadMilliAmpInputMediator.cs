@@ -4,7 +4,6 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.Infrastructure;
-using IDevice = ProLink.Core.UI.IDevice;
 
 namespace ProLink.DeviceUI
 {

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using ProLink.MessageBox;
+using ProLink.Core.UI;
 
 
 namespace ProLink.DeviceUI

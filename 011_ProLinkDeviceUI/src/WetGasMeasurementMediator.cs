@@ -2,6 +2,7 @@ using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.Infrastructure;
+using ProLink.Core;
 
 namespace ProLink.DeviceUI
 {
