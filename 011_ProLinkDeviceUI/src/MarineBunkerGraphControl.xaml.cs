@@ -16,6 +16,8 @@ using ProLink.Infrastructure.Events;
 using ProLink.MessageBox;
 using Gigasoft.ProEssentials.EventArg;
 using Gigasoft.ProEssentials.Enums;
+using AxisLocation = ProLink.Controls.AxisLocation;
+using Microsoft.Practices.CompositeUI.Commands;
 
 namespace ProLink.DeviceUI
 {

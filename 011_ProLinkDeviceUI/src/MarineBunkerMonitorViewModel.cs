@@ -145,7 +145,6 @@ namespace ProLink.DeviceUI
 
         #region ModelProperties
 
-        private IDatabaseService _dbservice;
         private ItemCollection _historyLogItemToReadCollection;
         private ItemCollection _actualLogItemToReadCollection;
         private DeviceDateTimeFormatter _deviceDateTimeFormatter;
