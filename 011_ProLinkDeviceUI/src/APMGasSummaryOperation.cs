@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
 		/// <summary>
 		/// Writes nothing if the user cancels the confirmation.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			bool isSuccess = true;
 

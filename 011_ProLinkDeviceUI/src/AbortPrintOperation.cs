@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             return StatusCode.IsGood(Device.Write("AbortPrint", 1));
         }

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// Always returns true and opens the DI action assignment use case by name; the name has to
         /// match the registered use case.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("DIActionAssigmentsPropertyGridWidget");
             return true;

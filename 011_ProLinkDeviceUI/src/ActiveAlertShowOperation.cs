@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
        
         public ActiveAlertShowOperation(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget measurementConfidenceWidget = Device.Context.GetWidget("MeasurementConfidenceWidget");
             if (measurementConfidenceWidget != null)

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Writes the changed items in the AdditionalConfiguration group and then re-reads only
         /// those items. Returns false if any write fails or the pre-write check refuses.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             bool performFunctionalExecution = true;
             ProLinkGroupControl groupControl = _DeviceWidget.GetControl("AdditionalConfiguration") as ProLinkGroupControl;

@@ -27,7 +27,7 @@ namespace ProLink.DeviceUI
         /// This method provide opertaion for 'Short Alert' view,'Detailed Alert' view, 'Acknowledge Single Alert',
         /// 'Acknowledge All Alerts','Acknowledge Pop up' and also helps to launch particular use case
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
         	// Any exception thrown inside the switch is logged and Execute still returns true, so
         	// callers cannot tell a thrown failure from success.

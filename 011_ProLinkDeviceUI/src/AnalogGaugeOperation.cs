@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         /// <returns>Operation is successful or not</returns>
 
-        public bool Execute()
+        public override bool Execute()
         {
             // This only changes a client-side setting. Nothing is written to the device.
             Device.Settings.DisplayType = "Analog";

@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
 
         private IDeviceWidget wizardControl;
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The wizard is chosen from the operation's configured value. Any other value,
             // including null, falls back to the baseline wizard.

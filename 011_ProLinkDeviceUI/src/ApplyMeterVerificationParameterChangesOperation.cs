@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
     {
         public ApplyMeterVerificationParameterChangesOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool result = true;
 

@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
     {
         public ApplySensorInformationChangesOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
                 
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget wizardControl = null;
             if (OperationDefinition.Value != null && OperationDefinition.Value == "MVFieldReferencePointWizard")

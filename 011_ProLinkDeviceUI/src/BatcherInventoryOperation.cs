@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         /// Returns false only when the device rejects the write; an unknown value writes nothing
         /// and returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var operHelp = ((ElementDefinition)OperationDefinition).Value;
             var operationVariable = string.Empty;

@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         }
         #endregion Constructor
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Checkbox item names are the status item names without the "Status" suffix, and each
             // one is also the use-case name that gets launched.

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The same item also ends secondary filling: 1 starts the fill here and 0 stops it in
             // EndSecondaryFilling.

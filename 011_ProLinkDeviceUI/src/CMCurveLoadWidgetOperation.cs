@@ -76,7 +76,7 @@ namespace ProLink.DeviceUI
         /// Always returns true, even when the dialog is cancelled or the device is not supported,
         /// so callers cannot use the result to tell whether a load happened.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Live updates are paused for the whole load and resumed by whichever path ends it
             // (finish, communication failure or exception).

@@ -12,7 +12,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Always succeeds and makes no device calls.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             return true;
         }

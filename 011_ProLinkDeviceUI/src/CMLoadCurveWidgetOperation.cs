@@ -68,7 +68,7 @@ namespace ProLink.DeviceUI
         /// Saves the curve to a file or loads a curve file into the device
         /// </summary>
         /// <returns>Returns boolean Object True or False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
            // Hot items are written before subscriptions stop, so pending edits reach the device
            // before the curve is saved or loaded.

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// <returns>
         /// True on success, otherwise False
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Any exception is logged and reported as a false result, not rethrown.
             bool isSuccess = false;

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Actual Execute logic. 
         /// </summary>
-        public new virtual bool Execute()
+        public override bool Execute()
         {
             if (Device.IsFeatureEnabled("IsModbus"))
             {

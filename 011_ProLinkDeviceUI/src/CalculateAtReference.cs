@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The save and reset controls are enabled before anything is written, so they stay
             // enabled even when the write or the calculation fails.

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The pending items are read before the controls are enabled, and the two controls
             // stay enabled even if a later step fails.

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// This method calculates PM coefficients and writes the same to device
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // A new helper is created on each run so it always uses the current device.
             calManager = new PMCalculationHelper(_DeviceWidget);

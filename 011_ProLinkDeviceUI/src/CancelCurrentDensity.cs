@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The water cut cancel control is disabled up front, so it stays disabled even if the
             // write fails.

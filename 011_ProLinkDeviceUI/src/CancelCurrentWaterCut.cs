@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             // If the water cut is being edited, the method does nothing and still returns true.
             if (!_DeviceWidget.GetItem("WaterCutPercentageUsedInDensityDet").IsHot)

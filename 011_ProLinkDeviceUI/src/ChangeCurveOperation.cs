@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// Writes every changed item in the ImprotMatixData group and reports the labels of any
         /// that fail. Returns false if any write fails or the DeathByStupidity check refuses.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             ProLinkGroupControl schannel = _DeviceWidget.GetControl("ImprotMatixData") as ProLinkGroupControl;
             List<DataItem> hotItems = new List<DataItem>();

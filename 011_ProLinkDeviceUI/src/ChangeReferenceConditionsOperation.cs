@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         /// pressure inputs, swaps the density hint for the reference-condition panel, and always
         /// returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // make previously disabled items in widget active
 

@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
 
         #region Public Methods
 
-        public bool Execute()
+        public override bool Execute()
         {
 
            

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Always returns true; when no widget is attached nothing is closed.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
 
             _DeviceWidget.Widget?.OnRequestCloseDeviceWidget();

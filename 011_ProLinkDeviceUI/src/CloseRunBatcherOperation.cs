@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// Closes the widget. The batching wizard opens next only when the run batcher property
         /// grid reported success.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
 
             if (_DeviceWidget.Widget != null)

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Write protection is turned off only when the permission item holds true; the null
             // check on Value is repeated.

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Always returns true; the launch outcome is not checked.
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MCCompensationInformation");

@@ -32,7 +32,7 @@ namespace ProLink.DeviceUI
             _InputVariable.Add("CHKDIAResetEDNetMassTotal", "DIAResetEDNetMassTotal");
             _InputVariable.Add("CHKDIAResetEDNetVolumeTotal", "DIAResetEDNetVolumeTotal");
         }
-        public bool Execute()
+        public override bool Execute()
         {
             var itemCollection = new ItemValueCollection();
             ItemResultCollection itemResultCollection = null;

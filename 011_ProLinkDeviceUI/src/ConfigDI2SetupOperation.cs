@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
             _InputVariable.Add("CHKDI2IncrementCurrentEDCurve", "DIAIncrementCurrentEDCurve");
             _InputVariable.Add("CHKDI2ResetEDNetVolumeTotal", "DIAResetEDNetVolumeTotal");
         }
-        public bool Execute()
+        public override bool Execute()
         {
             var itemCollection = new ItemValueCollection();
             ItemResultCollection itemResultCollection = null;

@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// channel assignment
         /// </summary>
         /// <returns>Returns true on success, otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Any failure is logged at debug level, and the operation still returns true.
             try

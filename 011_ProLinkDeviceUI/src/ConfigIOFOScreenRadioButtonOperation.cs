@@ -12,7 +12,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             return true;
         }

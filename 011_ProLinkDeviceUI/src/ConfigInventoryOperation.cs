@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// Writes the changed inventory settings to the device
         /// </summary>
         /// <returns>Whether the operation was successful</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             if (_DeviceWidget.GetHotItems().Count == 0)
             {

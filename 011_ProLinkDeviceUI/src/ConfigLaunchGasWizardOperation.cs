@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
     {
         public ConfigLaunchGasWizardOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             // Always reports success; the result of the launch is not checked.
             LaunchUseCase("GasWizardUseCase", Device.DeviceID);

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
 		/// Writes the changed totalizer settings to the device
 		/// </summary>
 		/// <returns>Whether the operation was successful</returns>
-		public bool Execute()
+		public override bool Execute()
 		{
 		    // With nothing changed, there is nothing to write, and the run counts as success.
 		    if (_DeviceWidget.GetHotItems().Count == 0)

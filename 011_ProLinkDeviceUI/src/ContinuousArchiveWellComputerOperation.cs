@@ -252,7 +252,7 @@ namespace ProLink.DeviceUI
             return true;
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Execute returns false without touching the device when there is no device or no
             // widget, or when the user cancels the save dialog. After that it returns true once

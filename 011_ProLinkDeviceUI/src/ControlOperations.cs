@@ -264,7 +264,7 @@ namespace ProLink.DeviceUI
   {
     public DensityEventNotification(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-    public bool Execute()
+    public override bool Execute()
     {
       _DeviceWidget.Context.UseCaseController.LaunchUseCase("EventNotificationPropertyGridWidget");
       return true;
@@ -280,7 +280,7 @@ namespace ProLink.DeviceUI
   {
     public UseSystemDateTimeOperation(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-    public bool Execute()
+    public override bool Execute()
     {
       // Cached zone data is cleared so TimeZoneInfo.Local reflects the current Windows settings,
       // not the settings at process start.
@@ -342,7 +342,7 @@ namespace ProLink.DeviceUI
   {
     public Start4mAInputTrimOperation(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-    public bool Execute()
+    public override bool Execute()
     {
       if (!DeathByStupidity())
       {
@@ -377,7 +377,7 @@ namespace ProLink.DeviceUI
   {
     public Start20mAInputTrimOperation(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-    public bool Execute()
+    public override bool Execute()
     {
       if (!DeathByStupidity())
       {
@@ -408,7 +408,7 @@ namespace ProLink.DeviceUI
   {
     public ResetBLESecurityOperation(IDeviceWidget DeviceDataConfiguration) : base(DeviceDataConfiguration) { }
 
-    public bool Execute()
+    public override bool Execute()
     {
       // All states are read up front and are not re-read after the radio is enabled below.
       var _bleRadioState = this._DeviceWidget.Context.Device.ReadValue<UInt16>("BluetoothWirelessHost");

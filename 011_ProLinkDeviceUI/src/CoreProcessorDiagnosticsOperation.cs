@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
             _deviceConfiguration = deviceDataConfiguration;
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
             /// Performs the operation.
             /// </summary>
             /// <returns></returns>
-            public virtual bool Execute()
+            public override bool Execute()
             {
                 //Get the control
                 IProLinkControl control = _DeviceWidget.GetControl("1_CorrectedTimeStabilityAverageOutofRange");

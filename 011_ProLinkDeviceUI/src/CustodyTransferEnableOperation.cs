@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute function
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // The status control is optional. When it is absent or not a ProLinkStaticTextBlock,
             // the write still runs and only the label update is skipped.

@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         /// Browse for a destination folder
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             bool resultItem;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
@@ -69,7 +69,7 @@ namespace ProLink.DeviceUI
         /// Update transfer for a file type selected
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.SetObject("ShowControl", true);
             IProLinkControl pleasewait = _DeviceWidget.GetControl("PleaseWait");

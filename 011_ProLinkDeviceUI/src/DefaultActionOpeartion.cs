@@ -12,7 +12,7 @@ namespace ProLink.DeviceUI
        
         public DefaultActionOpeartion(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MCAssistanceToolWidget");
             // Always returns true; the launch result is not checked.

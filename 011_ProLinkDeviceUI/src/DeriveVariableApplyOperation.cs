@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// Writes a changed EnhancedDensityMode only after the user confirms. Answering No, or
         /// having nothing changed, still returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem dataItem = _DeviceWidget.GetItem("EnhancedDensityMode");
             if (dataItem != null && dataItem.IsHot)

@@ -139,7 +139,7 @@ namespace ProLink.DeviceUI
         /// Execute Operation
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Returns true as soon as the thread starts, so the result does not reflect whether
             // the setup succeeded.

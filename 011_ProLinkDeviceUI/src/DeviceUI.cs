@@ -175,7 +175,7 @@ namespace ProLink.DeviceUI
 			: base(deviceDataConfiguration)
 		{ }
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			_DeviceWidget.Context.UseCaseController.LaunchUseCase("TrendWidget");
 			return true;
@@ -189,7 +189,7 @@ namespace ProLink.DeviceUI
 		{
 		}
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			_DeviceWidget.Context.UseCaseController.LaunchUseCase("LogSessionWidget");
 			return true;
@@ -203,7 +203,7 @@ namespace ProLink.DeviceUI
 		{
 		}
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			_DeviceWidget.Context.UseCaseController.LaunchUseCase("DeviceInfoWidget");
 			return true;
@@ -217,7 +217,7 @@ namespace ProLink.DeviceUI
 		{
 		}
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			_DeviceWidget.Context.UseCaseController.LaunchUseCase("MeasurementConfidenceWidget");
 			return true;

@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         /// Executes the Operation, Writes into Device DisplayType as Digital
         /// </summary>
         /// <returns>Operation is successful or not</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // This only changes a client-side setting. Nothing is written to the device.
             Device.Settings.DisplayType = "Digital";

@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
 
         }
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget wizardDeviceWidget = null;
             // Only the exact value "MVFieldReferencePointWizard" picks that wizard; any other

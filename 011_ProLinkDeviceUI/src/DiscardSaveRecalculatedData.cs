@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// Execute a DiscardSaveRecalculatedData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 0 to SaveNOCDataRecalculationData discards the recalculated data. Writing 1
             // to the same item saves it.

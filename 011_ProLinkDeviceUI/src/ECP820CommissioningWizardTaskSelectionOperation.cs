@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             var WritePermission = _DeviceWidget.GetItem("WriteProtectionPermission");
             var WritePermissionControl = _DeviceWidget.GetControl("WriteProtectionPermission");

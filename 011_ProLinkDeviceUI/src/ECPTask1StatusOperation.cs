@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             string taskstatus = string.Empty;
             // The selection screen must be open; a null widget throws at the first GetItem.

@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             var WizardScreenWidget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             DataItem sensoritem = null;

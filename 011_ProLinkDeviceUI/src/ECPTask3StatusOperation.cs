@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             // The selection screen must be open; a null widget throws at the first GetItem.
             var WizardScreenWidget = Device.Context.GetWidget("CommissioningWizardTaskSelection");

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 0 to the item that BeginSecondaryFilling sets to 1 stops secondary filling.
             int selectedItemIndex = 0;

@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
         #region Public Methods
 
         public ExternalCompensationConfigurationOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
 
             ItemValueCollection items = _DeviceWidget.GetHotItemsBySource("Screen");

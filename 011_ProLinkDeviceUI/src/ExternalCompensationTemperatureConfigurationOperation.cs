@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute the device operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Only a hot enable item, meaning a change the user has just made, is acted on.
             DataItem ExtTemperatureEnable = _DeviceWidget.GetItem("EnableUseExternalTempForCalcs");

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute the device operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             
 

@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Always reports success without touching the device.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             return true;
         }

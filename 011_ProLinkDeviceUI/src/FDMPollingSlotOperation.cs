@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         /// Only the first hot polling-slot item in the order below is checked, because each branch
         /// returns. If two slots change in one write, only the earlier one gets a warning.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var item_prepoll = _DeviceWidget.GetItem("PressurePollingSlot");
             var item_calpoll = _DeviceWidget.GetItem("CalorificValuePollingSlot");

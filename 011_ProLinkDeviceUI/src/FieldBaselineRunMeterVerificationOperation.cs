@@ -46,7 +46,7 @@ namespace ProLink.DeviceUI
         /// Execute Method.
         /// </summary>
         /// <returns>bool.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             // Progress goes to the zero-check widget's progress bar, which throws if that widget

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         private ItemCollection _ItemCollection;
         private readonly IniFile file = new IniFile(ProLinkPath.ApplicationPath + @"\" + @"MissingItems.ini");
         public FindMissingItemsOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             string filepath = ProLinkPath.GetAbsoultePath(@"Devices/001f/DeviceLib/Offline/OfflineBase.xml");
             // If the file is missing or fails to parse, the base dictionary stays empty and

@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// Always returns false: status is never assigned, so callers cannot use the return value
         /// to detect success.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var opreation = OperationDefinition.Value;
             bool status = false;

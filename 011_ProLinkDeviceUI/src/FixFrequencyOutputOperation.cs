@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem item = _DeviceWidget.GetItem("FOSetOutputTo");
             // item is dereferenced here before the null check below, so a missing FOSetOutputTo

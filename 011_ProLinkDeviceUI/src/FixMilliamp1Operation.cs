@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// Returns true only when the requested fix or release went through. Any rejection shows
         /// its own message box before returning false.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             string nfiHost = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             DataItem SetOutputTo = _DeviceWidget.GetItem("SetOutputTo");

@@ -34,7 +34,7 @@ namespace ProLink.DeviceUI
         /// Returns false when the entered text fails the number pattern, when a batch is running on
         /// a live device of type 65, or when the fix is rejected.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             Core.Client.DataItem setOutputToDataItem = _DeviceWidget.GetItem("SetOutputTo");
 

@@ -33,7 +33,7 @@ namespace ProLink.DeviceUI
         /// Same flow as the secondary output, but for the tertiary output, which has a single
         /// status bit for every device type.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             Core.Client.DataItem setTertiaryOutputToDataItem = _DeviceWidget.GetItem("TertiarySetOutputTo");
             string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Nothing changed, so there is nothing to confirm.
             if (_DeviceWidget.GetHotItems().Count <= 0)

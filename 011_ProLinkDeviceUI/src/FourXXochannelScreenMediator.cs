@@ -342,7 +342,7 @@ namespace ProLink.DeviceUI {
         /// Validates both text fields and writes any changed fixed mA value. It then fixes the
         /// current from whichever side is selected.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             int active = 0; //0 for fixed, 1 for variable
             // DeathByStupidity is only called when there are pending edits.
@@ -454,7 +454,7 @@ namespace ProLink.DeviceUI {
         /// FixCurrentFromPrimaryMAO is set to true. The operation stops at the first rejected
         /// write, showing an error.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (StatusCode.IsGood(Device.Write("PrimaryMaOutputFixed", 0)) == false)
             {
@@ -477,7 +477,7 @@ namespace ProLink.DeviceUI {
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             string usecaseName = string.Empty;
 

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// Execute the operation
         /// </summary>
         /// <returns>true for succesful execution</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // With pending edits, DeathByStupidity must return true for the operation to go on;
             // otherwise nothing is written.

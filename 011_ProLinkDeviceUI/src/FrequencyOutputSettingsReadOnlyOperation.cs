@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Execute
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
            // 1 Write FixedFrequency
             if (!StatusCode.IsGood(Device.Write(AppConstants.ItemName.FixedFrequency, 0.0)))

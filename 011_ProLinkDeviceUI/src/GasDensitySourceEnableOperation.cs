@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         public GasDensitySourceEnableOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Loop through the available control list to write it and if it's not then read the control's current value from device.
         /// </summary>
-        public bool Execute() {
+        public override bool Execute() {
             // The widget subscription is paused during the writes so updates from the device do
             // not change values mid-operation. It is resumed at the end, except when
             // DeathByStupidity fails.

@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Writes the reference density only after the user confirms. A cancel returns false
         /// without writing anything.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             bool status = true;
 

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         /// Validates the inputs before the standard density is calculated. All three of reference
         /// temperature, pressure and specific gravity must parse and be nonzero.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // The GasWizardUtility built here is not used by this method.
             GasWizardUtility wUtil = new GasWizardUtility(Device);

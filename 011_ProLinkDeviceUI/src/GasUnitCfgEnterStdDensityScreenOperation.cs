@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// Validates the entered standard density only when the user chose to enter it. When the
         /// user did not, this always returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             //if Enter Gas Standard selected
             bool EnterStandardDensity = Convert.ToBoolean(_DeviceWidget.GetValue("UserEnteredStandardDensity"));

@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         /// Asks for confirmation, then writes the special mass unit settings in one batch. Returns
         /// false if the user cancels or the device rejects the write.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             bool status = true;
 

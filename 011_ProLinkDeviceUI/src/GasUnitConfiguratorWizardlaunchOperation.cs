@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Starts the gas unit configurator use case and always reports success.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             Device.Context.UseCaseController.LaunchUseCase("GasUnitConfiguratorWizard");
             return true;

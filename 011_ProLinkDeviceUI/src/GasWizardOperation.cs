@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Launches the gas standard wizard use case and always returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("GasStandardWizard");
             return true;

@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
 
         #region IOperation Members
 
-        public bool Execute()
+        public override bool Execute()
         {
             // This is true for device types 70, 72 and 73 at or above their revision thresholds,
             // and for types 71, 74, 75, 76, 78, 79 and 82 at any revision. Simulated or offline

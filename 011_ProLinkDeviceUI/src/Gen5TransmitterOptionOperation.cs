@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         /// Writes the changed transmitter options to the device
         /// </summary>
         /// <returns>Whether the operation was successful</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             bool flag = false;
             // On a non-HART device with a buffer length of 55, flag stays false. That leaves the

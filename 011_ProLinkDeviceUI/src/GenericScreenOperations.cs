@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI {
         /// Requests the device-side discard of pending PPI and contrast settings by writing 1 to
         /// that item. The write status is not checked, so this always returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             Device.Write("DiscardPPIContrastSetting", 1);
             return true;
@@ -110,7 +110,7 @@ namespace ProLink.DeviceUI {
             : base(deviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             // Launches whatever sequence name GetSelectedSequence returns and always reports
             // success.

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Executes this instance.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Only pending screen values are in this collection. Without a StartNumberBOLHART
             // value, nothing is written and Execute returns true.

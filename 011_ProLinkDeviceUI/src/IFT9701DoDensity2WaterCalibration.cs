@@ -51,7 +51,7 @@ namespace ProLink.DeviceUI
 		/// <summary>
 		/// Invokes the new Thread of execution of Density Calibration action
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			// The command does nothing and reports false when this precondition check fails, so no
 			// progress controls are shown.

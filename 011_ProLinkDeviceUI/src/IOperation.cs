@@ -115,7 +115,7 @@ namespace ProLink.DeviceUI
         /// Starts the worker and returns true right away. The outcome comes through the overridable
         /// handlers.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             _Worker = new System.ComponentModel.BackgroundWorker();
             _Worker.WorkerReportsProgress = true;

@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Returns false only when the user declines the mode 8 warning; a failed start write still
         /// returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             string parameterName;
             IDeviceWidget InstallationCheckerwidget = Device.Context.GetWidget("MCInstallationChecker");

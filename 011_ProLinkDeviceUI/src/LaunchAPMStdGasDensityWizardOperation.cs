@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
 		/// <summary>
 		/// Only starts the wizard use case and always returns true.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			_DeviceWidget.Context.UseCaseController.LaunchUseCase("APMGasDensityWizard");
 			return true;

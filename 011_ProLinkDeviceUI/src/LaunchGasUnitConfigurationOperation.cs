@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The wizard is started for the current device; the result always reports success,
             // whatever the use case does.

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Nothing happens if the widget is missing or is not a Gen5MeasurementConfidence, but
             // true is still returned.

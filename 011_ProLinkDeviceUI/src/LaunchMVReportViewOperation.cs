@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Always returns false, so any sequence that relies on this step reports it as not done.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             return false;
         }

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         /// Shows or hides the values group.
         /// </summary>
         /// <returns>True if no errors</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // All four actions toggle the same AirXmtrData group. Factory and current values
             // differ only in which button pair is swapped. After a show, only the matching Hide

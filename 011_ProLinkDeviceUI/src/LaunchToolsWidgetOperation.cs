@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Nothing happens if the widget is missing or of another type, and the method still
             // returns true.

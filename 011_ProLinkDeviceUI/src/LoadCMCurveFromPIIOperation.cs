@@ -57,7 +57,7 @@ namespace ProLink.DeviceUI
         /// Polling is unsubscribed here and resubscribed in uploadPIICurve_Finished, so it stays
         /// off for the whole background upload.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.WidgetSubscription.Unsubscribe();
             WriteHotItems();

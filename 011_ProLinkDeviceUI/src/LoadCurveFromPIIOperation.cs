@@ -65,7 +65,7 @@ namespace ProLink.DeviceUI
         /// resumed at the end. The upload thread has already started by then, so resubscription
         /// does not wait for it to finish.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.WidgetSubscription.Unsubscribe();
             WriteHotItems();

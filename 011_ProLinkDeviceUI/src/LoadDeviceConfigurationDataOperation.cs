@@ -117,7 +117,7 @@ namespace ProLink.DeviceUI
         /// To execute the operation
         /// </summary>
         /// <returns>True/False</returns>
-        public bool Execute()
+        public override bool Execute()
         {           
             // The wizard chosen here must match the one SetButtonState picks, so the buttons
             // disabled during the load are the same ones re-enabled later.

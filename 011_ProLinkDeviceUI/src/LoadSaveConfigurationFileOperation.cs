@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
     {
         public LoadSaveConfigurationFileOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
         
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget widget = Device.Context.GetWidget("MeterVerificationBaselineWizard");
             if (widget != null)

@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         public MAFaultActionOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         /// Method to Launch the Meter Verification Use Case
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MeterVerificationLauncher");
             // Always returns true, even if the launch fails.

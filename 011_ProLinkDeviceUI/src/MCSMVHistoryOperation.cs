@@ -11,7 +11,7 @@ namespace ProLink.DeviceUI
     {
         public MCSMVHistoryOperation(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MCSMVHistoryWidget");
             // Always returns true; the launch result is not checked.

@@ -11,7 +11,7 @@ namespace ProLink.DeviceUI
     {
         public MCSchedulerOpeartion(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MVSchedulerWidget");
 

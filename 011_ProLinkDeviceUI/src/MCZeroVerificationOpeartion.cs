@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         /// Modbus devices get a zero verification screen, with a noise-check variant if that
         /// feature is on; all other devices get zero calibration.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             if (_DeviceWidget.Device.IsFeatureEnabled("IsModbus"))
             {

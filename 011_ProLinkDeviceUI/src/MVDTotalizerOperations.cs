@@ -27,7 +27,7 @@ namespace ProLink.DeviceUI
         /// Write Mod Tot Items to device
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Stops before any write when this base check fails, and the caller gets false.
             if (!DeathByStupidity())
@@ -111,7 +111,7 @@ namespace ProLink.DeviceUI
     {
         public StartStopAllTotalizerOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var resProvider = _DeviceWidget.Context.ResourceProvider;
             ItemValueCollection collection = new ItemValueCollection();
@@ -242,7 +242,7 @@ namespace ProLink.DeviceUI
     {
         public StartStopAllInventoriesOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var resProvider = _DeviceWidget.Context.ResourceProvider;
             ItemValueCollection collection = new ItemValueCollection();
@@ -472,7 +472,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         public FlushTotalizerHistoryOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var resProvider = _DeviceWidget.Context.ResourceProvider;
             ItemValueCollection collection = new ItemValueCollection();

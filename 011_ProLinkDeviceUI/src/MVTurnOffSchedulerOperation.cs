@@ -12,7 +12,7 @@ namespace ProLink.DeviceUI
 
         public MVTurnOffSchedulerOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
 
             // Setting both timer values to 0 turns the scheduler off. They are staged as user

@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public Boolean Execute()
+        public override Boolean Execute()
         {
             // Reading the definition value serves only as a check; any exception is logged and the
             // operation fails.

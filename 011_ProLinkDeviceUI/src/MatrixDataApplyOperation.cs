@@ -34,7 +34,7 @@ namespace ProLink.DeviceUI
         /// Collects changed items from the MatrixData group, including one level of nested grid
         /// layouts, writes them, then re-reads them. Updates are paused while this runs.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.WidgetSubscription.Unsubscribe();
             if (_DeviceWidget.GetHotItems().Contains("CurveNName_Str12"))

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         /// Based on the name of operation, call the appropriate handler
         /// to write the right value
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // These are only scaffolding. Each case builds its own item, and the two result
             // collections are just handed on to WriteValues.

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 0 here rejects the result where writing 1 would commit it.
             object val = 0x00;

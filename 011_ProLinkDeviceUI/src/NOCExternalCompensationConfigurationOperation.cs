@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute the device operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Both enable items are read up front. Only a hot one, meaning a change the user has
             // just made, is acted on below.

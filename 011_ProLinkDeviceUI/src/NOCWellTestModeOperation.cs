@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
         /// If EnableTestMode dataItem is hot, Writes based on the value of EnableTestMode
         /// </summary>
         /// <returns>Operation is successful or not</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

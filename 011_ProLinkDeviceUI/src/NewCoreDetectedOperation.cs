@@ -11,7 +11,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             uint hartDeviceID;
             // Reads the core's HART device ID and writes it back under "NewCoreDetected", so the

@@ -90,7 +90,7 @@ namespace ProLink.DeviceUI
 
         #region Public Operatations
 
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget deviceDataWizard = null;
             // If the widget is missing, nothing starts, but the method still returns true.

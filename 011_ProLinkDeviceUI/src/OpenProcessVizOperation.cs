@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
             : base(deviceDataConfiguration)
         { }
 
-        public new bool Execute()
+        public override bool Execute()
         {
             var vizStorage = ProcessVizRestrictions.GetStorageInformation();
             // A value below 500 from GetStorageInformation prompts the user. Answering No cancels

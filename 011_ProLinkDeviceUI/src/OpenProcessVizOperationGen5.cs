@@ -61,7 +61,7 @@ namespace ProLink.DeviceUI
         /// Execute method for performing operation
         /// </summary>
         /// <returns>Execute Status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             long driveRemovable = ProcessVizRestrictions.GetStorageInformation();
             // Free storage below 500 triggers a Yes/No prompt. Only a Cancel result aborts, so the

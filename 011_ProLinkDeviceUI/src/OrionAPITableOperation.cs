@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             
             DataItem chapterA = _DeviceWidget.GetItem("APIChapterATables");

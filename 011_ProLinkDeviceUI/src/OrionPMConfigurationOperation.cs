@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var hots = _DeviceWidget.GetHotItems(); 
             // Only a pending change to DefaultRefTemp triggers the unit switch.

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 1 to the item requests the override; a bad status is logged and false is
             // returned.

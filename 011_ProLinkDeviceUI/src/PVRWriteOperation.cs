@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Executes the this instance.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Getting the element definition from name PVRApplicationStatus 
             DataItem item = _DeviceWidget.GetItem("PVRApplicationStatus");

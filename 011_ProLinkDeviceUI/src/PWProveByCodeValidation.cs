@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         /// Validates widget data item values
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // A missing ProveByCode item throws here rather than returning false.
             if (_DeviceWidget.GetItem("ProveByCode").Value == null)

@@ -71,7 +71,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // A Value not listed here does nothing and still reports success.
             switch (OperationDefinition.Value)

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// Execute a PerformReclaculation operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             // Pending edits are pushed to the device first, so the recalculation works on the

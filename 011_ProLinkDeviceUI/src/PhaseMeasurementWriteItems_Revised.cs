@@ -27,7 +27,7 @@ namespace ProLink.DeviceUI
 		/// Returns false on cancel or on any rejected write. Returns true when no item is hot or
 		/// every write succeeds.
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			ItemValueCollection hotItems = _DeviceWidget.GetHotItems();
 

@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute the device operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
 
             // All four items are dereferenced without null checks, so they must exist.

@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         /// The first hot item in this order is the only one checked. item_pccode2 is read but not
         /// used.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var item_prepoll = _DeviceWidget.GetItem("PressurePollingSlot");
             var item_exttemppoll = _DeviceWidget.GetItem("TemperaturePollingSlotExt");

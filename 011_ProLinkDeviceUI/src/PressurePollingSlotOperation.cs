@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var item_prepoll = _DeviceWidget.GetItem("PressurePollingSlot");
             var item_temppoll = _DeviceWidget.GetItem("TemperaturePollingSlot");

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

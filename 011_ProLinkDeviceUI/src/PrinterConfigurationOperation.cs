@@ -35,7 +35,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //based on the check box state the configuration code need to be
             // written in the appropriate bits

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Validates the chosen file, then loads it on a background thread; true means only that
         /// loading started.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// Returns true as soon as the upload thread starts, not when the upload finishes; an
         /// exception here is logged and also returns true.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -53,7 +53,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Write Changes All for base on the device type
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Gen5 devices and type codes 76, 79 and 82 take the Gen5 sequence; every other device
             // takes the older sequence.

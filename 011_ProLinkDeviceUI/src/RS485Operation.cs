@@ -51,7 +51,7 @@ namespace ProLink.DeviceUI
         /// Populate/Set default value on UI.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem item = null;
 

@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Continues to File transferring in a new Screen
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // A modal window hosting the file transfer view; Execute blocks until the user closes
             // it.

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public virtual bool Execute()
+        public override bool Execute()
         {
             // if Modbus Data value then remove it because we are going to read dat value and while reading of
             // data value, by default Modbus Data value will also gets read.

@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
             
         }
 
-        public virtual bool Execute()
+        public override bool Execute()
         {
             bool flag = true;
             DiagnosticInfoCollection diagnostics;

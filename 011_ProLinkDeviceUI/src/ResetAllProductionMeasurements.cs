@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Execute a ResetAllProductionMeasurements operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             string strResourceString = "NOCWellPerformenceResetMessage";

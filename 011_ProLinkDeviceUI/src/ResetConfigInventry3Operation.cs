@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
 
         #region IOperation Members
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 

@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// Default execute method; Performs logic to reset Config Inventry7
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             //Get the resource provider
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;

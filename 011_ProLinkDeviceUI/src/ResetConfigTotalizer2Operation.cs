@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Returns false both when the operator declines and when the device rejects the write.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 

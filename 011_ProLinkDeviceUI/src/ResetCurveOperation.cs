@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns>Return True/False</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // This writes true to the reset item, which clears every curve on the meter. Success
             // means the write returned a good status code.

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The device item is written with 1 as its command value; any failure status from the
             // write makes the operation return false after logging.

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 1 to this item starts the reset; the shown code does not read the value back
             // to confirm the total was cleared.

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
 		{
 		}
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			IResourceProvider resourceProvider = base._DeviceWidget.Context.ResourceProvider;
 			MessageBoxResults dialogResult = ProlinkMessageBox.Show(string.Format(resourceProvider.GetString("ResetTotalOperation"), resourceProvider.GetString("GSVRefVolumeTotal")), resourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OKCancel, System.Windows.MessageBoxImage.Exclamation);

@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Confirms, writes the reset, then shows the new reset timestamp.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             string   wizardMessage =  ResourceProvider.GetString("DeathByStupidityMessage");
             var caption = ResourceProvider.GetString("LifetimeStatistics");

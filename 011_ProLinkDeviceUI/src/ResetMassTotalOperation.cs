@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
 		{
 		}
 
-		public bool Execute()
+		public override bool Execute()
 		{
 			IResourceProvider resourceProvider = base._DeviceWidget.Context.ResourceProvider;
 			

@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         public ResetSecondMassTotalOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = base._DeviceWidget.Context.ResourceProvider;
             // Here MessageBoxImage comes from System.Windows through the using directive, rather

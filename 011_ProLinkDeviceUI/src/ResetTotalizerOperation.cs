@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public virtual Boolean Execute()
+        public override Boolean Execute()
         {
             var enableInventoryTotalsReset = _DeviceWidget.GetItemValue("EnableInventoryTotalsReset");
             // When the item or its value is absent, the client flag keeps whatever it held before

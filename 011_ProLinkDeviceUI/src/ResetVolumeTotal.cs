@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             ProLink.Core.IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 

@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             double density = 0.0;
             double temperature = 0.0;

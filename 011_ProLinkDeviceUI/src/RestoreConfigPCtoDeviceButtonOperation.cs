@@ -66,7 +66,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Lets the user pick a configuration file and starts restoring it to the device.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Subscribes on every call, so each Execute adds one more handler; the handler only
             // sets windowClosed, so repeats are harmless.

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         /// Asks for confirmation, restores default alert severities and reports the outcome;
         /// returns true whether the user confirms or declines.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             MessageBoxResults actionResult = ProlinkMessageBox.Show(_DeviceWidget.Context.ResourceProvider.GetString("RestoreAlertSeverity"), _DeviceWidget.Context.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Warning);
             if (actionResult == MessageBoxResults.Yes)

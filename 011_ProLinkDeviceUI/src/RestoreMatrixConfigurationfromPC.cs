@@ -38,7 +38,7 @@ namespace ProLink.DeviceUI
         /// <remarks>
         /// Immplemention of system.Windows.FOrms.OpenFileDialog
         /// </remarks>
-        public bool Execute()
+        public override bool Execute()
         {
             // The closed handler only sets windowClosed. Nothing here reads that flag.
             _DeviceWidget.Widget.WidgetClosed += Widget_WidgetClosed;

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         /// Execute a ResumeProductionMeasurements operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             // Writes 1 with no confirmation prompt. It is the counterpart of

@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             string operation = OperationDefinition.Value;
             // Every command writes 1 except StopBatch, which writes 0 to the same StartStopBatch

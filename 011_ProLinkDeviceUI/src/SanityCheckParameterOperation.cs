@@ -37,7 +37,7 @@ namespace ProLink.DeviceUI
         /// This operation is executed as part of  Operation Execute event
         /// </summary>
         /// <returns>true or false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem dataItem;
             IProLinkControl control;

@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute this operation, the main application code associated with this operation must be placed here.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // No checks are made; this always reports success.
             return true;

@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             int selectedItemIndex = 1;
             // This does the same save write as SaveAOCCalOperation, but without a message box or a

@@ -27,7 +27,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Saving the secondary training writes 1; a failure is logged only.
             int selectedItemIndex = 1;

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             string MSG1 = "NOCCalibrationSaveDensityMessage";
             MessageBoxResults result1 = ProlinkMessageBox.Show((ResourceProvider.GetString(MSG1)), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Information);

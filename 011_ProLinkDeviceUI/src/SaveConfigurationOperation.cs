@@ -44,7 +44,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute method to request the device and write the response to device configuration file
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // Gen5 devices need sensor routing. Through the service port, in simulation or
             // offline, the sensor index is read. Otherwise both slave addresses are read, so that

@@ -293,7 +293,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The previous result is hidden first, so only the outcome of this save is displayed.
             IProLinkControl widgetStatus = _DeviceWidget.GetControl("SaveConfigurationStatus");
@@ -356,7 +356,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The previous result is hidden before the dialog opens, so a cancelled dialog leaves
             // no stale status.
@@ -714,7 +714,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The previous result is hidden first, so only the outcome of this restore is
             // displayed.

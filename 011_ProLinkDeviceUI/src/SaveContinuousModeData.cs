@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// Execute a SaveContinuousModeData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             string strOperationType = "NOCWellPerformenceSaveContinuesDataMessage";

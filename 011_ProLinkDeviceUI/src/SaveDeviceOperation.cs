@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         /// Executes the operation, saves the matrix configuration.
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             ProLinkStaticTextBlock statusString = _DeviceWidget.GetControl("SaveorLoadMatrixConfigurationStatus") as ProLinkStaticTextBlock;
 
@@ -69,7 +69,7 @@ namespace ProLink.DeviceUI
         /// Executes the operation, restores the matrix configuration.
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             ProLinkStaticTextBlock statusString = _DeviceWidget.GetControl("SaveorLoadMatrixConfigurationStatus") as ProLinkStaticTextBlock;
 

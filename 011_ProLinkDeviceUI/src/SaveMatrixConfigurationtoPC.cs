@@ -40,7 +40,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// call to SaveConfigurationToComputer method
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.DefaultExt = "*.*";

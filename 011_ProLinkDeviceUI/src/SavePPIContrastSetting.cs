@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         /// Writes 1 to the device's save command. The write status is ignored and true is always
         /// returned.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             Device.Write("SavePPIContrastSetting", 1);
             return true;

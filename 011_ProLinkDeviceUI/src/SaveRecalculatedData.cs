@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
         /// Execute a SaveRecalculatedData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             string strOperationType = "NOCWellPerformenceSaveMessage";

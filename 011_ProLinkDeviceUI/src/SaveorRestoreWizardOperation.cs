@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         
-        public bool Execute()
+        public override bool Execute()
         {
             string[] userInputs = { "SaveConfigToInternalMemoryWizard", "SaveDeviceConfigToComputerWizard", "SaveProLinkConfigToComputerWizard",
             "RestoreConfigFromInternalMemoryWizard", "RestoreDeviceConfigFromComputerWizard","RestoreProLinkConfigFromComputerWizard"};

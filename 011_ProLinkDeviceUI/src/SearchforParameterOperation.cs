@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// Returns true if Success
         /// False if Fail
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -41,7 +41,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns>True if succeed.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var setFixedOutputToItem = this._DeviceWidget.GetItem("SecondaryFOSetOutputTo");
             // The separator comes from the current UI culture, so "12,5" passes the format check

@@ -28,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Execute
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // prompt the user if they want to overwrite changes
             if (_DeviceWidget.GetHotItems().Count > 0) { if (!DeathByStupidity()) { return false; } }

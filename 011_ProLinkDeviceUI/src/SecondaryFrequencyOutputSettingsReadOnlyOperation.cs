@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// Execute
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Write FO2FixedValue
             if (!StatusCode.IsGood(Device.Write("FO2FixedValue", 0)))

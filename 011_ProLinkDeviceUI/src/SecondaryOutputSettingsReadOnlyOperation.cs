@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             string rejectMessage = ResourceProvider.GetString("RejectMessage");
             // The current is zeroed first, so the flag set next applies to the 0 value.

@@ -24,7 +24,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         #region "Operation Implements"
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public Boolean Execute()
+        public override Boolean Execute()
         {
             var itemvalues = _DeviceWidget.GetHotItems();
             var screenitemvalues = _DeviceWidget.GetHotItemsBySource("Screen");

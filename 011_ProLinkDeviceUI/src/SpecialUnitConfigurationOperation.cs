@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         /// Launches the special unit configuration property grid.
         /// </summary>
         /// <returns>Always true.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The use case name must match the one the controller has registered.
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("SpecialUnitConfigurationPropertyGridWidget");

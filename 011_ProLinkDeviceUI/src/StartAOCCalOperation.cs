@@ -32,7 +32,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             int selectedItemIndex = 1;
             // A failed write shows a message box with the rejection text, the write-protection

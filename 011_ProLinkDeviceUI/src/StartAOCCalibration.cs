@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             int selectedItemIndex = 1;
             // This does the same write as StartAOCCalOperation but never updates the status

@@ -31,7 +31,7 @@ namespace ProLink.DeviceUI
         /// True if the operation succeeds
         /// False if it did not succeed
         /// </returns>
-        public bool Execute()
+        public override bool Execute()
         {
             int selectedItemIndex = 1;
             // A rejected training start shows the write-protection reason to the user as well as

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool isInPreference = false;
             // In this state the pending edits are not written. They are still cleared after a

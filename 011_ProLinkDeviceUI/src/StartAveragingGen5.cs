@@ -34,7 +34,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             statusCode = this.Device.Write("StartWaterDensityDetMeas", value);
             if (StatusCode.IsGood(statusCode))

@@ -27,7 +27,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The pair is created and discarded, so it has no effect.
             new KeyValuePair<string, bool>("StartStopAveraging", true);

@@ -33,7 +33,7 @@ namespace ProLink.DeviceUI
         /// Execute a start operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writes 1 to ask the device to start density averaging; the polling worker is started
             // only when the device accepts this write, otherwise false is returned and nothing

@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Write True to Start the clear cycle
             

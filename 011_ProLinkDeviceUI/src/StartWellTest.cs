@@ -41,7 +41,7 @@ namespace ProLink.DeviceUI
         /// Execute a StartWellTest operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             int operationState = Device.ReadValue<int>("NOCState");

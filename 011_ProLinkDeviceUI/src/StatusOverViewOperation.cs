@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         #region Operation Implements
-        public bool Execute()
+        public override bool Execute()
         {
             // This always returns true and has no other effect.
             return true;

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         #endregion
 
         #region "Methods"
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 1 to the abort item stops the measurement. A failure is only logged and
             // reported as false.

@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         #endregion
 
         #region "Methods"
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 1 to the abort item stops the measurement. The log text is the same as for
             // the water abort.

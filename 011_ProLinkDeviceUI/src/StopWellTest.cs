@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Execute a StopWellTest operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             int operationState = Device.ReadValue<int>("NOCState");

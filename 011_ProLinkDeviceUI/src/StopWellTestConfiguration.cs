@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Only Yes acts; No or a closed dialog leaves the export running, and the method
             // returns true either way.

@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             // Replaces the widget this operation was created with; later uses of _DeviceWidget

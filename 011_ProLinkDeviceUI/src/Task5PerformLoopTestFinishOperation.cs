@@ -13,7 +13,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The stored status is written even when the screen item is missing, unlike the other
             // status operations.

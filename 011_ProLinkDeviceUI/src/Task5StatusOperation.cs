@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Loop test results are kept in their own settings group, separate from the overall
             // task status.

@@ -23,7 +23,7 @@ namespace ProLink.DeviceUI
         #endregion Constructor
 
         #region Public Methods
-        public bool Execute()
+        public override bool Execute()
         {
             var task = Device.Context.GetWidget("BatchingWizardTaskSelection");
             // From here on, _DeviceWidget refers to the selection widget, so GetItem and the

@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
             : base(DeviceDataConfiguration)
         {
         }
-        public bool Execute()
+        public override bool Execute()
         {
             // Any exception is logged and swallowed, and Execute returns true whether or not the
             // update succeeded.

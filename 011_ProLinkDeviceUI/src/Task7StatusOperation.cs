@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             if (widget != null)

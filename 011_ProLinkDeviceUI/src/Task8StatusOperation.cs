@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             // Replaces the original widget, and throws if the task selection screen is not found.
@@ -41,7 +41,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             _DeviceWidget = widget;
@@ -67,7 +67,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             _DeviceWidget = widget;
@@ -93,7 +93,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             _DeviceWidget = widget;
@@ -120,7 +120,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
             _DeviceWidget = widget;

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         #endregion Constructor
 
         #region Public Methods
-        public bool Execute()
+        public override bool Execute()
         {
 
             // Does nothing when the selection screen is not open or no settings exist, so the

@@ -25,7 +25,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Execute the device operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var temperatureSlot = _DeviceWidget.GetItem("TemperaturePollingSlot");
             var temperatureSource2 = _DeviceWidget.GetItem("TemparatureSource") as DataItem;//34 

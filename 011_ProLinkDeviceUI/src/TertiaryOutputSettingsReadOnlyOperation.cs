@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             string rejectMessage = ResourceProvider.GetString("RejectMessage");
             // The value is zeroed before the mode write so the mode never applies the old current.

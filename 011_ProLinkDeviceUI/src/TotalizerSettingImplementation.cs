@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
         public StartAllTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -81,7 +81,7 @@ namespace ProLink.DeviceUI
     {
         public StartAllSecondTotalOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -142,7 +142,7 @@ namespace ProLink.DeviceUI
         public StopAllTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -199,7 +199,7 @@ namespace ProLink.DeviceUI
         public StopAllSecondTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -261,7 +261,7 @@ namespace ProLink.DeviceUI
         public ResetAllInventoryOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -340,7 +340,7 @@ namespace ProLink.DeviceUI
         public ResetVolTotalAtRefOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -392,7 +392,7 @@ namespace ProLink.DeviceUI
         public ResetVolInvAtRefOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -443,7 +443,7 @@ namespace ProLink.DeviceUI
         public ResetNetMassInvOperation(IDeviceWidget deviceDataConfiguration)
          : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -493,7 +493,7 @@ namespace ProLink.DeviceUI
         public ResetNetVolumeInvOperation(IDeviceWidget deviceDataConfiguration)
           : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -543,7 +543,7 @@ namespace ProLink.DeviceUI
         public ResetEDVolumeTotalOperation(IDeviceWidget deviceDataConfiguration)
         : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -595,7 +595,7 @@ namespace ProLink.DeviceUI
         public ResetEDMassTotalOperation(IDeviceWidget deviceDataConfiguration)
        : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -645,7 +645,7 @@ namespace ProLink.DeviceUI
         public ResetAPIRefVolTotalOperation(IDeviceWidget deviceDataConfiguration)
         : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -700,7 +700,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockTotalize(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())
@@ -733,7 +733,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockReset(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())
@@ -760,7 +760,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockPreset(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())

@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         /// Writes the totalizer reset option code from the two edited custody-transfer settings and
         /// returns whether that write succeeded.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var result = StatusCode.Good;
             var resultCTReset = StatusCode.Good;

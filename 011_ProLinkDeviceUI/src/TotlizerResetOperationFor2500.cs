@@ -18,7 +18,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Variant that uses only the digital communication flag and writes option code 0 or 2.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var result = StatusCode.Good;
             ItemValueCollection HotItems = _DeviceWidget.GetHotItems();

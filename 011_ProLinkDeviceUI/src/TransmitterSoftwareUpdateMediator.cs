@@ -130,7 +130,7 @@ namespace ProLink.DeviceUI
         /// where x is the total file size in MB
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var EDCFilesCreated = _DeviceWidget.GetControl("EDCFilesCreated") as ProLinkStaticTextBlock;
             var EDCFilesSize = _DeviceWidget.GetControl("EDCFilesSize") as ProLinkStaticTextBlock;
@@ -217,7 +217,7 @@ namespace ProLink.DeviceUI
         /// Called Via 5.5.3.6 – Write
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var EDCProgressBar = _DeviceWidget.GetControl("EDCProgressBar") as ProLinkProgressBar;
             var WirteEDCFiles = _DeviceWidget.GetControl("WriteEDCFiles");
@@ -278,7 +278,7 @@ namespace ProLink.DeviceUI
         /// Enable DMI_ClearInventory (from 4.3.1) to reset.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -337,7 +337,7 @@ namespace ProLink.DeviceUI
         /// Enable DMT_ClearTotal(from 4.5.2) to reset.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -391,7 +391,7 @@ namespace ProLink.DeviceUI
         /// Reset Net Oil Total
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -445,7 +445,7 @@ namespace ProLink.DeviceUI
         /// Reset NET Water Volume Total
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -498,7 +498,7 @@ namespace ProLink.DeviceUI
         /// Reset Uncorrected Oil Volume
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -550,7 +550,7 @@ namespace ProLink.DeviceUI
         /// Reset uncorrected water volume
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -603,7 +603,7 @@ namespace ProLink.DeviceUI
         /// Reset PVR Volume Total
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -655,7 +655,7 @@ namespace ProLink.DeviceUI
         /// Reset Shrinkage Factor corrected net oil total at line
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -708,7 +708,7 @@ namespace ProLink.DeviceUI
         /// Reset Shrinkage Factor corrected net oil total at 60F
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 
@@ -760,7 +760,7 @@ namespace ProLink.DeviceUI
         /// Reset Volume Total
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             var resource = _DeviceWidget.Context.ResourceProvider;
 

@@ -37,7 +37,7 @@ namespace ProLink.DeviceUI
         /// Executes this instance.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Subscriptions are paused for the whole update. Every exit path has to restart them:
             // the validation failure path for the 1600 Ethernet, and the confirmation dialog after

@@ -17,7 +17,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             ZeroVerificationReportViewer zeroVerificationReportViewer = new ZeroVerificationReportViewer(this.Device);
             // ShowDialog blocks until the viewer closes, so Execute returns only after the user

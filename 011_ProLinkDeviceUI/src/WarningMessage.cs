@@ -40,7 +40,7 @@ namespace ProLink.DeviceUI
             _InputVariable.Add("CHKDIAResetEDNetVolumeTotal", "DIAResetEDNetVolumeTotal");
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             foreach (var item in _InputVariable)
             {

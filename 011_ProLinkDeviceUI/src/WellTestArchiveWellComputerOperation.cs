@@ -234,7 +234,7 @@ namespace ProLink.DeviceUI
         /// Execute method to Save Data in CSV format  
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The interval is read from the widget's device before the null checks below, so a
             // null _DeviceWidget throws here rather than returning false.

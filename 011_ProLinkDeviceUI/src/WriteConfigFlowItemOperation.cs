@@ -11,7 +11,7 @@ namespace ProLink.DeviceUI {
 			: base(DeviceDataConfiguration) {
 		}
 
-		public virtual bool Execute() {
+		public override bool Execute() {
 			_DeviceWidget.WriteHotItems();
 			_DeviceWidget.RefreshAsync();
 			return true;

@@ -38,7 +38,7 @@ namespace ProLink.DeviceUI
         /// Returns true only when the final write reports good status. The data source, widget and
         /// resource provider must already be set up on the widget's context.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             _stringProvider = _DeviceWidget.Context.ResourceProvider;
             ItemValueCollection _allHotValues = _DeviceWidget.GetHotItems();

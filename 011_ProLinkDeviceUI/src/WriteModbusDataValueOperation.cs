@@ -29,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Returns true if the  Operation Succeeds.
         /// False if It doesnt.
         /// </returns>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             var changedItemBag = this._DeviceWidget.GetHotItems();
 

@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
     {
         public WriteToIPSettingsOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-		public bool Execute()
+		public override bool Execute()
 		{
             ItemValueCollection collectionItem = _DeviceWidget.GetHotItems();
             bool changeProtocolTo2 = false;

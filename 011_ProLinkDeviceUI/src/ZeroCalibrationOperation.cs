@@ -16,7 +16,7 @@ namespace ProLink.DeviceUI
             DeviceConfiguration = deviceDataConfiguration;
           }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Closing comes before launching, so the calibration screen replaces the current
             // widget instead of stacking on it.

@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         #region "Operation Implements"
-        public bool Execute()
+        public override bool Execute()
         {
             var action = this.OperationDefinition.Value;
             // Only the "ContinueWithZero" action launches the use case, but the screen view is

@@ -26,7 +26,7 @@ namespace ProLink.DeviceUI
             DeviceDataConfiguration = deviceDataConfiguration;
         }
 
-        public  bool Execute()
+        public override bool Execute()
         {
             // The timer in DynamicUpdationZeroCheckVerificationOperation reads this widget value
             // each second; setting it false makes the next tick stop the timer and reset the
@@ -48,7 +48,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget = Device.Context.GetWidget("ZeroCheckVerificationPropertyGridWidget");
             if (_DeviceWidget != null)
@@ -96,7 +96,7 @@ namespace ProLink.DeviceUI
         private DateTime dateTime;
         private int progress;
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The widget field is shared with the tick handler and UpadateResult, which assume it
             // is non-null once the timer runs.

@@ -76,7 +76,7 @@ namespace ProLink.DeviceUI
             A033_TubeNotFull_Active = 33,
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget currentWidget = null;
             currentWidget = this.Device.Context.GetWidget("ZeroCheckVerificationPropertyGridWidget");

@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public  bool Execute()
+        public override bool Execute()
         {
             // Closes first, then launches the property grid widget that the zero check operations
             // look up by this name.

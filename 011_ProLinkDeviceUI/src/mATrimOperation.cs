@@ -8,7 +8,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var trimSelection = string.Empty;
             // With the selection left empty neither wizard is launched, and the operation still
