@@ -8,7 +8,7 @@ namespace ProLink.Controls
     using ProLink.Core.Client;
     using ProLink.Core;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core.Configuration;
     using System.ComponentModel;
 

@@ -7,7 +7,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
 

@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using BOP;
 
 namespace ProLink.Controls
 {

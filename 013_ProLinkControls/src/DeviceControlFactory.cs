@@ -9,7 +9,7 @@ using ProLink.Core.UI;
 using System.Windows.Input;
 using NLog;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 

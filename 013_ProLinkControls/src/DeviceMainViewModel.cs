@@ -1,12 +1,9 @@
 using ProLink.Core.Client;
-using ProLink.Core.Factories;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite;
-using ProLink.Infrastructure.Security;
 using ProLink.Core.Configuration;
-using ProLink.Infrastructure.Logging;
 using System.Windows;
 
 namespace ProLink.Controls

@@ -13,21 +13,12 @@ using System.Windows.Forms;
 using Microsoft.Reporting.WinForms;
 using NLog;
 using ProLink.Core.Util;
-using ProLink.Infrastructure.EventArgs;
 using PrintDocument = System.Drawing.Printing.PrintDocument;
 using PrintPageEventArgs = System.Drawing.Printing.PrintPageEventArgs;
 using PrintPageEventHandler = System.Drawing.Printing.PrintPageEventHandler;
 using Application = System.Windows.Application;
 using MessageBoxButtons = ProLink.MessageBox.MessageBoxButtons;
-using ProLink.Utilities;
-using ProLink.General;
-using ProLink.Device.Smv;
-using ProLink.UserPreferences;
 using System.Windows.Markup;
-using ReportComponents;
-using ProLink.Core.Diagnostics;
-using ProLink.Core.Device;
-using ProLink.Infrastructure.Device;
 using ProLink.MessageBox;
 
 namespace ProLink.Controls

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using ProLink.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.UI;
 using NLog;
 using ProLink.Core.Configuration;

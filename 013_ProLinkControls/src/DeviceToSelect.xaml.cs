@@ -11,7 +11,7 @@ namespace ProLink.Controls
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.MessageBox;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core.Client.Connection;
 
     /// <summary>

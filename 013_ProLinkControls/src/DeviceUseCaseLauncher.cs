@@ -2,7 +2,7 @@
 
 using ProLink.Core;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 
 #endregion
 

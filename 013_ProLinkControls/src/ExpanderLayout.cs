@@ -10,13 +10,11 @@ using System.Diagnostics.CodeAnalysis;
 
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Communication;
 using ProLink.Core.Configuration;
-using ProLink.Core.Feature;
 using ProLink.Core.UI;
 
 using Microsoft.Practices.Composite.Logging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using NLog;
 using Microsoft.Practices.Composite;

@@ -6,11 +6,6 @@ using System.Security.Permissions;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ProLink.Controls.Control.FileSystem;
-using ProLink.Controls.Control.FileSystem.DataModel;
-using ProLink.Functions.CommandHandler;
-using ProLink.Functions.FileSystem;
-using ProLink.Utility;
 using NLog;
 using System.ComponentModel;
 using System.Windows.Controls;
@@ -18,8 +13,6 @@ using System.Windows.Interop;
 using DrawingIcon = System.Drawing.Icon;
 using ProLink.Controls.Properties;
 using WindowsIcon = System.Drawing.Icon;
-using ProLink.Functions.CommandHandler.HART.FileManagement;
-using BasicDataModel;
 
 
 

@@ -1,13 +1,10 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.ExtensionMethods;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
-using ProLink.DA;
 using ProLink.DA.Modbus;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Helpers;
 using ProLink.MessageBox;
 using ProLink.Shell;
 using System;

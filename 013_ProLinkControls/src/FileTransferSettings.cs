@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using ProLink.Core.UI;
-using ProLink.Core.Feature;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
@@ -17,7 +16,7 @@ using NLog;
 
 using MessageBox = ProLink.MessageBox.ProlinkMessageBox;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Regions;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Events;

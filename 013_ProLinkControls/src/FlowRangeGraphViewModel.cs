@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;

@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Infrastructure.Communication;
 using ProLink.DA.Modbus;
 using System;
 using System.Collections.Generic;

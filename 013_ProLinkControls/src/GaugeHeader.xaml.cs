@@ -5,7 +5,7 @@ namespace ProLink.Controls
     using ProLink.Core.Configuration;
     using ProLink.Core.UI;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -16,7 +16,7 @@ namespace ProLink.Controls
     /// <summary>
     /// Interaction logic for Gen5MeasurementConfidence.xaml
     /// </summary>
-    public partial class Gen5MeasurementConfidence : ProLink.Core.UI.ProLinkWidgetControl
+    public partial class Gen5MeasurementConfidence : ProLinkWidgetControl
     {
         #region #### members ####
         public MeasurementConfidenceBaseVM _ViewModel;

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Extensions;
 
 namespace ProLink.Controls
 {

@@ -1,8 +1,7 @@
 using System;
 
-using ProLink.Controls.PLUgin;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 

@@ -1,7 +1,7 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using NLog;
 using ProLink.Core;
 using ProLink.MessageBox;
-using ProLink.SystemTestViewers.Common;
 
 namespace ProLink.Controls
 {

@@ -10,7 +10,6 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Client;
 using System.Linq;
-using ProLink.Core.Packets;
 namespace ProLink.Controls
 {
     public class LogSessionTask

@@ -8,10 +8,9 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;
 using ProLink.Infrastructure;
-using ProLink.Infrastructure.Scheduler;
 using NLog;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace ProLink.Controls
 {

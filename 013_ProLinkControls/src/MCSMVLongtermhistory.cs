@@ -1,7 +1,6 @@
 using NLog;
 using System.ComponentModel;
 using ProLink.Core.Client;
-using ProLink.Core.Extensions;
 using ProLink.Core;
 using System;
 using System.Collections.Generic;

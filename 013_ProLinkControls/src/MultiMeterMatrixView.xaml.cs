@@ -11,7 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using NLog;
 using ProLink.Core.Client.Connection;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Threading;
 using System.ComponentModel;
 

@@ -3,7 +3,7 @@
 using System;
 using System.Windows;
 using CustomWPFColorPicker.UI.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client.Connection;
 

@@ -3,19 +3,12 @@ using System.IO;
 using System.Security.Permissions;
 using System.Windows;
 using System.Windows.Media;
-using ProLink.Controls.Control.FileSystem;
-using ProLink.Controls.Control.FileSystem.DataModel;
-using ProLink.Functions.CommandHandler;
-using ProLink.Functions.FileSystem;
-using ProLink.Utility;
 using NLog;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using DrawingIcon = System.Drawing.Icon;
 using ProLink.Controls.Properties;
 using WindowsIcon = System.Drawing.Icon;
-using ProLink.Functions.CommandHandler.HART.FileManagement;
-using BasicDataModel;
 
 
 

@@ -9,7 +9,7 @@ using Microsoft.Practices.Composite.Events;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace ProLink.Controls
 {

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Helpers;
 using ProLink.Core.UI;
 using ProLink.Controls;
 
@@ -289,7 +288,7 @@ namespace ProLink.Controls
         /// Gets or sets the container.
         /// </summary>
         /// <value>The container.</value>
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         /// <summary>
         /// Gets or sets the event aggregator.

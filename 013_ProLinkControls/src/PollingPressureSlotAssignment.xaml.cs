@@ -4,11 +4,9 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.Service;
-using ProLink.Core.Mode;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using System.Windows.Threading;
 

@@ -1,7 +1,7 @@
 namespace ProLink.Controls
 {
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

@@ -6,7 +6,7 @@ namespace ProLink.Controls
     using System.Windows.Controls;
     using System.Windows.Threading;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.Configuration;

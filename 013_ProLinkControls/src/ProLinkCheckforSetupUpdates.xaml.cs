@@ -1,5 +1,5 @@
 using NLog;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows;
 using System.Windows.Media;

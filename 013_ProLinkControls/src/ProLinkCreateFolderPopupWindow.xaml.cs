@@ -11,12 +11,11 @@ using System.Diagnostics.CodeAnalysis;
 using NLog;
 
 using Microsoft.Practices.Composite;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using ProLink.Core;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
-using ProLink.Core.Feature;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 

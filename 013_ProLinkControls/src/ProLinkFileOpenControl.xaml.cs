@@ -6,7 +6,7 @@ using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using DialogResult = System.Windows.Forms.DialogResult;

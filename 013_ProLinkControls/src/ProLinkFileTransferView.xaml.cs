@@ -10,12 +10,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using ProLink.Controls.Extensions;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.UI;
 using System.Windows.Threading;
-using ProLink.Core.Transactions;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
 using System.Windows.Documents.DocumentStructures;
@@ -23,8 +21,6 @@ using System.Windows.Input;
 using Device = ProLink.Core.Device;
 using Image = System.Windows.Controls.Image;
 using NLog;
-using ProLink.Controls.Expander;
-using ProLink.Core.HartFieldcomm.reader;
 using System.Windows.Data;
 
 namespace ProLink.Controls

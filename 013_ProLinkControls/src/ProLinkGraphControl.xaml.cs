@@ -10,9 +10,8 @@ using Gigasoft.ProEssentials;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Media;
-using ProLink.Core.Infrastructure;
 using WinForms = System.Windows.Forms;
 using ProLink.UI;
 
@@ -76,7 +75,7 @@ namespace ProLink.Controls
 		public void Close()
 		{ }
 
-		public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+		public Unity.IUnityContainer Container { get; set; }
 
 		public IEventAggregator EventAggregator { get; set; }
 

@@ -5,7 +5,7 @@ namespace ProLink.Controls
     using System.Windows.Controls;
     using System.Windows.Input;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

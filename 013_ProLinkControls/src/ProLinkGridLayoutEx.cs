@@ -1,10 +1,9 @@
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using Windows.Controls.Charting;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,10 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using ProLink.Core.Configuration;
-using ProLink.Core.Extensions;
 using System.ComponentModel;
 using ProLink.Core;
 using System.Windows.Input;
@@ -25,7 +24,7 @@ namespace ProLink.Controls
         #region Data
         #region Properties
 
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         public Microsoft.Practices.Composite.Events.IEventAggregator EventAggregator { get; set; }
 

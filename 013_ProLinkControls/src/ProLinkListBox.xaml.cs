@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using ProLink.Core;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
-using ProLink.Controls.ViewModels.UploadDownloadModel;
-using ProLink.Core.Infrastructure;
 using ProLink.Core.Common;
 
 namespace ProLink.Controls

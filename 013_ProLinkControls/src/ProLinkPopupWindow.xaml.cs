@@ -9,7 +9,6 @@ namespace ProLink.Controls
     using ProLink.Core.Client;
     using System.Collections.Generic;
     using ProLink.MessageBox;
-    using ProLink.Resources;
     #endregion
     /// <summary>
     /// Interaction logic for ProLinkPopupWindow.xaml

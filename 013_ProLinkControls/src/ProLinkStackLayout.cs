@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using ProLink.Core;
 
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using NLog.Fluent;
 using ProLink;

@@ -9,8 +9,7 @@ using System.ComponentModel;
 using ProLink.Core.Configuration;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
-using ProLink.Core.Extensions;
+using Unity;
 namespace ProLink.Controls
 {
     /// <summary>
@@ -19,7 +18,7 @@ namespace ProLink.Controls
     /// </summary>
     public class ProLinkSwitchControl : ContentControl, ProLink.Core.UI.IProLinkControl, IDisposable, ProLink.Core.UI.IProLinkDataControl, IProLinkControlEx, ProLink.Core.ILocalizable
     {
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
         public Microsoft.Practices.Composite.Events.IEventAggregator EventAggregator { get; set; }
         public ProLink.Core.ControlDefinition Definition { get; set; }
         public ProLink.Core.Client.IDeviceWidget DeviceWidget { get; set; }

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;

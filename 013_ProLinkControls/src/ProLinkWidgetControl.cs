@@ -10,13 +10,12 @@ using System.Windows.Media;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Logging;
 using ProLink.Core.UI;
 using ProLink.MessageBox;
 using ProLink.UI;
 using NLog;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 namespace ProLink.Controls

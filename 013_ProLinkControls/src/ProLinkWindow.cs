@@ -6,8 +6,7 @@ namespace ProLink.Controls
     using System;
     using System.Windows;
     using System.Windows.Media;
-    using ProLink.Infrastructure.StateManagement;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
 
     public class ProLinkWindow : Window

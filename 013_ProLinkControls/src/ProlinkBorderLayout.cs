@@ -28,7 +28,6 @@ using System.Windows.Markup;
 using PeFM =Gigasoft.ProEssentials.Enums.Fill.Mode;
 using System.Windows.Input;
 using System.ComponentModel;
-using ProLink.Core.UI.Dialogs;
 using ProLink.Core.UI;
 using System.Windows.Controls;
 using System.Windows;
@@ -36,8 +35,7 @@ using System.Windows.Media;
 using NLog;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.Unity;
-using ProLink.DA.Modbus.Tools; 
+using Unity;
 
 
 namespace ProLink.Controls

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Diagnostics;
-using ProLink.Core.Constants;
 using NLog;
 
 namespace ProLink.Controls

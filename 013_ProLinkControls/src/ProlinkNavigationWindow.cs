@@ -13,7 +13,7 @@ using ProLink.Core.UI;
 using ProLink.UI;
 using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 using IWidget = ProLink.UI.IWidget;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 namespace ProLink.Controls

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using ProLink.Controls.PromptBox;
 using ProLink.Core;
 using ProLink.Core.UI;
 using ProLink.Core.Util;

@@ -3,7 +3,7 @@ using System;
 using System.Windows.Controls;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;

@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;

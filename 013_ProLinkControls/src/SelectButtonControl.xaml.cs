@@ -11,7 +11,6 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using System.Windows.Controls.Primitives;
 using System.Linq;
-using ProLink.Core.Enum;
 
 namespace ProLink.Controls
 {

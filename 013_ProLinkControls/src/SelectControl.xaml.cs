@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using ProLink.Core.Localization;
 using NLog;
 
 

@@ -9,31 +9,15 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Microsoft.Practices.ServiceLocation;
 using ProLink.Core;
-using ProLink.Core.Clients.Messages.ModBus;
 using ProLink.Core.Util;
-using ProLink.Infastructure.Logging;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
 using Gigasoft.ProEssentials;
 using Gigasoft.ProEssentials.Enums;
-using Gigasoft.ProEssentials.Utilities;
-using ProLink.Core.Devices;
-using ProLink.HART.Constants;
-using ProLink.Core.Clients.Messages;
-using ProLink.HART.Messages;
-using ProLink.Core.Clients;
-using ProLink.ConfigurationData.Constants;
 using System.Windows.Threading;
 using CustomWPFColorPicker;
-using ProLink.Core.Archive;
-using ProLink.Core.Archive.Structures;
-using ProLink.Core.Parsers;
-using ProLink.ConfigurationData;
-using ProLink.Controls.Resources;
 using ServiceDevice = ProLink.ServiceTool.Device;
-using ProLink.IglassStrings;
 
 namespace ProLink.Controls
 {

@@ -6,7 +6,7 @@ using System.Windows.Markup;
 using ProLink.DA.HART;
 using ProLink.DA.Modbus;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading; 
 using System.Windows.Threading;
 using System.Linq;

@@ -11,9 +11,6 @@ using System.Text;
 using System.ComponentModel;
 using ProLink.Core.Util;
 using ProLink.Core;
-using ProLink.Core.Resources;
-using ProLink.Controls.Resources;
-using ProLink.CustomMessageBox;
 
 namespace ProLink.Controls
 {

@@ -1,5 +1,4 @@
 using System;
-using ProLink.SystemTestViewers.Common.DataExportUnit;
 
 namespace ProLink.Controls
 {

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using System.Windows;
 

@@ -194,7 +194,7 @@ namespace ProLink.Controls
         /// Gets or sets the container.
         /// </summary>
         /// <value>The container.</value>
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         /// <summary>
         /// Gets or sets the event aggregator.

@@ -9,13 +9,12 @@ using System.Windows.Threading;
 using System.Windows.Input;
 
 using System.Linq.Expressions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
 
 using ProLink.Core;
 using ProLink.Core.UI;
-using ProLink.Core.UI.Dialogs;
 using ProLink.Core.Client;
 using DataOrientation = Gigasoft.ProEssentials.Enums.DataOrientation;
 using Director = Gigasoft.ProEssentials.Enums.Director;

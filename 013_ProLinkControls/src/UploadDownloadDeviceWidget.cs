@@ -1,7 +1,7 @@
 namespace ProLink.Controls
 {
     using Microsoft.Practices.Composite.Presentation.Commands;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using NLog;
     using ProLink.Controls.ViewModels;
     using ProLink.Core;

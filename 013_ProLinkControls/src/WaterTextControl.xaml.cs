@@ -7,9 +7,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Infrastructure.Resources;
 using ProLink.Core.Configuration;
-using ProLink.Core.Events;
 using System.Security;
 
 

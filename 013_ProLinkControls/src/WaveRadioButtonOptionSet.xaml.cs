@@ -5,12 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ProLink.Core;
-using ProLink.Infrastructure.Resources;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
-using ProLink.Core.Events;
 using ProLink.MessageBox;
-using ProLink.Core.Utilities;
 using System.Security;
 
 namespace ProLink.Controls

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using ProLink.Core.Configuration;
-using ProLink.Core.HARTDD;
 using ProLink.Core.UI;
 
 namespace ProLink.Controls

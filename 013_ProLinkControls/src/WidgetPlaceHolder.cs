@@ -6,7 +6,7 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 namespace ProLink.Controls

@@ -8,9 +8,6 @@ using System.ComponentModel;
 using ProLink.UI;
 using ProLink.Core.UI;
 using ProLink.Core;
-using ProLink.ProcessVariables;
-using ProLink.ProcessModel;
-using ProLink.ProcessModel.Components;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -20,9 +17,8 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Regions;
-using ProLink.Controls.Miscellaneous;
 using System.Threading;
 using NLog;
 
@@ -39,7 +35,7 @@ namespace ProLink.Controls
         Thread _TabBackgroundSetter;
         private delegate void UpdateBackgroundforTabItemDelegate();
         public IDeviceContext Context { get; set; }
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
         public Microsoft.Practices.Composite.Events.IEventAggregator EventAggregator { get; set; }
 
         #region Public Properties

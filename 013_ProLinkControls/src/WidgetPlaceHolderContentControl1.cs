@@ -11,7 +11,7 @@ using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.UI;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 namespace ProLink.Controls

@@ -10,7 +10,6 @@ using System.Windows;
 using ProLink.MessageBox;
 using System.Threading;
 using System.Windows.Threading;
-using ProLink.Core.Util.Formatting;
 
 namespace ProLink.Controls
 {

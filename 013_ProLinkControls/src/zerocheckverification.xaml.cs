@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
-using ProLink.Core.CommunicationChannel;
-using ProLink.Core.Node;
 
 namespace ProLink.Controls
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using ProLink.Core.Enums;
-using ProLink.Core.ExtensionMethods;
 using ProLink.Core;
 using SciChart.Core.Extensions;
 

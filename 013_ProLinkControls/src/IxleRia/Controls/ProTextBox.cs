@@ -1,4 +1,3 @@
-using IxleRia.Core;
 using System;
 using System.Windows;
 using System.Windows.Controls;
