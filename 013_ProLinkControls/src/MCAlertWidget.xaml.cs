@@ -16,7 +16,6 @@ using ProLink.Core.Configuration;
 using ProLink.Controls;
 using NLog;
 using Image = System.Drawing.Image;
-using ProLink.DA.HART;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 

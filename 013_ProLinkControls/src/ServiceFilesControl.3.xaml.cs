@@ -14,7 +14,6 @@ using ProLink;
 using System.Windows.Threading;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
-using ProLink.DA.HART;
 using System.Diagnostics;
 using ProLink.Core.Util;
 using ProLink.Core.Client;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using ProLink.DA.HART;
 using ProLink.DA.Modbus;
 using Microsoft.Practices.Composite.Events;
 using Unity;

@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DA.HART;
 using ProLink.DA.Modbus;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;

@@ -8,7 +8,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.DA.HART;
 using ProLink.DA.Modbus;
 using NLog;
 

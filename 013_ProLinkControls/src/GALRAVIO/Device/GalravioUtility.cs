@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ProLink.Controls;
 
 namespace GALRAVIO.Device
 {
