@@ -9,6 +9,15 @@ namespace ProLink.Core
         Warning,
         Good,
         Edit,
-
+        // Further states the input controls show (ProLink.Controls' StatusControl), appended so the
+        // values above keep their numbers.
+        NEEDS_WRITE,
+        ReadOk,
+        Valid,
+        Waiting,
+        OutBound,
+        Success,
+        Unknown,
+        WriteHot,
     }
 }

@@ -15,10 +15,7 @@ namespace ProLink.Controls
 
     public delegate void OnCancellationComplete();
 
-    /// <summary>
-    /// Raised with the trigger that was signaled.
-    /// </summary>
-    public delegate void TriggerSignaledDelegate(Trigger trigger);
+    // TriggerSignaledDelegate (raised with the trigger that was signaled) is declared with Trigger.
 
   
 }

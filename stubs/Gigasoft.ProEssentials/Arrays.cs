@@ -34,3 +34,10 @@ namespace Gigasoft.ProEssentials
         public void Clear(int size) => _Values.Clear();
     }
 }
+
+namespace Gigasoft.ProEssentials
+{
+    // Named only in using aliases of ProLink.Controls (ProlinkBorderLayout, UnitTextControl); no member is used.
+    public class XYPhysicalData { }
+    public class XYScaling { }
+}

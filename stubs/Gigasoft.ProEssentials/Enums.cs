@@ -2,6 +2,7 @@
 namespace Gigasoft.ProEssentials.Enums
 {
     public enum AllowZooming { None, Horizontal, Vertical, HorzAndVert }
+    public enum AxisLocation { None, Left_Y, Right_Y }
     public enum AnnotationInFront { Behind, InFront, DrawInFront }
     public enum CursorPromptLocation { Top, ToolTip, UpleftOuterEdge }
     public enum CursorPromptStyle { None, XValue, YValue, XYValues }

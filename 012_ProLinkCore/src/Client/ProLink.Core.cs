@@ -1949,3 +1949,13 @@ namespace ProLink.Core.Client
         A033_TubeNotFull_Active = 33
     }
 }
+namespace ProLink.Core.UI
+{
+    /// <summary>
+    /// Marks a ProLink control that shows or edits device data (text blocks, check boxes, radio
+    /// buttons, switches, image status controls); its members are those of IProLinkControl.
+    /// </summary>
+    public interface IProLinkDataControl : IProLinkControl
+    {
+    }
+}
