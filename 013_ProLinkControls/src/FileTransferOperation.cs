@@ -6,7 +6,6 @@ using ProLink.Core.Util;
 using ProLink.DA.Modbus;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
-using ProLink.Shell;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

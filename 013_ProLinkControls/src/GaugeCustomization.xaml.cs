@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Timers;
-using Microsoft.Practices.ObjectBuilder2;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;

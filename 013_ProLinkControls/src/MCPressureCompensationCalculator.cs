@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Threading;
 using MessageBoxImage = System.Windows.MessageBoxImage;
-using MessageBoxResult = ProLink.MessageBox.MessageBoxResult;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;

@@ -20,7 +20,6 @@ using ProLink.Controls;
 using System.Windows.Controls.Primitives;
 using ProLink.MessageBox;
 using ProLink.Core.Util;
-using WIN = ProLink.Windows;
 using Microsoft.Win32;
 
 

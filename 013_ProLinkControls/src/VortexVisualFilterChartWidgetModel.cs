@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
+using IxleRia.Controls;
 using NLog;
 using SciChart.Charting.ViewportManagers;
 using SciChart.Charting.Visuals.Annotations;
