@@ -20,7 +20,7 @@ namespace ProLink.Controls
 	/// <summary>
 	///     Alert Detailed view Interaction logic
 	/// </summary>
-	public partial class AlertDetailedView : Window, IProLinkControlEx, IDisposable
+	public partial class AlertDetailedView : Window, IProLinkControl, IProLinkControlEx, IDisposable
 	{
 		AlertDeviceWidget _AlertDeviceWidget;
 

@@ -10,7 +10,7 @@ using ProLink.Core.UI;
 
 namespace ProLink.Controls
 {
-    public partial class ConfigAlertPopupView : Window, IProLinkControlEx, IDisposable
+    public partial class ConfigAlertPopupView : Window, IProLinkControl, IProLinkControlEx, IDisposable
     {
         #region Private Members
         private AlertDeviceWidget _AlertDeviceWidget = null;

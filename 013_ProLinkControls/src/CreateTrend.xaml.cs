@@ -18,6 +18,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
 using ProLink.MessageBox;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.Controls
 {

@@ -1123,6 +1123,29 @@ namespace ProLink.Controls
             return r.Replace(input, String.Empty);
         }
 
+        /// <summary>
+        /// The devices the connection service holds (all connected devices).
+        /// </summary>
+        public DeviceCollection GetDevices()
+        {
+            return Context.ConnectionService.GetDevices();
+        }
+
+        /// <summary>
+        /// Takes this device's dashboard out of the "DeviceRegion" and shuts the device down (its
+        /// value containers and features are closed).
+        /// </summary>
+        public void Close()
+        {
+            if (_regionManager != null && DeviceDashboard != null)
+            {
+                IRegion deviceRegion = _regionManager.Regions["DeviceRegion"];
+                if (deviceRegion != null)
+                    deviceRegion.Remove(DeviceDashboard);
+            }
+            ShutDown();
+        }
+
         private DeviceReportPrint printReport;
         public void Print()
         {

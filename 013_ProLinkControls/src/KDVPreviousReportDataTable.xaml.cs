@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
+using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;

@@ -7,6 +7,7 @@ using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using ProLink.Core.Configuration;
 using ProLink.Controls;
 
 namespace ProLink.Controls

@@ -10,6 +10,7 @@ namespace ProLink.Controls
     using System.Windows.Controls;
     using NLog;
     using Core = ProLink.Core;
+    using IValueFormatter = ProLink.Core.IValueFormatter;
 
     /// <summary>
     /// A control that displays a value bound to a data item, together with its label and unit

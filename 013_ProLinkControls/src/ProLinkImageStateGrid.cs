@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Core=ProLink.Core;
 using ProLink.Core.UI;
 using System.Drawing;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.Controls
 {

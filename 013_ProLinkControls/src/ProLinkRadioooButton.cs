@@ -217,6 +217,14 @@ namespace ProLink.Controls
             Context.Device.RemoveControl(DeviceWidget);
         }
 
+        public void Dispose()
+        {
+            this.Checked -= ProLinkRadioButton_Checked;
+            this.Unchecked -= ProLinkRadioButton_Unchecked;
+            if (DataItem != null)
+                DataItem.PropertyChanged -= DataItem_PropertyChanged;
+        }
+
         #region ILocalizable members
 
         /// <summary>

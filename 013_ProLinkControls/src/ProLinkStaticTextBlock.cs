@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 

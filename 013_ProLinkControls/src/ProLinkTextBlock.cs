@@ -66,6 +66,13 @@ namespace ProLink.Controls
             Text = Context.ResourceProvider.GetString(Definition.Label);
         }
 
+        /// <summary>
+        /// The text block binds no data item and holds no handlers, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+
         #region ILocalizable members
 
         public void OnCultureChanged(string culture)

@@ -44,6 +44,15 @@ namespace ProLink.Controls
 
         public bool Visible { get; set; }
 
+        public bool HideorShowVisibility { get; set; }
+
+        /// <summary>
+        /// The view holds no data items or handlers of its own, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+
         public void Initialize()
         {
             DeviceWidget = new DeviceWidget(this.Context);
