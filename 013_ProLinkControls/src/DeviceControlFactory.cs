@@ -65,7 +65,7 @@ namespace ProLink.Controls
         /// </summary>
         public static UIElement CreateWidget(IUnityContainer unityContainer, IEventAggregator eventAggregator, 
             IDeviceContext context, IProLinkContainerControl proLinkContainer, 
-            ControlDefinition controlDefinition, DependencyObject container)
+            ControlDefinition controlDefinition, DependencyObject container = null)
         {
             var retval = SelectTemplate(controlDefinition, container).LoadContent() as UIElement;
 

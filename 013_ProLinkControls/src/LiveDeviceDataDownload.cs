@@ -262,6 +262,12 @@ namespace ProLink.Controls
             return status;
         }
     
+        /// <summary>The number of items the device's data item section defines.</summary>
+        public int GetTotalItemToCollect()
+        {
+            return _dataItemSection == null ? 0 : _dataItemSection.GetElementCount();
+        }
+
         #endregion
     }
 }

@@ -355,6 +355,13 @@ namespace ProLink.Controls
 
         public ClientNDDADevice Device {get;set;}
 
+        /// <summary>The number of values the file's data value section holds.</summary>
+        public int GetTotalItemToCollect()
+        {
+            Section dataValueSection = _fileToDeviceUploadHelpers.Configuration.GetSection("dataValueSection");
+            return dataValueSection == null ? 0 : dataValueSection.GetElementCount();
+        }
+
         #endregion
     }
 }
