@@ -460,7 +460,7 @@ namespace ProLink.Controls
         /// </summary>
         private void DeviceWiseCasesForCalibrationData(int count)
         {
-           switch(Device.Identity.DeviceTypeCode)
+           switch((uint)Device.Identity.DeviceTypeCode)
             {
                 case (uint)DeviceTypeCode.Trinity:
                     if (stringArrayForCalibrationData[count].ToString() != "CoreProcessorFinalAssemblyNumber_Int32" && stringArrayForCalibrationData[count].ToString() != "CoreProcessorFinalAssemblyNumber")
