@@ -30,6 +30,30 @@ namespace ProLink.Core
         TransferStopped = 17,
         DeviceDisconnected = 18,
         FileAccessError = 19,
-        ProtocolError = 20
+        ProtocolError = 20,
+        // States of the screens' file transfers (FileTransferOperation and the screens that follow it).
+        None = 21,
+        Initialization = 22,
+        Completed = 23,
+        Failure = 24,
+        Cancelled = 25,
+        FileOpenError = 26,
+        ReadWriteFailure = 27,
+        ReadCompleted = 28,
+        FileNotFound = 29,
+        FileTransferCancelled = 30,
+        MaxTimeOutExceeded = 31,
+        Warning = 32,
+        RecentlyComplete = 33,
+        FileTransfercompleted = 34,
+        FileTransferfailed = 35,
+        ScanFaileaDuetoEmptyFolder = 36,
+        FileScanComplete = 37,
+        FileTransferFailedDuetoSDCard = 38,
+        FileTransferCompleted = 39,
+        FileTransferFailTooOpenFile = 40,
+        FileTransferFailtoWriteorReadCompletely = 41,
+        FileTransferWriteFailToPC = 42,
+        FileTransferReadFailFromMeter = 43
     }
 }

@@ -17,5 +17,11 @@ namespace ProLink.Core
         AboveNormal = Medium,
         BelowNormal = Low,
         InUserCommand = High,
+        RealTime = Critical,
+        UserOperationVeryHigh = Critical,
+        UserInteractive = High,
+        NormalMin = Normal,
+        Background = Low,
+        Buffered = Low,
     }
 }

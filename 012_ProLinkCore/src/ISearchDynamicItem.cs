@@ -8,7 +8,10 @@ namespace ProLink.Core
     public enum SearchType
     {
         SearchActiveDevice = 0,
-        SearchAllDevices = 1
+        SearchAllDevices = 1,
+        // The names of the search options menu: the device focused last, or every connected device.
+        RecentFocusedDevice = SearchActiveDevice,
+        ConnectedDevice = SearchAllDevices
     }
 
     /// <summary>

@@ -31,7 +31,18 @@ namespace ProLink.Core
         JF_READ_STATUS,
         JF_RECOVERPREVMSG,
         JF_WRITE_CRC,
-        JF_WAIT_STATUPDATE
+        JF_WAIT_STATUPDATE,
+        // Steps of the screens' JFile transfer (FileTransferOperation).
+        READY,
+        SET_DIRECTORY,
+        CHECK_ACCESS,
+        CHECK_RESPONSE,
+        WAIT_R0609,
+        WAIT_R0623,
+        WAIT_R0635,
+        LOOP,
+        SEND_CRC,
+        ERROR_SIGNAL
 
 
     }

@@ -6,6 +6,8 @@ namespace ProLink.Core
     public enum ProductTypes
     {
         Basic = 0,
-        Professional
+        Professional,
+        /// <summary>The dual-core edition: the MC flow range and multiphase history screens are left out.</summary>
+        DualCore
     }
 }

@@ -29,9 +29,9 @@ namespace ProLink.Controls
 
         public double MaxValue { get; set; }
 
-        public int MajorDivisionsCount { get; set; }
+        public double MajorDivisionsCount { get; set; }
 
-        public int MinorDivisionsCount { get; set; }
+        public double MinorDivisionsCount { get; set; }
 
         public double CurrentValue
         {
@@ -47,7 +47,7 @@ namespace ProLink.Controls
         {
             Children.Clear();
             double radius = Width / 2;
-            int major = Math.Max(1, MajorDivisionsCount), minor = Math.Max(1, MinorDivisionsCount);
+            int major = Math.Max(1, (int)MajorDivisionsCount), minor = Math.Max(1, (int)MinorDivisionsCount);
             for (int i = 0; i <= major * minor; i++)
             {
                 double angle = (StartAngle + SweepAngle * i / (major * minor)) * Math.PI / 180;

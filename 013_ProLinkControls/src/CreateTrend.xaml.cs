@@ -1,3 +1,5 @@
+using IValueFormatter = ProLink.Core.IValueFormatter;
+using Group = ProLink.Core.Group;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,3 +1,4 @@
+using IValueFormatter = ProLink.Core.IValueFormatter;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;

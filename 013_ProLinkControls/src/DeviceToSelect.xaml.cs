@@ -35,6 +35,23 @@ namespace ProLink.Controls
         private ObservableCollection<CheckedDevice> _SelectedDeviceList;
 
         /// <summary>
+        /// Lists the connected devices, those of AlreadySelectedDeviceList ticked.
+        /// </summary>
+        public void Initialize()
+        {
+            _ResourceProvider = Container.Resolve<IResourceProvider>();
+            _ConnectionService = Container.Resolve<IConnectionService>();
+            SelectedDeviceList = new DeviceCollection();
+            _SelectedDeviceList = new ObservableCollection<CheckedDevice>();
+            foreach (ClientNDDADevice device in _ConnectionService.GetDevices())
+            {
+                bool selected = AlreadySelectedDeviceList != null && AlreadySelectedDeviceList.Contains(device);
+                _SelectedDeviceList.Add(new CheckedDevice { Device = device, IsChecked = selected });
+            }
+            LstDeviceToCompare.ItemsSource = _SelectedDeviceList;
+        }
+
+        /// <summary>
         /// Removes only from SelectedDeviceList, which must already exist when a box is cleared.
         /// </summary>
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)

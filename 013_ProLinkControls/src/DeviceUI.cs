@@ -15,6 +15,7 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Regions;
 using Unity;
+using Unity.Lifetime;
 using ProLink.Controls.UserControls;
 using ProLink.Core;
 using ProLink.Core.Client;

@@ -28,6 +28,7 @@ namespace ProLink.Controls
             new ProLinkDeviceTabWindow
                 {
                     Context = Context,
+                    Container = Container,
                     LauncherDefinition = launchWidgetDefinition
                 }.Show();
         }

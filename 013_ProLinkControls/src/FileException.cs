@@ -18,6 +18,11 @@ namespace ProLink.Controls
         ERR_BlindUIProcessingCmd = 21,
         ERR_NoFreeSpaceOnSD = 22,
         ERR_InvalidDataByteNum = 23,
-        ERR_ResendRequest = 24
+        ERR_ResendRequest = 24,
+        /// <summary>
+        /// The code a device gives while a directory read is still running: its value is not in the code
+        /// base (the Modbus handlers' copies stop at 24), so it holds one no device reports.
+        /// </summary>
+        ERR_OperationInProgress = -1
     }
 }

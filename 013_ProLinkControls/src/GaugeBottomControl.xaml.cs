@@ -502,7 +502,7 @@ namespace ProLink.Controls
             // device settings.
             SetDataItem(name);
             Definition.DataItem = name;
-            switch (((DataItemDefinition)Definition).Name)
+            switch (Definition.Name)
             {
                 case "ProcessVariable21":
                     Context.Device.Settings.ProcessVariableSettings.ProcessVariable21 = name;

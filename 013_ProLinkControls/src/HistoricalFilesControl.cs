@@ -8,6 +8,7 @@ namespace ProLink.Controls
     using NLog;
     using ProLink.Controls.UserControls;
     using ProLink.Core;
+    using ProLink.Core.Util;
     using ProLink.MessageBox;
 
     /// <summary>

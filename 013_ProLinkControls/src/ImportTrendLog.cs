@@ -8,7 +8,7 @@ namespace ProLink.Controls
     public class ImportTrendLog
     {
         public string Name { get; set; }
-        public object Value { get; set; }
+        public float Value { get; set; }
         public string Unit { get; set; }
         public string Label { get; set; }
         public string Time { get; set; }

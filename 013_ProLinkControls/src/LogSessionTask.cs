@@ -1,3 +1,4 @@
+using IValueFormatter = ProLink.Core.IValueFormatter;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -7,6 +7,7 @@ using System.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;
+using ProLink.Core.UI;
 using ProLink.Infrastructure;
 using NLog;
 using System.Windows;
@@ -16,7 +17,7 @@ namespace ProLink.Controls
 {
     public partial class LogSessionViewModel : ILogSessionObserver, ILogDeviceReadCallbackListner, INotifyPropertyChanged
     {
-        private readonly Logger log = LogService.GetLog();
+        private readonly Logger log = LogManager.GetCurrentClassLogger();
        
         private static LogSessionScheduler _scheduler; 
         private static LogSessionTaskManager _manager;
@@ -223,6 +224,60 @@ namespace ProLink.Controls
             _scheduler = new LogSessionScheduler();
             _manager = new LogSessionTaskManager();
             _scheduler.Start();
+        }
+
+        /// <summary>
+        /// The view model of the log session screen: the device and resource provider come from the
+        /// screen's context, the tree lists the device's loggable groups.
+        /// </summary>
+        public LogSessionViewModel(ILogSesionControl userControl, IUnityContainer container)
+        {
+            _UserControl = userControl;
+            _container = container;
+            IProLinkControl control = (IProLinkControl)userControl;
+            _Device = control.Context.Device;
+            _StringProvider = control.Context.ResourceProvider;
+            if (container != null && container.IsRegistered<IConnectionService>())
+                _conService = container.Resolve<IConnectionService>();
+            _LogTemplates = new LogVariableCollection();
+            lstSensorIndexModels = new List<string>();
+            _TimeUnitType = new Dictionary<TimeUnitTypeInfo, string>();
+            foreach (TimeUnitTypeInfo unit in Enum.GetValues(typeof(TimeUnitTypeInfo)))
+                _TimeUnitType[unit] = _StringProvider.GetString(unit.ToString());
+            _GroupCollection = new ObservableCollection<LogVariableViewModel>();
+            InitializeTreeView();
+        }
+
+        /// <summary>
+        /// Registers the session's task with the task manager (once), hands it the file writer and the
+        /// file, and sets its scheduled start and stop.
+        /// </summary>
+        internal void AddSessionToTaskManger()
+        {
+            LogSessionTask task = _manager.GetTask(LogSession.Id.ToString());
+            if (task == null)
+            {
+                task = new LogSessionTask(_Device, _scheduler, LogSession, this, _manager);
+                task.StringProvider = _StringProvider;
+                task.LogCallBackListner = this;
+                task.Attach(this);
+                _manager.AddTask(task);
+            }
+            task.TextFileWriter = _TextFileWriter;
+            task.FilePath = _FilePath;
+            if (LogSubSession.ScheduledStartTime.HasValue)
+                SetStartTime(LogSubSession.ScheduledStartTime.Value);
+            if (LogSubSession.ScheduledStopTime.HasValue)
+                SetStopTime(LogSubSession.ScheduledStopTime.Value);
+        }
+
+        /// <summary>Starts logging now (the session is registered first).</summary>
+        public void Start()
+        {
+            AddSessionToTaskManger();
+            LogSessionTask task = _manager.GetTask(LogSession.Id.ToString());
+            if (task != null)
+                _manager.StartTask(task);
         }
 
         public Dictionary<TimeUnitTypeInfo, string> TimeUnitType

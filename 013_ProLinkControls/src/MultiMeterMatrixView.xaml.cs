@@ -127,6 +127,18 @@ namespace ProLink.Controls
         }
 
         /// <summary>
+        /// Takes the resource provider and connection service from the container and shows the devices
+        /// given (as ReInitialize does for a later selection).
+        /// </summary>
+        public void Initialize(DeviceCollection deviceCollection)
+        {
+            ResourceProvider = Container.Resolve<IResourceProvider>();
+            _ConnectionService = Container.Resolve<IConnectionService>();
+            Map = new Dictionary<ClientNDDADevice, IDeviceDataSubscription>();
+            ReInitialize(deviceCollection);
+        }
+
+        /// <summary>
         /// Adds newly selected devices first, then removes every connected device not in the new
         /// selection, then rebuilds the variable groups. A null selection changes nothing.
         /// </summary>

@@ -1,5 +1,7 @@
 namespace ProLink.Controls
 {
+    using ColumnDefinition = System.Windows.Controls.ColumnDefinition;
+    using RowDefinition = System.Windows.Controls.RowDefinition;
     using System;
     using System.Windows;
     using System.Windows.Controls;

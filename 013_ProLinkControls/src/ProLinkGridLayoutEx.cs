@@ -1,3 +1,5 @@
+using ColumnDefinition = System.Windows.Controls.ColumnDefinition;
+using RowDefinition = System.Windows.Controls.RowDefinition;
 using Microsoft.Practices.Composite.Events;
 using Unity;
 using ProLink.Core;

@@ -91,7 +91,7 @@ namespace ProLink.Controls
                 groupDefinition.FontWeight = System.Windows.FontWeights.SemiBold.ToString();
                 // Every other group gets a LineSelect control as its header. It is created with no
                 // parent control but with this group as its container.
-                UIElement uiElm = DeviceControlFactory.CreateControl(DeviceWidget, (IProLinkControl)null, (ControlDefinition)groupDefinition, (IProLinkContainerControl)this);
+                UIElement uiElm = DeviceControlFactory.CreateControl(DeviceWidget, (IProLinkContainerControl)this, (ControlDefinition)groupDefinition, this);
                 this.Header = uiElm;
             }
             Context.ResourceProvider.LanguageChanged += ResourceProvider_LanguageChanged;

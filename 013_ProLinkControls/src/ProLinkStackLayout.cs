@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ProLink.Core;
 
 using ProLink.Core.UI;
@@ -20,7 +21,7 @@ namespace ProLink.Controls
     /// StackPanel that creates child controls from a StackLayoutDefinition. It can reorder them
     /// alphabetically by their localized label.
     /// </summary>
-    public class ProLinkStackLayout : StackPanel, IProLinkContainerControl, IProLinkControlEx
+    public class ProLinkStackLayout : StackPanel, IProLinkControl, IProLinkContainerControl, IProLinkControlEx
     {
          public bool _Enabled;
          public bool _Visible;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Media;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.Configuration;
 using System.Windows.Media.Effects;
 using System.Windows.Input;
 using MahApps.Metro.Controls;

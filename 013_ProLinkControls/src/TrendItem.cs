@@ -12,7 +12,7 @@ namespace ProLink.Controls
         /// <summary>
         /// Stays at the enum's default value when the two-argument constructor is used.
         /// </summary>
-        private Gigasoft.ProEssentials.Enums.AxisLocation _Axis;
+        private AxisLocation _Axis;
         /// <summary>
         /// No constructor sets this, so it stays null until assigned.
         /// </summary>

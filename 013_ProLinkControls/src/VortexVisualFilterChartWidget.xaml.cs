@@ -1,3 +1,4 @@
+using IxleRia.Controls;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
@@ -230,7 +231,7 @@ namespace ProLink.Controls
             this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", GetControlValue("PrimaryVariableAt4mA"));
             this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", GetControlValue("PrimaryVariableAt20mA"));
             AdjGrphRange.Text = this.DeviceWidget.ResourceProvider.GetString("AdjustGraphAxisCol");
-            this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text.Text);
+            this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text);
           
             // The window can be null while the control is not hosted yet, so the minimize change
             // is skipped in that case.
@@ -293,8 +294,8 @@ namespace ProLink.Controls
             {
                 if (PopupAxisChange == false)
                 {
-                    this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", PrimaryVariableAt4mA.Text.Text);
-                    this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", PrimaryVariableAt20mA.Text.Text);
+                    this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", PrimaryVariableAt4mA.Text);
+                    this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", PrimaryVariableAt20mA.Text);
                 }
                 else
                 {
@@ -323,8 +324,8 @@ namespace ProLink.Controls
             {
                 if (PopupAxisChange == false)
                 {
-                    this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text.Text);
-                    this.DeviceWidget.SetValue("ShreddingFreqURVXaml", SheddingFrequencyatURV.Text.Text);
+                    this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text);
+                    this.DeviceWidget.SetValue("ShreddingFreqURVXaml", SheddingFrequencyatURV.Text);
                 }
                 else
                 {
@@ -441,8 +442,8 @@ namespace ProLink.Controls
                     };
                 }
 
-                double maxAmplitude = Math.Pow(10, Math.Ceiling(Math.Log10(Convert.ToDouble(AmplitudeMaxXaml.Text.Text))));
-                double minAmplitude = Math.Pow(10, Math.Floor(Math.Log10(Convert.ToDouble(AmplitudeMinXaml.Text.Text))));
+                double maxAmplitude = Math.Pow(10, Math.Ceiling(Math.Log10(Convert.ToDouble(AmplitudeMaxXaml.Text))));
+                double minAmplitude = Math.Pow(10, Math.Floor(Math.Log10(Convert.ToDouble(AmplitudeMinXaml.Text))));
                 _DataModel.YAxis = new LogarithmicNumericAxis
                 {
                     TextFormatting = "0.00",
@@ -1377,7 +1378,7 @@ namespace ProLink.Controls
                 OptimizingSigHeading.Text = this.DeviceWidget.ResourceProvider.GetString("OptimizeSignalProcessingCol");
 
                 string fixedDensityValue = string.Format(DeviceWidget.Context.ResourceProvider.GetString("FixedProcessDensityValue"),
-                                                                                                   FixedProcessDensity.Text.Text, FixedProcessDensityUnits.SelectedItem);
+                                                                                                   FixedProcessDensity.Text, FixedProcessDensityUnits.SelectedItem);
                 this.FixedProcessDensityValue.Text = fixedDensityValue;
 
             }

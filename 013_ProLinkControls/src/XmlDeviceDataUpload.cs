@@ -9,7 +9,9 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 using ProLink.DA.Modbus;
+using ProLink.DA.HART;
 using NLog;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 namespace ProLink.Controls
 {

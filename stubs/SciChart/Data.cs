@@ -85,4 +85,14 @@ namespace SciChart.Core.Extensions
             return Convert.ToDouble(comparable, CultureInfo.InvariantCulture);
         }
     }
+
+    public static class EnumerableExtensions
+    {
+        /// <summary>Runs the action on each item, in order.</summary>
+        public static void ForEachDo<T>(this System.Collections.Generic.IEnumerable<T> items, Action<T> action)
+        {
+            foreach (T item in items)
+                action(item);
+        }
+    }
 }

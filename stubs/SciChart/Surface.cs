@@ -31,7 +31,7 @@ namespace SciChart.Charting
 
 namespace SciChart.Charting.Visuals
 {
-    public enum ZoomStates { UserZooming, AtExtents }
+    public enum ZoomStates { UserZooming, AtExtents, UnZoomed }
 
     /// <summary>The chart: series, axes, annotations and a modifier. Nothing is drawn.</summary>
     public class SciChartSurface : Control, IDisposable

@@ -8,7 +8,7 @@ using ProLink.Core.Util;
 namespace ProLink.Core.Configuration
 {
     /// <summary>
-    /// Reads nested add elements into typed definitions: typeof names an entry of typeSection, the
+    /// Reads nested add elements (or elements named after a typeSection entry) into typed definitions: typeof names an entry of typeSection, the
     /// element's attributes fill the [ConfigXMLField] properties, and XML nesting gives the children.
     /// typeof="type" makes the TypeDefinition entries of typeSection itself.
     /// </summary>
@@ -32,11 +32,18 @@ namespace ProLink.Core.Configuration
             IConfigurationElement parent = this;
             while (reader.Read())
             {
-                if (!reader.IsStartElement() || reader.Name != "add")
+                if (!reader.IsStartElement())
                 {
                     continue;
                 }
-                string typeOf = reader.GetAttribute("typeof");
+                // <add typeof="X" .../>, or <X .../> where X is a typeSection entry (the form of saved
+                // configuration files: <ItemValue name="..." value="..."/>).
+                bool named = reader.Name != "add";
+                if (named && ((Configuration)_Configuration).GetConfigElementType(reader.Name) == null)
+                {
+                    continue;
+                }
+                string typeOf = named ? reader.Name : reader.GetAttribute("typeof");
                 Type type = typeOf == "type" ? typeof(TypeDefinition)
                     : string.IsNullOrEmpty(typeOf) ? null : ((Configuration)_Configuration).GetConfigElementType(typeOf);
                 if (type == null)
@@ -49,6 +56,10 @@ namespace ProLink.Core.Configuration
                 {
                     element = (ConfigurationElement)Activator.CreateInstance(type);
                     Fill(element, reader);
+                    if (named)
+                    {
+                        element.TypeOf = typeOf;
+                    }
                 }
                 catch (Exception ex)
                 {

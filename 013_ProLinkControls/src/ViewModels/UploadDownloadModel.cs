@@ -55,14 +55,44 @@ namespace ProLink.Controls.ViewModels
             PromptVariableList = new HashSet<string>();
         }
 
+        /// <summary>The model of a device alone (XmlDeviceDataUpload decodes its legacy feature key with it).</summary>
+        public UploadDownloadModel(ClientNDDADevice device)
+        {
+            _Device = device;
+            GroupCollection = new ObservableCollection<UploadDownloadItemInfo>();
+            PromptVariableList = new HashSet<string>();
+        }
+
+        private readonly ClientNDDADevice _Device;
+
         private ClientNDDADevice Device
         {
-            get { return _Widget.Context.Device; }
+            get { return _Device ?? _Widget.Context.Device; }
         }
 
         private IResourceProvider ResourceProvider
         {
-            get { return _Widget.Context.ResourceProvider; }
+            get { return _Widget != null ? _Widget.Context.ResourceProvider : _Device.ResourceProvider; }
+        }
+
+        /// <summary>
+        /// The features a legacy feature key (FeatureKeyCode) enables: the name of each single-bit
+        /// FeatureKeyList member whose bit is set (the first name of a bit that has several).
+        /// </summary>
+        public List<string> GetLegacyFeatures(uint deviceFeatures)
+        {
+            List<string> features = new List<string>();
+            List<int> bits = new List<int>();
+            foreach (FeatureKeyList feature in Enum.GetValues(typeof(FeatureKeyList)))
+            {
+                int bit = (int)feature;
+                if (bit != 0 && (bit & (bit - 1)) == 0 && (deviceFeatures & (uint)bit) != 0 && !bits.Contains(bit))
+                {
+                    bits.Add(bit);
+                    features.Add(Enum.GetName(typeof(FeatureKeyList), feature));
+                }
+            }
+            return features;
         }
 
         #region Bound properties
@@ -424,8 +454,7 @@ namespace ProLink.Controls.ViewModels
             else if (Operation == OperationType.OperationDownload)
             {
                 source = new LiveDeviceDataDownload(Device);
-                // The file side of a save is XmlDeviceDataUpload, which joins with ProLink.DA.HART.
-                destination = null;
+                destination = new XmlDeviceDataUpload(Device, ResourceProvider, FilePath);
                 foreach (string name in selected)
                     items.Add(new ItemValue(name));
             }

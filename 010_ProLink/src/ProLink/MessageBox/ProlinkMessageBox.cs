@@ -21,7 +21,14 @@ namespace ProLink.MessageBox
         YesCancel = 9,
         // The spelling many callers use for OK and OKCancel.
         Ok = OK,
-        OkCancel = OKCancel
+        OkCancel = OKCancel,
+        // Sets the screens name after their answers, shown with the buttons of the set they map to:
+        // Save / Don't save / Cancel, Yes / No / Cancel in another order, Yes / Retry (Retry as Cancel), and
+        // Yes / No / All (All answers as Yes).
+        SaveDontSaveCancel = ApplyDiscardCancel,
+        CancelYesNo = YesNoCancel,
+        YesRetry = YesCancel,
+        YesNoAll = YesNo
     }
     public enum MessageBoxDefaultButton
     {
@@ -45,7 +52,10 @@ namespace ProLink.MessageBox
         Discard = 9,
         Continue = 10,
         // The spelling some callers use for OK.
-        Ok = OK
+        Ok = OK,
+        // The answers of the SaveDontSaveCancel and YesRetry sets.
+        Save = Apply,
+        Retry = Cancel
     }
 
     /// <summary>
