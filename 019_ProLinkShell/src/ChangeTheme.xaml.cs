@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ServiceModel.PeerResolvers;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,7 +8,7 @@ namespace ProLink.Shell
 	/// <summary>
 	/// Interaction logic for ChangeTheme.xaml
 	/// </summary>
-    public partial class ChangeTheme : ProLink.Controls.ProlinkWindow
+    public partial class ChangeTheme : ProLink.Controls.ProLinkWindow
     {
        
         private Dictionary<string, string> ThemeDictionary = new Dictionary<string, string>();
