@@ -49,6 +49,8 @@ namespace ProLink.Shell
 
             var shell = new Shell();
             Container.RegisterInstance<Window>("Shell", shell);
+            // The owner of the message boxes and dialogs the device screens open.
+            ProLink.Controls.ProlinkWindowOwner.WindowOwner = shell;
             // The device tabs show the views of the "DeviceRegion" region and select the active one.
             var regionManager = new RegionManager();
             var deviceRegion = new Region("DeviceRegion");
