@@ -11,7 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using NLog;
 using ProLink.Core.Client.Connection;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Threading;
 using System.ComponentModel;
 
@@ -124,6 +124,18 @@ namespace ProLink.Controls
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Takes the resource provider and connection service from the container and shows the devices
+        /// given (as ReInitialize does for a later selection).
+        /// </summary>
+        public void Initialize(DeviceCollection deviceCollection)
+        {
+            ResourceProvider = Container.Resolve<IResourceProvider>();
+            _ConnectionService = Container.Resolve<IConnectionService>();
+            Map = new Dictionary<ClientNDDADevice, IDeviceDataSubscription>();
+            ReInitialize(deviceCollection);
         }
 
         /// <summary>

@@ -6,8 +6,8 @@ using System.Windows.Threading;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Helpers;
 using ProLink.Core.UI;
+using ProLink.Core.Configuration;
 using ProLink.Controls;
 
 namespace ProLink.Controls
@@ -289,7 +289,7 @@ namespace ProLink.Controls
         /// Gets or sets the container.
         /// </summary>
         /// <value>The container.</value>
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         /// <summary>
         /// Gets or sets the event aggregator.

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
@@ -215,6 +215,14 @@ namespace ProLink.Controls
         public void Close()
         {
             Context.Device.RemoveControl(DeviceWidget);
+        }
+
+        public void Dispose()
+        {
+            this.Checked -= ProLinkRadioButton_Checked;
+            this.Unchecked -= ProLinkRadioButton_Unchecked;
+            if (DataItem != null)
+                DataItem.PropertyChanged -= DataItem_PropertyChanged;
         }
 
         #region ILocalizable members

@@ -1,7 +1,7 @@
+using IxleRia.Controls;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DA.HART;
 using ProLink.DA.Modbus;
 using ProLink.Infrastructure;
 using ProLink.MessageBox;
@@ -231,7 +231,7 @@ namespace ProLink.Controls
             this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", GetControlValue("PrimaryVariableAt4mA"));
             this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", GetControlValue("PrimaryVariableAt20mA"));
             AdjGrphRange.Text = this.DeviceWidget.ResourceProvider.GetString("AdjustGraphAxisCol");
-            this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text.Text);
+            this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text);
           
             // The window can be null while the control is not hosted yet, so the minimize change
             // is skipped in that case.
@@ -294,8 +294,8 @@ namespace ProLink.Controls
             {
                 if (PopupAxisChange == false)
                 {
-                    this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", PrimaryVariableAt4mA.Text.Text);
-                    this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", PrimaryVariableAt20mA.Text.Text);
+                    this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", PrimaryVariableAt4mA.Text);
+                    this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", PrimaryVariableAt20mA.Text);
                 }
                 else
                 {
@@ -324,8 +324,8 @@ namespace ProLink.Controls
             {
                 if (PopupAxisChange == false)
                 {
-                    this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text.Text);
-                    this.DeviceWidget.SetValue("ShreddingFreqURVXaml", SheddingFrequencyatURV.Text.Text);
+                    this.DeviceWidget.SetValue("ShreddingFreqLRVXaml", SheddingFrequencyatLRV.Text);
+                    this.DeviceWidget.SetValue("ShreddingFreqURVXaml", SheddingFrequencyatURV.Text);
                 }
                 else
                 {
@@ -442,8 +442,8 @@ namespace ProLink.Controls
                     };
                 }
 
-                double maxAmplitude = Math.Pow(10, Math.Ceiling(Math.Log10(Convert.ToDouble(AmplitudeMaxXaml.Text.Text))));
-                double minAmplitude = Math.Pow(10, Math.Floor(Math.Log10(Convert.ToDouble(AmplitudeMinXaml.Text.Text))));
+                double maxAmplitude = Math.Pow(10, Math.Ceiling(Math.Log10(Convert.ToDouble(AmplitudeMaxXaml.Text))));
+                double minAmplitude = Math.Pow(10, Math.Floor(Math.Log10(Convert.ToDouble(AmplitudeMinXaml.Text))));
                 _DataModel.YAxis = new LogarithmicNumericAxis
                 {
                     TextFormatting = "0.00",
@@ -1378,7 +1378,7 @@ namespace ProLink.Controls
                 OptimizingSigHeading.Text = this.DeviceWidget.ResourceProvider.GetString("OptimizeSignalProcessingCol");
 
                 string fixedDensityValue = string.Format(DeviceWidget.Context.ResourceProvider.GetString("FixedProcessDensityValue"),
-                                                                                                   FixedProcessDensity.Text.Text, FixedProcessDensityUnits.SelectedItem);
+                                                                                                   FixedProcessDensity.Text, FixedProcessDensityUnits.SelectedItem);
                 this.FixedProcessDensityValue.Text = fixedDensityValue;
 
             }

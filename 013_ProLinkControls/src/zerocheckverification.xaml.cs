@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ProLink.Core.UI;
 using ProLink.Core.Client;
-using ProLink.Core.CommunicationChannel;
-using ProLink.Core.Node;
 
 namespace ProLink.Controls
 {
@@ -45,6 +43,15 @@ namespace ProLink.Controls
         public bool Enabled { get; set; }
 
         public bool Visible { get; set; }
+
+        public bool HideorShowVisibility { get; set; }
+
+        /// <summary>
+        /// The view holds no data items or handlers of its own, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
 
         public void Initialize()
         {
