@@ -1,10 +1,8 @@
 using System;
-using Prism.Events;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Infrastructure;
-using PLog = ProLink.Log;
 
 namespace ProLink.DeviceUI
 {

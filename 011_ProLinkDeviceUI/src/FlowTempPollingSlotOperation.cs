@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Controls;
 using ProLink.Core;
 using NLog;
-using ProLink.Core.Client.Configuration;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using System.Windows;
@@ -23,7 +22,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Nothing changed, so there is nothing to confirm.
             if (_DeviceWidget.GetHotItems().Count <= 0)

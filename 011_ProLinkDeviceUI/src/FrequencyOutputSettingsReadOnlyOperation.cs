@@ -5,8 +5,6 @@ using ProLink.Core;
 using ProLink.MessageBox;
 using System.Windows;
 using ProLink.Core.Configuration;
-using State;
-using Device;
 using ProLink.Controls;
 
 namespace ProLink.DeviceUI
@@ -30,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Execute
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
            // 1 Write FixedFrequency
             if (!StatusCode.IsGood(Device.Write(AppConstants.ItemName.FixedFrequency, 0.0)))

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using GALRAVIO.Device;
 using ProLink.Controls;
-using ProLink.Controls.ViewModels.UploadDownloadModel;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
@@ -118,7 +117,7 @@ namespace ProLink.DeviceUI
         /// To execute the operation
         /// </summary>
         /// <returns>True/False</returns>
-        public bool Execute()
+        public override bool Execute()
         {           
             // The wizard chosen here must match the one SetButtonState picks, so the buttons
             // disabled during the load are the same ones re-enabled later.

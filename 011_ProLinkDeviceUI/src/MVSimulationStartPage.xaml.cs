@@ -9,19 +9,17 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Automation.Peers;
 using ProLink.DataEntityLibrary;
 using ProLink.Core.Util;
 using ProLink.MessageBox;
 using ProLink.Core.Client;
-using ProLink.Core.Peripherals;
 using System.Windows.Threading;
-using ProLink.Core.Groups;
-using ProLink.Core.Client.Methods;
 using System.Data;
 using System.ComponentModel;
 using System.Drawing;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {
@@ -586,6 +584,16 @@ namespace ProLink.DeviceUI
 
         public void SetConfigChanged(bool bChanged, string m_strCfgChangeDetails)
         {
+        }
+
+        /// <summary>
+        /// The simulation keeps no zero or configuration changes (the two setters above do
+        /// nothing), so neither is reported as changed.
+        /// </summary>
+        public void GetChangedStatus(out bool zeroChanged, out bool configChanged)
+        {
+            zeroChanged = false;
+            configChanged = false;
         }
 
         #endregion

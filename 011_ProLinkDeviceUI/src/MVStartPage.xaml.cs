@@ -6,25 +6,22 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Data;
-using ProLink.Core.Services.AlertManager;
 using System.Windows.Media;
 using System.Data.SqlTypes;
 using DbLinq.Data.Linq;
-using DbLinq.Factory;
 using NLog;
 using ProLink.Controls.UserControls;
 using ProLink.DataEntityLibrary;
 using ProLink.Core;
-using ProLink.Core.ADUnits;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core.Client;
 using ProLink.Controls;
 using Microsoft.Practices.Composite.Events;
 using ProLink.MessageBox;
 using ProLink.Core.Configuration;
-using ProLink.Core.DeviceConfig.Controls;
+using IDeviceContext = ProLink.Core.UI.IDeviceContext;
 
 namespace ProLink.DeviceUI
 {
@@ -645,7 +642,7 @@ namespace ProLink.DeviceUI
                 Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun = true;
             }
         }
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
 
         private void btnConUnchanged_Click(object sender, EventArgs e)

@@ -4,8 +4,6 @@ using ProLink.Core;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.MessageBox;
-using ProLink.Resources;
-using ProLinkIII.MVSupport;
 using System;
 using System.IO;
 using System.Text;
@@ -25,7 +23,7 @@ namespace ProLink.DeviceUI
 
         public DeviceDashboardView MainView { get; set; }
 
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public Unity.IUnityContainer Container { get; set; }
 
         public void LaunchTabWidget(LaunchTabWidgetDefinition launchWidgetDefinition)
         {

@@ -12,11 +12,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using ProLink.Controls;
-using ProLink.Controls.PipeClient;
 using ProLink.Controls.UserControls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Configuration.XmlSchema;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
 using ProLink.MessageBox;
@@ -63,7 +61,7 @@ namespace ProLink.DeviceUI
         /// Execute method for performing operation
         /// </summary>
         /// <returns>Execute Status</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             long driveRemovable = ProcessVizRestrictions.GetStorageInformation();
             // Free storage below 500 triggers a Yes/No prompt. Only a Cancel result aborts, so the

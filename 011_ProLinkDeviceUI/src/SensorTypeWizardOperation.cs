@@ -5,7 +5,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.MessageBox;
-using ProLink.Resources;
 
 namespace ProLink.DeviceUI
 {
@@ -25,7 +24,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         #region "Operation Implements"
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.DeviceUI.Resources;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -42,7 +41,7 @@ namespace ProLink.DeviceUI
         /// Execute a StartWellTest operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             int operationState = Device.ReadValue<int>("NOCState");

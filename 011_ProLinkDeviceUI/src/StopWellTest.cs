@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using NLog;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DeviceUI.Resources;
 
 namespace ProLink.DeviceUI
 {
@@ -30,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Execute a StopWellTest operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             int operationState = Device.ReadValue<int>("NOCState");

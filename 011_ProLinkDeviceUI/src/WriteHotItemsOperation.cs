@@ -9,10 +9,8 @@ using ProLink.MessageBox;
 using System.Windows;
 using System.Windows.Controls;
 using System.Text;
-using ProLink.DeviceUI.Properties;
 using ProLink.DA.Modbus;
 using System.IO.Ports;
-using ProLink.DataEntity.Library;
 using ProLink.DA.HART;
 
 
@@ -40,7 +38,7 @@ namespace ProLink.DeviceUI
         /// Returns true only when the final write reports good status. The data source, widget and
         /// resource provider must already be set up on the widget's context.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             _stringProvider = _DeviceWidget.Context.ResourceProvider;
             ItemValueCollection _allHotValues = _DeviceWidget.GetHotItems();

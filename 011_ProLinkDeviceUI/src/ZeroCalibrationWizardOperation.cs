@@ -5,7 +5,6 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.MessageBox;
-using ProLink.Resources;
 
 namespace ProLink.DeviceUI
 {
@@ -22,7 +21,7 @@ namespace ProLink.DeviceUI
         }
         #endregion
         #region "Operation Implements"
-        public bool Execute()
+        public override bool Execute()
         {
             var action = this.OperationDefinition.Value;
             // Only the "ContinueWithZero" action launches the use case, but the screen view is

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.MessageBox.ViewModel;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 
@@ -15,7 +14,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public  bool Execute()
+        public override bool Execute()
         {
             // Closes first, then launches the property grid widget that the zero check operations
             // look up by this name.

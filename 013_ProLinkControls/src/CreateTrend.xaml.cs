@@ -1,3 +1,5 @@
+using IValueFormatter = ProLink.Core.IValueFormatter;
+using Group = ProLink.Core.Group;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -18,6 +20,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Util;
 using ProLink.MessageBox;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.Controls
 {

@@ -8,9 +8,10 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using ProLink.DA.HART;
 using ProLink.DA.Modbus;
+using ProLink.DA.HART;
 using NLog;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 namespace ProLink.Controls
 {
