@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// <summary>
     /// Based on this item status, possible to differentiate the device type HART 5 or HART 7.
     /// </summary>
-    public class IsHART5Transmitter : FeatureBase
+    public class IsHART5Transmitter : FeatureBase, IFeature
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="IsHART5Transmitter"/> class.

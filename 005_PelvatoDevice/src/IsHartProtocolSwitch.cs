@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// <summary>
     /// Feature to check for slave capable of Hart protocol switch.
     /// </summary>
-    public class IsHartProtocolSwitch : FeatureBase
+    public class IsHartProtocolSwitch : FeatureBase, IFeature
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="IsHartProtocolSwitch"/> class.

@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// This feature will monitor 'MV065' Process Fluid value
     /// so that DesiredCompensation item can be visible or not in the widget
     /// </summary>
-    public class IsProcessFluidCompSteam : FeatureBase
+    public class IsProcessFluidCompSteam : FeatureBase, IFeature
     {
         /// <summary>
         /// Last ProcessFluid value received; 0 until the first update arrives.

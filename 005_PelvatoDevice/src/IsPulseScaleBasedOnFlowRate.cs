@@ -9,7 +9,7 @@ namespace Pelvato.Device
     /// Feature class that is enabled when the PulseScale item definition value is "1",
     /// i.e. the pulse scaling is based on flow rate.
     /// </summary>
-    public class IsPulseScaleBasedOnFlowRate : FeatureBase
+    public class IsPulseScaleBasedOnFlowRate : FeatureBase, IFeature
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="IsPulseScaleBasedOnFlowRate"/> class.

@@ -11,7 +11,7 @@ namespace Pelvato.Device
     /// This class handles feature based on MV108
     /// so that the widget and widget items can be enabled or disabled
     /// </summary>
-	public class IsSmartfluidLicensed : FeatureBase
+	public class IsSmartfluidLicensed : FeatureBase, IFeature
 	{
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// Reports whether the liquid is user defined, from the monitored mv_liquid value, so liquid
     /// items can be shown or hidden.
     /// </summary>
-    public class IsUserDefinedLiquid : FeatureBase
+    public class IsUserDefinedLiquid : FeatureBase, IFeature
     {
         private int mv_liquid;
 

@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// Reports whether the transmitter runs with an RTD temperature sensor, from the monitored
     /// TransmitterMode value.
     /// </summary>
-    public class IsWithTemperatureSensor : FeatureBase
+    public class IsWithTemperatureSensor : FeatureBase, IFeature
     {
         private int transmitterMode;
 

@@ -7,7 +7,7 @@ namespace Pelvato.Device
     /// <summary>
     /// Based on this item status, possible to enable or disable the RFCW widget open at device disconnect
     /// </summary>
-    public class RFCWWidgetLaunchFeature : FeatureBase
+    public class RFCWWidgetLaunchFeature : FeatureBase, IFeature
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="RFCWWidgetLaunchFeature"/> class.

@@ -23,5 +23,10 @@ namespace ProLink.Core
         NormalMin = Normal,
         Background = Low,
         Buffered = Low,
+        NORMAL = Normal,
+        Default = Normal,
+        Utility = Low,
+        LongRunning = Low,
+        DataAcqLongRunningTask = Low,
     }
 }

@@ -19,5 +19,12 @@ namespace ProLink.Core
         Success,
         Unknown,
         WriteHot,
+        // States the Pelvato mediators and operations give an item: not read yet, rejected (Bad), the
+        // device not answering or disconnected, and a value past its limits.
+        NotRead,
+        Bad,
+        BadDeviceFailedCommunications,
+        Disconnected,
+        LimitExceeded,
     }
 }

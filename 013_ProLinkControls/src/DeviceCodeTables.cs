@@ -140,6 +140,8 @@ namespace ProLink.Controls
     public static class CommunicationStatus
     {
         public const int Failed = 1;
+        // The name the HART protocol switch gives the failed link when it disconnects the device.
+        public const int Error = Failed;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace ProLink.Controls
 {
@@ -13,7 +14,29 @@ namespace ProLink.Controls
         {
             TextBlock text = new TextBlock();
             text.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
-            Content = text;
+            _Unit = new TextBlock();
+            _Unit.SetBinding(TextBlock.TextProperty, new Binding("UnitText") { Source = this });
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+            panel.Children.Add(text);
+            panel.Children.Add(_Unit);
+            Content = panel;
+        }
+
+        private readonly TextBlock _Unit;
+
+        /// <summary>
+        /// Shows the unit beside the value on the given background colour ("#FFFFFF" and the like): the
+        /// Pelvato pressure and density mediators mark the unit of a value not yet written this way.
+        /// </summary>
+        public void SetUnitBackGround(string unit, string color)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() => SetUnitBackGround(unit, color));
+                return;
+            }
+            UnitText = unit;
+            _Unit.Background = (Brush)new BrushConverter().ConvertFromString(color);
         }
 
         public bool IsHot

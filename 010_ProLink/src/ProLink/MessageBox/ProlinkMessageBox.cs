@@ -28,7 +28,10 @@ namespace ProLink.MessageBox
         SaveDontSaveCancel = ApplyDiscardCancel,
         CancelYesNo = YesNoCancel,
         YesRetry = YesCancel,
-        YesNoAll = YesNo
+        YesNoAll = YesNo,
+        // The error boxes of the Pelvato operations ask for no particular set: shown with OK, the
+        // one button a box needs to close.
+        None = OK
     }
     public enum MessageBoxDefaultButton
     {
