@@ -3,9 +3,7 @@ using System;
 namespace ProLink.Density
 {
     using ProLink.Core;
-    using ProLink.Core.Resources;
     using ProLink.Core.Client;
-    using ProLink.Core.DA;
     using ProLink.DeviceUI;
 
     using MessageBox = ProLink.MessageBox.ProlinkMessageBox;

@@ -4,7 +4,6 @@ using System;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DeviceUI;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
 

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Enums;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
 namespace ProLink.Density

@@ -15,7 +15,7 @@ namespace ProLink.Density
     /// <summary>
     /// Data source that serves device values from configured simulators.
     /// </summary>
-    public class DensitySimulationDataSource : DataSource, ISimulationDataAccess
+    public class DensitySimulationDataSource : DataSource, IDataSource, ISimulationDataAccess
     {
         #region Private Fields
 

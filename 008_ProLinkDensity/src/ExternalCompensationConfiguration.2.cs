@@ -6,9 +6,6 @@ using ProLink.Core.UI;
 using NLog;
 using ProLink.Core;
 using ProLink.DeviceUI;
-using ProLink.Config;
-using ProLink.Core.Business; 
-using ProLink.Core.Communication;
 using ProLink.Controls; 
 
 namespace ProLink.Density

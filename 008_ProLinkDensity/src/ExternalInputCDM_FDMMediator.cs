@@ -1,9 +1,7 @@
-using ProLink.Common;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
-using ProLink.Dialogs;
 using System;
 using System.Linq;
 using System.Windows;

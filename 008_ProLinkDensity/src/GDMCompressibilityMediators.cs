@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using ProLink.MessageBox;
 using ProLink.Core.Client;
-using ProLink.Core.Parsers.Dynamic;
-using ProLink.Core.Parsers;
 using ProLink.Core;
 using ProLink.DeviceUI;
 

@@ -4,10 +4,9 @@ using ProLink.DeviceUI;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core.UI;
-using ProLinkDataEntityLibrary;
 
 namespace ProLink.Density
 {

@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using ProLink.DeviceUI;
 using System;
 using System.Windows;
-using ProLink.Core.FDI;
 using System.Linq;
 using NLog;
 using ProLink.MessageBox;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using GALRAVIO.Density.Core;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

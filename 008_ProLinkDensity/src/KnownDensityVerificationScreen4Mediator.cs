@@ -1,5 +1,4 @@
 using System;
-using GALRAVIO.Density.Core;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using GALRAVIO.Device;
 using ProLink.Core.UI;
-using ProLink.Core.Framework;
 using ProLink.DeviceUI;
 
 

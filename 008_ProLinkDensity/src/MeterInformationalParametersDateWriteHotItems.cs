@@ -5,7 +5,7 @@ using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.MessageBox;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.DeviceUI;
 
 

@@ -2,8 +2,6 @@ using System;
 using System.IO.Ports;
 using ProLink.DeviceUI;
 using ProLink.Core.Client;
-using ProLink.Core.Parsers.Dynamic;
-using ProLink.Core.Parsers;
 using ProLink.Core;
 
 namespace ProLink.Density

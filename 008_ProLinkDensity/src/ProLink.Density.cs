@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Modbus;
 using ProLink.Controls;
 using System.Windows.Forms;
-using ProLink.DataEntityLibrary.Repositories.DeviceArea;
-using ProLink.DataEntityLibrary.Entities.Domain;
 using GALRAVIO.Device;
 
 namespace ProLink.Density

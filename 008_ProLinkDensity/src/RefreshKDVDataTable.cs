@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Linq.Expressions;
-using GALRAVIO.Density.Core;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;

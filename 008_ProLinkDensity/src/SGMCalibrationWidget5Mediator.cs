@@ -1,7 +1,6 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Utilities;
 using ProLink.Core.UI;
 using MessageBox = ProLink.MessageBox.MessageBoxWindow;
 

@@ -4,12 +4,8 @@ using ProLink.Core.Client;
 using System.Windows;
 using ProLink.Core;
 using ProLink.MessageBox;
-using ProLink.Core.Parsers;
-using ProLink.MDE;
 using ProLink.Controls;
-using ProLink.Core.Controls;
 using ProLink.DeviceUI;
-using ProLink.Core.Parsers.Dynamic;
 using ProLink.Core;
 
 

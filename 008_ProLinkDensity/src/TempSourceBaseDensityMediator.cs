@@ -3,7 +3,6 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.DA;
 using log4net;
 using ProLink.DeviceUI;
 #endregion

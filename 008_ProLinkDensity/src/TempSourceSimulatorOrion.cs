@@ -1,9 +1,7 @@
 using NLog;
 using System;
 using ProLink.Core;
-using ProLink.DA.DeviceEntity;
 using ProLink.DA.Simulation;
-using GALRAVIO.Core;
 using GALRAVIO.Device;
 
 namespace ProLink.Density

@@ -1,6 +1,6 @@
 using System;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;

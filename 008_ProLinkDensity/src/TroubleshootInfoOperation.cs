@@ -23,7 +23,7 @@ namespace ProLink.Density
         {
         }
 
-        public Microsoft.Practices.Unity.IUnityContainer Container
+        public Unity.IUnityContainer Container
         { get;
             set; }
 
