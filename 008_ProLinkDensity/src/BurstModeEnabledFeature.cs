@@ -7,7 +7,7 @@ namespace ProLink.Density
     /// Tracks the three burst message controls and answers per-message and any-message visibility
     /// queries.
     /// </summary>
-    public class BurstModeEnabledFeature : FeatureBase
+    public class BurstModeEnabledFeature : FeatureBase, IFeature
     {
         #region Properties
         public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }

@@ -6,7 +6,7 @@ namespace ProLink.Density
     /// Switch that is true when compressibility calculation is disabled on the device, re-read on
     /// every query.
     /// </summary>
-    public class DisableBaseCalculationFeature : FeatureBase
+    public class DisableBaseCalculationFeature : FeatureBase, IFeature
     {
         bool dataEnable = false;
         public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }

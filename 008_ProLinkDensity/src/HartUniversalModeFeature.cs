@@ -6,7 +6,7 @@ namespace ProLink.Density
     /// <summary>
     /// Switch that is true when the HART universal mode value reported by monitoring is 7.
     /// </summary>
-    public class HartUniversalModeFeature : FeatureBase
+    public class HartUniversalModeFeature : FeatureBase, IFeature
     {
         #region Properties
         public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }

@@ -5,7 +5,7 @@ namespace ProLink.Density
     /// <summary>
     /// Switch for showing event notification, driven by the HART7EventNotifyControl device value.
     /// </summary>
-    public class IsEventNotificationEnabled : FeatureBase
+    public class IsEventNotificationEnabled : FeatureBase, IFeature
     {
         #region Properties
         public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }

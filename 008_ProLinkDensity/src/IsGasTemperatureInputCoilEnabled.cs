@@ -10,7 +10,7 @@ namespace ProLink.Density
     /// Feature switch that reports whether an external temperature is used for the gas calculation,
     /// kept current through a data subscription.
     /// </summary>
-    public class IsGasTemperatureInputCoilEnabled : FeatureBase
+    public class IsGasTemperatureInputCoilEnabled : FeatureBase, IFeature
     {
         private readonly Logger log = LogManager.GetCurrentClassLogger();
 

@@ -10,7 +10,7 @@ namespace ProLink.Density
     /// Feature switch that reports whether external temperature modulus compensation is enabled on
     /// the device, kept current through a data subscription.
     /// </summary>
-    public class IsLineTemperatureInputCoilEnabled : FeatureBase
+    public class IsLineTemperatureInputCoilEnabled : FeatureBase, IFeature
     {
         private readonly Logger log = LogManager.GetCurrentClassLogger();
 

@@ -6,7 +6,7 @@ namespace ProLink.Density
     /// Maps the device's special density equation type to one visibility switch per equation,
     /// selected by the name passed in.
     /// </summary>
-    public class IsSpecialEquationType : FeatureBase
+    public class IsSpecialEquationType : FeatureBase, IFeature
     {
         #region Properties
         public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }

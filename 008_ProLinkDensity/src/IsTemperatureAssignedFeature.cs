@@ -10,7 +10,7 @@ namespace ProLink.Density
     /// Feature switch that reports whether the device uses an external temperature for its
     /// calculations, kept current through a device data subscription.
     /// </summary>
-    public class IsTemperatureAssignedFeature : FeatureBase
+    public class IsTemperatureAssignedFeature : FeatureBase, IFeature
     {
         private readonly Logger log = LogManager.GetCurrentClassLogger();
 

@@ -16,7 +16,7 @@ namespace ProLink.Density
     /// Check for if the infrastructure supports Frequency Output Mode and 
     /// CCC is configured as either "Frequency Output / Frequency Output" or "Frequency Output / Density"
     ///</summary>
-    public class FrequencyOutputModeFeature : FeatureBase
+    public class FrequencyOutputModeFeature : FeatureBase, IFeature
     {
         public Dictionary<string, object> OldValueDic { get; set; }
         public Dictionary<string, object> CurrentValueDic { get; set; }
@@ -105,7 +105,7 @@ namespace ProLink.Density
     /// Check for if the transmitter supports the available Discrete Outputs and
     /// Channel D is configured as one of the setup options
     ///</summary>
-    public class DiscreteOutputFeature : FeatureBase
+    public class DiscreteOutputFeature : FeatureBase, IFeature
     {
         private bool _channelBLicensed = false, _channelCLicensed = false, _channelDLicensed = false, _channelALicensed = false;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -202,7 +202,7 @@ namespace ProLink.Density
     /// Check for if the transmitter supports the available Discrete Inputs and
     /// Channel C or D is configured as one of the setup options
     ///</summary>
-    public class DiscreteInputFeature : FeatureBase
+    public class DiscreteInputFeature : FeatureBase, IFeature
     {
         private bool _channelDDiscreteOutput = false, _channelCDiscreteOutput = false;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -250,7 +250,7 @@ namespace ProLink.Density
 
     #region Frequency Output Features
 
-    public class FrequencyOutputFeature : FeatureBase
+    public class FrequencyOutputFeature : FeatureBase, IFeature
     {
         private bool _channelBFrequencyOutput = false, _channelDFrequencyOutput = false;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -294,7 +294,7 @@ namespace ProLink.Density
     }
 
 
-    public class FrequencyOutputSingleModeFeature : FeatureBase
+    public class FrequencyOutputSingleModeFeature : FeatureBase, IFeature
     {
         public Dictionary<string, object> OldValueDic { get; set; }
         public Dictionary<string, object> CurrentValueDic { get; set; }
@@ -329,7 +329,7 @@ namespace ProLink.Density
     #region Gas Purity Features
 
 
-    public class GasPurityVariableFeature : FeatureBase
+    public class GasPurityVariableFeature : FeatureBase, IFeature
     {
         public Dictionary<string, object> OldValueDic { get; set; }
         public Dictionary<string, object> CurrentValueDic { get; set; }
@@ -472,7 +472,7 @@ namespace ProLink.Density
 
     #region  Density Features
 
-    public class IsDiagnosticInputDensityCoilEnabled : FeatureBase
+    public class IsDiagnosticInputDensityCoilEnabled : FeatureBase, IFeature
     {
         private bool IsInputCoilEnabled;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -560,7 +560,7 @@ namespace ProLink.Density
         }
     }
 
-    public class IsCalculatedDiagnosticDensityCoilEnabled : FeatureBase
+    public class IsCalculatedDiagnosticDensityCoilEnabled : FeatureBase, IFeature
     {
         private bool IsCalculatedDensityCoilEnabled;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -647,7 +647,7 @@ namespace ProLink.Density
 
     #region Viscosity Features
 
-    public class SelectCalibrationRange : FeatureBase
+    public class SelectCalibrationRange : FeatureBase, IFeature
     {
         bool range;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -757,7 +757,7 @@ namespace ProLink.Density
     /// <summary>
     ///Check for Pendulum Meter New Front End Bracket Brace
     /// </summary>
-    public class IsETO32819 : FeatureBase
+    public class IsETO32819 : FeatureBase, IFeature
     {
         private bool IsETO32819Enabled;
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -805,7 +805,7 @@ namespace ProLink.Density
     /// <summary>
     ///Check for Pendulum Meter New Front End no Bracket no Brace
     /// </summary>
-    public class IsETO35595 : FeatureBase
+    public class IsETO35595 : FeatureBase, IFeature
     {
         private bool IsETO35595Enabled;
         public Dictionary<string, object> OldValueDic { get; set; }
