@@ -17,7 +17,7 @@ namespace ProLink.Density
 
        }
 
-       public bool Execute()
+       public override bool Execute()
        {
            var result = StatusCode.Good;
                if (DeathByStupidity())

@@ -23,7 +23,7 @@ namespace ProLink.Density
 
 
         #region Execute members
-        public bool Execute()
+        public override bool Execute()
         {
             #region Confirmation
 

@@ -26,7 +26,7 @@ namespace ProLink.Density
         /// Execute the operation
         /// </summary>
         /// <returns> success or fail</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             base._DeviceWidget.ClearAllHotItems();
             return true;

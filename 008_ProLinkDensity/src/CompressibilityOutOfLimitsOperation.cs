@@ -24,7 +24,7 @@ namespace ProLink.Density
         /// <summary>
         /// Shows the alert as a modal dialog at the mouse position and always returns true.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             //Get the control.
             IProLinkControl proLinkControl = _DeviceWidget.GetControl(OperationDefinition.Name);

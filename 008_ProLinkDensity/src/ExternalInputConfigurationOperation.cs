@@ -24,7 +24,7 @@ namespace ProLink.Density
         /// <summary>
         /// Execute operation block.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             // The variable name says temperature, but this item is the pressure-compensation
             // enable flag.

@@ -16,7 +16,7 @@ namespace ProLink.Density
 
        }
 
-       public bool Execute()
+       public override bool Execute()
        {
            
            var control = _DeviceWidget.GetControl("Gas1CalibrationStatus") as ProlinkImageHyperlinkData;

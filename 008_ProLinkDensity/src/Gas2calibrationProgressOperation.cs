@@ -15,7 +15,7 @@ namespace ProLink.Density
 
       }
 
-      public bool Execute()
+      public override bool Execute()
       {
           var control = _DeviceWidget.GetControl("Gas2CalibrationStatus") as ProlinkImageHyperlinkData;
           // A missing control is skipped, and the device value is still read.

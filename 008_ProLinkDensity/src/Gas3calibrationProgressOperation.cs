@@ -15,7 +15,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // Returns null when the control is missing or of another type, and both branches then
             // leave the screen alone.

@@ -18,7 +18,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var BooleanValue = Device.ReadValue<bool>("FlowCalibrationGasStatus");
             var AcceptGas1calibration = _DeviceWidget.GetControl("AcceptGas1calibration");

@@ -33,7 +33,7 @@ namespace ProLink.Density
         /// </summary>
         /// <returns>TRUE indicates that a Read should be triggered after execution.
         /// FALSE prevents read execution</returns>
-        public Boolean Execute() 
+        public override Boolean Execute() 
         { 
             // Never changed, and the result is always true, so a read is always triggered after
             // execution.

@@ -21,7 +21,7 @@ namespace ProLink.Density
 
         }
         
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode result = StatusCode.Good;
             // Resets the gas 2 accepted indicator to hidden, so an earlier accept doesn't stay on

@@ -21,7 +21,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode result = StatusCode.Good;
             // Hides the gas 3 accepted indicator again, so a new run begins without showing a

@@ -22,7 +22,7 @@ namespace ProLink.Density
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // send the modified values
             if (_DeviceWidget.GetHotItems().Count > 0)

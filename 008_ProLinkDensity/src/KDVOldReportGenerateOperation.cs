@@ -28,7 +28,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The operation value must parse as a date; otherwise Convert throws before the viewer
             // opens.

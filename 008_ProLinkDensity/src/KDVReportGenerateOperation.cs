@@ -29,7 +29,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             KnownDensityVerificationReportViewer kdvReportViewer = new KnownDensityVerificationReportViewer();
             kdvReportViewer.Context = this._DeviceWidget.Context;

@@ -30,7 +30,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             if (StatusCode.IsGood(this.Device.Write("DEN_StartHealthCheck", 0)))
             {

@@ -24,7 +24,7 @@ namespace ProLink.Density
 
             }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -15,7 +15,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // All three items get the same index, and the write results are ignored.
             Device.Write("ActiveCalibration", Device.SGMCalibrationIndex);

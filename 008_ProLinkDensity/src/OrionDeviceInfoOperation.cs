@@ -24,7 +24,7 @@ namespace ProLink.Density
         /// Executes this instance.
         /// </summary>
         /// <returns><c>true</c>.</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // The view is launched by its use-case name, so that name must match a registered use
             // case.

@@ -24,7 +24,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             return true;
         }

@@ -17,7 +17,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // The context has to be set before Report, because the printer instance is shared
             // across calls.

@@ -26,7 +26,7 @@ namespace ProLink.Density
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             KDVDataContext datacontext = new KDVDataContext();
             DataTable table = new DataTable();

@@ -18,7 +18,7 @@ namespace ProLink.Density
         /// <summary>
         /// Executes the operation.
         /// </summary>
-        public bool Execute()
+        public override bool Execute()
         {
             var items = base._DeviceWidget.GetHotItems();
             EnumDataItem activeCalibItem = base._DeviceWidget.GetItem("ActiveCalibration") as EnumDataItem;

@@ -16,7 +16,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget _sgmwidget = Device.Context.GetWidget(@"OrionSGMCalibrationPropertyGridWidget");
             // If the widget is missing or isn't a wizard, nothing happens, and the operation still

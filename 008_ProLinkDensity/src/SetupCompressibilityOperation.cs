@@ -14,7 +14,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase(@"SetupCompressibility");
             return true;

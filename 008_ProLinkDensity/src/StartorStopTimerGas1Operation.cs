@@ -21,7 +21,7 @@ namespace ProLink.Density
 
        }
 
-       public bool Execute()
+       public override bool Execute()
        {
            var calBool = false;            
 

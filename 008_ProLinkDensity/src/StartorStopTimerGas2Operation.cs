@@ -20,7 +20,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var calBool = false;
 

@@ -27,7 +27,7 @@ namespace ProLink.Density
         { get;
             set; }
 
-        public virtual bool Execute()
+        public override bool Execute()
         {
             var _control = _DeviceWidget.GetControl(@"TroubleshootInfoGas3");
             var AlertDetailedView = new ProLink.Controls.AlertDetailedView(_DeviceWidget.Context,_control.Definition);
