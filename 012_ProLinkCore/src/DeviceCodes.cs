@@ -47,11 +47,17 @@ namespace ProLink.Core
     }
 
     /// <summary>
-    /// Codes a polled-variable slot holds when it is cleared.
+    /// Codes a polled-variable slot holds when it is cleared, and the codes the density temperature source
+    /// screen looks for: 53 the external pressure and 55 the external temperature (ProLink.Density's
+    /// ExternalInputWidgetMediators). The sensor temperature's code is not in the code base: it holds a
+    /// number no device reports until the device code table joins.
     /// </summary>
     public enum PolledVariableCodes
     {
         NOT_ASSIGNED = 250,
-        NOT_USED = 251
+        NOT_USED = 251,
+        PVC_PRESSURE = 53,
+        PVC_TEMPERATURE = 55,
+        PVC_SENSOR_TEMPERATURE = 1016
     }
 }
