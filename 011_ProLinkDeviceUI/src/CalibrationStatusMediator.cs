@@ -1,5 +1,3 @@
-using ProLink.Anticipation;
-using ProLink.Configuration;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
@@ -9,6 +7,7 @@ using System.Data;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.DeviceUI
 {

@@ -1,5 +1,4 @@
 using ProLink.Core;
-using ProLink.Core.AsyncTasks;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 
@@ -22,7 +21,7 @@ namespace ProLink.DeviceUI
 
         #region Public Methods
 
-        public bool Execute()
+        public override bool Execute()
         {
 
            

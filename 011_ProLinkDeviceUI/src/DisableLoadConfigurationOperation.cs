@@ -1,10 +1,7 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using System.Windows;
-using ProLink.Core.Controller;
 using ProLink.Controls;
-using ProLink.Core.Controller.UpgradeOperation;
-using ProLink.Core.Controller.Utilities;
 
 
 namespace ProLink.DeviceUI
@@ -16,7 +13,7 @@ namespace ProLink.DeviceUI
         {
 
         }
-        public bool Execute()
+        public override bool Execute()
         {
             IDeviceWidget wizardDeviceWidget = null;
             // Only the exact value "MVFieldReferencePointWizard" picks that wizard; any other

@@ -3,7 +3,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.DeviceUI.Resources;
 
 namespace ProLink.DeviceUI
 {
@@ -26,7 +25,7 @@ namespace ProLink.DeviceUI
         /// Execute a DiscardSaveRecalculatedData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // Writing 0 to SaveNOCDataRecalculationData discards the recalculated data. Writing 1
             // to the same item saves it.

@@ -3,7 +3,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Windows.Media;
 using NLog;
@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
             /// Performs the operation.
             /// </summary>
             /// <returns></returns>
-            public virtual bool Execute()
+            public override bool Execute()
             {
                 //Get the control
                 IProLinkControl control = _DeviceWidget.GetControl("3_DriveGainStabilityAverageOutofRange");

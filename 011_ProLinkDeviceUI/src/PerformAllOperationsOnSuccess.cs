@@ -1,7 +1,7 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Controls;
 
@@ -71,7 +71,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             // A Value not listed here does nothing and still reports success.
             switch (OperationDefinition.Value)

@@ -2,7 +2,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using NLog;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.Resources;
 using System.Windows;
 
 namespace ProLink.DeviceUI
@@ -30,7 +29,7 @@ namespace ProLink.DeviceUI
         /// Execute a ResetAllProductionMeasurements operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
 
             string strResourceString = "NOCWellPerformenceResetMessage";

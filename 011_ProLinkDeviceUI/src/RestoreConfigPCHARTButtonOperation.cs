@@ -6,26 +6,15 @@ using ProLink.Core.Client;
 using St = System.Windows;
 using System.Windows.Media;
 using ProLink.Core.UI;
-using ProLink.Core.DataProvider;
 using System.ServiceModel;
 using ProLink.DataEntityLibrary;
 using ProLink.Controls;
-using ProLink.Core.ComponentBase;
-using ProLink.Common.Constants;
-using ProLink.Core.Validation;
 using System.Windows.Forms;
 using System.Windows.Controls;
 using System.IO;
 using GALRAVIO.Device;
 using NLog;
-using ProLink.Common.Constants.Messagecode;
-using ProLink.Common.Constants.DeviceStatus;
-using ProLink.Common.Constants.StatusCodes;
-using ProLink.Core.Helpers;
-using GALRAVIO.Device.DataProvider;
-using ProLink.Core.Log;
 using ProLink.MessageBox;
-using ProlinkInterface = ProLink.Core.DataInterface;
 namespace ProLink.DeviceUI
 {
     class RestoreConfigPCHARTButtonOperation : WriteHotItemsOperation, IOperation

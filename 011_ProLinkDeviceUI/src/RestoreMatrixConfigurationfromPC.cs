@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using DbLinq.Schema.Dbml;
 using ExcelDataReader;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DataEntity;
 using ProLink.MessageBox;
 
 using System.Windows.Threading;
@@ -40,7 +38,7 @@ namespace ProLink.DeviceUI
         /// <remarks>
         /// Immplemention of system.Windows.FOrms.OpenFileDialog
         /// </remarks>
-        public bool Execute()
+        public override bool Execute()
         {
             // The closed handler only sets windowClosed. Nothing here reads that flag.
             _DeviceWidget.Widget.WidgetClosed += Widget_WidgetClosed;

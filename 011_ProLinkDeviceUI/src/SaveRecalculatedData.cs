@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.Resources;
 using ProLink.MessageBox;
 using System.Windows;
 
@@ -31,7 +30,7 @@ namespace ProLink.DeviceUI
         /// Execute a SaveRecalculatedData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             string strOperationType = "NOCWellPerformenceSaveMessage";

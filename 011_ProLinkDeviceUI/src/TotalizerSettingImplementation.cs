@@ -3,7 +3,6 @@ using NLog;
 
 using ProLink.Core.Client;                                   
 using ProLink.Core;
-using ProLinkIII.Properties;
 using System.Windows;
 using ProLink.Controls;
 using ProlinkMessageBox = ProLink.MessageBox.ProlinkMessageBox;
@@ -21,7 +20,7 @@ namespace ProLink.DeviceUI
         public StartAllTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -82,7 +81,7 @@ namespace ProLink.DeviceUI
     {
         public StartAllSecondTotalOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -143,7 +142,7 @@ namespace ProLink.DeviceUI
         public StopAllTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -200,7 +199,7 @@ namespace ProLink.DeviceUI
         public StopAllSecondTotalOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -262,7 +261,7 @@ namespace ProLink.DeviceUI
         public ResetAllInventoryOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -341,7 +340,7 @@ namespace ProLink.DeviceUI
         public ResetVolTotalAtRefOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -393,7 +392,7 @@ namespace ProLink.DeviceUI
         public ResetVolInvAtRefOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -444,7 +443,7 @@ namespace ProLink.DeviceUI
         public ResetNetMassInvOperation(IDeviceWidget deviceDataConfiguration)
          : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -494,7 +493,7 @@ namespace ProLink.DeviceUI
         public ResetNetVolumeInvOperation(IDeviceWidget deviceDataConfiguration)
           : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -544,7 +543,7 @@ namespace ProLink.DeviceUI
         public ResetEDVolumeTotalOperation(IDeviceWidget deviceDataConfiguration)
         : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -596,7 +595,7 @@ namespace ProLink.DeviceUI
         public ResetEDMassTotalOperation(IDeviceWidget deviceDataConfiguration)
        : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -646,7 +645,7 @@ namespace ProLink.DeviceUI
         public ResetAPIRefVolTotalOperation(IDeviceWidget deviceDataConfiguration)
         : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             IResourceProvider resourceProvider = _DeviceWidget.Context.ResourceProvider;
 
@@ -701,7 +700,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockTotalize(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())
@@ -734,7 +733,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockReset(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())
@@ -761,7 +760,7 @@ namespace ProLink.DeviceUI
         public FunctionBlockPreset(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             //This calls event triggering death by stupidity confirmation popup
             if (!DeathByStupidity())

@@ -3,14 +3,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 
 namespace ProLink.Controls
 {
-    public partial class ConfigAlertPopupView : Window, IProLinkControlEx, IDisposable
+    public partial class ConfigAlertPopupView : Window, IProLinkControl, IProLinkControlEx, IDisposable
     {
         #region Private Members
         private AlertDeviceWidget _AlertDeviceWidget = null;
