@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// Feature rule for API 2540, with the same licence and protocol split as the enhanced density
     /// rule, but driven by a boolean register.
     /// </summary>
-    public class APIFeatureLicense : FeatureBase
+    public class APIFeatureLicense : FeatureBase, IFeature
     {
         private bool APIModeCode;
         /// <summary>

@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Provides a way to control advance phase measurement feature.
     /// </summary>
-    public class AdvancePhaseMeasurementFeature : FeatureBase
+    public class AdvancePhaseMeasurementFeature : FeatureBase, IFeature
     {
         /// <summary>
         /// The last OutputType register value, which is 0 until the first update.

@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// Feature rule that reports whether enhanced density is available, either from a live register
     /// on Modbus and type-40 devices or from the EDService feature otherwise.
     /// </summary>
-    public class CMFeatureLicense : FeatureBase
+    public class CMFeatureLicense : FeatureBase, IFeature
     {
         private ushort EDModeCode;
        #region IFeature properties

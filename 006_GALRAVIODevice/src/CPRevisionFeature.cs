@@ -10,7 +10,7 @@ namespace GALRAVIO.Device
     /// Feature that turns the transmitter's firmware revision into a decimal number and reports
     /// whether it meets the threshold carried in the feature's value string.
     /// </summary>
-    public class CPRevisionFeature : FeatureBase
+    public class CPRevisionFeature : FeatureBase, IFeature
         {
         #region Fields
         private ushort Model700SoftwareRevision;

@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Feature that reports whether the commissioning wizard should open by default.
     /// </summary>
-    public class CWWidgetLaunchFeature : FeatureBase
+    public class CWWidgetLaunchFeature : FeatureBase, IFeature
         {
         #region Constructor
         public CWWidgetLaunchFeature(string value, ClientNDDADevice device)

@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting whether calibration pressure is available
     /// 
     /// </summary>
-    public class CalibrationPressureFeatureHandler : FeatureBase
+    public class CalibrationPressureFeatureHandler : FeatureBase, IFeature
     {
         #region Fields variable
         /// <summary>

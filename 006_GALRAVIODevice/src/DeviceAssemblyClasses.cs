@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System;
-using ProLink.Core.Configuration.Element;
 using ProLink.Core.Configuration;
-using ProLink.Core.Enums;
 using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.Core.Util;
@@ -14,7 +12,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// SecureModeFeature class
     /// </summary>
-    public class SecureModeFeature : FeatureBase
+    public class SecureModeFeature : FeatureBase, IFeature
     {
         //Prolink.exe -fieldops
         #region Private fields
@@ -78,7 +76,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// OrionDeviceRemoteFeature class
     /// </summary>
-    public class OrionDeviceRemoteFeature : FeatureBase
+    public class OrionDeviceRemoteFeature : FeatureBase, IFeature
     {
         #region Private fields
         #endregion
@@ -234,7 +232,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// OMIL feature enable or disable
     /// </summary>
-    public class IsOMILEnabled : FeatureBase
+    public class IsOMILEnabled : FeatureBase, IFeature
     {
         #region Private fields
         private int _WorldAreaCode;
@@ -300,7 +298,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsReferredViscosityMultiCurveASTM class
     /// </summary>
-    public class IsReferredViscosityMultiCurveASTM : FeatureBase
+    public class IsReferredViscosityMultiCurveASTM : FeatureBase, IFeature
     {
 
         #region Private fields
@@ -365,7 +363,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsReferredViscositySingleCurve class
     /// </summary>
-    public class IsReferredViscositySingleCurve : FeatureBase
+    public class IsReferredViscositySingleCurve : FeatureBase, IFeature
     {
         #region Private fields
         private ushort ReferredViscositySingleCurve;
@@ -428,7 +426,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsReferredViscosityMatrixReferral class
     /// </summary>
-    public class IsReferredViscosityMatrixReferral : FeatureBase
+    public class IsReferredViscosityMatrixReferral : FeatureBase, IFeature
     {
         #region Private fields
         private ushort ReferredViscosityMatrixReferral;
@@ -489,7 +487,7 @@ namespace GALRAVIO.Device
     ///<summary>
     ///IsEnhancedDensitySpecificGravity class
     ///</summary>
-    public class IsEnhancedDensityModeSpecificGravity : FeatureBase
+    public class IsEnhancedDensityModeSpecificGravity : FeatureBase, IFeature
     {
         #region Private fields
         private int _IsEnhancedDensityModeSpecificGravity;
@@ -551,7 +549,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsEnableMVDTBR class
     /// </summary>
-    public class IsEnableMVDTBR : FeatureBase
+    public class IsEnableMVDTBR : FeatureBase, IFeature
     {
         #region Private fields
         private ushort IsEnabledMVDTBR;
@@ -612,7 +610,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsTBREnabled class
     /// </summary>
-    public class IsTBREnabled : FeatureBase
+    public class IsTBREnabled : FeatureBase, IFeature
     {
         #region Private fields
         private int TBR;
@@ -675,7 +673,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsShrinkageFactorCoilEnabled class
     /// </summary>
-    public class IsShrinkageFactorCoilEnabled : FeatureBase
+    public class IsShrinkageFactorCoilEnabled : FeatureBase, IFeature
     {
         #region Private fields
         private bool ShrinkageFactor;
@@ -734,7 +732,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// LicenseAndFeatureVerification class
     /// </summary>
-    public class LicenseAndFeatureVerification : FeatureBase
+    public class LicenseAndFeatureVerification : FeatureBase, IFeature
     {
         #region Constructors
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -874,7 +872,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// LicenseOrFeatureVerification class
     /// </summary>
-    public class LicenseOrFeatureVerification : FeatureBase
+    public class LicenseOrFeatureVerification : FeatureBase, IFeature
     {
         #region Constructors
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -1011,7 +1009,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// SaveConfigurationFeature class
     /// </summary>
-    public class SaveConfigurationFeature : FeatureBase
+    public class SaveConfigurationFeature : FeatureBase, IFeature
     {
         #region Constructors
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -1055,7 +1053,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsSecureModeEnabled class
     /// </summary>
-    public class IsSecureModeEnabled : FeatureBase
+    public class IsSecureModeEnabled : FeatureBase, IFeature
     {
         #region Private fields
         private bool _isEnabled;
@@ -1167,7 +1165,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// IsReturnTransmitterFeature class
     /// </summary>
-    public class IsReturnTransmitterFeature : FeatureBase
+    public class IsReturnTransmitterFeature : FeatureBase, IFeature
     {
         #region Private fields
         private bool ReturnTransmitter;
@@ -1248,7 +1246,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// BaselinePointAndDeviceType class
     /// </summary>
-    public class BaselinePointAndDeviceType : FeatureBase
+    public class BaselinePointAndDeviceType : FeatureBase, IFeature
     {
         #region Constructors
         public Dictionary<string, object> OldValueDic { get; set; }
@@ -1325,7 +1323,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Is5700ConfigurationFileUploaded class
     /// </summary>
-    public class Is5700ConfigurationFileUploaded : FeatureBase
+    public class Is5700ConfigurationFileUploaded : FeatureBase, IFeature
     {
         #region Constructors
         public Dictionary<string, object> OldValueDic { get; set; }

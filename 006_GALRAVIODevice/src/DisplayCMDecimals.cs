@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that gets enabled based on CM density measurement setting
     /// </summary>
-    public class DisplayCMDecimals : FeatureBase
+    public class DisplayCMDecimals : FeatureBase, IFeature
     {        
         /// <summary>
         /// The configured mode to match. A null or non-numeric value leaves it at 0.

@@ -12,7 +12,7 @@ namespace GALRAVIO.Device
     /// software revision. Each refresh recomputes the flags for the current CEQ number, and
     /// IsFeatureEnabled reads them by name.
     /// </summary>
-    public class ETOFirmewareECP : FeatureBase
+    public class ETOFirmewareECP : FeatureBase, IFeature
     {
         #region Fields
         //ETO 16483

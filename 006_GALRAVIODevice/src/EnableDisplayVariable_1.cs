@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that is enabled when the user selectable display variable 1 is enabled.
     /// </summary>
-    public class EnableDisplayVariable_1 : FeatureBase
+    public class EnableDisplayVariable_1 : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// provides way to handle ethernet connection ip address feature.
     /// </summary>
-    public class EthernetConnectionFeature : FeatureBase
+    public class EthernetConnectionFeature : FeatureBase, IFeature
     {
         /// <summary>
         /// Defaults to 0, which reads as EtherNet/IP until the first PrimaryProtocol value arrives.

@@ -1,9 +1,7 @@
 using ProLink.Core.Client;
-using GALRAVIO.Device.Common;
 using ProLink.Core;
 using System;
 using System.Collections.Generic;
-using GALRAVIO.Framework;
 
 namespace GALRAVIO.Device
 {

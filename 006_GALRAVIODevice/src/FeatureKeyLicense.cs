@@ -11,7 +11,7 @@ namespace GALRAVIO.Device
     /// Answers licensing questions by testing bits in two masks: the temporary license code and the
     /// permanent license code.
     /// </summary>
-    public class FeatureKeyLicense : FeatureBase
+    public class FeatureKeyLicense : FeatureBase, IFeature
     {
         #region Properties
 

@@ -1,7 +1,6 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using GALRAVIO.Device.Common;
 
 namespace GALRAVIO.Device
 {

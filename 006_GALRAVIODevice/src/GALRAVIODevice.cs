@@ -1,7 +1,7 @@
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Logging;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Controls;
 using ProLink.Core;

@@ -4,7 +4,7 @@ using ProLink.Core.Client;
 
 namespace GALRAVIO.Device
 {
-    public class GasUnitConfiguratorLaunchFeature : FeatureBase
+    public class GasUnitConfiguratorLaunchFeature : FeatureBase, IFeature
     {
         #region Constructor
         public GasUnitConfiguratorLaunchFeature(string value, ClientNDDADevice device)

@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// The general totalizer is available unless the device is frequency-input-only or offline, and
     /// with marine bunkering only when the security breach alarm is also enabled.
     /// </summary>
-    public class GeneralTotalizerfeature : FeatureBase
+    public class GeneralTotalizerfeature : FeatureBase, IFeature
         {
         #region Constructor
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Service;
 
 namespace GALRAVIO.Device
 {
@@ -12,7 +11,7 @@ namespace GALRAVIO.Device
     /// <remarks>
     /// This criteria doesn't verify hardware's revision
     /// </remarks>
-    public class IS5700RS485Rev1_0 : FeatureBase
+    public class IS5700RS485Rev1_0 : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

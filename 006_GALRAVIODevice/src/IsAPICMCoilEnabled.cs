@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// States can be set for ED or API return true is feature is enbled else false 
     /// </summary>
-    public class IsAPICMCoilEnabled : FeatureBase
+    public class IsAPICMCoilEnabled : FeatureBase, IFeature
     {
         /// <summary>
         /// Constructor

@@ -11,7 +11,7 @@ namespace GALRAVIO.Device
     /// Feature that mirrors the device's security breach item, which is read on the FeatureKeyCode
     /// channel.
     /// </summary>
-    public class IsAlarmSecurityBreachEnabled : FeatureBase
+    public class IsAlarmSecurityBreachEnabled : FeatureBase, IFeature
         {
         #region Fields
         private bool IsSecuritybreachEnabled;

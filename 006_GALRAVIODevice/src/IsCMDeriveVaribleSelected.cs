@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// States can be set for density/specific gravity and different mode wrt EnhancedMode using the dirived varibles compllete set 
     /// </summary>
-    public class IsCMDeriveVaribleSelected : FeatureBase
+    public class IsCMDeriveVaribleSelected : FeatureBase, IFeature
     {
         #region Private Variables
         private int SelectedMode;

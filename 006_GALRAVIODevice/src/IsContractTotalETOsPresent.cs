@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class IsContractTotalETOsPresent : FeatureBase
+    public class IsContractTotalETOsPresent : FeatureBase, IFeature
     {
         #region Private Variables
         private uint CEQNumber;

@@ -1,5 +1,4 @@
 using System;
-using GALRAVIO.Device.Common;
 using ProLink.Core.Client;
 using ProLink.Core;
 

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class IsDisplayTypeWiFi:FeatureBase
+    public class IsDisplayTypeWiFi:FeatureBase, IFeature
     {
         short _DisplayType;
         /// <summary>

@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that enable/disable a particular feature based on the presence of ETO 16483
     /// </summary>
-    public class IsETO16483Present : FeatureBase
+    public class IsETO16483Present : FeatureBase, IFeature
     {
         /// <summary>
         /// Whether ETO 16483 is present.

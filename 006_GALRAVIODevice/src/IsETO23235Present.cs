@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting ETO23235
     /// 
     /// </summary>
-    public class IsETO23235Present : FeatureBase
+    public class IsETO23235Present : FeatureBase, IFeature
     {
         #region Fields
 

@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting ETO23877 Firmeware Version
     /// 
     /// </summary>
-    public class IsETO23877Firmeware : FeatureBase
+    public class IsETO23877Firmeware : FeatureBase, IFeature
     {
         #region Fields variable
         /// <summary>

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class IsETO31746Preset : FeatureBase
+    public class IsETO31746Preset : FeatureBase, IFeature
     {
         #region Private Variables
         private ushort _ceqNumber;

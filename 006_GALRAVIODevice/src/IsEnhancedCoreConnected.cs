@@ -1,6 +1,4 @@
 using System;
-using GALRAVIO.Framework;
-using GALRAVIO.Device.Common;
 using ProLink.Core.Client;
 using ProLink.Core;
 

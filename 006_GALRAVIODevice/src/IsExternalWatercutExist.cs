@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Feature rule that is enabled only while the milliamp input source code equals 74.
     /// </summary>
-    public class IsExternalWatercutExist : FeatureBase
+    public class IsExternalWatercutExist : FeatureBase, IFeature
     {
         /// <summary>
         /// Stays 0 until the first update, so the feature starts disabled.

@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// If Meter factor sets the feature is true else feature is false
     /// </summary>
-    public class IsFRPSet : FeatureBase
+    public class IsFRPSet : FeatureBase, IFeature
     {
         #region Private Variables
         private float _rpoMeterFactor;

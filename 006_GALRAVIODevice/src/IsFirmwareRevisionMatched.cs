@@ -11,7 +11,7 @@ namespace GALRAVIO.Device
     /// <remarks>
     /// This criteria doesn't verify hardware's revision
     /// </remarks>
-    public class IsFirmwareRevisionMatched : FeatureBase
+    public class IsFirmwareRevisionMatched : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

@@ -12,7 +12,7 @@ namespace GALRAVIO.Device
     /// <remarks>
     /// This criteria doesn't verify hardware's revision
     /// </remarks>
-    public class IsFirmwareRevisionMatched_Value : FeatureBase 
+    public class IsFirmwareRevisionMatched_Value : FeatureBase, IFeature 
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

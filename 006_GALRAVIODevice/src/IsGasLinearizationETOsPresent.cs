@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// True only when the CEQ number is 23236 and the CP CEQ number is 23235 at the same time.
     /// </summary>
-    public class IsGasLinearizationETOsPresent : FeatureBase
+    public class IsGasLinearizationETOsPresent : FeatureBase, IFeature
     {
         #region Fields variable
 

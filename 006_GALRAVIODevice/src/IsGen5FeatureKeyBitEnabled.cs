@@ -14,7 +14,7 @@ namespace GALRAVIO.Device
     /// + Detecting bit is enabled in feature key
     /// 
     /// </summary>
-    public class IsGen5FeatureKeyBitEnabled : FeatureBase
+    public class IsGen5FeatureKeyBitEnabled : FeatureBase, IFeature
     {
         #region Fields variable
 

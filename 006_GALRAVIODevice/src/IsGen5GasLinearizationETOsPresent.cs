@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting ETO 25733
     /// 
     /// </summary>
-    public class IsGen5GasLinearizationETOsPresent : FeatureBase
+    public class IsGen5GasLinearizationETOsPresent : FeatureBase, IFeature
     {
         #region Fields variable
 

@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that enable/disable a HART feature
     /// </summary>
-    public class IsHartFeatureEnabled : FeatureBase
+    public class IsHartFeatureEnabled : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// Feature rule that is enabled when LD optimization is switched on, which means register value
     /// 1 exactly.
     /// </summary>
-    public class IsLDOEnabledformSensor : FeatureBase
+    public class IsLDOEnabledformSensor : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value LDO switch.

@@ -12,6 +12,8 @@ namespace GALRAVIO.Device
   /// </summary>
   public class IsLicenseOptionEnabled : FeatureBase, IFeature
   {
+    public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }
+    public System.Collections.Generic.Dictionary<string, object> CurrentValueDic { get; set; }
     private static readonly ILog     log         = LogManager.GetLogger(typeof(IsLicenseOptionEnabled));
     private const           int      CACHE_TIME  = 15 * (1000);
     private                 int      _isLicenseOptionEnabled;

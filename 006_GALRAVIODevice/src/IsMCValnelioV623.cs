@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Class to enable Valnelio enhancements for v6.23 firmware
     /// </summary>
-    public class IsMCValnelioV623 : FeatureBase
+    public class IsMCValnelioV623 : FeatureBase, IFeature
     {
         #region Private Variables
         private bool isValnelioConnected;

@@ -10,7 +10,7 @@ namespace GALRAVIO.Device
     /// Reports the meter-verification coil state. On Gen5 devices and on types 76, 79 and 82, the
     /// external water-cut input overrides it.
     /// </summary>
-    public class IsMeterVerificationCoilEnabled : FeatureBase
+    public class IsMeterVerificationCoilEnabled : FeatureBase, IFeature
     {
         #region Fields variable
         private bool _MVCoil;

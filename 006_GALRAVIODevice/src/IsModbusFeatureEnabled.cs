@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that enable/disable a Modbus feature
     /// </summary>
-    public class IsModbusFeatureEnabled : FeatureBase
+    public class IsModbusFeatureEnabled : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

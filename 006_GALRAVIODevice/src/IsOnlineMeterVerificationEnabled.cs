@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that enable a particular feature if online meter verification is supported
     /// </summary>
-    public class IsOnlineMeterVerificationEnabled : FeatureBase
+    public class IsOnlineMeterVerificationEnabled : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

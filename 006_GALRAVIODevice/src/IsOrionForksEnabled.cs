@@ -11,6 +11,8 @@ namespace GALRAVIO.Device
   /// </summary>
   public class IsOrionForksEnabled : FeatureBase, IFeature
   {
+    public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }
+    public System.Collections.Generic.Dictionary<string, object> CurrentValueDic { get; set; }
     private static readonly ILog     log         = LogManager.GetLogger(typeof(IsOrionForksEnabled));
     private const           int      CACHE_TIME  = 15 * (1000);
     private                 bool     _isOrionForksEnabled;

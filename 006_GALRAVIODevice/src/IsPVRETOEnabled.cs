@@ -1,13 +1,12 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class IsPVRETOEnabled : FeatureBase
+    public class IsPVRETOEnabled : FeatureBase, IFeature
     {
         #region Private Variables
         private bool IsPvrEnabled;

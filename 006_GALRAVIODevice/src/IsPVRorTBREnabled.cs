@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,7 +8,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class IsPVRorTBREnabled : FeatureBase
+    public class IsPVRorTBREnabled : FeatureBase, IFeature
     {
         #region Private Variables
         private ushort TransmitterSoftwareRevision;

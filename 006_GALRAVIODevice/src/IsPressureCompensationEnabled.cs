@@ -9,7 +9,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Class to enable Pressure compensation canvas in Device Information wizard
     /// </summary>
-    public class IsPressureCompensationEnabled : FeatureBase
+    public class IsPressureCompensationEnabled : FeatureBase, IFeature
     {
         #region Private Variables
         private bool IsPressureEffectSupported;

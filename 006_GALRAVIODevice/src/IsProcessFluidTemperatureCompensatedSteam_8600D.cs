@@ -7,7 +7,7 @@ namespace GALRAVIO.Device
 { /// <summary>
 /// Dynamic Feature that is enabled when the process fluid is temperature compensated steam
 /// </summary>
-    public class IsProcessFluidTemperatureCompensatedSteam_8600D : FeatureBase
+    public class IsProcessFluidTemperatureCompensatedSteam_8600D : FeatureBase, IFeature
     {
         #region IFeature properties
         /// <summary>

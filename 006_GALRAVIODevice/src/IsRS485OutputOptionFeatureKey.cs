@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting XMTR_OUTPUT_OPTION_CODE variable
     /// 
     /// </summary>
-    public class IsRS485OutputOptionFeatureKey : FeatureBase
+    public class IsRS485OutputOptionFeatureKey : FeatureBase, IFeature
     {
         #region Fields variable
         /// <summary>

@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that is enabled when an SD card is detected and not full.
     /// </summary>
-    public class IsSDCardValid : FeatureBase
+    public class IsSDCardValid : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

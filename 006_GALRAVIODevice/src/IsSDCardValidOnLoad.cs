@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic feature that is enabled when an SD card is detected.
     /// </summary>
-    public class IsSDCardValidOnLoad : FeatureBase
+    public class IsSDCardValidOnLoad : FeatureBase, IFeature
     {
         /// <summary>
         /// Gets or sets the value for OldValueDic property.

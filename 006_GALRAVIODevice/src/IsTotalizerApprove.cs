@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GALRAVIO.Framework;
 using ProLink.Core;
 using ProLink.Core.Client;
-using GALRAVIO.Device.Common;
 
 namespace GALRAVIO.Device
 {

@@ -8,7 +8,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Dynamic Feature that is enabled when the transmitter mode is set
     /// </summary>
-    public class IsTransmitterModeWithTemperatureSensor_8600D : FeatureBase
+    public class IsTransmitterModeWithTemperatureSensor_8600D : FeatureBase, IFeature
     {
         #region IFeature properties
         /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GALRAVIO.Framework;
-using GALRAVIO.Device.Common;
 using ProLink.Core.Client;
 using ProLink.Core;
 using ProLink.Core.Common;

@@ -1,5 +1,3 @@
-using GALRAVIO.Framework;
-using GALRAVIO.Device.Common;
 using ProLink.Core.Client;
 using System;
 using ProLink.Core;

@@ -1,4 +1,3 @@
-using GALRAVIO.Device.Common;
 using ProLink.Core.Client;
 using ProLink.Core;
 

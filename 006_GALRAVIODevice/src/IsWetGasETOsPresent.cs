@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// Returns true if one of the wet gas ETO CEQ numbers is present on the device
     /// </summary>
-    public class IsWetGasETOsPresent : FeatureBase
+    public class IsWetGasETOsPresent : FeatureBase, IFeature
     {
         #region Private Variables
         private int _CEQNumber;

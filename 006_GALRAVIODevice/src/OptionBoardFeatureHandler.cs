@@ -10,6 +10,8 @@ namespace GALRAVIO.Device
     /// </summary>
     public class OptionBoardFeatureHandler : FeatureBase, IFeature
     {
+        public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }
+        public System.Collections.Generic.Dictionary<string, object> CurrentValueDic { get; set; }
         private static readonly ILog log = LogManager.GetLogger(typeof(FeatureKeyHandler));
         private uint _optionBoardKey;
         public OptionBoardFeatureHandler(string value, ClientNDDADevice device)

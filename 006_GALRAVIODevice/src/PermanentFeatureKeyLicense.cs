@@ -12,6 +12,8 @@ namespace GALRAVIO.Device
   /// </summary>
   public class PermanentFeatureKeyLicense : FeatureBase, IFeature
   {
+    public System.Collections.Generic.Dictionary<string, object> OldValueDic { get; set; }
+    public System.Collections.Generic.Dictionary<string, object> CurrentValueDic { get; set; }
     private static readonly ILog     log         = LogManager.GetLogger(typeof(PermanentFeatureKeyLicense));
     private uint _PermanentLicenseCode;
     DateTime lastUpdatedTime = DateTime.MinValue;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class PressureEffectSensor : FeatureBase
+    public class PressureEffectSensor : FeatureBase, IFeature
     {
         private bool IsPressureEffectSupported;
         #region Public Properties

@@ -12,6 +12,8 @@ namespace GALRAVIO.Device
   /// </summary>
   public class PrintFeatureHandler : FeatureBase, IFeature
   {
+    public Dictionary<string, object> OldValueDic { get; set; }
+    public Dictionary<string, object> CurrentValueDic { get; set; }
     private static readonly ILog     log         = LogManager.GetLogger(typeof(PrintFeatureHandler));
     private const           int      CACHE_TIME  = 15 * (1000);
     private                 uint     m_FeatureKey;
@@ -85,7 +87,7 @@ namespace GALRAVIO.Device
         }
       }
 
-      _Device.FeatureChanged(featureList);
+      _Device.FeatureChanged(featureList, true);
     }
 
 

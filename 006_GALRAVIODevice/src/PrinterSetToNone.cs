@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace GALRAVIO.Device
 {
-    public class PrinterSetToNone : FeatureBase
+    public class PrinterSetToNone : FeatureBase, IFeature
     {
         #region Private Variables
         private bool IsPrinterSetToNone;

@@ -13,7 +13,7 @@ namespace GALRAVIO.Device
     /// + Detecting two stage batching
     /// 
     /// </summary>
-    public class TwoStageBatcher : FeatureBase
+    public class TwoStageBatcher : FeatureBase, IFeature
     {
         #region Fields variable
         /// <summary>

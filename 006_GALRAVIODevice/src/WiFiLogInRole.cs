@@ -10,7 +10,7 @@ namespace GALRAVIO.Device
     /// <summary>
     /// This class takes care if the Session Status
     /// </summary>
-    public class WiFiLogInRole : FeatureBase
+    public class WiFiLogInRole : FeatureBase, IFeature
     {
         #region Private Variables
         private int SelectedRole;

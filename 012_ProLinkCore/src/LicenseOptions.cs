@@ -11,7 +11,9 @@ namespace ProLink.Core
         None = 3,
         BufferMonitor,
         DataTrending,
-        Recording
+        Recording,
+        EDM,
+        DAC
     }
 
     /// <summary>
