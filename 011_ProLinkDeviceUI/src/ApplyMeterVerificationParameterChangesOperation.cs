@@ -6,7 +6,6 @@ using ProLink.Core.UI;
 using ProLink.MessageBox;
 using ProLink.Core;
 using ProLink.Controls;
-using ProLink.Core.Discovery;
 
 namespace ProLink.DeviceUI
 {
@@ -18,7 +17,7 @@ namespace ProLink.DeviceUI
     {
         public ApplyMeterVerificationParameterChangesOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
 
-        public bool Execute()
+        public override bool Execute()
         {
             bool result = true;
 

@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using System.Windows;
 using NLog;
 using ProLink.MessageBox;
-using ProLink.DeviceUI.Resources;
 
 namespace ProLink.DeviceUI
 {
@@ -31,7 +30,7 @@ namespace ProLink.DeviceUI
         /// Execute a Clear Outage operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             string strOperationType = "NOCWellPerformencePowerOutageMessage";

@@ -1,7 +1,6 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.UC_Univ__Cntrl;
 
 namespace ProLink.DeviceUI
 {
@@ -13,7 +12,7 @@ namespace ProLink.DeviceUI
        
         public DefaultActionOpeartion(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.Context.UseCaseController.LaunchUseCase("MCAssistanceToolWidget");
             // Always returns true; the launch result is not checked.

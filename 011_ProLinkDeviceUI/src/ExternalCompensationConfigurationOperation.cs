@@ -1,6 +1,5 @@
 using log4net;
 using NLog;
-using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
@@ -19,7 +18,7 @@ namespace ProLink.DeviceUI
         #region Public Methods
 
         public ExternalCompensationConfigurationOperation(IDeviceWidget deviceDataConfiguration) : base(deviceDataConfiguration) { }
-        public bool Execute()
+        public override bool Execute()
         {
 
             ItemValueCollection items = _DeviceWidget.GetHotItemsBySource("Screen");

@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
     /// Common state for operations: the device, resources and widget, which is injected through the
     /// constructor.
     /// </summary>
-    public class OperationBase : IDisposable
+    public class OperationBase : IOperation, IDisposable
     {
         /// <summary>
         /// This will contain the Client Device
@@ -67,6 +67,14 @@ namespace ProLink.DeviceUI
             return isDeathByStupidity;
         }
         /// <summary>
+        /// Runs the operation when the widget's definition calls it through IOperation; each
+        /// operation overrides it with its own work.
+        /// </summary>
+        public virtual bool Execute()
+        {
+            return true;
+        }
+        /// <summary>
         /// Dispose OperationBase object
         /// </summary>
         public void Dispose()
@@ -107,7 +115,7 @@ namespace ProLink.DeviceUI
         /// Starts the worker and returns true right away. The outcome comes through the overridable
         /// handlers.
         /// </summary>
-        public virtual bool Execute()
+        public override bool Execute()
         {
             _Worker = new System.ComponentModel.BackgroundWorker();
             _Worker.WorkerReportsProgress = true;

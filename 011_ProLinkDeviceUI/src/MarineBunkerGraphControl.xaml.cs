@@ -6,7 +6,6 @@ using System.Windows.Forms.Integration;
 using System.Windows.Threading;
 using log4net;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.CompositeUI.Commands;
 using ProLink.Controls;
 using ProLink.Core.Client;
 using ProLink.Core.Configuration;
@@ -14,10 +13,11 @@ using ProLink.Core.UI;
 using Gigasoft.ProEssentials;
 using ProLink.Core;
 using ProLink.Infrastructure.Events;
-using ProLink.Infrastructure.Services;
 using ProLink.MessageBox;
 using Gigasoft.ProEssentials.EventArg;
 using Gigasoft.ProEssentials.Enums;
+using AxisLocation = ProLink.Controls.AxisLocation;
+using Microsoft.Practices.CompositeUI.Commands;
 
 namespace ProLink.DeviceUI
 {

@@ -12,7 +12,6 @@ using Excel = Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel;
 using ProLink.MessageBox;
 using System.Windows;
-using ProLink.Core.ItemHandler.Device;
 
 namespace ProLink.DeviceUI
 {
@@ -38,7 +37,7 @@ namespace ProLink.DeviceUI
         /// This operation is executed as part of  Operation Execute event
         /// </summary>
         /// <returns>true or false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             DataItem dataItem;
             IProLinkControl control;

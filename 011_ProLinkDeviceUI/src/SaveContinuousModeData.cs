@@ -1,6 +1,5 @@
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.DeviceUI.Resources;
 using ProLink.MessageBox;
 using System.Windows;
 using NLog;
@@ -26,7 +25,7 @@ namespace ProLink.DeviceUI
         /// Execute a SaveContinuousModeData operation.
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             object value = 1;
             string strOperationType = "NOCWellPerformenceSaveContinuesDataMessage";

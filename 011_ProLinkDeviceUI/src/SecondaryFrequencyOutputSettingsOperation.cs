@@ -4,7 +4,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Device;
 using ProLink.MessageBox;
 using System.Windows;
 
@@ -29,7 +28,7 @@ namespace ProLink.DeviceUI
         /// Execute
         /// </summary>
         /// <returns>bool</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             // prompt the user if they want to overwrite changes
             if (_DeviceWidget.GetHotItems().Count > 0) { if (!DeathByStupidity()) { return false; } }
