@@ -17,5 +17,12 @@ namespace ProLink.Core
         AboveNormal = Medium,
         BelowNormal = Low,
         InUserCommand = High,
+        Highest = Critical,
+        RealTimeData = Critical,
+        UserInitiated = High,
+        Host = High,
+        BlockingMedium = Medium,
+        Utility = Normal,
+        EventF = Normal,
     }
 }

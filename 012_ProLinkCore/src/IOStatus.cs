@@ -9,6 +9,18 @@ namespace ProLink.Core
         Warning,
         Good,
         Edit,
-
+        // The operations' names for the states above: a rejected or failed write, an exception on the
+        // line or a refused write shows as Error, a changed value not yet written as Edit.
+        Bad = Error,
+        Failure = Error,
+        IOException = Error,
+        No_Write = Error,
+        Dirty = Edit,
+        // States the operations set of their own, numbered clear of the states the input controls add.
+        NotBad = 12,
+        Normal = 13,
+        Current = 14,
+        Changed = 15,
+        NotConnected = 16,
     }
 }

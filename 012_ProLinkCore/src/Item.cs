@@ -61,6 +61,14 @@ namespace ProLink.Core
             }
         }
 
+        /// <summary>
+        /// The item's identifier (the item itself), as callers name it: itemValue.ID.Name.
+        /// </summary>
+        public ItemIdentifier ID
+        {
+            get { return this; }
+        }
+
         public object Value { get; set; }
 
         public DateTime Timestamp { get; set; }

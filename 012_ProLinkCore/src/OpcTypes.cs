@@ -622,6 +622,26 @@ namespace ProLink.Core
 
         #region Public Members
 
+        /// <summary>
+        /// No status yet (the good code), and a plain failure (the bad code), as the screens name them.
+        /// </summary>
+        public static StatusCode None { get { return new StatusCode(GoodCode); } }
+
+        public static StatusCode Failure { get { return new StatusCode(BadCode); } }
+
+        /// <summary>
+        /// IsGood and IsError of this status, as callers write them on a write's result.
+        /// </summary>
+        public bool IsGood()
+        {
+            return IsGood(this);
+        }
+
+        public bool IsError()
+        {
+            return IsError(this);
+        }
+
         public static bool IsGood(StatusCode code)
         {
             // Only an exact 0 is good. Any set bit, including the uncertain bit alone, makes it

@@ -21,7 +21,11 @@ namespace ProLink.MessageBox
         YesCancel = 9,
         // The spelling many callers use for OK and OKCancel.
         Ok = OK,
-        OkCancel = OKCancel
+        OkCancel = OKCancel,
+        // No / Yes (the YesNo set), OK / No (OK and a negative button: the OKCancel set) and OK.
+        NoYes = YesNo,
+        btnOKNo = OKCancel,
+        btnOK = OK,
     }
     public enum MessageBoxDefaultButton
     {
@@ -45,7 +49,14 @@ namespace ProLink.MessageBox
         Discard = 9,
         Continue = 10,
         // The spelling some callers use for OK.
-        Ok = OK
+        Ok = OK,
+        // Failure: no answer (None). Unspecified and Unknown: the box closed without a button, which the
+        // YesNo sets report as Cancel. Affirmative and Yes_CausedByTimer: Yes.
+        Failure = None,
+        Unspecified = Cancel,
+        Unknown = Cancel,
+        Affirmative = Yes,
+        Yes_CausedByTimer = Yes,
     }
 
     /// <summary>
