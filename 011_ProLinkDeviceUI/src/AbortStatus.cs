@@ -19,5 +19,10 @@ namespace ProLink.DeviceUI
         /// Indiate abort status error.
         /// </summary>
         ERROR,
+
+        /// <summary>
+        /// Indicates the run ended with a failed verification, which MVFRPPageViewModel handles as aborted.
+        /// </summary>
+        SUCCESS,
     }
 }

@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
     /// <summary>
     /// Interaction logic for MarineBunkeringReport.xaml
     /// </summary>
-    public partial class MarineBunkeringReport : ProlinkWindow
+    public partial class MarineBunkeringReport : ProLinkWindow
     {
         #region Properties
         private ILog log = LogManager.GetLogger(typeof(MarineBunkeringReport));

@@ -10,7 +10,6 @@ namespace ProLink.DeviceUI
     using ProLink.DataEntityLibrary;
     using ProLink.MessageBox;
     using System.Windows.Controls;
-    using static DataEntityLibrary.Constants.MvEnums;
 
     /// <summary>
     /// Performs a Meter Verification.

@@ -243,7 +243,7 @@ namespace ProLink.Controls
             else if (this.Context.Device.IsFeatureEnabled("IsOrionViscomasterDynamic") ||
               this.Context.Device.IsFeatureEnabled("IsOrionViscomaster"))
             {
-                HFVM_KDVReportItems HFVM_KDV = new HFVM_KDVReportItems(this._KDVdata, this._lstKDVDeviceData, this.Context, this.DeviceWidget, this.RptViewer, this._KDVDataContext);
+                HFVMDradatia_KDVReportItems HFVM_KDV = new HFVMDradatia_KDVReportItems(this._KDVdata, this.Context, this.DeviceWidget, this.RptViewer, this._KDVDataContext);
                 HFVM_KDV.itemValueResultCollection = this.itemValueResultCollection;
                 HFVM_KDV.UpdateGraph(this._KDVdata, this._TrendGraphControl);
                 HFVM_KDV.CreateReport();
