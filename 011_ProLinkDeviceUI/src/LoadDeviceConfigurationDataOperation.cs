@@ -582,6 +582,15 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
+        /// The loading thread of loadDataFromPC: loads the chosen file (fileSource) as LoadConfiguration
+        /// loads the other file types.
+        /// </summary>
+        private void LoadData()
+        {
+            LoadConfiguration(fileSource);
+        }
+
+        /// <summary>
         /// To update the wizard buttons will be disabled when widget is closed
         /// </summary>
         /// <param name="source">source value</param>

@@ -141,6 +141,14 @@ namespace ProLink.DeviceUI
 
         }
         /// <summary>
+        /// Shows or hides the widget's item (or control) of this name, as the screen mediators do for the
+        /// items a device's options leave out.
+        /// </summary>
+        protected void ShoworHideitem(string itemName, bool visible)
+        {
+            _DeviceWidget.ShoworHideVisibilityItem(itemName, visible);
+        }
+        /// <summary>
         /// Dispose method for clearing all resources
         /// </summary>
         public void Dispose()
