@@ -1,3 +1,4 @@
+using ExcelDataReader;
 using NLog;
 using ProLink.Controls;
 using ProLink.Core;

@@ -51,7 +51,7 @@ namespace ProLink.DeviceUI
 
             // Progress goes to the zero-check widget's progress bar, which throws if that widget
             // or control is missing.
-            IDeviceWidget device = Device.Context.GetWidget("ZeroCheckVerificationPropertyGridWidget", null);
+            IDeviceWidget device = Device.Context.GetWidget("ZeroCheckVerificationPropertyGridWidget");
 
             DeviceDataConfiguration = device;
 

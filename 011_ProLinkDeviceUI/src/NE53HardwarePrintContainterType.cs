@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
             {
                 // Modbus devices need revision 0x112 or later; simulated or offline devices need
                 // revision 30 or later and NE53 hardware other than "0".
-                if ((((((Device)base.Context.Device).Identity.SoftwareRevision >= 0x112) && base.Context.Device.IsFeatureEnabled("IsModbus")) || ((((Device)base.Context.Device).Identity.SoftwareRevision >= 30) && (base.Context.Device.IsFeatureSetMatch("IsSimulation Or IsOffline", null) && (strNE53Hardware != "0")))))
+                if ((((((Device)base.Context.Device).Identity.SoftwareRevision >= 0x112) && base.Context.Device.IsFeatureEnabled("IsModbus")) || ((((Device)base.Context.Device).Identity.SoftwareRevision >= 30) && (base.Context.Device.IsFeatureSetMatch("IsSimulation Or IsOffline") && (strNE53Hardware != "0")))))
                 {
                     canPrint = true;
                 }

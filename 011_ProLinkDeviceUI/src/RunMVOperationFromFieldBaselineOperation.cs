@@ -267,7 +267,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         public void SetButtonState(bool status)
         {
-            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard", null);
+            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard");
             if (mvWidget != null)
             {
                 var wizardwidget = mvWidget.Widget as WizardWidget;

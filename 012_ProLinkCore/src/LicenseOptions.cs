@@ -11,7 +11,13 @@ namespace ProLink.Core
         None = 3,
         BufferMonitor,
         DataTrending,
-        Recording
+        Recording,
+        // Options the device screens check for: the feature key screens, batching and (advanced) sensor
+        // simulation. A licence service grants them; nothing here does.
+        FeatureKey,
+        Batch,
+        SensorSimulation,
+        AdvancedSimulation
     }
 
     /// <summary>

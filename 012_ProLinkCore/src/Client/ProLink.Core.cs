@@ -231,7 +231,7 @@ namespace ProLink.Core.Client
         /// The values parameter is an array, not params. Callers must build the array explicitly,
         /// and a null array is a different input from an empty one.
         /// </summary>
-        bool IsValuesEqualsTo<T>(string itemName, T[] values) where T : IConvertible, IComparable;
+        bool IsValuesEqualsTo<T>(string itemName, params T[] values) where T : IConvertible, IComparable;
         bool IsValueGreaterThan<T>(string itemName, T value) where T : IConvertible, IComparable;
         /// <summary>
         /// The spelling Lessor is part of the member name. Every less-than helper in this interface

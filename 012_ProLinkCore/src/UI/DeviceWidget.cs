@@ -2899,7 +2899,7 @@ namespace ProLink.Core.UI
                 DisableItems(toEnableItemList);
         }
 
-        public bool IsValuesEqualsTo<T>(string itemName, T[] values) where T : IConvertible, IComparable
+        public bool IsValuesEqualsTo<T>(string itemName, params T[] values) where T : IConvertible, IComparable
         {
             bool isMatch = false;
             if (IsItemExists(itemName))
