@@ -76,7 +76,7 @@ namespace ProLink.DeviceUI
             ShowHideControls();
             // After each read the save files control gets status "True", the same call
             // ShowHideControls uses to hide it.
-            var img = _DeviceWidget.GetControl("DataSaveControl") as ProLinkImageHyperlinkData;
+            var img = _DeviceWidget.GetControl("DataSaveControl") as ProlinkImageHyperlinkData;
             if (img != null)
             {
                 img.SetStatus("True"); //hide save files control
@@ -159,7 +159,7 @@ namespace ProLink.DeviceUI
             var setAlgorithmStateCtrl = _DeviceWidget.GetControl("SetAlgorithmState");
             _DeviceWidget.HideControl(setAlgorithmStateCtrl);
             //Hide the Save results control
-            var img = _DeviceWidget.GetControl("DataSaveControl") as ProLinkImageHyperlinkData;
+            var img = _DeviceWidget.GetControl("DataSaveControl") as ProlinkImageHyperlinkData;
             if (img != null)
             {
                 img.SetStatus("True"); //hide save files control
