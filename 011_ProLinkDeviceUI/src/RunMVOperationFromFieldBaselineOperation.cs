@@ -10,7 +10,6 @@ namespace ProLink.DeviceUI
     using ProLink.DataEntityLibrary;
     using ProLink.MessageBox;
     using System.Windows.Controls;
-    using static DataEntityLibrary.Constants.MvEnums;
 
     /// <summary>
     /// Performs a Meter Verification.
@@ -268,7 +267,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         public void SetButtonState(bool status)
         {
-            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard", null);
+            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard");
             if (mvWidget != null)
             {
                 var wizardwidget = mvWidget.Widget as WizardWidget;

@@ -23,5 +23,12 @@ namespace ProLink.Core
         NormalMin = Normal,
         Background = Low,
         Buffered = Low,
+        Highest = Critical,
+        RealTimeData = Critical,
+        UserInitiated = High,
+        Host = High,
+        BlockingMedium = Medium,
+        Utility = Normal,
+        EventF = Normal,
     }
 }
