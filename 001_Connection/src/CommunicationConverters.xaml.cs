@@ -7,10 +7,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using log4net;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using PresentationUIMode = ProLink.Core.UIMode;
+using Section = ProLink.Core.Configuration.Section;
 
 namespace Connection
 {

@@ -5,10 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Documents;
 using ProLink.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using log4net;
 using log4net.Config;
-using ProLink.Core.Extensions;
 
 namespace Connection
 {
@@ -164,7 +163,7 @@ namespace Connection
                 {
                     // Unrecognised status values leave the status text and IsAvailble as they
                     // were.
-                    case (int)PortStatusValues.Available:
+                    case (int)PortStatusType.Available:
                         if (_resourceProvider != null)
                         {
                             this.GuidedComPort.Status = this._resourceProvider.GetString("Available");
@@ -172,8 +171,8 @@ namespace Connection
                         }
                         _communicationPortViewModel.IsAvailble = true;
                         break;
-                    case (int)PortStatusValues.InUse:
-                    case (int)PortStatusValues.InUseNonModbus:
+                    case (int)PortStatusType.InUse:
+                    case (int)PortStatusType.InUseByServer:
                         if (_resourceProvider != null)
                         {
                             this.GuidedComPort.Status = this._resourceProvider.GetString("InUse");
@@ -186,7 +185,7 @@ namespace Connection
 
                 switch (Status.PortType)
                 {
-                    case (int)AvailabeCommPortValues.RS485:
+                    case (int)PortCategory.SerialPort:
                         try
                         {
                             // The RS485 image is expected in the first child of the section and
@@ -204,7 +203,7 @@ namespace Connection
                         this.PortType = CommPortType.SERIAL;
                         break;
 
-                    case (int)AvailabeCommPortValues.USB:
+                    case (int)PortCategory.USB:
                         PortDefinition portDefinitionUSB;
                         try
                         {

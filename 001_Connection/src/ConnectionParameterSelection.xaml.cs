@@ -2,7 +2,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using Connection.ConnectionViews.ConnectionModels;
 using Microsoft.Practices.Composite.Events;

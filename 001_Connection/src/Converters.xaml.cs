@@ -7,7 +7,6 @@ using System.Windows.Input;
 using ProLink.Core;
 using log4net;
 using log4net.Config;
-using ProLink.Core.Extensions;
 
 namespace Connection
 {    
@@ -96,7 +95,7 @@ namespace Connection
         bool _isDown;
         bool _isDragging;
         UIElement _originalElement;
-        DragAdorner _overlayElement;
+        DragAndDropAdorner _overlayElement;
         #endregion
 
 
@@ -184,7 +183,7 @@ namespace Connection
             _originalTop = Canvas.GetTop(_originalElement);                        
             if (_originalElement != null)
             {
-                _overlayElement = new DragAdorner(_originalElement);
+                _overlayElement = new DragAndDropAdorner(_originalElement);
                 AdornerLayer layer = AdornerLayer.GetAdornerLayer(_originalElement);
                 layer.Add(_overlayElement);
             }            

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Collections.ObjectModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Infrastructure;
 using ProLink.Core;
 using System.Configuration;
@@ -357,7 +357,7 @@ namespace Connection
             PortStatusList result = null;
 
             var provider = new PortStatusFinder();
-            provider.GetPortStatus(new OperationContext(), out result);
+            provider.GetPortStatus(new OperationContext(), out result, _StringProvider);
             if (result != null)
             {
                 foreach (PortStatus status in result)
@@ -1746,7 +1746,7 @@ namespace Connection
         {
             ObservableCollection<ComPortItem> comPortItems = new ObservableCollection<ComPortItem>();
             var provider = new PortStatusFinder();
-            provider.GetPortStatus(new OperationContext(), out PortStatusList);
+            provider.GetPortStatus(new OperationContext(), out PortStatusList, _StringProvider);
             if (PortStatusList != null)
             {
                 foreach (PortStatus status in PortStatusList)
@@ -2285,6 +2285,20 @@ namespace Connection
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Start Polling: the finder polls the selected port over the address range (the protocol's own range when
+        /// PollAddressRange is blank or does not read as a range) and reports through the two poll handlers above.
+        /// </summary>
+        private void StartPolling()
+        {
+            ValidatePollRangeValue(ref addressRange);
+            IsPollInProgress = true;
+            finder = new DeviceFinder(_container);
+            finder.DevicePollInProgress += new DevicePollDelegate(_connectionService_DevicePollInProgress);
+            finder.DevicePollCompleted += new DevicePollDelegate(_connectionService_DevicePollCompleted);
+            finder.PollDevice(_Server, GetParameters(string.Empty));
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Connection
         private bool _isDragging;
 
         private UIElement _originalElement;
-        private DragAdorner _overlayElement;
+        private DragAndDropAdorner _overlayElement;
      
         public Devices()
         {
@@ -100,7 +100,7 @@ namespace Connection
             // that NaN carries into the offsets.
             _originalLeft = Canvas.GetLeft(_originalElement);
             _originalTop = Canvas.GetTop(_originalElement);
-            _overlayElement = new DragAdorner(_originalElement);
+            _overlayElement = new DragAndDropAdorner(_originalElement);
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(_originalElement);
             layer.Add(_overlayElement);
         }

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Connection.View;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using System.Windows.Input;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using ProLink.Core;
 using Connection.ConnectionViews.ConnectionModels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using ProLink.Core.Util;
 using System.Configuration;
@@ -583,7 +583,7 @@ namespace Connection
             PortStatusFinder statusFinder = new PortStatusFinder();
             // Only ports reported as available or in use by the server are listed. A null status
             // list leaves PortCollection empty, and GuidedPort then stays null.
-            statusFinder.GetPortStatus(new OperationContext(), out portStatus);
+            statusFinder.GetPortStatus(new OperationContext(), out portStatus, _ResourceProvider);
 
             if (portStatus != null)
             {

@@ -11,7 +11,7 @@ using System.Windows.Shapes;
 using ProLink.Core;
 using ProLink.Controls;
 using ProLink.MessageBox;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using System.IO.Ports;
 using ProLink.Core.Util;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using log4net;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using System.Windows.Input;
 

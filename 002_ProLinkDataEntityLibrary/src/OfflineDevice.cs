@@ -43,6 +43,11 @@ namespace ProLink.DataEntityLibrary
 		
 		private EntitySet<DeviceProperty> _deviceProperty;
 
+		/// <summary>
+		/// The resource provider the offline screens give the offline configurations, one for all of them.
+		/// </summary>
+		public static ProLink.Core.IResourceProvider ResourceProvider { get; set; }
+
 		public OfflineDevice()
 		{
 			// Both sets get their attach and detach callbacks here, so adding a child to a set, or

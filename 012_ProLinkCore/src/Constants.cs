@@ -7,7 +7,13 @@ namespace ProLink.Core
         {
             Serial,
             USB,
-            AllPorts
+            AllPorts,
+            // No port chosen yet (the guided wiring screen's start).
+            None,
+            // The connection screens' other names for a serial port.
+            SERIAL = Serial,
+            RS232 = Serial,
+            COM = Serial
         }
     /// <summary>
     /// Key names for the NamedProperties that describe a connection and a device.

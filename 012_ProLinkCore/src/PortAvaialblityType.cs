@@ -4,6 +4,9 @@ namespace ProLink.Core
     {
         Available = 0,
         InUseByServer,
-        InUse
+        InUse,
+        // The connection screens' names for an available port.
+        Normal = Available,
+        AVAILABLE = Available
     }
 }

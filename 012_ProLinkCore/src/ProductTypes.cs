@@ -6,6 +6,8 @@ namespace ProLink.Core
     public enum ProductTypes
     {
         Basic = 0,
-        Professional
+        Professional,
+        // The edition under which the connection screen offers Modbus TCP; no licence service here gives it.
+        POWER
     }
 }

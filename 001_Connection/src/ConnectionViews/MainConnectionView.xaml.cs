@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Connection.ConnectionViews.ConnectionModels;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Infrastructure;
 using ProLink.Controls;

@@ -3,14 +3,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Net;
 using ProLink.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using Connection.ConnectionViews.ConnectionModels;
 using Microsoft.Practices.Composite.Events;
 using Connection.View;
 using Microsoft.Win32;
-using ProLink.Helpers;
 using ProLink.MessageBox;
 namespace Connection.ConnectionViews
 {

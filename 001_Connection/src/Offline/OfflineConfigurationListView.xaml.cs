@@ -10,7 +10,7 @@ using System.Windows.Input;
 using ProLink.DataEntityLibrary;
 
 using ProLink.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using ProLink.Controls;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client.Connection;
 using System.Configuration;
@@ -11,9 +11,6 @@ using ProLink.MessageBox;
 using System.Windows.Input;
 using ProLink.Controls;
 using System.Data.Services.Client;
-using System.Data.Services;
-using ProLink.Core.Client.Connection.Synchronization;
-using ProLink.Core.Messaging;
 using ProLink.DataEntityLibrary;
 
 namespace Connection.Offline

@@ -9,12 +9,11 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 using ProLink.Controls;
 using log4net;
-using ProLink.Core.Extensions;
 
 namespace Connection.UserControls
 {

@@ -12,7 +12,7 @@ using System.Windows.Input;
 using Connection.UserControls;
 using log4net;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client.Connection;

@@ -5,22 +5,18 @@ using System.Text;
 
 
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Controls;
 using System.Configuration;
 using System.Windows;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using ProLink.Core.Utilities;
 using Connection.View;
 using Connection.ConnectionViews.ConnectionModels;
 using log4net;
 using log4net.Config;
 using log4net.ObjectRenderer;
-using Connection.ConnectionViews.ViewModels;
-using Connection.ConnectionViews.Views;
-using ProLink.Core.ServiceLocators;
 
 namespace Connection.View
 {

@@ -10,8 +10,9 @@ using System.Windows.Documents;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
+using Section = ProLink.Core.Configuration.Section;
 
 namespace Connection.View
 {
@@ -229,7 +230,7 @@ namespace Connection.View
         {  
             // Port status is read before the section check, so the status lookup always runs even
             // when the configuration has no port section.
-            portStatusFinder.GetPortStatus(new OperationContext(), out portStatusList);
+            portStatusFinder.GetPortStatus(new OperationContext(), out portStatusList, resourceProvider);
 
             Section PortSection = configuration.GetSection("portSection");
 

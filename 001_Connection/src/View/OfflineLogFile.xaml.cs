@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using System;
 using log4net;

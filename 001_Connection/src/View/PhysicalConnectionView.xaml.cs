@@ -7,7 +7,7 @@ using log4net.Config;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;

@@ -1,7 +1,6 @@
 using log4net;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
-using ProLink.Core.ErrorHandling;
 using Microsoft.Practices.Composite.Events;
 using ProLink.Controls;
 using System.IO.Ports;

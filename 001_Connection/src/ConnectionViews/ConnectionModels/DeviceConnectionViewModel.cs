@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Configuration;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;
@@ -668,7 +668,7 @@ namespace Connection.ConnectionViews.ConnectionModels
             PortStatusList portStatusList = null;
             OperationContext context = new OperationContext();
             PortStatusFinder pf = new PortStatusFinder();            
-            pf.GetPortStatus(context, out portStatusList);
+            pf.GetPortStatus(context, out portStatusList, _ResourceProvider);
             if (portStatusList != null)
             {
                 foreach (PortStatus ps in portStatusList)

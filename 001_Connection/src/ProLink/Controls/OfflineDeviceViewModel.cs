@@ -5,7 +5,7 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.DataEntityLibrary;
 using Connection.ConnectionViews.ConnectionModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 
 namespace ProLink.Controls

@@ -6,7 +6,7 @@ using System.Data;
 using System.ComponentModel;
 using ProLink.Core;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using log4net;
 using Connection.ConnectionViews.ConnectionModels;
 
