@@ -136,7 +136,7 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// Default limit, in bytes, on how much item data one grouped read may span. Initialize
-        /// overwrites it from the BufferMaxLength connection property.
+        /// overwrites it from the BufferMaxLength connection property when one is given.
         /// </summary>
         private short _MaxBufferLength = 246;
 
@@ -175,9 +175,9 @@ namespace ProLink.DA.Modbus
         {
             _Configuration = new ModbusDeviceConfiguration();
             DiagnosticInfo diagnosticInfoChannel = null;
-            // BufferMaxLength must be present in ConnectionProperties, otherwise Convert.ToInt16
-            // of null gives 0.
-            MaxBufferLength = Convert.ToInt16(ConnectionProperties["BufferMaxLength"]);
+            // The connection screens give no BufferMaxLength for a serial or TCP line; the default (246) then stays.
+            if (ConnectionProperties.ContainsKey("BufferMaxLength"))
+                MaxBufferLength = Convert.ToInt16(ConnectionProperties["BufferMaxLength"]);
             _Channel = ChannelFactory.GetChannel(new OperationContext(), ConnectionProperties, out diagnosticInfoChannel);
 
             if (_Channel != null)
