@@ -496,9 +496,9 @@ namespace Connection
                     }
 
                     // Indexes are stored as text and flags as "True"/"False". A null value (for
-                    // example, no port name) makes the Win32 call delete the key instead of
+                    // example, no port name) makes the write delete the key instead of
                     // writing it.
-                    WritePrivateProfileString(sectionName, lsControlName.ToString(), outputData, this._filePath);
+                    new IniFile(this._filePath).WriteValue(sectionName, lsControlName.ToString(), outputData);
                 }
 
 
@@ -526,7 +526,7 @@ namespace Connection
 
                     // The default is an empty string, so a missing key and a key saved as empty
                     // are both treated as absent.
-                    GetPrivateProfileString(sectionName, readData, "", buffer, 255, this._filePath);
+                    buffer.Clear().Append(new IniFile(this._filePath).ReadValue(sectionName, readData));
                     if (readData != null)
                         if (buffer.Length > 0)
                             savedSettings.Add(readData, buffer.ToString());

@@ -37,7 +37,70 @@ namespace ProLink.Core
         /// <param name="Value"></param>
         public void WriteValue(string Section, string Key, string Value)
         {
+            if (!System.OperatingSystem.IsWindows())
+            {
+                WriteValueToFile(Section, Key, Value);
+                return;
+            }
             WritePrivateProfileString(Section, Key, Value, path);
+        }
+
+        /// <summary>
+        /// Where the Win32 profile API is missing, as it writes: Key=Value in [Section] (names compared without
+        /// regard to case), replacing the key's line, added at the end of the section, or in a new section at the
+        /// end of the file; a null Value removes the key.
+        /// </summary>
+        private void WriteValueToFile(string Section, string Key, string Value)
+        {
+            var lines = new System.Collections.Generic.List<string>(System.IO.File.Exists(path) ? System.IO.File.ReadAllLines(path) : new string[0]);
+            int sectionLine = -1;
+            int insertAt = -1;
+            for (int i = 0; i < lines.Count; i++)
+            {
+                string line = lines[i].Trim();
+                int equals = line.IndexOf('=');
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    if (sectionLine >= 0)
+                    {
+                        break;
+                    }
+                    if (string.Equals(line.Substring(1, line.Length - 2).Trim(), Section, System.StringComparison.OrdinalIgnoreCase))
+                    {
+                        sectionLine = i;
+                        insertAt = i + 1;
+                    }
+                }
+                else if (sectionLine >= 0 && equals > 0
+                         && string.Equals(line.Substring(0, equals).Trim(), Key, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    if (Value == null)
+                    {
+                        lines.RemoveAt(i);
+                    }
+                    else
+                    {
+                        lines[i] = Key + "=" + Value;
+                    }
+                    System.IO.File.WriteAllLines(path, lines);
+                    return;
+                }
+                else if (sectionLine >= 0 && line.Length > 0)
+                {
+                    insertAt = i + 1;
+                }
+            }
+            if (Value == null)
+            {
+                return;
+            }
+            if (sectionLine < 0)
+            {
+                lines.Add("[" + Section + "]");
+                insertAt = lines.Count;
+            }
+            lines.Insert(insertAt, Key + "=" + Value);
+            System.IO.File.WriteAllLines(path, lines);
         }
 
         /// <summary>
