@@ -2,6 +2,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using Connection.ConnectionViews;
+using Connection.View;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Presentation.Regions;
@@ -57,6 +59,15 @@ namespace ProLink.Shell
             ((INotifyCollectionChanged)deviceRegion.ActiveViews).CollectionChanged +=
                 (sender, e) => shell.DeviceTabs.SelectedItem = deviceRegion.ActiveViews.FirstOrDefault();
             Container.RegisterInstance<IRegionManager>(regionManager);
+
+            // The connection screens (001_Connection); the start opens on the physical device connection.
+            IEventAggregator eventAggregator = Container.Resolve<IEventAggregator>();
+            shell.ConnectView = () => new MainConnectionView(Container, eventAggregator);
+            shell.SimulationView = () => new SimulationView(Container, eventAggregator);
+            shell.OfflineView = () => new OfflineLogFile(Container, eventAggregator);
+            shell.GuidedConnectView = () => new GuidedConnnectionWizardMainView(Container, eventAggregator);
+            shell.ApplyLabels(resourceProvider);
+            shell.ShowInLine(shell.ConnectView());
 
             Application.Current.MainWindow = shell;
             shell.Show();
