@@ -47,7 +47,14 @@ namespace ProLink.Controls
         /// Selected is 2, not 1; tests that rely on 1 would miss it.
         /// </summary>
         NotSelected = 0,
-        Selected = 2
+        Selected = 2,
+        // The guided wiring screens' hot spot states: not set, set and used, set and not used, chosen by the
+        // user, and the terminal the chosen protocol requires.
+        NotSet,
+        Set_Use,
+        Set_NotUse,
+        UserSelected,
+        Required
     }
 
     public enum StretchDirection
