@@ -1,11 +1,8 @@
 using Microsoft.Practices.Composite.Logging;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Resources;
 using ProLink.Core.UI;
 using ProLink.DA.Modbus;
-using ProLink.DA.Modbus.Data;
-using ProLink.DeviceUI.Client;
 using ProLink.MessageBox;
 using System;
 using System.Threading;
@@ -13,7 +10,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using DAEnums = ProLink.DA.Modbus.Data.Enums;
 
 namespace ProLink.DeviceUI
 {
@@ -28,7 +24,7 @@ namespace ProLink.DeviceUI
         /// Browse for a destination folder
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             bool resultItem;
             FolderBrowserDialog dialog = new FolderBrowserDialog();
@@ -73,7 +69,7 @@ namespace ProLink.DeviceUI
         /// Update transfer for a file type selected
         /// </summary>
         /// <returns></returns>
-        public bool Execute()
+        public override bool Execute()
         {
             _DeviceWidget.SetObject("ShowControl", true);
             IProLinkControl pleasewait = _DeviceWidget.GetControl("PleaseWait");

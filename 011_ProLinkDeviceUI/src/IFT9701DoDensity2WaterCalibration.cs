@@ -8,19 +8,12 @@ using System.Windows.Forms;
 
 using NLog;
 
-using ProLink.Client.PlutoCommonItems;
-using ProLink.Client.PlutoProduct;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Consumables;
 using ProLink.Core.UI;
-using ProLink.DbLinq.ProLink.Xml;
-using ProLink.Services;
 
-using ComboBoxItem = ProLink.DeviceUI.Properties.ComboBoxItem;
 using Control = System.Windows.Controls.Control;
-using ListBoxItem = ProLink.DeviceUI.Properties.ListBoxItem;
 
 #endregion
 
@@ -58,7 +51,7 @@ namespace ProLink.DeviceUI
 		/// <summary>
 		/// Invokes the new Thread of execution of Density Calibration action
 		/// </summary>
-		public bool Execute()
+		public override bool Execute()
 		{
 			// The command does nothing and reports false when this precondition check fails, so no
 			// progress controls are shown.

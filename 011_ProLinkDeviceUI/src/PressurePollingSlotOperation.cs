@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Client.Configuration;
 using ProLink.MessageBox;
 using System.Windows;
 using NLog;
@@ -21,7 +20,7 @@ namespace ProLink.DeviceUI
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var item_prepoll = _DeviceWidget.GetItem("PressurePollingSlot");
             var item_temppoll = _DeviceWidget.GetItem("TemperaturePollingSlot");
