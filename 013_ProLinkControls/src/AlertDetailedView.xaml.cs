@@ -7,7 +7,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
@@ -20,7 +20,7 @@ namespace ProLink.Controls
 	/// <summary>
 	///     Alert Detailed view Interaction logic
 	/// </summary>
-	public partial class AlertDetailedView : Window, IProLinkControlEx, IDisposable
+	public partial class AlertDetailedView : Window, IProLinkControl, IProLinkControlEx, IDisposable
 	{
 		AlertDeviceWidget _AlertDeviceWidget;
 

@@ -9,7 +9,7 @@ using ProLink.Core.UI;
 using System.Windows.Input;
 using NLog;
 using ProLink.Core.Configuration;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Composite.Events;
 
 
@@ -65,7 +65,7 @@ namespace ProLink.Controls
         /// </summary>
         public static UIElement CreateWidget(IUnityContainer unityContainer, IEventAggregator eventAggregator, 
             IDeviceContext context, IProLinkContainerControl proLinkContainer, 
-            ControlDefinition controlDefinition, DependencyObject container)
+            ControlDefinition controlDefinition, DependencyObject container = null)
         {
             var retval = SelectTemplate(controlDefinition, container).LoadContent() as UIElement;
 

@@ -1,7 +1,6 @@
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Infrastructure.Communication;
 using ProLink.DA.Modbus;
 using System;
 using System.Collections.Generic;
@@ -503,7 +502,7 @@ namespace ProLink.Controls
             // device settings.
             SetDataItem(name);
             Definition.DataItem = name;
-            switch (((DataItemDefinition)Definition).Name)
+            switch (Definition.Name)
             {
                 case "ProcessVariable21":
                     Context.Device.Settings.ProcessVariableSettings.ProcessVariable21 = name;

@@ -1,3 +1,4 @@
+using IValueFormatter = ProLink.Core.IValueFormatter;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -10,7 +11,6 @@ using ProLink.Core;
 using ProLink.Core.Configuration;
 using ProLink.Core.Client;
 using System.Linq;
-using ProLink.Core.Packets;
 namespace ProLink.Controls
 {
     public class LogSessionTask
@@ -461,7 +461,7 @@ namespace ProLink.Controls
         /// </summary>
         private void DeviceWiseCasesForCalibrationData(int count)
         {
-           switch(Device.Identity.DeviceTypeCode)
+           switch((uint)Device.Identity.DeviceTypeCode)
             {
                 case (uint)DeviceTypeCode.Trinity:
                     if (stringArrayForCalibrationData[count].ToString() != "CoreProcessorFinalAssemblyNumber_Int32" && stringArrayForCalibrationData[count].ToString() != "CoreProcessorFinalAssemblyNumber")

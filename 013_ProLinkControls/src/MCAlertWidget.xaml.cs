@@ -9,16 +9,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using ProLink.Core.OperationProvider;
 using ProLink.Core.Client;
-using ProLink.Core.DataItem;
 using ProLink.Core;
 using ProLink.Core.Util;
 using ProLink.Core.Configuration;
 using ProLink.Controls;
 using NLog;
 using Image = System.Drawing.Image;
-using ProLink.DA.HART;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 

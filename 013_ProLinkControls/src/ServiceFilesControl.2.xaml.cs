@@ -13,15 +13,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Microsoft.Practices.Unity;
-using ProLink.Framework.Utility;
+using Unity;
 using ProLink.Core;
 using ProLink.Infrastructure;
 using ProLink.Controls;
 using System.Windows.Controls.Primitives;
 using ProLink.MessageBox;
 using ProLink.Core.Util;
-using WIN = ProLink.Windows;
 using Microsoft.Win32;
 
 
