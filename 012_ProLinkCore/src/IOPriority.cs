@@ -17,5 +17,18 @@ namespace ProLink.Core
         AboveNormal = Medium,
         BelowNormal = Low,
         InUserCommand = High,
+        RealTime = Critical,
+        UserOperationVeryHigh = Critical,
+        UserInteractive = High,
+        NormalMin = Normal,
+        Background = Low,
+        Buffered = Low,
+        Highest = Critical,
+        RealTimeData = Critical,
+        UserInitiated = High,
+        Host = High,
+        BlockingMedium = Medium,
+        Utility = Normal,
+        EventF = Normal,
     }
 }

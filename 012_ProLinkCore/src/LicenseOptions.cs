@@ -12,6 +12,12 @@ namespace ProLink.Core
         BufferMonitor,
         DataTrending,
         Recording,
+        // Options the device screens check for: the feature key screens, batching and (advanced) sensor
+        // simulation. A licence service grants them; nothing here does.
+        FeatureKey,
+        Batch,
+        SensorSimulation,
+        AdvancedSimulation,
         EDM,
         DAC
     }

@@ -11,7 +11,7 @@ namespace ProLink.Controls
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.MessageBox;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core.Client.Connection;
 
     /// <summary>
@@ -33,6 +33,23 @@ namespace ProLink.Controls
         public DeviceCollection SelectedDeviceList;
 
         private ObservableCollection<CheckedDevice> _SelectedDeviceList;
+
+        /// <summary>
+        /// Lists the connected devices, those of AlreadySelectedDeviceList ticked.
+        /// </summary>
+        public void Initialize()
+        {
+            _ResourceProvider = Container.Resolve<IResourceProvider>();
+            _ConnectionService = Container.Resolve<IConnectionService>();
+            SelectedDeviceList = new DeviceCollection();
+            _SelectedDeviceList = new ObservableCollection<CheckedDevice>();
+            foreach (ClientNDDADevice device in _ConnectionService.GetDevices())
+            {
+                bool selected = AlreadySelectedDeviceList != null && AlreadySelectedDeviceList.Contains(device);
+                _SelectedDeviceList.Add(new CheckedDevice { Device = device, IsChecked = selected });
+            }
+            LstDeviceToCompare.ItemsSource = _SelectedDeviceList;
+        }
 
         /// <summary>
         /// Removes only from SelectedDeviceList, which must already exist when a box is cleared.

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Gigasoft.ProEssentials.Enums;
-using Gigasoft.ProEssentials.Structures;
 using InversionOfControl;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Logging;
@@ -15,26 +14,19 @@ using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
-using ProLink.Common;
+using Unity;
+using Unity.Lifetime;
 using ProLink.Controls.UserControls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.Client.Connection;
-using ProLink.Core.Client.Modbus;
-using ProLink.Core.Client.UseCase;
 using ProLink.Core.Configuration;
-using ProLink.Core.Session;
 using ProLink.Core.UI;
-using ProLink.Core.UI.UserControls;
 using ProLink.Core.Util;
 using ProLink.Infrastructure.Events;
-using ProLink.ModuleIntegration;
 using ProLink.MessageBox;
 using ProLink.UI;
-using Prolink.Utilities;
 
-using ProLink.Core.ReportData;
 using ProLink.Controls;
 using System.Text;
 using System.Threading.Tasks;
@@ -1130,6 +1122,29 @@ namespace ProLink.Controls
          // "Bob 1".
          Regex r = new Regex("(?:[^a-z0-9 ]|(?<=['\"])s)", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.CultureInvariant);
             return r.Replace(input, String.Empty);
+        }
+
+        /// <summary>
+        /// The devices the connection service holds (all connected devices).
+        /// </summary>
+        public DeviceCollection GetDevices()
+        {
+            return Context.ConnectionService.GetDevices();
+        }
+
+        /// <summary>
+        /// Takes this device's dashboard out of the "DeviceRegion" and shuts the device down (its
+        /// value containers and features are closed).
+        /// </summary>
+        public void Close()
+        {
+            if (_regionManager != null && DeviceDashboard != null)
+            {
+                IRegion deviceRegion = _regionManager.Regions["DeviceRegion"];
+                if (deviceRegion != null)
+                    deviceRegion.Remove(DeviceDashboard);
+            }
+            ShutDown();
         }
 
         private DeviceReportPrint printReport;

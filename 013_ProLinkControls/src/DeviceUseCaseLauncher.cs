@@ -2,7 +2,7 @@
 
 using ProLink.Core;
 using ProLink.Core.UI;
-using Microsoft.Practices.Unity;
+using Unity;
 
 #endregion
 
@@ -28,6 +28,7 @@ namespace ProLink.Controls
             new ProLinkDeviceTabWindow
                 {
                     Context = Context,
+                    Container = Container,
                     LauncherDefinition = launchWidgetDefinition
                 }.Show();
         }

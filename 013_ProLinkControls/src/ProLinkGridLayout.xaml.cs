@@ -1,11 +1,13 @@
 namespace ProLink.Controls
 {
+    using ColumnDefinition = System.Windows.Controls.ColumnDefinition;
+    using RowDefinition = System.Windows.Controls.RowDefinition;
     using System;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
     using Microsoft.Practices.Composite.Events;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.UI;

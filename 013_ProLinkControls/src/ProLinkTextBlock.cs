@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
@@ -64,6 +64,13 @@ namespace ProLink.Controls
         private void ApplyLabels()
         {
             Text = Context.ResourceProvider.GetString(Definition.Label);
+        }
+
+        /// <summary>
+        /// The text block binds no data item and holds no handlers, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         #region ILocalizable members

@@ -231,7 +231,7 @@ namespace ProLink.Core.Client
         /// The values parameter is an array, not params. Callers must build the array explicitly,
         /// and a null array is a different input from an empty one.
         /// </summary>
-        bool IsValuesEqualsTo<T>(string itemName, T[] values) where T : IConvertible, IComparable;
+        bool IsValuesEqualsTo<T>(string itemName, params T[] values) where T : IConvertible, IComparable;
         bool IsValueGreaterThan<T>(string itemName, T value) where T : IConvertible, IComparable;
         /// <summary>
         /// The spelling Lessor is part of the member name. Every less-than helper in this interface
@@ -1947,5 +1947,15 @@ namespace ProLink.Core.Client
         /// Alert A033
         /// </summary>
         A033_TubeNotFull_Active = 33
+    }
+}
+namespace ProLink.Core.UI
+{
+    /// <summary>
+    /// Marks a ProLink control that shows or edits device data (text blocks, check boxes, radio
+    /// buttons, switches, image status controls); its members are those of IProLinkControl.
+    /// </summary>
+    public interface IProLinkDataControl : IProLinkControl
+    {
     }
 }
