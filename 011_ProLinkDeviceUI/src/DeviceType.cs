@@ -1,0 +1,61 @@
+namespace ProLink.DeviceUI
+{
+    /// <summary>
+    /// Device type codes (DeviceIdentity.DeviceTypeCode) under the model names the meter verification screens use.
+    /// Each value is the code the code base gives that model elsewhere: the transmitter table
+    /// (ProLink.Core.GALRAVIOTransmitter) and the screens that handle the same models with literal codes
+    /// (BaseLineReportControlViewModel's mask switch and core processor revision rule for MVReportPage's, MVGraphSetting
+    /// and MCMeterHistory's model names, MVStartPage's and BaseLineReportControlViewModel's 4200 rules).
+    /// </summary>
+    public static class DeviceType
+    {
+        // MVReportPage: BaseLineReportControlViewModel assigns the same mask sets to 50; 37; 39, 41; 36, 38, 42, 361;
+        // 52; 54, 55; 43, 44; 70, 75, 76, 79; 73, 74; 72, 78 (in the same order), and names 70 "Gen5Meter", 71 "5700IS",
+        // 76 "4700Device" and 79 "1600CDevice" as MVReportPage names these members (MVGraphSetting, MCMeterHistory).
+        public const int ModelELTMA800 = 50;
+        public const int ModelELTMA1500 = 37;
+        public const int ModelELTMA1700 = 39;
+        public const int ModelELTMA1500FRP = 41;
+        public const int ModelELTMA2500 = 36;
+        public const int ModelELTMA2700 = 38;
+        public const int ModelELTMA2500FRP = 42;
+        public const int LF2XO = 361;
+        public const int ModelELTMA2400A = 52;
+        /// <summary>The fourth 2400 code besides 52, 54 and 55: 53, TYPE_2400_FIELDBUS (the 800/2400 list of the core processor revision rule).</summary>
+        public const int ModelELTMA2400Standardui = 53;
+        public const int ModelELTMA2400N = 54;
+        public const int ModelELTMA2400P = 55;
+        public const int ModelELTMA2700F = 43;
+        public const int ModelELTMA2700P = 44;
+        public const int Model5700IS = 70;
+        public const int ModelGen5FIP = 71;
+        public const int Model5700Ethernet = 72;
+        public const int Model5700Fieldbus = 73;
+        public const int Model5700Profibus = 74;
+        /// <summary>75, the 4200: its as-left factors come from the DB_FRF water stiffness items, and it shows no flow range.</summary>
+        public const int ModelELTMA2500FRPLEGACY = 75;
+        public const int ModelGen5FRP = 76;
+        public const int ModelELTMA1600Ethernet = 78;
+        public const int ModeEcoMassELTM00800 = 79;
+
+        // MVStartPageViewModel: the transmitter models it names (70 "5700 Configurable I/O", 71 "5700 Intrinsically Safe
+        // I/O", 72 "5700 Ethernet", 73 "5700 Foundation Fieldbus", 74 "5700 PROFIBUS-PA", as
+        // RunMVOperationFromFieldBaselineOperation does; 76 the 4700, 78 the 1600 Ethernet, 79 the 1600 configurable
+        // I/O), 75 (the 4200, MVStartPage's Modbus software revision rule and its water stiffness factors) and 50 (the 800
+        // ECP, whose meter verification EnhancedCoreProcDeviceInfoMediator tests with the same ETO features).
+        public const int at410MeterDevice = 50;
+        public const int at410Device5700ConfigIO = 70;
+        public const int at410Device5700IS4WIO = 71;
+        public const int at410Device5700Ethernet = 72;
+        public const int at410Device5700DP = 73;
+        public const int at410Device5700PoficubusPA = 74;
+        public const int at410Device5700 = 75;
+        public const int at410FRPDevice = 75;
+        public const int at410Device4700 = 76;
+        public const int at410Device1600Ethernet = 78;
+        public const int at410Device1600ConfigIO = 79;
+
+        /// <summary>50, the 800 ECP: the type whose sensor serial number is read as SensorSerialNumber_UINT32 (MVReportPage).</summary>
+        public const int DTgeneric3700 = 50;
+    }
+}
