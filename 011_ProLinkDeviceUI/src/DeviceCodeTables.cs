@@ -130,4 +130,61 @@ namespace ProLink.DeviceUI
         public const string DataItem = "DataItem";
         public const string EnumUnitDataItem = "EnumUnitDataItem";
     }
+
+    /// <summary>
+    /// Polled variable codes of the polling slots (PolledVariableCode1/2), as GSVSourceLegacyExternalinputsMediator's
+    /// GetAvailableDefaultSlot and GetPressureAvaialableSlot compare them (the same methods of the external input and
+    /// standard gas density / calorific value polling screens use this table): a free slot holds 251 or 250, the gas
+    /// density 178; 157 is the calorific value code the Modbus and HART calorific value polling handlers write.
+    /// </summary>
+    public enum ProcessVariableCode
+    {
+        Temperature = 251,
+        GasDensity = 250,
+        Pressure = 178,
+        CalorificValue = 157
+    }
+
+    /// <summary>
+    /// DensityUnitCode of g/cm3: 90, the unit ProLink.Density's WetGasMeasurementMediator shows the compared-to-water note for.
+    /// </summary>
+    public enum EDensityUnits
+    {
+        si_g_cm3 = 90
+    }
+
+    /// <summary>
+    /// ForkType values, as ProLink.Density's CDMCalibrationDataConfigurationMediator tests them: 2 shows the viscosity and
+    /// density factor groups, 4 and 8 the calculated density.
+    /// </summary>
+    public enum ForkType
+    {
+        SplitGasDensityVisc = 2,
+        CoriolisDensityOnly = 4,
+        GasDensityViscOnly = 8
+    }
+
+    /// <summary>
+    /// OptionBoardCode of the CDM sensor board: 23 (ProLink.Density's CDMCalibrationDataConfigurationMediator).
+    /// </summary>
+    public enum OptionBoard
+    {
+        CDMSensor = 23
+    }
+
+    /// <summary>
+    /// InterfaceType of the 7835/7845 Modbus format: 0 (ProLink.Density's CDMCalibrationDataConfigurationMediator).
+    /// </summary>
+    public enum OrionTransmitterCommType
+    {
+        Modbus7845Protocol = 0
+    }
+
+    /// <summary>
+    /// CalibrationType that locks the gas medium limits: 2 (ProLink.Density's CDMCalibrationDataConfigurationMediator).
+    /// </summary>
+    public enum ActiveGasCalibration
+    {
+        FlowCalQt = 2
+    }
 }

@@ -42,16 +42,16 @@ namespace ProLink.DeviceUI
     }
 
     /// <summary>
-    /// StateAtAbort values while no abort was requested: 0 idle with no results and 1 running with no results (the states
-    /// MVStartPageSimulationViewModel reports before and during a run), 16 idle with results (the state of a completed
-    /// run, as MVStartPageSimulationViewModel reports it and HistoryMeterStatusViewModel, MVTestResult and MVGraphSetting
-    /// test it).
+    /// StateAtAbort values while no abort was requested, as MVFRPPageViewModel's SetAbourtStatus handles the same cases with
+    /// literals: 0 idle with no results, 1 running with no results, 15 and 16 a finished run whose result the stiffness
+    /// items give.
     /// </summary>
     public enum AbortState
     {
         IdleNoResults = 0,
         ActiveNoResults = 1,
-        IdleWithResults = 16
+        IdleWithResults = 15,
+        ActiveWithResults = 16
     }
 
     /// <summary>
@@ -63,7 +63,8 @@ namespace ProLink.DeviceUI
     }
 
     /// <summary>
-    /// Device.SMVResult values, as OverallStatusMediator shows them: 0 success, 1 warning (aborted), 2 failure.
+    /// Device.SMVResult values, as OverallStatusMediator shows them and MVFRPPageViewModel sets them ("0: PASSED, 1: ABORTED,
+    /// 2: FAILED").
     /// </summary>
     public enum VerificationResult
     {

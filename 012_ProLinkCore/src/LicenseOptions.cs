@@ -11,7 +11,12 @@ namespace ProLink.Core
         None = 3,
         BufferMonitor,
         DataTrending,
-        Recording
+        Recording,
+        // Options the device screens test (LicenseConditionCheckMediator, TSeriesConfigurationMediator,
+        // CoreProcessorChangeDriveSettingsMediator, SensorSimulationMediator_5700C); no licence service grants them.
+        FeatureKey,
+        Batch,
+        SensorSimulation
     }
 
     /// <summary>
