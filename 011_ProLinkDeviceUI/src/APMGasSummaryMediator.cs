@@ -47,7 +47,7 @@ namespace ProLink.DeviceUI
             if (control != null)
             {
                 // The SGU comparison control is shown only while the device density unit is SGU.
-                control.Visible = (densUnitCode == (int)Device.EnumSchema.DensityUnits.Options.SGU);
+                control.Visible = (densUnitCode == (int)DensityUnitCode.DU_SG);
             }
             OnWidgetActivate();
         }

@@ -4,6 +4,7 @@ using ProLink.Core.Client;
 using ProLink.MessageBox;
 using System.Collections.Generic;
 using System.Windows;
+using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI
 {

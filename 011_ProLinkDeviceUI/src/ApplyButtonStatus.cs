@@ -18,6 +18,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 namespace ProLink.DeviceUI
 {

@@ -6,6 +6,7 @@ using ProLink.Core.UI;
 using ProLink.MessageBox;
 using ProLink.Core;
 using ProLink.Controls;
+using MessageBoxImage = System.Windows.MessageBoxImage;
 
 namespace ProLink.DeviceUI
 {

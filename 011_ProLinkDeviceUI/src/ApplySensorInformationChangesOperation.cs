@@ -8,6 +8,7 @@ using ProLink.MessageBox;
 using ProLink.Controls;
 using ProLink.Core.UI;
 using System.Windows.Controls;
+using MessageBoxImage = System.Windows.MessageBoxImage;
 
 namespace ProLink.DeviceUI
 {

@@ -19,6 +19,7 @@ using ProLink.Core.Client;
 using ProLink.Core.Configuration;
 using ProLink.Core.Util;
 using ProLink.DataEntityLibrary;
+using Antlr.StringTemplate;
 
 namespace ProLink.DeviceUI
 {

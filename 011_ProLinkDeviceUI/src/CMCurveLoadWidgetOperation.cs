@@ -13,6 +13,7 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
+using MessageBoxButtons = ProLink.MessageBox.MessageBoxButtons;
 
 namespace ProLink.DeviceUI
 {

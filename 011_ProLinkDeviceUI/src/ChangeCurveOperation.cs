@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI
 {

@@ -183,7 +183,7 @@ namespace ProLink.DeviceUI
                     if (SynchronizationContext.Current != null)
                         SynchronizationContext.Current.Send(state => PropertyChanged(this, new PropertyChangedEventArgs(propertyName)), null);
                     else if (null != PropertyChanged)
-                        UIContext.UIContext.Send(state => PropertyChanged(this, new PropertyChangedEventArgs(propertyName)), null);
+                        UIThreadContext.UIContext.Send(state => PropertyChanged(this, new PropertyChangedEventArgs(propertyName)), null);
                 }
                 catch (Exception ex)
                 {

@@ -57,5 +57,27 @@ namespace ProLink.DeviceUI
 
         /// <summary>50, the 800 ECP: the type whose sensor serial number is read as SensorSerialNumber_UINT32 (MVReportPage).</summary>
         public const int DTgeneric3700 = 50;
+        /// <summary>75, the 4200 (MVSimulationStartPage hides the continue-measuring option for it).</summary>
+        public const int DTgeneric4200 = 75;
+
+        // MVStartPageViewModel's other device types (live zero, PA Coriolis, ultrasonic, FM, NCMET, Ignitrol, compact
+        // prover emulation): not in the code base, so each holds a number no device reports (100000 and up, one apiece)
+        // until the device type table joins; their branches are not taken.
+        public const int at410LiveZeroDevice = 100501;
+        public const int at410PACoriolisDevice = 100502;
+        public const int at410GasUltrasonicDevice = 100503;
+        public const int at410LiquidUltrasonicDevice = 100504;
+        public const int at410FMDevice = 100505;
+        public const int NCMETDevice = 100506;
+        public const int at410IgnitrolDevice = 100507;
+        public const int e490UltrasonicDevice = 100508;
+        public const int CompactProverEmuationDevice = 100509;
+
+        // InputScreenMediator's device types (it named them as DeviceIdentity.DeviceType, which is DeviceIdentity's
+        // string property): Orion is 61 (GalravioTransmitter.TYPE_ORION); the LM series' and the first MVD generation's
+        // codes are not in the code base, so they hold numbers no device reports.
+        public const int Orion = 61;
+        public const int LMSeries = 100510;
+        public const int MVDGen1 = 100511;
     }
 }

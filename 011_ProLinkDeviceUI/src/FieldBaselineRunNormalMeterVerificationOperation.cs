@@ -13,6 +13,7 @@ using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.MessageBox;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 namespace ProLink.DeviceUI
 {

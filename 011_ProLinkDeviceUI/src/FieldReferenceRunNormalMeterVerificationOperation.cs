@@ -141,7 +141,7 @@ namespace ProLink.DeviceUI
 
                     // Mode and view-model flags are set before InitializeViewModel, which reads
                     // them to choose the field reference-point flow.
-                    Device.MVMode = (uint)MeterVerificationMode.POST;
+                    Device.MVMode = (int)MeterVerificationMode.POST;
                     _mvViewModel.BaselineTestNote = Device.ResourceProvider.GetString("FieldReferencePointMVNote");
                     _mvViewModel.IsMVFieldReferencePoint = true;
                     _mvViewModel.IsMVFieldBaseLine = true;

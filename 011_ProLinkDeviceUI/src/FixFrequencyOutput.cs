@@ -3,6 +3,7 @@ using System.Threading;
 using NLog;
 using ProLink.Core;
 using ProLink.Core.Client;
+using DeviceTypeCode = ProLink.Controls.DeviceTypeCode;
 
 namespace ProLink.DeviceUI
 {

@@ -4,6 +4,7 @@ using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 namespace ProLink.DeviceUI
 {
@@ -466,7 +467,7 @@ namespace ProLink.DeviceUI
                     Device.Read(new OperationContext(), mItem, out minforesult, out nextDiagnosticInfo);
                     if (minforesult != null)
                     {
-                        mSWVersion = Convert.ToDouble(formatter.Format(minforesult.Value).Trim('x'));
+                        mSWVersion = Convert.ToDouble(formatter.Format(minforesult.Value, "").Trim('x'));
                     }
                     // At 3.1 or above, the two-decimal revision is replaced by the three-decimal
                     // version number, and that value is returned directly. Below 3.1, the
@@ -483,7 +484,7 @@ namespace ProLink.DeviceUI
                                     out nextDiagnosticInfo1);
                         if (minforesult1 != null)
                         {
-                            mSWVersion = Convert.ToDouble(formatter.Format(minforesult1.Value).Trim('x'));
+                            mSWVersion = Convert.ToDouble(formatter.Format(minforesult1.Value, "").Trim('x'));
                         }
                     }
                     return mSWVersion;
@@ -520,7 +521,7 @@ namespace ProLink.DeviceUI
             // core processor.
             if (StatusCode.IsGood(Device.Read(new OperationContext(), mItem2, out minfo, out nextDiagnosticInfo2)) && minfo != null)
             {
-                mSWVersion = Convert.ToDouble(formatter.Format(minfo.Value).Trim('x'));
+                mSWVersion = Convert.ToDouble(formatter.Format(minfo.Value, "").Trim('x'));
             }
             return mSWVersion;
         }

@@ -4,6 +4,7 @@ using ProLink.Core;
 using System.Windows;
 using ProLink.Controls;
 using NLog;
+using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI
 {

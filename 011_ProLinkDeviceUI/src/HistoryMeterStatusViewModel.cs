@@ -372,7 +372,7 @@ namespace ProLink.DeviceUI
             }
 
         }
-        public ObservableCollection<HistoryStatusTable> RetrievePreviousMVData(string id, int fetchData, List<MVReport> reportCollected)
+        public ObservableCollection<HistoryStatusTable> RetrievePreviousMVData(string id, int fetchData, List<MVReport> reportCollected = null)
         {
             List<MVReport> _Reports = null;
             _dbContext = new MeterVerificationContext();

@@ -26,9 +26,9 @@ namespace ProLink.DeviceUI
         /// <returns>true on success, false otherwise.</returns>
         public async Task<bool> ExecuteAsync()
         {
-            // Always returns true once the launch has finished; a failed launch surfaces only as
+            // Always returns true once the launch has finished (LaunchUseCase runs synchronously); a failed launch surfaces only as
             // an exception.
-            await _DeviceWidget.Context.UseCaseController.LaunchUseCase("HomeWidgetScreen");
+            _DeviceWidget.Context.UseCaseController.LaunchUseCase("HomeWidgetScreen");
             return true;
         }
         #endregion

@@ -51,7 +51,7 @@ namespace ProLink.DeviceUI
                     }
                     ShowHideWidget(eventArgs);
                 }
-                else if(Device.Identity.DeviceTypeCode == (int)DeviceIdentity.DeviceType.LMSeries && (Device.Identity.SoftwareRevision >= 43 && Device.Identity.SoftwareRevision <= 44))
+                else if(Device.Identity.DeviceTypeCode == (int)DeviceType.LMSeries && (Device.Identity.SoftwareRevision >= 43 && Device.Identity.SoftwareRevision <= 44))
                 {
                     if (Device.IsFeatureEnabled(Feature.Batcher) && Device.IsFeatureEnabled(Feature.ChannelCDiscreteInput))
                     {
@@ -62,7 +62,7 @@ namespace ProLink.DeviceUI
                         this.ShoworHideitem("0_DiscreteInput1Status", false);
                     }
                     ShowHideWidget(eventArgs); }
-                else if (Device.Identity.DeviceTypeCode == (int)DeviceIdentity.DeviceType.MVDGen1)
+                else if (Device.Identity.DeviceTypeCode == (int)DeviceType.MVDGen1)
                 {
                     if (Device.IsFeatureEnabled(Feature.ChannelBDiscreteInput))
                     {
@@ -88,7 +88,7 @@ namespace ProLink.DeviceUI
                     // For Orion the checks run in sequence, and later ones can override
                     // ExternalTemperatureInput. The Visconic/Viscomaster check and then the SGM
                     // check replace the result of the general temperature coil check.
-                    if (Device.Identity.DeviceTypeCode == (int)DeviceIdentity.DeviceType.Orion)
+                    if (Device.Identity.DeviceTypeCode == (int)DeviceType.Orion)
                     {
                         //Check if Volume coil is configured or not   
                         if (Device.IsFeatureEnabled(Feature.IsOrionForkDensity) && Device.IsFeatureEnabled(Feature.IsVolumeInputCoilEnabled) && (Device.IsFeatureEnabled(Feature.IsAnalogInterface) || Device.IsFeatureEnabled(Feature.IsSTPInterface)))

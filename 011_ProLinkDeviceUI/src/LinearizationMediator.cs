@@ -3,6 +3,7 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Core.Configuration;
+using Unity;
 
 namespace ProLink.DeviceUI
 {

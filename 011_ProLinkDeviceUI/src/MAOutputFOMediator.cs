@@ -147,7 +147,7 @@ namespace ProLink.DeviceUI
             
                 // The write result and diagnostics are not checked, so a failed write leaves the
                 // UI showing the new selection.
-                bool isWriteSuccessful = Device.Write(new OperationContext(), iv, out ierv, out diagInfoCollection);
+                bool isWriteSuccessful = StatusCode.IsGood(Device.Write(new OperationContext(), iv, out ierv, out diagInfoCollection));
         }
     }
 } // end namespace

@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using NLog;
 using System.Threading;
 using System.Linq;
+using ItemCollection = ProLink.Core.ItemCollection;
 namespace ProLink.DeviceUI
 {
     /// <summary>

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using DispatcherHelper = ProLink.Controls.DispatcherHelper;
 
 namespace ProLink.DeviceUI
 {

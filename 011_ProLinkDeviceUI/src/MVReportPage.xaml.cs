@@ -34,6 +34,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using ProLink.Core.Util;
 using System.Windows.Forms.Integration;
+using IValueFormatter = ProLink.Core.IValueFormatter;
+using Antlr.StringTemplate;
 #endregion
 namespace ProLink.DeviceUI
 {

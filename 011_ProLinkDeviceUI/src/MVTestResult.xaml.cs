@@ -26,6 +26,7 @@ using System.Windows.Threading;
 using System.Data.Linq;
 using ViewModel = ProLink.DeviceUI.MVCutomerInfoViewModel;
 using DbLinq.Data.Linq;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 
 

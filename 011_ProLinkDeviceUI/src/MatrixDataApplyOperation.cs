@@ -6,6 +6,7 @@ using ProLink.Core.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using ProLink.Core.UI;
 
 namespace ProLink.DeviceUI
 {

@@ -79,7 +79,7 @@ namespace ProLink.DeviceUI
 				{
 					return;
 				}
-				if (((WidgetOperationBase)this).Device.IsFeatureEnabled("IsHart"))
+				if (this.Device.IsFeatureEnabled("IsHart"))
 				{
 					DataItem dayHotItem = _DeviceWidget.GetItem("DateDay");
 					if (dayHotItem != null)
@@ -130,7 +130,7 @@ namespace ProLink.DeviceUI
 		public void SetDate()
 		{
 			DataItem dataItem = _DeviceWidget.GetItem("TransmitterInfoDate");
-			if (((WidgetOperationBase)this).Device.IsFeatureEnabled("IsHart"))
+			if (this.Device.IsFeatureEnabled("IsHart"))
 			{
 				int day = 1;
 				int month = 1;

@@ -1,6 +1,7 @@
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.MessageBox;
+using MessageBoxImage = System.Windows.MessageBoxImage;
 
 namespace ProLink.DeviceUI
 {

@@ -475,7 +475,7 @@ namespace ProLink.DeviceUI
             List<string> instanceNamesWithDataFile = new List<string>();
 
             //Read instance names from setings file
-            List<string> instanceNames = ApplicationSettings.ReadValue("Instances", applicationSettingsFilePath);
+            List<string> instanceNames = new List<string>(ApplicationSettings.ReadValue("Instances", applicationSettingsFilePath));
 
             //reverse the collection to get the last added instance name
             instanceNames.Reverse();

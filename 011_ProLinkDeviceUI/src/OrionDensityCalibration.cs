@@ -158,7 +158,7 @@ namespace ProLink.DeviceUI
         {
             if (Device.IsFeatureEnabled("IsSimulation"))
             {
-                String dataItemName = this.Device.NDDADeviceConfiguration.GetDataItemTag("AlertSimulationCode");
+                var dataItemName = this.Device.NDDADeviceConfiguration.GetDataItemTag("AlertSimulationCode");
                 EnumDataItem simulationCode = _DeviceWidget.GetItem("AlertSimulationCode") as EnumDataItem;
                 if (simulationCode != null)
                 {

@@ -15,6 +15,7 @@ using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Visuals;
 using SciChart.Core.Utility;
 using MVData = ProLink.DataEntityLibrary.MVData;
+using DeviceTypeCode = ProLink.Controls.DeviceTypeCode;
 
 namespace ProLink.DeviceUI
 {

@@ -88,8 +88,7 @@ namespace ProLink.DeviceUI
                         // _ConfigWindow always points to the latest one, which the handler reads.
                         _ConfigWindow = new SaveOrRestoreWindow(Device, false);
                         _ConfigWindow._fileTransferOperation.PropertyChanged+=new PropertyChangedEventHandler(_fileTransferOperation_PropertyChanged);
-                        // Only the file name is passed, not the directory chosen in the dialog.
-                        _ConfigWindow.RestoreConfigurationFromComputer(RestoreFile.Name);
+                        _ConfigWindow.RestoreConfigurationFromComputer(RestoreFile);
                     }
                     else
                     {

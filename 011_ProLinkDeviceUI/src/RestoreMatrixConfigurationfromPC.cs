@@ -10,6 +10,7 @@ using ProLink.Core.Client;
 using ProLink.MessageBox;
 
 using System.Windows.Threading;
+using MessageBoxImage = System.Windows.MessageBoxImage;
 
 namespace ProLink.DeviceUI
 {
@@ -235,6 +236,23 @@ namespace ProLink.DeviceUI
                 }                
             }
             base.Dispose(isDisposable);
+        }
+
+        /// <summary>
+        /// The loading thread of Execute for the devices that take no file copy first: restores the chosen .matrix file
+        /// from the computer through the restore window, and reports the result as the transfer-completed branch does.
+        /// </summary>
+        private void LoadData()
+        {
+            _ConfigWindow = new SaveOrRestoreWindow(Device, true, true);
+            if (!_ConfigWindow.RestoreConfigurationFromComputer(fileInfo))
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => { ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("CMCurveFailedtoRestoreToComputerCompleted"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error); }));
+            }
+            else
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(hr));
+            }
         }
 
         private void hr()

@@ -657,7 +657,7 @@ namespace ProLink.DeviceUI
         private ProLink.Core.StatusCode StartMeterVerification(int starMVVal)
         {
 
-            _StatusCode = Device.Write("EnableFCFVerification", starMVVal, null);
+            _StatusCode = Device.Write("EnableFCFVerification", starMVVal);
 
             Device.MVMode = starMVVal;
 
@@ -680,7 +680,7 @@ namespace ProLink.DeviceUI
 
         private ProLink.Core.StatusCode SetFCFVOutPutState(int outputState)
         {
-            _StatusCode = Device.Write("OutputStateDuringFCFV", outputState, null);
+            _StatusCode = Device.Write("OutputStateDuringFCFV", outputState);
             return _StatusCode;
         }
 

@@ -12,6 +12,7 @@ using Microsoft.Reporting.WinForms;
 using System.Data;
 using ProLink.Core;
 using SciChart.Examples.ExternalDependencies.Common;
+using DispatcherHelper = ProLink.Controls.DispatcherHelper;
 
 namespace ProLink.DeviceUI
 {

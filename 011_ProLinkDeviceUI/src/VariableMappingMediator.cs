@@ -1,5 +1,6 @@
 using ProLink.Core.Client;
 using System.Linq;
+using ProLink.Core;
 namespace ProLink.DeviceUI
 {
     /// <summary>

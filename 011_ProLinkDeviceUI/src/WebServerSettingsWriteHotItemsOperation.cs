@@ -3,6 +3,8 @@ using System.Windows;
 using ProLink.Core;
 using ProLink.Core.Client;
 using System;
+using MessageBoxButtons = ProLink.MessageBox.MessageBoxButtons;
+using MessageBoxResults = ProLink.MessageBox.MessageBoxResults;
 namespace ProLink.DeviceUI
 {
     /// <summary>

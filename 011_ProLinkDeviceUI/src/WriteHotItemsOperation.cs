@@ -12,6 +12,7 @@ using System.Text;
 using ProLink.DA.Modbus;
 using System.IO.Ports;
 using ProLink.DA.HART;
+using ItemCollection = ProLink.Core.ItemCollection;
 
 
 

@@ -17,6 +17,7 @@ using System.Windows;
 using System.Windows.Threading;
 using ProLink.MessageBox;
 using System.Collections.Generic;
+using IValueFormatter = ProLink.Core.IValueFormatter;
 
 namespace ProLink.DeviceUI
 {

@@ -10,3 +10,26 @@ namespace ProLink.Core
         public const int NotConnected = 1;
     }
 }
+
+namespace ProLink.Core
+{
+    /// <summary>
+    /// The data source's communication status under the name the PII load screen reads: Down is NotConnected.
+    /// </summary>
+    public static class DtsCommunicationStatus
+    {
+        public const int Down = ConnectionStatus.NotConnected;
+    }
+}
+
+namespace ProLink.Core.Client
+{
+    /// <summary>
+    /// The data source's communication status under the names the zero check screen reads.
+    /// </summary>
+    public static class CommunicationStatusEnum
+    {
+        public const int Ok = ConnectionStatus.Connected;
+        public const int Bad = ConnectionStatus.NotConnected;
+    }
+}

@@ -20,6 +20,18 @@ namespace ProLink.Core
     /// </summary>
     public static class Constants
     {
+        /// <summary>
+        /// The printed API chapter 11 table of a CTL table code, as APIChapterATablesOrionPrint prints the same codes
+        /// (17, 49, 81: 1; 18, 50, 82: 2; 36, 68, 100: 3; 53: 5; 69: 21).
+        /// </summary>
+        public enum APICHAPTERATABLESORION { B = 1, D = 2, C = 3, E = 5, TABLE69 = 21 }
+
+        /// <summary>
+        /// Product type codes the print screens compare with DeviceIdentity.DeviceTypeCode: the wafer meter's code is not
+        /// in the code base, so it holds a number no device reports (100000 and up) until the table joins.
+        /// </summary>
+        public enum PRODUCT_TYPE { WAFER = 100111 }
+
         public const string PORT                = "PORT";
         public const string TYPE                = "TYPE";
         public const string STOP_BITS           = "STOP_BITS";

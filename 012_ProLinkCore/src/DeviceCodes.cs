@@ -44,6 +44,18 @@ namespace ProLink.Core
         public const int CMFD = 70;
         public const int HTG = 76;
         public const int CMFF = 79;
+        // Sensor model codes the well computer's fault action screen compares with: not in the code base, so each
+        // holds a number no device reports (100000 and up) until the table joins.
+        public const int CMF100 = 100101;
+        public const int CMF400 = 100102;
+        public const int D600 = 100103;
+        public const int F200 = 100104;
+        public const int F300 = 100105;
+        public const int F500 = 100106;
+        public const int F600 = 100107;
+        public const int H200 = 100108;
+        public const int H300 = 100109;
+        public const int H700 = 100110;
     }
 
     /// <summary>
@@ -52,6 +64,9 @@ namespace ProLink.Core
     public enum PolledVariableCodes
     {
         NOT_ASSIGNED = 250,
-        NOT_USED = 251
+        NOT_USED = 251,
+        // The external compensation screen's names: pressure as a polled variable (53), and the empty slot (251).
+        Pressure = 53,
+        None = NOT_USED
     }
 }

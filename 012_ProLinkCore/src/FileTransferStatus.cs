@@ -54,6 +54,12 @@ namespace ProLink.Core
         FileTransferFailTooOpenFile = 40,
         FileTransferFailtoWriteorReadCompletely = 41,
         FileTransferWriteFailToPC = 42,
-        FileTransferReadFailFromMeter = 43
+        FileTransferReadFailFromMeter = 43,
+        // The names ProLink.DeviceUI's transfer screens read for the states FileTransferOperation sets: a finished
+        // transfer, one still running, one not yet started, and a file that could not be read.
+        Sucessful = Completed,
+        Continue = InProgress,
+        Pending = None,
+        FILE_COULD_NOT_READ = ReadFailure
     }
 }

@@ -91,6 +91,36 @@ namespace ProLink.Controls
         public const int Tuner = 100057;
         public const int VFFMT = 100058;
         public const int ZenbeLio = 100059;
+        // Codes of the 5700 variants, Sigma and H2O/CO2 devices and the configurator that the device info and external
+        // compensation screens compare with; not in the code base either (100060 and up).
+        public const int Configurator = 100060;
+        public const int Gen5BookEpoxyISeries = 100061;
+        public const int Gen5Direct4WireRTD = 100062;
+        public const int Gen5Hart = 100063;
+        public const int Gen5Hybrid = 100064;
+        public const int Gen5HybridFf = 100065;
+        public const int Gen5HybridPlus = 100066;
+        public const int Gen5HybridProf = 100067;
+        public const int Gen5Me400WithHybrid = 100068;
+        public const int Gen5Modbus = 100069;
+        public const int Gen5NE53 = 100070;
+        public const int Gen5Profibus = 100071;
+        public const int Gen5SiemensFctFm = 100072;
+        public const int Gen5SiemensME400 = 100073;
+        public const int Gen5SiemensME400Fm = 100074;
+        public const int Gen5SiemensME400Hart = 100075;
+        public const int Gen5SiemensME400Prof = 100076;
+        public const int H2O_CO2 = 100077;
+        public const int SigmaCoriolis = 100078;
+        public const int SigmaDensity = 100079;
+        public const int SigmaMassFlow = 100080;
+        // The legacy mass and PFP pulse transmitters of the frequency output trim, the low power transmitters of the RF
+        // report: not in the code base either.
+        public const int LegacyMassTransmitter = 100081;
+        public const int PFPPulseTransmitter = 100082;
+        public const int Ma04ModbusLowPowerTransmitter = 100083;
+        public const int Ma04RfLowPowerTransmitter = 100084;
+        public const int Ma04WifiLowPowerTransmitter = 100085;
     }
 
     /// <summary>

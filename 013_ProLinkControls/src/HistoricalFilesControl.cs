@@ -106,6 +106,15 @@ namespace ProLink.Controls
             return true;
         }
 
+        /// <summary>Stops the file transfer without asking (the widget is closing), as ServiceFilesControl does.</summary>
+        public void CancelFileTransfer()
+        {
+            if (_TransferOperation != null)
+            {
+                _TransferOperation.CancelFileTransfer();
+            }
+        }
+
         /// <summary>The newest folder under FlowMultiphaseLogs (the one this download created).</summary>
         private static string LogFolder()
         {

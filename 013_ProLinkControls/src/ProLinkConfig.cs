@@ -5,6 +5,10 @@ namespace ProLink.Controls
         Left_Y,
         Right_Y,
         None,
+        // The names the marine bunkering graph uses for the same axes.
+        Left = Left_Y,
+        Right = Right_Y,
+        Unknown = None,
     }
 
     public enum ControlStyle

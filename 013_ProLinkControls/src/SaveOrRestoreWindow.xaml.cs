@@ -57,7 +57,7 @@ namespace ProLink.Controls
         /// Modbus devices and only when the operation is not to or from the PC. Otherwise the list
         /// stays empty.
         /// </summary>
-        public SaveOrRestoreWindow(ClientNDDADevice device, bool RestoreOperation, bool saveorloadfromPC)
+        public SaveOrRestoreWindow(ClientNDDADevice device, bool RestoreOperation, bool saveorloadfromPC = false)
         {
             Device = device;
             switch (Device.Identity.DeviceTypeCode)
@@ -432,7 +432,7 @@ namespace ProLink.Controls
         /// device must know the file name and type before the save command starts. The return value
         /// is a resource key: empty on cancel, a failure key, or the status result.
         /// </summary>
-        public string SaveConfiguration(string Filetype)
+        public string SaveConfiguration(string Filetype = null)
         {
             BtnSave.Visibility = Visibility.Visible;
             if (CmbExtType.IsEnabled)
@@ -502,7 +502,7 @@ namespace ProLink.Controls
         /// Restore counterpart of SaveConfiguration. The &amp;&amp; chain stops at the first failed
         /// write, so the restore command is sent only after name and type were both accepted.
         /// </summary>
-        public string RestoreConfiguration(string Filetype)
+        public string RestoreConfiguration(string Filetype = null)
         {
             BtnRestore.Visibility = Visibility.Visible;
             if (CmbExtType.IsEnabled)

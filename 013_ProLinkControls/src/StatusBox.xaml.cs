@@ -113,7 +113,7 @@ namespace ProLink.Controls
         /// </summary>
         /// <param name="state">The state.</param>
         /// <param name="type"></param>
-        public void SetStatusImage(String state, String type) 
+        public void SetStatusImage(String state, String type = null) 
         {
             try
             {

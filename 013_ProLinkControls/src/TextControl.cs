@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
@@ -9,9 +10,11 @@ namespace ProLink.Controls
     /// </summary>
     public class TextControl : ProLinkDataControl
     {
+        private readonly TextBlock text;
+
         public TextControl()
         {
-            TextBlock text = new TextBlock();
+            text = new TextBlock();
             text.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
             Content = text;
         }
@@ -20,5 +23,30 @@ namespace ProLink.Controls
         {
             get { return DataItem != null && DataItem.IsHot; }
         }
+
+        /// <summary>Width of the value's text (the DDC screen lines its values up with it).</summary>
+        public void SetTextBoxWidth(double width)
+        {
+            text.Width = width;
+        }
+
+        /// <summary>Margin the screens give the unit beside the value ("left,top,right,bottom").</summary>
+        public Thickness UnitMargin { get; private set; }
+
+        public void SetunitMargin(string margin)
+        {
+            UnitMargin = (Thickness)new ThicknessConverter().ConvertFromInvariantString(margin);
+        }
+
+        /// <summary>Whether the value's status is shown; the screens collapse it where a value has none.</summary>
+        public Visibility StatusVisibility { get; private set; }
+
+        public void SetStatusVisibility(Visibility visibility)
+        {
+            StatusVisibility = visibility;
+        }
+
+        /// <summary>The most characters an entry may hold (the screens limit names and codes with it).</summary>
+        public int MaxLength { get; set; }
     }
 }

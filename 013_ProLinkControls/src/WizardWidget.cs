@@ -245,6 +245,15 @@ namespace ProLink.Controls
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new SetStartButtonStateDelegate(SetStartButtonState), isEnabled, controlName);
         }
 
+        /// <summary>Back and Next only (the calibration steps' form): the Finish button keeps its state.</summary>
+        public void SetButtonState(bool BackButtonState, bool NextButtonState)
+        {
+            if (Dispatcher.CheckAccess())
+                SetButtonState(BackButtonState, NextButtonState, btnFinish.IsEnabled);
+            else
+                Dispatcher.Invoke(new System.Action(() => SetButtonState(BackButtonState, NextButtonState)));
+        }
+
         /// <summary>
         /// While the device reports that Next must stay disabled, the field-baseline step keeps
         /// Next off whatever the caller passes in.

@@ -147,7 +147,7 @@ namespace ProLink.Controls
             
             DiagnosticInfoCollection diagnostics = null;
 
-            this._TrendGraphControl = new TrendGraphControl((Device)this.Context.Device, this.Context.ResourceProvider);
+            this._TrendGraphControl = new TrendGraphControl((ProLink.Core.Client.ClientNDDADevice)this.Context.Device, this.Context.ResourceProvider);
 
             items.Add(new Item("700HartDevID_700"));
             items.Add(new Item("SensorSerialNumber"));

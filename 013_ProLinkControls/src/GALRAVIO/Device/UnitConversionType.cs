@@ -12,6 +12,10 @@ namespace GALRAVIO.Device
         /// internal unit, or from it.
         /// </summary>
         TO_INERNAL_UNIT = 2,
-        FROM_INTERNAL_UNIT = 3
+        FROM_INTERNAL_UNIT = 3,
+        /// <summary>
+        /// The density conversion the sensor simulation screen asks for (GalravioUtility.FunctionConversion).
+        /// </summary>
+        Density = 4
     }
 }
