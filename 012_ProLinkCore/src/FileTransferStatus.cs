@@ -55,11 +55,11 @@ namespace ProLink.Core
         FileTransferFailtoWriteorReadCompletely = 41,
         FileTransferWriteFailToPC = 42,
         FileTransferReadFailFromMeter = 43,
-        // The names ProLink.DeviceUI's transfer screens read for the states FileTransferOperation sets: a finished
-        // transfer, one still running, one not yet started, and a file that could not be read.
+        // The names ProLink.DeviceUI's transfer screens read for the states FileTransferOperation sets and reads: a
+        // finished transfer, one still running, one not yet started, and a file the device could not open (read).
         Sucessful = Completed,
         Continue = InProgress,
         Pending = None,
-        FILE_COULD_NOT_READ = ReadFailure
+        FILE_COULD_NOT_READ = FileOpenError
     }
 }
