@@ -5,6 +5,10 @@ namespace ProLink.Controls
         Left_Y,
         Right_Y,
         None,
+        // The names the marine bunkering graph uses for the same axes.
+        Left = Left_Y,
+        Right = Right_Y,
+        Unknown = None,
     }
 
     public enum ControlStyle
@@ -47,7 +51,14 @@ namespace ProLink.Controls
         /// Selected is 2, not 1; tests that rely on 1 would miss it.
         /// </summary>
         NotSelected = 0,
-        Selected = 2
+        Selected = 2,
+        // The guided wiring screens' hot spot states: not set, set and used, set and not used, chosen by the
+        // user, and the terminal the chosen protocol requires.
+        NotSet,
+        Set_Use,
+        Set_NotUse,
+        UserSelected,
+        Required
     }
 
     public enum StretchDirection

@@ -22,6 +22,10 @@ namespace ProLink.MessageBox
         // The spelling many callers use for OK and OKCancel.
         Ok = OK,
         OkCancel = OKCancel,
+        // No / Yes (the YesNo set), OK / No (OK and a negative button: the OKCancel set) and OK.
+        NoYes = YesNo,
+        btnOKNo = OKCancel,
+        btnOK = OK,
         // Sets the screens name after their answers, shown with the buttons of the set they map to:
         // Save / Don't save / Cancel, Yes / No / Cancel in another order, Yes / Retry (Retry as Cancel), and
         // Yes / No / All (All answers as Yes).
@@ -53,6 +57,13 @@ namespace ProLink.MessageBox
         Continue = 10,
         // The spelling some callers use for OK.
         Ok = OK,
+        // Failure: no answer (None). Unspecified and Unknown: the box closed without a button, which the
+        // YesNo sets report as Cancel. Affirmative and Yes_CausedByTimer: Yes.
+        Failure = None,
+        Unspecified = Cancel,
+        Unknown = Cancel,
+        Affirmative = Yes,
+        Yes_CausedByTimer = Yes,
         // The answers of the SaveDontSaveCancel and YesRetry sets.
         Save = Apply,
         Retry = Cancel
