@@ -1,5 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 

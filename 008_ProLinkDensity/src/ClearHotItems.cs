@@ -1,4 +1,5 @@
 using ProLink.Controls;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 using System.Windows;

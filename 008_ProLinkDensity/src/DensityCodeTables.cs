@@ -89,6 +89,36 @@ namespace ProLink.Density
     }
 
     /// <summary>
+    /// Item value codes of the pressure and mA input screens. The mA input source and the polling slots share
+    /// the polled-variable codes: 53 pressure, 55 temperature, 251 none (as in Enum_PolledVariableCode and
+    /// DensityDataItemPolledVariableCode).
+    /// </summary>
+    public static class Ftb1300FieldValues
+    {
+        public enum MilliAmpInput
+        {
+            Pressure = 53,
+            Temperature = 55,
+            NoInput = 1017,
+            NoPollingVariable = 1018
+        }
+
+        public enum PolledVariable
+        {
+            Temperature = 55,
+            None = 251
+        }
+
+        /// <summary>
+        /// Values of PressureSource: the pressure taken from the external input.
+        /// </summary>
+        public enum PressureSourceForCoriolisMeasure
+        {
+            ExternalInput = 1019
+        }
+    }
+
+    /// <summary>
     /// Constants of the viscosity screens.
     /// </summary>
     public static class MiscConstants

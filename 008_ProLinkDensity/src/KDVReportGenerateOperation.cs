@@ -1,5 +1,6 @@
 using NLog;
 using ProLink.Controls;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 using System.IO;

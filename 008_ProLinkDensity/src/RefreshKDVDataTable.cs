@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.Core.Configuration;
 using ProLink.DeviceUI;
 using NLog;

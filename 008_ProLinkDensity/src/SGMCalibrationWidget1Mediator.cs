@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.UI;
-using MessageBoxWindow = ProLink.MessageBox.MessageBoxWindow;
 
 namespace ProLink.Density
 {

@@ -2,7 +2,6 @@ using System;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using MessageBox = ProLink.MessageBox.MessageBoxWindow;
 
 namespace ProLink.Density
 {

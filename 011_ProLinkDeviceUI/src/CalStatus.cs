@@ -33,6 +33,14 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Indicate zero calibration is not started
         /// </summary>
-        NotStarted
+        NotStarted,
+
+        /// <summary>
+        /// The known density verification's names for the states above.
+        /// </summary>
+        Started = Starting,
+        Passed = Success,
+        Failed = Failure,
+        NotRun = NotStarted
         }
 }

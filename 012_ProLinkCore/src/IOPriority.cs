@@ -30,5 +30,6 @@ namespace ProLink.Core
         BlockingMedium = Medium,
         Utility = Normal,
         EventF = Normal,
+        BackgroundHigh = Normal,
     }
 }

@@ -26,6 +26,9 @@ namespace ProLink.Core
         IOException = Error,
         No_Write = Error,
         Dirty = Edit,
+        // A check's outcome as the density status icons show it: passed as Good, failed as Error.
+        Pass = Good,
+        Fail = Error,
         // States the operations set of their own, numbered clear of the states the input controls add.
         NotBad = 12,
         Normal = 13,
