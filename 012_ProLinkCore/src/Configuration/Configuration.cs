@@ -98,17 +98,9 @@ namespace ProLink.Core.Configuration
             {
                 FileInfo configFile = new FileInfo(filePath);
 
-                StreamReader streamReader;
-                // Opening without an access argument asks for read-write access, which fails on a
-                // read-only file.
-                if (configFile.IsReadOnly)
-                {
-                    streamReader = new StreamReader(configFile.Open(FileMode.Open, FileAccess.Read));
-                }
-                else
-                {
-                    streamReader = new StreamReader(configFile.Open(FileMode.Open));
-                }
+                // Opened for reading only and shared with other readers, so a read-only file opens
+                // and two devices loading one file at once both read it.
+                StreamReader streamReader = new StreamReader(configFile.Open(FileMode.Open, FileAccess.Read, FileShare.Read));
                 reader = new ConfigXmlReader(streamReader.ReadToEnd(), configFile.FullName);
                 streamReader.Close();
             }

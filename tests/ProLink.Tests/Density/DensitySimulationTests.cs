@@ -1,0 +1,87 @@
+using System.Net;
+using ProLink.Core;
+using ProLink.Density;
+using Xunit;
+
+namespace ProLink.Tests.Density
+{
+    /// <summary>
+    /// The density meter of ConfigFiles/Density, reached as the program reaches it: DeviceRegistry's
+    /// galravio.simulation channel, ChannelFactory's connector and the density meter's data source,
+    /// DensitySimulationDataSource, with its simulators.
+    /// </summary>
+    public class DensitySimulationTests
+    {
+        private static object Read(IDataSource dataSource, string name)
+        {
+            ItemValueResult result;
+            DiagnosticInfo diagnosticInfo;
+            Assert.True(StatusCode.IsGood(dataSource.Read(new OperationContext(), new Item(name), out result, out diagnosticInfo)));
+            Assert.True(StatusCode.IsGood(result.StatusCode));
+            return result.Value;
+        }
+
+        private static void Write(IDataSource dataSource, string name, object value)
+        {
+            ItemResult result;
+            DiagnosticInfo diagnosticInfo;
+            Assert.True(StatusCode.IsGood(dataSource.Write(new OperationContext(), new ItemValue(name, value), out result, out diagnosticInfo)));
+        }
+
+        [Fact]
+        public void Connect_ReadsTheDensityMeterThroughItsSimulators()
+        {
+            IDataSourceConnector connector = DensityMeter.Connect(0x18);
+            IDataSource dataSource = connector.DataSource;
+
+            Assert.IsType<DensitySimulationDataSource>(dataSource);
+            Assert.Equal("device://" + Dns.GetHostName() + "/galravio.simulation/SIMULATION/61/10/22/0/1", connector.Identity.DeviceID);
+            Assert.Equal(998.2f, Read(dataSource, "LineDensity"));
+            Assert.Equal(20f, Read(dataSource, "LineTemperature"));
+            // Preset from the identity and the connection: vendor, and the option board.
+            Assert.Equal(31, Read(dataSource, "ManufacturerIDCode"));
+            Assert.Equal(22, Read(dataSource, "OutputOptionBoard"));
+            // Feature key bits 0x8 and 0x10 on board 22 turn API and CM on.
+            Assert.Equal(1, Read(dataSource, "UserEnableAPI"));
+            Assert.Equal(1, Read(dataSource, "UserEnableCM"));
+        }
+
+        [Fact]
+        public void FeatureKey_TurnsOnOnlyTheOptionsWhoseBitsAreSet()
+        {
+            IDataSource dataSource = DensityMeter.Connect(0x8).DataSource;
+
+            Assert.Equal(1, Read(dataSource, "UserEnableAPI"));
+            Assert.Equal(0, Read(dataSource, "UserEnableCM"));
+        }
+
+        [Fact]
+        public void TemperatureSource_SetsAndClearsThePollingSlots()
+        {
+            IDataSource dataSource = DensityMeter.Connect(0).DataSource;
+
+            // As simulated at the start: external temperature on, polled in slot 1.
+            Assert.Equal(0, Read(dataSource, "TemperaturePollingSlot"));
+            Assert.Equal(55, Read(dataSource, "PolledVariableCode1"));
+            Assert.Equal(1, Read(dataSource, "LineTemparatureSource"));
+
+            // Moving the temperature to slot 3 frees slot 1.
+            Write(dataSource, "TemperaturePollingSlot", 2);
+            Assert.Equal(251, Read(dataSource, "PolledVariableCode1"));
+            Assert.Equal(55, Read(dataSource, "DEN_PolledVariable_Code3"));
+            Assert.Equal(2, Read(dataSource, "TemperaturePollingSlot"));
+
+            // Disabling the external temperature clears its slot and the enable flag.
+            Write(dataSource, "LineTemparatureSource", 2);
+            Assert.Equal(251, Read(dataSource, "DEN_PolledVariable_Code3"));
+            Assert.Equal(false, Read(dataSource, "EnableUseExternalTempForCalcs"));
+            Assert.Equal(2, Read(dataSource, "LineTemparatureSource"));
+            Assert.Equal(-1, Read(dataSource, "TemperaturePollingSlot"));
+
+            // Enabled again with no slot assigned.
+            Write(dataSource, "LineTemparatureSource", 0);
+            Assert.Equal(true, Read(dataSource, "EnableUseExternalTempForCalcs"));
+            Assert.Equal(0, Read(dataSource, "LineTemparatureSource"));
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using ProLink.Controls;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.DataEntityLibrary;
+using ProLink.Density;
+using Xunit;
+
+namespace ProLink.Tests.Density
+{
+    /// <summary>
+    /// The known density verification's report on the simulated fork density meter: the values the meter
+    /// measured (written here into the simulation) are read through the device's KDVData and KDVDeviceData
+    /// groups (ConfigFiles/Density), as the verification's last step reads them, the result is computed and
+    /// stored by KDVDataContext in the local database, and read back as the report viewer reads it.
+    /// </summary>
+    [Collection("OfflineDatabase")]
+    public class KnownDensityVerificationTests
+    {
+        private static ItemValueResultCollection ReadGroup(ClientNDDADevice device, string groupName)
+        {
+            var items = new ItemCollection();
+            foreach (GroupItemName item in device.GetGroup(groupName).ItemList)
+            {
+                items.Add(new Item(item.Name));
+            }
+            ItemValueResultCollection values;
+            DiagnosticInfoCollection diagnosticInfo;
+            Assert.True(StatusCode.IsGood(device.Read(new OperationContext(), items, out values, out diagnosticInfo)));
+            return values;
+        }
+
+        private static Kdvdata Verify(ClientNDDADevice device, int healthCheckResult, bool temperatureUnstable)
+        {
+            device.Write("DEN_HealthCheckResult", healthCheckResult);
+            device.Write("2_TemperatureStabilityAverageOutofRange", temperatureUnstable);
+            device.Write("DEN_K0", 1234.5f);
+
+            ItemValueResultCollection report = ReadGroup(device, "KDVData");
+            // The customer page's fields, which the last step adds to the report.
+            foreach (string name in new[] { "InstrumentOwner", "Company", "TestName", "ContactName", "Telephone", "Note" })
+            {
+                report.Add(new ItemValueResult(new ItemIdentifier(name)) { Value = name + "-1" });
+            }
+            Assert.True(new KDVDataContext().FDM_AddReport(report, ReadGroup(device, "KDVDeviceData"), device));
+
+            return new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "SN-1001");
+        }
+
+        [Fact]
+        public void Report_IsComputedFromTheMeterStoredAndReadBack()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                Kdvdata passed = Verify(device, (int)HealthCheckResultValues.Passed, false);
+                Assert.Equal("Pass", passed.KdvrEsult);
+                Assert.Equal("Pass", passed.TemperatureStabilityAverageFailurebit2);
+                Assert.Equal("1234.5", passed.DensityK0);
+                Assert.Equal("Company-1", passed.Company);
+                Dictionary<string, string> deviceData = new KDVDataContext().GetDeviceDataCollection(passed.ID);
+                Assert.Equal("998.2", deviceData["LineDensity"]);
+
+                // A failed check with an unstable temperature is stored as such, as the newest report.
+                Kdvdata failed = Verify(device, (int)HealthCheckResultValues.Failed, true);
+                Assert.NotEqual(passed.ID, failed.ID);
+                Assert.Equal("Fail", failed.KdvrEsult);
+                Assert.Equal("Fail", failed.TemperatureStabilityAverageFailurebit2);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+    }
+}
