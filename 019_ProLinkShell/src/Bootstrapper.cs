@@ -61,6 +61,8 @@ namespace ProLink.Shell
             ((INotifyCollectionChanged)deviceRegion.ActiveViews).CollectionChanged +=
                 (sender, e) => shell.DeviceTabs.SelectedItem = deviceRegion.ActiveViews.FirstOrDefault();
             Container.RegisterInstance<IRegionManager>(regionManager);
+            // The device screens' module registers IDeviceUI.
+            Container.Resolve<ProLink.DeviceUI.DeviceUIModule>().Initialize();
 
             // The connection screens (001_Connection); the start opens on the physical device connection.
             IEventAggregator eventAggregator = Container.Resolve<IEventAggregator>();
