@@ -1,5 +1,6 @@
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.DeviceUI;
 using ProLink.Controls;
 
@@ -16,7 +17,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             var result = StatusCode.Good;
                 if (DeathByStupidity())

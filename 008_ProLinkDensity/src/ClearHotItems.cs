@@ -1,4 +1,5 @@
 using ProLink.Controls;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 using System.Windows;
@@ -26,7 +27,7 @@ namespace ProLink.Density
         /// Execute the operation
         /// </summary>
         /// <returns> success or fail</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             base._DeviceWidget.ClearAllHotItems();
             return true;

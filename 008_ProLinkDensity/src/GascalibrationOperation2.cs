@@ -4,10 +4,9 @@ using ProLink.DeviceUI;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core.UI;
-using ProLinkDataEntityLibrary;
 
 namespace ProLink.Density
 {
@@ -22,7 +21,7 @@ namespace ProLink.Density
 
         }
         
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode result = StatusCode.Good;
             // Resets the gas 2 accepted indicator to hidden, so an earlier accept doesn't stay on

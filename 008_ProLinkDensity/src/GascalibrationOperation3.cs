@@ -4,10 +4,9 @@ using ProLink.DeviceUI;
 using System.Windows;
 using System.Windows.Controls;
 using ProLink.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 using ProLink.Core.UI;
-using ProLinkDataEntityLibrary;
 
 namespace ProLink.Density
 {
@@ -22,7 +21,7 @@ namespace ProLink.Density
 
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             StatusCode result = StatusCode.Good;
             // Hides the gas 3 accepted indicator again, so a new run begins without showing a

@@ -1,5 +1,6 @@
 using NLog;
 using ProLink.Controls;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 using System.IO;
@@ -29,7 +30,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             KnownDensityVerificationReportViewer kdvReportViewer = new KnownDensityVerificationReportViewer();
             kdvReportViewer.Context = this._DeviceWidget.Context;

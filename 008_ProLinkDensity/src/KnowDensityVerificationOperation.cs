@@ -3,7 +3,6 @@ using ProLink.Core.Client;
 using ProLink.DeviceUI;
 using System;
 using System.Windows;
-using ProLink.Core.FDI;
 using System.Linq;
 using NLog;
 using ProLink.MessageBox;
@@ -25,7 +24,7 @@ namespace ProLink.Density
 
             }
 
-        public bool Execute()
+        public override bool Execute()
         {
             try
             {

@@ -1,4 +1,5 @@
 using ProLink.Controls;
+using ProLink.Core;
 using ProLink.DeviceUI;
 using System;
 
@@ -24,7 +25,7 @@ namespace ProLink.Density
         /// Executes the command
         /// </summary>
         /// <returns>true if operation is executed successfully otherwise false</returns>
-        public bool Execute()
+        public override bool Execute()
         {
             return true;
         }

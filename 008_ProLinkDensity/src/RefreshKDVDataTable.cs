@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Linq.Expressions;
-using GALRAVIO.Density.Core;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.Core.Configuration;
 using ProLink.DeviceUI;
 using NLog;
@@ -27,7 +27,7 @@ namespace ProLink.Density
         {
         }
 
-        public bool Execute()
+        public override bool Execute()
         {
             KDVDataContext datacontext = new KDVDataContext();
             DataTable table = new DataTable();

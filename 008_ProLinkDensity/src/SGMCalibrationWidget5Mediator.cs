@@ -1,9 +1,7 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.Utilities;
 using ProLink.Core.UI;
-using MessageBox = ProLink.MessageBox.MessageBoxWindow;
 
 namespace ProLink.Density
 {

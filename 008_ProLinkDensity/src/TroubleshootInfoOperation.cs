@@ -23,11 +23,11 @@ namespace ProLink.Density
         {
         }
 
-        public Microsoft.Practices.Unity.IUnityContainer Container
+        public Unity.IUnityContainer Container
         { get;
             set; }
 
-        public virtual bool Execute()
+        public override bool Execute()
         {
             var _control = _DeviceWidget.GetControl(@"TroubleshootInfoGas3");
             var AlertDetailedView = new ProLink.Controls.AlertDetailedView(_DeviceWidget.Context,_control.Definition);

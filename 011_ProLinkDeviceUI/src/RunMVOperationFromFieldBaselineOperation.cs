@@ -10,7 +10,6 @@ namespace ProLink.DeviceUI
     using ProLink.DataEntityLibrary;
     using ProLink.MessageBox;
     using System.Windows.Controls;
-    using static DataEntityLibrary.Constants.MvEnums;
 
     /// <summary>
     /// Performs a Meter Verification.
@@ -268,7 +267,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         public void SetButtonState(bool status)
         {
-            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard", null);
+            IDeviceWidget mvWidget = Device.Context.GetWidget("MeterVerificationBaselineWizard");
             if (mvWidget != null)
             {
                 var wizardwidget = mvWidget.Widget as WizardWidget;
@@ -658,7 +657,7 @@ namespace ProLink.DeviceUI
         private ProLink.Core.StatusCode StartMeterVerification(int starMVVal)
         {
 
-            _StatusCode = Device.Write("EnableFCFVerification", starMVVal, null);
+            _StatusCode = Device.Write("EnableFCFVerification", starMVVal);
 
             Device.MVMode = starMVVal;
 
@@ -681,7 +680,7 @@ namespace ProLink.DeviceUI
 
         private ProLink.Core.StatusCode SetFCFVOutPutState(int outputState)
         {
-            _StatusCode = Device.Write("OutputStateDuringFCFV", outputState, null);
+            _StatusCode = Device.Write("OutputStateDuringFCFV", outputState);
             return _StatusCode;
         }
 

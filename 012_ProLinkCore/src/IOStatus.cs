@@ -19,12 +19,27 @@ namespace ProLink.Core
         Success,
         Unknown,
         WriteHot,
-        // States the Pelvato mediators and operations give an item: not read yet, rejected (Bad), the
-        // device not answering or disconnected, and a value past its limits.
-        NotRead,
-        Bad,
-        BadDeviceFailedCommunications,
-        Disconnected,
-        LimitExceeded,
+        // The operations' names for the states above: a rejected or failed write, an exception on the
+        // line or a refused write shows as Error, a changed value not yet written as Edit.
+        Bad = Error,
+        Failure = Error,
+        IOException = Error,
+        No_Write = Error,
+        Dirty = Edit,
+        // A check's outcome as the density status icons show it: passed as Good, failed as Error.
+        Pass = Good,
+        Fail = Error,
+        // States the operations set of their own, numbered clear of the states the input controls add.
+        NotBad = 12,
+        Normal = 13,
+        Current = 14,
+        Changed = 15,
+        NotConnected = 16,
+        // The Pelvato mediators' names: a failed link as Error, a device gone as NotConnected, a value past
+        // its limits as OutBound; NotRead marks an item left unread after a rejected protocol switch.
+        BadDeviceFailedCommunications = Error,
+        Disconnected = NotConnected,
+        LimitExceeded = OutBound,
+        NotRead = 17,
     }
 }

@@ -8,6 +8,8 @@ namespace ProLink.Core
         Basic = 0,
         Professional,
         /// <summary>The dual-core edition: the MC flow range and multiphase history screens are left out.</summary>
-        DualCore
+        DualCore,
+        // The edition under which the connection screen offers Modbus TCP; no licence service here gives it.
+        POWER
     }
 }
