@@ -1,0 +1,219 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Xml.Linq;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using ProLink.Core.Util;
+using ProLink.StringProvider;
+using Xunit;
+
+namespace ProLink.Tests.PelvatoDevice
+{
+    /// <summary>
+    /// The Pelvato 8712ES of ConfigFiles/Pelvato, connected as the simulation screen connects it (DeviceRegistry's
+    /// galravio.simulation channel, ChannelFactory's connector) and built as ConnectionService.SetupDevice builds it
+    /// from its ClientDevice definition (here as ClientNDDADevice: PelvatoDevice is a DeviceUI, which needs WPF). The
+    /// jobs' mediators and operations are created by DeviceWidget from the widget definitions its menu names.
+    /// </summary>
+    public class PelvatoJobTests
+    {
+        private static ClientNDDADevice Connect(int protocol)
+        {
+            var resourceProvider = new ResourceProvider();
+            resourceProvider.SetCurrentUICulture("en-US");
+            DeviceIdentity.stringProvider = resourceProvider;
+
+            // As the simulation screen sets them; Protocol 2 simulates a HART device, 1 a Modbus one.
+            NamedProperties properties = NamedProperties.Split(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=" + protocol + ";");
+            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
+            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
+            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
+            Assert.True(StatusCode.IsGood(connector.Connect()));
+
+            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
+            Assert.Equal("Pelvato.Device.PelvatoDevice, Pelvato.Device", client.Type);
+            var device = new ClientNDDADevice(connector.DataSource)
+            {
+                ResourceProvider = resourceProvider,
+                DeviceConfigurationPath = client.DeviceConfigurationPath,
+                NDDADeviceConfigurationPath = client.ConfigurationPath,
+            };
+            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
+            device.Initialize();
+            return device;
+        }
+
+        /// <summary>Runs a job on a connected device and stops it after, as disconnecting does (its background workers end).</summary>
+        private static void WithDevice(int protocol, Action<ClientNDDADevice> job)
+        {
+            ClientNDDADevice device = Connect(protocol);
+            try
+            {
+                job(device);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        /// <summary>The widget as a menu entry opens it: its definition, mediators and operations, the items its controls bind.</summary>
+        private static DeviceWidget Open(ClientNDDADevice device, string name, params string[] boundItems)
+        {
+            var widget = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition(name) };
+            widget.Initialize();
+            device.Context.AddWidget(widget);
+            foreach (string item in boundItems)
+            {
+                Assert.NotNull(widget.GetOrCreateBindableDataItem(item));
+            }
+            widget.Subscribe();
+            return widget;
+        }
+
+        private static object Read(ClientNDDADevice device, string name)
+        {
+            object value;
+            Assert.True(StatusCode.IsGood(device.Read(name, out value)));
+            return value;
+        }
+
+        private static string RepositoryPath([CallerFilePath] string thisFile = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", ".."));
+        }
+
+        [Fact]
+        public void Menu_EachJobOpensAWidgetWhoseMediatorsAndOperationsLoad()
+        {
+            WithDevice(2, device =>
+            {
+                XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+                var templateKeys = XDocument.Load(Path.Combine(RepositoryPath(), "013_ProLinkControls", "src", "Themes", "DeviceControls.xaml"))
+                    .Root.Elements().Where(e => e.Name.LocalName == "DataTemplate").Select(e => (string)e.Attribute(x + "Key")).ToList();
+
+                var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
+                var jobs = menu.Children.OfType<MenuDefinition>().SelectMany(m => m.Children.OfType<MenuItemDefinition>()).ToList();
+                Assert.Contains(jobs, j => j.Action == "AnalogLoopTest");
+                Assert.Contains(jobs, j => j.Action == "AutoZeroWizard");
+                Assert.Contains(jobs, j => j.Action == "MeterVerificationWizard");
+
+                foreach (MenuItemDefinition job in jobs)
+                {
+                    WidgetDefinition widget = device.DeviceConfiguration.GetWidgetDefinition(job.Action);
+                    Assert.True(widget != null, job.Action + " is not in widgetSection");
+                    Assert.Contains(widget.TypeOf, templateKeys);
+                    var parts = widget.Children.OfType<WidgetMediatorsDefinition>().SelectMany(m => m.Children.OfType<WidgetMediatorDefinition>()).Select(m => m.Type)
+                        .Concat(widget.Children.OfType<OperationsDefinition>().SelectMany(o => o.Children.OfType<OperationDefinition>()).Select(o => o.Type));
+                    foreach (string type in parts)
+                    {
+                        Assert.True(TypeLoader.LoadType(type) != null, type + " of " + job.Action + " does not load");
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void LoopTest_OpensOnTheFixedCurrentAndReleasesTheLoopOnClose()
+        {
+            WithDevice(2, device =>
+            {
+                device.Write("PVFixed_byDeviceStatus_3", true);
+                device.Write("AnalogOutput", 12.5f);
+
+                // FixAnalogOutputMediator8712, as the AnalogLoopTest widget names it.
+                DeviceWidget widget = Open(device, "AnalogLoopTest", "SetOutputTo");
+                Assert.Equal(12.5f, Convert.ToSingle(widget.GetValue("SetOutputTo")));
+
+                widget.Close();
+                Assert.Equal(0f, Read(device, "PVFixedCurrent"));
+                Assert.Equal(22.6f, Read(device, "AnalogOutput"));
+                Assert.Equal(false, Read(device, "PVFixed_byDeviceStatus_3"));
+
+                // A loop that is not fixed opens at 0.
+                widget = Open(device, "AnalogLoopTest", "SetOutputTo");
+                Assert.Equal(0f, Convert.ToSingle(widget.GetValue("SetOutputTo")));
+            });
+        }
+
+        [Fact]
+        public void FixOperation_WithoutAValueToFix_FailsAndLeavesTheOutput()
+        {
+            WithDevice(2, device =>
+            {
+                device.Write("AnalogOutput", 12.5f);
+                var widget = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition("AnalogLoopTest") };
+                widget.Initialize();
+
+                // As ExecuteOperation runs it, without the catch that would hide an exception.
+                IOperation operation = widget.GetOrCreateOperation("FixAnalogOutput");
+                Assert.Equal("Pelvato.Device.FixAnalogOutputOperation", operation.GetType().FullName);
+                operation.Device = device;
+                operation.ResourceProvider = device.ResourceProvider;
+                Assert.False(operation.Execute());
+                Assert.Equal(12.5f, Read(device, "AnalogOutput"));
+            });
+        }
+
+        [Fact]
+        public void SignalProcessing_TheOperationRecordsTheStatusThatTheFeatureReports()
+        {
+            WithDevice(2, device =>
+            {
+                DeviceWidget widget = Open(device, "OptimizeSignalProcessingWizard", "signal_processing_status");
+                Assert.False(device.IsFeatureEnabled("IsDSPstatusEnabled"));
+
+                widget.GetItem("signal_processing_status").SetValue(1);
+                Assert.True(widget.ExecuteOperation("DigitalSignalProcessing"));
+                Assert.True(device.IsFeatureEnabled("IsDSPstatusEnabled"));
+
+                // Any status but 1 records the processing as off.
+                widget.GetItem("signal_processing_status").SetValue(2);
+                Assert.True(widget.ExecuteOperation("DigitalSignalProcessing"));
+                Assert.False(device.IsFeatureEnabled("IsDSPstatusEnabled"));
+            });
+        }
+
+        /// <summary>The device's licence state read twice, as the licence subscription polls it: the change is what the feature hears.</summary>
+        private static void Poll(ClientNDDADevice device, string item, object value, string feature)
+        {
+            Read(device, item);
+            device.Write(item, value);
+            Read(device, item);
+            var watch = Stopwatch.StartNew();
+            while (!device.IsFeatureEnabled(feature) && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void LicensedOptions_FollowTheLicenceStateBitsOverHartAndTheOptionItemsOverModbus()
+        {
+            WithDevice(2, hart =>
+            {
+                Assert.False(hart.IsFeatureEnabled("IsLineNoiseLicensed"));
+                Poll(hart, "license_state_0", 0x0A, "IsLineNoiseLicensed");
+                Assert.True(hart.IsFeatureEnabled("IsLineNoiseLicensed"));          // 0x02
+                Assert.True(hart.IsFeatureEnabled("IsMeterVerificationLicensed"));  // 0x08
+                Assert.False(hart.IsFeatureEnabled("IsProcessNoiseLicensed"));      // 0x01
+                Assert.False(hart.IsFeatureEnabled("IsDigitalIOLicensed"));         // 0x04
+            });
+
+            WithDevice(1, modbus =>
+            {
+                Assert.False(modbus.IsFeatureEnabled("IsDigitalIOLicensed"));
+                Poll(modbus, "DigitalIO", 1, "IsDigitalIOLicensed");
+                Assert.True(modbus.IsFeatureEnabled("IsDigitalIOLicensed"));
+                Assert.False(modbus.IsFeatureEnabled("IsLineNoiseLicensed"));
+            });
+        }
+    }
+}
