@@ -31,8 +31,7 @@ namespace Pelvato.Device
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
-            // This is the widget's DataItem, not its value, so the mode test below converts the
-            // item object itself rather than reading the device.
+            // The mode test below reads the widget item's value rather than the device.
             DataItem transmitterModeItem = _DeviceWidget.GetItem("TransmitterMode");
 
             // Fluid is read from the device cache on every user edit, so density follows the
@@ -48,7 +47,7 @@ namespace Pelvato.Device
             {
                 //IP1020-5698 Temperature and Density are visible on Analog mode in widget
                 //updated to use getvalue instead of initial set value when change transmitter mode
-                if (Convert.ToInt16(transmitterModeItem) == 0)
+                if (Convert.ToInt16(transmitterModeItem?.Value) == 0)
                 {
                     // Mode 0 is analog mode; neither process variable is shown there.
                     processTemperatureControl.Visible = false;

@@ -174,7 +174,7 @@ namespace Pelvato.Device
                 // This unit code takes its time base from the special base time unit item.
                 // Unmatched values default to per second.
                 case 253:
-                    switch (Convert.ToUInt16(_specialTimeUnits))
+                    switch (Convert.ToUInt16(_specialTimeUnits.Value))
                     {
                         case 51:
                             ftemp = 1f;
