@@ -1,0 +1,117 @@
+using System.ComponentModel;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using ProLink.DataEntityLibrary;
+using ProLink.DeviceUI;
+using ProLink.StringProvider;
+using Xunit;
+
+namespace ProLink.Tests.DeviceUI
+{
+    /// <summary>
+    /// Meter verification runs copied from the simulated transmitter's run log into the database by MVHistoryDataLog
+    /// and read back through MeterVerificationContext, as the MV report reads them.
+    /// </summary>
+    [Collection("OfflineDatabase")]
+    public class MeterVerificationTests
+    {
+        private static ClientNDDADevice Connect()
+        {
+            var resourceProvider = new ResourceProvider();
+            resourceProvider.SetCurrentUICulture("en-US");
+            DeviceIdentity.stringProvider = resourceProvider;
+
+            NamedProperties properties = NamedProperties.Split(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=52;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
+            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
+            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
+            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
+            Assert.True(StatusCode.IsGood(connector.Connect()));
+
+            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
+            var device = new ClientNDDADevice(connector.DataSource)
+            {
+                ResourceProvider = resourceProvider,
+                DeviceConfigurationPath = client.DeviceConfigurationPath,
+                NDDADeviceConfigurationPath = client.ConfigurationPath,
+            };
+            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
+            device.Initialize();
+            return device;
+        }
+
+        /// <summary>Puts one run into the selected log slot of the simulated transmitter.</summary>
+        private static void LogRun(ClientNDDADevice device, int hartId, int runNumber, int status)
+        {
+            Assert.True(StatusCode.IsGood(device.Write("700HartDevID", hartId)));
+            Assert.True(StatusCode.IsGood(device.Write("SensorSerialNumber", 4711)));
+            Assert.True(StatusCode.IsGood(device.Write("FCFVDatalog_RunNumber", runNumber)));
+            Assert.True(StatusCode.IsGood(device.Write("FCFVDatalog_TimeInitiated", 1700000000 + runNumber)));
+            Assert.True(StatusCode.IsGood(device.Write("FCFVDatalog_Status", status)));
+            Assert.True(StatusCode.IsGood(device.Write("FCFVDatalog_LPONormalizedData", 0.25f)));
+        }
+
+        private static MVReport Sync(ClientNDDADevice device, out MVHistoryDataLog dataLog)
+        {
+            MeterVerificationContext context = null;
+            dataLog = new MVHistoryDataLog(device, ref context);
+            Assert.True(StatusCode.IsGood(dataLog.SetDataLogIndex(0)));
+            return dataLog.SyncData();
+        }
+
+        [Fact]
+        public void SyncData_StoresTheRun_AndTheReportReadsItBack()
+        {
+            ClientNDDADevice device = Connect();
+            try
+            {
+                int hartId = System.Environment.TickCount & 0xFFFFFF;
+                LogRun(device, hartId, 3, 0x25);   // bit 7 clear: passed
+
+                MVHistoryDataLog dataLog;
+                MVReport stored = Sync(device, out dataLog);
+                Assert.False(dataLog.IsReportExists);
+
+                var reader = new MeterVerificationContext();
+                MVReport report = reader.GetReport(hartId.ToString(), "4711", 3);
+                Assert.Equal(stored.ID, report.ID);
+                Assert.True(report.Result);
+                Assert.Equal(new System.DateTime(2023, 11, 14, 22, 13, 23), report.DateTime);
+                Assert.Equal(3, reader.GetOnlineMaxRunNumber(hartId.ToString(), "4711", device.DeviceName));
+
+                // The same run is not stored twice.
+                Assert.Equal(stored.ID, Sync(device, out dataLog).ID);
+                Assert.True(dataLog.IsReportExists);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void SyncData_StatusBit7_MarksTheRunFailed_AndAnEmptySlotIsNotStored()
+        {
+            ClientNDDADevice device = Connect();
+            try
+            {
+                int hartId = (System.Environment.TickCount & 0xFFFFFF) + 1;
+                LogRun(device, hartId, 4, 0x80);
+
+                MVHistoryDataLog dataLog;
+                Assert.False(Sync(device, out dataLog).Result);
+                Assert.False(new MeterVerificationContext().GetReport(hartId.ToString(), "4711", 4).Result);
+
+                LogRun(device, hartId, 0, 0);
+                MVReport empty = Sync(device, out dataLog);
+                Assert.Equal(0, empty.RunNumber);
+                Assert.Null(empty.ID);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+    }
+}
