@@ -39,16 +39,16 @@ namespace ProLink.Core.Configuration
                 // <add typeof="X" .../>, or <X .../> where X is a typeSection entry (the form of saved
                 // configuration files: <ItemValue name="..." value="..."/>).
                 bool named = reader.Name != "add";
-                if (named && ((Configuration)_Configuration).GetConfigElementType(reader.Name) == null)
-                {
-                    continue;
-                }
                 string typeOf = named ? reader.Name : reader.GetAttribute("typeof");
-                Type type = typeOf == "type" ? typeof(TypeDefinition)
+                Type type = !named && typeOf == "type" ? typeof(TypeDefinition)
                     : string.IsNullOrEmpty(typeOf) ? null : ((Configuration)_Configuration).GetConfigElementType(typeOf);
                 if (type == null)
                 {
-                    log.Error("Unknown typeof " + typeOf + " in " + reader.Filename + " on line " + reader.LineNumber);
+                    // Any other element that names no typeSection entry is not a definition of this section.
+                    if (!named)
+                    {
+                        log.Error("Unknown typeof " + typeOf + " in " + reader.Filename + " on line " + reader.LineNumber);
+                    }
                     continue;
                 }
                 ConfigurationElement element;
