@@ -1,10 +1,7 @@
-using System.ComponentModel;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.DeviceUI;
-using ProLink.StringProvider;
 using Xunit;
 
 namespace ProLink.Tests.DeviceUI
@@ -16,29 +13,10 @@ namespace ProLink.Tests.DeviceUI
     [Collection("OfflineDatabase")]
     public class MeterVerificationTests
     {
-        private static ClientNDDADevice Connect()
+        internal static ClientNDDADevice Connect()
         {
-            var resourceProvider = new ResourceProvider();
-            resourceProvider.SetCurrentUICulture("en-US");
-            DeviceIdentity.stringProvider = resourceProvider;
-
-            NamedProperties properties = NamedProperties.Split(
+            return SimulatedDevices.Connect(
                 "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=52;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
-            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
-            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
-            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
-            Assert.True(StatusCode.IsGood(connector.Connect()));
-
-            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
-            var device = new ClientNDDADevice(connector.DataSource)
-            {
-                ResourceProvider = resourceProvider,
-                DeviceConfigurationPath = client.DeviceConfigurationPath,
-                NDDADeviceConfigurationPath = client.ConfigurationPath,
-            };
-            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
-            device.Initialize();
-            return device;
         }
 
         /// <summary>Puts one run into the selected log slot of the simulated transmitter.</summary>

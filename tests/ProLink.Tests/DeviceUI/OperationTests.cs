@@ -1,8 +1,6 @@
-using System.ComponentModel;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.StringProvider;
 using Xunit;
 
 namespace ProLink.Tests.DeviceUI
@@ -18,29 +16,9 @@ namespace ProLink.Tests.DeviceUI
     {
         private static DeviceWidget Connect()
         {
-            var resourceProvider = new ResourceProvider();
-            resourceProvider.SetCurrentUICulture("en-US");
-            DeviceIdentity.stringProvider = resourceProvider;
-
-            NamedProperties properties = NamedProperties.Split(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=52;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
-            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
-            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
-            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
-            Assert.True(StatusCode.IsGood(connector.Connect()));
-
-            // ConnectionService.SetupDevice, as ClientNDDADevice (GALRAVIODevice's DeviceUI needs WPF).
-            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
-            var device = new ClientNDDADevice(connector.DataSource)
-            {
-                ResourceProvider = resourceProvider,
-                DeviceConfigurationPath = client.DeviceConfigurationPath,
-                NDDADeviceConfigurationPath = client.ConfigurationPath,
-            };
-            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
-            device.Initialize();
+            ClientNDDADevice device = MeterVerificationTests.Connect();
             // ProLinkWidgetControl.Initialize's widget.
-            return new DeviceWidget(device.Context) { Device = device, ResourceProvider = resourceProvider };
+            return new DeviceWidget(device.Context) { Device = device, ResourceProvider = device.ResourceProvider };
         }
 
         private static object Read(DeviceWidget widget, string name)

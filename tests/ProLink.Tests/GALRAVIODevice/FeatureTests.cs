@@ -1,10 +1,7 @@
 using System;
-using System.ComponentModel;
 using ProLink.Core;
 using ProLink.Core.Client;
-using ProLink.Core.UI;
 using ProLink.Core.Util;
-using ProLink.StringProvider;
 using Xunit;
 
 namespace ProLink.Tests.GALRAVIODevice
@@ -18,31 +15,10 @@ namespace ProLink.Tests.GALRAVIODevice
     {
         private static ClientNDDADevice Connect(int protocol)
         {
-            var resourceProvider = new ResourceProvider();
-            resourceProvider.SetCurrentUICulture("en-US");
-            DeviceIdentity.stringProvider = resourceProvider;
-
-            // As the simulation screen sets them; Protocol 1 simulates a Modbus device, 2 a HART one.
-            NamedProperties properties = NamedProperties.Split(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=52;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;Protocol=" + protocol + ";");
-            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
-            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
-            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
-            Assert.True(StatusCode.IsGood(connector.Connect()));
-
-            // ConnectionService.SetupDevice: the ClientDevice definition gives the configuration paths.
-            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
-            Assert.Equal("GALRAVIO.Device.GALRAVIODevice, ProLink.DeviceUI", client.Type);
-            var device = new ClientNDDADevice(connector.DataSource)
-            {
-                ResourceProvider = resourceProvider,
-                DeviceConfigurationPath = client.DeviceConfigurationPath,
-                NDDADeviceConfigurationPath = client.ConfigurationPath,
-            };
-            // DeviceUI.InitializeContext's context, without the UI parts.
-            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
-            device.Initialize();
-            return device;
+            // Protocol 1 simulates a Modbus device, 2 a HART one.
+            return SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=52;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;Protocol=" + protocol + ";",
+                "GALRAVIO.Device.GALRAVIODevice, ProLink.DeviceUI");
         }
 
         [Fact]

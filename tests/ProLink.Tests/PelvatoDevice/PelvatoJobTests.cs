@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -10,7 +9,6 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.Core.Util;
-using ProLink.StringProvider;
 using Xunit;
 
 namespace ProLink.Tests.PelvatoDevice
@@ -25,29 +23,10 @@ namespace ProLink.Tests.PelvatoDevice
     {
         private static ClientNDDADevice Connect(int protocol)
         {
-            var resourceProvider = new ResourceProvider();
-            resourceProvider.SetCurrentUICulture("en-US");
-            DeviceIdentity.stringProvider = resourceProvider;
-
-            // As the simulation screen sets them; Protocol 2 simulates a HART device, 1 a Modbus one.
-            NamedProperties properties = NamedProperties.Split(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=" + protocol + ";");
-            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(properties);
-            Assert.True(StatusCode.IsGood(connector.Initialize(properties)));
-            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
-            Assert.True(StatusCode.IsGood(connector.Connect()));
-
-            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
-            Assert.Equal("Pelvato.Device.PelvatoDevice, Pelvato.Device", client.Type);
-            var device = new ClientNDDADevice(connector.DataSource)
-            {
-                ResourceProvider = resourceProvider,
-                DeviceConfigurationPath = client.DeviceConfigurationPath,
-                NDDADeviceConfigurationPath = client.ConfigurationPath,
-            };
-            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
-            device.Initialize();
-            return device;
+            // Protocol 2 simulates a HART device, 1 a Modbus one.
+            return SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=" + protocol + ";",
+                "Pelvato.Device.PelvatoDevice, Pelvato.Device");
         }
 
         /// <summary>Runs a job on a connected device and stops it after, as disconnecting does (its background workers end).</summary>

@@ -1,0 +1,49 @@
+using System.ComponentModel;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using ProLink.StringProvider;
+using Xunit;
+
+namespace ProLink.Tests
+{
+    /// <summary>
+    /// A simulated device connected as the simulation screen connects it (DeviceRegistry's galravio.simulation
+    /// channel, ChannelFactory's connector) and built as ConnectionService.SetupDevice builds it from its
+    /// ClientDevice definition, here as ClientNDDADevice: the device families' DeviceUI classes need WPF.
+    /// </summary>
+    internal static class SimulatedDevices
+    {
+        /// <param name="properties">The connection properties, as the simulation screen sets them.</param>
+        /// <param name="clientType">The ClientDevice type the registry must name, or null.</param>
+        internal static ClientNDDADevice Connect(string properties, string clientType = null)
+        {
+            var resourceProvider = new ResourceProvider();
+            resourceProvider.SetCurrentUICulture("en-US");
+            DeviceIdentity.stringProvider = resourceProvider;
+
+            NamedProperties namedProperties = NamedProperties.Split(properties);
+            IDataSourceConnector connector = ChannelFactory.GetDeviceConnector(namedProperties);
+            Assert.True(StatusCode.IsGood(connector.Initialize(namedProperties)));
+            connector.ConnectionBackgroundWorker = new BackgroundWorker { WorkerReportsProgress = true };
+            Assert.True(StatusCode.IsGood(connector.Connect()));
+
+            // The ClientDevice definition gives the configuration paths.
+            ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
+            if (clientType != null)
+            {
+                Assert.Equal(clientType, client.Type);
+            }
+            var device = new ClientNDDADevice(connector.DataSource)
+            {
+                ResourceProvider = resourceProvider,
+                DeviceConfigurationPath = client.DeviceConfigurationPath,
+                NDDADeviceConfigurationPath = client.ConfigurationPath,
+            };
+            // DeviceUI.InitializeContext's context, without the UI parts.
+            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
+            device.Initialize();
+            return device;
+        }
+    }
+}
