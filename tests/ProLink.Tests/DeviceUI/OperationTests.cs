@@ -48,5 +48,26 @@ namespace ProLink.Tests.DeviceUI
                 widget.Device.Stop();
             }
         }
+
+        [Fact]
+        public void WriteConfigFlowItem_WritesTheEditedItems()
+        {
+            DeviceWidget widget = Connect();
+            try
+            {
+                Assert.NotNull(widget.GetOrCreateBindableDataItem("BatchAmount"));
+                widget.SetUserValue("BatchAmount", 7.5f);
+                Assert.True(widget.IsItemHot("BatchAmount"));
+
+                Assert.True(widget.ExecuteOperation("WriteConfigFlowItem"));
+
+                Assert.Equal(7.5f, Read(widget, "BatchAmount"));
+                Assert.False(widget.IsItemHot("BatchAmount"));
+            }
+            finally
+            {
+                widget.Device.Stop();
+            }
+        }
     }
 }
