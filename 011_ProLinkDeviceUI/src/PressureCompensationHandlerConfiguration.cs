@@ -1,5 +1,6 @@
 using System;
 using PLog;
+using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;

@@ -14,7 +14,7 @@ namespace ProLink.DeviceUI
         public Proving2700ChannelMediator(string name, IDeviceWidget dataConfiguration, WidgetDefinition widgetDefinition)
             : base(name, dataConfiguration, widgetDefinition)
         {
-            _Device = Device as GALRAVIO.Device.GALRAVIODevice;
+            _Device = dataConfiguration.Device as GALRAVIO.Device.GALRAVIODevice;
         }
 
         public override void InitializeSubscription()

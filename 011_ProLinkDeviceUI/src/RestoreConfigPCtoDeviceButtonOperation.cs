@@ -212,6 +212,25 @@ namespace ProLink.DeviceUI
                 _LoadThread.Start();
             }
         }
+
+        /// <summary>
+        /// The loading thread of loadDataFromPC for the devices that take no file copy first: restores the chosen file as
+        /// the transfer-completed branch of _fileTransferOperation_PropertyChanged does (a .cfg file through
+        /// RestoreFactoryConfiguration, the others through the restore window) and shows the result in the status grid.
+        /// </summary>
+        private void LoadData()
+        {
+            _ConfigWindow = new SaveOrRestoreWindow(Device, true, true);
+            bool status = fileInfo.Extension.ToLower() == ".cfg"
+                ? StatusCode.IsGood(Device.Write("RestoreFactoryConfiguration", true))
+                : _ConfigWindow.RestoreConfigurationFromComputer(fileInfo);
+            var statusGrid = _DeviceWidget.GetControl("RestoreConfigurationStatus") as ProLinkImageStateGrid;
+            if (statusGrid != null && statusGrid.Definition != null)
+            {
+                statusGrid.Visible = true;
+                statusGrid.SetStatus(status ? "RestorefromComputerCompletedStatusInfo" : "FailedtoRestorefromComputerStatusInfo");
+            }
+        }
        
         private void Widget_WidgetClosed(object source, EventArgs ev)
         {
