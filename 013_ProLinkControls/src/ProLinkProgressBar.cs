@@ -52,5 +52,10 @@ namespace ProLink.Controls
         {
             Value = value;
         }
+
+        public void UpdateProgressBarDoubleValue(double value)
+        {
+            Value = value;
+        }
     }
 }
