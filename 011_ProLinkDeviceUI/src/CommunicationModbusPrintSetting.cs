@@ -1,4 +1,5 @@
 using ProLink.Core;
+using DeviceTypeCode = ProLink.Controls.DeviceTypeCode;
 using System;
 
 namespace ProLink.DeviceUI

@@ -79,5 +79,31 @@ namespace ProLink.DeviceUI
         public const int Orion = 61;
         public const int LMSeries = 100510;
         public const int MVDGen1 = 100511;
+
+        // CoreProcessorDiagnosticsMediator's and CoreProcessorDiagnosticsOperation's types. Neptune is 24
+        // (GalravioTransmitter.TYPE_Neptune_LNG, the type whose sensor index and RTD items XmlDeviceDataUpload writes),
+        // the T700 40 (TYPE_700_CORE, labelled 700CPLabel), Atlas 50 (TYPE_800_ECP, labelled 800ECPLabel); the Gemini 2000
+        // is 76 with the 77 core (TYPE_824_ACP), labelled 824ACPLabel as InformationalParameters_5700Mediator labels them.
+        // RFT9709 and RFT9712 are TYPE_RFT_9709 and TYPE_RFT_9712. ProLinkIDataUploadOperation's RFT9739 and
+        // RFT9739_FrequencyInputOnly are 40 and 65, as ProLinkIIDataUploadOperation.GetCPRevString tests them.
+        public const int eNeptune = 24;
+        public const int eT700 = 40;
+        public const int eAtlas = 50;
+        public const int eGemini2000 = 76;
+        public const int eGemini2000Clean = 77;
+        public const int RFT9709 = 33;
+        public const int RFT9712 = 7;
+        public const int RFT9739 = 40;
+        public const int RFT9739_FrequencyInputOnly = 65;
+        // The MVU, MVU 750, low flow 730 and the other RFT97xx types: not in the code base, so each holds a number no
+        // device reports (101001 and up, one apiece) until the device type table joins; their branches are not taken.
+        public const int eMVU = 101001;
+        public const int eMVU750 = 101002;
+        public const int eLow_Flow_730 = 101003;
+        public const int RFT9710 = 101004;
+        public const int RFT9711 = 101005;
+        public const int RFT9713 = 101006;
+        public const int RFT9715 = 101007;
+        public const int RFT9718 = 101008;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using ProLink.Core;
+using DeviceTypeCode = ProLink.Controls.DeviceTypeCode;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.MessageBox;

@@ -306,5 +306,14 @@ namespace ProLink.DeviceUI
                 log.Error(ex.Message);
             }
         }
+
+        /// <summary>
+        /// The value to write to the data item for a file line's value: the file's own text, as
+        /// ProLinkIIDataUploadOperation and ProLinkIConfigurationViewModel write it.
+        /// </summary>
+        private void GetDataItemName(string dataItemName, string fileValue, out string key)
+        {
+            key = fileValue;
+        }
     }
 }

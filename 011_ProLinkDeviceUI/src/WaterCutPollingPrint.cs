@@ -1,5 +1,6 @@
 using System;
 using ProLink.Core;
+using DeviceTypeCode = ProLink.Controls.DeviceTypeCode;
 
 namespace ProLink.DeviceUI
 {

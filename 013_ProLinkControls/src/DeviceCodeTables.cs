@@ -114,13 +114,37 @@ namespace ProLink.Controls
         public const int SigmaCoriolis = 100078;
         public const int SigmaDensity = 100079;
         public const int SigmaMassFlow = 100080;
-        // The legacy mass and PFP pulse transmitters of the frequency output trim, the low power transmitters of the RF
+        // The legacy mass transmitter of the frequency output trim, the low power transmitters of the RF
         // report: not in the code base either.
         public const int LegacyMassTransmitter = 100081;
-        public const int PFPPulseTransmitter = 100082;
+        // 79: FixDiscreteOutputOperation lists the DO1 register-bit types 70, 71, 78, 76, 79, 82, 75 in the order
+        // FixDiscreteOutputMediator names RFT9739ENTF, RFT9739TC3, FPT, Mass6000, PFPPulseTransmitter, PulseTransmitterGen4, LPSPulseDensityMeter.
+        public const int PFPPulseTransmitter = 79;
         public const int Ma04ModbusLowPowerTransmitter = 100083;
         public const int Ma04RfLowPowerTransmitter = 100084;
         public const int Ma04WifiLowPowerTransmitter = 100085;
+        // FixDiscreteOutputMediator's types. Its DO1 register-bit list is FixDiscreteOutputOperation's 70, 71, 78, 76, 79, 82, 75
+        // in the same order (see PFPPulseTransmitter), its DO2 list the Gen5 types 70-74 and 78, and both name 57 and 59
+        // where FixOutputTo2 is the first precision output; ETypeMeter is 65, the type whose fix waits while
+        // DiscreteBatchBatching runs (FixMilliamp1Operation, FixMilliamp3Operation).
+        public const int ETypeMeter = 65;
+        public const int RFT9739ENTF = 70;
+        public const int RFT9739TC3 = 71;
+        public const int RFT9739TC4 = 72;
+        public const int RFT9739TC5 = 73;
+        public const int RFT9739TC6 = 74;
+        public const int FPT = 78;
+        public const int Mass6000 = 76;
+        public const int PulseTransmitterGen4 = 82;
+        public const int LPSPulseDensityMeter = 75;
+        public const int PrecisionMeter = 57;
+        public const int CTypeMeter = 59;
+        // The legacy FPT and the NGC / PGM BV4 development types (FixDiscreteOutputMediator, CommunicationModbusPrintSetting,
+        // WaterCutPollingPrint): not in the code base, so each holds a number no device reports (101201 and up) until
+        // the table joins; their branches are not taken.
+        public const int LegacyFPT = 101201;
+        public const int NGCDevelopment = 101202;
+        public const int PGMBV4Development = 101203;
     }
 
     /// <summary>
