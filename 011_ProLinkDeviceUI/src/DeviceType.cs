@@ -79,5 +79,29 @@ namespace ProLink.DeviceUI
         public const int Orion = 61;
         public const int LMSeries = 100510;
         public const int MVDGen1 = 100511;
+
+        // Device types of the Ethernet settings, external compensation print, density meter print and CM curve load
+        // screens. The Orion CM and Orion FvM take the codes that the twin CMCurveLoadWidgetOperation compares in the
+        // same places of the same rule (0x3d, TYPE_ORION; 0x28, TYPE_700_CORE); Sierra is the product that
+        // ProLink.Controls.DeviceTypeCode names. The others are not in the code base: each holds a number no device
+        // reports (102000 and up, one apiece), so their branches are not taken until the device type table joins.
+        public const int OrionCM = 0x3d;
+        public const int OrionFvM = 0x28;
+        public const int Sierra = ProLink.Controls.DeviceTypeCode.Sierra;
+        public const int TT = 102001;
+        public const int FT = 102002;
+        public const int Enhanced_Orion = 102003;
+        public const int Cobalt = 102004;
+        public const int Cobalt_Aplus = 102005;
+        public const int Cobalt_block_bleed = 102006;
+        public const int Cobalt_Density_Meter = 102007;
+        public const int Cobalt_block_bleed_Density_Meter = 102008;
+        public const int Density_Meter_Modbus = 102009;
+        public const int Density_Meter_Customer = 102010;
+        public const int Enhanced_Density_Meter_Modbus = 102011;
+        public const int PremierDM = 102012;
+        public const int PremierVM = 102013;
+        public const int PremierVMCeramic = 102014;
+        public const int PremierVMHastelloy = 102015;
     }
 }

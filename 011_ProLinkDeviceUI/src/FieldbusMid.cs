@@ -6,7 +6,8 @@ namespace ProLink.DeviceUI
     /// TYPE_1600C 79 (the licence write operation's Modbus device type) and TYPE_4700IS 82; the field-mount transmitter is
     /// 72, the 5700E (TYPE_5700E), whose Modbus software revisions 266 and 280-282 the code base singles out
     /// (DeviceRegistryConfiguration, ClientNDDADevice) as this screen does. The code base gives no code for the 5700 FF Gen1
-    /// identity (e5700FFGen1) or for HRT, so Gen5LicenesGenerationMediator stays out of the build until they are known.
+    /// identity (e5700FFGen1) or for HRT: each holds a number no device reports, so their branches are not taken until
+    /// the device type table joins.
     /// </summary>
     public static class FieldbusMid
     {
@@ -18,5 +19,7 @@ namespace ProLink.DeviceUI
         public const int t4700SingleIO = 76;
         public const int t1600C = 79;
         public const int e4700IS = 82;
+        public const int e5700FFGen1 = 102021;
+        public const int HRT = 102022;
     }
 }

@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using MessageBoxButtons = ProLink.MessageBox.MessageBoxButtons;
 
 namespace ProLink.DeviceUI
 {

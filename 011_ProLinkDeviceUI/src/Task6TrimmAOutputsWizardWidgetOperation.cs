@@ -1,6 +1,7 @@
 using System;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Controls;
 
 namespace ProLink.DeviceUI
 {
