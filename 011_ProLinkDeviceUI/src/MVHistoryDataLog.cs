@@ -157,7 +157,9 @@ namespace ProLink.DeviceUI
             _dbContext.AddDeviceInfo(new MVDeviceInfo
             {
                 ReportID = report.ID,
-                TransmitterModel = _device.DeviceName,
+                // TransmitterModel is NOT NULL: DeviceName is only set by a device family's class from its registry
+                // label, so a device without one takes its identity's model name (empty when unknown).
+                TransmitterModel = _device.DeviceName ?? _device.Identity.DeviceName,
                 Tag = _device.Identity.DeviceTag
             });
             foreach (ItemValueResult value in values)

@@ -57,6 +57,11 @@ namespace ProLink.Tests.DeviceUI
                 Assert.True(report.Result);
                 Assert.Equal(new System.DateTime(2023, 11, 14, 22, 13, 23), report.DateTime);
                 Assert.Equal(3, reader.GetOnlineMaxRunNumber(hartId.ToString(), "4711", device.DeviceName));
+                Assert.NotNull(reader.GetDeviceInfo(report));
+                Assert.Equal("5", reader.GetMVData(report, "AbortCode").Value);
+                Assert.Equal("2", reader.GetMVData(report, "AbortStatus").Value);
+                Assert.Equal(0.25f, float.Parse(reader.GetMVData(report, "FCFVDatalog_LPONormalizedData").Value,
+                    System.Globalization.CultureInfo.InvariantCulture));
 
                 // The same run is not stored twice.
                 Assert.Equal(stored.ID, Sync(device, out dataLog).ID);
