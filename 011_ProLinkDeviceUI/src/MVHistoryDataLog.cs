@@ -157,9 +157,7 @@ namespace ProLink.DeviceUI
             _dbContext.AddDeviceInfo(new MVDeviceInfo
             {
                 ReportID = report.ID,
-                // TransmitterModel is NOT NULL: DeviceName is only set by a device family's class from its registry
-                // label, so a device without one takes its identity's model name (empty when unknown).
-                TransmitterModel = _device.DeviceName ?? _device.Identity.DeviceName,
+                TransmitterModel = _device.DeviceName,
                 Tag = _device.Identity.DeviceTag
             });
             foreach (ItemValueResult value in values)

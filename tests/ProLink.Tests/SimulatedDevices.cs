@@ -34,7 +34,10 @@ namespace ProLink.Tests
             {
                 Assert.Equal(clientType, client.Type);
             }
-            var device = new ClientNDDADevice(connector.DataSource)
+            // Named as GALRAVIODevice names itself: the label of its deviceInformation entry.
+            DeviceInformationDefinition information = DeviceRegistry.Configuration.GetDeviceInformation(
+                connector.DataSource.Identity.VendorCode.ToString(), connector.DataSource.Identity.DeviceTypeCode.ToString());
+            var device = new NamedDevice(connector.DataSource, information?.Label)
             {
                 ResourceProvider = resourceProvider,
                 DeviceConfigurationPath = client.DeviceConfigurationPath,
@@ -44,6 +47,14 @@ namespace ProLink.Tests
             device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
             device.Initialize();
             return device;
+        }
+
+        private sealed class NamedDevice : ClientNDDADevice
+        {
+            internal NamedDevice(IDataSource dataSource, string name) : base(dataSource)
+            {
+                _DeviceName = name;
+            }
         }
     }
 }
