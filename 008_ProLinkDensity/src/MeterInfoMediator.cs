@@ -23,14 +23,14 @@ namespace ProLink.Density
         { 
             // Maps each status control name to its feature bit, which is tested against the
             // device's FeatureKeyCode.
-            _featureKeyCodeItems.Add("ConcentrationMeasurementFeature", FeatureKey.FK_CONCENTRATION);
+            _featureKeyCodeItems.Add("ConcentrationMeasurementFeature", FeatureKey.FK_ENHANCED_DENSITY);
             _featureKeyCodeItems.Add("PetroleumMeasurementFeature", FeatureKey.FK_API);
-            _featureKeyCodeItems.Add("PIDFunctionBlock", FeatureKey.FK_ADVANCED_CONTROL);
-            _featureKeyCodeItems.Add("DiscreteBatchFeature", FeatureKey.FK_INVENTORY);
-            _featureKeyCodeItems.Add("MeterVerificationFeature", FeatureKey.FK_METER_VERIFICATION);
+            _featureKeyCodeItems.Add("PIDFunctionBlock", FeatureKey.FK_PID_FUNCTION_BLOCK);
+            _featureKeyCodeItems.Add("DiscreteBatchFeature", FeatureKey.FK_BATCHER);
+            _featureKeyCodeItems.Add("MeterVerificationFeature", FeatureKey.FK_METER_VERIFY);
             _featureKeyCodeItems.Add("NOCFeature", FeatureKey.FK_NOC);
-            _featureKeyCodeItems.Add("FrequencyInputOnlyFeature", FeatureKey.FK_FIELD_VERIFICATION);
-            _featureKeyCodeItems.Add("TMRFeature", FeatureKey.FK_TMR);
+            _featureKeyCodeItems.Add("FrequencyInputOnlyFeature", FeatureKey.FK_FREQ_INPUT_ONLY);
+            _featureKeyCodeItems.Add("TMRFeature", FeatureKey.FK_TRANSIENT_MIST_REMEDIATION);
             _featureKeyCodeItems.Add("CustodyTransferFeature", FeatureKey.FK_CUSTODY_TRANSFER);
             // The && binds inside the parentheses, so LicenseService is checked even when
             // dataConfiguration is null, and a null there throws. Marine bunkering is added for
@@ -125,9 +125,8 @@ namespace ProLink.Density
                                     _StatusControl.SetStatus("True");
                                     isFeatureEnabled = true;
                                     _StatusControl.Visible = true;
-                                    // This compares the enum name to "FK_METER_VERIFY", while the
-                                    // mapping above uses FK_METER_VERIFICATION, so this branch
-                                    // matches only if the two names coincide.
+                                    // Meter verification is hidden unless an enhanced core or an 8XX is
+                                    // connected, or the device is simulated or offline.
                                     if (featureControlKeyValue.ToString() == "FK_METER_VERIFY" && !Device.IsFeatureEnabled("IsEnhancedCoreConnected") && !Device.IsFeatureEnabled("Is8XX") && !Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))
                                     {
                                         _StatusControl.Visible = false;

@@ -33,9 +33,9 @@ namespace ProLink.Tests.Density
             return connector;
         }
 
-        public static ClientNDDADevice ConnectDevice(int board = ForkDensityBoard)
+        public static ClientNDDADevice ConnectDevice(int board = ForkDensityBoard, int featureKey = 0)
         {
-            IDataSourceConnector connector = Connect(0, board);
+            IDataSourceConnector connector = Connect(featureKey, board);
             ClientDeviceDefinition client = DeviceRegistry.Configuration.GetDeviceDefinition(connector.DataSource.Identity).ClientDeviceDefinition;
             var device = new ClientNDDADevice(connector.DataSource)
             {
