@@ -16,7 +16,7 @@ namespace ProLink.Core
     /// connection string.
     /// </summary>
     [Serializable]
-    public class DeviceIdentity : NamedProperties
+    public partial class DeviceIdentity : NamedProperties
     {        
         private string LogPath;
         private string SensorIndex;

@@ -60,6 +60,14 @@ namespace ProLink.Core
         Sucessful = Completed,
         Continue = InProgress,
         Pending = None,
-        FILE_COULD_NOT_READ = FileOpenError
+        FILE_COULD_NOT_READ = FileOpenError,
+        // The states ProLink.DA.Modbus's MultipleFileReadFromDeviceHandler sets, under the names the transfer screen
+        // (FileTransferOperation) reads: started, device lost, local file not opened, read failed, cancelled, finished.
+        Initiated = InProgress,
+        DeviceCommunicationLost = CommunicationError,
+        FailedToWriteDataToLocalFile = FileOpenError,
+        ReadOperationFailed = ReadWriteFailure,
+        OperationCanceled = Cancelled,
+        OperationCompleted = Completed
     }
 }

@@ -110,7 +110,7 @@ namespace ProLink.DA.Modbus
         public DeviceFaultReadHandler(IModbusDataSource dataSource)
             : base(dataSource)
         {
-            if (m_DataSource.Identity.VendorCode == Core.Device.DeviceIdentity.DDVendorCode.Endress_Hauser)
+            if (m_DataSource.Identity.VendorCode == Core.DeviceIdentity.DDVendorCode.Endress_Hauser)
             {
                 _MaintenanceStatusCollection["StatusRegister0"] = TRANSMITTER_STATUS_MATAINANCE_1;
                 _MaintenanceStatusCollection["StatusRegister1"] = TRANSMITTER_STATUS_MATAINANCE_2;
@@ -136,7 +136,7 @@ namespace ProLink.DA.Modbus
             // On these two device type and software revision pairs, register 424 uses a different
             // maintenance bit layout. This must run before Register424 is stored below, because
             // the dictionary keeps the int value that is current at the time of the store.
-            if ((dataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.TransmitterDDType.NSR346a_RTI
+            if ((dataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.TransmitterDDType.NSR346a_RTI
                 && dataSource.Identity.SoftwareRevision == 43) ||
                 (dataSource.Identity.DeviceTypeCode == 65
                 && dataSource.Identity.SoftwareRevision == 60))
@@ -179,22 +179,22 @@ namespace ProLink.DA.Modbus
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection();
 
-            if (m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V1 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V2 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3_5 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V4 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V5 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_2400_FT90_Pluggable ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V2 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V3 ||
-                m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.Zenbelio_2700_6100_FT90_Pluggable)
+            if (m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V1 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V2 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3_5 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V4 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V5 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_2400_FT90_Pluggable ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V2 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V3 ||
+                m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.Zenbelio_2700_6100_FT90_Pluggable)
             {
                 // Pluggable devices report one NE107 alert summary word in place of separate
                 // status registers.
                 operationalItems.Add(new Item(@"NE107AlertSummary"));
             }
-            else if (m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.TransmitterDDType.ZenbeLio5700)
+            else if (m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.TransmitterDDType.ZenbeLio5700)
             {
                 // The order matters: the results are later read by position as 0, 1 and 2.
                 operationalItems.Add(new Item(@"Register1"));
@@ -251,7 +251,7 @@ namespace ProLink.DA.Modbus
 
             if (StatusCode.IsGood(result))
             {
-                if (m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.TransmitterDDType.ZenbeLio5700)
+                if (m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.TransmitterDDType.ZenbeLio5700)
                 {
                     var regis1Value = Convert.ToInt32(operationalItemResults[0].Value);
                     var register125Value = Convert.ToInt32(operationalItemResults[1].Value);
@@ -270,15 +270,15 @@ namespace ProLink.DA.Modbus
                         statusItem.Value = (int)DeviceFaultState.NoFailure;
                     }
                 }
-                else if (m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V1 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V2 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3_5 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V4 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V5 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.CoreMass_2400_FT90_Pluggable ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V2 ||
-                    m_DataSource.Identity.DeviceTypeCode == Core.Device.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V3)
+                else if (m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V1 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V2 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V3_5 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V4 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_1700_2700_FT90_Pluggable_V5 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.CoreMass_2400_FT90_Pluggable ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V2 ||
+                    m_DataSource.Identity.DeviceTypeCode == Core.DeviceIdentity.PluggableTransmitterDDType.Forte_1700_2700_FT90_Pluggable_V3)
                 {//For FT90 Device Health(001925) Since need to returns the enum value,so we need to convert the returns value 
                  //manully according to the detailed returns value.
                     statusItem.Value = (int)DeviceFaultState.NoFailure;

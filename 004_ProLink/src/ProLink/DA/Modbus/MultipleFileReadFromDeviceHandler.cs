@@ -358,7 +358,7 @@ namespace ProLink.DA.Modbus
                                 statusCode = m_DataSource.Read(context, message, out response, out diagnosticInfo);
                                 if (!Core.StatusCode.IsGood(statusCode))
                                 {
-                                    if (m_DataSource.GetCommunicationStatus() == ConnectionStatus.NotConnected)
+                                    if (m_DataSource.GetCommunicationStatus() == Core.ConnectionStatus.NotConnected)
                                         this.OperationStatus = Core.FileTransferStatus.DeviceCommunicationLost;
                                     else
                                         this.OperationStatus = Core.FileTransferStatus.ReadOperationFailed;
@@ -583,7 +583,7 @@ namespace ProLink.DA.Modbus
                         ModbusFrame response = null;
                         Core.DiagnosticInfo diagnosticInfo = null;
                         Array.Clear(buffer, 0, buffer.Length);
-                        if (m_DataSource.GetCommunicationStatus() == ConnectionStatus.NotConnected)
+                        if (m_DataSource.GetCommunicationStatus() == Core.ConnectionStatus.NotConnected)
                         {
                             this.OperationStatus = Core.FileTransferStatus.DeviceCommunicationLost;
                             m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
