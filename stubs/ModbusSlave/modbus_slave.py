@@ -31,7 +31,8 @@ VALUES = {
     "Temperature": 21.75,
     "MassFlowCutoff": 0.05,
 }
-WRITABLE = {"MassFlowCutoff"}
+WRITABLE = {"MassFlowCutoff", "EnableUseExternalTempForCalcs", "PolledVariableCode1", "PolledVariableCode2",
+            "PollingControlCode1", "PollingControlCode2", "MilliampInputSource"}
 
 # Float word/byte orders of FloatingPointByteOrderCode: the big-endian bytes ABCD as they go out.
 FLOAT_ORDERS = {0: (0, 1, 2, 3), 1: (2, 3, 0, 1), 2: (1, 0, 3, 2), 3: (3, 2, 1, 0)}

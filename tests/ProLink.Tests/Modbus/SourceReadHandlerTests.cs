@@ -1,0 +1,61 @@
+using ProLink.Core;
+using ProLink.DA.Modbus;
+using Xunit;
+
+namespace ProLink.Tests.Modbus
+{
+    /// <summary>
+    /// The source read handlers derive their value from the meter's polling slots and mA input, read through the
+    /// program's own data source on the Modbus meter stand-in (TCP on 127.0.0.1).
+    /// </summary>
+    public class SourceReadHandlerTests
+    {
+        private static void Write(IDataSource source, string name, int value)
+        {
+            StatusCode status = source.Write(new OperationContext(), new ItemValue(name, value), out ItemResult result, out DiagnosticInfo diagnosticInfo);
+            Assert.True(StatusCode.IsGood(status), name + ": " + status);
+        }
+
+        private static object ReadThrough(ReadHandler handler, string name)
+        {
+            handler.Read(new OperationContext(), new ItemCollection { new Item(name) }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnostics);
+            return Assert.Single(values).Value;
+        }
+
+        [Fact]
+        public void TemperatureAndCalorificValueSources_FollowTheSlotCodeAndTheMilliampInput()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            try
+            {
+                var temperature = new TemperatureSourceGen5ReadHandler(source);
+                var calorific = new CalorificValueSourceReadHandler(source);
+
+                // External temperature off: 2.
+                Assert.Equal((sbyte)2, ReadThrough(temperature, "TemparatureSource_Gen5"));
+
+                // Slot 1 polls the external temperature (55): 1; a slot that does not poll does not count.
+                Write(source, "EnableUseExternalTempForCalcs", 1);
+                Write(source, "PolledVariableCode1", 55);
+                Assert.Equal((sbyte)0, ReadThrough(temperature, "TemparatureSource_Gen5"));
+                Write(source, "PollingControlCode1", 1);
+                Assert.Equal((sbyte)1, ReadThrough(temperature, "TemparatureSource_Gen5"));
+
+                // No slot, the mA input on 55: 3. The calorific value there (157): 3, in slot 1: 1, neither: 0.
+                Write(source, "PolledVariableCode1", 0);
+                Write(source, "MilliampInputSource", 55);
+                Assert.Equal((sbyte)3, ReadThrough(temperature, "TemparatureSource_Gen5"));
+                Assert.Equal(0, ReadThrough(calorific, "CalorificValueSource"));
+                Write(source, "MilliampInputSource", 157);
+                Assert.Equal(3, ReadThrough(calorific, "CalorificValueSource"));
+                Write(source, "PolledVariableCode1", 157);
+                Assert.Equal(1, ReadThrough(calorific, "CalorificValueSource"));
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+    }
+}
