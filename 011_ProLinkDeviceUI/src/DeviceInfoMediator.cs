@@ -26,18 +26,18 @@ namespace ProLink.DeviceUI
         public DeviceInfoMediator(string name, IDeviceWidget dataConfiguration, WidgetDefinition widgetDefinition)
             : base(name, dataConfiguration, widgetDefinition)
         {
-            _featureKeyCodeItems.Add("AdvancedDiagnosticBlock", FeatureKey.ADV_DIAG);
+            _featureKeyCodeItems.Add("AdvancedDiagnosticBlock", FeatureKey.FK_ADV_DIAGOSTIC_BLK);
             // Since feature key code value for FCFEATURE and FUELFEATURE is same, 
             // but KeyCode (ie value) is different depending on the Transmitter software version.
             // Hence we already got the value (ie KeyCode) from "FuelConsumptionFeature" 
             // item should be used.
-            _featureKeyCodeItems.Add("FCFeature", FeatureKey.FCFEATURE);
-            _featureKeyCodeItems.Add("FieldbusPIDFunctionBlock", FeatureKey.PID_SETTINGS);
-            _featureKeyCodeItems.Add("Batcher", FeatureKey.PRESET);
-            _featureKeyCodeItems.Add("MeterVerification", FeatureKey.METER_VERIFY);
-            _featureKeyCodeItems.Add("NetOilComputer", FeatureKey.NetOil);
-            _featureKeyCodeItems.Add("FrequencyInputOnly", FeatureKey.FREQUENCY_ONLY);
-            _featureKeyCodeItems.Add("FuelConsumptionFeature", FeatureKey.FCFEATURE);
+            _featureKeyCodeItems.Add("FCFeature", FeatureKey.FK_FUEL_EFFICIENCY);
+            _featureKeyCodeItems.Add("FieldbusPIDFunctionBlock", FeatureKey.FK_PID_FUNCTION_BLOCK);
+            _featureKeyCodeItems.Add("Batcher", FeatureKey.FK_BATCHER);
+            _featureKeyCodeItems.Add("MeterVerification", FeatureKey.FK_METER_VERIFY);
+            _featureKeyCodeItems.Add("NetOilComputer", FeatureKey.FK_NOC);
+            _featureKeyCodeItems.Add("FrequencyInputOnly", FeatureKey.FK_FREQ_INPUT_ONLY);
+            _featureKeyCodeItems.Add("FuelConsumptionFeature", FeatureKey.FK_FUEL_EFFICIENCY);
             // MarineBunkering is offered on an enhanced core processor from software revision 78,
             // or when the named licence is valid. The second test does not check dataConfiguration
             // for null, so a null value reaches it and throws.
@@ -51,11 +51,11 @@ namespace ProLink.DeviceUI
             }
             // These entries must come after the marine check so the dictionary order, which sets
             // the order items are updated, stays the same.
-            _featureKeyCodeItems.Add("CustodyTransfer", FeatureKey.CUSTODY);
-            _featureKeyCodeItems.Add("TMRFeature", FeatureKey.TMR);
-            _featureKeyCodeItems.Add("TBRFeature", FeatureKey.TBR);
-            _featureKeyCodeItems.Add("PVRFeature", FeatureKey.pvrREGISTER);
-            _featureKeyCodeItems.Add("GasLinearization", FeatureKey.LINEARIZE);
+            _featureKeyCodeItems.Add("CustodyTransfer", FeatureKey.FK_CUSTODY_TRANSFER);
+            _featureKeyCodeItems.Add("TMRFeature", FeatureKey.FK_TRANSIENT_MIST_REMEDIATION);
+            _featureKeyCodeItems.Add("TBRFeature", FeatureKey.FK_TBR);
+            _featureKeyCodeItems.Add("PVRFeature", FeatureKey.FK_PVR);
+            _featureKeyCodeItems.Add("GasLinearization", FeatureKey.FK_GAS_LINEARIZATION);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void MarineFeature()
         {
-            _featureKeyCodeItems.Add("MarineBunkering", FeatureKey.MarineBunker);
+            _featureKeyCodeItems.Add("MarineBunkering", FeatureKey.FK_MARINE_BUNKERING);
         }
         #region Overrides of WidgetMediatorBase
         
@@ -248,9 +248,8 @@ namespace ProLink.DeviceUI
                                 {
                                     _StatusControl.SetValue("True");
                                     featureEnabled = true;
-                                    // Compares the enum name text, so this only matches if
-                                    // FeatureKey.METER_VERIFY's ToString gives exactly that
-                                    // string.
+                                    // Meter verification is hidden unless an enhanced core or an
+                                    // 8XX is connected.
                                     if(featureKey.ToString() == "FK_METER_VERIFY" && !Device.IsFeatureEnabled("IsEnhancedCoreConnected") && !Device.IsFeatureEnabled("Is8XX"))
                                     {
                                         _StatusControl.Visible=false;
@@ -266,7 +265,7 @@ namespace ProLink.DeviceUI
                                     // passed.
                                     if (Device.Identity.DeviceTypeCode == (uint)DeviceType.Coriolis &&
                                      (Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline")) &&
-                                    (ActualKeyCode.ToString() == "516" || ActualKeyCode.ToString() == "8708") && featureKey == FeatureKey.LINEARIZE)
+                                    (ActualKeyCode.ToString() == "516" || ActualKeyCode.ToString() == "8708") && featureKey == FeatureKey.FK_GAS_LINEARIZATION)
                                     {
                                         _StatusControl.SetValue("False");
                                         featureEnabled = false;

@@ -129,5 +129,19 @@ namespace ProLink.DeviceUI
         public const int PremierVM = 102013;
         public const int PremierVMCeramic = 102014;
         public const int PremierVMHastelloy = 102015;
+
+        // DeviceInfoMediator's types, the codes of the twin code's same rules: the enhanced core processor 65 (the marine
+        // bunkering rule from software revision 78 that MeterInfoMediator, TransmitterOptionOperation,
+        // TransmitterOptionsConfigurationMediator and MeterPrintableItemsImpl test with 65), Coriolis 50
+        // (EnhancedCoreProcDeviceInfoMediator's meter verification rule on the same ETO features), PM_Coriolis 40 (the
+        // simulation sets the same EnableEnhancedDensity, EnableAPI2540 and EnableMVDTBR from type 40's key bits),
+        // ZenbeLio_F_Series_Pulse 43 (the type the process variable screens test with an attached type-61 core). The core
+        // processor of the fuel consumption rule is not in the code base (not 40, which leaves before that rule): it holds
+        // a number no device reports, so its branch is not taken until the device type table joins.
+        public const int Enhanced_Core_Processor = 65;
+        public const int Coriolis = 50;
+        public const int PM_Coriolis = 40;
+        public const int ZenbeLio_F_Series_Pulse = 43;
+        public const int Core_Processor = 102101;
     }
 }

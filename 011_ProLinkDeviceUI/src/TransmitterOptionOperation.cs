@@ -35,17 +35,17 @@ namespace ProLink.DeviceUI
         public TransmitterOptionOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration)
         {
-            featureKeyItems.Add("ConcentrationMeasurementFeature", FeatureKey.ConcentrationMeasurement);
-            featureKeyItems.Add("PetroleumMeasurementFeature", FeatureKey.PetroleumMeasurement);
-            featureKeyItems.Add("PIDFunctionBlock", FeatureKey.PIDFunctionBlock);
-            featureKeyItems.Add("DiscreteBatchFeature", FeatureKey.DiscreteBatch);
-            featureKeyItems.Add("MeterVerificationFeature", FeatureKey.MeterVerification);
-            featureKeyItems.Add("NOCFeature", FeatureKey.NOC);
-            featureKeyItems.Add("TMRFeature", FeatureKey.TotalMassFlowRate);
-            featureKeyItems.Add("FCFeature", FeatureKey.FlowCompensation);
-            featureKeyItems.Add("TBRFeature", FeatureKey.TotalVolumeFlowRate);
-            featureKeyItems.Add("PVRFeature", FeatureKey.PVRFreezing);
-            featureKeyItems.Add("GasLinearization", FeatureKey.GasLinearization);
+            featureKeyItems.Add("ConcentrationMeasurementFeature", FeatureKey.FK_ENHANCED_DENSITY);
+            featureKeyItems.Add("PetroleumMeasurementFeature", FeatureKey.FK_API);
+            featureKeyItems.Add("PIDFunctionBlock", FeatureKey.FK_PID_FUNCTION_BLOCK);
+            featureKeyItems.Add("DiscreteBatchFeature", FeatureKey.FK_BATCHER);
+            featureKeyItems.Add("MeterVerificationFeature", FeatureKey.FK_METER_VERIFY);
+            featureKeyItems.Add("NOCFeature", FeatureKey.FK_NOC);
+            featureKeyItems.Add("TMRFeature", FeatureKey.FK_TRANSIENT_MIST_REMEDIATION);
+            featureKeyItems.Add("FCFeature", FeatureKey.FK_FUEL_EFFICIENCY);
+            featureKeyItems.Add("TBRFeature", FeatureKey.FK_TBR);
+            featureKeyItems.Add("PVRFeature", FeatureKey.FK_PVR);
+            featureKeyItems.Add("GasLinearization", FeatureKey.FK_GAS_LINEARIZATION);
             // Device type 65 from software revision 78, or type 70 from revision 37, gets the
             // marine bunkering key without a license. The null check only guards the first branch.
             // A null widget still fails in the second branch and in the else branch.
@@ -57,16 +57,16 @@ namespace ProLink.DeviceUI
             {
                 // Both branches add the same key, so the marine bunkering key is mapped at most
                 // once.
-                featureKeyItems.Add("MarineBunkeringFeature", FeatureKey.FastFill);
+                featureKeyItems.Add("MarineBunkeringFeature", FeatureKey.FK_MARINE_BUNKERING);
             }
             else if (deviceDataConfiguration.Context.LicenseService.IsValid("VelledexService"))
             {
-                featureKeyItems.Add("MarineBunkeringFeature", FeatureKey.FastFill);
+                featureKeyItems.Add("MarineBunkeringFeature", FeatureKey.FK_MARINE_BUNKERING);
             }
-            featureKeyItems.Add("CustodyTransferFeature", FeatureKey.CustodyTransfer);
-            featureKeyItems.Add("FlowOnlyFeature", FeatureKey.FlowOnly);
-            featureKeyItems.Add("FrequencyInputOnlyFeature", FeatureKey.FrequencyInputOnly);
-            featureKeyItems.Add("AdvancedDiagnosticBlockFeature", FeatureKey.AdvancedDiagnosticBlock);
+            featureKeyItems.Add("CustodyTransferFeature", FeatureKey.FK_CUSTODY_TRANSFER);
+            featureKeyItems.Add("FlowOnlyFeature", FeatureKey.FK_FLOW_ONLY_DEVICE);
+            featureKeyItems.Add("FrequencyInputOnlyFeature", FeatureKey.FK_FREQ_INPUT_ONLY);
+            featureKeyItems.Add("AdvancedDiagnosticBlockFeature", FeatureKey.FK_ADV_DIAGOSTIC_BLK);
             
             // _DeviceWidget is read here, so the base constructor must have stored the widget
             // before this point.

@@ -33,27 +33,27 @@ namespace ProLink.DeviceUI
         : base(name, dataConfiguration, widgetDefinition)
     {
       featureKeyItems.Add("ED", "ConcentrationMeasurementFeature");
-      featureKeyCodeItems.Add("ConcentrationMeasurementFeature", GALRAVIO.Device.FeatureKey.ConcentrationMeasurementFeature);
+      featureKeyCodeItems.Add("ConcentrationMeasurementFeature", GALRAVIO.Device.FeatureKey.FK_ENHANCED_DENSITY);
       featureKeyItems.Add("API", "PetroleumMeasurementFeature");
-      featureKeyCodeItems.Add("PetroleumMeasurementFeature", GALRAVIO.Device.FeatureKey.PetroleumMeasurementFeature);
+      featureKeyCodeItems.Add("PetroleumMeasurementFeature", GALRAVIO.Device.FeatureKey.FK_API);
       featureKeyItems.Add("PIDFunctionBlock", "PIDFunctionBlock");
-      featureKeyCodeItems.Add("PIDFunctionBlock", GALRAVIO.Device.FeatureKey.PIDFunctionBlock);
+      featureKeyCodeItems.Add("PIDFunctionBlock", GALRAVIO.Device.FeatureKey.FK_PID_FUNCTION_BLOCK);
       featureKeyItems.Add("Batcher", "DiscreteBatchFeature");
-      featureKeyCodeItems.Add("DiscreteBatchFeature", GALRAVIO.Device.FeatureKey.DiscreteBatchFeature);
+      featureKeyCodeItems.Add("DiscreteBatchFeature", GALRAVIO.Device.FeatureKey.FK_BATCHER);
       featureKeyItems.Add("MeterVerify", "MeterVerificationFeature");
-      featureKeyCodeItems.Add("MeterVerificationFeature", GALRAVIO.Device.FeatureKey.MeterVerificationFeature);
+      featureKeyCodeItems.Add("MeterVerificationFeature", GALRAVIO.Device.FeatureKey.FK_METER_VERIFY);
       featureKeyItems.Add("NOC", "NOCFeature");
-      featureKeyCodeItems.Add("NOCFeature", GALRAVIO.Device.FeatureKey.NOCFeature);
+      featureKeyCodeItems.Add("NOCFeature", GALRAVIO.Device.FeatureKey.FK_NOC);
       featureKeyItems.Add("TMR", "TMRFeature");
-      featureKeyCodeItems.Add("TMRFeature", GALRAVIO.Device.FeatureKey.TMRFeature);
+      featureKeyCodeItems.Add("TMRFeature", GALRAVIO.Device.FeatureKey.FK_TRANSIENT_MIST_REMEDIATION);
       featureKeyItems.Add("FC", "FCFeature");
-      featureKeyCodeItems.Add("FCFeature", GALRAVIO.Device.FeatureKey.FCFeature);
+      featureKeyCodeItems.Add("FCFeature", GALRAVIO.Device.FeatureKey.FK_FUEL_EFFICIENCY);
       featureKeyItems.Add("TBR", "TBRFeature");
-      featureKeyCodeItems.Add("TBRFeature", GALRAVIO.Device.FeatureKey.TBRFeature);
+      featureKeyCodeItems.Add("TBRFeature", GALRAVIO.Device.FeatureKey.FK_TBR);
       featureKeyItems.Add("PVR", "PVRFeature");
-      featureKeyCodeItems.Add("PVRFeature", GALRAVIO.Device.FeatureKey.PVRFeature);
+      featureKeyCodeItems.Add("PVRFeature", GALRAVIO.Device.FeatureKey.FK_PVR);
       featureKeyItems.Add("GasLinearization", "GasLinearization");
-      featureKeyCodeItems.Add("GasLinearization", GALRAVIO.Device.FeatureKey.GasLinearization);
+      featureKeyCodeItems.Add("GasLinearization", GALRAVIO.Device.FeatureKey.FK_GAS_LINEARIZATION);
 
       // The marine bunkering entry is added once, either for this device type at software revision
       // 78 or later, or when the named license is valid.
@@ -68,19 +68,19 @@ namespace ProLink.DeviceUI
       }
       // The Add calls would throw on a duplicate key, so each name may be registered only once.
       featureKeyItems.Add("CustodyTransfer", "CustodyTransferFeature");
-      featureKeyCodeItems.Add("CustodyTransferFeature", GALRAVIO.Device.FeatureKey.CustodyTransferFeature);
+      featureKeyCodeItems.Add("CustodyTransferFeature", GALRAVIO.Device.FeatureKey.FK_CUSTODY_TRANSFER);
       featureKeyItems.Add("FlowOnlyDevice", "FlowOnlyFeature");
-      featureKeyCodeItems.Add("FlowOnlyFeature", GALRAVIO.Device.FeatureKey.FlowOnlyFeature);
+      featureKeyCodeItems.Add("FlowOnlyFeature", GALRAVIO.Device.FeatureKey.FK_FLOW_ONLY_DEVICE);
       featureKeyItems.Add("FrequencyInputOnly", "FrequencyInputOnlyFeature");
-      featureKeyCodeItems.Add("FrequencyInputOnlyFeature", GALRAVIO.Device.FeatureKey.FrequencyInputOnlyFeature);
+      featureKeyCodeItems.Add("FrequencyInputOnlyFeature", GALRAVIO.Device.FeatureKey.FK_FREQ_INPUT_ONLY);
       featureKeyItems.Add("AdvancedDiagnosticBlock", "AdvancedDiagnosticBlockFeature");
-      featureKeyCodeItems.Add("AdvancedDiagnosticBlockFeature", GALRAVIO.Device.FeatureKey.AdvancedDiagnosticBlockFeature);
+      featureKeyCodeItems.Add("AdvancedDiagnosticBlockFeature", GALRAVIO.Device.FeatureKey.FK_ADV_DIAGOSTIC_BLK);
     }
 
     private void AddFeatures()
     {
       featureKeyItems.Add("MarineBunkering", "MarineBunkeringFeature");
-      featureKeyCodeItems.Add("MarineBunkeringFeature", GALRAVIO.Device.FeatureKey.MarineBunkeringFeature);
+      featureKeyCodeItems.Add("MarineBunkeringFeature", GALRAVIO.Device.FeatureKey.FK_MARINE_BUNKERING);
     }
     #endregion
 
@@ -184,7 +184,7 @@ namespace ProLink.DeviceUI
           int.TryParse(eventArgs.ItemValueResultCollection["FeatureKeyCode"].Value.ToString(), out _CustodyTransfer);
           // Only the custody-transfer bit of the full key code matters, and the field is then
           // collapsed to 0 or 1.
-          if (((GALRAVIO.Device.FeatureKey)_CustodyTransfer & GALRAVIO.Device.FeatureKey.CustodyTransferFeature) != 0)
+          if (((GALRAVIO.Device.FeatureKey)_CustodyTransfer & GALRAVIO.Device.FeatureKey.FK_CUSTODY_TRANSFER) != 0)
           {
             _DeviceWidget.SetValue("CustodyTransferFeatureCheck", true);
             _CustodyTransfer = 1;
@@ -465,7 +465,7 @@ namespace ProLink.DeviceUI
           if (eventArgs.Item.Name == "FeatureKeyCode")
           {
             int.TryParse(eventArgs.Item.DeviceValue.ToString(), out _CustodyTransfer);
-            if (((GALRAVIO.Device.FeatureKey)_CustodyTransfer & GALRAVIO.Device.FeatureKey.CustodyTransferFeature) != 0)
+            if (((GALRAVIO.Device.FeatureKey)_CustodyTransfer & GALRAVIO.Device.FeatureKey.FK_CUSTODY_TRANSFER) != 0)
             {
               _DeviceWidget.SetValue("CustodyTransferFeatureCheck", true);
               _CustodyTransfer = 1;

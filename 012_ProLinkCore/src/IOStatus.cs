@@ -41,5 +41,9 @@ namespace ProLink.Core
         Disconnected = NotConnected,
         LimitExceeded = OutBound,
         NotRead = 17,
+        // The transmitter option screens' names: a feature marked for writing awaits its result (Waiting); a radio button
+        // cleared after a good read shows ReadOk, as the button itself does.
+        Test = Waiting,
+        InGoodSession = ReadOk,
     }
 }
