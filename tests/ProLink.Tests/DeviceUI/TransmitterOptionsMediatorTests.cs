@@ -7,7 +7,7 @@ using ProLink.Tests.Infrastructure;
 using Unity;
 using Xunit;
 
-namespace ProLink.Tests.Feature
+namespace ProLink.Tests.DeviceUI
 {
     /// <summary>
     /// TransmitterOptionsConfigurationMediator on the simulated transmitter: after a read, each feature item of the
