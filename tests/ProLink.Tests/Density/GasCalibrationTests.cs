@@ -23,23 +23,6 @@ namespace ProLink.Tests.Density
             public override bool DeathByStupidity() { return _Answer; }
         }
 
-        /// <summary>The page's "accepted" status indicator.</summary>
-        private sealed class StatusIndicator : IProLinkStatusControl
-        {
-            private string _Status;
-            public ControlDefinition Definition { get; set; }
-            public IDeviceWidget DeviceWidget { get; set; }
-            public IDeviceContext Context { get; set; }
-            public bool Enabled { get; set; }
-            public bool Visible { get; set; }
-            public bool HideorShowVisibility { get; set; }
-            public void Initialize() { }
-            public void Close() { }
-            public void Dispose() { }
-            public void SetStatus(string state) { _Status = state; }
-            public string GetStatus() { return _Status; }
-        }
-
         private static bool Accept(ClientNDDADevice device, bool answer, out StatusIndicator accepted)
         {
             var widget = new DeviceWidget(device.Context)

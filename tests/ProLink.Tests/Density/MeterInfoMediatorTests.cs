@@ -17,22 +17,6 @@ namespace ProLink.Tests.Density
     /// </summary>
     public class MeterInfoMediatorTests
     {
-        private sealed class Indicator : IProLinkStatusControl
-        {
-            private string _Status;
-            public ControlDefinition Definition { get; set; }
-            public IDeviceWidget DeviceWidget { get; set; }
-            public IDeviceContext Context { get; set; }
-            public bool Enabled { get; set; }
-            public bool Visible { get; set; }
-            public bool HideorShowVisibility { get; set; }
-            public void Initialize() { }
-            public void Close() { }
-            public void Dispose() { }
-            public void SetStatus(string state) { _Status = state; }
-            public string GetStatus() { return _Status; }
-        }
-
         private static readonly string[] Features =
         {
             "ConcentrationMeasurementFeature", "PetroleumMeasurementFeature", "PIDFunctionBlock", "DiscreteBatchFeature",
@@ -53,10 +37,10 @@ namespace ProLink.Tests.Density
                     ResourceProvider = device.ResourceProvider,
                     Definition = device.DeviceConfiguration.GetWidgetDefinition("MeterInformationalParametersPropertyGridWidget"),
                 };
-                var indicators = new Dictionary<string, Indicator>();
+                var indicators = new Dictionary<string, StatusIndicator>();
                 foreach (string name in new List<string>(Features) { "Features" })
                 {
-                    indicators[name] = new Indicator { Definition = new ControlDefinition { Name = name }, Visible = true };
+                    indicators[name] = new StatusIndicator { Definition = new ControlDefinition { Name = name }, Visible = true };
                     widget.AddControl(indicators[name]);
                 }
                 widget.RegisterMediator(new WidgetMediatorDefinition { Name = "MeterInfoMediator", Type = "ProLink.Density.MeterInfoMediator, ProLink.Density" });
