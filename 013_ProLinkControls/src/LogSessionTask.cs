@@ -35,7 +35,7 @@ namespace ProLink.Controls
         public bool IsAvailable { get { return _isAvailable; } set { _isAvailable = value; } }
         public string Name { get { return _name; } set { _name = value; } }
          public IResourceProvider StringProvider { get { return _stringProvider; } set { _stringProvider = value; } }
-        public ClientNDDADevice Device { get; set; }
+        public ClientNDDADevice Device { get { return _Device; } }
         public ILogDeviceReadCallbackListner LogCallBackListner { get; set; }
         ItemValueResultCollection historyResults = new ItemValueResultCollection();
         ItemCollection itemCollection = new ItemCollection();
