@@ -147,6 +147,7 @@ namespace ProLink.DeviceUI
             report.SensorSerialNumber = _deviceData.SensorSerialNumber;
             report.Result = Convert.ToBoolean(derived["MVState"]);
             report.IsOffline = false;
+            report.SourceType = (int)MeterVerificationFileType.SensorFile;
             long initiated;
             report.DateTime = long.TryParse(Convert.ToString(values[MVNDDANames.FCFVDatalog_TimeInitiated].Value, CultureInfo.InvariantCulture), out initiated)
                 ? DateTimeOffset.FromUnixTimeSeconds(initiated).UtcDateTime
