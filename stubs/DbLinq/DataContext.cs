@@ -75,7 +75,12 @@ namespace DbLinq.Data.Linq
             {
                 throw new ArgumentNullException("entity");
             }
-            if (!_Tracked.ContainsKey(entity) && !_PendingInserts.Contains(entity))
+            // As in LINQ to SQL, an entity this context has read or stored cannot be added again.
+            if (_Tracked.ContainsKey(entity))
+            {
+                throw new InvalidOperationException("Cannot add an entity that already exists.");
+            }
+            if (!_PendingInserts.Contains(entity))
             {
                 _PendingInserts.Add(entity);
             }
