@@ -526,6 +526,8 @@ namespace SQLiteSamples
 
                         // MVData backup rows are read only when both backup checks pass. Each
                         // entry is keyed by the MVData row ID, with its name, value and ReportID.
+                        // The names are string literals: in double quotes SQLite would read them
+                        // as the backup columns checked for here.
                         bool bCPFinal = CheckIfColumnExists("MVData", "CoreProcessorFinalAssemblyNumberBackup", conn);
                         bool bFinal = CheckIfColumnExists("MVData", "FinalAssemblyNumberBackup", conn);
                         if (bCPFinal)
@@ -534,7 +536,7 @@ namespace SQLiteSamples
 
                             if (bFinal)
                             {
-                                sql = "SELECT * FROM MVData WHERE Name in ( \"CoreProcessorFinalAssemblyNumberBackup\", \"FinalAssemblyNumberBackup\")";
+                                sql = "SELECT * FROM MVData WHERE Name in ( 'CoreProcessorFinalAssemblyNumberBackup', 'FinalAssemblyNumberBackup')";
                                 cmd = new SQLiteCommand(sql, conn);
 
                                 reader = cmd.ExecuteReader();
@@ -781,17 +783,17 @@ namespace SQLiteSamples
             cmd2.Parameters.AddWithValue("@RName", "");
 
             // Only backup values whose top byte is non-zero are written back. The value goes to
-            // the row with this name and a ReportID equal to the dictionary key.
+            // the row of the backup's report whose name is the backup's name without "Backup".
             foreach (KeyValuePair<string, Dictionary<string, string>> dataValues in m_dicBackupMVData)
             {
                 uint pNumber = 0x00;
                 UInt32.TryParse(dataValues.Value["Value"].ToString(), out pNumber);
 
-                string rName = dataValues.Value["Name"].ToString();
+                string rName = dataValues.Value["Name"].ToString().Replace("Backup", string.Empty);
                 
                 if ((pNumber & 0xFF000000) > 0x00) // MSB 1 byte is Non-Zero
                 {
-                       updateMVDataNew(pNumber.ToString(), dataValues.Key, rName, cmd2);
+                       updateMVDataNew(pNumber.ToString(), dataValues.Value["ReportID"], rName, cmd2);
                 }
             }
 

@@ -12,7 +12,7 @@ namespace ProLink.Tests.SQLiteSamples
     /// Runs the database upgrade tool (018_SQLiteSamples) as its own process, in a folder of its own,
     /// on databases made here. A process keeps the tool's statics and its log apart for each run.
     /// </summary>
-    public class DatabaseUpgradeToolTests : IDisposable
+    public partial class DatabaseUpgradeToolTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "SQLiteSamples-" + Guid.NewGuid().ToString("N"));
         private readonly string m_db;
