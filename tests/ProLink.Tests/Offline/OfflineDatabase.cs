@@ -8,7 +8,7 @@ namespace ProLink.Tests.Offline
 {
     /// <summary>
     /// Makes the database that the DBConnectionString setting names (in the test program's folder) from the empty
-    /// ProLinkDB.db of ConfigFiles, once for the tests of this collection.
+    /// Database/ProlinkDB.db of ConfigFiles, once for the tests of this collection.
     /// </summary>
     public sealed class OfflineDatabase
     {
@@ -18,7 +18,7 @@ namespace ProLink.Tests.Offline
             string dataSource = connectionString.Substring(connectionString.IndexOf('=') + 1).Trim();
             Path = System.IO.Path.Combine(ProLinkPath.ApplicationPath,
                 dataSource.Replace("|DataDirectory|", string.Empty).TrimStart('/', '\\'));
-            File.Copy(ProLinkPath.GetAbsoultePath("ProLinkDB.db"), Path, true);
+            File.Copy(ProLinkPath.GetAbsoultePath("Database/ProlinkDB.db"), Path, true);
         }
 
         public string Path { get; private set; }
