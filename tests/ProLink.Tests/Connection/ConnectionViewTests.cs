@@ -80,12 +80,11 @@ namespace ProLink.Tests.Connection
                 NamedProperties sent = NamedProperties.Split(Assert.Single(service.ConnectionStrings));
                 Assert.Equal(new object[] { "galravio.modbus.serial.rtu", "1", meter.HostEnd, "9600", "0", "0" },
                     Values(sent, "CONNECTION_TYPE", "ADDRESS", "PORT", "BAUDRATE", "STOP_BITS", "PARITY"));
-                // The meter answered: the finder read its identity (vendor 31). ConfigFiles' Modbus part names the
-                // meter's type (deviceInformationSection) but gives it no deviceSection entry, so the connector
-                // reports it as a device not supported.
-                Assert.False(connector.IsConnected);
-                Assert.False(connector.IsDeviceSupported);
-                Assert.Equal(31, connector.VendorCodeNotSupported);
+                // The meter answered: the finder read its identity, which the registry's Modbus meter matches, and
+                // the connector opened it on the register map.
+                Assert.True(connector.IsConnected);
+                Assert.True(connector.IsDeviceSupported);
+                Assert.Equal(new[] { 31, 250 }, new[] { connector.DataSource.Identity.VendorCode, connector.DataSource.Identity.DeviceTypeCode });
             }
             finally
             {
