@@ -49,6 +49,15 @@ namespace ProLink.DA.Simulation
             // The registry lookup reads FULLSWVERSION, which the simulation screen does not set; 0
             // adds nothing to the version, as the HART and offline identities default it.
             ConnectionProperties.SetValueIfNoExists("FULLSWVERSION", "0");
+            // The registry and the density simulation tell the type-61 meters apart by option board and device
+            // type, which the simulation screen does not send; its flow type picks the meter: gas the gas meter
+            // (board 21, specific gravity 1), liquid the fork density meter (board 22, type 0).
+            if (ConnectionProperties.GetFailSafeString("DEVICE_TYPE_CODE") == "61" && !ConnectionProperties.ContainsKey("OrionDeviceBoardType"))
+            {
+                bool gas = ConnectionProperties.GetAsBool("EnableGasStdVolCalcs");
+                ConnectionProperties["OrionDeviceBoardType"] = gas ? "21" : "22";
+                ConnectionProperties["OrionDeviceType"] = gas ? "1" : "0";
+            }
             var identity = new DeviceIdentity(ConnectionProperties);
             var deviceDefinition = DeviceRegistry.Configuration.GetDeviceDefinition(identity);
             // The data source type is chosen by the identity's connection type inside the device
