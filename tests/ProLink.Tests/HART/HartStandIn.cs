@@ -16,7 +16,8 @@ namespace ProLink.Tests.HART
         private readonly Process _Socat;
         private readonly Process _Slave;
 
-        public HartStandIn(int pollingAddress = 0)
+        /// <param name="arguments">More of the slave's options, e.g. the identity of another meter (--vendor, --device-type).</param>
+        public HartStandIn(int pollingAddress = 0, string arguments = "")
         {
             Directory.CreateDirectory(_Folder);
             _Socat = Process.Start(new ProcessStartInfo("socat",
@@ -27,7 +28,7 @@ namespace ProLink.Tests.HART
                 Thread.Sleep(20);
             }
             string script = Path.Combine(RepositoryRoot(), "stubs", "HartSlave", "hart_slave.py");
-            _Slave = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"\"{script}\" \"{MeterEnd}\" --address {pollingAddress}")
+            _Slave = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"\"{script}\" \"{MeterEnd}\" --address {pollingAddress} {arguments}")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
