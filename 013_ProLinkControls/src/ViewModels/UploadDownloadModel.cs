@@ -175,11 +175,12 @@ namespace ProLink.Controls.ViewModels
             set { _FilePath = value; OnPropertyChanged("FilePath"); }
         }
 
-        private Visibility _StkFilePathVisibility = Visibility.Collapsed;
+        // A flag rather than a Visibility field: the model's fields load without WPF, as XmlDeviceDataUpload creates it.
+        private bool _StkFilePathVisible;
         public Visibility StkFilePathVisibility
         {
-            get { return _StkFilePathVisibility; }
-            set { _StkFilePathVisibility = value; OnPropertyChanged("StkFilePathVisibility"); }
+            get { return _StkFilePathVisible ? Visibility.Visible : Visibility.Collapsed; }
+            set { _StkFilePathVisible = value == Visibility.Visible; OnPropertyChanged("StkFilePathVisibility"); }
         }
 
         private bool _URDTemplateIsChecked;
