@@ -19,8 +19,9 @@ namespace ProLink.Tests.Controls
     /// SimulatedTransmitterScreenItems.xml), taken through the logic under the screens that loads without WPF: the alert
     /// widget's items (AlertDeviceWidget and its Alert need WPF, so its group is read and its items subscribed as
     /// AlertWidget subscribes them), the process variable widget's default variables (GetDefaultPV's groups and
-    /// priorities), and save then restore of the configuration through DeviceDataTransfer with the save and restore
-    /// widget's data path (LiveDeviceDataDownload to XmlDeviceDataUpload, XmlDeviceDataDownload to LiveDeviceDataUpload).
+    /// priorities), and save then restore of the configuration on the save and restore widget's data path: the save
+    /// through DeviceDataTransfer from LiveDeviceDataDownload to XmlDeviceDataUpload, the restore's file read by
+    /// XmlDeviceDataDownload and written as LiveDeviceDataUpload writes it (whose Write method names WPF types).
     /// </summary>
     public class DeviceSectionTests
     {
