@@ -520,12 +520,14 @@ namespace ProLink.Infrastructure
                 ret = StatusCode.Bad;
             }
 
-            container.RegisterInstance<IDataSource>(dataSource);
-            container.RegisterInstance<DeviceDefinition>(definition1);
+            // Externally controlled: Unity disposes the instance a registration replaces, and the
+            // devices connected before this one still use theirs.
+            container.RegisterInstance<IDataSource>(dataSource, new ExternallyControlledLifetimeManager());
+            container.RegisterInstance<DeviceDefinition>(definition1, new ExternallyControlledLifetimeManager());
 
-            // The mapping is re-registered on every call with a container-controlled lifetime, so
-            // the resolve below builds the type loaded for this device.
-            container.RegisterType(typeof(ClientNDDADevice), _type, new ContainerControlledLifetimeManager());
+            // The mapping is re-registered on every call, so the resolve below builds the type
+            // loaded for this device.
+            container.RegisterType(typeof(ClientNDDADevice), _type, new ExternallyControlledLifetimeManager());
 
             try
             {
