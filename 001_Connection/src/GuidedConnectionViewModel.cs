@@ -563,15 +563,16 @@ namespace Connection
                                                       "DontKnow"));
 
             MasterTypeCollection = new SelectionModelCollection();
+            // MASTER_TYPE as the HART code takes it (HartMasterType): 1 primary, 0 secondary.
             MasterTypeCollection.Add(new SelectionModel("Primary",
                                                      "Primary",
                                                      _ResourceProvider.GetString("Primary"),
-                                                     "0"));
+                                                     "1"));
 
             MasterTypeCollection.Add(new SelectionModel("Secondary",
                                                      "Secondary",
                                                      _ResourceProvider.GetString("Secondary"),
-                                                     "1"));
+                                                     "0"));
             MasterTypeCollection.Add(new SelectionModel("DontKnow",
                                                      "DontKnow",
                                                      _ResourceProvider.GetString("DontKnow"),

@@ -660,8 +660,9 @@ namespace Connection.ConnectionViews.ConnectionModels
             StopBitsCollection.Add(new SelectionModel("Two", "2", _ResourceProvider.GetString("2"), 2));
 
             MasterTypeCollection = new SelectionModelCollection();
-            MasterTypeCollection.Add(new SelectionModel("Primary", "Primary", _ResourceProvider.GetString("Primary"), "0"));
-            MasterTypeCollection.Add(new SelectionModel("Secondary", "Secondary", _ResourceProvider.GetString("Secondary"), "1"));
+            // MASTER_TYPE as the HART code takes it (HartMasterType): 1 primary, 0 secondary.
+            MasterTypeCollection.Add(new SelectionModel("Primary", "Primary", _ResourceProvider.GetString("Primary"), "1"));
+            MasterTypeCollection.Add(new SelectionModel("Secondary", "Secondary", _ResourceProvider.GetString("Secondary"), "0"));
 
             log.Info("start initializing ports");
             PortCollection = new SelectionModelCollection();
@@ -811,6 +812,8 @@ namespace Connection.ConnectionViews.ConnectionModels
                         connectionString["START_IPADDRESS"] = StartIPAddress;
                         connectionString["END_IPADDRESS"] = EndIPAddress;
                         connectionString["PORT"] = IPPort.ToString();
+                        // The slave address polled at each IP address, as the TCP connect sends ADDRESS.
+                        connectionString["ADDRESS_SET"] = ModbusAddress.ToString();
                         break;
                     }
                 case "ModbusRTU":
