@@ -180,12 +180,9 @@ namespace ProLink.Controls
                 OfflineDeviceCollection.Add(pair);
             }
 
-            // Preselects this model when it is listed; otherwise Device stays null and no version
-            // is chosen.
-            if (OfflineDeviceCollection.Contains("2400Analog"))
-            {
-                Device = OfflineDeviceCollection["2400Analog"];
-            }
+            // Preselects this model when it is listed, otherwise the first one listed; with none
+            // listed Device stays null and no version is chosen.
+            Device = OfflineDeviceCollection.Contains("2400Analog") ? OfflineDeviceCollection["2400Analog"] : OfflineDeviceCollection.FirstOrDefault();
         }
         public void InitializeVersion()
         {

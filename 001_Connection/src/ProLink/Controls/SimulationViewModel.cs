@@ -262,11 +262,8 @@ namespace ProLink.Controls
            {
                SimulationDeviceCollection.Add(devInfo);
            }
-           //try set the 9z. basic flow
-           if (SimulationDeviceCollection.Contains("2400Analog"))
-           {
-               Device = SimulationDeviceCollection["2400Analog"];
-           }
+           //try set the 9z. basic flow, else the first device the registry offers
+           Device = SimulationDeviceCollection.Contains("2400Analog") ? SimulationDeviceCollection["2400Analog"] : SimulationDeviceCollection.FirstOrDefault();
         }
 
         public void InitializeVersion()
