@@ -44,7 +44,6 @@ namespace Connection.ConnectionViews
             ApplyLabels();
             _DeviceConnectionViewModel = new DeviceConnectionViewModel(_container);
             parameterSelectionControl.Container = _container;
-            this.parameterSelectionControl.DataContext = _DeviceConnectionViewModel;
 
             // Ports are sorted by Text into a new collection, so the combo box shows them
             // alphabetically without reordering PortCollection.
@@ -53,6 +52,8 @@ namespace Connection.ConnectionViews
             result.ForEach(c=>Collection.Add(c));
 
             this.parameterSelectionControl.cmbSerialPort.ItemsSource = Collection;
+            // After the ports are listed, so that the bound Port is among them when it is selected.
+            this.parameterSelectionControl.DataContext = _DeviceConnectionViewModel;
             this.parameterSelectionControl.Initialize();
 
             connectionControl.Container = _container;

@@ -94,6 +94,15 @@ namespace Connection.View
             GuidedConnectionControl.EventAggregator = eventAggregator;
 
             GuidedConnectionControl.ParentView = _ParentView;
+
+            GuidedConnectionControl.Initialize();
+
+            ConnectionParameterSelection.Container = _container;
+
+            ConnectionParameterSelection.Initialize();
+
+            // The protocol, its parameters and the connect controls bind to the same view model.
+            DataContext = guidedConnectionWizardViewModel;
             // The available and current converter labels bind to this view model, so the handlers
             // below update the screen just by setting its properties.
             converterGrid.DataContext = guidedConnectionWizardViewModel;
