@@ -44,7 +44,7 @@ namespace ProLink.Tests.Density
             }
             Assert.True(new KDVDataContext().FDM_AddReport(report, ReadGroup(device, "KDVDeviceData"), device));
 
-            return new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "SN-1001");
+            return new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "1001");
         }
 
         [Fact]
