@@ -1,14 +1,9 @@
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Xml.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
-using ProLink.Core.Util;
 using Xunit;
 
 namespace ProLink.Tests.PelvatoDevice
@@ -62,41 +57,6 @@ namespace ProLink.Tests.PelvatoDevice
             object value;
             Assert.True(StatusCode.IsGood(device.Read(name, out value)));
             return value;
-        }
-
-        private static string RepositoryPath([CallerFilePath] string thisFile = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", ".."));
-        }
-
-        [Fact]
-        public void Menu_EachJobOpensAWidgetWhoseMediatorsAndOperationsLoad()
-        {
-            WithDevice(2, device =>
-            {
-                XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-                var templateKeys = XDocument.Load(Path.Combine(RepositoryPath(), "013_ProLinkControls", "src", "Themes", "DeviceControls.xaml"))
-                    .Root.Elements().Where(e => e.Name.LocalName == "DataTemplate").Select(e => (string)e.Attribute(x + "Key")).ToList();
-
-                var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
-                var jobs = menu.Children.OfType<MenuDefinition>().SelectMany(m => m.Children.OfType<MenuItemDefinition>()).ToList();
-                Assert.Contains(jobs, j => j.Action == "AnalogLoopTest");
-                Assert.Contains(jobs, j => j.Action == "AutoZeroWizard");
-                Assert.Contains(jobs, j => j.Action == "MeterVerificationWizard");
-
-                foreach (MenuItemDefinition job in jobs)
-                {
-                    WidgetDefinition widget = device.DeviceConfiguration.GetWidgetDefinition(job.Action);
-                    Assert.True(widget != null, job.Action + " is not in widgetSection");
-                    Assert.Contains(widget.TypeOf, templateKeys);
-                    var parts = widget.Children.OfType<WidgetMediatorsDefinition>().SelectMany(m => m.Children.OfType<WidgetMediatorDefinition>()).Select(m => m.Type)
-                        .Concat(widget.Children.OfType<OperationsDefinition>().SelectMany(o => o.Children.OfType<OperationDefinition>()).Select(o => o.Type));
-                    foreach (string type in parts)
-                    {
-                        Assert.True(TypeLoader.LoadType(type) != null, type + " of " + job.Action + " does not load");
-                    }
-                }
-            });
         }
 
         [Fact]

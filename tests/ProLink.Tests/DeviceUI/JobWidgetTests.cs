@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Xml.Linq;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
+using ProLink.Controls;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.Configuration;
+using ProLink.Core.Util;
+using ProLink.Core.UI;
+using ProLink.DataEntityLibrary;
+using ProLink.Density;
+using ProLink.Tests.Density;
+using Xunit;
+
+namespace ProLink.Tests.DeviceUI
+{
+    /// <summary>
+    /// Each job of a device's menu (ConfigFiles), opened on the connected simulated device as the program's Widget
+    /// opens it (Widget.Initialize): DeviceWidget builds the widget's operations and mediators, the controls of its
+    /// Layout bind their items, the screen is read, subscribed and closed. Every mediator and operation the widget
+    /// names is built, every control is one the start can build (a DataTemplate of DeviceControls.xaml), every
+    /// button runs an operation of the widget, and nothing the mediators and operations read is missing: the
+    /// program logs no error meanwhile. What needs WPF (message boxes, the controls' own classes) can't load here,
+    /// and is left to the program.
+    /// </summary>
+    [Collection("OfflineDatabase")]
+    public class JobWidgetTests
+    {
+        private static readonly string[] WpfAssemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Windows.Forms", "System.Xaml" };
+
+        private static bool NeedsWpf(Exception error)
+        {
+            for (; error != null; error = error.InnerException)
+            {
+                if (error is FileNotFoundException missing && WpfAssemblies.Any(a => missing.FileName != null && missing.FileName.StartsWith(a)))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The errors the program logs on the test's thread; those of WPF classes that can't load here apart, and the
+        /// texts the language file lacks (the resource provider shows their names), which are not the jobs' items.
+        /// </summary>
+        private sealed class LoggedErrors : Target
+        {
+            private readonly Thread _Thread = Thread.CurrentThread;
+            public readonly List<string> Errors = new List<string>();
+            public readonly List<string> NeedingWpf = new List<string>();
+
+            protected override void Write(LogEventInfo logEvent)
+            {
+                if (Thread.CurrentThread == _Thread && logEvent.Level >= LogLevel.Error && logEvent.LoggerName != typeof(ProLink.StringProvider.ResourceProvider).FullName)
+                {
+                    // Some catches log only the exception's message.
+                    bool needsWpf = NeedsWpf(logEvent.Exception) || WpfAssemblies.Any(a => logEvent.FormattedMessage.Contains("assembly '" + a + ","));
+                    (needsWpf ? NeedingWpf : Errors).Add(logEvent.FormattedMessage + " " + logEvent.Exception);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The widget, recording each item its mediators and operations read or set that it does not have (GetItem is
+        /// how they ask whether a screen shows an item; what they then use unasked fails on its own).
+        /// </summary>
+        private sealed class RecordingWidget : DeviceWidget, IDeviceWidget
+        {
+            public readonly SortedSet<string> Missing = new SortedSet<string>();
+            /// <summary>Set once the Layout's items are bound: what the mediators set while the widget is built, before them, comes again later.</summary>
+            public bool Recording;
+
+            public RecordingWidget(IDeviceContext context) : base(context)
+            {
+            }
+
+            private void Asked(string itemName)
+            {
+                if (Recording && !IsItemExists(itemName))
+                {
+                    Missing.Add(itemName);
+                }
+            }
+
+            /// <summary>Binds a plain item where the program binds an EnumDataItem, whose list needs WPF's WindowsBase.</summary>
+            public void BindPlain(DataItemDefinition definition, ClientNDDADevice device)
+            {
+                if (!IsItemExists(definition.Name))
+                {
+                    var item = new DataItem(definition, device, device.ResourceProvider);
+                    item.DeviceValueChanged += (sender, changed) => OnDeviceValueChanged(changed);
+                    AddDataItem(item);
+                }
+            }
+
+            public new object GetValue(string itemName)
+            {
+                Asked(itemName);
+                return base.GetValue(itemName);
+            }
+
+            public new void SetValue(string name, object value)
+            {
+                Asked(name);
+                base.SetValue(name, value);
+            }
+        }
+
+        private static IEnumerable<ControlDefinition> Controls(ElementDefinition parent)
+        {
+            foreach (ControlDefinition control in parent.Children.OfType<ControlDefinition>())
+            {
+                yield return control;
+                // An image state control's children are its states.
+                foreach (ControlDefinition child in control is ImageStateDefinition ? Enumerable.Empty<ControlDefinition>() : Controls(control))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        private static List<string> TemplateKeys([CallerFilePath] string thisFile = "")
+        {
+            XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
+            string themes = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "013_ProLinkControls", "src", "Themes", "DeviceControls.xaml");
+            return XDocument.Load(themes).Root.Elements().Where(e => e.Name.LocalName == "DataTemplate").Select(e => (string)e.Attribute(x + "Key")).ToList();
+        }
+
+        /// <summary>Runs a step as the program runs it; a step that stops on a WPF class goes no further here.</summary>
+        private static void Run(Action step, List<string> problems)
+        {
+            try
+            {
+                step();
+            }
+            catch (Exception error) when (!NeedsWpf(error))
+            {
+                problems.Add("throws " + error);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>Whether the widget builds the operation, or could if WPF loaded.</summary>
+        private static bool Builds(DeviceWidget widget, string operation, LoggedErrors logged)
+        {
+            return widget.GetOrCreateOperation(operation) != null || logged.NeedingWpf.Any(e => e.Contains(" " + operation + " "));
+        }
+
+        /// <summary>Builds the widget and its Layout's controls as Widget.Initialize does; gives what is missing.</summary>
+        private static RecordingWidget Open(ClientNDDADevice device, WidgetDefinition definition, List<string> templateKeys, LoggedErrors logged, List<string> problems)
+        {
+            var widget = new RecordingWidget(device.Context) { Definition = definition };
+            Run(widget.Initialize, problems);
+            device.Context.AddWidget(widget);
+
+            int mediators = definition.Children.OfType<WidgetMediatorsDefinition>().SelectMany(m => m.Children.OfType<WidgetMediatorDefinition>())
+                .Count(m => string.IsNullOrEmpty(m.IncludeIf) || device.IsFeatureSetMatch(m.IncludeIf));
+            if (widget._WidgetMediators.Count != mediators)
+            {
+                problems.Add(widget._WidgetMediators.Count + " of " + mediators + " mediators built");
+            }
+            foreach (OperationDefinition operation in definition.Children.OfType<OperationsDefinition>().SelectMany(o => o.Children.OfType<OperationDefinition>()))
+            {
+                if (!Builds(widget, operation.Name, logged))
+                {
+                    problems.Add("operation " + operation.Name + " not built");
+                }
+            }
+            // The events its buttons and the wizard's navigation raise run operations of the widget.
+            var events = definition.GetElement("EventSubscription") as EventSubscriptionDefinition;
+            foreach (ExecuteOperationDefinition step in events == null ? Enumerable.Empty<ExecuteOperationDefinition>()
+                : events.Children.OfType<EventDefinition>().SelectMany(e => e.Children.OfType<ExecuteOperationDefinition>()))
+            {
+                if (!Builds(widget, step.Name, logged))
+                {
+                    problems.Add("event runs " + step.Name + ", which is not built");
+                }
+            }
+
+            var layout = definition.GetElement("Layout") as LayoutDefinition;
+            if (layout == null)
+            {
+                problems.Add("no Layout");
+                return widget;
+            }
+            foreach (ControlDefinition control in new[] { layout }.Concat(Controls(layout)))
+            {
+                if (!templateKeys.Contains(control.TypeOf))
+                {
+                    problems.Add(control.Name + ": no control for " + control.TypeOf);
+                }
+                if (control is ButtonDefinition button)
+                {
+                    bool runs = button.ActionType == "Operation" ? Builds(widget, button.Action, logged)
+                        : button.ActionType == "Event" && events != null && events.GetElement(button.Action) is EventDefinition raised && raised.Children.OfType<ExecuteOperationDefinition>().Any();
+                    if (!runs)
+                    {
+                        problems.Add(button.Name + " runs no operation");
+                    }
+                    continue;
+                }
+                if (control is LayoutDefinition || control is ProgressBarDefinition || control is StaticTextBlockDefinition)
+                {
+                    continue;
+                }
+                // An image state control (ProlinkImageHyperlinkData) shows the status the operations set.
+                if (control is ImageStateDefinition)
+                {
+                    widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget });
+                }
+                DataItemDefinition item = device.GetDataItemDefinition(control.DataItem);
+                if (item == null)
+                {
+                    problems.Add(control.Name + ": no item " + control.DataItem);
+                    continue;
+                }
+                // A data control shows its item and the item's unit beside it.
+                foreach (DataItemDefinition shown in new[] { item, string.IsNullOrEmpty(item.Unit) ? null : device.GetDataItemDefinition(item.Unit) }.Where(d => d != null))
+                {
+                    if (shown is EnumDataItemDefinition)
+                    {
+                        widget.BindPlain(shown, device);
+                    }
+                    else if (widget.GetOrCreateBindableDataItem(shown.Name) == null)
+                    {
+                        problems.Add(control.Name + ": no item " + shown.Name);
+                    }
+                }
+            }
+            return widget;
+        }
+
+        /// <summary>Opens a job's widgets (a wizard's pages are all open at once), reads, subscribes and closes them; gives what is missing.</summary>
+        private static IEnumerable<string> OpenAndClose(ClientNDDADevice device, IEnumerable<WidgetDefinition> pages, List<string> templateKeys)
+        {
+            var problems = new List<string>();
+            var logged = new LoggedErrors();
+            var logging = new LoggingConfiguration();
+            logging.AddRuleForAllLevels(logged);
+            LogManager.Configuration = logging;
+            var widgets = new List<RecordingWidget>();
+            try
+            {
+                foreach (WidgetDefinition page in pages)
+                {
+                    var pageProblems = new List<string>();
+                    widgets.Add(Open(device, page, templateKeys, logged, pageProblems));
+                    problems.AddRange(pageProblems.Select(p => page.Name + ": " + p));
+                }
+                foreach (RecordingWidget widget in widgets)
+                {
+                    widget.Recording = true;
+                    Run(widget.RefreshSync, problems);
+                    Run(widget.Subscribe, problems);
+                }
+                foreach (RecordingWidget widget in widgets)
+                {
+                    string name = widget.Name;
+                    Run(widget.Close, problems);
+                    Run(widget.Dispose, problems);
+                    problems.AddRange(widget.Missing.Select(item => name + ": reads " + item + ", which it lacks"));
+                }
+            }
+            finally
+            {
+                LogManager.Configuration = null;
+                problems.AddRange(logged.Errors);
+            }
+            return problems;
+        }
+
+        /// <summary>Every job of the device's menu: its widget, or a wizard's pages.</summary>
+        private static void AssertJobs(ClientNDDADevice device, int jobCount)
+        {
+            try
+            {
+                var templateKeys = TemplateKeys();
+                var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
+                var entries = menu.Children.OfType<MenuItemDefinition>().Where(m => !(m is MenuDefinition))
+                    .Concat(menu.Children.OfType<MenuDefinition>().SelectMany(m => m.Children.OfType<MenuItemDefinition>()));
+                var jobs = entries.Select(m => device.DeviceConfiguration.GetWidgetDefinition(m.Action))
+                    .Where(w => w != null && (w.TypeOf == "Widget" || w.TypeOf == "WizardWidget")).ToList();
+                Assert.Equal(jobCount, jobs.Count);
+
+                var problems = new List<string>();
+                foreach (WidgetDefinition job in jobs)
+                {
+                    var pages = job is WizardWidgetDefinition
+                        ? ((WidgetSetDefinition)job.GetElement("Startup")).Children.OfType<LaunchWidgetDefinition>().Select(p => device.DeviceConfiguration.GetWidgetDefinition(p.Name))
+                        : new[] { job };
+                    problems.AddRange(OpenAndClose(device, pages, templateKeys).Select(p => job.Name + " / " + p));
+                }
+                Assert.True(problems.Count == 0, string.Join(Environment.NewLine, problems));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            AssertJobs(device, 6);
+            // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
+            Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
+            Assert.True(launcher != null && typeof(IDeviceUseCaseLauncher).IsAssignableFrom(launcher));
+        }
+
+        [Fact]
+        public void DensityMeters_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
+        {
+            AssertJobs(DensityMeter.ConnectDevice(), 12);
+            AssertJobs(DensityMeter.ConnectDevice(DensityMeter.GasBoard), 12);
+        }
+
+        [Fact]
+        public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
+        {
+            AssertJobs(SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 13);
+        }
+
+        /// <summary>
+        /// The known density verification on the simulated fork density meter, from its wizard's pages as the program
+        /// opens them: the first page shows the meter's reference, the customer page is prefilled and filled in, and when
+        /// the meter has passed the check the report is stored in the local database with the customer's fields, read
+        /// from the customer page by the last page's operation. That operation's worker and completion handler, which
+        /// poll the meter and then store the report (SaveTODB), also drive WPF controls (ProlinkImageHyperlinkData,
+        /// WizardWidget) and can't be compiled here: the test runs the store itself, as the completion handler does.
+        /// </summary>
+        [Fact]
+        public void KnownDensityVerification_FromItsWizard_StoresTheReportWithTheCustomerFields()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                var problems = new List<string>();
+                var keys = TemplateKeys();
+                RecordingWidget Page(string name) => Open(device, device.DeviceConfiguration.GetWidgetDefinition(name), keys, new LoggedErrors(), problems);
+                RecordingWidget reference = Page("KnownDensityVerificationScreen1");
+                RecordingWidget customer = Page("KnownDensityVerificationCustomerInfoPropertyGridWidget");
+                RecordingWidget check = Page("KnownDensityVerificationScreen4");
+                Assert.Empty(problems);
+
+                // The meter's reference, code 8, is known density fluid 1.
+                device.Write("Elevation_Knw_Density", 8);
+                reference.RefreshSync();
+                Assert.Equal(1, Convert.ToInt32(reference.GetValue("Elevation_KnownDensity")));
+                Assert.Equal(1, Convert.ToInt32(reference.GetValue("Elevation_KnownDensityUnit")));
+
+                // The customer page is read (its mediator takes the meter's serial number as a number), then filled in.
+                customer.RefreshSync();
+                Assert.Equal((uint)1001, device.SensorSerialNumber);
+                Assert.NotNull(customer.GetValue("Company"));
+                customer.SetUserValue("InstrumentOwner", "Lab 2");
+                customer.SetUserValue("Company", "Northwind Refining");
+                customer.SetUserValue("TestName", "Monthly check");
+                customer.SetUserValue("ContactBy", "J. Smith");
+                customer.SetUserValue("Telephone", "555-0100");
+                customer.SetUserValue("Note", "after cleaning");
+
+                // The meter has passed the check.
+                device.Write("DEN_HealthCheckResult", (int)HealthCheckResultValues.Passed);
+                IOperation start = check.GetOperation("KnowDensityVerificationStep4Operation");
+                start.Device = device;
+                start.ResourceProvider = device.ResourceProvider;
+                var store = start.GetType().GetMethod("SaveTODB", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                Assert.True((bool)store.Invoke(start, null));
+
+                Kdvdata report = new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "1001");
+                Assert.Equal("Pass", report.KdvrEsult);
+                Assert.Equal("Lab 2", report.InstrumentOwner);
+                Assert.Equal("Northwind Refining", report.Company);
+                Assert.Equal("Monthly check", report.TestName);
+                Assert.Equal("J. Smith", report.ContactName);
+                Assert.Equal("555-0100", report.Telephone);
+                Assert.Equal("after cleaning", report.Note);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+    }
+}
