@@ -12,7 +12,8 @@ namespace ProLink.Tests.Controls
     /// loaded as ClientNDDADevice loads them: the sections its screens read are there. The alert widget on its dashboard
     /// takes the group AlertFailedWidget (AlertDeviceWidget.Initialize), the process variable widget the groups
     /// ProcessVariables and AllProcessVariables (GetDefaultPV), the values it saves the Generic formatter (GetFormatter's
-    /// fallback); each item an alert, a group or the save and restore tree names is one of the device's item definitions
+    /// fallback), a widget that takes the standard operations the operationSection (DeviceWidget.InitializeOperations);
+    /// each item an alert, a group or the save and restore tree names is one of the device's item definitions
     /// (GetDataItemDefinition, through which the screens bind and subscribe it).
     /// </summary>
     public class DeviceSectionCoverageTests
@@ -55,6 +56,11 @@ namespace ProLink.Tests.Controls
                     {
                         missing.Add(definition.Name + ": group " + group);
                     }
+                }
+                if (Descendants<WidgetDefinition>(configuration.GetSection("widgetSection")).Any(widget => widget.IncludeStandardOperations)
+                    && configuration.GetSection("operationSection") == null)
+                {
+                    missing.Add(definition.Name + ": operationSection");
                 }
                 if (!(configuration.GetSection("formatterSection")?.GetElement("Generic") is FormatterDefinition))
                 {
