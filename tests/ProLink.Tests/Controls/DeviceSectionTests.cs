@@ -114,7 +114,7 @@ namespace ProLink.Tests.Controls
                 Assert.Equal(new[] { "MassFlowRate", "Density", "Temperature", "VolumeFlowRate", "MassTotal", "BatchTotal",
                     "DiscreteBatchCurrentTotal", "PrimarymAOutputActual", "NoneOption" }, defaults);
                 // Data logging and trends offer the device's variables.
-                Assert.Contains(device.GetGroup("ProcessVars").ItemList.Cast<GroupItemName>(), i => i.Name == "MassFlowRate" && i.Label == "MassFlowRate");
+                Assert.Contains(device.GetGroup("ProcessVars").ItemList.Cast<GroupItemName>(), i => i.Name == "MassFlowRate" && i.Label == "Mass Flow Rate");
             }
             finally
             {
