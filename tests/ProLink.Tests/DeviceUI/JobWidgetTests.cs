@@ -16,6 +16,7 @@ using ProLink.Core.Util;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.Density;
+using ProLink.DeviceUI;
 using ProLink.Tests.Density;
 using Xunit;
 
@@ -312,6 +313,16 @@ namespace ProLink.Tests.DeviceUI
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             ClientNDDADevice device = MeterVerificationTests.Connect();
+            // The zero verification's report reads the meter's identity, calibration and process values.
+            RecordingWidget zero = Open(device, device.DeviceConfiguration.GetWidgetDefinition("ZeroCheckVerificationPropertyGridWidget"), TemplateKeys(), new LoggedErrors(), new List<string>());
+            var report = (ZeroCheckVerificationOperation)zero.GetOperation("ZeroCheckVerification");
+            report.Device = device;
+            report.ResourceProvider = device.ResourceProvider;
+            Assert.True(report.ItemsforReport(70));
+            Assert.Equal(new[] { "2001", "12345678", "1234567", "1000.00000", "0.99820", "0.00000 psi", "4.50000", "0.99820" },
+                new[] { ZeroVerifcationResults.TransmitterSerialNo, ZeroVerifcationResults.CPSerialNo, ZeroVerifcationResults.CpUniqueId,
+                    ZeroVerifcationResults.K1.Split(' ')[0], ZeroVerifcationResults.D2.Split(' ')[0], ZeroVerifcationResults.ExternalPressure,
+                    ZeroVerifcationResults.DriveGain.Split(' ')[0], ZeroVerifcationResults.Density.Split(' ')[0] });
             AssertJobs(device, 6);
             // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
             Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
