@@ -18,6 +18,8 @@ using ProLink.DataEntityLibrary;
 using ProLink.Density;
 using ProLink.DeviceUI;
 using ProLink.Tests.Density;
+using ProLink.Tests.Infrastructure;
+using Unity;
 using Xunit;
 
 namespace ProLink.Tests.DeviceUI
@@ -280,11 +282,13 @@ namespace ProLink.Tests.DeviceUI
             return problems;
         }
 
-        /// <summary>Every job of the device's menu: its widget, or a wizard's pages.</summary>
-        private static void AssertJobs(ClientNDDADevice device, int jobCount)
+        /// <summary>Every job of the device's menu: its widget, or a wizard's pages; and the widgets the jobs' operations open by name.</summary>
+        private static void AssertJobs(ClientNDDADevice device, int jobCount, params string[] launched)
         {
             try
             {
+                // The licence service DeviceUI.InitializeContext gives the context, as the start registers it.
+                device.Context.LicenseService = StartRegistrations.Create().Resolve<ILicenseService>();
                 var templateKeys = TemplateKeys();
                 var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
                 var entries = menu.Children.OfType<MenuItemDefinition>().Where(m => !(m is MenuDefinition))
@@ -292,6 +296,7 @@ namespace ProLink.Tests.DeviceUI
                 var jobs = entries.Select(m => device.DeviceConfiguration.GetWidgetDefinition(m.Action))
                     .Where(w => w != null && (w.TypeOf == "Widget" || w.TypeOf == "WizardWidget")).ToList();
                 Assert.Equal(jobCount, jobs.Count);
+                jobs.AddRange(launched.Select(name => device.DeviceConfiguration.GetWidgetDefinition(name) ?? throw new Exception(name + " is not defined")));
 
                 var problems = new List<string>();
                 foreach (WidgetDefinition job in jobs)
@@ -332,8 +337,14 @@ namespace ProLink.Tests.DeviceUI
         [Fact]
         public void DensityMeters_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
-            AssertJobs(DensityMeter.ConnectDevice(), 12);
-            AssertJobs(DensityMeter.ConnectDevice(DensityMeter.GasBoard), 12);
+            // Named as the program's GALRAVIODevice names the meters (SetOrionDeviceName; that class needs WPF here).
+            ClientNDDADevice Named(ClientNDDADevice meter, string name)
+            {
+                typeof(ClientNDDADevice).GetField("_DeviceName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(meter, name);
+                return meter;
+            }
+            AssertJobs(Named(DensityMeter.ConnectDevice(), "ForkDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
+            AssertJobs(Named(DensityMeter.ConnectDevice(DensityMeter.GasBoard), "GasDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
         }
 
         [Fact]
