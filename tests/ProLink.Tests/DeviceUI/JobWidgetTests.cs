@@ -202,6 +202,9 @@ namespace ProLink.Tests.DeviceUI
                 {
                     problems.Add(control.Name + ": no control for " + control.TypeOf);
                 }
+                // The widget's control of that name, which mediators and operations look up (a stand-in: the controls
+                // need WPF); an image state control (ProlinkImageHyperlinkData) shows the status the operations set.
+                widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget, Enabled = control.Enabled, Visible = control.Visible });
                 if (control is ButtonDefinition button)
                 {
                     bool runs = button.ActionType == "Operation" ? Builds(widget, button.Action, logged)
@@ -215,11 +218,6 @@ namespace ProLink.Tests.DeviceUI
                 if (control is LayoutDefinition || control is ProgressBarDefinition || control is StaticTextBlockDefinition)
                 {
                     continue;
-                }
-                // An image state control (ProlinkImageHyperlinkData) shows the status the operations set.
-                if (control is ImageStateDefinition)
-                {
-                    widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget });
                 }
                 DataItemDefinition item = device.GetDataItemDefinition(control.DataItem);
                 if (item == null)
@@ -351,7 +349,7 @@ namespace ProLink.Tests.DeviceUI
         public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             AssertJobs(SimulatedDevices.Connect(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 13);
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 14);
         }
 
         /// <summary>
