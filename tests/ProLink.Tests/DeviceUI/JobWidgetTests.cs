@@ -29,8 +29,8 @@ namespace ProLink.Tests.DeviceUI
     /// opens it (Widget.Initialize): DeviceWidget builds the widget's operations and mediators, the controls of its
     /// Layout bind their items, the screen is read, subscribed and closed. Every mediator and operation the widget
     /// names is built, every control is one the start can build (a DataTemplate of DeviceControls.xaml), every
-    /// button runs an operation of the widget, and nothing the mediators and operations read is missing: the
-    /// program logs no error meanwhile. What needs WPF (message boxes, the controls' own classes) can't load here,
+    /// button runs an operation of the widget, and nothing the mediators and operations read or look up is missing:
+    /// the program logs no error meanwhile. The widgets the jobs' operations open by name are opened too. What needs WPF (message boxes, the controls' own classes) can't load here,
     /// and is left to the program.
     /// </summary>
     [Collection("OfflineDatabase")]
@@ -316,16 +316,24 @@ namespace ProLink.Tests.DeviceUI
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             ClientNDDADevice device = MeterVerificationTests.Connect();
-            // The zero verification's report reads the meter's identity, calibration and process values.
-            RecordingWidget zero = Open(device, device.DeviceConfiguration.GetWidgetDefinition("ZeroCheckVerificationPropertyGridWidget"), TemplateKeys(), new LoggedErrors(), new List<string>());
-            var report = (ZeroCheckVerificationOperation)zero.GetOperation("ZeroCheckVerification");
-            report.Device = device;
-            report.ResourceProvider = device.ResourceProvider;
-            Assert.True(report.ItemsforReport(70));
-            Assert.Equal(new[] { "2001", "12345678", "1234567", "1000.00000", "0.99820", "0.00000 psi", "4.50000", "0.99820" },
-                new[] { ZeroVerifcationResults.TransmitterSerialNo, ZeroVerifcationResults.CPSerialNo, ZeroVerifcationResults.CpUniqueId,
-                    ZeroVerifcationResults.K1.Split(' ')[0], ZeroVerifcationResults.D2.Split(' ')[0], ZeroVerifcationResults.ExternalPressure,
-                    ZeroVerifcationResults.DriveGain.Split(' ')[0], ZeroVerifcationResults.Density.Split(' ')[0] });
+            try
+            {
+                // The zero verification's report reads the meter's identity, calibration and process values.
+                RecordingWidget zero = Open(device, device.DeviceConfiguration.GetWidgetDefinition("ZeroCheckVerificationPropertyGridWidget"), TemplateKeys(), new LoggedErrors(), new List<string>());
+                var report = (ZeroCheckVerificationOperation)zero.GetOperation("ZeroCheckVerification");
+                report.Device = device;
+                report.ResourceProvider = device.ResourceProvider;
+                Assert.True(report.ItemsforReport(70));
+                Assert.Equal(new[] { "2001", "12345678", "1234567", "1000.00000", "0.99820", "0.00000 psi", "4.50000", "0.99820" },
+                    new[] { ZeroVerifcationResults.TransmitterSerialNo, ZeroVerifcationResults.CPSerialNo, ZeroVerifcationResults.CpUniqueId,
+                        ZeroVerifcationResults.K1.Split(' ')[0], ZeroVerifcationResults.D2.Split(' ')[0], ZeroVerifcationResults.ExternalPressure,
+                        ZeroVerifcationResults.DriveGain.Split(' ')[0], ZeroVerifcationResults.Density.Split(' ')[0] });
+            }
+            catch
+            {
+                device.Stop();
+                throw;
+            }
             AssertJobs(device, 6);
             // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
             Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
