@@ -16,7 +16,10 @@ using ProLink.Core.Util;
 using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.Density;
+using ProLink.DeviceUI;
 using ProLink.Tests.Density;
+using ProLink.Tests.Infrastructure;
+using Unity;
 using Xunit;
 
 namespace ProLink.Tests.DeviceUI
@@ -26,8 +29,8 @@ namespace ProLink.Tests.DeviceUI
     /// opens it (Widget.Initialize): DeviceWidget builds the widget's operations and mediators, the controls of its
     /// Layout bind their items, the screen is read, subscribed and closed. Every mediator and operation the widget
     /// names is built, every control is one the start can build (a DataTemplate of DeviceControls.xaml), every
-    /// button runs an operation of the widget, and nothing the mediators and operations read is missing: the
-    /// program logs no error meanwhile. What needs WPF (message boxes, the controls' own classes) can't load here,
+    /// button runs an operation of the widget, and nothing the mediators and operations read or look up is missing:
+    /// the program logs no error meanwhile. The widgets the jobs' operations open by name are opened too. What needs WPF (message boxes, the controls' own classes) can't load here,
     /// and is left to the program.
     /// </summary>
     [Collection("OfflineDatabase")]
@@ -199,6 +202,9 @@ namespace ProLink.Tests.DeviceUI
                 {
                     problems.Add(control.Name + ": no control for " + control.TypeOf);
                 }
+                // The widget's control of that name, which mediators and operations look up (a stand-in: the controls
+                // need WPF); an image state control (ProlinkImageHyperlinkData) shows the status the operations set.
+                widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget, Enabled = control.Enabled, Visible = control.Visible });
                 if (control is ButtonDefinition button)
                 {
                     bool runs = button.ActionType == "Operation" ? Builds(widget, button.Action, logged)
@@ -212,11 +218,6 @@ namespace ProLink.Tests.DeviceUI
                 if (control is LayoutDefinition || control is ProgressBarDefinition || control is StaticTextBlockDefinition)
                 {
                     continue;
-                }
-                // An image state control (ProlinkImageHyperlinkData) shows the status the operations set.
-                if (control is ImageStateDefinition)
-                {
-                    widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget });
                 }
                 DataItemDefinition item = device.GetDataItemDefinition(control.DataItem);
                 if (item == null)
@@ -279,11 +280,13 @@ namespace ProLink.Tests.DeviceUI
             return problems;
         }
 
-        /// <summary>Every job of the device's menu: its widget, or a wizard's pages.</summary>
-        private static void AssertJobs(ClientNDDADevice device, int jobCount)
+        /// <summary>Every job of the device's menu: its widget, or a wizard's pages; and the widgets the jobs' operations open by name.</summary>
+        private static void AssertJobs(ClientNDDADevice device, int jobCount, params string[] launched)
         {
             try
             {
+                // The licence service DeviceUI.InitializeContext gives the context, as the start registers it.
+                device.Context.LicenseService = StartRegistrations.Create().Resolve<ILicenseService>();
                 var templateKeys = TemplateKeys();
                 var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
                 var entries = menu.Children.OfType<MenuItemDefinition>().Where(m => !(m is MenuDefinition))
@@ -291,6 +294,7 @@ namespace ProLink.Tests.DeviceUI
                 var jobs = entries.Select(m => device.DeviceConfiguration.GetWidgetDefinition(m.Action))
                     .Where(w => w != null && (w.TypeOf == "Widget" || w.TypeOf == "WizardWidget")).ToList();
                 Assert.Equal(jobCount, jobs.Count);
+                jobs.AddRange(launched.Select(name => device.DeviceConfiguration.GetWidgetDefinition(name) ?? throw new Exception(name + " is not defined")));
 
                 var problems = new List<string>();
                 foreach (WidgetDefinition job in jobs)
@@ -312,6 +316,24 @@ namespace ProLink.Tests.DeviceUI
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             ClientNDDADevice device = MeterVerificationTests.Connect();
+            try
+            {
+                // The zero verification's report reads the meter's identity, calibration and process values.
+                RecordingWidget zero = Open(device, device.DeviceConfiguration.GetWidgetDefinition("ZeroCheckVerificationPropertyGridWidget"), TemplateKeys(), new LoggedErrors(), new List<string>());
+                var report = (ZeroCheckVerificationOperation)zero.GetOperation("ZeroCheckVerification");
+                report.Device = device;
+                report.ResourceProvider = device.ResourceProvider;
+                Assert.True(report.ItemsforReport(70));
+                Assert.Equal(new[] { "2001", "12345678", "1234567", "1000.00000", "0.99820", "0.00000 psi", "4.50000", "0.99820" },
+                    new[] { ZeroVerifcationResults.TransmitterSerialNo, ZeroVerifcationResults.CPSerialNo, ZeroVerifcationResults.CpUniqueId,
+                        ZeroVerifcationResults.K1.Split(' ')[0], ZeroVerifcationResults.D2.Split(' ')[0], ZeroVerifcationResults.ExternalPressure,
+                        ZeroVerifcationResults.DriveGain.Split(' ')[0], ZeroVerifcationResults.Density.Split(' ')[0] });
+            }
+            catch
+            {
+                device.Stop();
+                throw;
+            }
             AssertJobs(device, 6);
             // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
             Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
@@ -321,15 +343,21 @@ namespace ProLink.Tests.DeviceUI
         [Fact]
         public void DensityMeters_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
-            AssertJobs(DensityMeter.ConnectDevice(), 12);
-            AssertJobs(DensityMeter.ConnectDevice(DensityMeter.GasBoard), 12);
+            // Named as the program's GALRAVIODevice names the meters (SetOrionDeviceName; that class needs WPF here).
+            ClientNDDADevice Named(ClientNDDADevice meter, string name)
+            {
+                typeof(ClientNDDADevice).GetField("_DeviceName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(meter, name);
+                return meter;
+            }
+            AssertJobs(Named(DensityMeter.ConnectDevice(), "ForkDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
+            AssertJobs(Named(DensityMeter.ConnectDevice(DensityMeter.GasBoard), "GasDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
         }
 
         [Fact]
         public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             AssertJobs(SimulatedDevices.Connect(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 13);
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 14);
         }
 
         /// <summary>
