@@ -16,6 +16,7 @@ namespace ProLink.Tests.Connection
     /// devices set up one after the other by the connection service, and the protocol screen's HART and Modbus TCP
     /// polls against the meter stand-ins.
     /// </summary>
+    [Collection("SimulationScreen")]
     public class ConnectionScreenTests
     {
         /// <summary>The licence service of the edition the protocol screen offers Modbus TCP to.</summary>

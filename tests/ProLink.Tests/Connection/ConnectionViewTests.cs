@@ -17,6 +17,8 @@ namespace ProLink.Tests.Connection
     /// DeviceConnector -> IConnectionService -> LocalNetwork -> ChannelFactory, as the screens' Connect buttons
     /// send it, to the simulated transmitter of ConfigFiles/Simulation or the Modbus meter stand-in.
     /// </summary>
+    // The simulation screen takes each connect's address from its static next address: its tests run one at a time.
+    [Collection("SimulationScreen")]
     public class ConnectionViewTests
     {
         private static IDataSourceConnector SingleConnector(UIThread ui)

@@ -25,6 +25,7 @@ namespace ProLink.Tests.Connection
     /// SetupDevice registered, with the ClientDevice's paths as SetupDevice hands them on, and must have a dashboard
     /// (the startup widgets of its deviceInformationSection) and a device menu.
     /// </summary>
+    [Collection("SimulationScreen")]
     public class DeviceKindTests
     {
         private const string GalravioDevice = "GALRAVIO.Device.GALRAVIODevice, ProLink.DeviceUI";
