@@ -357,7 +357,7 @@ namespace ProLink.Tests.DeviceUI
         public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             AssertJobs(SimulatedDevices.Connect(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 14);
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 14, "SpecialUnitsWizard", "AutoZeroSelectionWidget");
         }
 
         /// <summary>
