@@ -70,10 +70,10 @@ namespace ProLink.Tests.Connection
             return device;
         }
 
-        [Fact]
-        public void HartStandIn_AsTheHartTransmitter_BecomesAGalravioDevice()
+        /// <summary>Connects the HART stand-in at polling address 2 (its identity set by arguments) and checks the device.</summary>
+        private static void ConnectHartStandIn(string arguments, Action<IUnityContainer, IDataSource> check)
         {
-            using var meter = new HartStandIn(2);
+            using var meter = new HartStandIn(2, arguments);
             using var ui = new UIThread();
             IUnityContainer container = LocalConnectionService.Register(out LocalConnectionService service);
             NamedProperties properties = meter.ConnectionProperties("2");
@@ -81,10 +81,7 @@ namespace ProLink.Tests.Connection
             IDataSource source = ConnectAndSetUp(ui, container, properties).DataSource;
             try
             {
-                Assert.Equal(54, source.Identity.DeviceTypeCode);
-                ClientNDDADevice device = Device(container, source, "HartTransmitter", GalravioDevice);
-                Assert.True(device.IsFeatureEnabled("IsHart"));
-                Assert.Equal(1.2345f, device.ReadValue<float>("MassFlowRate"));
+                check(container, source);
             }
             finally
             {
@@ -93,26 +90,28 @@ namespace ProLink.Tests.Connection
         }
 
         [Fact]
+        public void HartStandIn_AsTheHartTransmitter_BecomesAGalravioDevice()
+        {
+            ConnectHartStandIn("", (container, source) =>
+            {
+                Assert.Equal(54, source.Identity.DeviceTypeCode);
+                ClientNDDADevice device = Device(container, source, "HartTransmitter", GalravioDevice);
+                Assert.True(device.IsFeatureEnabled("IsHart"));
+                Assert.Equal(1.2345f, device.ReadValue<float>("MassFlowRate"));
+            });
+        }
+
+        [Fact]
         public void HartStandIn_AsAPelvato8712ES_BecomesAPelvatoDevice()
         {
-            using var meter = new HartStandIn(2, "--vendor 38 --device-type 87");
-            using var ui = new UIThread();
-            IUnityContainer container = LocalConnectionService.Register(out LocalConnectionService service);
-            NamedProperties properties = meter.ConnectionProperties("2");
-            properties["ADDRESS"] = "2";
-            IDataSource source = ConnectAndSetUp(ui, container, properties).DataSource;
-            try
+            ConnectHartStandIn("--vendor 38 --device-type 87", (container, source) =>
             {
                 Assert.Equal(38, source.Identity.VendorCode);
                 ClientNDDADevice device = Device(container, source, "Pelvato8712ES", "Pelvato.Device.PelvatoDevice, Pelvato.Device");
                 // Its items on the HART commands: the tag of command 13; an item no command gives is not available.
                 Assert.Equal("FT-101", device.ReadValue<string>("Tag_Str8").Trim());
                 Assert.False(StatusCode.IsGood(device.Read("license_state_0", out object licence)));
-            }
-            finally
-            {
-                source.Disconnect();
-            }
+            });
         }
 
         [Fact]
