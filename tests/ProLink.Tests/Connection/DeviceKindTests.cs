@@ -145,7 +145,7 @@ namespace ProLink.Tests.Connection
             List<DeviceInfo> listed = new SimulationViewModel(first).SimulationDeviceCollection.ToList();
             // Only devices with a simulation data source: not the HART transmitter, nor the Pelvato 8712ES (vendor 38,
             // which the screen's VENDOR=31 never reaches).
-            Assert.Equal(new[] { "DensityMeters", "SimulatedTransmitter" }, listed.Select(info => info.Name).OrderBy(name => name));
+            Assert.Equal(new[] { "DensityMeters", "SimulatedTransmitter", "SimulatedTransmitter5700" }, listed.Select(info => info.Name).OrderBy(name => name));
             foreach (DeviceInfo info in listed)
             {
                 foreach (int flowType in new[] { 0, 1 })
@@ -170,7 +170,7 @@ namespace ProLink.Tests.Connection
                     }
                 }
             }
-            Assert.Equal(new[] { "DensityMeter", "GasDensityMeter", "SimulatedTransmitter", "SimulatedTransmitter" }, reached.OrderBy(name => name));
+            Assert.Equal(new[] { "DensityMeter", "GasDensityMeter", "SimulatedTransmitter", "SimulatedTransmitter", "SimulatedTransmitter5700", "SimulatedTransmitter5700" }, reached.OrderBy(name => name));
         }
     }
 

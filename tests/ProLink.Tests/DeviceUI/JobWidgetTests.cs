@@ -312,6 +312,9 @@ namespace ProLink.Tests.DeviceUI
             }
         }
 
+        /// <summary>The jobs of the transmitter family's menu, which the simulated transmitter and the 5700 share.</summary>
+        private const int TransmitterJobs = 6;
+
         [Fact]
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
@@ -334,10 +337,18 @@ namespace ProLink.Tests.DeviceUI
                 device.Stop();
                 throw;
             }
-            AssertJobs(device, 6);
+            AssertJobs(device, TransmitterJobs);
             // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
             Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
             Assert.True(launcher != null && typeof(IDeviceUseCaseLauncher).IsAssignableFrom(launcher));
+        }
+
+        /// <summary>The same menu on the family's 5700 (device type 70), where the jobs take their 5700 branches.</summary>
+        [Fact]
+        public void SimulatedTransmitter5700_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
+        {
+            AssertJobs(SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=70;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;"), TransmitterJobs);
         }
 
         [Fact]
