@@ -312,8 +312,22 @@ namespace ProLink.Tests.DeviceUI
             }
         }
 
-        /// <summary>The jobs of the transmitter family's menu, which the simulated transmitter and the 5700 share.</summary>
-        private const int TransmitterJobs = 6;
+        // The jobs of the transmitter family's menu, which the simulated transmitter and the 5700 share: those of
+        // SimulatedTransmitterJobs.xml and those each job area adds (ConfigFiles/Simulation/Jobs), with the widgets
+        // their operations open by name.
+        private const int VerificationCalibrationJobs = 0;
+        private static readonly string[] VerificationCalibrationLaunched = { };
+        private const int TotalsJobs = 0;
+        private static readonly string[] TotalsLaunched = { };
+        private const int InputsOutputsJobs = 0;
+        private static readonly string[] InputsOutputsLaunched = { };
+        private const int ApplicationsJobs = 0;
+        private static readonly string[] ApplicationsLaunched = { };
+        private const int DeviceCommunicationsJobs = 0;
+        private static readonly string[] DeviceCommunicationsLaunched = { };
+        private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
+        private static readonly string[] TransmitterLaunched = VerificationCalibrationLaunched.Concat(TotalsLaunched).Concat(InputsOutputsLaunched)
+            .Concat(ApplicationsLaunched).Concat(DeviceCommunicationsLaunched).ToArray();
 
         [Fact]
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
@@ -337,7 +351,7 @@ namespace ProLink.Tests.DeviceUI
                 device.Stop();
                 throw;
             }
-            AssertJobs(device, TransmitterJobs);
+            AssertJobs(device, TransmitterJobs, TransmitterLaunched);
             // The meter verification's button launches this use case (DeviceUI.LaunchLauncher finds it in typeSection).
             Type launcher = TypeLoader.LoadType(((ElementDefinition)device.DeviceConfiguration.GetSection("typeSection").GetElement("MeterVerificationLauncher")).Type);
             Assert.True(launcher != null && typeof(IDeviceUseCaseLauncher).IsAssignableFrom(launcher));
@@ -348,7 +362,7 @@ namespace ProLink.Tests.DeviceUI
         public void SimulatedTransmitter5700_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
             AssertJobs(SimulatedDevices.Connect(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=70;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;"), TransmitterJobs);
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=70;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;"), TransmitterJobs, TransmitterLaunched);
         }
 
         [Fact]
