@@ -323,7 +323,7 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] InputsOutputsLaunched = { };
         private const int ApplicationsJobs = 0;
         private static readonly string[] ApplicationsLaunched = { };
-        private const int DeviceCommunicationsJobs = 38;
+        private const int DeviceCommunicationsJobs = 46;
         private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "EventNotificationPropertyGridWidget" };
         private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
         private static readonly string[] TransmitterLaunched = VerificationCalibrationLaunched.Concat(TotalsLaunched).Concat(InputsOutputsLaunched)
