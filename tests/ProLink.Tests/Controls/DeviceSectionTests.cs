@@ -63,12 +63,12 @@ namespace ProLink.Tests.Controls
                 WaitFor(() => true.Equals(widget.GetValue("A002_CPRAMFailure_Active")));
 
                 // The alert widget lists an alert while it is active or not acknowledged, under the group of its
-                // severity: on this transmitter 2 is AlertFailedWidget (0 maintenance, 1 advisory).
+                // severity: on this transmitter 2 is AlertFailedWidget (0 maintenance, 1 advisory), A002's; A033 is 1.
                 foreach (AlertDefinition alert in alerts)
                 {
                     bool listed = Convert.ToBoolean(widget.GetValue(alert.ActiveItemName)) || !Convert.ToBoolean(widget.GetValue(alert.AcknowledgeItemName));
                     Assert.Equal(alert.ActiveItemName == "A002_CPRAMFailure_Active", listed);
-                    Assert.Equal(2, Convert.ToInt32(widget.GetValue(alert.SeverityItemName)));
+                    Assert.Equal(alert.ActiveItemName == "A033_TubeNotFull_Active" ? 1 : 2, Convert.ToInt32(widget.GetValue(alert.SeverityItemName)));
                 }
                 widget.Close();
             }
