@@ -317,7 +317,7 @@ namespace ProLink.Tests.DeviceUI
         // their operations open by name.
         private const int VerificationCalibrationJobs = 0;
         private static readonly string[] VerificationCalibrationLaunched = { };
-        private const int TotalsJobs = 0;
+        private const int TotalsJobs = 8;
         private static readonly string[] TotalsLaunched = { };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
