@@ -317,8 +317,8 @@ namespace ProLink.Tests.DeviceUI
         // their operations open by name.
         private const int VerificationCalibrationJobs = 0;
         private static readonly string[] VerificationCalibrationLaunched = { };
-        private const int TotalsJobs = 8;
-        private static readonly string[] TotalsLaunched = { };
+        private const int TotalsJobs = 21;
+        private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
         private const int ApplicationsJobs = 0;
