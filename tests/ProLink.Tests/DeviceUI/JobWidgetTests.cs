@@ -317,7 +317,7 @@ namespace ProLink.Tests.DeviceUI
         // their operations open by name.
         private const int VerificationCalibrationJobs = 0;
         private static readonly string[] VerificationCalibrationLaunched = { };
-        private const int TotalsJobs = 21;
+        private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
