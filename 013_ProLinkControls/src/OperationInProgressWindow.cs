@@ -5,22 +5,25 @@ using System.Windows.Controls;
 namespace ProLink.Controls
 {
     /// <summary>
-    /// A small window that follows a background worker: its title line, its status line (the
-    /// worker's progress text) and a progress bar. It closes itself when the worker completes;
-    /// AutoClose is true from then on.
+    /// A small window that follows a background worker: its title line above an
+    /// OperationInProgressControl, whose progress bar and status line (the worker's progress text)
+    /// it drives. It closes itself when the worker completes; AutoClose is true from then on.
     /// </summary>
     public class OperationInProgressWindow : ProLinkWindow
     {
-        private readonly ProgressBar _Progress = new ProgressBar { Height = 20, Minimum = 0, Maximum = 100 };
+        private readonly ProgressBar _Progress;
 
         public OperationInProgressWindow()
         {
             TitleTxt = new TextBlock { Margin = new Thickness(5), FontWeight = FontWeights.Bold };
-            Status = new TextBlock { Margin = new Thickness(5) };
+            OperationInProgressControl progressControl = new OperationInProgressControl();
+            Status = progressControl.Status;
+            _Progress = progressControl.Progress;
+            _Progress.Minimum = 0;
+            _Progress.Maximum = 100;
             StackPanel panel = new StackPanel { Margin = new Thickness(10) };
             panel.Children.Add(TitleTxt);
-            panel.Children.Add(Status);
-            panel.Children.Add(_Progress);
+            panel.Children.Add(progressControl);
             Content = panel;
             Width = 400;
             SizeToContent = SizeToContent.Height;
