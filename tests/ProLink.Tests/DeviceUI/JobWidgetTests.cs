@@ -267,6 +267,8 @@ namespace ProLink.Tests.DeviceUI
                 foreach (RecordingWidget widget in widgets)
                 {
                     string name = widget.Name;
+                    // Closed as ProLinkWidgetControl closes it: out of the context, then closed.
+                    device.Context.RemoveWidget(widget);
                     Run(widget.Close, problems);
                     Run(widget.Dispose, problems);
                     problems.AddRange(widget.Missing.Select(item => name + ": reads " + item + ", which it lacks"));
