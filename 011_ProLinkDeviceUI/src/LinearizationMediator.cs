@@ -72,7 +72,8 @@ namespace ProLink.DeviceUI
         }
         private void ShowFlashMessage()
         {
-            Container.Resolve<IResourceProvider>();
+            // The widget hands its mediators the resource provider (StringProvider), not a container.
+            IResourceProvider resourceProvider = StringProvider;
         }
         #endregion
 
