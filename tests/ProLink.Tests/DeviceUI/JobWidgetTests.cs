@@ -315,7 +315,7 @@ namespace ProLink.Tests.DeviceUI
         // The jobs of the transmitter family's menu, which the simulated transmitter and the 5700 share: those of
         // SimulatedTransmitterJobs.xml and those each job area adds (ConfigFiles/Simulation/Jobs), with the widgets
         // their operations open by name.
-        private const int VerificationCalibrationJobs = 29;
+        private const int VerificationCalibrationJobs = 28;
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
         private const int TotalsJobs = 0;
         private static readonly string[] TotalsLaunched = { };
