@@ -784,7 +784,7 @@ namespace GALRAVIO.Device
             {
                 return this.FeatureCheck("IsChannelBLicensed", "ChannelBDiscreteOutput");
             }
-            else if (name == "IsChannelBDiscreteInput")
+            else if (name == "IsChannelBDiscreteInput" || name == "IsChannelBDiscreteIntput")
             {
                 return this.FeatureCheck("IsChannelBLicensed", "ChannelBDiscreteInput");
             }

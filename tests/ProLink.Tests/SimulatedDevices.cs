@@ -3,6 +3,8 @@ using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
 using ProLink.StringProvider;
+using ProLink.Tests.Infrastructure;
+using Unity;
 using Xunit;
 
 namespace ProLink.Tests
@@ -43,8 +45,9 @@ namespace ProLink.Tests
                 DeviceConfigurationPath = client.DeviceConfigurationPath,
                 NDDADeviceConfigurationPath = client.ConfigurationPath,
             };
-            // DeviceUI.InitializeContext's context, without the UI parts.
-            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider };
+            // DeviceUI.InitializeContext's context, without the UI parts: the licence service is the start's.
+            device.Context = new DeviceContext { Device = device, ResourceProvider = resourceProvider,
+                LicenseService = StartRegistrations.Create().Resolve<ILicenseService>() };
             device.Initialize();
             return device;
         }
