@@ -27,9 +27,8 @@ namespace ProLink.Tests.Features
     {
         private static readonly Regex Ask = new Regex("IsFeature(?:Enabled|SetMatch)\\s*\\(\\s*\"([^\"]*)\"");
 
-        /// <summary>Names the shared screens ask only on vendor 38 devices (the Pelvato family's alert view and totals).</summary>
-        private static readonly string[] VendorThirtyEightOnly =
-            { "IsGoToAlarm", "IsWithPressureCompensation", "IsWithPressureAndTemperatureCompensation", "IsTotalAResettable", "IsTotalBResettable", "IsTotalCResettable" };
+        /// <summary>Names the dashboard's totals ask only on vendor 38 devices (the Pelvato family's).</summary>
+        private static readonly string[] VendorThirtyEightOnly = { "IsTotalAResettable", "IsTotalBResettable", "IsTotalCResettable" };
 
         private static string Root()
         {
@@ -42,9 +41,19 @@ namespace ProLink.Tests.Features
             return dir;
         }
 
+        /// <summary>The part's source files that its project builds (those its Compile Remove entries leave).</summary>
         private static IEnumerable<string> Sources(string part)
         {
-            return Directory.GetFiles(Path.Combine(Root(), part, "src"), "*.cs", SearchOption.AllDirectories);
+            string folder = Path.Combine(Root(), part);
+            var removed = Directory.GetFiles(folder, "*.csproj")
+                .SelectMany(project => Regex.Matches(File.ReadAllText(project), "<Compile Remove=\"([^\"]+)\"").SelectMany(m => m.Groups[1].Value.Split(';')))
+                .Select(entry => entry.Trim().Replace('\\', '/').Replace("**", "")).ToList();
+            bool Built(string file)
+            {
+                string path = Path.GetRelativePath(folder, file).Replace('\\', '/');
+                return !removed.Any(entry => entry.EndsWith("/") ? path.StartsWith(entry) : path == entry);
+            }
+            return Directory.GetFiles(Path.Combine(folder, "src"), "*.cs", SearchOption.AllDirectories).Where(Built);
         }
 
         private static SortedSet<string> Asked(IEnumerable<string> files)
