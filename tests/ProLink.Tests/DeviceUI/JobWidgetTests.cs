@@ -325,8 +325,8 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] InputsOutputsLaunched = { };
         private const int ApplicationsJobs = 0;
         private static readonly string[] ApplicationsLaunched = { };
-        private const int DeviceCommunicationsJobs = 60;
-        private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "EventNotificationPropertyGridWidget", "Task1CharacterizationWizard", "Task2ConfigureIOWizard", "Task3ConfigureDigitalCommunicationWizard", "Task4ConfigureFaultActionWizard", "Task5PerformLoopTestWizard", "Task6TrimmAOutputsWizard", "Task8ConfigureTransmitterClockWizard", "Task9ConfigureNetworkSettingsWizard", "Task8ConfigureTransmitterAndSensorWizard", "Task9ConfigureTransmitterAndSensorWizard", "Task10ConfigureTransmitterAndSensorWizard" };
+        private const int DeviceCommunicationsJobs = 58;
+        private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "EventNotificationPropertyGridWidget", "Task2ConfigureIOWizard", "Task3ConfigureDigitalCommunicationWizard", "Task4ConfigureFaultActionWizard", "Task5PerformLoopTestWizard", "Task8ConfigureTransmitterClockWizard", "Task9ConfigureNetworkSettingsWizard", "Task8ConfigureTransmitterAndSensorWizard", "Task9ConfigureTransmitterAndSensorWizard", "Task10ConfigureTransmitterAndSensorWizard" };
         private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
         private static readonly string[] TransmitterLaunched = VerificationCalibrationLaunched.Concat(TotalsLaunched).Concat(InputsOutputsLaunched)
             .Concat(ApplicationsLaunched).Concat(DeviceCommunicationsLaunched).ToArray();
