@@ -321,8 +321,9 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] TotalsLaunched = { };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
-        private const int ApplicationsJobs = 0;
-        private static readonly string[] ApplicationsLaunched = { };
+        private const int ApplicationsJobs = 40;
+        private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
+            "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
         private const int DeviceCommunicationsJobs = 0;
         private static readonly string[] DeviceCommunicationsLaunched = { };
         private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
