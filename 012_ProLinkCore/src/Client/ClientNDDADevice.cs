@@ -634,7 +634,10 @@ namespace ProLink.Core.Client
         }
         private Dictionary<string, string> DynamiclabelDictionary = new Dictionary<string, string>();
 
-        public Queue<IValueContainer> PublishChangeNotificationQueue = new Queue<IValueContainer>();
+        /// <summary>
+        /// Filled by the threads that set values (ValueContainer) and drained by the notify worker, so a concurrent queue.
+        /// </summary>
+        public System.Collections.Concurrent.ConcurrentQueue<IValueContainer> PublishChangeNotificationQueue = new System.Collections.Concurrent.ConcurrentQueue<IValueContainer>();
 
         private bool _IsNextButtonDisable;
         public bool IsNextButtonDisable
@@ -1323,7 +1326,7 @@ namespace ProLink.Core.Client
 			{
 				if (PublishChangeNotificationQueue.Count > 0)
 				{
-					var valueContainer = PublishChangeNotificationQueue.Dequeue();
+					PublishChangeNotificationQueue.TryDequeue(out IValueContainer valueContainer);
 					_ValueContainerChangeNotifyWorker.ReportProgress(0, valueContainer);
 					Thread.Sleep(1);
 				}
