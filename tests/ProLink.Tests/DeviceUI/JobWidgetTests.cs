@@ -378,11 +378,23 @@ namespace ProLink.Tests.DeviceUI
             AssertJobs(Named(DensityMeter.ConnectDevice(DensityMeter.GasBoard), "GasDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
         }
 
+        /// <summary>The Pelvato 8712ES's menu, then the menus of the models whose jobs have their own variants.</summary>
         [Fact]
         public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
-            AssertJobs(SimulatedDevices.Connect(
-                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;"), 14, "SpecialUnitsWizard", "AutoZeroSelectionWidget");
+            ClientNDDADevice Pelvato(int deviceType) => SimulatedDevices.Connect("CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=" + deviceType +
+                ";ADDRESS=1;VERSION=5;FieldDeviceVersion=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;");
+            AssertJobs(Pelvato(87), 56, "SpecialUnitsWizard", "AutoZeroSelectionWidget", "AnalogOutputWizard_CW", "PulseOutputWizard_CW",
+                "PulseOutputModeScaledVolumetricWizard", "PulseOutputModeScaledVelocityWizard", "PulseOutputModeScaledMassWizard",
+                "PulseOutputModeCorrectedScaledVolWizard", "DensityTestCalculationWidget", "ViewConfigureMessage1BroadcastInfo",
+                "ViewConfigureMessage2BroadcastInfo", "ViewConfigureMessage3BroadcastInfo", "ViewConfigureMessage1PrimaryVariableOnly",
+                "ViewConfigureMessage1PvPercentRange", "ViewConfigureMessage1MessagevariablesTriggermode",
+                "ViewConfigureMessage1SelectableVariablesStatus", "ViewConfigureMessage1SelectableVariables");
+            AssertJobs(Pelvato(12), 4);
+            AssertJobs(Pelvato(60), 10);
+            AssertJobs(Pelvato(58), 14, "Task3SimulateFlowWizard", "OptimizeSignalScreen1");
+            AssertJobs(Pelvato(63), 13, "DensityTestCalculationWidget", "PulseOutputModeScaledVolumetricWizard", "PulseOutputModeScaledVelocityWizard",
+                "PulseOutputModeScaledMassWizard");
         }
 
         /// <summary>
