@@ -267,6 +267,8 @@ namespace ProLink.Tests.DeviceUI
                 foreach (RecordingWidget widget in widgets)
                 {
                     string name = widget.Name;
+                    // Closed as ProLinkWidgetControl closes it: out of the context, then closed.
+                    device.Context.RemoveWidget(widget);
                     Run(widget.Close, problems);
                     Run(widget.Dispose, problems);
                     problems.AddRange(widget.Missing.Select(item => name + ": reads " + item + ", which it lacks"));
@@ -315,10 +317,10 @@ namespace ProLink.Tests.DeviceUI
         // The jobs of the transmitter family's menu, which the simulated transmitter and the 5700 share: those of
         // SimulatedTransmitterJobs.xml and those each job area adds (ConfigFiles/Simulation/Jobs), with the widgets
         // their operations open by name.
-        private const int VerificationCalibrationJobs = 0;
-        private static readonly string[] VerificationCalibrationLaunched = { };
-        private const int TotalsJobs = 0;
-        private static readonly string[] TotalsLaunched = { };
+        private const int VerificationCalibrationJobs = 28;
+        private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
+        private const int TotalsJobs = 22;
+        private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
         private const int ApplicationsJobs = 0;
