@@ -380,7 +380,10 @@ namespace ProLink.Tests.DeviceUI
             AssertJobs(Named(DensityMeter.ConnectDevice(DensityMeter.GasBoard), "GasDensityMeter"), 12, "DeviceInfoWidget", "EnergyContentPropertyGrid");
         }
 
-        /// <summary>The Pelvato 8712ES's menu, then the menus of the models whose jobs have their own variants.</summary>
+        /// <summary>
+        /// The Pelvato 8712ES's menu, then the menus of the models whose jobs have their own variants, each simulated as
+        /// a HART meter (with the field device revision a HART meter reports, which the pulse scaling reads).
+        /// </summary>
         [Fact]
         public void Pelvato_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
         {
