@@ -93,13 +93,16 @@ namespace ProLink.Tests.DeviceUI
                 }
             }
 
-            /// <summary>Binds a plain item where the program binds an EnumDataItem, whose list needs WPF's WindowsBase.</summary>
+            /// <summary>
+            /// Binds a plain item where the program binds an EnumDataItem, whose list needs WPF's WindowsBase. Its device
+            /// value changes don't reach the mediators: their handlers take the item as the EnumDataItem it is in the
+            /// program (its list, its value set before the change is told), which the plain item can't stand in for.
+            /// </summary>
             public void BindPlain(DataItemDefinition definition, ClientNDDADevice device)
             {
                 if (!IsItemExists(definition.Name))
                 {
                     var item = new DataItem(definition, device, device.ResourceProvider);
-                    item.DeviceValueChanged += (sender, changed) => OnDeviceValueChanged(changed);
                     AddDataItem(item);
                 }
             }
