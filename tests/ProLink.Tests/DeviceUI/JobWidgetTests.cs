@@ -319,7 +319,7 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { };
         private const int TotalsJobs = 0;
         private static readonly string[] TotalsLaunched = { };
-        private const int InputsOutputsJobs = 0;
+        private const int InputsOutputsJobs = 42;
         private static readonly string[] InputsOutputsLaunched = { };
         private const int ApplicationsJobs = 0;
         private static readonly string[] ApplicationsLaunched = { };
