@@ -13,7 +13,9 @@ namespace ProLink.DeviceUI
     /// </summary>
     internal class ConfigIOChannelOperation : SequenceOperationBase
     {
-        private readonly GALRAVIODevice _Device;
+        // The widget sets Device after building the operation, so the device is taken when the operation runs; it is
+        // null when the device is not a GALRAVIODevice, and Execute then does nothing.
+        private GALRAVIODevice _Device => Device as GALRAVIODevice;
         private readonly NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
         /// <summary>
         /// Initializes a new instance of the <see cref="ConfigIOChannelOperation"/> class.
@@ -22,8 +24,6 @@ namespace ProLink.DeviceUI
         public ConfigIOChannelOperation(IDeviceWidget deviceDataConfiguration)
             : base(deviceDataConfiguration)
         {
-            // This is null when the device is not a GALRAVIODevice, and Execute then does nothing.
-            _Device = Device as GALRAVIODevice;
         }
         /// <summary>
         /// Executes this operation.

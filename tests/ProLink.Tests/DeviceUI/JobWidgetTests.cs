@@ -319,8 +319,8 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { };
         private const int TotalsJobs = 0;
         private static readonly string[] TotalsLaunched = { };
-        private const int InputsOutputsJobs = 42;
-        private static readonly string[] InputsOutputsLaunched = { };
+        private const int InputsOutputsJobs = 64;
+        private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation" };
         private const int ApplicationsJobs = 0;
         private static readonly string[] ApplicationsLaunched = { };
         private const int DeviceCommunicationsJobs = 0;
