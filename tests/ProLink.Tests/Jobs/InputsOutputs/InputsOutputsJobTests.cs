@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using Xunit;
+
+namespace ProLink.Tests.Jobs.InputsOutputs
+{
+    /// <summary>
+    /// The inputs' and outputs' jobs of the transmitter family (ConfigFiles/Simulation/Jobs/InputsOutputs*.xml) whose rules
+    /// act across items: a loop test releases the output it left fixed when it closes, and a channel that carries mA
+    /// output 2 (its own loop power) offers no power source. The widgets are opened from their definitions as the menu
+    /// opens them; an enumerated item is bound as a plain item, as the job test binds it (its list needs WPF).
+    /// </summary>
+    public class InputsOutputsJobTests
+    {
+        private static ClientNDDADevice Connect(int deviceType)
+        {
+            return SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=" + deviceType + ";ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
+        }
+
+        /// <summary>
+        /// The widget with its Layout's items bound, their changes passed to its mediators as the program's items pass them,
+        /// and its status controls (which show, and for the loop tests decide, an output's fixed state).
+        /// </summary>
+        private sealed class JobWidget : DeviceWidget
+        {
+            public JobWidget(ClientNDDADevice device, string name, params string[] items) : base(device.Context)
+            {
+                Definition = device.DeviceConfiguration.GetWidgetDefinition(name);
+                Initialize();
+                foreach (ImageStateDefinition status in Definition.GetElement("Layout").Children.OfType<ImageStateDefinition>())
+                {
+                    AddControl(new Density.StatusIndicator { Definition = status, DeviceWidget = this, Visible = true });
+                }
+                foreach (string name_ in items)
+                {
+                    var item = new DataItem(device.GetDataItemDefinition(name_), device, device.ResourceProvider);
+                    item.DeviceValueChanged += (sender, changed) => OnDeviceValueChanged(changed);
+                    item.UserChangedDataItem += (sender, changed) => _WidgetMediators.ForEach(m => m.UserValueChanged(sender, changed));
+                    AddDataItem(item);
+                }
+                RefreshSync();
+            }
+        }
+
+        private static object Read(ClientNDDADevice device, string name)
+        {
+            object value;
+            Assert.True(StatusCode.IsGood(device.Read(name, out value)));
+            return value;
+        }
+
+        [Fact]
+        public void FrequencyOutputLoopTest_ReleasesTheOutputLeftFixedWhenItCloses()
+        {
+            // The simulated transmitter shows the fixed output by its status bit, the 5700 by its register bit.
+            foreach (var (deviceType, fixedBit) in new[] { (52, "2_FrequencyOutputFixed"), (70, "Register5588Bit0") })
+            {
+                ClientNDDADevice device = Connect(deviceType);
+                try
+                {
+                    Assert.True(StatusCode.IsGood(device.Write(fixedBit, 1)));
+                    Assert.True(StatusCode.IsGood(device.Write("PresentOutputFrequency", 2500f)));
+
+                    var widget = new JobWidget(device, "FixFrequencyOutputWidget", "FOSetOutputTo", "PresentOutputFrequency");
+                    widget.Subscribe();
+                    widget.Close();
+                    Assert.Equal(0, Convert.ToInt32(Read(device, fixedBit)));
+                    Assert.Equal(1d, Convert.ToDouble(Read(device, "PresentOutputFrequency")));
+                }
+                finally
+                {
+                    device.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void Channels_ChannelBCarryingMAOutput2_OffersNoPowerSource()
+        {
+            ClientNDDADevice device = Connect(52);
+            try
+            {
+                Assert.True(StatusCode.IsGood(device.Write("OutputChannelBTypeAssignment", 3)));
+                var widget = new JobWidget(device, "ChannelsPropertyGridWidget",
+                    "OutputChannelATypeAssignment", "ChannelAPower", "OutputChannelBTypeAssignment", "ChannelBPower");
+                Assert.False(widget.GetItem("ChannelBPower").Enabled);
+                // The simulated transmitter's channel A offers its power source.
+                Assert.True(widget.GetItem("ChannelAPower").Enabled);
+
+                // Channel B made a frequency output offers it; made mA output 2 again, not.
+                widget.GetItem("OutputChannelBTypeAssignment").SetUserValue(1);
+                Assert.True(widget.GetItem("ChannelBPower").Enabled);
+                widget.GetItem("OutputChannelBTypeAssignment").SetUserValue(3);
+                Assert.False(widget.GetItem("ChannelBPower").Enabled);
+                widget.Close();
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+    }
+}
