@@ -35,9 +35,9 @@ namespace ProLink.Tests.Jobs.InputsOutputs
                 {
                     AddControl(new Density.StatusIndicator { Definition = status, DeviceWidget = this, Visible = true });
                 }
-                foreach (string name_ in items)
+                foreach (string itemName in items)
                 {
-                    var item = new DataItem(device.GetDataItemDefinition(name_), device, device.ResourceProvider);
+                    var item = new DataItem(device.GetDataItemDefinition(itemName), device, device.ResourceProvider);
                     item.DeviceValueChanged += (sender, changed) => OnDeviceValueChanged(changed);
                     item.UserChangedDataItem += (sender, changed) => _WidgetMediators.ForEach(m => m.UserValueChanged(sender, changed));
                     AddDataItem(item);
