@@ -324,8 +324,8 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
-        private const int InputsOutputsJobs = 0;
-        private static readonly string[] InputsOutputsLaunched = { };
+        private const int InputsOutputsJobs = 64;
+        private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation" };
         private const int ApplicationsJobs = 40;
         private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
