@@ -93,13 +93,16 @@ namespace ProLink.Tests.DeviceUI
                 }
             }
 
-            /// <summary>Binds a plain item where the program binds an EnumDataItem, whose list needs WPF's WindowsBase.</summary>
+            /// <summary>
+            /// Binds a plain item where the program binds an EnumDataItem, whose list needs WPF's WindowsBase. Its device
+            /// value changes don't reach the mediators: their handlers take the item as the EnumDataItem it is in the
+            /// program (its list, its value set before the change is told), which the plain item can't stand in for.
+            /// </summary>
             public void BindPlain(DataItemDefinition definition, ClientNDDADevice device)
             {
                 if (!IsItemExists(definition.Name))
                 {
                     var item = new DataItem(definition, device, device.ResourceProvider);
-                    item.DeviceValueChanged += (sender, changed) => OnDeviceValueChanged(changed);
                     AddDataItem(item);
                 }
             }
@@ -321,8 +324,8 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
-        private const int InputsOutputsJobs = 0;
-        private static readonly string[] InputsOutputsLaunched = { };
+        private const int InputsOutputsJobs = 64;
+        private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation" };
         private const int ApplicationsJobs = 40;
         private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
