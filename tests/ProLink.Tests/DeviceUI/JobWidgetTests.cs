@@ -329,8 +329,8 @@ namespace ProLink.Tests.DeviceUI
         private const int ApplicationsJobs = 40;
         private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
-        private const int DeviceCommunicationsJobs = 58;
-        private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "Task2ConfigureIOWizard", "Task3ConfigureDigitalCommunicationWizard", "Task4ConfigureFaultActionWizard", "Task5PerformLoopTestWizard", "Task8ConfigureTransmitterClockWizard", "Task9ConfigureNetworkSettingsWizard", "Task8ConfigureTransmitterAndSensorWizard", "Task9ConfigureTransmitterAndSensorWizard", "Task10ConfigureTransmitterAndSensorWizard" };
+        private const int DeviceCommunicationsJobs = 57;
+        private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "Task3ConfigureDigitalCommunicationWizard", "Task5PerformLoopTestWizard", "Task8ConfigureTransmitterClockWizard", "Task9ConfigureNetworkSettingsWizard", "Task8ConfigureTransmitterAndSensorWizard", "Task9ConfigureTransmitterAndSensorWizard", "Task10ConfigureTransmitterAndSensorWizard" };
         private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
         private static readonly string[] TransmitterLaunched = VerificationCalibrationLaunched.Concat(TotalsLaunched).Concat(InputsOutputsLaunched)
             .Concat(ApplicationsLaunched).Concat(DeviceCommunicationsLaunched).ToArray();
