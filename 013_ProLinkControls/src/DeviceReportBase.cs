@@ -1,11 +1,13 @@
 namespace ProLink.Controls
 {
+    using System;
     using System.Collections.Generic;
     using Microsoft.Reporting.WinForms;
     using ProLink.Core;
     using ProLink.Core.Client;
     using ProLink.Core.Configuration;
     using ProLink.Core.UI;
+    using ProLink.Core.Util;
 
     /// <summary>
     /// What the device reports (print, PDF) share: the device context, the printable groups taken from
@@ -66,8 +68,12 @@ namespace ProLink.Controls
         }
 
         /// <summary>
-        /// Adds a print item for each visible control of the layout bound to a device item; groups add
-        /// " > label" to the labels of their children.
+        /// Adds a print item for each visible control of the layout bound to a device item, or printed through
+        /// the print item (IPrintScreenItem) its printPath names: the item gets the control's name, label key,
+        /// printValue and the device item's text as its Value, and prints its list (GetlistPrintableItem) or,
+        /// when that is empty, its single item. A control with printDependent prints only when its item's
+        /// DynamicPrint says so; a control or group whose printIf the device's features do not match does not
+        /// print. Groups add " > label" to the labels of their children.
         /// </summary>
         protected void PrepareWidgetToPrint(PrintGroup printGroup, string labelPrefix, ControlDefinition controlDefinition)
         {
@@ -80,6 +86,8 @@ namespace ProLink.Controls
                     continue;
                 if (!string.IsNullOrEmpty(childControl.IncludeIf) && !Context.Device.IsFeatureSetMatch(childControl.IncludeIf))
                     continue;
+                if (!string.IsNullOrEmpty(childControl.PrintIf) && !Context.Device.IsFeatureSetMatch(childControl.PrintIf))
+                    continue;
                 if (!childControl.Visible || childControl.LazyLoad)
                     continue;
                 if (childControl is GroupControlDefinition)
@@ -88,26 +96,45 @@ namespace ProLink.Controls
                     continue;
                 }
                 DataItem dataItem = Context.Device.GetDataItemDefinition(childControl.Name) != null ? Context.Device.CreateBindableDataItem(childControl.Name) : null;
-                if (dataItem == null)
+                IPrintScreenItem screenItem = string.IsNullOrEmpty(childControl.PrintPath) ? null : Activator.CreateInstance(TypeLoader.LoadType(childControl.PrintPath)) as IPrintScreenItem;
+                if (dataItem == null && screenItem == null)
                 {
                     PrepareWidgetToPrint(printGroup, labelPrefix, childControl);
                     continue;
                 }
-                PrintItem item = new PrintItem();
-                item.Name = childControl.Name;
-                item.Label = (labelPrefix + " > " + Context.ResourceProvider.GetString(childControl.Label)).Trim();
-                if (item.Label.StartsWith(">"))
-                    item.Label = item.Label.Substring(1).Trim();
-                item.Value = dataItem.Text;
-                item.Unit = "";
-                NDDADataItemDefinition tag = Context.Device.NDDADeviceConfiguration.GetDataItemTag(childControl.Name);
-                if (tag != null && !string.IsNullOrEmpty(tag.Unit) && Context.Device.GetDataItemDefinition(tag.Unit) != null)
+                List<PrintItem> items = new List<PrintItem>();
+                if (screenItem != null)
                 {
-                    DataItem uom = Context.Device.CreateBindableDataItem(tag.Unit);
-                    if (uom != null)
-                        item.Unit = uom.Text;
+                    screenItem.Context = Context;
+                    screenItem.Name = childControl.Name;
+                    screenItem.Label = childControl.Label;
+                    screenItem.printValue = childControl.PrintValue;
+                    screenItem.Value = dataItem?.Text;
+                    if (childControl.PrintDependent && !screenItem.DynamicPrint())
+                        continue;
+                    items = screenItem.GetlistPrintableItem();
                 }
-                printGroup.Items.Add(item);
+                if (items.Count == 0)
+                {
+                    PrintItem item = screenItem != null ? screenItem.GetPrintableItem() : new PrintItem { Name = childControl.Name, Value = dataItem.Text };
+                    item.Label = Context.ResourceProvider.GetString(item.Label ?? childControl.Label);
+                    item.Unit = "";
+                    NDDADataItemDefinition tag = Context.Device.NDDADeviceConfiguration.GetDataItemTag(childControl.Name);
+                    if (tag != null && !string.IsNullOrEmpty(tag.Unit) && Context.Device.GetDataItemDefinition(tag.Unit) != null)
+                    {
+                        DataItem uom = Context.Device.CreateBindableDataItem(tag.Unit);
+                        if (uom != null)
+                            item.Unit = uom.Text;
+                    }
+                    items.Add(item);
+                }
+                foreach (PrintItem item in items)
+                {
+                    item.Label = (labelPrefix + " > " + item.Label).Trim();
+                    if (item.Label.StartsWith(">"))
+                        item.Label = item.Label.Substring(1).Trim();
+                    printGroup.Items.Add(item);
+                }
             }
         }
 
