@@ -13,10 +13,10 @@ namespace ProLink.Tests.Print
     /// The device's printed configuration (DeviceReportBase's printable groups) on the simulated transmitter: a
     /// printable widget whose controls print through the print items their printPath names, one a single value
     /// (MeterVerificationFreaturePrint, from a bit of FeatureKeyCode) and one a list (DatePrintContainterType, the
-    /// control's item as a date), beside a control that its printIf leaves out. The family's controls that name print
-    /// items are on the job areas' widgets, which are not in its definitions yet, so the widget is added here to the
-    /// device's widget section as the loader adds one. The printing itself (DeviceReportPrint) needs WPF; the groups
-    /// it prints come from DeviceReportBase, which does not.
+    /// control's item as a date), beside a control that its printIf leaves out. The family's widgets name no list item
+    /// and no printIf yet (the controls that take them are on job widgets still to come), so this widget is added here to
+    /// the device's widget section as the loader adds one, beside the family's printable widgets. The printing itself
+    /// (DeviceReportPrint) needs WPF; the groups it prints come from DeviceReportBase, which does not.
     /// </summary>
     // Beside MeterVerificationTests: both use the simulated transmitter at address 1, which Stop ends.
     [Collection("OfflineDatabase")]
@@ -52,8 +52,7 @@ namespace ProLink.Tests.Print
                 widget.AddElement(layout);
                 device.DeviceConfiguration.GetSection("widgetSection").AddElement(widget);
 
-                PrintGroup group = Assert.Single(new Report { Context = device.Context }.Groups());
-                Assert.Equal("PrintedWidget", group.Name);
+                PrintGroup group = Assert.Single(new Report { Context = device.Context }.Groups(), g => g.Name == "PrintedWidget");
                 Assert.Equal(new[] { "MeterVerificationFeature", "Tag_Str8" }, group.Items.Select(i => i.Name));
                 Assert.Equal(new[] { "Meter Verification", "Tag" }, group.Items.Select(i => i.Label));
                 Assert.Equal(new[] { "True", new DateTime(2024, 5, 17).ToShortDateString() }, group.Items.Select(i => i.Value));
