@@ -72,8 +72,9 @@ namespace ProLink.Controls
         /// the print item (IPrintScreenItem) its printPath names: the item gets the control's name, label key,
         /// printValue and the device item's text as its Value, and prints its list (GetlistPrintableItem) or,
         /// when that is empty, its single item. A control with printDependent prints only when its item's
-        /// DynamicPrint says so; a control or group whose printIf the device's features do not match does not
-        /// print. Groups add " > label" to the labels of their children.
+        /// DynamicPrint says so (a layout that has no item of its own then prints its children); a control or
+        /// group whose printIf the device's features do not match does not print. Groups add " > label" to the
+        /// labels of their children.
         /// </summary>
         protected void PrepareWidgetToPrint(PrintGroup printGroup, string labelPrefix, ControlDefinition controlDefinition)
         {
@@ -90,14 +91,23 @@ namespace ProLink.Controls
                     continue;
                 if (!childControl.Visible || childControl.LazyLoad)
                     continue;
+                IPrintScreenItem screenItem = string.IsNullOrEmpty(childControl.PrintPath) ? null : Activator.CreateInstance(TypeLoader.LoadType(childControl.PrintPath)) as IPrintScreenItem;
+                if (screenItem != null)
+                {
+                    screenItem.Context = Context;
+                    screenItem.Name = childControl.Name;
+                    screenItem.Label = childControl.Label;
+                    screenItem.printValue = childControl.PrintValue;
+                    if (childControl.PrintDependent && !screenItem.DynamicPrint())
+                        continue;
+                }
                 if (childControl is GroupControlDefinition)
                 {
                     PrepareWidgetToPrint(printGroup, labelPrefix + " > " + Context.ResourceProvider.GetString(childControl.Label), childControl);
                     continue;
                 }
                 DataItem dataItem = Context.Device.GetDataItemDefinition(childControl.Name) != null ? Context.Device.CreateBindableDataItem(childControl.Name) : null;
-                IPrintScreenItem screenItem = string.IsNullOrEmpty(childControl.PrintPath) ? null : Activator.CreateInstance(TypeLoader.LoadType(childControl.PrintPath)) as IPrintScreenItem;
-                if (dataItem == null && screenItem == null)
+                if (dataItem == null && (screenItem == null || childControl is ContainerDefinition))
                 {
                     PrepareWidgetToPrint(printGroup, labelPrefix, childControl);
                     continue;
@@ -105,13 +115,7 @@ namespace ProLink.Controls
                 List<PrintItem> items = new List<PrintItem>();
                 if (screenItem != null)
                 {
-                    screenItem.Context = Context;
-                    screenItem.Name = childControl.Name;
-                    screenItem.Label = childControl.Label;
-                    screenItem.printValue = childControl.PrintValue;
                     screenItem.Value = dataItem?.Text;
-                    if (childControl.PrintDependent && !screenItem.DynamicPrint())
-                        continue;
                     items = screenItem.GetlistPrintableItem();
                 }
                 if (items.Count == 0)
