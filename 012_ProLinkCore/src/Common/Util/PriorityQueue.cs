@@ -73,15 +73,17 @@ namespace ProLink.Core.Common.Util
         }
 
         /// <summary>
-        /// Throws ArgumentOutOfRangeException on an empty queue. The last item moves to the root
-        /// and sinks toward the smaller child until neither child is smaller.
+        /// Gives default(T) on an empty queue (the device's reader thread and Stop both dequeue, and
+        /// both skip a null request). The last item moves to the root and sinks toward the smaller
+        /// child until neither child is smaller.
         /// </summary>
         public T Dequeue()
         {
             T firstItem = default(T);
             lock (_Lock)
             {
-                // assumes pq is not empty; up to calling code  
+                if (_Data.Count == 0)
+                    return firstItem;
                 int li = _Data.Count - 1; // last index (before removal)
                 firstItem = _Data[0]; // fetch the first value  
                 // With a single item this is a self-assignment, and the removal below leaves the
