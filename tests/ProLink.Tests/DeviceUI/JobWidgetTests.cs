@@ -326,7 +326,7 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 0;
         private static readonly string[] InputsOutputsLaunched = { };
-        private const int ApplicationsJobs = 40;
+        private const int ApplicationsJobs = 39;
         private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
         private const int DeviceCommunicationsJobs = 0;
