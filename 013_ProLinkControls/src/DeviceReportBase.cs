@@ -106,7 +106,7 @@ namespace ProLink.Controls
                     PrepareWidgetToPrint(printGroup, labelPrefix + " > " + Context.ResourceProvider.GetString(childControl.Label), childControl);
                     continue;
                 }
-                DataItem dataItem = Context.Device.GetDataItemDefinition(childControl.Name) != null ? Context.Device.CreateBindableDataItem(childControl.Name) : null;
+                DataItem dataItem = Context.Device.GetDataItemDefinition(childControl.Name) != null ? ReadItem(childControl.Name) : null;
                 if (dataItem == null && (screenItem == null || childControl is ContainerDefinition))
                 {
                     PrepareWidgetToPrint(printGroup, labelPrefix, childControl);
@@ -126,7 +126,7 @@ namespace ProLink.Controls
                     NDDADataItemDefinition tag = Context.Device.NDDADeviceConfiguration.GetDataItemTag(childControl.Name);
                     if (tag != null && !string.IsNullOrEmpty(tag.Unit) && Context.Device.GetDataItemDefinition(tag.Unit) != null)
                     {
-                        DataItem uom = Context.Device.CreateBindableDataItem(tag.Unit);
+                        DataItem uom = ReadItem(tag.Unit);
                         if (uom != null)
                             item.Unit = uom.Text;
                     }
@@ -140,6 +140,15 @@ namespace ProLink.Controls
                     printGroup.Items.Add(item);
                 }
             }
+        }
+
+        /// <summary>A new bindable item of the device with the value read from the device, as a widget's read gives it.</summary>
+        private DataItem ReadItem(string name)
+        {
+            DataItem dataItem = Context.Device.CreateBindableDataItem(name);
+            if (dataItem != null && StatusCode.IsGood(Context.Device.Read(name, out object value)))
+                dataItem.ForceSetDeviceValue(new ItemValueResult(name) { Value = value });
+            return dataItem;
         }
 
         /// <summary>
