@@ -323,7 +323,7 @@ namespace ProLink.Tests.DeviceUI
         private const int VerificationCalibrationJobs = 28;
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
         private const int TotalsJobs = 22;
-        private static readonly string[] TotalsLaunched = { "Task6ResetBatchTotalWizard" };
+        private static readonly string[] TotalsLaunched = { "Task1ConfigureFlowSourceWizard", "Task3ConfigureDiscreteIOWizard", "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 64;
         private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation" };
         private const int ApplicationsJobs = 39;
