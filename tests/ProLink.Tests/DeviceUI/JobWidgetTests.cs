@@ -325,7 +325,7 @@ namespace ProLink.Tests.DeviceUI
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task1ConfigureFlowSourceWizard", "Task3ConfigureDiscreteIOWizard", "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 64;
-        private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation" };
+        private static readonly string[] InputsOutputsLaunched = { "MCCompensationInformation", "DiscreteOutput2PropertyGridReadOnlyWidget", "DiscreteOutput3PropertyGridReadOnlyWidget" };
         private const int ApplicationsJobs = 39;
         private static readonly string[] ApplicationsLaunched = { "GasStandardWizard", "APMGasDensityWizard", "GasUnitConfiguratorWizard",
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
