@@ -68,7 +68,7 @@ namespace ProLink.Controls
         }
 
         /// <summary>
-        /// Adds a print item for each visible control of the layout bound to a device item, or printed through
+        /// Adds a print item for each visible control (not a button) of the layout bound to a device item, or printed through
         /// the print item (IPrintScreenItem) its printPath names: the item gets the control's name, label key,
         /// printValue and the device item's text as its Value, and prints its list (GetlistPrintableItem) or,
         /// when that is empty, its single item. A control with printDependent prints only when its item's
@@ -89,7 +89,8 @@ namespace ProLink.Controls
                     continue;
                 if (!string.IsNullOrEmpty(childControl.PrintIf) && !Context.Device.IsFeatureSetMatch(childControl.PrintIf))
                     continue;
-                if (!childControl.Visible || childControl.LazyLoad)
+                // A button runs an operation; it holds no value to print, though its name may be an item's.
+                if (!childControl.Visible || childControl.LazyLoad || childControl is ButtonDefinition)
                     continue;
                 IPrintScreenItem screenItem = string.IsNullOrEmpty(childControl.PrintPath) ? null : Activator.CreateInstance(TypeLoader.LoadType(childControl.PrintPath)) as IPrintScreenItem;
                 if (screenItem != null)
