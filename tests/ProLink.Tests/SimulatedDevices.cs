@@ -52,6 +52,14 @@ namespace ProLink.Tests
             return device;
         }
 
+        /// <summary>The device's value of an item, read as the widgets read it.</summary>
+        internal static object Read(ClientNDDADevice device, string name)
+        {
+            object value;
+            Assert.True(StatusCode.IsGood(device.Read(name, out value)));
+            return value;
+        }
+
         private sealed class NamedDevice : ClientNDDADevice
         {
             internal NamedDevice(IDataSource dataSource, string name) : base(dataSource)

@@ -52,13 +52,6 @@ namespace ProLink.Tests.PelvatoDevice
             return widget;
         }
 
-        private static object Read(ClientNDDADevice device, string name)
-        {
-            object value;
-            Assert.True(StatusCode.IsGood(device.Read(name, out value)));
-            return value;
-        }
-
         [Fact]
         public void LoopTest_OpensOnTheFixedCurrentAndReleasesTheLoopOnClose()
         {
@@ -72,9 +65,9 @@ namespace ProLink.Tests.PelvatoDevice
                 Assert.Equal(12.5f, Convert.ToSingle(widget.GetValue("SetOutputTo")));
 
                 widget.Close();
-                Assert.Equal(0f, Read(device, "PVFixedCurrent"));
-                Assert.Equal(22.6f, Read(device, "AnalogOutput"));
-                Assert.Equal(false, Read(device, "PVFixed_byDeviceStatus_3"));
+                Assert.Equal(0f, SimulatedDevices.Read(device, "PVFixedCurrent"));
+                Assert.Equal(22.6f, SimulatedDevices.Read(device, "AnalogOutput"));
+                Assert.Equal(false, SimulatedDevices.Read(device, "PVFixed_byDeviceStatus_3"));
 
                 // A loop that is not fixed opens at 0.
                 widget = Open(device, "AnalogLoopTest", "SetOutputTo");
@@ -97,7 +90,7 @@ namespace ProLink.Tests.PelvatoDevice
                 operation.Device = device;
                 operation.ResourceProvider = device.ResourceProvider;
                 Assert.False(operation.Execute());
-                Assert.Equal(12.5f, Read(device, "AnalogOutput"));
+                Assert.Equal(12.5f, SimulatedDevices.Read(device, "AnalogOutput"));
             });
         }
 
@@ -123,9 +116,9 @@ namespace ProLink.Tests.PelvatoDevice
         /// <summary>The device's licence state read twice, as the licence subscription polls it: the change is what the feature hears.</summary>
         private static void Poll(ClientNDDADevice device, string item, object value, string feature)
         {
-            Read(device, item);
+            SimulatedDevices.Read(device, item);
             device.Write(item, value);
-            Read(device, item);
+            SimulatedDevices.Read(device, item);
             var watch = Stopwatch.StartNew();
             while (!device.IsFeatureEnabled(feature) && watch.ElapsedMilliseconds < 5000)
             {

@@ -46,13 +46,6 @@ namespace ProLink.Tests.Jobs.InputsOutputs
             }
         }
 
-        private static object Read(ClientNDDADevice device, string name)
-        {
-            object value;
-            Assert.True(StatusCode.IsGood(device.Read(name, out value)));
-            return value;
-        }
-
         [Fact]
         public void FrequencyOutputLoopTest_ReleasesTheOutputLeftFixedWhenItCloses()
         {
@@ -68,8 +61,8 @@ namespace ProLink.Tests.Jobs.InputsOutputs
                     var widget = new JobWidget(device, "FixFrequencyOutputWidget", "FOSetOutputTo", "PresentOutputFrequency");
                     widget.Subscribe();
                     widget.Close();
-                    Assert.Equal(0, Convert.ToInt32(Read(device, fixedBit)));
-                    Assert.Equal(1d, Convert.ToDouble(Read(device, "PresentOutputFrequency")));
+                    Assert.Equal(0, Convert.ToInt32(SimulatedDevices.Read(device, fixedBit)));
+                    Assert.Equal(1d, Convert.ToDouble(SimulatedDevices.Read(device, "PresentOutputFrequency")));
                 }
                 finally
                 {
