@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using ProLink.DeviceUI;
 using Xunit;
 
 namespace ProLink.Tests.PelvatoDevice
@@ -110,6 +112,30 @@ namespace ProLink.Tests.PelvatoDevice
                 widget.GetItem("signal_processing_status").SetValue(2);
                 Assert.True(widget.ExecuteOperation("DigitalSignalProcessing"));
                 Assert.False(device.IsFeatureEnabled("IsDSPstatusEnabled"));
+            });
+        }
+
+        [Fact]
+        public void PulseOutput_TheStandardApplyWritesTheEditedWidthScaledByTen()
+        {
+            WithDevice(2, device =>
+            {
+                DeviceWidget widget = Open(device, "PulseOutputWidget", "pulse_width_value");
+                Assert.Equal(0.5f, Convert.ToSingle(SimulatedDevices.Read(device, "pulse_width_value")));
+
+                // The width's Apply button runs the operationSection's Apply, which the widget finds by that name.
+                Assert.Contains(widget.Definition.GetElement("Layout").Children.OfType<ButtonDefinition>(), b => b.Action == "Apply");
+                Assert.IsType<PropertyGridWriteHotItemsOperation>(widget.GetOrCreateOperation("Apply"));
+
+                // Its write after the user's OK (its Execute names WPF types, which don't load here): the pending
+                // items, less the screen's own.
+                widget.SetUserValue("pulse_width_value", 2f);
+                ItemValueCollection pending = widget.GetHotItems();
+                widget.ClearHotItemsBySource("Screen");
+                Assert.True(StatusCode.IsGood(widget.WriteHotItems(pending)));
+
+                // PulseWidth8712E sends the width in tenths.
+                Assert.Equal(20f, Convert.ToSingle(SimulatedDevices.Read(device, "pulse_width_value")));
             });
         }
 
