@@ -32,15 +32,17 @@ namespace ProLink.Tests.Jobs.DeviceCommunications
             return active || !acknowledged ? group : null;
         }
 
-        [Fact]
-        public void On5700_AcknowledgedAlert_LeavesTheAlertWidgetsList()
+        [Theory]
+        [InlineData("A033_TubeNotFull_Active", "AlertMaintenanceWidget")]
+        [InlineData("A002_CPRAMFailure_Active", "AlertFailedWidget")]
+        public void On5700_AcknowledgedAlert_LeavesTheAlertWidgetsList(string activeItem, string group)
         {
             ClientNDDADevice device = SimulatedDevices.Connect(
                 "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=70;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
             try
             {
                 AlertDefinition alert = device.DeviceConfiguration.GetAlertGroup("AlertFailedWidget").Children.OfType<AlertDefinition>()
-                    .Single(a => a.ActiveItemName == "A033_TubeNotFull_Active");
+                    .Single(a => a.ActiveItemName == activeItem);
                 var widget = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition("AlertWidget") };
                 widget.Initialize();
                 foreach (string item in new[] { alert.ActiveItemName, alert.AcknowledgeItemName, alert.SeverityItemName })
@@ -49,8 +51,8 @@ namespace ProLink.Tests.Jobs.DeviceCommunications
                 }
                 widget.RefreshSync();
 
-                // Cleared, but not yet acknowledged: listed among the maintenance alerts.
-                Assert.Equal("AlertMaintenanceWidget", ListedUnder(widget, alert));
+                // Cleared, but not yet acknowledged: listed under the group of its severity.
+                Assert.Equal(group, ListedUnder(widget, alert));
 
                 Assert.True(widget.ExecuteOperation(alert.AcknowledgeItemName));
                 widget.RefreshSync();
@@ -59,7 +61,7 @@ namespace ProLink.Tests.Jobs.DeviceCommunications
                 // Raised again, it is listed although acknowledged.
                 Assert.True(StatusCode.IsGood(device.Write(alert.ActiveItemName, true)));
                 widget.RefreshSync();
-                Assert.Equal("AlertMaintenanceWidget", ListedUnder(widget, alert));
+                Assert.Equal(group, ListedUnder(widget, alert));
                 widget.Close();
             }
             finally
