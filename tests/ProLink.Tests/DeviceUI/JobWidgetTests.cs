@@ -218,7 +218,8 @@ namespace ProLink.Tests.DeviceUI
                     }
                     continue;
                 }
-                if (control is LayoutDefinition || control is ProgressBarDefinition || control is StaticTextBlockDefinition)
+                // A table (TableFormationControl) shows its own rows, no item.
+                if (control is LayoutDefinition || control is ProgressBarDefinition || control is StaticTextBlockDefinition || control is TableControlDefinition)
                 {
                     continue;
                 }
