@@ -196,7 +196,11 @@ namespace ProLink.Tests.DeviceUI
             var layout = definition.GetElement("Layout") as LayoutDefinition;
             if (layout == null)
             {
-                problems.Add("no Layout");
+                // A view of its own kind (the measurement confidence screen, its alert lists and graphs) builds none.
+                if (definition.GetType() == typeof(WidgetDefinition))
+                {
+                    problems.Add("no Layout");
+                }
                 return widget;
             }
             foreach (ControlDefinition control in new[] { layout }.Concat(Controls(layout)))
@@ -321,7 +325,10 @@ namespace ProLink.Tests.DeviceUI
         // SimulatedTransmitterJobs.xml and those each job area adds (ConfigFiles/Simulation/Jobs), with the widgets
         // their operations open by name.
         private const int VerificationCalibrationJobs = 28;
-        private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard" };
+        private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard",
+            "MeasurementConfidenceWidget", "MCOverallStatus", "MCAlerts", "MCActiveAlerts", "MCInActiveAlerts", "MCAlertsArchive",
+            "MCProcessStatus", "MCFlowRangeNew", "FlowRangeGraphView", "MCFlowRange", "MCMultiPhaseFS", "MultiPhaseFlowGraphView",
+            "MCMultiPhaseHistory", "MCZero", "MCPressure" };
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task1ConfigureFlowSourceWizard", "Task3ConfigureDiscreteIOWizard", "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 64;
