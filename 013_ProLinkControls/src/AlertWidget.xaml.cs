@@ -204,9 +204,9 @@ namespace ProLink.Controls
 
         private void lstButton_Click(object sender, RoutedEventArgs e)
         {
-            // OriginalSource is used because this handler is also attached on the ItemsControl for
-            // bubbled clicks. A click inside a button whose source is not the Button itself would
-            // leave widget null.
+            // OriginalSource is used because this handler is attached on the ItemsControl for the
+            // action buttons' bubbled clicks. A click inside a button whose source is not the Button
+            // itself would leave widget null.
             var widget = e.OriginalSource as Button;
             (e.OriginalSource as Button).Focus();
 
