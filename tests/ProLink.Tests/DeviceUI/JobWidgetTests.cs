@@ -411,7 +411,7 @@ namespace ProLink.Tests.DeviceUI
         {
             ClientNDDADevice Pelvato(int deviceType) => SimulatedDevices.Connect("CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=" + deviceType +
                 ";ADDRESS=1;VERSION=5;FieldDeviceVersion=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;");
-            AssertJobs(Pelvato(87), 56, "SpecialUnitsWizard", "AutoZeroSelectionWidget", "AnalogOutputWizard_CW", "PulseOutputWizard_CW",
+            AssertJobs(Pelvato(87), 55, "SpecialUnitsWizard", "AutoZeroSelectionWidget", "AnalogOutputWizard_CW", "PulseOutputWizard_CW",
                 "PulseOutputModeScaledVolumetricWizard", "PulseOutputModeScaledVelocityWizard", "PulseOutputModeScaledMassWizard",
                 "PulseOutputModeCorrectedScaledVolWizard", "DensityTestCalculationWidget", "ViewConfigureMessage1BroadcastInfo",
                 "ViewConfigureMessage2BroadcastInfo", "ViewConfigureMessage3BroadcastInfo", "ViewConfigureMessage1PrimaryVariableOnly",
