@@ -417,9 +417,77 @@ namespace ProLink.Tests.DeviceUI
                 "ViewConfigureMessage1SelectableVariablesStatus", "ViewConfigureMessage1SelectableVariables");
             AssertJobs(Pelvato(12), 4);
             AssertJobs(Pelvato(60), 10);
-            AssertJobs(Pelvato(58), 14, "Task3SimulateFlowWizard", "OptimizeSignalScreen1");
+            // The vortex models' visual filter chart is a menu entry of its own kind (VortexVisualFilterChartWidget).
+            AssertJobs(Pelvato(58), 14, "Task3SimulateFlowWizard", "OptimizeSignalScreen1", "VortexVisualFilterChartWidget");
             AssertJobs(Pelvato(63), 13, "DensityTestCalculationWidget", "PulseOutputModeScaledVolumetricWizard", "PulseOutputModeScaledVelocityWizard",
-                "PulseOutputModeScaledMassWizard");
+                "PulseOutputModeScaledMassWizard", "VortexVisualFilterChartWidget");
+        }
+
+        /// <summary>The items the visual filter chart's controls bind: the ControlName of each data control of its XAML.</summary>
+        private static List<string> VisualFilterChartItems([CallerFilePath] string thisFile = "")
+        {
+            string chart = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "013_ProLinkControls", "src", "VortexVisualFilterChartWidget.xaml");
+            return XDocument.Load(chart).Descendants()
+                .Where(e => new[] { "TextControl", "SelectControl", "LabelControl" }.Contains(e.Name.LocalName))
+                .Select(e => (string)e.Attribute("ControlName")).ToList();
+        }
+
+        /// <summary>
+        /// The 8800D's visual filter chart as its Configuration menu entry opens it: each item its controls bind, the unit
+        /// item it gives the process variable and the density filter choices it attaches are the device's. Its Apply
+        /// (btnWrite_Click, whose control needs WPF) writes, after the user's Yes, the widget's hot device items and the
+        /// density filter chosen (FilterAdjustDensity_Screen) as DigitalFilterStatus.
+        /// </summary>
+        [Fact]
+        public void Pelvato8800D_VisualFilterChart_ApplyWritesTheHotItemsAndTheDensityFilterAsTheFilterStatus()
+        {
+            ClientNDDADevice device = SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=58;ADDRESS=1;VERSION=5;FieldDeviceVersion=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;");
+            try
+            {
+                var menu = (MenuGroupDefinition)device.DeviceConfiguration.GetSection("navigationSection").GetElement("DeviceMenuGroup");
+                Assert.Contains(((MenuDefinition)menu.GetElement("Configuration")).Children.OfType<MenuItemDefinition>(), m => m.Action == "VortexVisualFilterChartWidget");
+                WidgetDefinition definition = device.DeviceConfiguration.GetWidgetDefinition("VortexVisualFilterChartWidget");
+                Assert.IsType<VortexVisualFilterChartDefinition>(definition);
+                Assert.Contains(definition.TypeOf, TemplateKeys());
+
+                var widget = new RecordingWidget(device.Context) { Definition = definition };
+                List<string> items = VisualFilterChartItems();
+                Assert.DoesNotContain(null, items);
+                foreach (string name in items.Append("PrimaryMAOutputUnit"))
+                {
+                    DataItemDefinition item = device.GetDataItemDefinition(name);
+                    Assert.True(item != null, name + " is not the device's");
+                    if (item is EnumDataItemDefinition)
+                    {
+                        widget.BindPlain(item, device);
+                    }
+                    else
+                    {
+                        Assert.NotNull(widget.GetOrCreateBindableDataItem(name));
+                    }
+                }
+                Assert.NotNull(device.NDDADeviceConfiguration.GetEnumeration("FilterAdjustDensityEnumeration"));
+                Assert.NotNull(device.NDDADeviceConfiguration.GetEnumeration("FilterAdjustDensitySIEnumeration"));
+                widget.RefreshSync();
+
+                // The user picks a low pass corner and the density filter, and answers Yes.
+                widget.SetUserValue("LPCornerSettings", 100);
+                widget.SetUserValue("FilterAdjustDensity_Screen", 20);
+                DataItem density = widget.GetItem("FilterAdjustDensity_Screen");
+                Assert.True(density.IsHot);
+                ItemValueCollection write = widget.GetHotItemsBySource("Device");
+                write.Add(new ItemValue("DigitalFilterStatus", density.Value));
+                Assert.True(StatusCode.IsGood(widget.WriteHotItems(write)));
+
+                Assert.Equal(100, Convert.ToInt32(SimulatedDevices.Read(device, "LPCornerSettings")));
+                Assert.Equal(20, Convert.ToInt32(SimulatedDevices.Read(device, "DigitalFilterStatus")));
+                Assert.Empty(widget.GetHotItemsBySource("Device"));
+            }
+            finally
+            {
+                device.Stop();
+            }
         }
 
         /// <summary>
