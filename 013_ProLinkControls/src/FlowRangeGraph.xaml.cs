@@ -341,7 +341,7 @@ namespace ProLink.Controls
         {
             if (DeviceWidget != null && DeviceWidget.Context != null)
             {
-                DeviceWidget.Context.UseCaseController.LaunchUseCase("ZeroVerifyWizardScreen");
+                DeviceWidget.Context.UseCaseController.LaunchUseCase("ZeroCheckVerificationPropertyGridWidget");
             }
         }
 
