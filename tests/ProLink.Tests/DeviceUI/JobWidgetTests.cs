@@ -337,7 +337,7 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard",
             "MeasurementConfidenceWidget", "MCOverallStatus", "MCAlerts", "MCActiveAlerts", "MCInActiveAlerts", "MCAlertsArchive",
             "MCProcessStatus", "MCFlowRangeNew", "FlowRangeGraphView", "MCFlowRange", "MCMultiPhaseFS", "MultiPhaseFlowGraphView",
-            "MCMultiPhaseHistory", "MCZero", "MCPressure", "MCAssistanceToolWidget" };
+            "MCMultiPhaseHistory", "MCZero", "MCPressure", "MCAssistanceToolWidget", "MCPressureCompensationCalculator" };
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task1ConfigureFlowSourceWizard", "Task3ConfigureDiscreteIOWizard", "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 64;
