@@ -144,7 +144,7 @@ namespace ProLink.DeviceUI
                 return;
             }
             Initialize();
-            _Device = context.Device;
+            Device = _Device = context.Device;
             _DeviceInfo = new MVDeviceData(_Device);
            
 

@@ -29,8 +29,8 @@ namespace ProLink.Tests.DeviceUI
     /// opens it (Widget.Initialize): DeviceWidget builds the widget's operations and mediators, the controls of its
     /// Layout bind their items, the screen is read, subscribed and closed. Every mediator and operation the widget
     /// names is built, every control is one the start can build (a DataTemplate of DeviceControls.xaml), every
-    /// button runs an operation of the widget, and nothing the mediators and operations read or look up is missing:
-    /// the program logs no error meanwhile. The widgets the jobs' operations open by name are opened too. What needs WPF (message boxes, the controls' own classes) can't load here,
+    /// button runs an operation of the widget (or opens a widget the device defines), and nothing the mediators and
+    /// operations read or look up is missing: the program logs no error meanwhile. The widgets the jobs' operations open by name are opened too. What needs WPF (message boxes, the controls' own classes) can't load here,
     /// and is left to the program.
     /// </summary>
     [Collection("OfflineDatabase")]
@@ -214,7 +214,9 @@ namespace ProLink.Tests.DeviceUI
                 widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget, Enabled = control.Enabled, Visible = control.Visible });
                 if (control is ButtonDefinition button)
                 {
+                    // A use case button opens the widget of its action's name (DeviceUI.LaunchUseCase).
                     bool runs = button.ActionType == "Operation" ? Builds(widget, button.Action, logged)
+                        : button.ActionType == "UseCase" ? device.DeviceConfiguration.GetWidgetDefinition(button.Action) != null
                         : button.ActionType == "Event" && events != null && events.GetElement(button.Action) is EventDefinition raised && raised.Children.OfType<ExecuteOperationDefinition>().Any();
                     if (!runs)
                     {
@@ -337,7 +339,7 @@ namespace ProLink.Tests.DeviceUI
         private static readonly string[] VerificationCalibrationLaunched = { "mATrim2Wizard", "mATrim3Wizard",
             "MeasurementConfidenceWidget", "MCOverallStatus", "MCAlerts", "MCActiveAlerts", "MCInActiveAlerts", "MCAlertsArchive",
             "MCProcessStatus", "MCFlowRangeNew", "FlowRangeGraphView", "MCFlowRange", "MCMultiPhaseFS", "MultiPhaseFlowGraphView",
-            "MCMultiPhaseHistory", "MCZero", "MCPressure", "MCAssistanceToolWidget", "MCPressureCompensationCalculator" };
+            "MCMultiPhaseHistory", "MCZero", "MCPressure", "MCAssistanceToolWidget", "MCPressureCompensationCalculator", "Linearizationgraph" };
         private const int TotalsJobs = 22;
         private static readonly string[] TotalsLaunched = { "Task1ConfigureFlowSourceWizard", "Task3ConfigureDiscreteIOWizard", "Task6ResetBatchTotalWizard" };
         private const int InputsOutputsJobs = 64;
