@@ -113,8 +113,8 @@ namespace ProLink.DA.Simulation
                 }
                 else
                 {
-                    // An empty cell is filled with the first enumeration value, but that read
-                    // still falls through and returns 0. The next read returns the stored value.
+                    // An empty cell is filled with the first enumeration value, which the read
+                    // returns.
                     PropertyDefinition pDefinition = this._DataItemDefinition.GetElement("Enum") as PropertyDefinition;
                     if (pDefinition != null && pDefinition.Value != null)
                     {
@@ -124,6 +124,7 @@ namespace ProLink.DA.Simulation
                         {
                             EnumItemDefinition enumItemDef = enumDef.Children[0] as EnumItemDefinition;
                             values[Index0, Index1, Index2, Index3] = enumItemDef.Value;
+                            return values[Index0, Index1, Index2, Index3];
                         }
                     }
                     else if (Definition.Name == "CurveNConcUnits_Str8")
