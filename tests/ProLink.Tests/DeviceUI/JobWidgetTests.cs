@@ -347,9 +347,11 @@ namespace ProLink.Tests.DeviceUI
             "SpecialUnitConfigurationPropertyGridWidget", "SpecialUnitWizard", "EventNotificationPropertyGridWidget" };
         private const int DeviceCommunicationsJobs = 57;
         private static readonly string[] DeviceCommunicationsLaunched = { "CoreProcessorStatusWidget", "LifetimeStatisticsCore700PropertyWidget", "LifetimeStatisticsCore800PropertyWidget", "ChangeDriveSettings700WidgetProperty", "ChangeDriveSettings800WidgetProperty", "Task3ConfigureDigitalCommunicationWizard", "Task5PerformLoopTestWizard", "Task8ConfigureTransmitterClockWizard", "Task9ConfigureNetworkSettingsWizard", "Task8ConfigureTransmitterAndSensorWizard", "Task9ConfigureTransmitterAndSensorWizard", "Task10ConfigureTransmitterAndSensorWizard" };
+        // The device data capture screen, whose menu entry opens a view of its own kind (DDCWidget), which the count leaves out.
+        private static readonly string[] DeviceDataCaptureLaunched = { "DDCWidget" };
         private const int TransmitterJobs = 6 + VerificationCalibrationJobs + TotalsJobs + InputsOutputsJobs + ApplicationsJobs + DeviceCommunicationsJobs;
         private static readonly string[] TransmitterLaunched = VerificationCalibrationLaunched.Concat(TotalsLaunched).Concat(InputsOutputsLaunched)
-            .Concat(ApplicationsLaunched).Concat(DeviceCommunicationsLaunched).ToArray();
+            .Concat(ApplicationsLaunched).Concat(DeviceCommunicationsLaunched).Concat(DeviceDataCaptureLaunched).ToArray();
 
         [Fact]
         public void SimulatedTransmitter_EachJobsWidgetBuildsItsPartsAndFindsItsItems()
