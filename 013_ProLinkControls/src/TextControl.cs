@@ -6,17 +6,18 @@ using System.Windows.Media;
 namespace ProLink.Controls
 {
     /// <summary>
-    /// Shows the formatted value of its data item (ProLinkDataControl.Text). IsHot tells whether the
-    /// item holds a value not yet written to the device.
+    /// The entry of its data item's value: it shows the item's formatted text (DataItem.Text) and
+    /// gives the item what the user enters (DataItem.Text's setter, SetUserValue), which makes it
+    /// hot. IsHot tells whether the item holds a value not yet written to the device.
     /// </summary>
     public class TextControl : ProLinkDataControl
     {
-        private readonly TextBlock text;
+        private readonly TextBox text;
 
         public TextControl()
         {
-            text = new TextBlock();
-            text.SetBinding(TextBlock.TextProperty, new Binding("Text") { Source = this });
+            text = new TextBox();
+            text.SetBinding(TextBox.TextProperty, new Binding("DataItem.Text") { Source = this });
             _Unit = new TextBlock();
             _Unit.SetBinding(TextBlock.TextProperty, new Binding("UnitText") { Source = this });
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
@@ -70,6 +71,10 @@ namespace ProLink.Controls
         }
 
         /// <summary>The most characters an entry may hold (the screens limit names and codes with it).</summary>
-        public int MaxLength { get; set; }
+        public int MaxLength
+        {
+            get { return text.MaxLength; }
+            set { text.MaxLength = value; }
+        }
     }
 }
