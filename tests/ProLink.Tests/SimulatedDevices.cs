@@ -1,4 +1,9 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
@@ -59,6 +64,16 @@ namespace ProLink.Tests
             Assert.True(StatusCode.IsGood(device.Read(name, out value)));
             return value;
         }
+
+        /// <summary>Each data control of a screen's XAML (its path from the repository's root): its kind and the item its ControlName joins it to.</summary>
+        internal static List<(string Kind, string Item)> ScreenControls(string xaml)
+        {
+            return XDocument.Load(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", "..", xaml)).Descendants()
+                .Where(e => new[] { "TextControl", "SelectControl", "LabelControl" }.Contains(e.Name.LocalName))
+                .Select(e => (e.Name.LocalName, (string)e.Attribute("ControlName"))).ToList();
+        }
+
+        private static string ThisFile([CallerFilePath] string thisFile = "") => thisFile;
 
         private sealed class NamedDevice : ClientNDDADevice
         {

@@ -429,15 +429,6 @@ namespace ProLink.Tests.DeviceUI
                 "PulseOutputModeScaledMassWizard", "VortexVisualFilterChartWidget");
         }
 
-        /// <summary>The items the visual filter chart's controls bind: the ControlName of each data control of its XAML.</summary>
-        private static List<string> VisualFilterChartItems([CallerFilePath] string thisFile = "")
-        {
-            string chart = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "013_ProLinkControls", "src", "VortexVisualFilterChartWidget.xaml");
-            return XDocument.Load(chart).Descendants()
-                .Where(e => new[] { "TextControl", "SelectControl", "LabelControl" }.Contains(e.Name.LocalName))
-                .Select(e => (string)e.Attribute("ControlName")).ToList();
-        }
-
         /// <summary>
         /// The 8800D's visual filter chart as its Configuration menu entry opens it: each item its controls bind, the unit
         /// item it gives the process variable and the density filter choices it attaches are the device's. Its Apply
@@ -458,7 +449,7 @@ namespace ProLink.Tests.DeviceUI
                 Assert.Contains(definition.TypeOf, TemplateKeys());
 
                 var widget = new RecordingWidget(device.Context) { Definition = definition };
-                List<string> items = VisualFilterChartItems();
+                List<string> items = SimulatedDevices.ScreenControls("013_ProLinkControls/src/VortexVisualFilterChartWidget.xaml").Select(control => control.Item).ToList();
                 Assert.DoesNotContain(null, items);
                 foreach (string name in items.Append("PrimaryMAOutputUnit"))
                 {

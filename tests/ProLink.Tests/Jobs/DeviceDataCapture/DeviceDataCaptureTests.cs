@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Xml.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
@@ -65,14 +62,6 @@ namespace ProLink.Tests.Jobs.DeviceDataCapture
             }
         }
 
-        /// <summary>Each data control of DDCUserControl.xaml: its kind and the item its ControlName joins it to.</summary>
-        private static List<(string Kind, string Item)> ScreenControls([CallerFilePath] string thisFile = "")
-        {
-            string screen = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "..", "011_ProLinkDeviceUI", "src", "DDCUserControl.xaml");
-            return XDocument.Load(screen).Descendants().Where(e => e.Name.LocalName == "SelectControl" || e.Name.LocalName == "TextControl")
-                .Select(e => (e.Name.LocalName, (string)e.Attribute("ControlName"))).ToList();
-        }
-
         /// <summary>
         /// Each control of the screen binds an item of the device, a selector one with its list. With trigger 2 selected
         /// (TriggerIndex_SelectionChanged writes it at once), the set-up the user changes is written as Apply writes it
@@ -92,7 +81,7 @@ namespace ProLink.Tests.Jobs.DeviceDataCapture
                     Definition = device.DeviceConfiguration.GetWidgetDefinition("DDCWidget"),
                 };
                 screen.Initialize();
-                List<(string Kind, string Item)> controls = ScreenControls();
+                List<(string Kind, string Item)> controls = SimulatedDevices.ScreenControls("011_ProLinkDeviceUI/src/DDCUserControl.xaml");
                 Assert.Equal(20, controls.Count);
                 foreach ((string kind, string name) in controls)
                 {
