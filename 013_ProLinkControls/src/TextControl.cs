@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace ProLink.Controls
 {
     /// <summary>
-    /// The entry of its data item's value: it shows the item's formatted text (DataItem.Text) and
+    /// The entry of its data item's value, after its label (LabelText): it shows the item's formatted text (DataItem.Text) and
     /// gives the item what the user enters (DataItem.Text's setter, SetUserValue), which makes it
     /// hot. IsHot tells whether the item holds a value not yet written to the device.
     /// </summary>
@@ -20,7 +20,10 @@ namespace ProLink.Controls
             text.SetBinding(TextBox.TextProperty, new Binding("DataItem.Text") { Source = this });
             _Unit = new TextBlock();
             _Unit.SetBinding(TextBlock.TextProperty, new Binding("UnitText") { Source = this });
+            TextBlock label = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+            label.SetBinding(TextBlock.TextProperty, new Binding("LabelText") { Source = this });
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+            panel.Children.Add(label);
             panel.Children.Add(text);
             panel.Children.Add(_Unit);
             Content = panel;
