@@ -12,7 +12,7 @@ namespace ProLink.Core.Client
     /// Base for data items: holds the definition, device, user value and last device value, and
     /// raises property-change notifications for binding.
     /// </summary>
-    public abstract class DataItemBase : IDisposable
+    public abstract class DataItemBase : IDisposable, INotifyPropertyChanged
     {
 
         #region Fields
