@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 
 namespace ProLink.Controls
 {
@@ -69,6 +70,18 @@ namespace ProLink.Controls
         private void OnNewTabButtonClick(object sender, RoutedEventArgs e)
         {
             AddDocument();
+        }
+
+        /// <summary>
+        /// Opens the tab list below its button. The button is the menu's placement target, so the menu's
+        /// ActivateDocument routes through this control to WidgetPlaceHolderContentControl; the button's
+        /// MenuPath command, raised after this Click, fills the list.
+        /// </summary>
+        private void OnMenuButtonClick(object sender, RoutedEventArgs e)
+        {
+            ToggleButton button = (ToggleButton)sender;
+            button.ContextMenu.PlacementTarget = button;
+            button.ContextMenu.IsOpen = true;
         }
 
         /// <summary>
