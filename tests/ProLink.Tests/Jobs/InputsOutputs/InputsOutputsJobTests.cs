@@ -3,6 +3,7 @@ using System.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using ProLink.DeviceUI;
 using Xunit;
 
 namespace ProLink.Tests.Jobs.InputsOutputs
@@ -11,7 +12,8 @@ namespace ProLink.Tests.Jobs.InputsOutputs
     /// The inputs' and outputs' jobs of the transmitter family (ConfigFiles/Simulation/Jobs/InputsOutputs*.xml) whose rules
     /// act across items: a loop test releases the output it left fixed when it closes, and a channel that carries mA
     /// output 2 (its own loop power) offers no power source. The widgets are opened from their definitions as the menu
-    /// opens them; an enumerated item is bound as a plain item, as the job test binds it (its list needs WPF).
+    /// opens them; an enumerated item is bound as a plain item, as the job test binds it (its list needs WPF). The
+    /// external compensation and external polling screens' Apply writes the device items the user edits on them.
     /// </summary>
     public class InputsOutputsJobTests
     {
@@ -43,6 +45,36 @@ namespace ProLink.Tests.Jobs.InputsOutputs
                     AddDataItem(item);
                 }
                 RefreshSync();
+            }
+
+            /// <summary>
+            /// As the program initializes it, the write of the pending items (PropertyGridWriteHotItemsOperation, whose
+            /// Execute names WPF types, which don't load here) registered first under its name, so Initialize keeps it: the
+            /// write after the user's OK.
+            /// </summary>
+            public override void Initialize()
+            {
+                foreach (OperationDefinition write in (Definition.GetElement("Operations")?.Children.OfType<OperationDefinition>() ?? Enumerable.Empty<OperationDefinition>())
+                    .Where(o => o.Type.StartsWith(typeof(PropertyGridWriteHotItemsOperation).FullName + ",")))
+                {
+                    RegisterOperation(new ConfirmedWrite(this) { Name = write.Name });
+                }
+                base.Initialize();
+            }
+        }
+
+        /// <summary>PropertyGridWriteHotItemsOperation's write after the user's OK: the pending items, less the screen's own.</summary>
+        private sealed class ConfirmedWrite : OperationBase
+        {
+            public ConfirmedWrite(IDeviceWidget widget) : base(widget)
+            {
+            }
+
+            public override bool Execute()
+            {
+                ItemValueCollection pending = _DeviceWidget.GetHotItems();
+                _DeviceWidget.ClearHotItemsBySource("Screen");
+                return StatusCode.IsGood(_DeviceWidget.WriteHotItems(pending));
             }
         }
 
@@ -94,6 +126,31 @@ namespace ProLink.Tests.Jobs.InputsOutputs
             finally
             {
                 device.Stop();
+            }
+        }
+
+        [Fact]
+        public void ExternalCompensationAndPolling_ApplyWritesTheEditedPressureInput()
+        {
+            foreach (var (screen, pressure) in new[] { ("ExternalCompensationConfigurationPropertyGridWidget", 4.5f), ("ExternalCompensationPollingPropertyGridWidget", 6f) })
+            {
+                ClientNDDADevice device = Connect(52);
+                try
+                {
+                    var widget = new JobWidget(device, screen, "External_PressureInput");
+                    widget.SetUserValue("External_PressureInput", pressure);
+
+                    // The Apply button, as ProLinkButton runs it: its event, or its operation. (The slot checks' message
+                    // boxes need WPF: here the event logs them and goes on, as it goes on in the program when no slot changed.)
+                    ButtonDefinition apply = widget.Definition.GetElement("Layout").Children.OfType<ButtonDefinition>().Single(b => b.Name == "Apply");
+                    Assert.True(apply.ActionType == "Event" ? widget.ExecuteEvent(apply.Action) : widget.ExecuteOperation(apply.Action));
+                    Assert.Equal(pressure, Convert.ToSingle(SimulatedDevices.Read(device, "External_PressureInput")));
+                    widget.Close();
+                }
+                finally
+                {
+                    device.Stop();
+                }
             }
         }
     }
