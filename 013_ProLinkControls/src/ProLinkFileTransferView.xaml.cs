@@ -2096,6 +2096,7 @@ namespace ProLink.Controls
             base.Initialize();
             WindowsExplor.ResourseProvider = Context.Device.ResourceProvider;
             this.WidgetClosed += ProLinkFileTransferView_WidgetClosed;
+            WindowsExplor.Loaded += WindowsExplor_Loaded;
             // Device subscriptions are paused while the full directory tree is loaded into
             // DicSDCardTreeView, and restarted at the end.
             Context.Device.PauseAllSubscription();
