@@ -389,6 +389,8 @@ namespace ProLink.Controls
             // The filter is attached to the default view of the new source, so it has to be set
             // again whenever ItemsSource is replaced.
             CollectionViewSource.GetDefaultView(grdSMVHistory.ItemsSource).Filter = UserFilter;
+            txtFilter.TextChanged -= txtFilter_TextChanged;
+            txtFilter.TextChanged += txtFilter_TextChanged;
             grdSMVHistory.Items.Refresh();
             grdSMVHistory.Visibility = Visibility.Visible;
         }
