@@ -548,5 +548,38 @@ namespace ProLink.Tests.DeviceUI
                 device.Stop();
             }
         }
+
+        /// <summary>
+        /// The previous reports' table (PreviewPreviousReport, a KDVPreviousReportDataTable) of the density meter's known
+        /// density verification and of the Pelvato 8712ES's Service menu, as the table runs its names on its widget: its
+        /// button lists the reports (RefreshKDVDataTable); a pick sets the picked date on the device's operationSection
+        /// KDVOldReportGenerateOperation and runs that name, which the widget builds from that same definition.
+        /// </summary>
+        [Theory]
+        [InlineData("Density", "KnownDensityVerificationScreen4", "ProLink.Density.RefreshKDVDataTable", "ProLink.Density.KDVOldReportGenerateOperation")]
+        [InlineData("Pelvato", "RFMVPreviousReportsWidget", "Pelvato.Device.RFMVListOldReportOperation", "Pelvato.Device.RFMVOldOperation")]
+        public void PreviousReportsTable_ListsAndOpensThePickedDateThroughItsFamilysOperations(string family, string widgetName, string list, string open)
+        {
+            ClientNDDADevice device = family == "Density" ? DensityMeter.ConnectDevice() : SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=87;ADDRESS=1;VERSION=5;FieldDeviceVersion=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;");
+            try
+            {
+                var widget = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition(widgetName) };
+                widget.Initialize();
+                Assert.Contains(Controls(widget.Definition.GetElement("Layout") as ElementDefinition), c => c.Name == "PreviewPreviousReport" && c.TypeOf == "KDVPreviousReportDataTable");
+                Assert.Equal(list, widget.GetOrCreateOperation("RefreshKDVDataTable")?.GetType().FullName);
+
+                var picked = (OperationDefinition)device.DeviceConfiguration.GetSection("operationSection").GetElement("KDVOldReportGenerateOperation");
+                picked.Value = "2024-05-01 10:30:00";
+                IOperation operation = widget.GetOrCreateOperation("KDVOldReportGenerateOperation");
+                Assert.Equal(open, operation?.GetType().FullName);
+                Assert.Same(picked, operation.OperationDefinition);
+                widget.Close();
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
     }
 }
