@@ -83,5 +83,18 @@ namespace ProLink.Tests.Density
             Assert.Equal(true, Read(dataSource, "EnableUseExternalTempForCalcs"));
             Assert.Equal(0, Read(dataSource, "LineTemparatureSource"));
         }
+
+        [Fact]
+        public void GasCalibration_TheMeterConfirmsARunWhileItRunsOnTheCalibrationGas()
+        {
+            IDataSource dataSource = DensityMeter.Connect(0, DensityMeter.GasBoard).DataSource;
+
+            // The gas calibration's Start writes StartCalibrationOnCalGas, then waits for the confirmation.
+            Assert.Equal(false, Read(dataSource, "14_CalibrationInProgress"));
+            Write(dataSource, "StartCalibrationOnCalGas", 1);
+            Assert.Equal(true, Read(dataSource, "14_CalibrationInProgress"));
+            Write(dataSource, "StartCalibrationOnCalGas", 0);
+            Assert.Equal(false, Read(dataSource, "14_CalibrationInProgress"));
+        }
     }
 }
