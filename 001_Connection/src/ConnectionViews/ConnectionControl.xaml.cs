@@ -42,6 +42,7 @@ namespace Connection.ConnectionViews
         public ConnectionControl(IUnityContainer unityContainer, IEventAggregator eventAggregator)
         {
             this.InitializeComponent();
+            DataContextChanged += new DependencyPropertyChangedEventHandler(ConnectionControl_DataContextChanged);
         }
 
         private void ApplyLabels()
