@@ -211,6 +211,13 @@ namespace Connection.ConnectionViews.ConnectionModels
             this.CurrentPollDevice = "";
 
             string serverUrl = System.Configuration.ConfigurationSettings.AppSettings["OPCUAServiceUrl"];
+            // A previous finder is stopped and its handlers detached before a new finder replaces it.
+            if (this._DeviceFinder != null)
+            {
+                this._DeviceFinder.IsStopPolling = true;
+                this._DeviceFinder.DevicePollInProgress -= _ConnectionService_PollInProgress;
+                this._DeviceFinder.DevicePollCompleted -= _ConnectionService_PollCompleted;
+            }
             this._DeviceFinder = new DeviceFinder(this._Container);
 
             // These handlers are detached again in _ConnectionService_PollCompleted.
