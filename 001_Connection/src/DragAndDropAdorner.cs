@@ -32,7 +32,7 @@ namespace Connection
             da.RepeatBehavior = RepeatBehavior.Forever;
             _child.Opacity = 0.7; 
             _child.Fill = brush;
-            
+            AddVisualChild(_child);
         }
         protected override void OnRender(DrawingContext drawingContext)
         {
