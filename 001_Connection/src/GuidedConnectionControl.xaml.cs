@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -36,13 +37,14 @@ namespace Connection
         }
 
         /// <summary>
-        /// This constructor does not hook DataContextChanged, so the view model is never captured
+        /// This constructor also hooks DataContextChanged, so the view model is captured
         /// through it.
         /// </summary>
         public GuidedConnectionControl(IUnityContainer unityContainer, IEventAggregator eventAggregator)
         {
             Container = unityContainer;
             InitializeComponent();
+            this.DataContextChanged+=new DependencyPropertyChangedEventHandler(GuidedConnectionControl_DataContextChanged);
 
         }
 
@@ -69,7 +71,7 @@ namespace Connection
         private void tbAddress_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             //Digits only
-            if (!char.IsDigit(Convert.ToChar(e.Text)))
+            if (!e.Text.All(char.IsDigit))
                 e.Handled = true;
         }
         List<string> GetComposeConenctionString()
