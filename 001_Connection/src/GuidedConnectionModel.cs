@@ -413,14 +413,16 @@ namespace Connection
         }
 
         /// <summary>
-        /// Asks the running connector to stop and drops it. The connector's handlers stay attached
-        /// here; only connection_ConnectionCompleted detaches them.
+        /// Asks the running connector to stop, detaches its handlers and drops it.
         /// </summary>
         public void StopConnection()
         {
             if (this._DeviceConnector != null)
             {
                 this._DeviceConnector.StopDeviceConnection();
+                this._DeviceConnector.ConnectionInProgress -= new DeviceConnectionDelegate(connection_ConnectionInProgress);
+                this._DeviceConnector.ConnectionCompleted -= new DeviceConnectionDelegate(connection_ConnectionCompleted);
+                this.IsConnectionInProgress = false;
                 this._DeviceConnector = null;
             }
         }
@@ -486,8 +488,8 @@ namespace Connection
         }
 
         /// <summary>
-        /// A completion with no device list keeps the previous PolledDevices, and Count then throws
-        /// if no list was ever set.
+        /// A completion with no device list keeps the previous PolledDevices; if no list was ever
+        /// set, no device is reported as found.
         /// </summary>
         private void _ConnectionService_PollCompleted(object sender, DevicePollEventArgs args)
         {
@@ -498,7 +500,7 @@ namespace Connection
             {
                 this.PolledDevices = args.DeviceList;
             }
-            if (this.PolledDevices.Count == 0)
+            if (this.PolledDevices == null || this.PolledDevices.Count == 0)
             {
                 IsCheckEnabled = false;
                 ProlinkMessageBox.Show(_ResourceProvider.GetString("DeviceNotFound_Message"), "", MessageBoxButtons.Ok,
@@ -516,7 +518,7 @@ namespace Connection
         }
 
         /// <summary>
-        /// DeviceList.Count is read even when DeviceList is null, which would throw.
+        /// DeviceList.Count is read only when DeviceList is set.
         /// IsPollInProgress is set true again on every progress event.
         /// </summary>
         private void _ConnectionService_PollInProgress(object sender, DevicePollEventArgs args)
@@ -529,7 +531,7 @@ namespace Connection
                 {
                     this.PolledDevices = args.DeviceList;
                 }
-                if (args.DeviceList.Count > 0)
+                if (args.DeviceList != null && args.DeviceList.Count > 0)
                 {
                     IsCheckEnabled = true;
                 }
