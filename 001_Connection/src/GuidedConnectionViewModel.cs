@@ -188,10 +188,9 @@ namespace Connection
                         protocolNamedProperties["PORT"] = GuidedPort.Name;
 
                        
-                        // Both HART variants are sent as the Bell 202 connection type here, even
-                        // though the HartRS485 entry in ConnectionTypeCollection carries the RS485
-                        // value.
-                        protocolNamedProperties["CONNECTION_TYPE"] = "galravio.hart.serial.bel202";
+                        // Each HART variant is sent as the connection type carried by its entry
+                        // in ConnectionTypeCollection.
+                        protocolNamedProperties["CONNECTION_TYPE"] = protocol.Value;
                         protocolNamedProperties["TOGGLES_RTS"] = GuidedIsToggleRTS ? "true" : "false";
                         protocolNamedProperties["MASTER_TYPE"] = GuidedMasterType.Value;
                     }
