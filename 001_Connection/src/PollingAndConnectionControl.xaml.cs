@@ -109,8 +109,9 @@ namespace Connection
         private void tbFileName_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             //Digits, dash and comma only
-            if (!char.IsDigit(Convert.ToChar(e.Text)) && !(e.Text == ",") && !(e.Text == "-"))
-                e.Handled = true;
+            foreach (char c in e.Text)
+                if (!char.IsDigit(c) && !(c == ',') && !(c == '-'))
+                    e.Handled = true;
         }
 
     }
