@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -354,10 +355,13 @@ namespace Connection.View
             var selectedDevices = this.GetSelectedDevicesFromPollResult();
             this.cmbModel.IsEnabled = false;
             this.cmbOutput.IsEnabled = false;
-            // With nothing selected it returns while the model and output combos are already
-            // disabled and the wait cursor is still set.
+            // With nothing selected it re-enables the model and output combos, restores the
+            // cursor and returns.
             if(selectedDevices != null && selectedDevices.Count == 0)
             {
+                this.cmbModel.IsEnabled = true;
+                this.cmbOutput.IsEnabled = true;
+                this.Cursor = Cursors.Arrow;
                 return;
             }
 
@@ -369,6 +373,7 @@ namespace Connection.View
             this.connector.ConnectionCompleted += this._ConnectionService_ConnectionCompleted;
 
             this.connector.ConnectDevice(url, selectedDevices, false); 
+            this.Cursor = Cursors.Arrow;
         }
 
         /// <summary>
@@ -578,7 +583,7 @@ namespace Connection.View
         {
             // Only digit characters are let into the address box. Pasted text does not raise this
             // event and is not filtered here.
-            if(!char.IsDigit(Convert.ToChar(e.Text)))
+            if(!e.Text.All(char.IsDigit))
             {
                 e.Handled = true;
             }
