@@ -345,9 +345,9 @@ namespace Connection.View
             else if (gCanvas.Height >= 250 && gCanvas.Height <= 350)
             {
                 gCanvas.Height = e.NewSize.Height;
-                // A new height below 305 here would make a negative height, which WPF rejects with
-                // an exception.
-                scroll.Height = gCanvas.Height - 305;
+                // A new height below 305 here gives a scroll height of zero, since WPF rejects a
+                // negative height with an exception.
+                scroll.Height = Math.Max(0, gCanvas.Height - 305);
             }
         }
 
