@@ -329,10 +329,10 @@ namespace ProLink.DA.Offline
             }
 
             // Curve entries come from the template file itself. This reads
-            // ConnectionProperties["Configurationpath"] with no ContainsKey check, so a missing
-            // key throws out of the method, unlike the guarded check inside the loop.
+            // ConnectionProperties["Configurationpath"] only when the key is present, like the
+            // guarded check inside the loop.
             var curveitem = new ItemValueResult();
-            if (!string.IsNullOrWhiteSpace(ConnectionProperties["Configurationpath"].ToString()))
+            if (ConnectionProperties.ContainsKey("Configurationpath") && !string.IsNullOrWhiteSpace(ConnectionProperties["Configurationpath"].ToString()))
             {
                 XDocument CurveConfigurationdocument = XDocument.Load(ConnectionProperties["Configurationpath"].ToString());
 
@@ -358,7 +358,7 @@ namespace ProLink.DA.Offline
             }
 
             var Alarmitem = new ItemValueResult();
-            if (!string.IsNullOrWhiteSpace(ConnectionProperties["Configurationpath"].ToString()))
+            if (ConnectionProperties.ContainsKey("Configurationpath") && !string.IsNullOrWhiteSpace(ConnectionProperties["Configurationpath"].ToString()))
             {
                 XDocument AlarmXdocument = XDocument.Load(ConnectionProperties["Configurationpath"].ToString());
 
