@@ -122,15 +122,15 @@ namespace ProLink.DA.Offline
 
                         }
                         // When DuplicateData is set, the value is replaced again by the
-                        // SensorIndexSP value read below, overriding the sensor selection made
+                        // DuplicateData item's value read below, overriding the sensor selection made
                         // above.
                         if (itemValueDefinition.DuplicateData != null)
                         {
                             ItemValueResultCollection tempItemValueCollection;
                             ItemCollection items2 = new ItemCollection();
-                            items2.Add(new Item("SensorIndexSP"));
 
                             Item itemnew = new Item(itemValueDefinition.DuplicateData);
+                            items2.Add(itemnew);
                             this.Read(new OperationContext(), items2, out tempItemValueCollection, out diagnoticInfo);
                             if (tempItemValueCollection != null && tempItemValueCollection[0].Value != null)
                             {
@@ -258,13 +258,15 @@ namespace ProLink.DA.Offline
                             charWrite[i] = str2[j++];
                         }
 
-                        // A leading '0' in the offset is rewritten as ".0" to drop the leading
-                        // zero within the five-character space. A zero offset becomes ".0000",
+                        // A leading '0' in the offset is dropped and the remaining characters are
+                        // shifted left within the five-character space. A zero offset becomes ".0000",
                         // giving "1.00000T.0000".
                         if (charWrite[8] == '0')
                         {
-                            charWrite[8] = '.';
-                            charWrite[9] = '0';
+                            for (int i = 8; i < 13; i++)
+                            {
+                                charWrite[i] = str2[i - 7];
+                            }
                         }
 
                         string str = new string(charWrite);
@@ -982,9 +984,9 @@ namespace ProLink.DA.Offline
                         ItemValueResultCollection ItemValueCollection;
                         this.Read(new OperationContext(), items, out ItemValueCollection, out diagnoticInfo);
 
-                        // A read value of 1 gives 0. Otherwise, the value is shifted right by
+                        // An ignore value of 1 gives 0. Otherwise, the read value is shifted right by
                         // BitPosition and its low four bits are kept.
-                        if (Convert.ToInt16(ItemValueCollection[0].Value) == 1)
+                        if (Convert.ToInt16(ItemValueCollection[1].Value) == 1)
                         {
                             convertedValue = 0;
                         }
