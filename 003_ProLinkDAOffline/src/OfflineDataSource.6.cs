@@ -209,21 +209,18 @@ namespace ProLink.DA.Offline
                                     if (Identity.DeviceTypeCode != 76 && Identity.DeviceTypeCode != 75 && Identity.DeviceTypeCode != 79)
                                     {
                                         readCollection.Add(new Item("MilliampInputSource"));
+                                    }
 
-                                        // The read is only issued when all three items were
-                                        // queued. For types 76, 75 and 79, readResponse stays
-                                        // null, so indexing it below throws and the catch returns
-                                        // Bad.
-                                        StatusCode readStatus = this.Read(
-                                                                    new OperationContext(),
-                                                                    readCollection,
-                                                                    out readResponse,
-                                                                    out readDiag);
-                                        if (!StatusCode.IsGood(readStatus))
-                                        {
-                                            itemResult.StatusCode = StatusCode.Bad;
-                                            return itemResult;
-                                        }
+                                    // The read is issued whenever slots were queued.
+                                    StatusCode readStatus = this.Read(
+                                                                new OperationContext(),
+                                                                readCollection,
+                                                                out readResponse,
+                                                                out readDiag);
+                                    if (!StatusCode.IsGood(readStatus))
+                                    {
+                                        itemResult.StatusCode = StatusCode.Bad;
+                                        return itemResult;
                                     }
                                 }
 
@@ -258,7 +255,7 @@ namespace ProLink.DA.Offline
                                             out itemResult1,
                                             out diagContext);
                                     }
-                                    if (Convert.ToInt16(readResponse[0].Value) == 55)
+                                    if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[0].Value) == 55)
                                     {
                                         this.Write(
                                             new OperationContext(),
@@ -266,7 +263,7 @@ namespace ProLink.DA.Offline
                                             out itemResult1,
                                             out diagContext);
                                     }
-                                    if (Convert.ToInt16(readResponse[1].Value) == 55)
+                                    if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[1].Value) == 55)
                                     {
                                         this.Write(
                                             new OperationContext(),
@@ -389,7 +386,7 @@ namespace ProLink.DA.Offline
                             {
                                 // 53 is the code this method treats as the pressure source, the
                                 // counterpart of 55 for temperature.
-                                this._ClearpressureSlots = new ClearSlots(this, 55);
+                                this._ClearpressureSlots = new ClearSlots(this, 53);
                                 ItemResult itemResult1 = null;
                                 var diagContext = new DiagnosticInfo((StatusCode)0u);
                                 var readCollection = new ItemCollection();
@@ -405,10 +402,9 @@ namespace ProLink.DA.Offline
                                 ItemValueResultCollection readResponse = null;
                                 DiagnosticInfoCollection readDiag = null;
 
-                                // Unlike the temperature path, this read runs for every type. For
-                                // type 78 the collection is empty, so readResponse[0] below can
-                                // throw, and the catch returns Bad.
-                                StatusCode readStatus = this.Read(
+                                // Type 78 queues no slots, so, like the temperature path, it
+                                // skips this read and the slot checks below.
+                                StatusCode readStatus = Identity.DeviceTypeCode == 78 ? StatusCode.Good : this.Read(
                                                             new OperationContext(),
                                                             readCollection,
                                                             out readResponse,
@@ -432,7 +428,7 @@ namespace ProLink.DA.Offline
                                             out itemResult1,
                                             out diagContext);
                                         }
-                                        if (Convert.ToInt16(readResponse[0].Value) == 53)
+                                        if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[0].Value) == 53)
                                         {
                                             this.Write(
                                                 new OperationContext(),
@@ -440,7 +436,7 @@ namespace ProLink.DA.Offline
                                                 out itemResult1,
                                                 out diagContext);
                                         }
-                                        if (Convert.ToInt16(readResponse[1].Value) == 53)
+                                        if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[1].Value) == 53)
                                         {
                                             this.Write(
                                                 new OperationContext(),
@@ -455,7 +451,7 @@ namespace ProLink.DA.Offline
                                         // milliamp input, and then clears the pressure slots.
                                         // These writes happen before the clear, so they act on the
                                         // values read earlier.
-                                        if (Convert.ToInt16(readResponse[0].Value) == 53)
+                                        if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[0].Value) == 53)
                                         {
                                             this.Write(
                                                 new OperationContext(),
@@ -463,7 +459,7 @@ namespace ProLink.DA.Offline
                                                 out itemResult1,
                                                 out diagContext);
                                         }
-                                        if (Convert.ToInt16(readResponse[1].Value) == 53)
+                                        if (Identity.DeviceTypeCode != 78 && Convert.ToInt16(readResponse[1].Value) == 53)
                                         {
                                             this.Write(
                                                 new OperationContext(),
@@ -1220,10 +1216,13 @@ namespace ProLink.DA.Offline
                     {
                         if (Identity.DeviceTypeCode == 24)
                         {
-                            // The value is written to the found row even when it belongs to
-                            // another sensor. A separate row tagged with the current sensor is
-                            // then added.
-                            dataitemcoll.Value = SavedValue;
+                            // The value is written to the found row only when it belongs to this
+                            // sensor or the item is not sensor dependent. A separate row tagged
+                            // with the current sensor is added when the found row is another's.
+                            if (dataitemcoll.IndexItemName == sensorindex || _NonSensorDependentValues.Contains(itemToSave.Name))
+                            {
+                                dataitemcoll.Value = SavedValue;
+                            }
 
                             if (dataitemcoll.IndexItemName != sensorindex)
                             {
