@@ -82,8 +82,7 @@ namespace ProLink.DA.Offline {
 				}
 				// For device type 65, an item flagged as a well index is also written under
 				// Name[n], where n is the current WellCfgIndex. Nothing is mirrored when the index
-				// is 0. The indexed name comes from this data source's definition name, not from
-				// the item.
+				// is 0. The indexed name comes from the item definition name.
 				if (configurationLoaddataValueSection != null && (base.Identity.DeviceTypeCode == 65)) {
 					ItemValueDefinition itemValueDefAdvZeroOp = configurationLoaddataValueSection.GetElement(itemvalue.Name) as ItemValueDefinition;
 					if (itemValueDefAdvZeroOp != null && itemValueDefAdvZeroOp.IsWellIndex) {
@@ -93,7 +92,7 @@ namespace ProLink.DA.Offline {
 						ItemValueResultCollection _readValues;
 						Read(new OperationContext(), itemvalueCollection, out _readValues, out _diagnosticvalueinfo);
 						if (_readValues != null && _readValues[0].Value != null && _readValues[0].Value.ToString() != "0") {
-							string itemcmd = this.Definition.Name + "[" + _readValues[0].Value.ToString() + "]";
+							string itemcmd = itemValueDefAdvZeroOp.Name + "[" + _readValues[0].Value.ToString() + "]";
 							Item item = new Item(itemcmd);
 							ItemResult results1; DiagnosticInfo diagnosticInfo1;
 							Write(new OperationContext(), new ItemValue(itemcmd, itemvalue.Value.ToString()), out results1, out diagnosticInfo1);
@@ -300,8 +299,8 @@ namespace ProLink.DA.Offline {
 						Write(new OperationContext(), new ItemValue(itemValueDef.DuplicateData, item.Value), out results1, out diagnosticInfo);
 					}
 				}
-				// Same well-index mirroring as the collection-returning Write, except the indexed
-				// name comes from the item definition.
+				// Same well-index mirroring as the collection-returning Write; the indexed name
+				// comes from the item definition.
 				if (configurationLoaddataValueSection != null && (base.Identity.DeviceTypeCode == 65)) {
 					ItemValueDefinition itemValueDefAdvZeroOp = configurationLoaddataValueSection.GetElement(item.Name) as ItemValueDefinition;
 					if (itemValueDefAdvZeroOp != null && itemValueDefAdvZeroOp.IsWellIndex) {
@@ -329,12 +328,11 @@ namespace ProLink.DA.Offline {
 							ItemValueResultCollection _readValues;
 							Read(new OperationContext(), itemvalueCollection, out _readValues, out _diagnosticvalueinfo);
 							if (_readValues != null) {
-								// Value is not null-checked here, unlike the other overload, so a
-								// null index value throws.
-								if (_readValues[0].Value.ToString() == "0") {
+								// A null index value matches neither sensor slot.
+								if (Convert.ToString(_readValues[0].Value) == "0") {
 									itemValueDef.Sensor1Data = Convert.ToString( item.Value);
 								} else {
-									if (_readValues[0].Value.ToString() == "1") {
+									if (Convert.ToString(_readValues[0].Value) == "1") {
 										itemValueDef.Sensor2Data = Convert.ToString(item.Value);
 									}
 								}
