@@ -271,17 +271,17 @@ namespace ProLink.DA.Offline
                         ModbusItemValue.Value = true;
                         valuesToWrite.Add(ModbusItemValue);
 
-                        itemValue = new ItemValue("SoftwareRevision");
+                        ItemValue softwareRevision = new ItemValue("SoftwareRevision");
                         ItemValue formatversionnumber = new ItemValue("FormatSoftwareRevision");
                         // Without a VERSION property, both revision items are still written, but
                         // with no value set.
                         if (ConnectionProperties.ContainsKey("VERSION"))
                         {
-                            itemValue.Value = Identity["VERSION"];
+                            softwareRevision.Value = Identity["VERSION"];
                             formatversionnumber.Value = Identity["VERSION"];
                         }
                         valuesToWrite.Add(formatversionnumber);
-                        valuesToWrite.Add(itemValue);
+                        valuesToWrite.Add(softwareRevision);
                     }
                     else
                     {
