@@ -118,9 +118,8 @@ namespace ProLink.DA.Modbus
                                 }
                                 else
                                 {
-                                    // Skipped items get no entry in dictItemsToRead. If such an
-                                    // item is in a group whose read succeeds, the later dictionary
-                                    // lookup throws and aborts the remaining groups.
+                                    // Skipped items get no entry in dictItemsToRead and keep
+                                    // their Bad placeholder.
                                     continue;
                                 }
                             }
@@ -179,6 +178,10 @@ namespace ProLink.DA.Modbus
                             {
                                 // Maps the alarm item back to its register result by register
                                 // name, since several items may share one result.
+                                if (!dictItemsToRead.ContainsKey(itemName))
+                                {
+                                    continue;
+                                }
                                 ModbusItemValueResult itemValueResult = itemValues[itemValues.IndexOf(dictItemsToRead[itemName])];
                                 ItemValueResult value = values[itemName];
 
@@ -320,8 +323,8 @@ namespace ProLink.DA.Modbus
                                 }
                                 else
                                 {
-                                    // Skipped items have no read mapping. If their group is read,
-                                    // the lookup below throws and stops all remaining groups.
+                                    // Skipped items have no read mapping and keep their Bad
+                                    // placeholder.
                                     continue;
                                 }
                             }
@@ -372,6 +375,10 @@ namespace ProLink.DA.Modbus
                         {
                             foreach (string itemName in from itemName in itemsBlock.Value select itemName.Name)
                             {
+                                if (!dictItemsToRead.ContainsKey(itemName))
+                                {
+                                    continue;
+                                }
                                 ModbusItemValueResult itemValueResult = itemValues[itemValues.IndexOf(dictItemsToRead[itemName])];
                                 ItemValueResult value = values[itemName];
 
