@@ -82,9 +82,15 @@ namespace ProLink.DA.Modbus
             }
             // Code 24 is ERR_ResendRequest, so the register is read again until the device reports
             // something other than a resend request.
-            if (24 == exeptionValue)
+            while (24 == exeptionValue)
             {
-                GetFileException(ref exeptionValue);
+                exeptionValue = 0;
+                base.m_DataSource.Read(new OperationContext(IOPriority.High), modbusItemToRead, out itemValueResult, out diagnosticInfo);
+                if (StatusCode.IsGood(itemValueResult.StatusCode))
+                {
+                    exeptionValue = Convert.ToInt32(itemValueResult.Value);
+                    m_DataSource.SetDatatoCache("FileTransferExceptionCode", exeptionValue);
+                }
             }
             return writeResult;
         }
@@ -112,10 +118,18 @@ namespace ProLink.DA.Modbus
             result = new ItemResult();
             diagnosticInfo = new DiagnosticInfo();
 
-            // Every call resets state, including a cancel request. The running worker checks
-            // StopWorkerThread, so setting it here after the reset is what stops a transfer in
-            // progress.
-            ResetProperties();
+            // A new request first stops and waits for any running worker, then resets state. A
+            // cancel keeps the state; the running worker checks StopWorkerThread, so setting it
+            // here is what stops a transfer in progress.
+            if (itemToWrite.Value is Dictionary<string, object> || itemToWrite.Name != "CancelFileTransferOperation")
+            {
+                if (workerThread != null && workerThread.IsAlive)
+                {
+                    StopWorkerThread = true;
+                    workerThread.Join();
+                }
+                ResetProperties();
+            }
 
             try
             {
@@ -309,6 +323,7 @@ namespace ProLink.DA.Modbus
                             m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
                             break;
                         }
+                        continue;
                     }
 
                     // 1210 bytes is 5 full chunks, so the speed is in bytes per second over the
@@ -360,6 +375,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex);
+                OperationStatus = ex is IOException ? FileTransferStatus.FileAccessError : FileTransferStatus.ProtocolError;
+                m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
             }
             finally
             {
@@ -403,8 +420,7 @@ namespace ProLink.DA.Modbus
             var speedWatch = new System.Diagnostics.Stopwatch();
             speedWatch.Start();
             var modbusOperationContext = new OperationContext(IOPriority.High);
-            // One retry per chunk. The write result is not checked here, and progress relies on
-            // the device's error register and the connection status instead.
+            // One retry per chunk. A chunk write that still fails ends the transfer.
             modbusOperationContext.NumberOfRetry = 1;
             uint globalPacketIndex = 0;
             var tempBuffer = new Byte[246];
@@ -451,7 +467,13 @@ namespace ProLink.DA.Modbus
 
                     outputFrame.Data = tempBuffer;
                     modbusOperationContext.NumberOfRetry = 1;
-                    base.m_DataSource.Write(modbusOperationContext, outputFrame, out temFrame, out diagnosticInfo);
+                    var chunkResult = base.m_DataSource.Write(modbusOperationContext, outputFrame, out temFrame, out diagnosticInfo);
+                    if (!StatusCode.IsGood(chunkResult))
+                    {
+                        OperationStatus = m_DataSource.GetCommunicationStatus() == ConnectionStatus.NotConnected ? FileTransferStatus.DeviceDisconnected : FileTransferStatus.ProtocolError;
+                        m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
+                        break;
+                    }
                     // The local and device files are closed as soon as the last chunk is sent,
                     // before progress and status are updated below.
                     if (globalPacketIndex >= FileSize)
@@ -477,8 +499,8 @@ namespace ProLink.DA.Modbus
                         GetFileException(ref exceptionValue);
                     }
 
-                    // Completion is decided by the running index alone, not by the result of the
-                    // chunk write.
+                    // Completion is decided by the running index once every chunk write has
+                    // succeeded.
                     if (globalPacketIndex >= FileSize)
                     {
                         OperationStatus = FileTransferStatus.TransferCompletedSuccessfuly;
@@ -498,6 +520,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex);
+                OperationStatus = ex is IOException ? FileTransferStatus.FileAccessError : FileTransferStatus.ProtocolError;
+                m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
             }
             finally
             {
