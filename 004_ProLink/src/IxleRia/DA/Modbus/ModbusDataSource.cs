@@ -1265,6 +1265,7 @@ namespace ProLink.DA.Modbus
             {
                 log.Error("Exception while writing ", e);
                 result.StatusCode = StatusCode.Bad.Code;
+                statusCode = StatusCode.Bad;
             }
             return statusCode;
         }
