@@ -66,6 +66,7 @@ namespace ProLink.DA.Modbus
 			{
 				log.Error<ConfigurationException>(ce);
 				result.StatusCode = ce.StatusCode;
+				status = ce.StatusCode;
 				diagnosticInfo = ce.DiagnosticInfo;
 			}
 
@@ -115,6 +116,7 @@ namespace ProLink.DA.Modbus
 			{
 				log.Error<ConfigurationException>(ce);
 				result.StatusCode = ce.StatusCode;
+				status = ce.StatusCode;
 				diagnosticInfo = ce.DiagnosticInfo;
 			}
 
