@@ -57,7 +57,7 @@ namespace ProLink.DA.Modbus
                     ModbusAlarmDataItemDefinition def = m_DataSource.ModbusConfiguration.GetDataItemDefinition(itemToRead.Name) as ModbusAlarmDataItemDefinition;
 
                     ElementDefinition ed = def.GetElement("DataItem") as ElementDefinition;
-                    if (lastRegisterName != ed.Value)
+                    if (lastRegisterName != ed.Value && m_DataSource.ModbusConfiguration.GetDataItemDefinition(ed.Value) != null)
                     {
                         ModbusItem modItem = new ModbusItem(m_DataSource.ModbusConfiguration.GetDataItemDefinition(ed.Value));
                         modbusItemsToRead.Add(modItem);
@@ -102,9 +102,6 @@ namespace ProLink.DA.Modbus
                         Item i = itemsToRead[itemIndex];
 
                         ModbusAlarmDataItemDefinition def = m_DataSource.ModbusConfiguration.GetDataItemDefinition(i.Name) as ModbusAlarmDataItemDefinition;
-                        // An item whose definition threw in the first pass added no register, so
-                        // when it is reached here the same ConfigurationException is raised and
-                        // caught, and itemIndex steps past it.
                         if ((def.GetElement("DataItem") as ElementDefinition).Value == item.Tag.Name)
                         {
                             //Set the result values
@@ -135,6 +132,12 @@ namespace ProLink.DA.Modbus
 
                             diagnosticInfoCollection[itemIndex] = diag;
 
+                            itemIndex++;
+                        }
+                        else if (m_DataSource.ModbusConfiguration.GetDataItemDefinition((def.GetElement("DataItem") as ElementDefinition).Value) == null)
+                        {
+                            // An item whose register definition is missing added no register in the
+                            // first pass; it is stepped past and keeps its bad status.
                             itemIndex++;
                         }
                         else
@@ -195,7 +198,7 @@ namespace ProLink.DA.Modbus
                     ModbusAlarmDataItemDefinition def = m_DataSource.ModbusConfiguration.GetDataItemDefinition(itemToRead.Name) as ModbusAlarmDataItemDefinition;
 
                     ElementDefinition ed = def.GetElement("DataItem") as ElementDefinition;
-                    if (lastRegisterName != ed.Value)
+                    if (lastRegisterName != ed.Value && m_DataSource.ModbusConfiguration.GetDataItemDefinition(ed.Value) != null)
                     {
                         ModbusItem modItem = new ModbusItem(m_DataSource.ModbusConfiguration.GetDataItemDefinition(ed.Value));
                         modbusItemsToRead.Add(modItem);
@@ -266,6 +269,12 @@ namespace ProLink.DA.Modbus
 
                             diagnosticInfoCollection[itemIndex] = diag;
 
+                            itemIndex++;
+                        }
+                        else if (m_DataSource.ModbusConfiguration.GetDataItemDefinition((def.GetElement("DataItem") as ElementDefinition).Value) == null)
+                        {
+                            // An item whose register definition is missing added no register in the
+                            // first pass; it is stepped past and keeps its bad status.
                             itemIndex++;
                         }
                         else
