@@ -45,14 +45,15 @@ namespace ProLink.DA.Modbus
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection();
 
-            // Values come from the configuration, not the device; each result starts with status
-            // 0x80000000 and only its value is filled in when a definition is found.
+            // Values come from the configuration, not the device; each result has status
+            // 0x80000000 unless a definition is found, in which case its value is filled in
+            // and its status is good.
             foreach (string itemName in (from itemname in itemsToRead select itemname.Name))
             {
                 // An unknown item name still yields a result with a null value, so positions
                 // always match the input.
-                var result = new ItemValueResult(itemName, 0x80000000u);
                 var item = m_DataSource.ModbusConfiguration.GetDataItemDefinition(itemName);
+                var result = new ItemValueResult(itemName, item != null ? 0x00000000u : 0x80000000u);
                 if (item != null)
                 {
                     result.Value = item.Value;
