@@ -86,10 +86,10 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusDataItemDefinition def = m_DataSource.ModbusConfiguration.GetDataItemDefinition(itemToRead.Name);
 
-                    ElementDefinition ed = def.GetElement("ReadItem") as ElementDefinition;
+                    ElementDefinition ed = def == null ? null : def.GetElement("ReadItem") as ElementDefinition;
                     // When the register matches the previous item's, nothing is added and the
                     // earlier ModbusItem serves both items.
-                    if (lastRegisterName != ed.Value)
+                    if (def != null && lastRegisterName != ed.Value)
                     {
                         ModbusDataItemDefinition readItemDef = m_DataSource.ModbusConfiguration.GetDataItemDefinition(ed.Value);
                         ModbusItem readItem = new ModbusItem(readItemDef);
@@ -138,10 +138,11 @@ namespace ProLink.DA.Modbus
                 try
                 {
                     Item item = itemsToRead[itemIndex];
-                    // This cast assumes the item is bit-indexed; a plain ModbusDataItemDefinition
-                    // gives null here and the next line throws a NullReferenceException, which the
-                    // catch below does not handle.
+                    // This cast assumes the item is bit-indexed; a plain or missing definition
+                    // gives null here and the item is skipped, keeping its initial status.
                     ModbusBitIndexDataItemDefinition def = m_DataSource.ModbusConfiguration.GetDataItemDefinition(item.Name) as ModbusBitIndexDataItemDefinition;
+                    if (def == null)
+                        continue;
                     ElementDefinition ed = def.GetElement("ReadItem") as ElementDefinition;
 
                     string readRegisterName = ed.Value;
@@ -197,10 +198,11 @@ namespace ProLink.DA.Modbus
                             if (modItem.Tag.DataType == "String" || modItem.Tag.DataType == "ASCIIString")
                             {
                                 // For string registers, def.Index picks which byte of the ASCII
-                                // text is tested, and an index beyond the string's length throws
-                                // IndexOutOfRangeException.
-                                byte[] splitVal = Encoding.ASCII.GetBytes(modVal.Value.ToString());
-                                values[itemIndex].Value = (Convert.ToInt32(splitVal[def.Index]) & mask) == mask;
+                                // text is tested, and an index beyond the string's length (a failed
+                                // read gives no text) leaves the value unset.
+                                byte[] splitVal = Encoding.ASCII.GetBytes(Convert.ToString(modVal.Value));
+                                if (def.Index < splitVal.Length)
+                                    values[itemIndex].Value = (Convert.ToInt32(splitVal[def.Index]) & mask) == mask;
                             }
                             else
                             {
