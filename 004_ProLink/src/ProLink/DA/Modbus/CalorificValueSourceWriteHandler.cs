@@ -42,8 +42,8 @@ namespace ProLink.DA.Modbus
                 /// <returns>written value status code</returns>
                 public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
                 {
-                        // Status is returned as is, so the outcome of the last write below wins
-                        // and an earlier failed write is hidden if a later one succeeds.
+                        // Status is returned as is; the first failed write below is kept
+                        // even if a later one succeeds.
                         StatusCode status = StatusCode.Good;
                         result = new ItemResult(new ItemIdentifier(itemToWrite.Name), 0u);
                         diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
@@ -79,14 +79,14 @@ namespace ProLink.DA.Modbus
                                 if (Convert.ToInt32(itemToWrite.Value) == 3) // Reset Both The Slots
                                 {
                                         if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 157), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 157), out modbusResult, out diagnosticInfo));
                                         // Index 0 and 1 follow the order items were added to
                                         // readCollection; reordering the Add calls would swap the
                                         // slots.
                                         if (Convert.ToInt16(results[0].Value) == 157)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo));
                                         if (Convert.ToInt16(results[1].Value) == 157)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 0 frees both slots and moves the mA source from 157 to
                                 // 251, but only when it currently reads 157, so another chosen
@@ -94,14 +94,14 @@ namespace ProLink.DA.Modbus
                                 if (Convert.ToInt32(itemToWrite.Value) == 0) // Reset Both The Slots & mA Source
                                 {
                                         if (Convert.ToInt16(results[0].Value) == 157)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo));
                                         if (Convert.ToInt16(results[1].Value) == 157)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo));
                                         // The device type test must stay ahead of results[2]; for
                                         // types 76 and 79 that entry does not exist and the index
                                         // would throw.
                                         if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79 && Convert.ToInt16(results[2].Value) == 157)
-                                                status = m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 251), out modbusResult, out diagnosticInfo);
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 251), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 1 writes nothing here and only copies the read status into
                                 // the result; any other value writes nothing and leaves the result
@@ -122,6 +122,11 @@ namespace ProLink.DA.Modbus
                         }
                         return status;
 
+                }
+
+                private static StatusCode KeepFirstFailure(StatusCode current, StatusCode next)
+                {
+                        return StatusCode.IsGood(current) ? next : current;
                 }
         }
 }
