@@ -127,8 +127,8 @@ namespace ProLink.DA.Modbus
 
             foreach (ModbusDataItemDefinition itemDef in lstModbusDataItemFilteredSort)
             {
-                // This checks the new request tag, not itemDef.
-                if (itemRequest.Tag.Source == "Application")
+                // This checks itemDef, not the new request tag.
+                if (itemDef.Source == "Application")
                 {
                     continue;
                 }
