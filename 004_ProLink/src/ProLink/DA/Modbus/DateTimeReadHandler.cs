@@ -28,14 +28,18 @@ namespace ProLink.DA.Modbus
             values = new ItemValueResultCollection();
             diagnosticInfoCollection = new DiagnosticInfoCollection();
 
-            // Each item is resolved separately through the single-item overload. Its status is
-            // discarded, so this method always returns Good.
+            // Each item is resolved separately through the single-item overload. The first
+            // non-Good item status is returned; otherwise this method returns Good.
             foreach (Item newItem in itemsToRead)
             {
                 ItemValueResult result = null;
                 DiagnosticInfo diagnosticInfo = null;
 
-                this.Read(context, newItem, out result, out diagnosticInfo);
+                StatusCode itemStatusCode = this.Read(context, newItem, out result, out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good) && !itemStatusCode.Equals(StatusCode.Good))
+                {
+                    statusCode = itemStatusCode;
+                }
 
                 values.Add(result);
                 diagnosticInfoCollection.Add(diagnosticInfo);
