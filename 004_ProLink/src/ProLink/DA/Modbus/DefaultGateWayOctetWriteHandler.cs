@@ -27,8 +27,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes octets 1 to 4 in order. The returned status comes from the first write. There is
-        /// no separate configuration catch, so every error is only logged.
+        /// Writes octets 1 to 4 in order, stopping at the first write that does not return Good.
+        /// The returned status comes from the last write attempted. Every error is logged and rethrown.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -43,24 +43,28 @@ namespace ProLink.DA.Modbus
                 var ipOctet2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayOctet2");
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayOctet4");
-                // Malformed text throws here. The exception is logged and Good is returned with
+                // Malformed text throws here. The exception is logged and rethrown with
                 // nothing written.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // If a later write throws, the earlier octets remain written.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
-                    out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
-                    out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
-                    out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                        out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                        out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                        out diagnosticInfo);
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                throw;
             }
 
             return statusCode;
