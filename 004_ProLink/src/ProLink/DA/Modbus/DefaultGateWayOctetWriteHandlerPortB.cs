@@ -28,8 +28,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes the four octets in order. The returned status reflects only the first write, and
-        /// every exception is only logged.
+        /// Writes the four octets in order. The returned status reflects the first failing write, after
+        /// which the remaining octets are skipped, and every exception is only logged.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -51,12 +51,15 @@ namespace ProLink.DA.Modbus
                 // A failure partway through leaves a partly written gateway.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
-                    out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
-                    out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
-                    out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                        out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                        out diagnosticInfo);
+                if (statusCode.Equals(StatusCode.Good))
+                    statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                        out diagnosticInfo);
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (Exception ex)
