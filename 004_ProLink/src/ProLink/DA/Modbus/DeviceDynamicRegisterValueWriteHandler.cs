@@ -440,13 +440,13 @@ namespace ProLink.DA.Modbus
         /// <param name="newStopBits"></param>
         public void GetUpdatedStopBits(ModbusSerialRTUChannel channel, string newStopBits)
         {
-            // Codes 0, 1 and 2 give None, One and Two; any other code leaves the stop bits
+            // Codes 0, 1 and 2 give One, One and Two; any other code leaves the stop bits
             // unchanged.
             if(newStopBits=="0")
                 {
-                    // On System.IO.Ports, setting StopBits.None makes the port throw when it is
-                    // reopened, and that error lands in the caller's catch.
-                    channel.m_PortStopBits = StopBits.None;
+                    // On System.IO.Ports, a port cannot be opened with StopBits.None, so code 0
+                    // uses one stop bit.
+                    channel.m_PortStopBits = StopBits.One;
                 }
                 else if(newStopBits=="1")
                 {
@@ -467,7 +467,7 @@ namespace ProLink.DA.Modbus
         {
             if(newStopBits=="0")
                 {
-                    channel.m_PortStopBits = StopBits.None;
+                    channel.m_PortStopBits = StopBits.One;
                 }
                 else if(newStopBits=="1")
                 {
