@@ -173,7 +173,7 @@ namespace ProLink.DA.Modbus
                                 var index = tempValues.IndexOf(new_val);
                                 // Contains is checked before indexing because IndexOf gives no
                                 // usable position for a condition that was not read.
-                                if (tempValues.Contains(new_val) && !Convert.ToBoolean(tempValues[index]))
+                                if (tempValues.Contains(new_val) && !Convert.ToBoolean(tempValues[index].Value))
                                 {
                                     isSumRetAlarmCond = false;
                                     break;
