@@ -171,8 +171,8 @@ namespace ProLink.DA.Modbus
                     {
                         string ignoreRegisterName = itemElement.Value;
                         // GetIndex returns the array length when no name matches, and using that
-                        // index throws IndexOutOfRangeException, which the ConfigurationException
-                        // catch does not handle.
+                        // index throws IndexOutOfRangeException, which is caught below for this
+                        // item only.
                         int index = GetIndex(ignoreRegisterName, modbusValues);
 
                         //Get the ignore value result
@@ -250,6 +250,11 @@ namespace ProLink.DA.Modbus
                 {
                     // Only the error is logged; this item keeps its initial status and its
                     // severity is not set.
+                    log.Error(ex);
+                }
+                catch (IndexOutOfRangeException ex)
+                {
+                    // The register was not read; this item keeps its initial status.
                     log.Error(ex);
                 }
             }
