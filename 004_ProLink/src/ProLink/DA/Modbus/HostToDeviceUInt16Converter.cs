@@ -5,8 +5,7 @@ using NLog;
 namespace ProLink.DA.Modbus
 {
     /// <summary>
-    /// Conversion errors are only logged, so nothing is written and the caller's stream stays
-    /// short.
+    /// Conversion errors are logged and rethrown, so the caller does not send a short stream.
     /// </summary>
     public class HostToDeviceUInt16Converter : HostToDeviceConverter, IHostToDeviceConverter
     {
@@ -29,6 +28,7 @@ namespace ProLink.DA.Modbus
             catch (Exception e)
             {
                 log.Error(e);
+                throw;
             }
         }
     }
