@@ -53,8 +53,8 @@ namespace ProLink.DA.Modbus
 
         public void Convert(ModbusItemValue modbusItem, ref MemoryStream memStream)
         {
-            // Errors, including an order index outside 0 to 7, are only logged, possibly after
-            // some bytes were already written.
+            // Errors, including an order index outside 0 to 7, are logged and rethrown, possibly
+            // after some bytes were already written.
             try
             {
                 byte[] d = BitConverter.GetBytes((double)System.Convert.ToDouble(modbusItem.Value));
@@ -72,6 +72,7 @@ namespace ProLink.DA.Modbus
             catch (Exception e)
             {
                 log.Error(e);
+                throw;
             }
         }
     }
