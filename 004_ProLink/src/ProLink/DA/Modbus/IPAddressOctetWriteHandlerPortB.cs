@@ -38,7 +38,7 @@ namespace ProLink.DA.Modbus
                 var ipOctet2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressPortBOctet2");
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressPortBOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressPortBOctet4");
-                // Malformed text throws here. The general catch only logs it, so Good is returned
+                // Malformed text throws here. The general catch logs it, so Bad is returned
                 // with nothing written.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
@@ -65,6 +65,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
             }
 
             return statusCode;
