@@ -54,7 +54,7 @@ namespace ProLink.DA.Modbus
             var dataSize = 0;
             if (pathName.Value != null && pathName.Key == "Data" && path.Length > 7 && !pathName.Value.ToString().EndsWith("*.*") && m_DataSource.Identity.DeviceTypeCode != 72)
             {
-                dataSize = path.Length;
+                dataSize = path.Length + 1;
                 if (dataSize < maximumDataSize)
                 {
                     maximumDataSize = dataSize;
@@ -63,8 +63,8 @@ namespace ProLink.DA.Modbus
                 {
                     cmd = 1;
                 }
-                // Rounds the byte count up to whole registers: a 9-character path gives 4 + 1 = 5
-                // registers, so with cmd 5 the Quantity is 10.
+                // Rounds the byte count, terminator included, up to whole registers: a 10-character
+                // path gives 5 + 1 = 6 registers, so with cmd 5 the Quantity is 11.
                 argOffset = maximumDataSize / 2;
                 if ((maximumDataSize % 2) != 0)
                 {
@@ -144,6 +144,10 @@ namespace ProLink.DA.Modbus
                     if (pathName.Value != null && itemDef.Name == "Data" && path.Length > 7 && !pathName.Value.ToString().EndsWith("*.*") && m_DataSource.Identity.DeviceTypeCode != 72)
                     {
                         ms.Write(buffer, 0, buffer.Length);
+                        if ((buffer.Length % 2) != 0)
+                        {
+                            ms.WriteByte(0);
+                        }
                     }
                     else
                     {
