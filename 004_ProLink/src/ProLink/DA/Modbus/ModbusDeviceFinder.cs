@@ -208,13 +208,16 @@ namespace ProLink.DA.Modbus
                             }
                             // reading the transmitter tag, so that if the polling for the board type is not successful also, we have the Texmitter type, 
                             // that can de used to set the  message boxes in device finder form combo box description
-                            if (StatusCode.IsGood(m_Source.Read(context, deviceTagItem, out itemValueResult, out info)) && itemValueResult != null)
+                            if (StatusCode.IsGood(m_Source.Read(context, deviceTagItem, out itemValueResult, out info)) && itemValueResult != null && itemValueResult.Value != null)
                             {
                                 // The tag is read even when the board read failed, so the finder
                                 // list can still describe the device.
                                 modbusDeviceIdentity.DeviceTag = itemValueResult.Value.ToString();
                             }
                           
+                            // Fill in misc. stuff
+                            FillDeviceInfo(modbusDeviceIdentity);
+
                             // search for the device type in the hashatable
                             DeviceInformationDefinition deviceDefinition = null;
 
@@ -354,9 +357,6 @@ namespace ProLink.DA.Modbus
                             // Ends the retry loop for this address after a successful
                             // identification.
                             isFound = true;
-
-                            // Fill in misc. stuff
-                            FillDeviceInfo(modbusDeviceIdentity);
                         }
                         catch (Exception exception)
                         {
