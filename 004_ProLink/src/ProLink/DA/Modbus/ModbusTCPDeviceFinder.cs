@@ -245,6 +245,7 @@ namespace ProLink.DA.Modbus
                     if (StatusCode.IsGood(s) == false)
                     {
                         log.Debug("Polling for device Address " + itr.Current.ToString() + " Not Found");
+                        notConnectedData.Add(itr.Current);
                         TimeRemaining -= _SingleDevicePollTimeOut;
                         continue;
                     }
@@ -370,6 +371,7 @@ namespace ProLink.DA.Modbus
                     }
                     else
                     {
+                        notConnectedData.Add(itr.Current);
                         TimeRemaining -= _SingleDevicePollTimeOut;
                         continue;
                     }
@@ -396,9 +398,10 @@ namespace ProLink.DA.Modbus
             }
 
             var strBuilder = new StringBuilder();
-            if (_DeviceAddressList.Count != notConnectedData.Count)
+            if (notConnectedData.Count > 0)
             {
                 diag = new DiagnosticInfo();
+                strBuilder.Append(string.Join(", ", notConnectedData));
                 strBuilder.Insert(0, "The System could not poll the following device(s){ ");
                 strBuilder.AppendLine(" }");
                 strBuilder.AppendLine("SerialPort was opened successfully");
