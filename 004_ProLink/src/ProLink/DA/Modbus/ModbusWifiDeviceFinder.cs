@@ -304,6 +304,7 @@ namespace ProLink.DA.Modbus
                     if (!StatusCode.IsGood(sta))
                     {
                         log.Debug("Polling for device Address " + interationEnumerator.Current.ToString() + " Not Found");
+                        failedAddress.Add(interationEnumerator.Current);
                         TimeRemaining = TimeRemaining - _SingleDevicePollTimeOut;
                         continue; //timeout polling the next device eg:address 247 -> 1
                     }
@@ -365,6 +366,7 @@ namespace ProLink.DA.Modbus
                     }
                     else
                     {
+                        failedAddress.Add(interationEnumerator.Current);
                         TimeRemaining = TimeRemaining - _SingleDevicePollTimeOut;
                         continue; //timeout polling the next device eg:address 247 -> 1
                     }
@@ -381,9 +383,10 @@ namespace ProLink.DA.Modbus
             }
 
             StringBuilder builder = new StringBuilder();
-            if (_DeviceAddressList.Count != failedAddress.Count)
+            if (failedAddress.Count > 0)
             {
                 errors = new DiagnosticInfo();
+                builder.Append(string.Join(", ", failedAddress));
                 builder.Insert(0, "The System could not poll the following device(s){ ");
                 builder.AppendLine(" }");
                 builder.AppendLine("SerialPort was opened successfully");
@@ -465,7 +468,8 @@ namespace ProLink.DA.Modbus
             if (revision != null && revision.Value != null)
             {
                 deviceInfo.SoftwareRevision = Convert.ToInt32(revision.Value);
-                // For vendor code 31 the revision is shown as hundredths, e.g. 152 becomes "1.52".
+                // For vendor code 31 the revision is shown as hundredths to one decimal with a
+                // literal x, e.g. 152 becomes "1.5x".
                 if (deviceInfo.VendorCode == 31)
                 {
                     deviceInfo.VersionText = string.Format("{0:0.0x}", deviceInfo.SoftwareRevision / 100f);
