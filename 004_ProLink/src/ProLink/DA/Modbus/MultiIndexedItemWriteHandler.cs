@@ -76,6 +76,7 @@ namespace ProLink.DA.Modbus
                 diagnostics = ex.DiagnosticInfo;
             }
 
+            diagnosticInfo = diagnostics;
             return retVal;
         }
 
