@@ -140,13 +140,10 @@ namespace ProLink.DA.Modbus
             Core.StatusCode statusCode1 = Core.StatusCode.Good;
             result = new Core.ItemResult();
             diagnosticInfo = new Core.DiagnosticInfo();
-            // The reset also clears StopWorkerThread, so a cancel sent through this method is only
-            // seen by a running worker if it is set after this line.
-            ResetProperties();
             try
             {
-                this.dicValues = itemToWrite.Value as Dictionary<string, object>;
-                if (null == this.dicValues)
+                Dictionary<string, object> values = itemToWrite.Value as Dictionary<string, object>;
+                if (null == values)
                 {
                     if ("CancelMultipleFileTransferOperation" == itemToWrite.Name)
                     {
@@ -160,7 +157,11 @@ namespace ProLink.DA.Modbus
                         return statusCode1;
                     }
                 }
-                else
+                // The reset also clears StopWorkerThread, so it runs only after a cancel request
+                // has been ruled out.
+                ResetProperties();
+                this.dicValues = values;
+                if (null != this.dicValues)
                 {
                     this.BlindCommand = Convert.ToUInt16(this.dicValues["BlindUnitCommand"]);
                 }
@@ -223,6 +224,7 @@ namespace ProLink.DA.Modbus
             bool deleteAfterTransfer = Convert.ToBoolean(dicValues["DeleteAfterTransfer"]);
             string deleteDirectoryName = SCCardFilePath;
             uint TransferedButes = 0;
+            List<KeyValuePair<string, string>> copiedFiles = new List<KeyValuePair<string, string>>();
             foreach (string FolderName in dicLstSDCardsItems.Keys)
             {
                 // A key with no backslash is a plain file in the root; otherwise each segment
@@ -308,6 +310,7 @@ namespace ProLink.DA.Modbus
                                 requestItemDiagnosticInfo.StatusCode = statusCode.Code;
                                 this.StopWorkerThread = true;
                                 this.OperationStatus = Core.FileTransferStatus.DeviceCommunicationLost;
+                                m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
 
                                 return;
                             }
@@ -405,6 +408,7 @@ namespace ProLink.DA.Modbus
                                     fs.Write(response.Data, 4, length);
                                     TransferedButes += BufferCount;
                                     fs.Close();
+                                    copiedFiles.Add(new KeyValuePair<string, string>(fileName, deleteDirectoryName));
                                     this.GetFileException(ref exceptionValueExternal);
                                     this.ExecuteBlindUnitCommand((ushort)MultipleFileReadFromDeviceHandler.BlindUnitCommand.Close);
                                     this.GetFileException(ref exceptionValueExternal);
@@ -426,6 +430,7 @@ namespace ProLink.DA.Modbus
                         catch (System.Exception ex)
                         {
                             log.Error(ex);
+                            this.OperationStatus = Core.FileTransferStatus.ReadOperationFailed;
                             break;
                         }
                         finally
@@ -440,16 +445,16 @@ namespace ProLink.DA.Modbus
                     }
                 }
             }
-            // Deletion runs for every key of the outer map, that is folder paths, with the
-            // directory of the last file processed.
+            // Deletion runs only for files that were copied completely, each with the device
+            // directory it was read from.
             if (deleteAfterTransfer)
             {
-                foreach (string fileName in dicLstSDCardsItems.Keys)
+                foreach (KeyValuePair<string, string> copiedFile in copiedFiles)
                 {
                     Core.ItemValue itemValue = new Core.ItemValue("WriteFileBytesHeader");
                     Dictionary<string, object> value = new Dictionary<string, object>();
-                    value["FileName"] = fileName;
-                    value["DirName"] = deleteDirectoryName;
+                    value["FileName"] = copiedFile.Key;
+                    value["DirName"] = copiedFile.Value;
                     value["BlindUnitCommand"] = (int)MultipleFileReadFromDeviceHandler.BlindUnitCommand.DeleteFile;
                     itemValue.Value = value;
                     Core.ItemResult itemResult = null;
@@ -460,15 +465,16 @@ namespace ProLink.DA.Modbus
                     this.GetFileException(ref exceptionValueExternal);
                 }
             }
-            // Completed is reported even after a failure or cancel earlier in this method,
-            // overwriting that status.
-            this.OperationStatus = Core.FileTransferStatus.OperationCompleted;
+            // Completed is reported only when no failure or cancel was recorded earlier in this
+            // method.
+            if (Core.FileTransferStatus.Initiated == this.OperationStatus)
+                this.OperationStatus = this.StopWorkerThread ? Core.FileTransferStatus.OperationCanceled : Core.FileTransferStatus.OperationCompleted;
             m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
         }
 
         /// <summary>
-        /// Sends each listed local file to the SD card; a file in a folder whose path contains web
-        /// is placed under C: on the device at the same path relative to SystemFilePath.
+        /// Sends each listed local file to the SD card; a file in a folder below SystemFilePath whose
+        /// path contains web is placed under C: on the device at the same path relative to SystemFilePath.
         /// </summary>
         private void ExecuteFileWriteOperation()
         {
@@ -503,7 +509,7 @@ namespace ProLink.DA.Modbus
                 if (m_DataSource.Identity.DeviceTypeCode == (byte)Core.DeviceFamilyCode.Enhanced)
                 {
 
-                    if (file.DirectoryName.Contains("web"))
+                    if (file.DirectoryName.Contains("web") && file.DirectoryName.Length > tmpSystemFilePath.Length)
                     {
                         this.SystemFilePath = file.DirectoryName;
                         int systemFilePath = tmpSystemFilePath.Length;
@@ -537,6 +543,7 @@ namespace ProLink.DA.Modbus
                         requestItemDiagnosticInfo.StatusCode = statusCode.Code;
                         this.StopWorkerThread = true;
                         this.OperationStatus = Core.FileTransferStatus.DeviceCommunicationLost;
+                        m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
                         return;
                     }
                 }
@@ -547,6 +554,7 @@ namespace ProLink.DA.Modbus
                     requestItemDiagnosticInfo.StatusCode = statusCode.Code;
                     this.StopWorkerThread = true;
                     this.OperationStatus = Core.FileTransferStatus.DeviceCommunicationLost;
+                    m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
                     return;
                 }
 
@@ -611,6 +619,13 @@ namespace ProLink.DA.Modbus
                         }
                         message.Data = buffer;
                         statusCode = m_DataSource.Write(context, message, out response, out diagnosticInfo);
+                        if (!Core.StatusCode.IsGood(statusCode))
+                        {
+                            // The same block is read and sent again on the next pass.
+                            fs.Seek(-count, SeekOrigin.Current);
+                            BufferSize -= (uint)count;
+                            continue;
+                        }
                         if (Core.StatusCode.IsGood(statusCode))
                         {
                             m_DataSource.SetDatatoCache("CurrentFileTransferName", file.Name);
