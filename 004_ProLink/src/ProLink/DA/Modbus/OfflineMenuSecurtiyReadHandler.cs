@@ -47,8 +47,8 @@ namespace ProLink.DA.Modbus
                 }
                 _workingItems.Add(new Item("EnableDisplayOfflinePassword"));
                 _workingItems.Add(new Item("EnableDisplayPasswordval"));
-                // The base read replaces both out collections, so the computed code is added after
-                // the two raw flag values.
+                // The base read replaces both out collections; the raw flag values are then replaced
+                // by the computed code alone.
                 status = base.Read(context, _workingItems, out values, out diagnosticInfoCollection);
 
                 ItemValueResult value = new ItemValueResult();
@@ -83,6 +83,7 @@ namespace ProLink.DA.Modbus
                     value.Value = 2;
                 }
 
+                values = new ItemValueResultCollection();
                 values.Add(value);
                 return status;
             }
