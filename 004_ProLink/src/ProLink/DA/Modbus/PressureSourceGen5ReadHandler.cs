@@ -76,9 +76,9 @@ namespace ProLink.DA.Modbus
                     // evaluation never reads a position that was not requested.
                     if ((uint)m_DataSource.Identity.DeviceTypeCode != ((uint)DeviceTypeCode.TwoVariable)
                         && (uint)m_DataSource.Identity.DeviceTypeCode != ((uint)DeviceTypeCode.MvdDirectConnect)
+                        && (uint) m_DataSource.Identity.DeviceTypeCode != ((uint) DeviceTypeCode.Mvd)
                         && !isSlotUsed && newvalues[5] != null
-                        && Convert.ToInt16(newvalues[5].Value) == (sbyte)MilliAmpSourceTypes.PressEntExternal
-                        && (uint) m_DataSource.Identity.DeviceTypeCode != ((uint) DeviceTypeCode.Mvd))
+                        && Convert.ToInt16(newvalues[5].Value) == (sbyte)MilliAmpSourceTypes.PressEntExternal)
                     {
                         value.Value = (sbyte)ExternalPressureIunputStatus.ExPressAssigned;
                     }
