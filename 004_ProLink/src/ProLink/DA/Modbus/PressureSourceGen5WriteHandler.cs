@@ -65,15 +65,21 @@ namespace ProLink.DA.Modbus
                 {
                     if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)53), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)53), out writeResult, out diagnosticInfo);
+                        if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
+                            statusCode = writeStatus;
                     }
                     if (Convert.ToInt16(results[0].Value) == 53)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
+                            statusCode = writeStatus;
                     }
                     if (Convert.ToInt16(results[1].Value) == 53)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
+                            statusCode = writeStatus;
                     }
                 }
                 // Option 0 frees slots and the milliamp input holding 53, then reports the status
