@@ -68,16 +68,17 @@ namespace ProLink.DA.Modbus
                                 var modbusItem = new ModbusItem(hartAddressNicknameDef);
                                 m_DataSource.Read(context, modbusItem, out modbusItemValueResult, out diagnosticInfo);
 
-                                if (Convert.ToUInt16(modbusItemValueResult) == 0)
+                                if (Convert.ToUInt16(modbusItemValueResult.Value) == 0)
                                     modbusId = 1;
                                 else
-                                    modbusId = Convert.ToUInt16(modbusItemValueResult);
+                                    modbusId = Convert.ToUInt16(modbusItemValueResult.Value);
                             }
                         }
 
                     // Later requests are sent to this address, so it must match what the device
                     // now answers on.
-                    m_DataSource.Address = modbusId;
+                    if (statusCode == StatusCode.Good)
+                        m_DataSource.Address = modbusId;
                 }
 
                 if (resultOut != null) result.StatusCode = resultOut.StatusCode;
