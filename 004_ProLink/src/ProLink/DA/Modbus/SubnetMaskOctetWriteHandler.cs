@@ -44,7 +44,7 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskOctet4");
                 // The mask is parsed like an address, so there is no check that it is a contiguous
-                // mask. Malformed text throws and is only logged.
+                // mask. Malformed text throws; the general catch logs it and returns Bad.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // A failure after the first write leaves the mask partly updated.
@@ -67,6 +67,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;
