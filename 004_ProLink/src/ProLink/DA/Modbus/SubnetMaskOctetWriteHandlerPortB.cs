@@ -45,7 +45,7 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskPortBOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskPortBOctet4");
                 // Any string that parses as an address is accepted as a mask. Parse errors fall to
-                // the general catch and are only logged.
+                // the general catch, which logs them and returns Bad.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // The writes are independent, so a later failure leaves the earlier octets
@@ -69,6 +69,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;
