@@ -43,6 +43,11 @@ namespace ProLink.DA.Modbus
 			items.Add(new Item("PolledVariableCode2"));
 			items.Add(new Item("PollingControlCode1"));
 			items.Add(new Item("PollingControlCode2"));
+			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			{
+				items.Add(new Item("DEN_PolledVariable_Code3"));
+				items.Add(new Item("DEN_PolledVariable_Code4"));
+			}
 		
 			ProLink.Core.StatusCode statusCode = base.Read(context, items, out resultCollection, out diagnostic);
 			// The slot number is returned even when the read status reports a failure; the caller
@@ -95,21 +100,20 @@ namespace ProLink.DA.Modbus
 					return 1;
 				}
 			}
-			// Only four items are requested in Read, so positions 2 and 3 hold the control codes
-			// here and the DEN_ names are never found; for device type 61 this branch then returns
-			// nothing and the result is -1.
+			// Positions 2 and 3 hold the control codes; for device type 61 Read also requests the
+			// DEN_ items, which follow at positions 4 and 5.
 			if (m_DataSource.Identity.DeviceTypeCode == 61)
 			{
-				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
+				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[2].Value) == 55)
+					if (Convert.ToInt32(newResultCollection[4].Value) == 55)
 					{
 						return 2;
 					}
 				}
-				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null)
+				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[5].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[3].Value) == 55)
+					if (Convert.ToInt32(newResultCollection[5].Value) == 55)
 					{
 						return 3;
 					}
