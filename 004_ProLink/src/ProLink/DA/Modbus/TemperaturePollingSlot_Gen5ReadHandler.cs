@@ -32,6 +32,12 @@ namespace ProLink.DA.Modbus
             items.Add(new Item("PollingControlCode1"));
             items.Add(new Item("PollingControlCode2"));
 
+            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            {
+                items.Add(new Item("DEN_PolledVariable_Code3"));
+                items.Add(new Item("DEN_PolledVariable_Code4"));
+            }
+
             isOk = base.Read(context, items, out newResultCollection, out diagnostics);
             int tempSlot = TemperatureAssignedtoAnySlot(newResultCollection);
             newItemValueResult.Value = tempSlot;
@@ -79,14 +85,14 @@ namespace ProLink.DA.Modbus
             if (m_DataSource.Identity.DeviceTypeCode == 61)
             {
                 //which variables are assigned to PV, Density T1, T2
-                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null &&
-                    Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null &&
+                    Convert.ToInt32(newResultCollection[4].Value) == 55)
                 {
                     return 2;
                 }
 
-                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null &&
-                    Convert.ToInt32(newResultCollection[3].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[5].Value != null &&
+                    Convert.ToInt32(newResultCollection[5].Value) == 55)
                 {
                     return 3;
                 }
