@@ -56,11 +56,16 @@ namespace ProLink.DA.Modbus
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
-                // Option 0 only clears the slots, leaving flags unchanged and the result status at
-                // its initial value.
+                // Option 0 clears the slots and turns every external-temperature flag on; the
+                // reported status is that of the last of the four writes.
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defUseExtTempCalc, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempVisc, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempModulusComp, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempDensityComp, (object)true), out writeResult, out diagnosticInfo);
+                    result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
             }
             catch (ConfigurationException ex)
