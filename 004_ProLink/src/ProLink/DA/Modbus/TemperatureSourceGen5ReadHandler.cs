@@ -77,9 +77,9 @@ namespace ProLink.DA.Modbus
                     // evaluation never reads a position that was not requested.
                     if ((uint)m_DataSource.Identity.DeviceTypeCode != ((uint)DeviceTypeCode.TwoVariable)
                         && (uint) m_DataSource.Identity.DeviceTypeCode != ((uint) DeviceTypeCode.MvdDirectConnect)
+                        && (uint)m_DataSource.Identity.DeviceTypeCode != ((uint)DeviceTypeCode.Mvd)
                         && !isSlotUsed && newvalues[5].Value != null
-                        && Convert.ToInt16(newvalues[5].Value) == (sbyte)MilliAmpSourceTypes.TempExtRTD
-                        && (uint)m_DataSource.Identity.DeviceTypeCode != ((uint)DeviceTypeCode.Mvd))
+                        && Convert.ToInt16(newvalues[5].Value) == (sbyte)MilliAmpSourceTypes.TempExtRTD)
                     {
                         value.Value = (sbyte)ExternalRTDIunputStatus.RTDAssigned;
                     }
