@@ -19,7 +19,7 @@ namespace Pelvato.Device
         public override bool Execute()
         {
             DataItem SerialNumberDataItem = base._DeviceWidget.GetItem("flow_sensor_serial_number");
-            // Out-of-range values only show a rejection message; the method still returns true.
+            // Out-of-range values show a rejection message and the method returns false.
             if ((Convert.ToInt32(SerialNumberDataItem.Value) < 0) || (Convert.ToInt32(SerialNumberDataItem.Value) > 9999999))
             {
                 ProLink.MessageBox.ProlinkMessageBox.Show(base._DeviceWidget.ResourceProvider.GetString("TransmitterRejectedValue")
@@ -27,6 +27,7 @@ namespace Pelvato.Device
                      + "\n" + base._DeviceWidget.ResourceProvider.GetString(base.Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " " + "\n " + DateTime.Now.ToString(),
                     base._DeviceWidget.ResourceProvider.GetString("ProLinkIII"),
                     ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Hand);
+                return false;
             }
             return true;
         }
