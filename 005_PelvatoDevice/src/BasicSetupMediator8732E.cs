@@ -98,6 +98,7 @@ namespace Pelvato.Device
             catch (System.Exception exception)
             {
                 log.Error(" Error while executing Event notification's Methods", exception);
+                throw;
             }
             return 0;
         }
