@@ -37,11 +37,12 @@ namespace Pelvato.Device
                 transmitterMode = Convert.ToByte(eventArgs.Item.Value);
                 
             }
-            // TemperatureMode also feeds transmitterMode. The early return means a TemperatureMode
-            // change does not rebuild the lists, even though the name appears in the check below.
+            // TemperatureMode also feeds transmitterMode. A TemperatureMode change rebuilds the
+            // lists here before the early return.
             if (eventArgs.Item.Name == "TemperatureMode" && eventArgs.Item.Value != null)
             {
                 transmitterMode = Convert.ToByte(eventArgs.Item.Value);
+                BurstModeOptimization();
                 return;
             }
 
