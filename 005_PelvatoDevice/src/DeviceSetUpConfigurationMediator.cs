@@ -64,7 +64,7 @@ namespace Pelvato.Device
             try
             {
                 //Here convert the value retrieved from the widget to Short. then sent the value to Device Write
-                convertedValuetoShort = (short)(Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value) * 100f);
+                convertedValuetoShort = (short)(long)(Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value) * 100m);
             }
             catch (Exception ex)
             {
