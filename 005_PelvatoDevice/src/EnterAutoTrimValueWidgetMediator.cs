@@ -58,7 +58,7 @@ namespace Pelvato.Device
             short Limit;
             try
             {
-                Limit = (short)((Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value)) * 100);
+                Limit = (short)(long)((Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value)) * 100);
                 return Limit;
             }
             catch (Exception Ex)
