@@ -261,7 +261,7 @@ namespace Pelvato.Device
                 {
                     // A failed poll re-enables the widget at once, but polling continues until the
                     // failure count exceeds three.
-                    log.Info("Feedback Test " + anyobject.Value + code.Message + code.Code);
+                    log.Info("Feedback Test " + (anyobject != null ? anyobject.Value : null) + code.Message + code.Code);
                     _DeviceWidget.PublishState("Enabled");
                     _DeviceWidget.HideControl(TimeRemainin);
                     _DeviceWidget.HideControl(progressControl);
