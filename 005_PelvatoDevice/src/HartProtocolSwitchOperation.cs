@@ -77,8 +77,8 @@ namespace Pelvato.Device
         public bool PopupMessage(string message, string ConversionMessage)
         {
             var universalRevitem = _DeviceWidget.GetItem("UniversalRevisionScreen");
-            // The dialog offers only OK, yet the write proceeds only on a Yes result.
-            var messageBoxResult = ProlinkMessageBox.Show(Device.ResourceProvider.GetString(message), Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK);
+            // The write proceeds only on a Yes result.
+            var messageBoxResult = ProlinkMessageBox.Show(Device.ResourceProvider.GetString(message), Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo);
             if (universalRevitem != null && messageBoxResult == MessageBoxResults.Yes)
             {
                 var result = Device.Write("Message", ConversionMessage);
@@ -244,9 +244,9 @@ namespace Pelvato.Device
 
         public bool PopupMessage(string message, string ConversionMessage)
         {
-            bool returnValue = true;
+            bool returnValue = false;
             var universalRevitem = _DeviceWidget.GetItem("UniversalRevisionScreen");
-            var messageBoxResult = ProlinkMessageBox.Show(Device.ResourceProvider.GetString(message), Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK);
+            var messageBoxResult = ProlinkMessageBox.Show(Device.ResourceProvider.GetString(message), Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo);
             if (universalRevitem != null && messageBoxResult == MessageBoxResults.Yes)
             {
                 var result = Device.Write("Message", ConversionMessage);
@@ -286,6 +286,7 @@ namespace Pelvato.Device
                 {
                     _DeviceWidget.ClearHotItem("UniversalRevisionScreen");
                     _DeviceWidget.Context.ConnectionService.DisconnectDevice(_DeviceWidget.Context.Device.DeviceID);
+                    returnValue = true;
                 }
             }
             return returnValue;
