@@ -13,8 +13,7 @@ namespace Pelvato.Device
     public class IsGrossTotalUnit : FeatureBase, IFeature, IDisposable
     {
         /// <summary>
-        /// Each flag is only ever set to true and never cleared, so after the unit changes the old
-        /// family still reads as enabled.
+        /// When the unit changes, the flag of the new family is set and the other flags are cleared.
         /// </summary>
         private bool VolumeUnits;
         private bool MassFlowunit;
@@ -59,6 +58,8 @@ namespace Pelvato.Device
                     case 41:
                     case 247:
                         VolumeUnits = true;
+                        MassFlowunit = false;
+                        velocityUnit = false;
                         break;
                     case 40:
                     case 42:
@@ -67,11 +68,15 @@ namespace Pelvato.Device
                     case 62:
                     case 61:
                         MassFlowunit = true;
+                        VolumeUnits = false;
+                        velocityUnit = false;
                         break;
                     case 43:
                     case 44:
                     case 112:
                         velocityUnit = true;
+                        VolumeUnits = false;
+                        MassFlowunit = false;
                         break;
                 }
             }
@@ -80,9 +85,8 @@ namespace Pelvato.Device
         private void Initialize()
         {
             var result = _Device.ReadValue<int>("gross_total_units");
-            // This checks the statusCode and result fields, not the local read, so the switch
-            // below depends on how those fields are set.
-            if (StatusCode.IsGood(statusCode) && this.result != null)
+            // This checks the local read before the switch below applies it.
+            if (result != null)
             {
                 switch (result)
                 {
@@ -124,6 +128,8 @@ namespace Pelvato.Device
                         case 41:
                         case 247:
                             VolumeUnits = true;
+                            MassFlowunit = false;
+                            velocityUnit = false;
                             break;
                         case 40:
                         case 42:
@@ -132,11 +138,15 @@ namespace Pelvato.Device
                         case 62:
                         case 61:
                             MassFlowunit = true;
+                            VolumeUnits = false;
+                            velocityUnit = false;
                             break;
                         case 43:
                         case 44:
                         case 112:
                             velocityUnit = true;
+                            VolumeUnits = false;
+                            MassFlowunit = false;
                             break;
                     }
                 }
