@@ -55,8 +55,9 @@ namespace Pelvato.Device
             catch (Exception Ex)
             {
                 log.Error(" Error while executing Event notification's Methods",Ex);
+                throw;
             }
-            // Any failure, including a missing item, is logged and writes 0.
+            // Any failure, including a missing item, is logged and rethrown so no value is written.
             return 0;
         }
     }
