@@ -15,6 +15,7 @@ namespace Pelvato.Device
 		private Thread thread;
 		private object value;
 		private bool threadRun;
+		private static volatile bool locateActive;
 		private bool returnStatus;
 		private StatusCode code;
 		public LocateDeviceOperations(ProLink.Core.Client.IDeviceWidget deviceDataConfiguration)
@@ -34,12 +35,14 @@ namespace Pelvato.Device
 				thread = new Thread(MessageOperation);
 				
 				threadRun = true;
+				locateActive = true;
 				thread.Start();
 			}
 			if (this.OperationDefinition.Name == "LocateDeviceEnd")
 			{
 				_DeviceWidget.PublishState("DeviceLocated");
-				thread.Start();
+				locateActive = false;
+				threadRun = false;
 			}
 			// This value is whatever the background loop last stored.
 			return returnStatus;
@@ -47,7 +50,7 @@ namespace Pelvato.Device
 
 		public void MessageOperation()
 		{
-			while (threadRun)
+			while (threadRun && locateActive)
 			{
 				code = Device.Read("SquawkControlCode", out value);
 
