@@ -49,9 +49,12 @@ namespace Pelvato.Device
                 {
                     ((IProLinkControl)selfTestStatus).Visible = true;
                     selfTestStatus.SetStatus("InProgress");
-                    // Clears the electronics-failure indicator left over from an earlier run
+                    // Clears the fault indicators left over from an earlier run
                     // before the new test starts.
                     SetStatus("ElectronicsFailure", false);
+                    SetStatus("PulseFeedbackTest", false);
+                    SetStatus("EPROMChecksumError", false);
+                    SetStatus("RamChecksumError", false);
                     object value;
                     StatusCode statusCode = null;
                     statusCode = base.Device.Read("SelfTest", out value);
