@@ -244,18 +244,18 @@ namespace Pelvato.Device
                 }
             }
 
-            // The threshold is 2 for RFT devices and 3 for all others; the count must match
-            // exactly, so a higher count leaves the buttons unchanged.
+            // The threshold is 2 for RFT devices and 3 for all others; any count at or above
+            // the threshold sets the buttons.
             if (((ProLink.Core.Device)(Device)).Identity.DeviceTypeCode == (int)NDDADeviceType.RFT)
             {
-                if (count == 2)
+                if (count >= 2)
                 {
                     SetButtonState(false);
                 }
             }
             else
             {
-                if (count == 3)
+                if (count >= 3)
                 {
                     SetButtonState(false);
                 }   
