@@ -285,8 +285,7 @@ namespace Pelvato.Device
                 }
                 else  //Device Not connected
                 {
-                    // On disconnect the controls are re-enabled, but the loop does not return, so
-                    // reading continues.
+                    // On disconnect the controls are re-enabled and polling ends.
                     SensorStatusMessage.SetStatus("ReBaselineSensorStopped");
                     Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
                     if (status.Code == 0x80310000)
@@ -300,6 +299,7 @@ namespace Pelvato.Device
                     _DeviceWidget.GetControl("Coilsonly").Enabled = true;
                     _DeviceWidget.GetControl("Electrodesonly").Enabled = true;
                     SetButtonState(false);
+                    return;
                 }
                 // A fourth consecutive stalled reading ends polling and restores the controls.
                 if (hardStop)
