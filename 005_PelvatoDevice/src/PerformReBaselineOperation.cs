@@ -225,7 +225,7 @@ namespace Pelvato.Device
                 //Don't Hang up Screen in Broken communication
                 bool continueFlag = true;
                 // These three status codes end normal polling and send the loop to the stopped
-                // branch, which releases the screen. Polling itself continues.
+                // branch, which releases the screen. Polling then ends.
                 if (ret.Code == 0x80310000 || ret.Code == 0x809B0000 ||
                     ret.Code == 0x809D0000)
                     continueFlag = false;
@@ -342,6 +342,7 @@ namespace Pelvato.Device
                     _DeviceWidget.GetControl("Coilsonly").Enabled = true;
                     _DeviceWidget.GetControl("Electrodesonly").Enabled = true;
                     SetButtonState(false);
+                    break;
                 }
 
                 if (updateProgressBar)
