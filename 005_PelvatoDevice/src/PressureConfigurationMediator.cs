@@ -110,6 +110,17 @@ namespace Pelvato.Device
                     // This list leaves out AtmosphericPressure and AbsolutePressureUnits, so their
                     // visibility still follows the measurement type.
                     _DeviceWidget.ShowOrHideItems(true, "StaleDataDetection", "ExternalPressureSource", "PressureUnitName", "ExternalPressureValue", "PressureMeasurementType", "FIXED_PROC_PRESS_UNITS", "FIXED_PROC_PRESS_VALUE");                    
+                    DataItem measurementType = _DeviceWidget.GetItem("PressureMeasurementType");
+                    if (measurementType != null && measurementType.Value != null && !string.IsNullOrEmpty(measurementType.Value.ToString()))
+                    {
+                        if (Convert.ToInt32(measurementType.Value) == 1)
+                            _DeviceWidget.ShowItem("AtmosphericPressure");
+                        else
+                        {
+                            _DeviceWidget.HideItem("AtmosphericPressure");
+                            _DeviceWidget.ShowItem("AbsolutePressureUnits");
+                        }
+                    }
                 }
                 else
                 {
