@@ -94,8 +94,9 @@ namespace Pelvato.Device
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, so a failed read or write can still return true.
+                // Exceptions are logged and the operation reports failure.
                 log.Error(ex.Message);
+                Status = false;
             }
             return Status;
         }
