@@ -86,9 +86,9 @@ namespace Pelvato.Device
             }
             catch (Exception exception)
             {
-                // An exception is only logged. Status keeps whatever value it had before the
-                // throw, so the caller may still see true.
+                // An exception is logged and reported to the caller as a failure.
                 log.Error(exception.Message);
+                Status = false;
             }
             return Status;
         }
