@@ -50,8 +50,7 @@ namespace Pelvato.Device
         /// <returns>true if self test operation was sucessful else false.</returns>
         public override bool Execute()
         {
-            // Any exception is logged and reported as true, so a caller cannot tell a thrown
-            // failure from success.
+            // Any exception is logged, the widget is re-enabled and false is returned.
             try
             {
                 // The widget stays disabled while the test runs; every path that ends the test
@@ -130,7 +129,8 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 log.Error("Exception Captured", ex);
-                return true;
+                this._DeviceWidget.PublishState("Enabled");
+                return false;
             }
 
             return true;
@@ -268,18 +268,15 @@ namespace Pelvato.Device
                     SetStatus("ElectronicsTempOutofRange", true);
                     failedAlerts += this._DeviceWidget.ResourceProvider.GetString("device_specific_status2_0x80") + "\n";
                 }
+
+                // The status is "Passed" only when no fault was set above.
+                if (string.IsNullOrWhiteSpace(failedAlerts) && string.IsNullOrWhiteSpace(parameterErrors))
+                {
+                    statusControl.SetStatus("Passed");
+                }
                 else
                 {
-                    // This branch runs only when no fault was set, so both strings are empty here
-                    // and the status is always "Passed".
-                    if (string.IsNullOrWhiteSpace(failedAlerts) && string.IsNullOrWhiteSpace(parameterErrors))
-                    {
-                        statusControl.SetStatus("Passed");
-                    }
-                    else
-                    {
-                        statusControl.SetStatus("failed");
-                    }
+                    statusControl.SetStatus("failed");
                 }
 
                 // Clears the long-running flag on both the success and the exception path; the
