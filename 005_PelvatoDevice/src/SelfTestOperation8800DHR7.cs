@@ -121,6 +121,13 @@ namespace Pelvato.Device
                 {                    
                     Code = Device.Read(new OperationContext(), Items, out results, out diagnosticInfos);
                     count++;
+                    if (results.Count == 0)
+                    {
+                        ProlinkMessageBox.Show(this._DeviceWidget.ResourceProvider.GetString("SelfLooptestAbortMessage"),
+                        this._DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.None, System.Windows.MessageBoxImage.Exclamation);
+                        NewSelfTestCtrl.Enabled = true;
+                        return true;
+                    }
                 }
                 while (IsDeviceBusy(results) && count < 5);
                
