@@ -35,7 +35,7 @@ namespace Pelvato.Device
             try
             {
                 // The menu stays disabled from here until PublishState("Enabled") runs, which
-                // happens on the failure path, on cancel, or at the end of StartSelfTestProgress.
+                // happens on the failure path, on cancel, in simulation, or at the end of StartSelfTestProgress.
                 _DeviceWidget.PublishState("Disabled");
 
                 //TG-98 - Reset the UI display error messags in all scenario
@@ -68,8 +68,7 @@ namespace Pelvato.Device
                         }
 
                         // The polling thread only starts when the start request succeeded; in
-                        // simulation neither branch runs, so the method returns true without
-                        // re-enabling the menu.
+                        // simulation neither branch runs, and the menu is re-enabled below.
                         if (StatusCode.IsGood(Code1))
                         {
                             // Polling runs on a background thread so the UI thread is not blocked,
@@ -129,6 +128,10 @@ namespace Pelvato.Device
                             return false;
                         }
                     }
+                    else
+                    {
+                        _DeviceWidget.PublishState("Enabled");
+                    }
 
                 }
                 else
@@ -140,9 +143,10 @@ namespace Pelvato.Device
             }
             catch (Exception ex)
             {
-                // An exception here is only logged and the method falls through to return true,
-                // leaving the menu in whatever state it had reached.
+                // An exception here is logged, the menu is re-enabled and the method returns false.
                 log.Error("Exception Captured", ex);
+                _DeviceWidget.PublishState("Enabled");
+                return false;
             }
            
             return true;
@@ -342,6 +346,7 @@ namespace Pelvato.Device
                     // The long-running flag is cleared on the error path as well, so later
                     // operations are not blocked.
                     Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
+                    Status.SetStatus("failed");
                     log.Error("Exception occured in the class :: SelfTestOperation_8732E" + ex.Message);
                 }
             }
