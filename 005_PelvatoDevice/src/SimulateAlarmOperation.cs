@@ -28,22 +28,22 @@ namespace Pelvato.Device
             if (Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline"))
             {
                 float value1;
-                // Both branches give 1, so in simulation the shown output is 1 whatever the
-                // direction.
+                // In simulation the shown output is the configured alarm current for the
+                // selected direction.
                 if (Convert.ToInt16(_DeviceWidget.GetItem("AlarmDirection").Value) == 0)
                 {
-                    value1 = 1f;
+                    value1 = Convert.ToSingle(_DeviceWidget.GetItem("AOHigh_Alarm").Value);
                 }
                 else
                 {
-                    value1 = 1f;
+                    value1 = Convert.ToSingle(_DeviceWidget.GetItem("AOLow_Alarm").Value);
                 }
                 Device.Write("AnalogOutput", value1);
             }
 
-            // Unlike the 8732E variant, this does not exclude simulation or offline, so a HART
-            // device in those modes also gets a "PVFixedCurrent" write.
-            if (Device.IsFeatureEnabled("IsHart"))
+            // The real write is made only on a live HART connection; simulation and offline stop
+            // after the displayed value.
+            if (Device.IsFeatureEnabled("IsHart") && !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
             {
                 if (alarmDirection == 0)
                 {
