@@ -361,9 +361,9 @@ namespace Pelvato.Device
 
                var result = this.Device.Write(new OperationContext(), simWritevalues, out failures, out diagnostics);
 
-                // Unlike the fixed-flow path, hot items are written here even after a failed
-                // simulation write, and their result hides that failure.
-                if (hotItems.Count > 0)
+                // As on the fixed-flow path, hot items are written only when the simulation write
+                // succeeded, and only when there are pending hot items.
+                if (StatusCode.IsGood(result) && hotItems.Count > 0)
                 {
                     if (!this.DeathByStupidity())
                     {
