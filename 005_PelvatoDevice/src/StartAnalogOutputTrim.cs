@@ -77,8 +77,9 @@ namespace Pelvato.Device
                 catch (Exception ex)
                 {
                     
-                    // An exception is logged only, and the method still returns true.
+                    // An exception is logged, and the method returns false.
                     log.Error("Exception Captured while Trimming Analog Output", ex);
+                    return false;
                 }
             }
 
