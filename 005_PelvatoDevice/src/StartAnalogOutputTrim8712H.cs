@@ -42,7 +42,7 @@ namespace Pelvato.Device
             try
             {
                 // The 4 mA item is looked up first, even on the 20 mA path, so a missing 4 mA
-                // widget throws, is logged and the method returns true.
+                // widget throws, is logged and the method returns false.
                 DataItem setOutputTo = this.Device.Context.GetWidget("4mATrim1OutputWidget").GetItem("SetOutputTo");
                 // A widget name matching neither case writes nothing and returns true.
                 switch (this._DeviceWidget.Name)
@@ -143,9 +143,10 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 log.Error("Exception Captured while Trimming Analog Output", ex);
+                return false;
             }
 
-            // Also reached after a caught exception, so the caller sees true.
+            // Reached after a completed trim or an unmatched widget name.
             return true;
         }
 
