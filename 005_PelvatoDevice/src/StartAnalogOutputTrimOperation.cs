@@ -105,9 +105,9 @@ namespace Pelvato.Device
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, and retVal is never changed, so an exception here
-                // still makes Execute return true.
+                // Exceptions are logged and make Execute return false.
                 log.Error("Exception Captured while Trimming Analog Output", ex);
+                retVal = false;
             }
             return retVal;
             
@@ -174,13 +174,16 @@ namespace Pelvato.Device
                 OutputCurrent = item.Value.ToString();
             }
             float valueToSet;
-            // The TryParse result is ignored, so a null item or unparsable text sends 0 to the
-            // device.
-            float.TryParse(OutputCurrent, out valueToSet);
+            // A null item or unparsable text stops the write, so no 0 is sent to the device.
+            bool parsed = float.TryParse(OutputCurrent, out valueToSet);
             if (Device.IsFeatureEnabled("IsHart") && !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
             {
                 if (_trimName == "MilliampTrim1")
                 {
+                    if (!parsed)
+                    {
+                        return StatusCode.Bad;
+                    }
                     ItemValueCollection writeItemValues = new ItemValueCollection();
                     ItemResultCollection writeReults;
                     DiagnosticInfoCollection writeDiagnositics;
@@ -314,12 +317,16 @@ namespace Pelvato.Device
                 OutputCurrent = item.Value.ToString();
             }
             float valueToSet;
-            float.TryParse(OutputCurrent, out valueToSet);
+            bool parsed = float.TryParse(OutputCurrent, out valueToSet);
 
             if (Device.IsFeatureEnabled("IsHart") && !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
             {
                 if (_trimName == "MilliampTrim1")
                 {
+                    if (!parsed)
+                    {
+                        return StatusCode.Bad;
+                    }
                     ItemValueCollection writeItemValues = new ItemValueCollection();
                     ItemResultCollection writeReults;
                     DiagnosticInfoCollection writeDiagnositics;
