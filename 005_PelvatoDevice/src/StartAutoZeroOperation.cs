@@ -324,8 +324,8 @@ namespace Pelvato.Device
                 }
                 else//error check , read too early or too late, unknown error?
                 {
-                    // Error path: the UI is reset and the long-running flag cleared, but there is
-                    // no return here, so polling continues.
+                    // Error path: the UI is reset, the long-running flag cleared and tracking
+                    // ends.
                     _DeviceWidget.PublishState("Enabled");
                     _DeviceWidget.HideControl(pr_time);
                     _DeviceWidget.HideControl(zeroProgressBar);
@@ -339,6 +339,7 @@ namespace Pelvato.Device
                         autoZeroStatus.SetStatus("DeviceCommunicationLost");
                     }
                     _DeviceWidget.PublishState("Enabled");
+                    return;
                 }
 
                 if (isBadResponseValue)
