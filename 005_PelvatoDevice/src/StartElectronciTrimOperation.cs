@@ -117,9 +117,9 @@ namespace Pelvato.Device
         }
 
         /// <summary>
-        /// Polls DIGITAL_TRIM_FAILURE until a pass or fail result arrives, or until failing polls
-        /// exceed three. Each pass is wrapped in try, so an exception is logged and polling
-        /// continues.
+        /// Polls DIGITAL_TRIM_FAILURE until a pass or fail result arrives, or until consecutive
+        /// failing polls exceed three. Each pass is wrapped in try, so an exception is logged and
+        /// counted as a failing poll.
         /// </summary>
         public void ElectronicTrimStatus()
         {
@@ -317,8 +317,8 @@ namespace Pelvato.Device
                         EndOfTrimFailure = true;
                         SetButtonState(false);
                     }
-                    // The counter is never reset, so the fourth failing poll overall ends the
-                    // loop. The count is checked only while the widget is not null.
+                    // The counter resets on a good poll, so the fourth consecutive failing poll
+                    // ends the loop. The count is checked only while the widget is not null.
                     if (EndOfTrimFailure == true)
                     {
                         consecutiveBadPolls++;
@@ -335,11 +335,20 @@ namespace Pelvato.Device
                             }
                         }
                     }
+                    else
+                    {
+                        consecutiveBadPolls = 0;
+                    }
                 }
                 catch (Exception ex)
                 {
-                    // The exception is logged and the loop moves on to the next poll.
+                    // The exception is logged and counted as a failing poll.
                     log.Error("Exception is captured in Electronic Trim {0}:" + ex.Message);
+                    consecutiveBadPolls++;
+                    if (consecutiveBadPolls > 3)
+                    {
+                        break;
+                    }
                 }
             }
         }
