@@ -123,6 +123,7 @@ namespace Pelvato.Device
             catch (Exception e)
             {
                 log.Error("Exception Captured while Trimming Analog Output", e);
+                status = false;
             }
             return status;
         }
@@ -217,10 +218,15 @@ namespace Pelvato.Device
                         analogOutputOld = (16.0f / ((high - low)) * (newAnalog - low) + 4.0f);
                     }
                 }
+                // If the range items are missing or do not parse, this stays the boxed int 0, so
+                // the trim stops with Bad before any write.
+                if (!(analogOutputOld is float))
+                {
+                    _statusCode = StatusCode.Bad;
+                    return _statusCode;
+                }
                 item = new ItemValue();
                 item.Name = ProLinkDataIds.MEAS_PV_CURR_LEVEL;
-                // If the range items are missing or do not parse, this stays the boxed int 0, so
-                // the write sends 0 instead of a computed current.
                 item.Value = analogOutputOld;
                 writeValues.Add(item);
 
