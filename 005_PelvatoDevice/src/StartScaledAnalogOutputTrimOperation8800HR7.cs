@@ -56,8 +56,8 @@ namespace Pelvato.Device
         /// </returns>
         public override bool Execute()
         {
-            // The only false results come from the early returns below; reaching the end, even
-            // after a caught exception, always yields true.
+            // The false results come from the early returns below and from a caught exception;
+            // otherwise reaching the end yields true.
             bool isStatus = true;
             try
             {
@@ -165,6 +165,7 @@ namespace Pelvato.Device
                 //Adding the Exceptions to the Log file.
                 //
                 log.Error("Exception Captured while Trimming Analog Output", ex);
+                isStatus = false;
             }
 
             //
@@ -280,8 +281,13 @@ namespace Pelvato.Device
                     }
                 }
 
-                // If the range items are missing or unparsable, value stays the integer 0 and that
-                // is written.
+                // If the range items are missing or unparsable, value stays the integer 0 and
+                // nothing is written.
+                if (!(value is float))
+                {
+                    this._statusCode = StatusCode.Bad;
+                    return this._statusCode;
+                }
                 ItemValue params1 = new ItemValue()
                 {
                     Name = "MEAS_PV_CURR_LEVEL",
