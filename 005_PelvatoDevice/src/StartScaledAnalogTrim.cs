@@ -64,15 +64,11 @@ namespace Pelvato.Device
                     // reading were 0.
                     float.TryParse(_DeviceWidget.GetItem("SetScaleOutput").Value.ToString(), out tempValue);
 
-                    // When either end does not parse, nothing is written. A range that is zero or
-                    // reversed only returns false here; if both parse, such a range is not
-                    // checked.
-                    if (!float.TryParse(HighItem.Value.ToString(), out _highValue) || !float.TryParse(LowItem.Value.ToString(), out _lowValue))
+                    // When either end does not parse, or the range is zero or reversed, nothing is
+                    // written and false is returned.
+                    if (!float.TryParse(HighItem.Value.ToString(), out _highValue) || !float.TryParse(LowItem.Value.ToString(), out _lowValue) || _highValue - _lowValue <= 0)
                     {
-                        if (_highValue - _lowValue <= 0)
-                        {
-                            return false;
-                        }
+                        return false;
                     }
                     else
                     {
@@ -113,13 +109,9 @@ namespace Pelvato.Device
 
                         float.TryParse(_DeviceWidget.GetItem("SetScaleOutput").Value.ToString(), out tempValue);
 
-                        if (!float.TryParse(HighItem.Value.ToString(), out _highValue) || !float.TryParse(LowItem.Value.ToString(), out _lowValue))
+                        if (!float.TryParse(HighItem.Value.ToString(), out _highValue) || !float.TryParse(LowItem.Value.ToString(), out _lowValue) || _highValue - _lowValue <= 0)
                         {
-                            if (_highValue - _lowValue <= 0)
-                            {
-                                return false;
-                            }
-
+                            return false;
                         }
                         else
                         {
