@@ -69,8 +69,8 @@ namespace Pelvato.Device
             }
 
             // This runs after EnabledDisableGroup, so a mode of "0" hides all four groups even if
-            // that call showed some. It throws if the value is null.
-            if (eventArgs.Item.Name == "PressureMode" && !string.IsNullOrEmpty(eventArgs.Item.Value.ToString()) && eventArgs.Item.Value.ToString() == "0")//Pressure Mode- INTERNAL
+            // that call showed some. A null value is skipped.
+            if (eventArgs.Item.Name == "PressureMode" && eventArgs.Item.Value != null && !string.IsNullOrEmpty(eventArgs.Item.Value.ToString()) && eventArgs.Item.Value.ToString() == "0")//Pressure Mode- INTERNAL
             {
                 _DeviceWidget.ShowOrHideGroups(false, "PressureInputGroup", "ExternalPressureValueGroup", "PressureModeGroup", "ExternalPressureFailureModeGroup");
             }
