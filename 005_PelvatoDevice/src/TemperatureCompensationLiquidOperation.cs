@@ -169,6 +169,7 @@ namespace Pelvato.Device {
                   // write.
                   if (!DeathByStupidity()) return false;
                   var code2 = _DeviceWidget.WriteHotItems();
+                  Ok = StatusCode.IsGood(code2);
                   if (!StatusCode.IsGood(code2))
                   {
                       var messageForUser = new StringBuilder();
