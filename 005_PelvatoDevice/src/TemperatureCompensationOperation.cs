@@ -102,8 +102,9 @@ namespace Pelvato.Device
                     if (!DeathByStupidity())
                         return false;
                     // When no point pairs were pending, all hot items are written directly.
-                    // IsWritten stays false on this path even if the write succeeds.
+                    // IsWritten reflects whether this write succeeds.
                     StatusCode code = this._DeviceWidget.WriteHotItems();
+                    IsWritten = StatusCode.IsGood(code);
                     if (!StatusCode.IsGood(code))
                     {
                         System.Text.StringBuilder message = new System.Text.StringBuilder();
