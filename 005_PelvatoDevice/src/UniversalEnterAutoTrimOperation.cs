@@ -331,6 +331,18 @@ namespace Pelvato.Device
                 {
                     // Any exception ends polling.
                     log.Error("Null Expception is captured - Universal Trim: " + exception.Message);
+                    threadingRunning = false;
+                    try
+                    {
+                        if (_DeviceWidget != null)
+                        {
+                            _DeviceWidget.PublishState("Enabled");
+                        }
+                    }
+                    catch (Exception enableException)
+                    {
+                        log.Error("Universal Trim: " + enableException.Message);
+                    }
                     break;
                 }
             }
