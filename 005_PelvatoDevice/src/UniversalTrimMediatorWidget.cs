@@ -18,7 +18,7 @@ namespace Pelvato.Device
         private static readonly new Logger log = LogManager.GetCurrentClassLogger();
         private Thread thread;
         /// <summary>
-        /// The counter is static, so all instances share it and it is reset only on Back.
+        /// The counter is static, so all instances share it and it is reset on Back and when a trim starts.
         /// </summary>
         private static int TrimCount = 0;
         public UniversalTrimMediatorWidget(string name, IDeviceWidget dataConfiguration, WidgetDefinition widgetDefinition) : base(name, dataConfiguration, widgetDefinition)
@@ -42,6 +42,7 @@ namespace Pelvato.Device
                 // Buttons are all disabled before polling starts so the user cannot leave
                 // mid-trim.
                 SetButtonState(true);
+                TrimCount = 0;
                 thread = new Thread(StartUniversalTrim);
                 thread.Start();
 
