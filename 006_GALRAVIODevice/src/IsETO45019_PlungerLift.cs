@@ -74,11 +74,11 @@ namespace GALRAVIO.Device
             int transmitterSoftwareVersionNumber=this._Device.ReadValue<int>("TransmitterSoftwareVersionNumber");
             
 
-            // The flag is recomputed only when OutputType is part of the notification. A
-            // notification carrying only CEQNumber leaves the previous result in place.
-            if (itemValueCollection.Contains("OutputType"))
+            // The flag is recomputed when OutputType or CEQNumber is part of the notification.
+            // OutputType is read from the device when the notification does not carry it.
+            if (itemValueCollection.Contains("OutputType") || itemValueCollection.Contains("CEQNumber"))
             {
-               int outputType= Convert.ToInt32(itemValueCollection["OutputType"].Value);
+               int outputType= itemValueCollection.Contains("OutputType") ? Convert.ToInt32(itemValueCollection["OutputType"].Value) : this._Device.ReadValue<int>("OutputType");
 
                if (ceqNumber == 45019 && this._Device.IsFeatureSetMatch("IsTMRPermanentlyLicensed Or IsTMRTemporarlyLicensed") && _Device.Identity.DeviceTypeCode == 72 && transmitterSoftwareVersionNumber == 241 && outputType == 5 && this._Device.IsFeatureEnabled("IsModbus"))
                {
