@@ -34,14 +34,17 @@ namespace GALRAVIO.Device
             base.InitializeFeature();
             // HART and Modbus expose the firmware under different parameter names, so the tag is
             // picked by connection type.
-            int firmwareVersionNumber = _Device.IsFeatureEnabled("IsHart") ? _Device.ReadValue<int>("TransmitterSoftwareRevision") : _Device.ReadValue<int>("TransmitterSoftwareVersionNumber");
+            bool isHart = _Device.IsFeatureEnabled("IsHart");
+            int firmwareVersionNumber = isHart ? _Device.ReadValue<int>("TransmitterSoftwareRevision") : _Device.ReadValue<int>("TransmitterSoftwareVersionNumber");
 
             if (_Device.Identity.DeviceTypeCode == 42 ||
                 _Device.Identity.DeviceTypeCode == 41)
             {
-                // Because of the OR, a firmware value of 62 or more passes, and that also covers
-                // 623 and above. Board type 24 is required too.
-                if ((_Device.Identity.BoardType == 24) && (firmwareVersionNumber >= 623 || firmwareVersionNumber >= 62))
+                // HART firmware passes at 62 or more, Modbus firmware at 623 or more. Simulated and
+                // offline devices hold the short HART-style revision in both items, so 62 applies.
+                // Board type 24 is required too.
+                bool isShortRevision = isHart || _Device.IsFeatureEnabled("IsSimulation") || _Device.IsFeatureEnabled("IsOffline");
+                if ((_Device.Identity.BoardType == 24) && (isShortRevision ? firmwareVersionNumber >= 62 : firmwareVersionNumber >= 623))
                 {
                     // The flag is set once here and never cleared or recomputed afterwards.
                     isValnelioConnected = true;
