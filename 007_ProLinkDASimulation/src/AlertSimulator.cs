@@ -71,6 +71,7 @@ namespace ProLink.DA.Simulation
                     //Get definition from the configuration file
                     alertDefinition = dataItemSection.GetElement(key) as NDDADataItemDefinition;
                     bool ignore = false;
+                    _CurrentValue = false;
                     // An alert with no definition in the configuration adds no entry, so its bit
                     // stays 0.
                     if (alertDefinition == null)
@@ -82,8 +83,8 @@ namespace ProLink.DA.Simulation
                         ItemValueResult value = null;
                         DiagnosticInfo result = null;
                         _SimulationDataSource.Read(new OperationContext(), new Item(alertDefinition.Ignoreitem), out value, out result);
-                        // An ignore item reading 1 suppresses this alert, and it takes the last
-                        // computed _CurrentValue.
+                        // An ignore item reading 1 suppresses this alert, and its bit stays
+                        // false.
                         if (Convert.ToInt16(value.Value) == 1)
                         {
                             ignore = true;
