@@ -79,7 +79,7 @@ namespace ProLink.DA.Simulation
         public void Initialize()
         {
             InitializeDataItem();
-            bool isValueValid = true;
+            bool isValueValid = false;
             // With no matching data item definition, the value stays null.
             if(_DataItemDefinition == null)
             {
@@ -117,8 +117,8 @@ namespace ProLink.DA.Simulation
                             if (!isValueValid)
                             {
                                 var enumItem =
-                                    enumerationDefinition.Children[0] as ProLink.Core.Client.EnumItem;
-                                _value = enumItem.Value;
+                                    enumerationDefinition.Children[0] as ProLink.Core.EnumItemDefinition;
+                                LanguageNeutralConvertor.ConvertValueToNativeType(_DataItemDefinition.DataType, enumItem.Value, out _value);
                             }
                         }
                     }
