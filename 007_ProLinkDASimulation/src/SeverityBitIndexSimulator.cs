@@ -68,9 +68,9 @@ namespace ProLink.DA.Simulation
                 {
                     // Shifts the nibble down and masks it. For example, word 0x0A30 with
                     // BitPosition 4 gives 3.
-                    int collectionShifts = Convert.ToInt16(itemValues[1].Value) >> Convert.ToInt16(_DataItemDefinition.BitPosition);
+                    int collectionShifts = Convert.ToInt32(itemValues[1].Value) >> Convert.ToInt16(_DataItemDefinition.BitPosition);
 
-                    originalValue = Convert.ToInt16(collectionShifts) & 0xF;
+                    originalValue = Convert.ToInt32(collectionShifts) & 0xF;
                 }
 
                 return originalValue;
@@ -132,24 +132,24 @@ namespace ProLink.DA.Simulation
                         // other than 0, 4 or 8 uses the top nibble at bit 12.
                         if (Convert.ToInt16(_DataItemDefinition.BitPosition) == 0)
                         {                            
-                            clearbit = Convert.ToInt16(itemValue.Value) & 65520;
+                            clearbit = Convert.ToInt32(itemValue.Value) & 65520;
                             // The value is not limited to four bits. A value above 15 spills into
                             // the neighbouring nibbles when it is ORed in.
                             setbit = Convert.ToInt16(value);
                         }
                         else if (Convert.ToInt16(_DataItemDefinition.BitPosition) == 4)
                         {
-                            clearbit = Convert.ToInt16(itemValue.Value) & 65295; 
+                            clearbit = Convert.ToInt32(itemValue.Value) & 65295; 
                             setbit = Convert.ToInt16(value) << 4;
                         }
                         else if (Convert.ToInt16(_DataItemDefinition.BitPosition) == 8)
                         {
-                            clearbit = Convert.ToInt16(itemValue.Value) & 61695; 
+                            clearbit = Convert.ToInt32(itemValue.Value) & 61695; 
                             setbit = Convert.ToInt16(value) << 8;
                         }
                         else
                         {
-                            clearbit = Convert.ToInt16(itemValue.Value) & 4095;
+                            clearbit = Convert.ToInt32(itemValue.Value) & 4095;
                             setbit = Convert.ToInt16(value) << 12;
                         }                        
 
