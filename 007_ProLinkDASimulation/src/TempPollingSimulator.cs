@@ -57,12 +57,17 @@ namespace ProLink.DA.Simulation
             try
             {
                 // Indexes 0 and 1 are the variable codes and 2 and 3 are the control codes. The
-                // DEN items are not requested here.
+                // DEN items are requested at 4 and 5 for CMFD devices only.
                 ItemCollection items = new ItemCollection();
                 items.Add(new Item("PolledVariableCode1"));
                 items.Add(new Item("PolledVariableCode2"));
                 items.Add(new Item("PollingControlCode1"));
                 items.Add(new Item("PollingControlCode2"));
+                if (_SimulationDataSource.Identity.DeviceTypeCode == (uint)DeviceTypeCodes.CMFD)
+                {
+                    items.Add(new Item("DEN_PolledVariable_Code3"));
+                    items.Add(new Item("DEN_PolledVariable_Code4"));
+                }
 
                 ItemValueResultCollection newResultCollection = null;
                 DiagnosticInfoCollection diagnosticInfoCollection;
@@ -114,17 +119,16 @@ namespace ProLink.DA.Simulation
                 return 1;
             }
 
-            // Indexes 2 and 3 here hold the control codes, not the DEN items, so the Contains
-            // checks fail and this branch never returns 2 or 3.
+            // Indexes 4 and 5 hold the DEN items, which are requested only for CMFD devices.
             if (_SimulationDataSource.Identity.DeviceTypeCode == (uint)DeviceTypeCodes.CMFD)
             {
-                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && (newResultCollection[2].Value != null) &&
-                    Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && (newResultCollection[4].Value != null) &&
+                    Convert.ToInt32(newResultCollection[4].Value) == 55)
                 {
                     return 2;
                 }
-                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && (newResultCollection[3].Value != null) &&
-                    Convert.ToInt32(newResultCollection[3].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && (newResultCollection[5].Value != null) &&
+                    Convert.ToInt32(newResultCollection[5].Value) == 55)
                 {
                     return 3;
                 }
