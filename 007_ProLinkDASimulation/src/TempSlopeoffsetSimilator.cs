@@ -75,12 +75,14 @@ namespace ProLink.DA.Simulation
                     FCFValue[i] = tempOffset[j++];
                 }
 
-                // A leading "0" of the offset is replaced by ".0", which drops the integer zero.
-                // For example, "0.5000" is shown as ".05000".
+                // A leading "0" of the offset is dropped and the rest shifted left, padded with "0".
+                // For example, "0.5000" is shown as ".50000".
                 if (FCFValue[8] == '0')
                 {
-                    FCFValue[8] = '.';
-                    FCFValue[9] = '0';
+                    for (int i = 8; i < 14; i++)
+                    {
+                        FCFValue[i] = (i - 7 < tempOffset.Length) ? tempOffset[i - 7] : '0';
+                    }
                 }
 
                 string resultValue = new string(FCFValue);
