@@ -103,7 +103,7 @@ namespace ProLink.DA.Simulation
             string[] dataStringArray = this.Definition.SimulationData.Split(';');
 
             // if no data is available in the configuration for this item
-            if (dataStringArray.Length != 0)
+            if (dataStringArray.Length > 1)
                 _timeInterval = Convert.ToInt32(dataStringArray[0]);
             else
                 return;
