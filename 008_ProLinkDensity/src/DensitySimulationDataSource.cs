@@ -460,14 +460,20 @@ namespace ProLink.Density
                             }
                         }
                     }
-                    // Exceptions from conversion or the simulator are logged only; the result
-                    // stays Good.
-                    simulator.Write(itemToWrite.Value);
+                    // A rejected value or an exception from conversion or the simulator marks
+                    // the result with the device-failure status.
+                    if (!simulator.Write(itemToWrite.Value))
+                    {
+                        result.StatusCode = (StatusCode)DeviceFailureStatus;
+                        resultCode = result.StatusCode;
+                    }
                 }
                 catch (Exception ex)
                 {
                     log.Error("Error while writing to simulator " + ex.Message);
                     log.Debug(ex);
+                    result.StatusCode = (StatusCode)DeviceFailureStatus;
+                    resultCode = result.StatusCode;
                 }
             }
             else
@@ -498,8 +504,8 @@ namespace ProLink.Density
                 SimulatorMap.TryGetValue(itemToWrite.Name, out simulator);
                 ItemResult tempResult = new ItemResult(itemToWrite);
                 tempResult.StatusCode = StatusCode.Good;
-                // Each item gets a Good result before the write is tried, and failures or missing
-                // simulators never change it, so this overload always reports Good.
+                // Each item gets a Good result before the write is tried; failures or missing
+                // simulators change it to the device-failure status.
                 results.Add(tempResult);
                 if (simulator != null)
                 {
@@ -518,13 +524,25 @@ namespace ProLink.Density
                                 }
                             }
                         }
-                        simulator.Write(itemToWrite.Value);
+                        if (!simulator.Write(itemToWrite.Value))
+                        {
+                            tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
+                        }
                     }
                     catch (Exception ex)
                     {
                         log.Error("Error while writing to simulator " + ex.Message);
                         log.Debug(ex);
+                        tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
                     }
+                }
+                else
+                {
+                    tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
+                }
+                if (StatusCode.IsGood(result) && !StatusCode.IsGood(tempResult.StatusCode))
+                {
+                    result = tempResult.StatusCode;
                 }
             }
 
@@ -676,8 +694,7 @@ namespace ProLink.Density
                 }
                 else
                 {
-                    // Unlike the collection overload, an item with no simulator is reported as a
-                    // device failure here.
+                    // An item with no simulator is reported as a device failure here.
                     tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
                 }
                 results[count] = tempResult;
