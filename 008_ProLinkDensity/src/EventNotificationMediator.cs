@@ -206,10 +206,9 @@ namespace ProLink.Density
         {
             try
             {
-                // The cast binds to the double before the multiplication, so the fraction is
-                // dropped first. For example, 2.5 becomes 2 and gives 64000, and 0.9 becomes 0 and
-                // gives 0.
-                return (uint)Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000u;
+                // The value is scaled before the cast, so the fraction is kept. For example, 2.5
+                // gives 80000, and 0.9 gives 28800.
+                return (uint)Math.Round(Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000.0);
             }
             catch(Exception ex)
             {
