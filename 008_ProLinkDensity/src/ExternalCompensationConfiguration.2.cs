@@ -280,6 +280,8 @@ namespace ProLink.Density
 
                     case "3":
                         _DeviceWidget.HideItem("External_PressureInput");
+                        _DeviceWidget.EnableItem("PressureType");
+                        _DeviceWidget.EnableItem("DEN_PressureOffset");
                         break;
                     default:
                         break;
