@@ -235,6 +235,10 @@ namespace ProLink.Density
             {
                 EnableDisable_TempSource();
             }
+            if (eventArgs.Item.Name == "TemparatureSourceExt" || eventArgs.Item.Name == "TemperaturePollingSlotExt")
+            {
+                EnableDisable_PollingSlotGroup();
+            }
             if (eventArgs.Item.Name == "TemperatureModulousCompensation")
             {
                 // Writes the opposite of the box: ticking it writes false to the device, matching
