@@ -267,6 +267,9 @@ namespace ProLink.Density
                                 _DeviceWidget.ClearHotItem(EnableExternalTemperature);
                             }
                             _DeviceWidget.HideItem(ExternalTemperatureInput);
+                            _DeviceWidget.ShowGroup(ExternalPolling1Group);
+                            _DeviceWidget.ShowGroup(ExternalPolling2Group);
+                            _DeviceWidget.ShowItem(PollingSlot);
                             break;
                         // N/A: external temperature is disabled and both slots are reset to code
                         // 251.
@@ -409,18 +412,18 @@ namespace ProLink.Density
                     {
                         _DeviceWidget.HideItem(ExternalTemperatureInput);
                     }
-                    // Gas items get their own source value, but their visibility below follows the
-                    // temperature source value, not their own.
+                    // Gas items get their own source value, and their visibility below follows
+                    // their own source value.
                     var percentCO2Item = _DeviceWidget.GetItem(CO2Source);
                     if (engineVal1 == 251 && engineVal2 == 251)
                         percentCO2Item.Value = 0;
                     else if (engineVal1 == percentCO2VariableCode|| engineVal2 == percentCO2VariableCode)
                         percentCO2Item.Value = 1;
-                    if (widgetTempItem.Value.ToString() == "1")
+                    if (Convert.ToString(percentCO2Item.Value) == "1")
                     {
                         _DeviceWidget.HideItem("DEN_PercentCO2");
                     }
-                    else if (widgetTempItem.Value.ToString() == "0")
+                    else if (Convert.ToString(percentCO2Item.Value) == "0")
                     {
                         _DeviceWidget.ShowItem("DEN_PercentCO2");
                     }
@@ -434,11 +437,11 @@ namespace ProLink.Density
                         percentN2Item.Value = 0;
                     else if (engineVal1 == percentN2VariableCode || engineVal2 == percentN2VariableCode)
                         percentN2Item.Value = 1;
-                    if (widgetTempItem.Value.ToString() == "1")
+                    if (Convert.ToString(percentN2Item.Value) == "1")
                     {
                         _DeviceWidget.HideItem("DEN_PercentN2");
                     }
-                    else if (widgetTempItem.Value.ToString() == "0")
+                    else if (Convert.ToString(percentN2Item.Value) == "0")
                     {
                         _DeviceWidget.ShowItem("DEN_PercentN2");
                     }
@@ -452,11 +455,11 @@ namespace ProLink.Density
                         percentH2Item.Value = 0;
                     else if (engineVal1 == percentH2VariableCode || engineVal2 == percentH2VariableCode)
                         percentH2Item.Value = 1;
-                    if (widgetTempItem.Value.ToString() == "1")
+                    if (Convert.ToString(percentH2Item.Value) == "1")
                     {
                         _DeviceWidget.HideItem("DEN_PercentH2");
                     }
-                    else if (widgetTempItem.Value.ToString() == "0")
+                    else if (Convert.ToString(percentH2Item.Value) == "0")
                     {
                         _DeviceWidget.ShowItem("DEN_PercentH2");
                     }
@@ -470,11 +473,11 @@ namespace ProLink.Density
                         percentCOItem.Value = 0;
                     else if (engineVal1 == percentCOVariableCode || engineVal2 == percentCOVariableCode)
                         percentCOItem.Value = 1;
-                    if (widgetTempItem.Value.ToString() == "1")
+                    if (Convert.ToString(percentCOItem.Value) == "1")
                     {
                         _DeviceWidget.HideItem("DEN_PercentCO");
                     }
-                    else if (widgetTempItem.Value.ToString() == "0")
+                    else if (Convert.ToString(percentCOItem.Value) == "0")
                     {
                         _DeviceWidget.ShowItem("DEN_PercentCO");
                     }
