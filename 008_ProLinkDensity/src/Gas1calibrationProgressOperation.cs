@@ -20,11 +20,15 @@ namespace ProLink.Density
        {
            
            var control = _DeviceWidget.GetControl("Gas1CalibrationStatus") as ProlinkImageHyperlinkData;
-           // Unlike gas 2 and 3, this never hides the control when calibration is not running.
+           // Like gas 2 and 3, this hides the control when calibration is not running.
            if (Device.ReadValue<bool>("StartCalibrationOnCalGas") && (control != null))
            {
                control.SetStatus(@"Gas1CalibrationInProgress");
                control.Visible = true;
+           }
+           else if (control != null)
+           {
+               control.Visible = false;
            }
 
            return true;
