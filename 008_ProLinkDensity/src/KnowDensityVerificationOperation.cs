@@ -60,8 +60,9 @@ namespace ProLink.Density
             }
             catch(Exception e1)
             {
-                // Any exception is logged, and the operation still returns true.
+                // Any exception is logged, and the operation returns false.
                 log.Error("Failed to perform operation KnowDensityVerificationOperation", e1);
+                return false;
             }
            
             return true;
