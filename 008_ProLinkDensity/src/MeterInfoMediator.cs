@@ -82,6 +82,7 @@ namespace ProLink.Density
                         if (_StatusControl != null)
                         {
                             _StatusControl.SetStatus("True");
+                            _StatusControl.Visible = true;
                             isFeatureEnabled = true;
                         }
                     }
