@@ -131,8 +131,7 @@ namespace ProLink.Density
                     year = 1900 + (tempMonthYear & 0x00FF);
                 }
                 // A zero month or day is shifted to 1, so an unset register still produces a valid
-                // date. A month above 12 or a day beyond the month length still makes DateTime
-                // throw.
+                // date. A month above 12 or a day beyond the month length is rejected below.
                 if (month == 0)
                 {
                     month = 1;
@@ -141,9 +140,9 @@ namespace ProLink.Density
                 {
                     day = 1;
                 }
-                // The year is always at least 1900 when MonthYear was read, so this check in
-                // effect only rejects an unread item or a missing day.
-                if (month > 0 && year > 0 && day > 0)
+                // The year is always at least 1900 when MonthYear was read, so this check
+                // rejects an unread item, a missing day, or a month or day out of range.
+                if (month > 0 && year > 0 && day > 0 && month <= 12 && day <= DateTime.DaysInMonth(year, month))
                 {
                     _DeviceWidget.SetValue("TransmitterInfoDate", new DateTime(year, month, day));
                 }
