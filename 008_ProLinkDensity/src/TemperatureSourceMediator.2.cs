@@ -621,6 +621,10 @@ namespace ProLink.Density
                     break;
             }
             //set the flag for enable gas -api /-cm/-ed enabling or disabling starts here.
+            if (eventArgs.Item.Name == "TemperatureAPI_CM")
+            {
+                Device.Write("EnableUseExternalTempForCalcs", !Convert.ToBoolean(eventArgs.Item.Value));
+            }
             if (eventArgs.Item.Name == "TemperatureModulousCompensation")
             {
                 if (Convert.ToBoolean(eventArgs.Item.Value))
