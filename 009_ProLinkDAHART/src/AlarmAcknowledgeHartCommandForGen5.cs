@@ -94,14 +94,16 @@ namespace ProLink.DA.HART
                         log.Error($"AlarmAcknowledgeHartCommand :: Write : Failed to convert the value");
                         return statusCode;
                     }
-                    if (int.TryParse(statusValue.Value.ToString(), out int currentValue) == false)
+                    var statusReadGood = StatusCode.IsGood(statusReadValue) && statusValue?.Value != null;
+                    int currentValue = 0;
+                    if (statusReadGood && int.TryParse(statusValue.Value.ToString(), out currentValue) == false)
                     {
                         log.Error($"AlarmAcknowledgeHartCommand :: Write : Failed to convert the value");
                         return statusCode;
                     }
                     // With a good read, bit valueToAck is cleared; for example value 3 with
                     // current 0x0F gives mask 0x08 and writes 0x07.
-                    if (StatusCode.IsGood(statusReadValue))
+                    if (statusReadGood)
                     {
                         var acknowledgeMask = 1 << valueToAck;
                         var newValue = currentValue & (~acknowledgeMask);
