@@ -73,8 +73,8 @@ namespace ProLink.DA.HART
 							itemsToRead.Add(new Item(parentReference.Name));
 
 							// The byte is read from the device so the other nibble keeps its
-							// current setting. If this read fails the field is skipped, and
-							// statusCode holds that failure only until ExecuteCommand replaces it.
+							// current setting. If this read fails, the write stops and that
+							// failure is returned.
 							statusCode = base.Read(context, itemsToRead, out readResults, out readDiagnostics);
 							if (StatusCode.IsGood(statusCode) && readResults.Contains(parentReference.Name))
 							{
@@ -102,6 +102,14 @@ namespace ProLink.DA.HART
 								// build on the first, instead of reading the device again and
 								// losing the first change.
 								readValues.Add(parentReference.Name, parentReference.Value);
+							}
+							else if (!StatusCode.IsGood(statusCode))
+							{
+								foreach (var failed in results)
+								{
+									failed.StatusCode = statusCode.Code;
+								}
+								return statusCode;
 							}
 						}
 						else
@@ -178,8 +186,7 @@ namespace ProLink.DA.HART
 			{
 				ItemValueResultCollection readResults = null;
 				DiagnosticInfoCollection readDiag = null;
-				// If this batch read fails, those parameters go out with no value; the failure
-				// status is then replaced by the ExecuteCommand result.
+				// If this batch read fails, the command is not sent and the failure is returned.
 				statusCode = base.Read(context, readItems, out readResults, out readDiag);
 				if (StatusCode.IsGood(statusCode))
 				{
@@ -190,6 +197,14 @@ namespace ProLink.DA.HART
 							param.Value = readResults[param.Name].Value;
 						}
 					}
+				}
+				else
+				{
+					foreach (var failed in results)
+					{
+						failed.StatusCode = statusCode.Code;
+					}
+					return statusCode;
 				}
 			}
 
@@ -229,9 +244,9 @@ namespace ProLink.DA.HART
 
 			ItemResultCollection results = new ItemResultCollection();
 			DiagnosticInfoCollection diagnostics = new DiagnosticInfoCollection();
-			// The collection overload's status and results are not passed back; this always
-			// returns Good and an empty result.
-			this.Write(context, itemsToWrite, out results, out diagnostics);
+			// The collection overload's status and first result are passed back.
+			statusCode = this.Write(context, itemsToWrite, out results, out diagnostics);
+			result = results.FirstOrDefault() ?? result;
 
 			return statusCode;
 		}
