@@ -34,9 +34,13 @@ namespace ProLink.DA.HART
             ItemValueResultCollection values = null;
             DiagnosticInfoCollection diagnosticInfo2 = null;
             // values[0] and values[1] are the two slot codes; values[2] is MilliampInputSource and
-            // exists only when the device type is not 0x47. The read status is overwritten by
-            // later writes.
+            // exists only when the device type is not 0x47. A failed read ends the write as Bad.
             returnValue = _identityChannel.Read(context, itemsToRead, out values, out diagnosticInfo2);
+            if (!StatusCode.IsGood(returnValue))
+            {
+                result.StatusCode = (uint)StatusCode.Bad.Code;
+                return StatusCode.Bad;
+            }
 
 
           // Value 3 sets the mA input to 157 and then frees any slot that holds 157, so the value
