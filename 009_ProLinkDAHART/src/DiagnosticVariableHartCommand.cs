@@ -35,6 +35,10 @@ namespace ProLink.DA.HART
             itemCollection.Add(finalAssemblyName);
             // The final assembly number is read first because every request pair must carry it.
             StatusCode statusCode = _dataSource.Read(new OperationContext(), itemCollection, out finalAssemblies, out diagnosticInfo);
+            if (!StatusCode.IsGood(statusCode) || finalAssemblies[FinalAssembly].Value == null)
+            {
+                return StatusCode.Bad;
+            }
             var paramCollection = new HartParameterCollection();            
             var itemNames = itemsToRead.Select(x => x.Name);
             foreach (var item in itemNames)
@@ -89,8 +93,12 @@ namespace ProLink.DA.HART
                 }
                 else
                 {
-                    // Only the last batch's status is returned.
-                    statusCode = Unpack(queryResult.Response.Data);
+                    // A failed batch's status is kept for the caller.
+                    StatusCode batchStatus = Unpack(queryResult.Response.Data);
+                    if (StatusCode.IsGood(statusCode))
+                    {
+                        statusCode = batchStatus;
+                    }
                 }
 
                 // Response parameters are copied into results by name; the extra index-1
