@@ -74,11 +74,14 @@ namespace ProLink.DA.HART
         var hartParameter = new HartParameter(hrTag.Name,
                                               hrTag.Length,
                                               hrTag.DataType);
-        // The new parameter is tested here, not the tag, so the tag's configured value is never
-        // copied into the request.
-        if (hartParameter.Value == null)
+        // Use the tag's configured value, or zero when none is set.
+        if (hrTag.Value == null)
         {
           hartParameter.Value = 0;
+        }
+        else
+        {
+          hartParameter.Value = hrTag.Value;
         }
         Request.Parameters.Add(hartParameter);
       }
