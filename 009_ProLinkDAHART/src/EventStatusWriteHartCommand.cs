@@ -154,8 +154,8 @@ namespace ProLink.DA.HART
         Request.Parameters.Add(hartParameter);
       }
 
-      // Read-back values fill only the parameters queued above, and a failed read leaves them
-      // empty.
+      // Read-back values fill only the parameters queued above, and a failed read stops the
+      // write.
       if (hartItemReadCollection.Count > 0)
       {
         ItemValueResultCollection hartItemReadResults = null;
@@ -170,6 +170,10 @@ namespace ProLink.DA.HART
               hp.Value = hartItemReadResults[hp.Name].Value;
             }
           }
+        }
+        else
+        {
+          return statusCode;
         }
       }
 
@@ -187,7 +191,7 @@ namespace ProLink.DA.HART
     }
 
     /// <summary>
-    /// This forwards to the collection Write and ignores its outcome, so Good is always returned.
+    /// This forwards to the collection Write and returns its status and item result.
     /// </summary>
     public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
     {
@@ -199,7 +203,9 @@ namespace ProLink.DA.HART
       diagnosticInfo = new DiagnosticInfo();
       ItemResultCollection results = new ItemResultCollection();
       DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-      Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      statusCode = Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      foreach (ItemResult itemResult in results)
+        result = itemResult;
 
       return statusCode;
     }
