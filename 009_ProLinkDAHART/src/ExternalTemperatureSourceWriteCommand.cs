@@ -106,14 +106,15 @@ namespace ProLink.DA.HART
                     _CleanWriteStatus = _HartCommand.Write(context, new ItemValue("EnableExternalTemperatureforGasCalc", (bool)false), out countSetResult, out diagnosticInfo);
                 }
 
-                // The statuses of the last two writes never reach result.StatusCode, so a failure
-                // at this point is not reported in the item result.
+                // The statuses of the last two writes are copied to result.StatusCode once the
+                // chain ends.
                 if (StatusCode.IsGood(_CleanWriteStatus))
                 {
                     ItemResult countSetResult = null;
 
                     _CleanWriteStatus = _HartCommand.Write(context, new ItemValue("EnableExternalTempVisc", (bool)false), out countSetResult, out diagnosticInfo);
                 }
+                result.StatusCode = (StatusCode)_CleanWriteStatus.Code;
             }
             // Value 0 only clears the slots and does not change any compensation flag.
             if (Convert.ToInt32(itemToWrite.Value) == 0)
@@ -149,10 +150,9 @@ namespace ProLink.DA.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                // Each item's result is overwritten by this return value, so every item is
-                // reported Good.
+                // Each item's own result is kept unless this return value reports a failure.
                 _ReturnStatus = Write(context, item, out result, out diagInfo);
-                result.StatusCode = _ReturnStatus;
+                result.StatusCode = StatusCode.IsGood(_ReturnStatus) ? result.StatusCode : _ReturnStatus;
                 results.Add(result);
             }
             return _ReturnStatus;
