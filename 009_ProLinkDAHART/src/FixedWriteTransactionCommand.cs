@@ -160,14 +160,26 @@ namespace ProLink.DA.HART
                 DiagnosticInfoCollection idic = null;
                 status = base.Read(context, readCollection, out itemResultCollection, out idic);
 
-                // If the read fails, those fields stay unset, and the command is still executed
-                // with them.
+                // If the read fails, the command is not executed and the read status is returned
+                // for every item.
                 if (StatusCode.IsGood(status))
                 {
                     foreach (HartParameter param in Request.Parameters.Where(x => itemResultCollection.Contains(x.Name)))
                     {
                         param.Value = itemResultCollection[param.Name].Value;
                     }
+                }
+                else
+                {
+                    foreach (ItemValue item in itemsToWrite)
+                    {
+                        ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
+                        result.StatusCode = status;
+
+                        results.Add(result);
+                    }
+
+                    return status;
                 }
             }
 
