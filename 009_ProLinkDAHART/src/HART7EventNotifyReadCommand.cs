@@ -72,7 +72,9 @@ namespace ProLink.DA.HART
       var eventStatusResults = new ItemValueResultCollection();
       var eventStatusItemsToRead = new ItemCollection();
       eventStatusItemsToRead.Add(new Item("EventStatus"));
-      base.Read(context, eventStatusItemsToRead, out eventStatusResults, out diagnosticInfo);
+      statusCode = base.Read(context, eventStatusItemsToRead, out eventStatusResults, out diagnosticInfo);
+      if (statusCode != StatusCode.Good || eventStatusResults == null || eventStatusResults.Count == 0)
+        return statusCode;
 
       // set value and status code for each read item
       var result = new ItemValueResult();
@@ -86,7 +88,7 @@ namespace ProLink.DA.HART
         result.Value = 1;
       values.Add(result);
 
-      // Good is returned whatever the base read returned.
+      // Good is returned once the base read has succeeded.
       return StatusCode.Good;
     }
 
