@@ -57,7 +57,17 @@ namespace ProLink.DA.HART
       var eventStatusResults = new ItemValueResultCollection();
       var eventStatusItemsToRead = new ItemCollection();
       eventStatusItemsToRead.Add(new Item("EventStatus"));
-      base.Read(context, eventStatusItemsToRead, out eventStatusResults, out diagnosticInfo);
+      statusCode = base.Read(context, eventStatusItemsToRead, out eventStatusResults, out diagnosticInfo);
+      if (statusCode != StatusCode.Good)
+      {
+        foreach (ItemValue itemToWrite in itemsToWrite)
+        {
+          var itemResult = new ItemResult(new ItemIdentifier(itemToWrite.Name));
+          itemResult.StatusCode = statusCode;
+          results.Add(itemResult);
+        }
+        return statusCode;
+      }
 
       const int eventBit = 0x01;
       var eventNotifyItemValues = new ItemValueCollection();
@@ -84,8 +94,8 @@ namespace ProLink.DA.HART
     }
 
     /// <summary>
-    /// The single-item overload forwards to the collection overload, and its result, diagnostics
-    /// and status stay at their new defaults.
+    /// The single-item overload forwards to the collection overload, and its result and status
+    /// come from that overload while its diagnostics stay at their new defaults.
     /// </summary>
     public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
     {
@@ -97,7 +107,8 @@ namespace ProLink.DA.HART
       diagnosticInfo = new DiagnosticInfo();
       ItemResultCollection results = new ItemResultCollection();
       DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-      Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      statusCode = Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      result = results[0];
       
       return statusCode;
     }
