@@ -61,6 +61,12 @@ namespace ProLink.DA.HART
             catch (Exception ex)
             {
                 log.Error(ex);
+                _RetryCount = 0;
+                _SendState = DataSendState.None;
+                if (m_CurrentRequest != null)
+                {
+                    m_CurrentRequest.AsyncResult.IsCompleted = true;
+                }
             }
         } //Send
 
@@ -97,6 +103,17 @@ namespace ProLink.DA.HART
             if (((_CurrentPosition + SQUARE_OFF_BUFFER) + requestedByes) >= MAX_BUFFER)
             {
                 Resize();
+                if (_CurrentPosition >= MAX_BUFFER)
+                {
+                    // Nothing could be compacted; drop the unframed bytes
+                    _CurrentPosition = 0;
+                    _ProcessCursorPosition = 0;
+                    _FrameStart = 0;
+                    _FramePosition = 0;
+                    _CountingPreample = false;
+                    _FrameState = HartFrameState.None;
+                    _ResponseFrame.Clear();
+                }
             }
 
             return (_ReadBuffer + _CurrentPosition);
