@@ -336,15 +336,14 @@ namespace ProLink.DA.HART
 
             foreach (HartParameter parameter in Request.Parameters)
             {
-                // An Int16 value above 32767 stops packing: this and later parameters are left as
-                // zero bytes while the buffer keeps its full length. Convert.ToUInt32 throws on a
-                // negative value.
+                // An Int16 value above 32767 throws ArgumentOutOfRangeException and no frame is
+                // built. Convert.ToUInt32 throws on a negative value.
                 if(parameter.DataType == "Int16")
                 {
                     UInt32 checkVal = Convert.ToUInt32(parameter.Value);
                     if(checkVal > Int16.MaxValue)
                     {
-                        break;
+                        throw new ArgumentOutOfRangeException(parameter.Name, "Int16 parameter value is out of range.");
                     }
                 }
                 Array.Copy(parameter.Pack(), 0, buffer, nextStart, parameter.Length);
