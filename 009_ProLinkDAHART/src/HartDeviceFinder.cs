@@ -295,8 +295,11 @@ namespace ProLink.DA.HART
                     if (_DeviceInformation.VendorCode == 38)
                     {
                         log.Info("Pelvato Device Connected");
-                        _DeviceInformation.FieldDeviceRevision = Convert.ToInt16(valueCollection["RevLevelXmtrSpecificDoc"].Value);
-                        _DeviceInformation.UniversalRevision = Convert.ToInt16(valueCollection["RevLevelUnivCmdDoc"].Value);
+                        if (valueCollection.HasValidValue("RevLevelXmtrSpecificDoc") && valueCollection.HasValidValue("RevLevelUnivCmdDoc"))
+                        {
+                            _DeviceInformation.FieldDeviceRevision = Convert.ToInt16(valueCollection["RevLevelXmtrSpecificDoc"].Value);
+                            _DeviceInformation.UniversalRevision = Convert.ToInt16(valueCollection["RevLevelUnivCmdDoc"].Value);
+                        }
                     }
 
                     if (!_DoOnce)
