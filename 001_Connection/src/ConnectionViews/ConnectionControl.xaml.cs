@@ -3,6 +3,7 @@ using ProLink.Core;
 using Connection.ConnectionViews.ConnectionModels;
 using System.Windows;
 using System;
+using System.Linq;
 using Unity;
 using System.Windows.Input;
 using Connection.ConnectionViews.ConnectionModels;
@@ -67,12 +68,11 @@ namespace Connection.ConnectionViews
         }
 
         /// <summary>
-        /// Blocks any non-digit keystroke in the address box. Convert.ToChar throws if e.Text is
-        /// not exactly one character.
+        /// Blocks any non-digit keystroke in the address box.
         /// </summary>
         private void tbAddress_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (!char.IsDigit(Convert.ToChar(e.Text)))
+            if (!e.Text.All(char.IsDigit))
             {
                 e.Handled = true;
             }
