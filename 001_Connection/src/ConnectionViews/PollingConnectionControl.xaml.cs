@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Net;
@@ -184,11 +185,11 @@ namespace Connection.ConnectionViews
 
         /// <summary>
         /// Only digits, commas and hyphens get through; any other typed text is marked handled and
-        /// dropped. Convert.ToChar throws if e.Text is not exactly one character.
+        /// dropped.
         /// </summary>
         private void tbFileName_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            if (!(char.IsDigit(Convert.ToChar(e.Text)) || (e.Text == ",") || (e.Text == "-")))
+            if (!e.Text.All(c => char.IsDigit(c) || c == ',' || c == '-'))
             {
                 e.Handled = true;
             }
