@@ -170,6 +170,9 @@ namespace Connection.ConnectionViews.ConnectionModels
             if(this._DeviceConnector != null)
             {
                 this._DeviceConnector.StopDeviceConnection();
+                this._DeviceConnector.ConnectionInProgress -= this.connection_ConnectionInProgress;
+                this._DeviceConnector.ConnectionCompleted -= this.connection_ConnectionCompleted;
+                this.IsConnectionInProgress = false;
                 this._DeviceConnector = null;
             }
         }
@@ -194,7 +197,7 @@ namespace Connection.ConnectionViews.ConnectionModels
                 this.StopConnection();
 
             this._DeviceConnector = new DeviceConnector(this._Container);
-            // These handlers are detached again in connection_ConnectionCompleted.
+            // These handlers are detached again in connection_ConnectionCompleted or StopConnection.
             this._DeviceConnector.ConnectionInProgress += connection_ConnectionInProgress;
             this._DeviceConnector.ConnectionCompleted += connection_ConnectionCompleted;
             this._DeviceConnector.ConnectDevice(serverUrl, connectionStrings, false);
