@@ -909,14 +909,18 @@ namespace Connection.ConnectionViews.ConnectionModels
         }
 
         /// <summary>
-        /// Stops a running polled-device connect. The handlers are not detached here, so an event
-        /// raised later can still reach this model.
+        /// Stops a running polled-device connect and detaches its handlers, so no event raised
+        /// later reaches this model.
         /// </summary>
         public void StopPollConnect()
         {
             if (null != _PollDeviceConnector)
             {
                 _PollDeviceConnector.StopDeviceConnection();
+                _PollDeviceConnector.ConnectionInProgress -= new DeviceConnectionDelegate(_PollDeviceConnector_ConnectionInProgress);
+                _PollDeviceConnector.ConnectionCompleted -= new DeviceConnectionDelegate(_PollDeviceConnector_ConnectionCompleted);
+                PollConnectionInProgress = false;
+                PollDeviceConnectionInProgress = false;
                 _PollDeviceConnector = null;
             }
         }
