@@ -1099,14 +1099,17 @@ namespace Connection
         }
 
         /// <summary>
-        /// Stops a running connection attempt. The connector is set to null without unhooking its
-        /// handlers.
+        /// Stops a running connection attempt, unhooks its handlers and sets the connector to null.
         /// </summary>
         public void StopPollConnect()
         {
             if (_PollDeviceConnector != null)
             {
                 _PollDeviceConnector.StopDeviceConnection();
+                _PollDeviceConnector.ConnectionInProgress -= _PollDeviceConnector_ConnectionInProgress;
+                _PollDeviceConnector.ConnectionCompleted -= _PollDeviceConnector_ConnectionCompleted;
+                PollConnectionInProgress = false;
+                PollDeviceConnectionInProgress = false;
                 _PollDeviceConnector = null;
             }
         }
