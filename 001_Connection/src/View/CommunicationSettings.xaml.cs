@@ -272,6 +272,10 @@ namespace Connection.View
             if(this.connector != null)
             {
                 this.connector.StopDeviceConnection();
+                this.connector.ConnectionInProgress -=
+                    this._ConnectionService_ConnectionInProgress;
+                this.connector.ConnectionCompleted -=
+                    this._ConnectionService_ConnectionCompleted;
                 this.connector = null;
             }
 
@@ -412,8 +416,8 @@ namespace Connection.View
                 this._DeviceCommunicationViewModel.IsConnectionInProgress = false;
             }
             // The handlers are detached and the connector is dropped before the window may close,
-            // so a late event from this connector no longer reaches the page. After Cancel the
-            // connector is already null, so this block is skipped.
+            // so a late event from this connector no longer reaches the page. Cancel detaches them
+            // itself, so a cancelled connector does not reach this handler.
             if(this.connector != null)
             {
                 this.connector.ConnectionInProgress -=
