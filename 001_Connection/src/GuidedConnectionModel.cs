@@ -462,6 +462,13 @@ namespace Connection
             this.IsPollInProgress = true;
             this.CurrentPollDevice = "";
             string _ServerUrl = System.Configuration.ConfigurationSettings.AppSettings["OPCUAServiceUrl"];
+            // A previous finder is stopped and its handlers detached before a new finder replaces it.
+            if (this._DeviceFinder != null)
+            {
+                this._DeviceFinder.IsStopPolling = true;
+                this._DeviceFinder.DevicePollInProgress -= new DevicePollDelegate(_ConnectionService_PollInProgress);
+                this._DeviceFinder.DevicePollCompleted -= new DevicePollDelegate(_ConnectionService_PollCompleted);
+            }
             this._DeviceFinder = new DeviceFinder(_Container);
             this._DeviceFinder.DevicePollInProgress += new DevicePollDelegate(_ConnectionService_PollInProgress);
             this._DeviceFinder.DevicePollCompleted += new DevicePollDelegate(_ConnectionService_PollCompleted);
