@@ -2295,6 +2295,13 @@ namespace Connection
         {
             ValidatePollRangeValue(ref addressRange);
             IsPollInProgress = true;
+            // A previous finder is stopped and its handlers detached before a new finder replaces it.
+            if (finder != null)
+            {
+                finder.IsStopPolling = true;
+                finder.DevicePollCompleted -= new DevicePollDelegate(_connectionService_DevicePollCompleted);
+                finder.DevicePollInProgress -= new DevicePollDelegate(_connectionService_DevicePollInProgress);
+            }
             finder = new DeviceFinder(_container);
             finder.DevicePollInProgress += new DevicePollDelegate(_connectionService_DevicePollInProgress);
             finder.DevicePollCompleted += new DevicePollDelegate(_connectionService_DevicePollCompleted);
