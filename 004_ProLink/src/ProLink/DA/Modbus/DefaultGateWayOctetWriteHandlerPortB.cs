@@ -29,7 +29,7 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// Writes the four octets in order. The returned status reflects the first failing write, after
-        /// which the remaining octets are skipped, and every exception is only logged.
+        /// which the remaining octets are skipped, and every exception is logged and rethrown.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -44,7 +44,7 @@ namespace ProLink.DA.Modbus
                 var ipOctet2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayPortBOctet2");
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayPortBOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DefaultGateWayPortBOctet4");
-                // An unparseable string throws here. It is logged, and Good is returned without
+                // An unparseable string throws here. It is logged and rethrown without
                 // writing.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
@@ -65,6 +65,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                throw;
             }
 
             return statusCode;
