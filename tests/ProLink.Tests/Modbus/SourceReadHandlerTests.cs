@@ -57,5 +57,25 @@ namespace ProLink.Tests.Modbus
                 source.Disconnect();
             }
         }
+
+        [Fact]
+        public void ApplicationManualValue_ReadsBackTheWrittenValueWithAGoodStatus()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            try
+            {
+                new ApplicationManualValueWriteHandler(source).Write(new OperationContext(), new ItemValue("MassFlowCutoff", "0.5"), out ItemResult written, out DiagnosticInfo writeInfo);
+
+                new ApplicationManualValueReadHandler(source).Read(new OperationContext(), new Item("MassFlowCutoff"), out ItemValueResult result, out DiagnosticInfo diagnosticInfo);
+
+                Assert.Equal("0.5", result.Value);
+                Assert.True(StatusCode.IsGood(result.StatusCode), result.StatusCode.ToString());
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
     }
 }
