@@ -39,7 +39,7 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressOctet4");
                 // Parse throws on malformed text. That exception lands in the general catch, which
-                // only logs it and returns Good with nothing written.
+                // logs it and returns Bad with nothing written.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // Each write is separate, so a failure partway through leaves the earlier octets
@@ -68,6 +68,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
             }
 
             return statusCode;
