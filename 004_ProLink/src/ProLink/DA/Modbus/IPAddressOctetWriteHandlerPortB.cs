@@ -22,8 +22,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes the four octets in order. The returned status comes from the first write, and
-        /// result.StatusCode from the last.
+        /// Writes the four octets in order. The returned status comes from the first write that is
+        /// not Good, and result.StatusCode from the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -46,13 +46,16 @@ namespace ProLink.DA.Modbus
                 // updated address.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
 
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
 
                 result.StatusCode = resultOut.StatusCode;
             }
