@@ -27,8 +27,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes octets 1 to 4 in order. The returned status comes from the first write, and
-        /// result.StatusCode from the last.
+        /// Writes octets 1 to 4 in order. The returned status comes from the first write that is not
+        /// Good, and result.StatusCode from the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -50,12 +50,15 @@ namespace ProLink.DA.Modbus
                 // A failure after the first write leaves the mask partly updated.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (ConfigurationException e)
