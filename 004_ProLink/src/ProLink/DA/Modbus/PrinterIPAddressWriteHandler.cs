@@ -21,8 +21,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes the octets in order 1 to 4. The returned status reflects only the first write,
-        /// and result.StatusCode reflects the last.
+        /// Writes the octets in order 1 to 4. The returned status reflects the first write that is
+        /// not Good, and result.StatusCode reflects the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -37,19 +37,22 @@ namespace ProLink.DA.Modbus
                 var ipOctet2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PrinterIPAddrOctet2");
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PrinterIPAddrOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PrinterIPAddrOctet4");
-                // An unparseable string throws here. The general catch logs it and Good is
+                // An unparseable string throws here. The general catch logs it and Bad is
                 // returned without any write.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // Earlier octets stay written if a later write throws.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (ConfigurationException e)
@@ -61,6 +64,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
             }
 
             return statusCode;
