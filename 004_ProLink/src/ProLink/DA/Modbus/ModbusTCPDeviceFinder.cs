@@ -292,6 +292,8 @@ namespace ProLink.DA.Modbus
                     {
                         DeviceInformationDefinition node = null;
                         deviceInfo.DeviceTypeCode = Convert.ToInt32(readResult.Value);
+                        // Fills the vendor code before the registry lookups below use it.
+                        FillDeviceInfo(deviceInfo);
                         // Type code 61 needs the board type and a second read to choose its
                         // information entry; board 22 uses ForkType, 21 uses GasMeasurementType,
                         // and any other board gets 0.
@@ -313,8 +315,6 @@ namespace ProLink.DA.Modbus
                                     deviceInfo.OrionDeviceType = Convert.ToInt32(orion_dev_type["GasMeasurementType"].Value);
                                 else
                                     deviceInfo.OrionDeviceType = 0;
-                                // VendorCode is only filled later by FillDeviceInfo, so this
-                                // lookup uses whatever value the identity held when it was built.
                                 node = DeviceRegistry.Configuration.GetOrionDeviceInformation(deviceInfo.VendorCode.ToString(), deviceInfo.DeviceTypeCode.ToString(), deviceInfo.BoardType.ToString(), deviceInfo.OrionDeviceType.ToString());
                             }
                         }
@@ -367,7 +367,6 @@ namespace ProLink.DA.Modbus
                         //Add device to a List
                         AddDeviceList(deviceInfo);
                         log.Debug("Device Finder found the  device : Device Type code " + readResult.Value?.ToString());
-                        FillDeviceInfo(deviceInfo);
                     }
                     else
                     {
