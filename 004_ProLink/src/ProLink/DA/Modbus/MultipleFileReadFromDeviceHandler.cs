@@ -683,8 +683,9 @@ namespace ProLink.DA.Modbus
                     statusCode = GetFileException(ref exceptionValueAfter);
                 }
             }
-            // Completed is set last, replacing any failure or cancel status set inside the loop.
-            this.OperationStatus = Core.FileTransferStatus.OperationCompleted;
+            // Completed is reported only when no failure or cancel was recorded inside the loop.
+            if (Core.FileTransferStatus.Initiated == this.OperationStatus)
+                this.OperationStatus = this.StopWorkerThread ? Core.FileTransferStatus.OperationCanceled : Core.FileTransferStatus.OperationCompleted;
             m_DataSource.SetDatatoCache("FileTransferStatus", OperationStatus);
         }
     }
