@@ -67,6 +67,19 @@ namespace ProLink.Tests.Modbus
         }
 
         [Fact]
+        public void Tcp_FinderReportsNoPollErrorWhenTheMeterIsFound()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            NamedProperties properties = standIn.ConnectionProperties(Tcp);
+            IDeviceFinder finder = ChannelFactory.GetDeviceFinder(properties);
+            finder.Initialize(properties);
+            finder.Find();
+
+            Assert.Single(finder.GetDeviceList());
+            Assert.Empty(finder.GetErrors());
+        }
+
+        [Fact]
         public void Tcp_WrittenHoldingRegisterReadsBack_AndAnExceptionResponseIsTheCallersError()
         {
             using var standIn = ModbusStandIn.Tcp();
