@@ -93,7 +93,7 @@ namespace Pelvato.Device
         {
             try
             {
-                return (short)(Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value) * 100);
+                return (short)(long)(Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value) * 100);
             }
             catch (System.Exception exception)
             {
