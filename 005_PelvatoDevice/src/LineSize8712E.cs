@@ -50,7 +50,7 @@ namespace Pelvato.Device
             {
                 // Example: 1.5 becomes 150. The cast truncates, so values past the Int16 range do
                 // not survive intact.
-                return (Int16)((Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value)) * 100);
+                return (Int16)(long)((Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value)) * 100);
             }
             catch (Exception Ex)
             {
