@@ -41,13 +41,13 @@ namespace Pelvato.Device
         {
             try
             {
-                return (short)(Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value) * 100);
+                return (short)(long)(Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value) * 100);
             }
             catch (System.Exception exception)
             {
                 log.Error(" Error while executing Event notification's Methods", exception);
+                throw;
             }
-            return 0;
         }
 
         public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
