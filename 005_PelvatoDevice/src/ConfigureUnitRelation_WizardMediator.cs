@@ -312,7 +312,7 @@ namespace Pelvato.Device
         }
         /// <summary>
         /// Returns the item value times 100 as a short, for example 2.5 becomes 250. Gives 0 when
-        /// the item or its value is missing or cannot be converted.
+        /// the item or its value is missing; a value that cannot be converted is rethrown.
         /// </summary>
         public short GetConvertedValue(string ItemName)
         {
@@ -321,15 +321,16 @@ namespace Pelvato.Device
                 DataItem item = this._DeviceWidget.GetItem(ItemName);
                 if (item != null && item.Value != null)
                 {
-                    // The float is truncated toward zero by the cast, so 1.237 becomes 123.
-                    return (short)(Convert.ToSingle(item.Value) * 100);
+                    // The value is truncated toward zero by the cast, so 1.237 becomes 123.
+                    return (short)(long)(Convert.ToDecimal(item.Value) * 100);
                 }
             }
 
             catch (Exception ex)
             {
-                // The exception is logged and swallowed, so callers get 0 instead of an error.
+                // The exception is logged and rethrown, so no 0 is written in its place.
                 log.Error(" Error while executing Event notification's Methods", ex);
+                throw;
 
             }
             return 0;
