@@ -55,8 +55,8 @@ namespace Pelvato.Device
         }
         /// <summary>
         /// Returns the item value times 100 truncated to short, e.g. 3.999 gives 399. On a parse
-        /// error or a missing item it logs and returns 0; a product beyond short range is not
-        /// caught.
+        /// error or a missing item it logs and rethrows, so no 0 is written; a product beyond
+        /// short range is not caught.
         /// </summary>
         public short GetConvertedValue(String ItemName)
         {
@@ -69,6 +69,7 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 log.Error<Exception>(" Error while executing Event notification's Methods", ex);
+                throw;
             }
             
             return convertedValuetoShort;
