@@ -51,7 +51,7 @@ namespace Pelvato.Device
 
         /// <summary>
         /// Returns the widget value times 100, truncated to short, for example 2.375 gives 237; any
-        /// conversion error is logged and returns 0.
+        /// conversion error is logged and rethrown, so no 0 is written.
         /// </summary>
         public short GetConvertedValue(string ItemName)
         {
@@ -64,8 +64,8 @@ namespace Pelvato.Device
             catch (Exception Ex)
             {
                 log.Error(" Error while executing Event notification's Methods", Ex);
+                throw;
             }
-            return 0;
 
         }
     }
