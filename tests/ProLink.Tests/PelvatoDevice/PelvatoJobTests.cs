@@ -139,6 +139,23 @@ namespace ProLink.Tests.PelvatoDevice
             });
         }
 
+        [Fact]
+        public void DeviceSetup_WritesTheTubeSizeInWholeHundredths()
+        {
+            WithDevice(2, device =>
+            {
+                // DeviceSetUpConfigurationMediator, as DeviceSetupConfigurationWidget names it.
+                DeviceWidget widget = Open(device, "DeviceSetupConfigurationWidget", "flow_tube_size");
+                widget.SetUserValue("flow_tube_size", 1.05f);
+                ItemValueCollection pending = widget.GetHotItems();
+                widget.ClearHotItemsBySource("Screen");
+                Assert.True(StatusCode.IsGood(widget.WriteHotItems(pending)));
+
+                // 1.05 is 105 hundredths, not 104.
+                Assert.Equal(105f, Convert.ToSingle(SimulatedDevices.Read(device, "flow_tube_size")));
+            });
+        }
+
         /// <summary>The device's licence state read twice, as the licence subscription polls it: the change is what the feature hears.</summary>
         private static void Poll(ClientNDDADevice device, string item, object value, string feature)
         {
