@@ -67,6 +67,12 @@ namespace Pelvato.Device
                     // failed read is judged only by the values in ResultCollection.
                     result = Device.Read(new OperationContext(), parameters, out ResultCollection, out DiagnosticInfo);
                     retryCount = retryCount + 1;
+                    if (ResultCollection.Count == 0)
+                    {
+                        ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("SelfLooptestAbortMessage"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Warning);
+                        SelfTest.Enabled = true;
+                        return true;
+                    }
                 }
                 while (IsDeviceBusy(ResultCollection) && (retryCount < 5));
 
