@@ -112,12 +112,16 @@ namespace Pelvato.Device
                     }
 
                     // In simulation no progress thread is started, so the status stays InProgress
-                    // and the widget stays disabled.
+                    // and the widget is re-enabled here.
                     if (!this.Device.IsFeatureEnabled("IsSimulation"))
                     {
                         thread = new Thread(this.StartSelfTestProgress);
                         thread.IsBackground = true;
                         thread.Start();
+                    }
+                    else
+                    {
+                        this._DeviceWidget.PublishState("Enabled");
                     }
                 }
                 else
@@ -286,6 +290,7 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 this.Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
+                statusControl.SetStatus("failed");
                 log.Error("Exception occured in the class :: SelfTestOperation8712E" + ex.Message);
             }
 
