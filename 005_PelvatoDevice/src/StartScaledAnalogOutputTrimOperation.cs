@@ -388,6 +388,13 @@ namespace Pelvato.Device
                     }
                 }
 
+                // As on the 4 mA path, missing or unparsable range items stop the trim before any
+                // write.
+                if (!(analogOutputOld is float))
+                {
+                    _statusCode = StatusCode.Bad;
+                    return _statusCode;
+                }
                 item = new ItemValue();
                 // The 20 mA trim writes to a separate point from the 4 mA trim, using the same
                 // range mapping.
