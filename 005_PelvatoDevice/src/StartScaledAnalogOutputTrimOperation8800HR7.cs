@@ -521,6 +521,12 @@ namespace Pelvato.Device
                     }
                 }
 
+                // As on the 4 mA path, missing or unparsable range items write nothing.
+                if (!(value is float))
+                {
+                    this._statusCode = StatusCode.Bad;
+                    return this._statusCode;
+                }
                 ItemValue params1 = new ItemValue
                 {
                     Name = "MEAS_PV_CURR_LEVEL_20mA",
