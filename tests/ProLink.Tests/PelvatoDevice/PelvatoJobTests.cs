@@ -97,6 +97,32 @@ namespace ProLink.Tests.PelvatoDevice
         }
 
         [Fact]
+        public void ScaledTrim_ARangeWithEqualEndsWritesNoMeasuredCurrent()
+        {
+            // The 8712H's scaled trim: its range page, then the 4 mA point's reading in that range.
+            ClientNDDADevice device = SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=12;ADDRESS=1;VERSION=5;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=38;Protocol=2;");
+            try
+            {
+                DeviceWidget range = Open(device, "SetScaledRangeOutputWidget", "SetLow", "SetHigh");
+                range.SetUserValue("SetLow", 10f);
+                range.SetUserValue("SetHigh", 10f);
+                DeviceWidget point = Open(device, "4mAScaledTrim1OutputWidget", "SetScaleOutput");
+                point.SetUserValue("SetScaleOutput", 5f);
+
+                IOperation operation = point.GetOrCreateOperation("StartScaledAnalogTrim");
+                operation.Device = device;
+                operation.ResourceProvider = device.ResourceProvider;
+                Assert.False(operation.Execute());
+                Assert.Equal(4f, Convert.ToSingle(SimulatedDevices.Read(device, "MEAS_PV_CURR_LEVEL")));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
         public void SignalProcessing_TheOperationRecordsTheStatusThatTheFeatureReports()
         {
             WithDevice(2, device =>
