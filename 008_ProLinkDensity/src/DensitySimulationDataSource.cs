@@ -679,8 +679,8 @@ namespace ProLink.Density
                                 }
                             }
                         }
-                        // A simulator that reports false marks the item with the device-failure
-                        // status; an exception is only logged and leaves it Good.
+                        // A simulator that reports false or throws marks the item with the
+                        // device-failure status.
                         if (!simulator.Write(itemToWrite.Value))
                         {
                             tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
@@ -690,6 +690,7 @@ namespace ProLink.Density
                     {
                         log.Error("Error while writing to simulator " + ex.Message);
                         log.Debug(ex);
+                        tempResult.StatusCode = (StatusCode)DeviceFailureStatus;
                     }
                 }
                 else
