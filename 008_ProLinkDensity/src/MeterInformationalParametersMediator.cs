@@ -85,9 +85,8 @@ namespace ProLink.Density
         public void SetDate()
         {
             ProLink.Core.Client.DataItem infoDate = _DeviceWidget.GetItem("TransmitterInfoDate");
-            // HART path: the default is 1 January 1900, used for any part that is unread. The
-            // DateTime constructor throws if the formatters return an impossible date, such as 31
-            // February.
+            // HART path: the default is 1 January 1900, used for any part that is unread. An
+            // impossible date from the formatters, such as 31 February, is not set.
             if (this.Device.IsFeatureEnabled("IsHart"))
             {
                 //Calculate date via DAY,MONTH and YEAR
@@ -110,7 +109,10 @@ namespace ProLink.Density
                 }
 
                 // infoDate is not null-checked here. A missing TransmitterInfoDate item throws.
-                infoDate.SetValue(new DateTime(year, month, day));
+                if (month > 0 && day > 0 && month <= 12 && day <= DateTime.DaysInMonth(year, month))
+                {
+                    infoDate.SetValue(new DateTime(year, month, day));
+                }
             }
             else
             {
