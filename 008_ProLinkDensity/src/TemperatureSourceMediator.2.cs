@@ -616,7 +616,7 @@ namespace ProLink.Density
                     EnableDisable_TempSource();
                     break;
 
-                case "TemperaturePollingSlot":
+                case "TemperaturePollingSlotExt":
                     EnableDisable_PollingSlotGroup();
                     break;
             }
