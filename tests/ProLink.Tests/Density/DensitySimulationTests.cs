@@ -85,6 +85,19 @@ namespace ProLink.Tests.Density
         }
 
         [Fact]
+        public void Write_AValueTheMeterCannotTakeIsReportedAsFailed()
+        {
+            IDataSource dataSource = DensityMeter.Connect(0).DataSource;
+
+            // Text in the density field: the meter keeps its density and the write is not Good.
+            ItemResult result;
+            DiagnosticInfo diagnosticInfo;
+            Assert.False(StatusCode.IsGood(dataSource.Write(new OperationContext(), new ItemValue("LineDensity", "abc"), out result, out diagnosticInfo)));
+            Assert.False(StatusCode.IsGood(result.StatusCode));
+            Assert.Equal(998.2f, Read(dataSource, "LineDensity"));
+        }
+
+        [Fact]
         public void GasCalibration_TheMeterConfirmsARunWhileItRunsOnTheCalibrationGas()
         {
             IDataSource dataSource = DensityMeter.Connect(0, DensityMeter.GasBoard).DataSource;
