@@ -194,7 +194,7 @@ namespace Pelvato.Device
             }
 
             // If the reads failed, the indexer or a null collection throws here. The catch clears
-            // the busy flag, and the status is left unchanged.
+            // the busy flag and shows the test as failed.
             try
             {
                 if (Convert.ToBoolean(valueResultCollection["PULSE_OUT_FIXED"].Value))
@@ -237,6 +237,7 @@ namespace Pelvato.Device
             {
                 base.Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
                 log.Error("Exception occured in the class :: OperationSelfTest" + e.Message);
+                selfStatus.SetStatus("failed");
             }
 
             base._DeviceWidget.PublishState("Enabled");
