@@ -120,36 +120,38 @@ namespace IxleRia.Controls
             {
                 return;
             }
-            char c = Convert.ToChar(e.Text);
-
-            // The check uses char.IsLetter and char.IsDigit, which accept any Unicode letter or
-            // decimal digit, not just ASCII.
-            switch (wtDataType)
+            // A composition can carry more than one character, so each one is checked.
+            foreach (char c in e.Text)
             {
-                case DataType.String:
-                    if (!char.IsLetter(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                case DataType.Int:
-                    if (!char.IsDigit(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
-                // Float adds no restriction here, so any character is accepted.
-                case DataType.Float:
-                    break;
+                // The check uses char.IsLetter and char.IsDigit, which accept any Unicode letter or
+                // decimal digit, not just ASCII.
+                switch (wtDataType)
+                {
+                    case DataType.String:
+                        if (!char.IsLetter(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    case DataType.Int:
+                        if (!char.IsDigit(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                    // Float adds no restriction here, so any character is accepted.
+                    case DataType.Float:
+                        break;
 
-                case DataType.AlphaNumNoSpace:
-                    // Spaces and punctuation fail both tests and are rejected, which keeps this
-                    // type free of typed spaces.
-                    if (!char.IsLetter(c) && !char.IsDigit(c))
-                    {
-                        e.Handled = true;
-                    }
-                    break;
+                    case DataType.AlphaNumNoSpace:
+                        // Spaces and punctuation fail both tests and are rejected, which keeps this
+                        // type free of typed spaces.
+                        if (!char.IsLetter(c) && !char.IsDigit(c))
+                        {
+                            e.Handled = true;
+                        }
+                        break;
+                }
             }
         }
 
