@@ -471,13 +471,14 @@ namespace ProLink.Controls
             }
         }
         /// <summary>
-        /// Codes 0, 1 and 2 give None, One and Two; any other code leaves the stop bits unchanged.
+        /// Codes 0, 1 and 2 give One, One and Two, as a port cannot be opened with no stop bits;
+        /// any other code leaves the stop bits unchanged.
         /// </summary>
         public void GetUpdatedStopBits(ModbusSerialRTUChannel channel, string newStopBits)
         {
             if (newStopBits == "0")
             {
-                channel.m_PortStopBits = System.IO.Ports.StopBits.None;
+                channel.m_PortStopBits = System.IO.Ports.StopBits.One;
             }
             else if (newStopBits == "1")
             {
@@ -508,7 +509,7 @@ namespace ProLink.Controls
         {
             if (newStopBits == "0")
             {
-                channel.m_PortStopBits = System.IO.Ports.StopBits.None;
+                channel.m_PortStopBits = System.IO.Ports.StopBits.One;
             }
             else if (newStopBits == "1")
             {
