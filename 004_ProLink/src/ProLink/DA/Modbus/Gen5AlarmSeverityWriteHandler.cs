@@ -34,6 +34,8 @@ namespace ProLink.DA.Modbus
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
             StatusCode status = StatusCode.Good;
+            // A failed write of the ignore flag is returned even when the severity write succeeds.
+            StatusCode ignoreStatus = StatusCode.Good;
             ElementDefinition elementDefn = null;
             result = new ItemResult(new ItemIdentifier(itemToWrite.Name), (uint)StatusCode.Bad);
             diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
@@ -52,7 +54,7 @@ namespace ProLink.DA.Modbus
                     {
                         ItemValue ItemAlertIgnore = new ItemValue(elementDefn.Value, true);
                         ItemResult writeResult = null;
-                        status = m_DataSource.Write(context, ItemAlertIgnore, out writeResult, out diagnosticInfo);
+                        status = ignoreStatus = m_DataSource.Write(context, ItemAlertIgnore, out writeResult, out diagnosticInfo);
 
                         elementDefn = itemAlertSeverity.GetElement("ReadItem") as ElementDefinition;
                         ModbusDataItemDefinition itemDefn = m_DataSource.ModbusConfiguration.GetDataItemDefinition(elementDefn.Value);
@@ -103,7 +105,7 @@ namespace ProLink.DA.Modbus
                         // stored.
                         ItemValue ItemAlertIgnore = new ItemValue(elementDefn.Value, false);
                         ItemResult writeResult = null;
-                        status = m_DataSource.Write(context, ItemAlertIgnore, out writeResult, out diagnosticInfo);
+                        status = ignoreStatus = m_DataSource.Write(context, ItemAlertIgnore, out writeResult, out diagnosticInfo);
 
                         elementDefn = itemAlertSeverity.GetElement("ReadItem") as ElementDefinition;
                         ModbusDataItemDefinition itemDefn = m_DataSource.ModbusConfiguration.GetDataItemDefinition(elementDefn.Value);
@@ -159,7 +161,7 @@ namespace ProLink.DA.Modbus
                 diagnosticInfo = e.DiagnosticInfo;
             }
 
-            return status;
+            return StatusCode.IsGood(ignoreStatus) ? status : ignoreStatus;
         }
     }
 }
