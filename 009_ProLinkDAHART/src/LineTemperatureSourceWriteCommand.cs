@@ -148,10 +148,11 @@ namespace ProLink.DA.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                // The returned status is copied over each item's own result and overwritten on
-                // every pass, so the final return reflects only the last item.
+                // Each item's result is overwritten by this status only when it is not good, and
+                // the method returns only the last item's status.
                 _ReturnStatus = Write(context, item, out result, out diagInfo);
-                result.StatusCode = _ReturnStatus;
+                if (!StatusCode.IsGood(_ReturnStatus))
+                    result.StatusCode = _ReturnStatus;
                 results.Add(result);
             }
             return _ReturnStatus;
