@@ -141,10 +141,11 @@ namespace ProLink.DA.HART
 
             foreach (ItemValue item in itemsToWrite)
             {
-                // Each item's result is replaced by the return value, and only the last item's
-                // status is returned.
+                // Each item's result is overwritten by this status only when it is not good, and
+                // the method returns only the last item's status.
                 _ReturnStatus = Write(context, item, out result, out diagInfo);
-                result.StatusCode = _ReturnStatus;
+                if (!StatusCode.IsGood(_ReturnStatus))
+                    result.StatusCode = _ReturnStatus;
                 results.Add(result);
             }
             return _ReturnStatus;
