@@ -134,7 +134,7 @@ namespace ProLink.DA.HART
     }
 
     /// <summary>
-    /// The status of the forwarded write is discarded, and Good is always returned.
+    /// This forwards to the collection Write and returns its status and item result.
     /// </summary>
     public override StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
     {
@@ -146,7 +146,9 @@ namespace ProLink.DA.HART
       diagnosticInfo = new DiagnosticInfo();
       ItemResultCollection results = new ItemResultCollection();
       DiagnosticInfoCollection diagnosticInfoCollection = new DiagnosticInfoCollection();
-      Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      statusCode = Write(context, itemValueCollection, out results, out diagnosticInfoCollection);
+      foreach (ItemResult itemResult in results)
+        result = itemResult;
             
       return statusCode;
     }
