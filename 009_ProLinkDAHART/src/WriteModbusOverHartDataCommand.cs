@@ -93,9 +93,10 @@ namespace ProLink.DA.HART
             diagnosticInfo = new DiagnosticInfo();
             ItemResultCollection results = new ItemResultCollection();
             DiagnosticInfoCollection diagnosticInfo1 = new DiagnosticInfoCollection();
-            // This delegates to the collection overload. Its status and results are not passed
-            // back; this overload returns Good.
-            Write(context, itemsToWrite, out results, out diagnosticInfo1);
+            // This delegates to the collection overload and passes back its status and result.
+            statusCode = Write(context, itemsToWrite, out results, out diagnosticInfo1);
+            foreach (ItemResult itemResult in results)
+                result = itemResult;
             return statusCode;
         }
     }//End of class
