@@ -56,9 +56,20 @@ namespace ProLink.DA.HART
             readCollection.Add(new Item("TransmitterDate"));
             readCollection.Add(new Item("TransmitterTime"));
 
-            // The current clock supplies defaults for whichever part is not being written. The
-            // status of this read is overwritten by the later ExecuteCommand.
+            // The current clock supplies defaults for whichever part is not being written. If
+            // this read fails, the command is not executed and the read status is returned for
+            // every item.
             status = base.Read(context, readCollection, out rvr, out ddi);
+            if (!StatusCode.IsGood(status))
+            {
+                foreach (ItemValue item in itemsToWrite)
+                {
+                    ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
+                    result.StatusCode = status;
+                    results.Add(result);
+                }
+                return status;
+            }
 
             DateTime TransmitterDate = Convert.ToDateTime(rvr["TransmitterDate"].Value);
             DateTime TransmitterTime = Convert.ToDateTime(rvr["TransmitterTime"].Value);
