@@ -111,8 +111,14 @@ namespace ProLink.DA.HART
                 DiagnosticInfoCollection diagnosticInfo1 = null;
 
                 // The current polled codes and milliamp source are read first, so that only the
-                // settings that still point to 53 are reset afterwards.
+                // settings that still point to 53 are reset afterwards. A failed read ends the
+                // write as Bad.
                 _ReturnStatus = _HartCommand.Read(context, items, out values, out diagnosticInfo1);
+                if (!StatusCode.IsGood(_ReturnStatus))
+                {
+                    result.StatusCode = (StatusCode)StatusCode.Bad.Code;
+                    return StatusCode.Bad;
+                }
 
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
