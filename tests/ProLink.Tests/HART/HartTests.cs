@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.Threading.Tasks;
 using ProLink.Core;
 using ProLink.DA.HART;
 using ProLink.StringProvider;
@@ -128,6 +130,22 @@ namespace ProLink.Tests.HART
             {
                 source.Disconnect();
             }
+        }
+
+        [Fact]
+        public void LineThatGoesAway_FailsTheRead_InsteadOfWaitingForever()
+        {
+            IDataSource source;
+            using (var standIn = new HartStandIn(PollingAddress))
+            {
+                source = Connect(standIn).DataSource;
+                Assert.Equal(1.2345f, Read(source, "MassFlowRate").Value);
+            }
+            // The stand-in has ended with its serial pair: the modem is unplugged.
+            Task<StatusCode> read = Task.Run(() => source.Read(new OperationContext(), new Item("MassFlowRate"), out ItemValueResult result, out DiagnosticInfo diagnosticInfo));
+            Assert.True(read.Wait(TimeSpan.FromSeconds(20)), "the read never ended");
+            Assert.False(StatusCode.IsGood(read.Result));
+            source.Disconnect();
         }
     }
 }
