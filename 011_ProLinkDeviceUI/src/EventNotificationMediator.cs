@@ -160,9 +160,9 @@ namespace ProLink.DeviceUI
         {
             try
             {
-                // The cast binds before the multiplication, so the fractional part is dropped
-                // before scaling. For example, 1.5 becomes 32000.
-                return (UInt32)Convert.ToDouble(this._DeviceWidget.GetItem(ItemName).Value) * 32000;
+                // The value is scaled before the cast, so the fraction is kept. For example, 1.5
+                // becomes 48000.
+                return (UInt32)Math.Round(Convert.ToDouble(this._DeviceWidget.GetItem(ItemName).Value) * 32000.0);
             }
             catch(Exception ex)
             {
