@@ -125,7 +125,7 @@ namespace ProLink.DeviceUI
 
 		/// <summary>
 		/// Defaults on HART are 1/1/1900 when parts are missing. On HART, a null
-		/// TransmitterInfoDate item or an impossible day/month combination throws here.
+		/// TransmitterInfoDate item throws here; an impossible day/month combination is not set.
 		/// </summary>
 		public void SetDate()
 		{
@@ -150,7 +150,10 @@ namespace ProLink.DeviceUI
 				{
 					year = _deviceDateTimeFormatter.YearFormatter(((DataItemBase)dataItem4).Value);
 				}
-				((DataItemBase)dataItem).SetValue((object)new DateTime(year, month, day));
+				if (month > 0 && day > 0 && month <= 12 && day <= DateTime.DaysInMonth(year, month))
+				{
+					((DataItemBase)dataItem).SetValue((object)new DateTime(year, month, day));
+				}
 				return;
 			}
 			int day2 = -1;
@@ -180,8 +183,9 @@ namespace ProLink.DeviceUI
 			{
 				day2 = 1;
 			}
-			// Any part still at -1 means an item was missing, so the date is left untouched.
-			if (month2 > 0 && year2 > 0 && day2 > 0)
+			// Any part still at -1 means an item was missing, and a month or day out of range is
+			// impossible, so the date is left untouched.
+			if (month2 > 0 && year2 > 0 && day2 > 0 && month2 <= 12 && day2 <= DateTime.DaysInMonth(year2, month2))
 			{
 				_DeviceWidget.SetValue("TransmitterInfoDate", (object)new DateTime(year2, month2, day2));
 			}
