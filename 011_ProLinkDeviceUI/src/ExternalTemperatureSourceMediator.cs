@@ -167,11 +167,16 @@ namespace ProLink.DeviceUI
                 case "TemparatureSourceExt":
                     EnableDisable_TempSource();
                     break;
-                case "TemperaturePollingSlot":
+                case "TemperaturePollingSlotExt":
                     EnableDisable_PollingSlotGroup();
                     break;
                 default:
                     break;
+            }
+
+            if (eventArgs.Item.Name == "TemperatureAPI_CM")
+            {
+                this.Device.Write("EnableUseExternalTempForCalcs", !Convert.ToBoolean(eventArgs.Item.Value));
             }
 
             if (eventArgs.Item.Name == "TemperatureModulousCompensation")
