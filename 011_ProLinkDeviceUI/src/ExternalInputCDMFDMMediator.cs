@@ -186,7 +186,7 @@ namespace ProLink.DeviceUI
                 case "TemparatureSourceExt":
                     EnableDisable_TempSource();
                     break;
-                case "TemperaturePollingSlot":
+                case "TemperaturePollingSlotExt":
                     EnableDisable_PollingSlotGroup();
                     break;
             }
