@@ -657,7 +657,7 @@ namespace ProLink.DA.Simulation
             DiagnosticInfoCollection diagnostic = null;
             #endregion
             // Uses the multi-write overload that returns results. It skips items without a
-            // simulator and always returns Good, so the results are not examined here.
+            // simulator, and the results are not examined here.
             Write(new OperationContext(), collection, out results, out diagnostic);
         }
 
@@ -1083,6 +1083,7 @@ namespace ProLink.DA.Simulation
                     {
                         log.Error("Error while writing to simulator " + e1.Message);
                         log.Debug(e1);
+                        result.StatusCode = (StatusCode)0x80890000u;
                     }
                 }
                 else
@@ -1138,7 +1139,8 @@ namespace ProLink.DA.Simulation
         }
         /// <summary>
         /// A conversion failure returns the error status, but result.StatusCode stays Good. A
-        /// missing simulator or an exception is only logged and still returns Good.
+        /// refused value or an exception marks both with the error status. A missing simulator
+        /// is only logged and still returns Good.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
         {
@@ -1186,11 +1188,14 @@ namespace ProLink.DA.Simulation
 
                     if (simulator.Write(itemToWrite.Value))
                         NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
+                    else
+                        rc = result.StatusCode = (StatusCode)0x80890000u;
                 }
                 catch (Exception e1)
                 {
                     log.Error("Error while writing to simulator " + e1.Message);
                     log.Debug(e1);
+                    rc = result.StatusCode = (StatusCode)0x80890000u;
                 }
             }
             else
@@ -1245,11 +1250,14 @@ namespace ProLink.DA.Simulation
 
                         if (simulator.Write(itemToWrite.Value))
                             NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
+                        else
+                            rc = result.StatusCode = (StatusCode)0x80890000u;
                     }
                     catch (Exception e1)
                     {
                         log.Error("Error while writing to simulator " + e1.Message);
                         log.Debug(e1);
+                        rc = result.StatusCode = (StatusCode)0x80890000u;
                     }
                 }
             }
