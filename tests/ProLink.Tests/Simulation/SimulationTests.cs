@@ -116,6 +116,15 @@ namespace ProLink.Tests.Simulation
         }
 
         [Fact]
+        public void Write_ToAComputedValue_IsReportedAsFailed()
+        {
+            IDataSource dataSource = Connect().DataSource;
+
+            // VolumeFlowRate is mass flow / density; its simulator takes no writes.
+            Assert.Equal(0x80890000u, Write(dataSource, "VolumeFlowRate", "10").Code);
+        }
+
+        [Fact]
         public void Read_ItemTheDeviceDoesNotDefine_GivesBadStatus()
         {
             IDataSource dataSource = Connect().DataSource;
