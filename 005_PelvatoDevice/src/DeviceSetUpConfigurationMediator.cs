@@ -55,8 +55,8 @@ namespace Pelvato.Device
         }
         /// <summary>
         /// Returns the item value times 100 truncated to short, e.g. 3.999 gives 399. On a parse
-        /// error or a missing item it logs and returns 0; a product beyond short range is not
-        /// caught.
+        /// error or a missing item it logs and rethrows, so no 0 is written; a product beyond
+        /// short range is not caught.
         /// </summary>
         public short GetConvertedValue(String ItemName)
         {
@@ -64,11 +64,12 @@ namespace Pelvato.Device
             try
             {
                 //Here convert the value retrieved from the widget to Short. then sent the value to Device Write
-                convertedValuetoShort = (short)(Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value) * 100f);
+                convertedValuetoShort = (short)(long)(Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value) * 100m);
             }
             catch (Exception ex)
             {
                 log.Error<Exception>(" Error while executing Event notification's Methods", ex);
+                throw;
             }
             
             return convertedValuetoShort;

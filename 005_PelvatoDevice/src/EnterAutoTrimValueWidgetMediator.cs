@@ -51,21 +51,21 @@ namespace Pelvato.Device
 
         /// <summary>
         /// Returns the widget value times 100, truncated to short, for example 2.375 gives 237; any
-        /// conversion error is logged and returns 0.
+        /// conversion error is logged and rethrown, so no 0 is written.
         /// </summary>
         public short GetConvertedValue(string ItemName)
         {
             short Limit;
             try
             {
-                Limit = (short)((Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value)) * 100);
+                Limit = (short)(long)((Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value)) * 100);
                 return Limit;
             }
             catch (Exception Ex)
             {
                 log.Error(" Error while executing Event notification's Methods", Ex);
+                throw;
             }
-            return 0;
 
         }
     }

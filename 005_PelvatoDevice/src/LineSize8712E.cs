@@ -50,13 +50,14 @@ namespace Pelvato.Device
             {
                 // Example: 1.5 becomes 150. The cast truncates, so values past the Int16 range do
                 // not survive intact.
-                return (Int16)((Convert.ToSingle(_DeviceWidget.GetItem(ItemName).Value)) * 100);
+                return (Int16)(long)((Convert.ToDecimal(_DeviceWidget.GetItem(ItemName).Value)) * 100);
             }
             catch (Exception Ex)
             {
                 log.Error(" Error while executing Event notification's Methods",Ex);
+                throw;
             }
-            // Any failure, including a missing item, is logged and writes 0.
+            // Any failure, including a missing item, is logged and rethrown so no value is written.
             return 0;
         }
     }

@@ -49,9 +49,12 @@ namespace Pelvato.Device
                 {
                     ((IProLinkControl)selfTestStatus).Visible = true;
                     selfTestStatus.SetStatus("InProgress");
-                    // Clears the electronics-failure indicator left over from an earlier run
+                    // Clears the fault indicators left over from an earlier run
                     // before the new test starts.
                     SetStatus("ElectronicsFailure", false);
+                    SetStatus("PulseFeedbackTest", false);
+                    SetStatus("EPROMChecksumError", false);
+                    SetStatus("RamChecksumError", false);
                     object value;
                     StatusCode statusCode = null;
                     statusCode = base.Device.Read("SelfTest", out value);
@@ -191,7 +194,7 @@ namespace Pelvato.Device
             }
 
             // If the reads failed, the indexer or a null collection throws here. The catch clears
-            // the busy flag, and the status is left unchanged.
+            // the busy flag and shows the test as failed.
             try
             {
                 if (Convert.ToBoolean(valueResultCollection["PULSE_OUT_FIXED"].Value))
@@ -234,6 +237,7 @@ namespace Pelvato.Device
             {
                 base.Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
                 log.Error("Exception occured in the class :: OperationSelfTest" + e.Message);
+                selfStatus.SetStatus("failed");
             }
 
             base._DeviceWidget.PublishState("Enabled");

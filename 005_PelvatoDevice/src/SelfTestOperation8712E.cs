@@ -50,8 +50,7 @@ namespace Pelvato.Device
         /// <returns>true if self test operation was sucessful else false.</returns>
         public override bool Execute()
         {
-            // Any exception is logged and reported as true, so a caller cannot tell a thrown
-            // failure from success.
+            // Any exception is logged, the widget is re-enabled and false is returned.
             try
             {
                 // The widget stays disabled while the test runs; every path that ends the test
@@ -113,12 +112,16 @@ namespace Pelvato.Device
                     }
 
                     // In simulation no progress thread is started, so the status stays InProgress
-                    // and the widget stays disabled.
+                    // and the widget is re-enabled here.
                     if (!this.Device.IsFeatureEnabled("IsSimulation"))
                     {
                         thread = new Thread(this.StartSelfTestProgress);
                         thread.IsBackground = true;
                         thread.Start();
+                    }
+                    else
+                    {
+                        this._DeviceWidget.PublishState("Enabled");
                     }
                 }
                 else
@@ -130,7 +133,8 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 log.Error("Exception Captured", ex);
-                return true;
+                this._DeviceWidget.PublishState("Enabled");
+                return false;
             }
 
             return true;
@@ -268,18 +272,15 @@ namespace Pelvato.Device
                     SetStatus("ElectronicsTempOutofRange", true);
                     failedAlerts += this._DeviceWidget.ResourceProvider.GetString("device_specific_status2_0x80") + "\n";
                 }
+
+                // The status is "Passed" only when no fault was set above.
+                if (string.IsNullOrWhiteSpace(failedAlerts) && string.IsNullOrWhiteSpace(parameterErrors))
+                {
+                    statusControl.SetStatus("Passed");
+                }
                 else
                 {
-                    // This branch runs only when no fault was set, so both strings are empty here
-                    // and the status is always "Passed".
-                    if (string.IsNullOrWhiteSpace(failedAlerts) && string.IsNullOrWhiteSpace(parameterErrors))
-                    {
-                        statusControl.SetStatus("Passed");
-                    }
-                    else
-                    {
-                        statusControl.SetStatus("failed");
-                    }
+                    statusControl.SetStatus("failed");
                 }
 
                 // Clears the long-running flag on both the success and the exception path; the
@@ -289,6 +290,7 @@ namespace Pelvato.Device
             catch (Exception ex)
             {
                 this.Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus = false;
+                statusControl.SetStatus("failed");
                 log.Error("Exception occured in the class :: SelfTestOperation8712E" + ex.Message);
             }
 

@@ -616,11 +616,15 @@ namespace ProLink.Density
                     EnableDisable_TempSource();
                     break;
 
-                case "TemperaturePollingSlot":
+                case "TemperaturePollingSlotExt":
                     EnableDisable_PollingSlotGroup();
                     break;
             }
             //set the flag for enable gas -api /-cm/-ed enabling or disabling starts here.
+            if (eventArgs.Item.Name == "TemperatureAPI_CM")
+            {
+                Device.Write("EnableUseExternalTempForCalcs", !Convert.ToBoolean(eventArgs.Item.Value));
+            }
             if (eventArgs.Item.Name == "TemperatureModulousCompensation")
             {
                 if (Convert.ToBoolean(eventArgs.Item.Value))

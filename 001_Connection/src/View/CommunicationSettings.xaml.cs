@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -271,6 +272,10 @@ namespace Connection.View
             if(this.connector != null)
             {
                 this.connector.StopDeviceConnection();
+                this.connector.ConnectionInProgress -=
+                    this._ConnectionService_ConnectionInProgress;
+                this.connector.ConnectionCompleted -=
+                    this._ConnectionService_ConnectionCompleted;
                 this.connector = null;
             }
 
@@ -354,10 +359,13 @@ namespace Connection.View
             var selectedDevices = this.GetSelectedDevicesFromPollResult();
             this.cmbModel.IsEnabled = false;
             this.cmbOutput.IsEnabled = false;
-            // With nothing selected it returns while the model and output combos are already
-            // disabled and the wait cursor is still set.
+            // With nothing selected it re-enables the model and output combos, restores the
+            // cursor and returns.
             if(selectedDevices != null && selectedDevices.Count == 0)
             {
+                this.cmbModel.IsEnabled = true;
+                this.cmbOutput.IsEnabled = true;
+                this.Cursor = Cursors.Arrow;
                 return;
             }
 
@@ -369,6 +377,7 @@ namespace Connection.View
             this.connector.ConnectionCompleted += this._ConnectionService_ConnectionCompleted;
 
             this.connector.ConnectDevice(url, selectedDevices, false); 
+            this.Cursor = Cursors.Arrow;
         }
 
         /// <summary>
@@ -407,8 +416,8 @@ namespace Connection.View
                 this._DeviceCommunicationViewModel.IsConnectionInProgress = false;
             }
             // The handlers are detached and the connector is dropped before the window may close,
-            // so a late event from this connector no longer reaches the page. After Cancel the
-            // connector is already null, so this block is skipped.
+            // so a late event from this connector no longer reaches the page. Cancel detaches them
+            // itself, so a cancelled connector does not reach this handler.
             if(this.connector != null)
             {
                 this.connector.ConnectionInProgress -=
@@ -578,7 +587,7 @@ namespace Connection.View
         {
             // Only digit characters are let into the address box. Pasted text does not raise this
             // event and is not filtered here.
-            if(!char.IsDigit(Convert.ToChar(e.Text)))
+            if(!e.Text.All(char.IsDigit))
             {
                 e.Handled = true;
             }

@@ -170,6 +170,9 @@ namespace Connection.ConnectionViews.ConnectionModels
             if(this._DeviceConnector != null)
             {
                 this._DeviceConnector.StopDeviceConnection();
+                this._DeviceConnector.ConnectionInProgress -= this.connection_ConnectionInProgress;
+                this._DeviceConnector.ConnectionCompleted -= this.connection_ConnectionCompleted;
+                this.IsConnectionInProgress = false;
                 this._DeviceConnector = null;
             }
         }
@@ -194,7 +197,7 @@ namespace Connection.ConnectionViews.ConnectionModels
                 this.StopConnection();
 
             this._DeviceConnector = new DeviceConnector(this._Container);
-            // These handlers are detached again in connection_ConnectionCompleted.
+            // These handlers are detached again in connection_ConnectionCompleted or StopConnection.
             this._DeviceConnector.ConnectionInProgress += connection_ConnectionInProgress;
             this._DeviceConnector.ConnectionCompleted += connection_ConnectionCompleted;
             this._DeviceConnector.ConnectDevice(serverUrl, connectionStrings, false);
@@ -211,6 +214,13 @@ namespace Connection.ConnectionViews.ConnectionModels
             this.CurrentPollDevice = "";
 
             string serverUrl = System.Configuration.ConfigurationSettings.AppSettings["OPCUAServiceUrl"];
+            // A previous finder is stopped and its handlers detached before a new finder replaces it.
+            if (this._DeviceFinder != null)
+            {
+                this._DeviceFinder.IsStopPolling = true;
+                this._DeviceFinder.DevicePollInProgress -= _ConnectionService_PollInProgress;
+                this._DeviceFinder.DevicePollCompleted -= _ConnectionService_PollCompleted;
+            }
             this._DeviceFinder = new DeviceFinder(this._Container);
 
             // These handlers are detached again in _ConnectionService_PollCompleted.

@@ -22,8 +22,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes octets 1 to 4 in order. The returned status comes from the first write, while
-        /// result.StatusCode comes from the last.
+        /// Writes octets 1 to 4 in order. The returned status comes from the first write that is not
+        /// Good, while result.StatusCode comes from the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -39,20 +39,23 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("IPAddressOctet4");
                 // Parse throws on malformed text. That exception lands in the general catch, which
-                // only logs it and returns Good with nothing written.
+                // logs it and returns Bad with nothing written.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // Each write is separate, so a failure partway through leaves the earlier octets
                 // already written on the device.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
 
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
 
                 result.StatusCode = resultOut.StatusCode;
             }
@@ -65,6 +68,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
             }
 
             return statusCode;

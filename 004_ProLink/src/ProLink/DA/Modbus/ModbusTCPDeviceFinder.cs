@@ -245,6 +245,7 @@ namespace ProLink.DA.Modbus
                     if (StatusCode.IsGood(s) == false)
                     {
                         log.Debug("Polling for device Address " + itr.Current.ToString() + " Not Found");
+                        notConnectedData.Add(itr.Current);
                         TimeRemaining -= _SingleDevicePollTimeOut;
                         continue;
                     }
@@ -291,6 +292,8 @@ namespace ProLink.DA.Modbus
                     {
                         DeviceInformationDefinition node = null;
                         deviceInfo.DeviceTypeCode = Convert.ToInt32(readResult.Value);
+                        // Fills the vendor code before the registry lookups below use it.
+                        FillDeviceInfo(deviceInfo);
                         // Type code 61 needs the board type and a second read to choose its
                         // information entry; board 22 uses ForkType, 21 uses GasMeasurementType,
                         // and any other board gets 0.
@@ -312,8 +315,6 @@ namespace ProLink.DA.Modbus
                                     deviceInfo.OrionDeviceType = Convert.ToInt32(orion_dev_type["GasMeasurementType"].Value);
                                 else
                                     deviceInfo.OrionDeviceType = 0;
-                                // VendorCode is only filled later by FillDeviceInfo, so this
-                                // lookup uses whatever value the identity held when it was built.
                                 node = DeviceRegistry.Configuration.GetOrionDeviceInformation(deviceInfo.VendorCode.ToString(), deviceInfo.DeviceTypeCode.ToString(), deviceInfo.BoardType.ToString(), deviceInfo.OrionDeviceType.ToString());
                             }
                         }
@@ -366,10 +367,10 @@ namespace ProLink.DA.Modbus
                         //Add device to a List
                         AddDeviceList(deviceInfo);
                         log.Debug("Device Finder found the  device : Device Type code " + readResult.Value?.ToString());
-                        FillDeviceInfo(deviceInfo);
                     }
                     else
                     {
+                        notConnectedData.Add(itr.Current);
                         TimeRemaining -= _SingleDevicePollTimeOut;
                         continue;
                     }
@@ -396,9 +397,10 @@ namespace ProLink.DA.Modbus
             }
 
             var strBuilder = new StringBuilder();
-            if (_DeviceAddressList.Count != notConnectedData.Count)
+            if (notConnectedData.Count > 0)
             {
                 diag = new DiagnosticInfo();
+                strBuilder.Append(string.Join(", ", notConnectedData));
                 strBuilder.Insert(0, "The System could not poll the following device(s){ ");
                 strBuilder.AppendLine(" }");
                 strBuilder.AppendLine("SerialPort was opened successfully");

@@ -27,8 +27,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes octets 1 to 4 in order. The returned status comes from the first write, and
-        /// result.StatusCode from the last.
+        /// Writes octets 1 to 4 in order. The returned status comes from the first write that is not
+        /// Good, and result.StatusCode from the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -44,18 +44,21 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskOctet4");
                 // The mask is parsed like an address, so there is no check that it is a contiguous
-                // mask. Malformed text throws and is only logged.
+                // mask. Malformed text throws; the general catch logs it and returns Bad.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // A failure after the first write leaves the mask partly updated.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (ConfigurationException e)
@@ -67,6 +70,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;

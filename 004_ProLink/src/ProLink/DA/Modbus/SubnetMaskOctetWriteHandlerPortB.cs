@@ -28,8 +28,8 @@ namespace ProLink.DA.Modbus
         }
 
         /// <summary>
-        /// Writes the four octets in order. The returned status reflects the first write, and
-        /// result.StatusCode reflects the last.
+        /// Writes the four octets in order. The returned status reflects the first write that is not
+        /// Good, and result.StatusCode reflects the last.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -45,19 +45,22 @@ namespace ProLink.DA.Modbus
                 var ipOctet3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskPortBOctet3");
                 var ipOctet4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("SubnetMaskPortBOctet4");
                 // Any string that parses as an address is accepted as a mask. Parse errors fall to
-                // the general catch and are only logged.
+                // the general catch, which logs them and returns Bad.
                 var address = IPAddress.Parse(itemToWrite.Value.ToString());
                 var octets = address.GetAddressBytes();
                 // The writes are independent, so a later failure leaves the earlier octets
                 // applied.
                 statusCode = m_DataSource.Write(context, new ModbusItemValue(ipOctet1, octets[0]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
+                var octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet2, octets[1]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet3, octets[2]), out resultOut,
                     out diagnosticInfo);
-                m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
+                octetStatus = m_DataSource.Write(context, new ModbusItemValue(ipOctet4, octets[3]), out resultOut,
                     out diagnosticInfo);
+                if (statusCode == StatusCode.Good) statusCode = octetStatus;
                 result.StatusCode = resultOut.StatusCode;
             }
             catch (ConfigurationException e)
@@ -69,6 +72,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;
