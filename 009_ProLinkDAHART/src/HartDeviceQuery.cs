@@ -16,7 +16,7 @@ namespace ProLink.DA.HART
 
             Guard.CollectionNotNullOrEmpty(properties, "properties");
             Guard.ExpectedKeysPresentInDictionary(properties, "properties", 
-                new Object[] { properties["PORT"], properties["ADDRESS"]});
+                new Object[] { "PORT" });
 
             selectedComPort = (string)properties["PORT"];
             string service_Id = "Hart";
