@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace ProLink.DA.HART
 {
     /// <summary>
-    /// Treats x as greater whenever its priority is greater or equal, and never returns a negative
-    /// value.
+    /// Orders items by ascending priority; items with equal priority compare as equal.
     /// </summary>
     public class HartParamInfoComparer : IComparer<HartParamInfo>
     {
@@ -12,9 +11,9 @@ namespace ProLink.DA.HART
         {
             if (x.Priority >= y.Priority)
             {
-                return 1;
+                return y.Priority >= x.Priority ? 0 : 1;
             }
-            return 0;
+            return -1;
         }
     }
 }
