@@ -278,7 +278,7 @@ namespace ProLink.DA.HART
                         valueTemp |= dataBuffer[index];
                         index++;
                     }
-                    _value = valueTemp;
+                    _value = _dataType == HartBaseDataTypes.Int32 ? (object) unchecked((int) valueTemp) : valueTemp;
                 }
                     break;
 
