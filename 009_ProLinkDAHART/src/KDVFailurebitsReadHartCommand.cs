@@ -48,9 +48,8 @@ namespace ProLink.DA.HART
                     HartParameterTag tag = _tag.Reply.Find(item);
                     ItemValueResult ivr = new ItemValueResult();
                     ivr.Name = item;
-                    // The status is converted with Convert.ToInt16, so a value above 32767 throws
-                    // an OverflowException.
-                    ivr.Value = GetBitValue(Convert.ToInt16(result.Value), Convert.ToInt16(tag.Value));
+                    // The status is converted with Convert.ToInt32, so the full 16-bit word is accepted.
+                    ivr.Value = GetBitValue(Convert.ToInt32(result.Value), Convert.ToInt16(tag.Value));
                     values.Add(ivr);
                 }
             }
