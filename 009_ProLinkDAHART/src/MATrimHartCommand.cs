@@ -130,7 +130,7 @@ namespace ProLink.DA.HART
 
                 HartParameter param = new HartParameter(tag.Name, tag.Length, tag.DataType);
                 param.Value = tag.Value;
-
+                this.Request.Parameters.Add(param);
             }
 
             // The read runs only when at least one request field was missing; a read failure
