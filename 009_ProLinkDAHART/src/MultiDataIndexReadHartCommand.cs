@@ -41,21 +41,24 @@ namespace ProLink.DA.HART
 // ReSharper disable once RedundantAssignment
                         ItemResult result = null;
                         DiagnosticInfo diag = new DiagnosticInfo();
-                        // These status codes are overwritten, so only the status of the value read
-                        // is reported.
+                        // A failed index write skips the value read, and its status is reported
+                        // for the item.
                         statusCode = GetIndexChannel().Write(context, new ItemValue("CMMatrixCurveIndex", parameterTag.Index), out result, out diag);
 // ReSharper disable once RedundantAssignment
-                        statusCode = GetIndexChannel().Write(context, new ItemValue("CMMatrixDataIndex", parameterTag.Value), out result, out diag);
+                        if (statusCode.Code == StatusCode.Good.Code)
+                            statusCode = GetIndexChannel().Write(context, new ItemValue("CMMatrixDataIndex", parameterTag.Value), out result, out diag);
 
 
                         ItemValueResult itemValueResult = null;
 // ReSharper disable once RedundantAssignment
-                        statusCode = GetIndexChannel().Read(context, new Item(parameterTag.Group), out itemValueResult, out diag);
+                        if (statusCode.Code == StatusCode.Good.Code)
+                            statusCode = GetIndexChannel().Read(context, new Item(parameterTag.Group), out itemValueResult, out diag);
                         if (!values.Contains(i))
                         {
                             values.Add(new ItemValueResult(new ItemIdentifier(i)));
                         }
-                        values[i].Value = itemValueResult.Value;
+                        if (itemValueResult != null)
+                            values[i].Value = itemValueResult.Value;
                         // Each item carries the status of its own read. The method returns only
                         // the status of the last item.
                         values[i].StatusCode = (StatusCode)statusCode.Code;
