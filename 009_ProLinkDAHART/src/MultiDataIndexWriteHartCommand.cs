@@ -33,8 +33,12 @@ namespace ProLink.DA.HART
 
                 if (tag != null)
                 {
-                    GetIndexChannel().Write(context, new ItemValue("CMCurveIndex", tag.Index), out result,out diagnosticInfo);
-                    GetIndexChannel().Write(context, new ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
+                    sc = GetIndexChannel().Write(context, new ItemValue("CMCurveIndex", tag.Index), out result,out diagnosticInfo);
+                    if (!StatusCode.IsGood(sc))
+                        return sc;
+                    sc = GetIndexChannel().Write(context, new ItemValue("CMDataIndex", tag.Value), out result, out diagnosticInfo);
+                    if (!StatusCode.IsGood(sc))
+                        return sc;
                     // result and diagnosticInfo hold only the outcome of this final write.
                     sc = GetIndexChannel().Write(context, new ItemValue(tag.Group,itemToWrite.Value), out result, out diagnosticInfo);
                 }
