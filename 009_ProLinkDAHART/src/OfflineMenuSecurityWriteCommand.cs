@@ -32,15 +32,19 @@ namespace ProLink.DA.HART
 
             if (Convert.ToInt32(itemToWrite.Value) == 0)
             {
-                    // The status of the first write is discarded; only the
-                    // EnableDisplayPasswordval write decides the result.
-                    _identityChannel.Write(context, new ItemValue("EnableDisplayOfflinePassword", 0), out pollSlotWriteItemResult, out diagnosticInfo);
+                    // Both writes are made; a failed EnableDisplayOfflinePassword write
+                    // decides the result.
+                    StatusCode offlinePasswordStatus = _identityChannel.Write(context, new ItemValue("EnableDisplayOfflinePassword", 0), out pollSlotWriteItemResult, out diagnosticInfo);
                     returnValue = _identityChannel.Write(context, new ItemValue("EnableDisplayPasswordval", 0), out pollSlotWriteItemResult, out diagnosticInfo);
+                    if (!StatusCode.IsGood(offlinePasswordStatus))
+                        returnValue = offlinePasswordStatus;
             }  
             else if (Convert.ToInt32(itemToWrite.Value) == 1)
             {
-                _identityChannel.Write(context, new ItemValue("EnableDisplayOfflinePassword", 1), out pollSlotWriteItemResult, out diagnosticInfo);
+                StatusCode offlinePasswordStatus = _identityChannel.Write(context, new ItemValue("EnableDisplayOfflinePassword", 1), out pollSlotWriteItemResult, out diagnosticInfo);
                 returnValue = _identityChannel.Write(context, new ItemValue("EnableDisplayPasswordval", 0), out pollSlotWriteItemResult, out diagnosticInfo);
+                if (!StatusCode.IsGood(offlinePasswordStatus))
+                    returnValue = offlinePasswordStatus;
             }  
             else
             {
