@@ -50,9 +50,9 @@ namespace ProLink.DA.HART
                     // negative start index.
                     paramIndex = _tag.ExtendedReply.FindIndex(paramTag => itemName == paramTag.Name);
                     // Moves back to the start of the group. The first member is assumed to sit
-                    // where index % 3 == 2. Example: index 4 (4 % 3 == 1) gives 3, and index 5
+                    // where index % 3 == 0. Example: index 4 (4 % 3 == 1) gives 3, and index 5
                     // gives 3, so both resolve to the group at 3..5.
-                    paramIndex = paramIndex % 3 == 1 ? paramIndex - 1 : paramIndex - 2;
+                    paramIndex = paramIndex % 3 == 1 ? paramIndex - 1 : paramIndex % 3 == 2 ? paramIndex - 2 : paramIndex;
                     // Adds every member of the group. Later requests for another member of the
                     // same group are skipped by the Find check above.
                     for (int i = paramIndex; i < paramIndex + 3; i++)
@@ -104,14 +104,18 @@ namespace ProLink.DA.HART
                 // If we timed out mark the result bad
                 if (queryResult.Response.Data == null)
                 {
-                    // A missing reply marks the whole read Bad. A later batch still overwrites
-                    // result, so only the last batch's status is returned.
+                    // A missing reply marks the whole read Bad. A later batch does not
+                    // overwrite a failed result.
                     result = StatusCode.Bad;
                 }
                 else
                 {
                     // Unpack the value returned and set result
-                    result = Unpack(queryResult.Response.Data);
+                    StatusCode unpacked = Unpack(queryResult.Response.Data);
+                    if (StatusCode.IsGood(result))
+                    {
+                        result = unpacked;
+                    }
                 }
 
                 // Assign the response parameter value to the 
