@@ -38,17 +38,25 @@ namespace ProLink.DA.HART
             
             ItemResultCollection results = new ItemResultCollection();
             // Both tunnel settings must be written before the ModbusDataValue read, which returns
-            // the register they select. The write's status is not checked.
-            ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            // the register they select. A failed write ends the read with its status.
+            status = ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
             
             ItemValueResult itemToRead;
             DiagnosticInfo itemDiagInfo = new DiagnosticInfo();
-            ax.Read(context, new Item("ModbusDataValue"), out itemToRead, out itemDiagInfo);
+            status = ax.Read(context, new Item("ModbusDataValue"), out itemToRead, out itemDiagInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
             ItemValueResult ivResult = new ItemValueResult("CalSetNumber");
             ivResult.Value = itemToRead.Value;
             values.Add(ivResult);
             
-            // Always returns Good; a failed tunnel read shows only in the returned value.
+            // Returns Good only when both the tunnel write and the read succeeded.
             return status;
         }
     }
