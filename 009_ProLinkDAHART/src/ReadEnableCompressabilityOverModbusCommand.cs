@@ -39,9 +39,13 @@ namespace ProLink.DA.HART
             itemsToWrite.Add(itemToWrite);
 
             ItemResultCollection results = new ItemResultCollection();
-            // The type and address must be set before ModbusDataValue is read; the write status is
-            // ignored and the method always returns Good.
-            ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            // The type and address must be set before ModbusDataValue is read; if the write fails,
+            // its status is returned and no value is read.
+            status = ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
 
             ItemValueResult itemToRead;
             DiagnosticInfo itemDiagInfo = new DiagnosticInfo();
