@@ -78,6 +78,7 @@ namespace ProLink.DA.HART
             catch (Exception e)
             {
                 log.Error<Exception>("Exception Captured", e);
+                throw;
             }
 
             return result;
