@@ -69,7 +69,7 @@ namespace ProLink.DA.HART
                 case "2":
                     if (Response.Parameters.Contains("ModbusUInt16Value"))
                     {
-                        modbusValue = Convert.ToInt16(Response.Parameters.Find("ModbusUInt16Value").Value);
+                        modbusValue = Convert.ToUInt16(Response.Parameters.Find("ModbusUInt16Value").Value);
                     }
                     break;
 
@@ -375,12 +375,13 @@ namespace ProLink.DA.HART
 
             try
             {
-                // A thrown exception is logged, and the status stays Good.
+                // A thrown exception is logged and passed on to the caller.
                 result = ExecuteCommand();
             }
             catch (Exception e)
             {
                 log.Error<Exception>("Exception Captured", e);
+                throw;
             }
 
             return result;
