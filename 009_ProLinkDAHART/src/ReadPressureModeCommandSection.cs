@@ -38,10 +38,12 @@ namespace ProLink.DA.HART
                 {
                     int paramIndex = 0;
                     paramIndex = _tag.ExtendedReply.FindIndex(paramTag => itemName == paramTag.Name);
-                    // Start-of-group arithmetic still uses modulo 3, while groups here are two
-                    // entries wide. The start found therefore depends on the ExtendedReply layout
-                    // matching this formula.
-                    paramIndex = paramIndex % 3 == 1 ? paramIndex - 1 : paramIndex - 2;
+                    if (paramIndex < 0)
+                    {
+                        continue;
+                    }
+                    // Start-of-group arithmetic uses groups that are two entries wide.
+                    paramIndex = paramIndex - (paramIndex % 2);
                     // Adds the two entries starting at the computed index as one pair.
                     for (int i = paramIndex; i < paramIndex + 2; i++)
                     {
