@@ -54,11 +54,13 @@ namespace ProLink.DA.HART
             DiagnosticInfo d = new DiagnosticInfo();
             _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
               
-            // The output name is fixed to UserDefinedCompressibility, whatever names were
-            // requested.
-            ItemValueResult output = new ItemValueResult("UserDefinedCompressibility");
-            output.Value = result.Value;
-            values.Add(output);
+            // Each output carries the name of the item that was requested.
+            foreach (Item requested in itemsToRead)
+            {
+                ItemValueResult output = new ItemValueResult(requested.Name);
+                output.Value = result.Value;
+                values.Add(output);
+            }
 
             // The method always returns Good.
             return status;
