@@ -47,12 +47,20 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked before the value is read.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // The value is read only if this Write succeeds.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
-            _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
+            status = _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
               
             // The returned item name is fixed to UserDefinedCompressibility, whatever names
             // itemsToRead holds.
@@ -60,7 +68,7 @@ namespace ProLink.DA.HART
             output.Value = result.Value;
             values.Add(output);
 
-            // The method always returns Good, because neither data-source call changes status.
+            // The method returns Good only when both data-source calls succeed.
             return status;
         }
     }
