@@ -45,20 +45,28 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // The status of this Write is checked before the value is read.
+            StatusCode writeStatus = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (writeStatus != StatusCode.Good)
+            {
+                return writeStatus;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
             // This read uses the item ModbusFloatValue, whereas the other Modbus reads here use
             // ModbusDataValue.
-            _datasource.Read(context, new Item("ModbusFloatValue"), out result, out d);
+            StatusCode readStatus = _datasource.Read(context, new Item("ModbusFloatValue"), out result, out d);
+            if (readStatus != StatusCode.Good)
+            {
+                return readStatus;
+            }
               
             ItemValueResult output = new ItemValueResult("DEN_ViscRangeScale_Hart");
             output.Value = result.Value;
             values.Add(output);
 
-            // The method always returns Good, whatever happened on the link.
+            // The method returns Good only when both the Write and the Read succeeded.
             return status;
         }
     }
