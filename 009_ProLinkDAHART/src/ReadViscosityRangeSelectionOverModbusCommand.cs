@@ -46,12 +46,16 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // The status of this Write is checked before the read.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+                return status;
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
-            _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
+            status = _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
+            if (status != StatusCode.Good)
+                return status;
               
             // The output is always named MBUS_ViscRangeSelIndex_Hart, whatever names itemsToRead
             // holds.
@@ -59,7 +63,7 @@ namespace ProLink.DA.HART
             output.Value = result.Value;
             values.Add(output);
 
-            // The method always returns Good.
+            // The method returns Good when both the write and the read succeed.
             return status;
         }
     }
