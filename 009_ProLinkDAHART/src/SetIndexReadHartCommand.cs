@@ -69,7 +69,11 @@ namespace ProLink.DA.HART
 
                         ItemValueResult itemvalue = null;
                         DiagnosticInfo di = null;
-                        _hartDataSource.Read(context, new Item("ModbusDataValue"), out itemvalue, out di);
+                        var modbusReadStatus = _hartDataSource.Read(context, new Item("ModbusDataValue"), out itemvalue, out di);
+                        if (modbusReadStatus != StatusCode.Good || itemvalue == null)
+                        {
+                            return modbusReadStatus;
+                        }
                         // Convert.ToInt16 throws if the read value does not fit in 16 bits.
                         requestParam.Value = Convert.ToInt16(itemvalue.Value);
                     }
@@ -100,10 +104,15 @@ namespace ProLink.DA.HART
                         ItemValueResult requestValueResult;
                         DiagnosticInfo diagnosticInfoForReadingRequestValue;
 
-                        _hartDataSource.Read( context,
+                        var requestReadStatus = _hartDataSource.Read( context,
                                               new Item( requestParam.Name ),
                                               out requestValueResult,
                                               out diagnosticInfoForReadingRequestValue );
+
+                        if ( requestReadStatus != StatusCode.Good || requestValueResult == null )
+                        {
+                            return requestReadStatus;
+                        }
 
                         requestParam.Value = requestValueResult.Value;
                         paramTag = _tag.Request[ 1 ];
