@@ -162,7 +162,9 @@ namespace ProLink.DA.HART
                     //We need a new collection for each execution since we need to aggregate all 
                     //responses into a single data pool on each loop.
                     Response.Parameters = GetReadParameterCollection();
-                    status = ExecuteCommand();
+                    StatusCode cmdStatus = ExecuteCommand();
+                    if (status == StatusCode.Good)
+                    { status = cmdStatus; }
 
                     //The read on the variables to match the Hart tag File..
                     foreach (HartParameterTag paramTag in parameterList[key])
