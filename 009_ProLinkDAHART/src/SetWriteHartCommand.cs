@@ -73,8 +73,10 @@ namespace ProLink.DA.HART
                     
                     // Each HART7-index tag triggers a fresh read of the universal mode, and the
                     // last result is reused in the request loop below.
-                    Ux.Read(context, new Item("HartUniversalMode"), out result, out diagInfo);
-                    if (result.Value.ToString() == "7" && windex > 0)
+                    // A failed read leaves the index unknown, so nothing is sent.
+                    StatusCode modeStatus = Ux.Read(context, new Item("HartUniversalMode"), out result, out diagInfo);
+                    if (modeStatus != StatusCode.Good) return modeStatus;
+                    if (result != null && result.Value != null && result.Value.ToString() == "7" && windex > 0)
                     {
                         // With universal mode 7 the stored index is one-based, so 3 becomes 2; an
                         // index of 0 stays 0.
@@ -129,6 +131,7 @@ namespace ProLink.DA.HART
                 {
                     int paramWindex = 0;
                     int paramTagWindex = 0;
+                    found = false;
                     if (paramTag.Value != null)
                     {
                         int.TryParse(paramTag.Value.ToString(), out paramWindex);
@@ -143,9 +146,8 @@ namespace ProLink.DA.HART
                                 if (result.Value.ToString() == "7" && paramTagWindex > 0)
                                 {
                                     paramTagWindex -= 1;
-                                    // found is never reset, so once set it lowers every later
-                                    // request tag's index by one, including tags that are not
-                                    // HART7-indexed.
+                                    // found is reset for each request tag, so it lowers only
+                                    // this HART7-indexed tag's index by one.
                                     found = true;
                                 }
                             }
