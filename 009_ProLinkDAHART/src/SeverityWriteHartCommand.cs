@@ -108,7 +108,11 @@ namespace ProLink.DA.HART
                 ItemValueResultCollection itemResultCollection = null;
                 DiagnosticInfoCollection diagCollection = null;
                 status = _hartDataSource.Read( context, itemstoRead, out itemResultCollection, out diagCollection );
-                // If the read fails, the queued parameters are sent without values.
+                // If the read fails, nothing is sent and the read status is returned.
+                if ( !StatusCode.IsGood( status ) )
+                {
+                    return status;
+                }
                 if ( StatusCode.IsGood( status ) )
                 {
                     foreach ( var param in Request.Parameters.Where( x => ( itemResultCollection.Contains( x.Name ) ) ) )
@@ -125,8 +129,7 @@ namespace ProLink.DA.HART
                 Response.Parameters.Add(requestParam);
             }
 
-            // The command's status replaces the read status, so a failed read does not stop the
-            // write.
+            // The command's status replaces the read status once the read has succeeded.
             status = ExecuteCommand();
             return status;
         }
