@@ -38,16 +38,18 @@ namespace ProLink.DA.HART
                 // The index item name comes from the command definition; "TimePeriodCoeffIndex" is
                 // used when none is configured.
                 string _CommandIndexName = _tag.writeIndex;
+                StatusCode status;
                 if (!string.IsNullOrWhiteSpace(_CommandIndexName))
                 {
-                    // The returned status is kept, but the later setup write and read do not
-                    // change it, so the method reports only the index selection result.
-                    result = DataSource.Write(context, new ItemValue(_CommandIndexName, paramTag.Index), out changeIndexResult, out diag);
+                    // Any status other than Good from the index selection, setup write or read
+                    // is kept and reported by the method.
+                    status = DataSource.Write(context, new ItemValue(_CommandIndexName, paramTag.Index), out changeIndexResult, out diag);
                 }
                 else
                 {
-                    result = DataSource.Write(context, new ItemValue("TimePeriodCoeffIndex", paramTag.Index), out changeIndexResult, out diag);
+                    status = DataSource.Write(context, new ItemValue("TimePeriodCoeffIndex", paramTag.Index), out changeIndexResult, out diag);
                 }
+                if (status != StatusCode.Good) result = status;
 
                 // Address setup happens after the index write so that the register read reflects
                 // the newly selected index.
@@ -61,13 +63,15 @@ namespace ProLink.DA.HART
 
                 var itemsResult = new ItemResultCollection();
 
-                DataSource.Write(context, writeCollection, out itemsResult, out diagnosticInfo);
+                status = DataSource.Write(context, writeCollection, out itemsResult, out diagnosticInfo);
+                if (status != StatusCode.Good) result = status;
 
                 ItemValueResult ModbusResult = new ItemValueResult();
 
                 diag = new DiagnosticInfo();
 
-                DataSource.Read(context, new Item("ModbusDataValue"), out ModbusResult, out diag);
+                status = DataSource.Read(context, new Item("ModbusDataValue"), out ModbusResult, out diag);
+                if (status != StatusCode.Good) result = status;
 
                 ItemValueResult readIndexValue = new ItemValueResult(paramTag.Name);
                 readIndexValue.Value = ModbusResult.Value;
