@@ -51,23 +51,31 @@ namespace ProLink.DA.HART
 
                 // The setup write must complete before the read below, otherwise "ModbusDataValue"
                 // reflects the previous address.
-                DataSource.Write(context, writeCollection, out itemsResult, out diagnosticInfo);
+                var writeStatus = DataSource.Write(context, writeCollection, out itemsResult, out diagnosticInfo);
 
                 ItemValueResult ModbusResult = new ItemValueResult();
 
                 DiagnosticInfo diag = new DiagnosticInfo();
 
-                DataSource.Read(context, new Item("ModbusDataValue"), out ModbusResult, out diag);
+                var readStatus = DataSource.Read(context, new Item("ModbusDataValue"), out ModbusResult, out diag);
 
                 ItemValueResult readValue = new ItemValueResult(paramTag.Name);
+
+                if (writeStatus != StatusCode.Good || readStatus != StatusCode.Good)
+                {
+                    result = writeStatus != StatusCode.Good ? writeStatus : readStatus;
+                    values.Add(readValue);
+                    continue;
+                }
 
                 // The comparison is case-insensitive, so "Int24" and "UINT24" also take the masked
                 // path.
                 if (dataItem.DataType.ToLower() == "int24" || dataItem.DataType.ToLower()  == "uint24")
                 {
                     // 24-bit types are requested as 32-bit registers, so only the low three bytes
-                    // are kept; for example 0x12ABCDEF becomes 0x00ABCDEF.
-                    readValue.Value = Convert.ToUInt32(ModbusResult.Value) & 0x00FFFFFF; //S8 and U24 performs as U32 at master read.
+                    // are kept; for example 0x12ABCDEF becomes 0x00ABCDEF. Int24 is then sign-extended.
+                    long raw24 = Convert.ToInt64(ModbusResult.Value) & 0x00FFFFFF; //S8 and U24 performs as U32 at master read.
+                    readValue.Value = dataItem.DataType.ToLower() == "int24" ? (object)(((int)(raw24 << 8)) >> 8) : (uint)raw24;
                 }
                 else
                 {
