@@ -89,9 +89,8 @@ namespace ProLink.DA.HART
                         ItemValueResult ivReadRes = null;
                         DiagnosticInfo diagReadInf = null;
                         ax.Read(context, new Item("ModbusDataValue"), out ivReadRes, out diagReadInf);
-                        // The register value is narrowed to Int16, so values outside -32768..32767
-                        // throw an OverflowException from Convert.
-                        param.Value = Convert.ToInt16(ivReadRes.Value);
+                        // The register value is converted according to the configured data type.
+                        param.Value = ConvertModbusValue(item.DataType, ivReadRes.Value);
                     }
                    
                 }
@@ -170,6 +169,27 @@ namespace ProLink.DA.HART
                 default: break;
             }
             return retval;
+        }
+
+        /// <summary>
+        /// Converts a Modbus register value to the type named by the configured data type; signed
+        /// types take the register's bits, so 0xFFFF is -1. Other names keep the 16-bit conversion.
+        /// </summary>
+        private object ConvertModbusValue(string DataType, object value)
+        {
+            switch (DataType.ToLower())
+            {
+                case "uint16":
+                    return Convert.ToUInt16(value);
+                case "int32":
+                    return (int)Convert.ToInt64(value);
+                case "uint32":
+                    return Convert.ToUInt32(value);
+                case "float":
+                    return Convert.ToSingle(value);
+                default:
+                    return (short)Convert.ToInt32(value);
+            }
         }
     }
 }
