@@ -198,7 +198,7 @@ namespace ProLink.DA.HART
             // Writing "Tag" corresponds to command 11, whose reply carries identity fields;
             // copying them to Identity keeps later addressing consistent with the connected
             // device.
-            if (itemsToWrite.Contains("Tag"))
+            if (itemsToWrite.Contains("Tag") && status.Code == 0)
             {
                 // Special update for CMD 11 read fields
                 log.Info("Command 11 to connect via tag called.");
