@@ -62,8 +62,8 @@ namespace ProLink.DA.HART
                     string _CommandIndexName = _tag.writeIndex;
                     if (!string.IsNullOrWhiteSpace(_CommandIndexName))
                     {
-                        // This status is overwritten by the register write below, so a failed
-                        // index selection is not reported on its own.
+                        // A failed index selection skips the register write below and is
+                        // reported as this item's status.
                         result = DataSource.Write(context, new ItemValue(_CommandIndexName, paramTag.Index), out changeIndexResult, out diag);
                     }
                     else
@@ -81,7 +81,10 @@ namespace ProLink.DA.HART
                     writeCollection.Add(itemValue);
 
                     // This write always runs at high priority, ignoring the caller's context.
-                    result = DataSource.Write(new OperationContext(IOPriority.High), writeCollection, out dataItemResults, out diagnosticInfo);
+                    if (result == StatusCode.Good)
+                    {
+                        result = DataSource.Write(new OperationContext(IOPriority.High), writeCollection, out dataItemResults, out diagnosticInfo);
+                    }
                 }
 
                 var dataItemResult = new ItemResult(new ItemIdentifier(item.Name));
