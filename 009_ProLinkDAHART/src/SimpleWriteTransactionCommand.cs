@@ -123,9 +123,19 @@ namespace ProLink.DA.HART
             {
                 ItemValueResultCollection readResults;
                 DiagnosticInfoCollection readDiagnostics;
-                // On a bad read status the affected parameters remain unset, and the status is
-                // overwritten by the command execution.
+                // On a bad read status the command is not executed and the read status is
+                // reported for each item.
                 status = DataSource.Read(context, itemsToRead, out readResults, out readDiagnostics);
+                if (!StatusCode.IsGood(status))
+                {
+                    foreach (ItemValue item in itemsToWrite)
+                    {
+                        var readFailResult = new ItemResult(new ItemIdentifier(item.Name));
+                        readFailResult.StatusCode = status;
+                        results.Add(readFailResult);
+                    }
+                    return status;
+                }
                 if (StatusCode.IsGood(status))
                 {
                     foreach (var param in this.Request.Parameters)
