@@ -102,10 +102,11 @@ namespace ProLink.DA.HART
 
             foreach (ItemValue value in itemsToWrite)
             {
-                // The overall status of each item replaces its own result status, and only the
-                // last item's status is returned.
+                // The overall status of an item replaces its own result status only when it is not
+                // good, and only the last item's status is returned.
                 statusCode = Write(context, value, out itemResultValue, out perItemDiagnosticInfo);
-                itemResultValue.StatusCode = statusCode;
+                if (!StatusCode.IsGood(statusCode))
+                    itemResultValue.StatusCode = statusCode;
                 results.Add(itemResultValue);
             }
 
