@@ -54,8 +54,8 @@ namespace ProLink.DA.HART
 					var myConditionalParams = new ItemValueCollection();
 
 					var trimPointValue = new ItemValue(new ItemIdentifier(trimPointNumberTag.Name));
-					// The trim point number is always the definition's value, never the caller's.
-					trimPointValue.Value = trimPointNumberTag.Value;
+					// The trim point number takes the caller's value.
+					trimPointValue.Value = itemsToWrite[0].Value;
 					myConditionalParams.Add(trimPointValue);
 
 					var startCalValue = new ItemValue(new ItemIdentifier(performViscosityCalibrationTag.Name));
