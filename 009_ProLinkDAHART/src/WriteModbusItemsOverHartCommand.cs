@@ -148,13 +148,15 @@ namespace ProLink.DA.HART
                     //Read the modbus over hart value.
                     ItemValueResult resultItem1 = null;
                     DiagnosticInfo diagnosticInfo1 = null;
-                    // The status of this read is not captured; only the status from the preceding
-                    // Write is returned.
-                    _dataSource.Read(context, new Item("ModbusDataValue"), out resultItem1, out diagnosticInfo1);
+                    // The status of this read replaces the status from the preceding Write.
+                    status = _dataSource.Read(context, new Item("ModbusDataValue"), out resultItem1, out diagnosticInfo1);
 
                     //Capture the value.
-                    ItemValueResult result = new ItemValueResult(new ItemIdentifier(paramName)) { Value = resultItem1.Value };
-                    values.Add(result);
+                    if (resultItem1 != null)
+                    {
+                        ItemValueResult result = new ItemValueResult(new ItemIdentifier(paramName)) { Value = resultItem1.Value };
+                        values.Add(result);
+                    }
                 }//end of if loop for parameter not null
             }//end of foreach for paramNames
             return status;
