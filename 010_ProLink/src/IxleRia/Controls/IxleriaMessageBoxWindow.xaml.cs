@@ -123,7 +123,8 @@ namespace IxleRia.Controls
                         break;
                     case MessageBoxDefaultButton.Button2:
                         btnOK.IsDefault = false;
-                        btnNoDiscard.IsDefault = true;
+                        btnNoDiscard.IsDefault = model.Button != MessageBoxButtons.OKCancel;
+                        btnCancel.IsDefault = model.Button == MessageBoxButtons.OKCancel;
                         break;
                     case MessageBoxDefaultButton.Button3:
                         btnOK.IsDefault = true;
