@@ -215,6 +215,12 @@ namespace ProLink.MessageBox
 
             MessageBoxReturnValue val = prolinkMsgBox.ProDialogResult;
 
+            // A Cancel-only box has a single meaning whichever way it closed.
+            if (model.Button == MessageBoxButtons.Cancel)
+            {
+                return MessageBoxResults.Cancel;
+            }
+
             switch (val)
             {
                 case MessageBoxReturnValue.OkYesApply:
