@@ -149,7 +149,8 @@ namespace ProLink.MessageBox
                         break;
                     case MessageBoxDefaultButton.Button2:
                         btnOK.IsDefault = false;
-                        btnNoDiscard.IsDefault = true;
+                        btnNoDiscard.IsDefault = viewModel.Button != MessageBoxButtons.OKCancel;
+                        btnCancel.IsDefault = viewModel.Button == MessageBoxButtons.OKCancel;
                         break;
                 }
             }
