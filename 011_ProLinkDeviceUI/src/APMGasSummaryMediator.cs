@@ -172,8 +172,8 @@ namespace ProLink.DeviceUI
 
         /// <summary>
         /// Works in psi, degrees Fahrenheit and lb/ft3, adding 459.67 to get Rankine, then converts
-        /// back to the device density unit. If no branch applies or an error occurs, the result is
-        /// "0.00000".
+        /// back to the device density unit. If no branch applies, the result is "0.00000"; an error
+        /// is logged and passed on to the caller.
         /// </summary>
         private string APMGetRefrenceDensity()
         {
@@ -248,6 +248,7 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                throw;
             }
             return string.Format("{0:0.00000}", dRet);
         }
