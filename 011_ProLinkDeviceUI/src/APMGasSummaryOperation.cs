@@ -55,6 +55,11 @@ namespace ProLink.DeviceUI
 					refDensityObj = gsvItem.Value;
 				}
 
+				if (refDensityObj == null)
+				{
+					throw new InvalidOperationException("Reference density is not available.");
+				}
+
 				// On ECore devices the wizard value is written unchanged. Otherwise it goes
 				// through g/cm3 conversion.
 				if (refDensityObj != null && Device.IsFeatureEnabled("ECoreSupported"))
@@ -93,9 +98,10 @@ namespace ProLink.DeviceUI
 			}
 			catch (Exception ex)
 			{
-				// An exception is only logged, and returnValue stays true, so the caller sees
-				// success.
+				// An exception is logged and reported, and the caller sees failure.
 				log.Error(ex.Message);
+				returnValue = false;
+				ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + " \n " + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("GasConfiguratorContext"), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Hand);
 			}
 
 			return returnValue;
