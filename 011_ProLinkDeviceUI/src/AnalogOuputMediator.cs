@@ -359,9 +359,8 @@ namespace ProLink.DeviceUI
                     {
                         StatusCode result = StatusCode.Good;
                         DataItem dataItem = _DeviceWidget.GetItem("PrimaryMAOVariableCode");
-                        // dataItem.Value must be non-null here; the null check covers only the
-                        // item.
-                        if (dataItem != null && dataItem.Value.ToString() == "186")
+                        // Both the item and its value are checked for null.
+                        if (dataItem != null && dataItem.Value != null && dataItem.Value.ToString() == "186")
                         {
                             if (Device.Identity.DeviceTypeCode == 37)
                             {
@@ -615,7 +614,7 @@ namespace ProLink.DeviceUI
                     }
                 }
             }
-            if ((eventArgs.Item.Name == "SecondaryVariableAt4mA"
+            if ((eventArgs.Item.Name == "SecondaryVariableCodeHART"
                 || eventArgs.Item.Name == "PrimaryMAOVariableCode")
                 && (eventArgs.Item != null
                     && Convert.ToInt16(eventArgs.Item.Value) == 32))
@@ -777,7 +776,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Shows exactly one of the four process-variable cutoffs for "0", "5", "62" or "3", and
         /// relabels it using the ProcessVariableCutoff format. Any other value hides all four, and
-        /// also switches both outputs back to their regular range fields.
+        /// the value "100" also switches both outputs back to their regular range fields.
         /// </summary>
         public void EnableDisableCWCutOffFields(string Value)
         {
@@ -824,12 +823,15 @@ namespace ProLink.DeviceUI
                 _DeviceWidget.HideItem("GSVFlowCutOff");
                 _DeviceWidget.HideItem("LowDensityCutoff");
 
+                if (Value == "100")
+                {
                 _DeviceWidget.ShowOrHideItems(true, "SecondaryVariableAt4mA", "SecondaryVariableAt20mA", "FlowCutoffForSecondaryMaOutput");
                 _DeviceWidget.ShowOrHideItems(false, "SecondaryVariableAt4mA_temp", "SecondaryVariableAt20mA_temp", "FlowCutoffForSecondaryMaOutput_temp");
 
 
                 _DeviceWidget.ShowOrHideItems(true, "PrimaryVariableAt4mA", "PrimaryVariableAt20mA", "FlowCutoffForPrimaryMaOutput");
                 _DeviceWidget.ShowOrHideItems(false, "PrimaryVariableAt4mA_temp", "PrimaryVariableAt20mA_temp", "FlowCutoffForPrimaryMaOutput_temp");
+                }
 
             }
 
@@ -1373,7 +1375,7 @@ namespace ProLink.DeviceUI
                     var faultCode = 0;
                     // If the read value does not parse, faultCode stays 0. Only fault code 1
                     // disables the fault setting; every other code leaves it enabled.
-                    int.TryParse(eventArgs.ItemValueResultCollection["PrimaryOutputFaultCode"].Value.ToString(), out faultCode);
+                    int.TryParse(Convert.ToString(eventArgs.ItemValueResultCollection["PrimaryOutputFaultCode"].Value), out faultCode);
                     DataItem primaryMAOFaultCode = _DeviceWidget.GetItem("PrimaryMaOutputFaultSetting");
                     if (primaryMAOFaultCode != null)
                     {
