@@ -126,9 +126,9 @@ namespace ProLink.DeviceUI
         /// </summary>
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
-            // Checked for every item, not only the variable code, so any item whose value is 47
-            // sets DriveGain to "%".
-            if (eventArgs.Item.Value.ToString() == "47") ////drive gain selection which is hart units as %
+            // Checked only for the variable code. A value of 47 sets DriveGain to "%".
+            if (eventArgs.Item.Name == "PrimaryMAOVariableCode" && eventArgs.Item.Value != null &&
+                eventArgs.Item.Value.ToString() == "47") ////drive gain selection which is hart units as %
             {
                 _DeviceWidget.SetUserValue("DriveGain", "%");
             }
@@ -209,9 +209,8 @@ namespace ProLink.DeviceUI
         /// </summary>
         public void setCMFixedUnit()
         {
-            // This read and the next use the same source item, so both CM limits receive the
-            // HighDensityLimitOfSensor value.
-            var lowDensityLimit = _DeviceWidget.GetItemValue("HighDensityLimitOfSensor");
+            // Each CM limit receives the matching low or high sensor density limit.
+            var lowDensityLimit = _DeviceWidget.GetItemValue("LowDensityLimitOfSensor");
 
             var highDensityLimit = _DeviceWidget.GetItemValue("HighDensityLimitOfSensor");
 
@@ -228,13 +227,12 @@ namespace ProLink.DeviceUI
 
         /// <summary>
         /// Resolves variable code -&gt; variable definition -&gt; unit item name. It then enables
-        /// or disables that unit item. A null CurrentEnumDataValue here throws, because unlike
-        /// OnUnitChanged there is no guard.
+        /// or disables that unit item. Nothing happens when CurrentEnumDataValue is null.
         /// </summary>
         public void OnRangeValuesChanged(string dataItemName, bool enable)
         {
             EnumDataItem item = _DeviceWidget.GetItem(dataItemName) as EnumDataItem;
-            if (item != null)
+            if (item != null && item.CurrentEnumDataValue != null)
             {
                 var unit = Device.GetDataItemDefinition(((EnumDataItem)item).CurrentEnumDataValue.Name);
                 if (unit != null && unit.Unit != null)
@@ -372,7 +370,7 @@ namespace ProLink.DeviceUI
 
             if (eventArgs.ItemValueResultCollection.Contains("PrimaryOutputFaultCode"))
             {
-                HideShowDependent("PrimaryOutputFaultCode", true);
+                HideShowDependent("PrimaryOutputFaultCode", false);
             }
             if (eventArgs.ItemValueResultCollection.Contains("FlowCutoffForPrimaryMaOutput"))
             {
@@ -467,7 +465,7 @@ namespace ProLink.DeviceUI
             }
         }
         /// <summary>
-        /// write is true only when the fault code changed or was read. The setting is then shown
+        /// write is true only when the fault code changed. The setting is then shown
         /// only for fault codes 0 and 1.
         /// </summary>
         private void HideShowDependent(string name, bool write)
