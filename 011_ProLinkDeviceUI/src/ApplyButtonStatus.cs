@@ -806,11 +806,11 @@ namespace ProLink.DeviceUI
                          if(excelReader!=null){
                         DataTable localRates = excelReader.AsDataSet().Tables["Old SSCParams"];
 
-                        // The loop skips the first 15 rows and counts from 16, so sensorColNumber
+                        // The loop skips the first 15 rows and counts from 15, so sensorColNumber
                         // holds that counter for the row whose first cell matches the chosen
                         // model; it then serves as the row index into the table. Zero means no
                         // match, and no values are copied.
-                        byte sensorRow = 16;
+                        byte sensorRow = 15;
 
                         foreach(
                         DataRow sensorModelRow in localRates.Rows.Cast<DataRow>().Skip(15))
