@@ -90,14 +90,17 @@ namespace ProLink.DeviceUI
                 }
 
                 // If SensorModelType is the only change, the wizard buttons are set here. Next
-                // stays disabled for LookSensor, and the apply button is disabled. wizardControl
-                // must not be null on this path.
+                // stays disabled for LookSensor, and the apply button is disabled. Without an
+                // open wizard, only the apply button is disabled.
                 if (collectionItem.Count == 1)
                 {
                     IProLinkControl control = _DeviceWidget.GetControl("ApplySensorInformationChanges");
-                    WizardWidget wiz = wizardControl.Widget as WizardWidget;
+                    WizardWidget wiz = wizardControl != null ? wizardControl.Widget as WizardWidget : null;
 
-                    if (collectionItem["SensorModelType"].Value.ToString() == "LookSensor")
+                    if (wiz == null)
+                    {
+                    }
+                    else if (collectionItem["SensorModelType"].Value.ToString() == "LookSensor")
                     {
                         wiz.SetButtonState(true, false, false);
                     }
