@@ -651,7 +651,7 @@ namespace ProLink.DeviceUI
                         _VersionInformations.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CoreProcessorRev"), DataValue = CPSoftwareRevision });
                     }
 
-                    string ProlinkRevision = TestInfo.ProlinkVersion;
+                    string ProlinkRevision = TestInfo?.ProlinkVersion;
                     if (!string.IsNullOrWhiteSpace(ProlinkRevision))
                     {
                         // Keeps the stored version on one line in its table cell.
@@ -762,7 +762,7 @@ namespace ProLink.DeviceUI
                 {
                     MCValue = GetData("IsZeroCalSkipped");
 
-                    if (Convert.ToBoolean(MCValue))
+                    if (!string.IsNullOrEmpty(MCValue) && Convert.ToBoolean(MCValue))
                     {
                         zeroChangedAlarm = IsMCSupported ? ResourceProvider.GetString("NoChange") : ResourceProvider.GetString("NotApplicable_MultiMatrix");
                     }
@@ -990,7 +990,7 @@ namespace ProLink.DeviceUI
                 // append it to the main header, because Header2 is only set for the other layouts.
                 if (_dbContext.Report.BaselineCount != null)
                 {
-                    if (TestInfo.Note.Contains(ResourceProvider.GetString("FieldReferencePointMVNote")))
+                    if (TestInfo != null && TestInfo.Note != null && TestInfo.Note.Contains(ResourceProvider.GetString("FieldReferencePointMVNote")))
                     {
                         header2 = ResourceProvider.GetString("FieldReferencePointHeader");
 
