@@ -445,10 +445,9 @@ namespace ProLink.DeviceUI
             control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 675, 480));
 
             System.Drawing.Bitmap bitmap1 = new System.Drawing.Bitmap(bitmap, bitmap.Width, bitmap.Height);
-            // The relative file name resolves against the process's current directory, while
-            // CreateReport builds its link from ProLinkPath.ApplicationPath; the chart appears in
-            // the report only when these point to the same folder.
-            bitmap1.Save("CDM_TPS_KDVReportChart.png");
+            // The file is written under ProLinkPath.ApplicationPath, the same folder that
+            // CreateReport builds its link from.
+            bitmap1.Save(ProLinkPath.ApplicationPath + @"\" + "CDM_TPS_KDVReportChart.png");
         }
         #endregion
     }
