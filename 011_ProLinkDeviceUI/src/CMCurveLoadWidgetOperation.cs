@@ -110,7 +110,12 @@ namespace ProLink.DeviceUI
                 else
                 {
                     ProlinkMessageBox.Show(ResourceProvider.GetString("NOECPConnected"), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Hand);
+                    _DeviceWidget.WidgetSubscription.Subscribe();
                 }
+            }
+            else
+            {
+                _DeviceWidget.WidgetSubscription.Subscribe();
             }
 
             Directory.SetCurrentDirectory(ProLinkPath.ApplicationPath);
