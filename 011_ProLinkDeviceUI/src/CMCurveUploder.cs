@@ -161,6 +161,7 @@ namespace ProLink.DeviceUI
             }
             catch (Exception)
             {
+                OnUploadFinished(false);
             }
 
             // The final step takes the bar to 64/64 = 100% after a complete upload.
