@@ -116,13 +116,13 @@ namespace ProLink.DeviceUI
                 _DeviceWidget.ClearHotItem("DensityUnitCode");
             }
             // A user-edited reference temperature is never overwritten, and its hot flag is
-            // cleared here.
+            // kept.
             if (curTempValue != tempTempValue && !refTemp.IsHot)
             {
                 _DeviceWidget.SetValue("APIReferenceTemp", tempTempValue);
                 _DeviceWidget.SetHotItem("APIReferenceTemp");
             }
-            else
+            else if (!refTemp.IsHot)
             {
                 _DeviceWidget.ClearHotItem("APIReferenceTemp");
             }
