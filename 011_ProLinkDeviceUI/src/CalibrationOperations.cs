@@ -109,7 +109,10 @@ namespace ProLink.DeviceUI
             // checked, the status keeps its initial Bad. The run then stops here unless the device
             // has the named feature enabled.
             if (OutputTypeStatus == StatusCode.Bad && !Device.IsFeatureEnabled("IsETO45361_4200"))
+            {
+                SetCloseButtonState(true);
                 return false;
+            }
 
             // The same value is stored in Device.MVMode and written to EnableFCFVerification, so
             // the two stay in step.
@@ -150,6 +153,7 @@ namespace ProLink.DeviceUI
                 // A rejected write leaves the Run button and the progress controls as they were.
                 // Only the message box reports the failure.
                 ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " \n " + DateTime.Now.ToString(), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error);
+                SetCloseButtonState(true);
                 return false; 
             }
             return (true);
@@ -563,17 +567,17 @@ namespace ProLink.DeviceUI
                     if (string.IsNullOrWhiteSpace(ProLinkSettings.EngineeringDoc_Key.Enc_Key))
                         ProLinkSettings.SetValue("EngineeringDoc_Key", "Enc_Key", "ENCRYPTED_DOCUMENT_KEY_PLACEHOLDER");
                     var readerconfig = new ExcelReaderConfiguration() { Password = Controls.EncryptionDecryption.Decrypt(ProLinkSettings.EngineeringDoc_Key.Enc_Key, string.Empty) };
-                    var stream = File.Open(ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open);
+                    var stream = File.Open(ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     if (stream != null)
                     {
                         var excelreader = ExcelReaderFactory.CreateOpenXmlReader(stream, readerconfig);
                         if (excelreader != null)
                         {
                             DataTable dataTable = excelreader.AsDataSet().Tables["Old SSCParams"];
-                            byte counter = 16;
-                            // counter starts at 16 while Skip(15) makes the first row tested
-                            // DataTable index 15, so rowindex ends up as the matched row's index
-                            // plus one. The limits below are read from that row. counter is a
+                            byte counter = 15;
+                            // counter starts at 15 and Skip(15) makes the first row tested
+                            // DataTable index 15, so rowindex ends up as the matched row's index.
+                            // The limits below are read from that row. counter is a
                             // byte, so it wraps after 255 rows.
                             foreach (DataRow row in dataTable.Rows.Cast<DataRow>().Skip(15))
                             {
