@@ -718,7 +718,7 @@ namespace ProLink.DeviceUI
             {
                 var ctrl = ctrlTask4 as ProLinkRadioButton;
                 
-                if ((Device.Identity.DeviceTypeCode != 72 && Device.Identity.DeviceTypeCode != 78 && Device.Identity.DeviceTypeCode != 76) || Device.Identity.DeviceTypeCode != 79)
+                if (Device.Identity.DeviceTypeCode != 72 && Device.Identity.DeviceTypeCode != 78 && Device.Identity.DeviceTypeCode != 76 && Device.Identity.DeviceTypeCode != 79)
                 {
                     if (Device.IsFeatureEnabled("IsChannelAPrimarymAOutput") ||
                     Device.IsFeatureEnabled("IsChannelBSecondaryOutput")
