@@ -431,7 +431,7 @@ namespace ProLink.DeviceUI
             }
             // Live sensor serial number and core processor number come from the stored report, not
             // from the device. With no report, only the sensor model is shown.
-            if (DataModel.DBContext.Report != null)
+            if (isSimulation == false && DataModel.DBContext.Report != null)
             {
                 FirstLine += ", " + _ResourceProvider.GetString("SensorSerialNum") + ": ";
                 if (!string.IsNullOrEmpty(DataModel.DBContext.Report.SensorSerialNumber))
@@ -454,7 +454,7 @@ namespace ProLink.DeviceUI
                     }
                 }
             }
-            else
+            else if (isSimulation)
             {
                 // In simulation the sensor model shows the localized simulation label, not the
                 // device value.
