@@ -258,7 +258,7 @@ namespace ProLink.DeviceUI
             // widget, or when the user cancels the save dialog. After that it returns true once
             // all three archive reads succeed, even if writing the file then throws; a write
             // failure is only logged, and the success text is not shown.
-            if (Device == null && _DeviceWidget == null)
+            if (Device == null || _DeviceWidget == null)
             {
                 return false;
             }
@@ -626,7 +626,7 @@ namespace ProLink.DeviceUI
                 // The start-time value is converted only if "WellTestStartTimeAndDate" was among
                 // the items read. For Coriolis it is not in the item list, so no result carries
                 // that name and each cell holds the null value formatted as an empty string.
-                csvString.Append(string.Format("\"{0}\"\t\"{1}\"\t\t\t\t\"{2}\"\t\t\t\t\"{3}\"\t\t\t\t\"\n",
+                csvString.Append(string.Format("\"{0}\"\t\"{1}\"\t\t\t\t\"{2}\"\t\t\t\t\"{3}\"\t\t\t\t\n",
                     ResourceProvider.GetString("ZeroLogAutoZeroTime"), GetValueLast("WellTestStartTimeAndDate"), GetValueNextToLast("WellTestStartTimeAndDate"), GetValueOldest("WellTestStartTimeAndDate")));
                 // A blank line separates the live-value table from the
                 // original-versus-recalculated table, so each block reads as its own table in a
