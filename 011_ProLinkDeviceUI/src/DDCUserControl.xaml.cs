@@ -577,8 +577,8 @@ namespace ProLink.DeviceUI
         void LstDDCVariables_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
-            // When the selection reaches 32 items, the most recent one is removed.
-            if (LstDDCVariables.SelectedItems.Count >= 32)
+            // When the selection exceeds 32 items, the most recent one is removed.
+            if (LstDDCVariables.SelectedItems.Count > 32)
             {
                 LstDDCVariables.SelectedItems.RemoveAt(LstDDCVariables.SelectedItems.Count - 1);
             }
@@ -744,9 +744,13 @@ namespace ProLink.DeviceUI
         private void BtnApply_Click(object sender, RoutedEventArgs e)
         {
             // ApplyHotItems only warns and writes when hot items exist. The storage slots are
-            // written again here regardless, so a change to only the variable list is still sent.
+            // written here when there are none, so a change to only the variable list is still sent.
+            bool hasHotItems = _ViewModel.GetHotItems().Count != 0;
             ApplyHotItems();
-            SetStorageVariables();
+            if (!hasHotItems)
+            {
+                SetStorageVariables();
+            }
         }
 
 
