@@ -89,6 +89,7 @@ namespace ProLink.DeviceUI
 
             if (wellTestIndex == 0 && StatusCode.IsGood(Device.Write("WellTestIndex", edit)))
             {
+                wellTestIndex = edit;
                 _DeviceWidget.ClearAllHotItems();
             }
 
@@ -98,14 +99,13 @@ namespace ProLink.DeviceUI
                 _DeviceWidget.ClearAllHotItems();
             }
 
-            // Uses the value read before any default write above, so a test index of 0 just
-            // written as 1 still compares as 0.
+            // Uses the test index after any default write above, so a test index of 0 just
+            // written as 1 compares as 1.
             if (isWellTestInProgress == true && wellTestIndex != wellWithinTestArchiveIndex)
             {
                 SetWellNumber(wellTestIndex);
             }
-
-            if (wellWithinTestArchiveIndex == 0)
+            else if (wellWithinTestArchiveIndex == 0)
             {
                 Device.Write("WellWithinTestArchiveIndex", edit);
             }
