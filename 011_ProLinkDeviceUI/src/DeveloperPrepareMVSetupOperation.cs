@@ -96,14 +96,20 @@ namespace ProLink.DeviceUI
                 pbar.UpdateProgressBarValue(75);
                 timer = new HiPerfTimer();
                 timer.Start(300000);
-                // This loop polls with no delay between reads. On timeout it goes on without any
+                // This loop polls with no delay between reads. On timeout it stops the setup with an
                 // error.
+                bool completed = false;
                 while (!timer.IsExpired)
                 {
                     if (_DeviceWidget.Device.ReadValue<string>("EnableFCFVerification") == "0")
                     {
+                        completed = true;
                         break;
                     }
+                }
+                if (!completed)
+                {
+                    throw new TimeoutException("Air calibration did not complete within the allowed time.");
                 }
                 pbar.UpdateProgressBarValue(85);
                 if (null != steps)
@@ -114,12 +120,18 @@ namespace ProLink.DeviceUI
                 _DeviceWidget.Device.Write("EnableFCFVerification", "3");
                 timer = new HiPerfTimer();
                 timer.Start(300000);
+                completed = false;
                 while (!timer.IsExpired)
                 {
                     if (_DeviceWidget.Device.ReadValue<string>("EnableFCFVerification") == "0")
                     {
+                        completed = true;
                         break;
                     }
+                }
+                if (!completed)
+                {
+                    throw new TimeoutException("Water calibration did not complete within the allowed time.");
                 }
                 pbar.UpdateProgressBarValue(100);
                 ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("MVInitializedSucussfully"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Asterisk);
