@@ -100,8 +100,7 @@ namespace ProLink.DeviceUI
                     var outB = new ItemValueResult();
                     DiagnosticInfo diagInfo;
                     var item = new Item(modelRead);
-                    this.Device.Read(new OperationContext(), item, out outB, out diagInfo);
-                    if (outB != null)
+                    if (StatusCode.IsGood(this.Device.Read(new OperationContext(), item, out outB, out diagInfo)) && outB != null)
                         CPRevision = Convert.ToDouble(fmt.Format(outB.Value, String.Empty).Trim('x'));
                     if (CPRevision >= Convert.ToDouble(3.100))
                     {
@@ -110,8 +109,7 @@ namespace ProLink.DeviceUI
                         var outB1 = new ItemValueResult();
                         DiagnosticInfo diagInfo1;
                         var item1 = new Item(modelRead);
-                        this.Device.Read(new OperationContext(), item1, out outB1, out diagInfo1);
-                        if (outB1 != null)
+                        if (StatusCode.IsGood(this.Device.Read(new OperationContext(), item1, out outB1, out diagInfo1)) && outB1 != null)
                             CPRevision = Convert.ToDouble(fmt.Format(outB1.Value, String.Empty).Trim('x'));
 
                     }
@@ -145,7 +143,7 @@ namespace ProLink.DeviceUI
             DiagnosticInfo diagnosticInfo;
             var itemSoftRev = new Item(modelRead);
 
-            // Here, unlike the 5700 branch, a bad read status leaves the revision at 0.
+            // Here, as in the 5700 branch, a bad read status leaves the revision at 0.
             if (StatusCode.IsGood(this.Device.Read(new OperationContext(), itemSoftRev, out outA, out diagnosticInfo)))
             {
                 if (outA != null)
