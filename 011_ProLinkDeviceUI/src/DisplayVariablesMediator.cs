@@ -140,6 +140,7 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void AddValuesToDictionary()
         {
+            Valuedictionary.Clear();
             Valuedictionary.Add("CM_ConcentrationCustodyTras", 32);
             Valuedictionary.Add("DensityCustodyTras", 3);
             Valuedictionary.Add("EDDensityAtReferenceCustodyTras", 21);
@@ -313,9 +314,9 @@ namespace ProLink.DeviceUI
                     changePvVar = true;
                 }
             }
-            if (eventArgs.Item.Name == "EnhancedDensityMode")
+            if (eventArgs.Item.Name == "EnhancedDensityMode" && eventArgs.Item.Value != null)
             {
-                // Value is dereferenced without a null check, unlike the read and subscribe paths.
+                // Value is checked for null, as in the read and subscribe paths.
                 DisableCMVariables(eventArgs.Item.Name, eventArgs.Item.Value.ToString());
             }
         }
@@ -411,9 +412,8 @@ namespace ProLink.DeviceUI
             if (_DeviceWidget.GetItem("DisplayProcessVariable1") != null)
             {
 
-                // Because && binds tighter than ||, this is true for every device type other than
-                // 82, whatever the definition check and the types 72 and 78 give.
-                if (Device.GetDataItemDefinition("EnableUserSelectDisplayVariable_1") != null && Device.Identity.DeviceTypeCode != 72 && Device.Identity.DeviceTypeCode != 78 || Device.Identity.DeviceTypeCode != 82)
+                // True only when the definition exists and the device type is not 72, 78 or 82.
+                if (Device.GetDataItemDefinition("EnableUserSelectDisplayVariable_1") != null && Device.Identity.DeviceTypeCode != 72 && Device.Identity.DeviceTypeCode != 78 && Device.Identity.DeviceTypeCode != 82)
                 {
                     object value;
                     Device.Read("EnableUserSelectDisplayVariable_1", out value);
