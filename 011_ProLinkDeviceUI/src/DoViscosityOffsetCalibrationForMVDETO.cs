@@ -52,8 +52,8 @@ namespace ProLink.DeviceUI
             ItemResultCollection rc;
             DiagnosticInfoCollection ec;
             var values = new ItemValueCollection();
-            // This variant writes no trim point and no protocol check; the trigger is always
-            // written.
+            // This variant writes no trim point and no protocol check; the trigger is written
+            // once the value write succeeds.
             DataItem item = _DeviceWidget.GetItem("CalibrationViscosity");
             if (item == null)
             {
@@ -61,13 +61,16 @@ namespace ProLink.DeviceUI
             }
             item.IsHot = false;
             values.Add(new ItemValue("CalibrationViscosity", item.Value));
-            // The result of the value write is not checked, so the trigger below is sent even if
-            // this write is rejected.
-            Device.Write(new OperationContext(), values, out rc, out ec);
+            // If this write is rejected, the trigger below is not sent.
+            if (Device.Write(new OperationContext(), values, out rc, out ec).Code != 0)
+            {
+                ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
+                return false;
+            }
             var writeValue = new ItemValue("PerformViscosityInterceptCal", 1);
             ItemResult rc1 = null;
             DiagnosticInfo ec1 = null;
-            // Only the trigger write decides success and shows the rejection message.
+            // The trigger write also decides success and shows the rejection message.
             if (Device.Write(new OperationContext(), writeValue, out rc1, out ec1).Code != 0)
             {
                 ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
