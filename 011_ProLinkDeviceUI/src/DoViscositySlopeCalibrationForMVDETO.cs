@@ -75,13 +75,16 @@ namespace ProLink.DeviceUI
             }
             item.IsHot = false;
             values.Add(new ItemValue("CalibrationViscosity", item.Value));
-            // The result of the value write is not checked, so the trigger below is sent even if
-            // this write is rejected.
-            Device.Write(new OperationContext(), values, out rc, out ec);
+            // The trigger below is sent only if this value write is accepted.
+            if (Device.Write(new OperationContext(), values, out rc, out ec).Code != 0)
+            {
+                ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
+                return false;
+            }
             var writeValue = new ItemValue("PerformViscositySlopeCal", 1);
             ItemResult rc1 = null;
             DiagnosticInfo ec1 = null;
-            // Only the trigger write decides success and shows the rejection message.
+            // The trigger write also decides success and shows the rejection message.
             if (Device.Write(new OperationContext(), writeValue, out rc1, out ec1).Code != 0)
             {
                 ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + _DeviceWidget.ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + "\n" + DateTime.Now.ToString() + "\n" + ResourceProvider.GetString("ZeroCalibrationContext"), ResourceProvider.GetString("ZeroCalibration"), ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Error);
