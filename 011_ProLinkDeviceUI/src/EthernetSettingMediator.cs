@@ -228,8 +228,8 @@ namespace ProLink.DeviceUI
 
                 // The gateway is locked when both ports use DHCP, or on a single port with DHCP.
                 // This runs after the block above, so it overrides the gateway state set there.
-                // dhcpDataItemPortB is not null-checked here.
-                if ((dhcpDataItem.Checked && dhcpDataItemPortB.Checked) || (!ethernetPortMode && dhcpDataItem.Checked))
+                // A missing dhcpDataItemPortB counts as unchecked here.
+                if ((dhcpDataItem.Checked && dhcpDataItemPortB != null && dhcpDataItemPortB.Checked) || (!ethernetPortMode && dhcpDataItem.Checked))
                 {
                     EnableDisableIPControl(new string[] { "DefaultGateWay" }, false);
                 }
