@@ -396,9 +396,9 @@ namespace ProLink.DeviceUI
 
             DeviceDefinition deviceDef = DeviceRegistry.Configuration.GetDeviceDefinition(Device.Identity);
 
-            // First() throws when the device has neither a Modbus RTU nor ASCII data source, which
-            // aborts the whole export.
-            string dataSource = deviceDef.DataSources.Children.Where(item => ((item.Name == "galravio.modbus.serial.rtu") || (item.Name == "galravio.modbus.serial.ascii"))).Select(item => item.Name).First();
+            // FirstOrDefault() gives null when the device has neither a Modbus RTU nor ASCII data
+            // source, so no configuration is loaded here.
+            string dataSource = deviceDef.DataSources.Children.Where(item => ((item.Name == "galravio.modbus.serial.rtu") || (item.Name == "galravio.modbus.serial.ascii"))).Select(item => item.Name).FirstOrDefault();
             Section section = null;
             if (!string.IsNullOrEmpty(dataSource))
             {
