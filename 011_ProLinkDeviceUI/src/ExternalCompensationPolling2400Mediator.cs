@@ -215,16 +215,17 @@ namespace ProLink.DeviceUI
                     switch (eventArgs.Item.Value.ToString())
                     {
                         case "0":
-                            // Choosing slot 0 asks for confirmation only when slot 2 is not
+                            // Choosing slot 0 asks for confirmation only when slot 2 is
                             // already polling pressure; if the user declines, slot 1 is reset to
                             // polledVariableCode instead of pressure.
-                            if (Device.ReadValue<int>("PolledVariableCode2") != pressureVariableCode)
+                            if (Device.ReadValue<int>("PolledVariableCode2") == pressureVariableCode)
                             {
                                 MessageBoxResults result = ProlinkMessageBox.Show(_DeviceWidget.Context.Device.ResourceProvider.GetString(compensationMsc),
                                _DeviceWidget.Context.Device.ResourceProvider.GetString(proLinkIII), MessageBoxButtons.YesNo);
                                 if (result == MessageBoxResults.Yes)
                                 {
                                     Device.Write("PolledVariableCode1", pressureVariableCode);
+                                    Device.Write("PolledVariableCode2", polledVariableCode);
                                     _DeviceWidget.ShowGroup(ExternalPolling1Group);
                                     _DeviceWidget.HideGroup(ExternalPolling2Group);
                                     _DeviceWidget.ShowItem(PollingSlot);
@@ -244,16 +245,17 @@ namespace ProLink.DeviceUI
                             }
                             break;
                         case "1":
-                            // Choosing slot 1 asks for confirmation only when slot 1 is not
-                            // already polling pressure; when it is, nothing is written and
-                            // visibility is left unchanged.
-                            if (Device.ReadValue<int>("PolledVariableCode1") != pressureVariableCode)
+                            // Choosing slot 1 asks for confirmation only when slot 1 is
+                            // already polling pressure; when it is not, slot 2 is set to poll
+                            // pressure directly.
+                            if (Device.ReadValue<int>("PolledVariableCode1") == pressureVariableCode)
                             {
                                 MessageBoxResults result = ProlinkMessageBox.Show(_DeviceWidget.Context.Device.ResourceProvider.GetString(compensationMsc),
                                _DeviceWidget.Context.Device.ResourceProvider.GetString(proLinkIII), MessageBoxButtons.YesNo);
                                 if (result == MessageBoxResults.Yes)
                                 {
                                     Device.Write("PolledVariableCode2", pressureVariableCode);
+                                    Device.Write("PolledVariableCode1", polledVariableCode);
                                     _DeviceWidget.HideGroup(ExternalPolling1Group);
                                     _DeviceWidget.ShowGroup(ExternalPolling2Group);
                                     _DeviceWidget.ShowItem(PollingSlot);
@@ -263,6 +265,13 @@ namespace ProLink.DeviceUI
                                 {
                                     Device.Write("PolledVariableCode2", polledVariableCode);
                                 }
+                            }
+                            else
+                            {
+                                Device.Write("PolledVariableCode2", pressureVariableCode);
+                                _DeviceWidget.HideGroup(ExternalPolling1Group);
+                                _DeviceWidget.ShowGroup(ExternalPolling2Group);
+                                _DeviceWidget.ShowItem(PollingSlot);
                             }
                             break;
                         default:
