@@ -78,7 +78,7 @@ namespace ProLink.DeviceUI
             var show = (bEnableCoriolisPressureComp || bEnableExternalTemperature);
 
             // Device type 0x2B never shows the polling groups. Device type 0x41 also shows a third
-            // polling group, but only with the "TMR" feature. ExternalPolling3 is never hidden
+            // polling group, but only with the "TMR" feature; otherwise ExternalPolling3 is hidden
             // here.
             if (Device.Identity.DeviceTypeCode == 0x2B)
             {
@@ -87,10 +87,7 @@ namespace ProLink.DeviceUI
             else if (Device.Identity.DeviceTypeCode == 0x41)
             {
                 _DeviceWidget.ShowOrHideGroups(show, ExternalPolling1Group, ExternalPolling2Group);
-                if (show && Device.IsFeatureEnabled("TMR"))
-                {
-                    _DeviceWidget.ShowGroup(ExternalPolling3Group);
-                }
+                _DeviceWidget.ShowOrHideGroups(show && Device.IsFeatureEnabled("TMR"), ExternalPolling3Group);
             }
             else
             {
