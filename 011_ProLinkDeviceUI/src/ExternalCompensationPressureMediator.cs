@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
         public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
         {
             // Polling rules run before the base read handling. The device-value check below runs
-            // afterwards and sets the final enabled state of the pressure input.
+            // afterwards, and the polling rules are applied again when it enables the pressure input.
             EnableDisablePollingControl();
             base.AfterReadItems(source, eventArgs);
             var bEnableCoriolisPressureComp = false;
@@ -46,6 +46,7 @@ namespace ProLink.DeviceUI
             if (bEnableCoriolisPressureComp)
             {
                 _DeviceWidget.EnableItem(External_PressureInput);
+                EnableDisablePollingControl();
             }
             else
             {
