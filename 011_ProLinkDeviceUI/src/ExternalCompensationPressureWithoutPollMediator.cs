@@ -141,7 +141,11 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {
-                    _DeviceWidget.EnableItem("PressureUnitCode");
+                    var flowCalibrationPressureItem = _DeviceWidget.GetItem("FlowCalibrationPressure");
+                    if (flowCalibrationPressureItem == null || !flowCalibrationPressureItem.IsHot)
+                    {
+                        _DeviceWidget.EnableItem("PressureUnitCode");
+                    }
                 }
             }
 
