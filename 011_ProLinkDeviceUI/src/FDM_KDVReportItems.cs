@@ -636,9 +636,9 @@ namespace ProLink.DeviceUI
             var bmp = new System.Drawing.Bitmap(675, 480);
             control.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, 675, 480));
             System.Drawing.Bitmap _BitMapImage = new System.Drawing.Bitmap(bmp, bmp.Width, bmp.Height);
-            // A relative file name saves to the process's current working directory. The report
+            // The image is saved in the application folder. The report
             // reads the image from the path built in ImgPath in CreateReport.
-            _BitMapImage.Save("FDM_KDVReportChart.png");
+            _BitMapImage.Save(ProLinkPath.ApplicationPath + "\\FDM_KDVReportChart.png");
         }
     }
 }
