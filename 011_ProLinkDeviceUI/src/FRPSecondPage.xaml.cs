@@ -829,6 +829,12 @@ namespace ProLink.DeviceUI
                 // This flag selects the reset wording in MVCompleted's success message.
                 Context.Device.MVFieldReferencePoint.IsMVFieldReferencePointSuccess = true;
             }
+            else
+            {
+                // A normal run saves the current values so that RecoveredValues can restore them.
+                _RecoveredLPO = Context.Device.ReadValue<float>(Context.Device.Identity.DeviceTypeCode == 75 ? "DB_FRF_LPO_WATER_STIFF" : "SMVLPOMeterFactor");
+                _RecoveredRPO = Context.Device.ReadValue<float>(Context.Device.Identity.DeviceTypeCode == 75 ? "DB_FRF_RPO_WATER_STIFF" : "SMVRPOMeterFactor");
+            }
             
                 // Start and reset both continue here. The output behaviour comes from the radio
                 // buttons, 0 for held at last value and 1 for held at fault. If neither is
