@@ -556,12 +556,12 @@ namespace ProLink.DeviceUI
         private void SaveAsBMP(Control control)
         {
             // The chart is rendered off-screen with DrawToBitmap into a fixed 675 by 480 bitmap
-            // and then copied before saving as PNG. The relative file name resolves against the
-            // process working directory.
+            // and then copied before saving as PNG. The file is written under the application
+            // path, where the report loads it from.
             Bitmap bmp = new Bitmap(675, 480);
             control.DrawToBitmap(bmp, new Rectangle(0, 0, 675, 480));
             Bitmap _savebmp = new Bitmap(bmp, bmp.Width, bmp.Height);
-            _savebmp.Save("FVM_KDVReportChart.png");
+            _savebmp.Save(ProLinkPath.ApplicationPath + "\\FVM_KDVReportChart.png");
         }
         #endregion
     }
