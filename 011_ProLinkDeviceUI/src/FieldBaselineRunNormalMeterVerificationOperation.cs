@@ -182,11 +182,11 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                // An exception is logged and Execute still returns true, so the caller cannot tell
-                // a thrown failure from a successful start.
+                // An exception is logged and Execute returns false, so the caller can tell a
+                // thrown failure from a successful start.
                 this.log.Error(@"Failed to run Meter Verification", ex);
             }
-            return true;
+            return false;
         }
 
         /// <summary>
