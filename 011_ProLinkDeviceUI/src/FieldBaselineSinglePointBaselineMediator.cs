@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 
 using NLog;
 using ProLink.Core.Client;
@@ -177,7 +178,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Runs on every user value change; only a completion value of 1 starts an operation.
         /// </summary>
-        public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
+        public override async void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
             DataItem isFieldbaselineComplete = _DeviceWidget.GetItem("IsFieldBaseLineCompleted");
@@ -185,9 +186,8 @@ namespace ProLink.DeviceUI
             {
                 if (Convert.ToUInt16(isFieldbaselineComplete.Value) == 1)
                 {
-                    // Blocks the calling thread for 5 seconds before starting the run; on the UI
-                    // thread this freezes the window.
-                    Thread.Sleep(5000);
+                    // Waits 5 seconds before starting the run without blocking the calling thread.
+                    await Task.Delay(5000);
                     // The same mediator serves the reference-point step and the baseline step, so
                     // the widget name picks the operation.
                     if (_DeviceWidget.Name != null && _DeviceWidget.Name == "Step4FieldReferencePointWidget")
