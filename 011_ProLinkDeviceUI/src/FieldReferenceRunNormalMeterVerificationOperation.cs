@@ -59,7 +59,8 @@ namespace ProLink.DeviceUI
 
         /// <summary>
         /// Returns false only when a required control or the view model is missing, or when the
-        /// transmitter rejects the enable write. An exception is logged and still returns true.
+        /// transmitter rejects the enable write. An exception is logged, Close is re-enabled and
+        /// it returns false.
         /// </summary>
         public override bool Execute()
         {
@@ -148,7 +149,7 @@ namespace ProLink.DeviceUI
                     Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun = true;
                     _mvViewModel.IsMVFieldBaseLineRun = false;
                     // This dereference assumes the "AbortMessage" control was found earlier. A
-                    // missing control throws here, and the catch block returns true.
+                    // missing control throws here, and the catch block returns false.
                     abortMessageCntrl.SetLabel(" ");
                     _ProLinkProgressBar.Visible = true;
                     _mvViewModel.isTestStarted = true;
@@ -179,8 +180,9 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error<Exception>("Failed to run Meter Verification", ex);
+                SetCloseButtonState(true);
             }
-            return true;
+            return false;
         }
 
         /// <summary>
