@@ -11,9 +11,9 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             var value = Context.Device.ReadValue<ushort>("FieldbusAIActualMode1");
-            // Convert.ToInt16 on the string reads it as decimal, so "08" becomes 8, and hex
-            // letters such as "0a" throw.
-            int revisedValue = Convert.ToInt16(ConvertValue(value));
+            // Convert.ToInt16 with base 16 reads the string as hex, so "08" becomes 8, and hex
+            // letters such as "0a" become 10.
+            int revisedValue = Convert.ToInt16(ConvertValue(value), 16);
             Value = revisedValue;  
             return base.GetPrintableItem();
         }
