@@ -240,10 +240,10 @@ namespace ProLink.DeviceUI
                 switch (name)
                 {
                     case "DiscreteBatchNumberOfStages":
-                        // This user-change path treats only 70 and 71 as the short list. Devices
-                        // 72, 78 and 79 get the longer list here, unlike in AfterReadItems, so
+                        // This user-change path treats 70, 71, 72, 78 and 79 as the short list,
+                        // as in AfterReadItems, so
                         // keeping the two lists in step needs care.
-                        if (this.Device.Identity.DeviceTypeCode == 70 || this.Device.Identity.DeviceTypeCode == 71)
+                        if (this.Device.Identity.DeviceTypeCode == 70 || this.Device.Identity.DeviceTypeCode == 72 || this.Device.Identity.DeviceTypeCode == 71 || this.Device.Identity.DeviceTypeCode == 78 || this.Device.Identity.DeviceTypeCode == 79)
                         {
                             _DeviceWidget.EnableOrDisableIfValueEqualsTo<int>("DiscreteBatchNumberOfStages", TwoStageDiscrete, new string[] {
                                                                                                                                 "DiscreteBatchPresetXOpenPrimary",
