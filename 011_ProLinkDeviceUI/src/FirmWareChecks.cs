@@ -77,7 +77,7 @@ namespace ProLink.DeviceUI
 
                         // The stream is closed only on the normal path; an exception before Close
                         // leaves it to the finalizer.
-                        var stream = File.Open(ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open);
+                        var stream = File.Open(ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                         if (stream != null)
                         {
                             var reader = ExcelReaderFactory.CreateOpenXmlReader(stream, conf);
@@ -86,10 +86,9 @@ namespace ProLink.DeviceUI
                                 var result = reader.AsDataSet();
                                 DataTable dataTable = result.Tables["Old SSCParams"];
                                 List<string> rows = new List<string>();
-                                // Data rows start at index 16 while the loop skips 15, so px ends
-                                // up one ahead of the matching row; e then points at the row after
-                                // the matching sensor model.
-                                byte px = 16;
+                                // The loop skips the first 15 rows, so px starts at 15 and e is the
+                                // index of the row holding the matching sensor model.
+                                byte px = 15;
                                 foreach (DataRow row in dataTable.Rows.Cast<DataRow>().Skip(15))
                                 {
                                     if (row[0].ToString() == Convert.ToString(sensval))
@@ -269,12 +268,12 @@ namespace ProLink.DeviceUI
                     _DeviceWidget.PublishState("OnlineWithSMVParamsZero");
                     EnableDisableWizardButtons(true, false, false);
 
-                    ctrlColumn.Visible = false;
+                    if (ctrlColumn != null) ctrlColumn.Visible = false;
                 }
                 else
                 {
                     _DeviceWidget.PublishState("OnlineWithSMVParamsNonZero");
-                    ctrlColumn.Visible = false;
+                    if (ctrlColumn != null) ctrlColumn.Visible = false;
 
                     _DeviceWidget.Context.Device.IsNextButtonDisable = true;
                     EnableDisableWizardButtons(true, true, false);
@@ -286,7 +285,7 @@ namespace ProLink.DeviceUI
                 _DeviceWidget.PublishState("OnlineNotSupported");
                 EnableDisableWizardButtons(false, false, false);
 
-                ctrlColumn.Visible = true;
+                if (ctrlColumn != null) ctrlColumn.Visible = true;
             }
 
             //To validate charming station SMV counts for 5700 & FRP
@@ -312,7 +311,7 @@ namespace ProLink.DeviceUI
                             }
                         }
                     }
-                    ctrlColumn.Visible = false;
+                    if (ctrlColumn != null) ctrlColumn.Visible = false;
                 }
             }
         }
