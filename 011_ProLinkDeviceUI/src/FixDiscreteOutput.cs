@@ -76,6 +76,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                status = false;
+                errorInfo = "Fail";
             }
           
             return status;
