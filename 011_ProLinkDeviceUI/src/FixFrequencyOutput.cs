@@ -76,13 +76,13 @@ namespace ProLink.DeviceUI
             {
                 if (_device.IsFeatureEnabled("IsModbus"))
                 {
-                    // The Modbus result is not final. The simulation and HART branches below
-                    // always run and replace it.
+                    // The Modbus result is final. The simulation and HART branches below do not
+                    // run for a Modbus device.
                     isSuccess = this.UnFixFreqModbus();
                 }
-                // In simulation the result is always success. The Modbus result, or a HART write,
-                // is ignored.
-                if (_device.IsFeatureEnabled("IsSimulation"))
+                // For a non-Modbus device in simulation the result is always success, and no HART
+                // write is made.
+                else if (_device.IsFeatureEnabled("IsSimulation"))
                 {
                     isSuccess = true;
                 }
