@@ -163,9 +163,9 @@ namespace ProLink.DeviceUI
                                 {
                                     dataItem.IsHot = false;
                                 }
-                                // The release path returns true even when UnFixFreq failed; only
-                                // IsHot depends on the result.
-                                return true;
+                                // The release path returns the UnFixFreq result; IsHot is
+                                // cleared only on success.
+                                return status;
 
                             }
                             else {
