@@ -297,13 +297,13 @@ namespace ProLink.DeviceUI
                                         }
                                     }
 
-                                    // The release path returns true here whatever isExecute is.
-                                    // Only the hot flag depends on it.
+                                    // The release path returns true only when isExecute is set and
+                                    // the loop mode did not refuse. Only the hot flag depends on isExecute.
                                     if (isExecute)
                                     {
                                         SetOutputTo.IsHot = false;
                                     }
-                                    return true;
+                                    return isExecute && errorStatus != "FailtoFix";
                                 }
                                 else
                                 {
@@ -538,7 +538,7 @@ namespace ProLink.DeviceUI
                     {
                         ProlinkMessageBox.Show(_DeviceWidget.Context.ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " \n " + DateTime.Now.ToString(), _DeviceWidget.Context.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error);
                     }
-                    return isExecute;
+                    return isExecute && errorStatus != "FailtoFix";
                 default:
                     break;
             }
@@ -634,7 +634,7 @@ namespace ProLink.DeviceUI
 
         /// <summary>
         /// The result is true when either code 58 input passes its check. A null item or value
-        /// leaves that input's flag false.
+        /// leaves that input's flag false. A direct value of 0 passes, since it releases the output.
         /// </summary>
         private bool CheckValueRange()
         {
@@ -645,7 +645,7 @@ namespace ProLink.DeviceUI
             if (Level_Shifted_4_20mASetOutputTo != null && Level_Shifted_4_20mASetOutputTo.Value != null)
             {
                 double value_lvlout = Convert.ToDouble(Level_Shifted_4_20mASetOutputTo.Value);
-                if ((value_lvlout > 1 || value_lvlout < 24))
+                if ((value_lvlout > 1 && value_lvlout < 24))
                 {
                     B_ValueOutofRange = true;
                 }
@@ -654,7 +654,7 @@ namespace ProLink.DeviceUI
             if (Direct_12_20mASetOutputTo != null && Direct_12_20mASetOutputTo.Value != null)
             {
                 double value_12_20 = Convert.ToDouble(Direct_12_20mASetOutputTo.Value);
-                if ((value_12_20 > 10 || value_12_20 < 22))
+                if ((value_12_20 > 10 && value_12_20 < 22) || value_12_20 == 0)
                 {
                     A_ValueOutofRange = true;
                 }
