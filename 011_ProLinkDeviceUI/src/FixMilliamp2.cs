@@ -52,8 +52,8 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Starts true, so if an exception is thrown before any write fails, the method returns
-        /// true with an empty errorInfo; the exception is only logged.
+        /// Starts true; if an exception is thrown, it is logged and the method returns
+        /// false with errorInfo set to the failure text.
         /// </summary>
         public bool UnFixMA(out string errorInfo)
         {
@@ -88,6 +88,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                result = false;
+                errorInfo = "FailtoFix";
             }
             return result;
         }
