@@ -152,10 +152,10 @@ namespace ProLink.DeviceUI
                                             // spelling breaks every status update in this file.
                                             if (status == "Sucess")
                                             {
-                                                // The item written here is 2_PrimaryMaOutputFixed,
-                                                // while the control updated is
+                                                // The item written here and the control updated
+                                                // are both
                                                 // 3_SecondaryMaOutputFixed.
-                                                Device.Write("2_PrimaryMaOutputFixed", false);
+                                                Device.Write("3_SecondaryMaOutputFixed", false);
                                                 setOutputToMilliampStatus.SetStatus("False");
                                             }
                                         }
