@@ -97,7 +97,7 @@ namespace ProLink.DeviceUI
                             }
                         }
 
-                        // Exactly "0" unfixes the output, and the method then returns true
+                        // Exactly "0" unfixes the output, and the method then returns
                         // whatever UnFixMA reported.
                         if (setTertiaryOutputToDataItem.Value.ToString() == "0")
                         {
@@ -126,7 +126,7 @@ namespace ProLink.DeviceUI
                             {
                                 setTertiaryOutputToDataItem.IsHot = false;
                             }
-                            return true;
+                            return commandSuccessful;
                         }
 
                         commandSuccessful = _fixMilliamp3.FixMA(setTertiaryOutputToDataItem.Value, out status);
