@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using NLog;
 using ProLink.Controls;
 using ProLink.Core;
@@ -13,6 +14,7 @@ namespace ProLink.DeviceUI
         readonly Logger log = LogManager.GetCurrentClassLogger();
         
         IValueContainer container;
+        readonly List<IValueContainer> containers = new List<IValueContainer>();
         readonly string GSVFLOWRATEUNIT = "GSVFlowRateUnitCode";
         readonly string GSVFLOWCUTOFF = "GSVFlowCutOff";
         private const int FAULT_CODE_NONE = 4;
@@ -47,8 +49,8 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// The field keeps only the last container subscribed here, and BeforeCloseWidget removes
-        /// the handler from that one.
+        /// Every container subscribed here is kept in a list, and BeforeCloseWidget removes the
+        /// handler from each of them.
         /// </summary>
         private void SettoValueContainer(string name)
         {
@@ -56,6 +58,7 @@ namespace ProLink.DeviceUI
             if (container != null)
             {
                 container.ValueChanged += conatainer_ValueChanged;
+                containers.Add(container);
             }
         }
 
@@ -248,8 +251,9 @@ namespace ProLink.DeviceUI
         public override void BeforeCloseWidget()
         {
             base.BeforeCloseWidget();
-            if (container != null)
-                container.ValueChanged -= conatainer_ValueChanged;
+            foreach (IValueContainer subscribed in containers)
+                subscribed.ValueChanged -= conatainer_ValueChanged;
+            containers.Clear();
         }
 
         /// <summary>
