@@ -127,8 +127,8 @@ namespace ProLink.DeviceUI
                 // field only gets the high byte of that 16-bit value.
                 ushort actualvalue = Device.ReadValue<ushort>("FieldbusAIActualMode0");
                 // For example, 0x0810 gives "0810", then "08", then 8. Convert.ToInt16 parses the
-                // string as decimal, so a high byte of "1a" throws FormatException.
-                int screenValue = Convert.ToInt16(ConvertValue(actualvalue));
+                // string as hex, so a high byte of "1a" gives 26.
+                int screenValue = Convert.ToInt16(ConvertValue(actualvalue), 16);
                 _DeviceWidget.SetValue("FieldbusAIActualMode0_Screen", screenValue);
             }
             if (eventArgs.Item.Name == "FieldbusAITargetMode1")
