@@ -463,7 +463,7 @@ namespace ProLink.DeviceUI
                     // The same validity test is used as for flow points. A failing value marks the
                     // whole result as an error, and the item is skipped without a write.
                     bool isValid = !Regex.IsMatch(deviceItem.Value.ToString(), "^[0-9]\\d{0,9}(\\.\\d{1,3})?%?$") && errorvalue == 0f;
-                    if (isValid == false)
+                    if (isValid == true)
                     {
                         isError = true;
                         continue;
