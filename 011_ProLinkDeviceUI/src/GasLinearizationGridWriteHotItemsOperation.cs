@@ -151,7 +151,7 @@ namespace ProLink.DeviceUI
             // Nothing is written or shown when no items are hot.
             if (items != null && items.Count > 0)
             {
-                if (IsError)
+                if (IsError && !IsEndofSequence)
                 {
                     // Even when the last checked point failed, any other collected items are still
                     // written; only when nothing at all is writable is the error box shown.
