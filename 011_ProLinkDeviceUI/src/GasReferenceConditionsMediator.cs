@@ -37,10 +37,20 @@ namespace ProLink.DeviceUI
 		public override void InitializeSubscription()
 		{
 			base.InitializeSubscription();
+			Device.Context.ResourceProvider.LanguageChanged -= new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
 			Device.Context.ResourceProvider.LanguageChanged += new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
 
 			// Reference values come from the device, so the user cannot edit them here.
 			_DeviceWidget.DisableItems(new string[] { "GasTemperature", "GasPressure" });
+		}
+
+		protected override void Dispose(bool disposable)
+		{
+			// The language handler is released with the mediator, so a closed page no longer
+			// answers language changes.
+			if (Device != null)
+				Device.Context.ResourceProvider.LanguageChanged -= new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
+			base.Dispose(disposable);
 		}
 
 		/// <Summary>
