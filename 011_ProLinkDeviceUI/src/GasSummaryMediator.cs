@@ -54,7 +54,17 @@ namespace ProLink.DeviceUI
 		public override void InitializeSubscription()
 		{
 			base.InitializeSubscription();
+			Device.Context.ResourceProvider.LanguageChanged -= new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
 			Device.Context.ResourceProvider.LanguageChanged += new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
+		}
+
+		protected override void Dispose(bool disposable)
+		{
+			// The language handler is released with the mediator, so a closed page no longer
+			// answers language changes.
+			if (Device != null)
+				Device.Context.ResourceProvider.LanguageChanged -= new ProLink.Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
+			base.Dispose(disposable);
 		}
 
 		/// <Summary>
@@ -180,9 +190,12 @@ namespace ProLink.DeviceUI
 					control.HorizontalAlignment = HorizontalAlignment.Left;
 				}
 
-				_DeviceWidget.SetValue("GSVDensityForCalculation", refrenceDensity);
-				// Marked hot so the computed density is written along with the other values.
-				_DeviceWidget.SetHotItem("GSVDensityForCalculation");
+				if (refrenceDensity != null)
+				{
+					_DeviceWidget.SetValue("GSVDensityForCalculation", refrenceDensity);
+					// Marked hot so the computed density is written along with the other values.
+					_DeviceWidget.SetHotItem("GSVDensityForCalculation");
+				}
 			}
 			catch (Exception e)
 			{
@@ -280,9 +293,10 @@ namespace ProLink.DeviceUI
 			catch (Exception e)
 			{
 				log.Error(e.Message);
+				return null;
 			}
 
-			// Returned as text with five decimals; if an error occurs the result is "0.00000".
+			// Returned as text with five decimals; if an error occurs the result is null.
 			return String.Format("{0:0.00000}", refsd);
 		}
 
@@ -297,7 +311,8 @@ namespace ProLink.DeviceUI
 				tempUnitCode = this.Device.ReadValue<int>("TemperatureUnitCode");
 				pressureUnitCode = this.Device.ReadValue<int>("PressureUnitCode");
 				var refreancedensity = GetRefrenceDensity();
-				_DeviceWidget.SetValue("GSVDensityForCalculation", refreancedensity);
+				if (refreancedensity != null)
+					_DeviceWidget.SetValue("GSVDensityForCalculation", refreancedensity);
 			}
 		}
 	}
