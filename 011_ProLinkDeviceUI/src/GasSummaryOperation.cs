@@ -109,7 +109,7 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {                
                 log.Error(ex.Message);
-                
+                returnVal = false;
             }
             return returnVal;
         }
