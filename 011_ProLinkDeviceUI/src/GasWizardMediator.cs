@@ -36,13 +36,23 @@ namespace ProLink.DeviceUI
 		public override void InitializeSubscription()
 		{
 			base.InitializeSubscription();
-			// A handler is added on every setup and never removed, so one language change can run
-			// it several times.
+			// Any earlier handler is removed before it is added again, so one language change
+			// runs it only once.
+			Device.Context.ResourceProvider.LanguageChanged -= new LanguageChangedDelegate(ResourceProvider_LanguageChanged);
 			Device.Context.ResourceProvider.LanguageChanged += new LanguageChangedDelegate(ResourceProvider_LanguageChanged);
 
 			this.ResetDataItems();
 			_DeviceWidget.DisableItem("OtherGasProperty");
 			this.DisableOtherGasPropertyItems();
+		}
+
+		protected override void Dispose(bool disposable)
+		{
+			// The language handler is released with the mediator, so a closed page no longer
+			// answers language changes.
+			if (Device != null)
+				Device.Context.ResourceProvider.LanguageChanged -= new LanguageChangedDelegate(ResourceProvider_LanguageChanged);
+			base.Dispose(disposable);
 		}
 
 		/// <Summary>
