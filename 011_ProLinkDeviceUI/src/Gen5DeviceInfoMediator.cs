@@ -54,6 +54,10 @@ namespace ProLink.DeviceUI
                 Device.DeviceName.ToString();
                 _DeviceWidget.SetValue("DeviceModel", Device.Identity.DeviceName);
             }
+            if (Device == null)
+            {
+                return;
+            }
             //Show or Hide NE53 Hardware Item
             ShowOrHideNE53HardwareItem();
             //Show or Hide MyAsset
