@@ -27,8 +27,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             bool flag = false;
-            // On a non-HART device with a buffer length of 55, flag stays false. That leaves the
-            // reboot branch at 549 unreachable.
+            // On a non-HART device with a buffer length of 55, gl is set and flag follows the
+            // USB option change. Together they lead to the reboot branch.
             bool gl=false;
             if (Device.IsFeatureEnabled("IsHart"))
             {
@@ -42,6 +42,9 @@ namespace ProLink.DeviceUI
                 if (Device.Identity.BufferMaxLength == 55)
                 {
                     gl = true;
+                    DataItem usbOptionsItem = _DeviceWidget.GetItem("EnableUSBOptions");
+                    if ((usbOptionsItem != null) && (usbOptionsItem.IsHot) && (Convert.ToString(usbOptionsItem.Value) == "0"))
+                        flag = true;
                 }
                 else
                 {
@@ -77,12 +80,8 @@ namespace ProLink.DeviceUI
                     {
                         _DeviceWidget.ClearHotItem("EnableUSBOptions");
                         _DeviceWidget.ClearHotItem("EnableUSBInterface");
+                        flag = false;
                     }
-                }
-                if (gl & flag)
-                {
-                    Device.Write("Force700HardReboot",1);
-                    ProlinkMessageBox.Show(ResourceProvider.GetString("ProLinkIIIDisconnected"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.None);
                 }
                 // Failures are reported with the write protection message only. No feature note is
                 // added here.
@@ -93,6 +92,12 @@ namespace ProLink.DeviceUI
                     ProlinkMessageBox.Show(Message,
                         ResourceProvider.GetString("TransmitterOptions"), MessageBoxButtons.OK, MessageBoxImage.Error);
                     return false;
+                }
+                // The reboot follows the written change, as the other option writes do.
+                if (gl & flag)
+                {
+                    Device.Write("Force700HardReboot",1);
+                    ProlinkMessageBox.Show(ResourceProvider.GetString("ProLinkIIIDisconnected"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.None);
                 }
             }
            
