@@ -127,12 +127,12 @@ namespace ProLink.DeviceUI
             }
             catch (Exception e)
             {
-                // An exception is logged and then falls through to return true. The caller
-                // therefore cannot tell a thrown failure from a successful write.
+                // An exception is logged and then falls through to return false, so the caller
+                // treats a thrown failure as a failed write.
                 log.Error("Exeception captured in GetMVDefaultsParametersOperation class", e);
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
