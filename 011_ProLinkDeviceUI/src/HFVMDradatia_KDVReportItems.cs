@@ -207,7 +207,7 @@ namespace ProLink.DeviceUI
       _KnownDensityVerificationTestResult.Add(new DataDictionary()
       {
         DataKey = DeviceWidget.ResourceProvider.GetString("TimePeriodDifference"),
-        DataValue = (Convert.ToDouble(_KDVdata.FactoryAverageTimePeriodFactoryCalibration) - Convert.ToDouble(_KDVdata.FactoryAverageTimePeriodUserCalibration)).ToString("0.00000"),
+        DataValue = (Convert.ToDouble(_KDVdata.FactoryAverageTimePeriodFactoryCalibration, Info) - Convert.ToDouble(_KDVdata.FactoryAverageTimePeriodUserCalibration, Info)).ToString("0.00000"),
         DataValueResult = DeviceWidget.ResourceProvider.GetString(_KDVdata.CorrectedTimePeriodAverageFailurebit0)
       });
       _KnownDensityVerificationTestResult.Add(new DataDictionary()
@@ -386,14 +386,14 @@ namespace ProLink.DeviceUI
                                                                         "DEN_TimePeriodStability_UserCalibration",
                                                                         Convert.ToDouble(
                                                                           kdvdata.
-                                                                            TimePeriodStabilityUserCalibration)*1000.0))
+                                                                            TimePeriodStabilityUserCalibration, Info)*1000.0))
                                                 };
           // Stability and difference are multiplied by 1000 before plotting, so the axis limits
           // above are in those scaled units, not in the raw period units used in the report table.
-          iD.Add(Convert.ToDouble(kdvdata.TimePeriodStabilityUserCalibration)*1000.0);
+          iD.Add(Convert.ToDouble(kdvdata.TimePeriodStabilityUserCalibration, Info)*1000.0);
           // This is the same factory-minus-test difference that CreateReport shows in the results
           // table, without the x1000 scaling.
-          double TimePeriod = (Convert.ToDouble(kdvdata.FactoryAverageTimePeriodFactoryCalibration) - Convert.ToDouble(kdvdata.FactoryAverageTimePeriodUserCalibration));
+          double TimePeriod = (Convert.ToDouble(kdvdata.FactoryAverageTimePeriodFactoryCalibration, Info) - Convert.ToDouble(kdvdata.FactoryAverageTimePeriodUserCalibration, Info));
           tD.Add(TimePeriod * 1000.0);
           results.Add(new ItemValueResult(
                         new ItemValue("TimePeriodDifference", TimePeriod * 1000.0)));
@@ -489,14 +489,14 @@ namespace ProLink.DeviceUI
     private void SaveAsBMP(System.Windows.Forms.Control control)
     {
 
-      // The chart is drawn at a fixed size into a bitmap, copied, and saved as PNG. The file name
-      // has no directory, so it is written relative to the current working directory.
+      // The chart is drawn at a fixed size into a bitmap, copied, and saved as PNG. The file is
+      // written under the application path, where the report loads it from.
       System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(675, 480);
       control.DrawToBitmap(bitmap, new Rectangle(0, 0, 675, 480));
 
       System.Drawing.Bitmap oBMP = new
         System.Drawing.Bitmap(bitmap, bitmap.Width, bitmap.Height);
-      oBMP.Save("HFVMDradatia_KDVReportChart.png");
+      oBMP.Save(ProLinkPath.ApplicationPath + "\\HFVMDradatia_KDVReportChart.png");
     }
   }
 }
