@@ -305,9 +305,8 @@ namespace ProLink.DeviceUI
                     this.btnShowReport.IsEnabled = false;
                 }
             }
-            // With zero rows selected neither branch runs, so both buttons keep their previous
-            // state.
-            if (this.grdMeterHistory.SelectedItems.Count > 1)
+            // With zero or multiple rows selected the report button is disabled.
+            if (this.grdMeterHistory.SelectedItems.Count != 1)
             {
                 this.btnShowReport.IsEnabled = false;
             }
@@ -443,9 +442,21 @@ namespace ProLink.DeviceUI
                 {
                     try
                     {
-                        // Headers are the localized texts set in ApplyLabels. Only headers equal
-                        // to these literals pick a column. Any other text, including the default
+                        // Headers are the localized texts set in ApplyLabels; they are mapped to
+                        // these literals first. Any other text, including the default
                         // "RunNumber", sorts by run number.
+                        if (header == Context.ResourceProvider.GetString("AlertDateTime"))
+                        {
+                            header = "Date/Time";
+                        }
+                        else if (header == Context.ResourceProvider.GetString("Reason"))
+                        {
+                            header = "Reason";
+                        }
+                        else if (header == Context.ResourceProvider.GetString("Result"))
+                        {
+                            header = "Result";
+                        }
                         switch (header)
                         {
                             case "Date/Time":
