@@ -200,6 +200,7 @@ namespace ProLink.DeviceUI
                         GetDataItemValue<double>(_MVRunDataList, "FCFVDatalog_RPONormalizedData", out GetStatus);
 
                         bool MVState = GetDataItemValue<bool>(_MVRunDataList, "MVState", out GetStatus);
+                        bool isMVStateRead = StatusCode.IsGood(GetStatus);
                         int MVAbortCode = GetDataItemValue<int>(_MVRunDataList, "AbortCode", out GetStatus);
                         int MVStateAtAbort = GetDataItemValue<int>(_MVRunDataList, "StateAtAbort", out GetStatus);
                         // StateAtAbort is missing (GetDataItemValue gives -1) for some records, so
@@ -285,8 +286,8 @@ namespace ProLink.DeviceUI
                                 }
                                 else
                                 {
-                                    bstrMeterStatus = System.Convert.ToBoolean(MVState) ? Device.ResourceProvider.GetString("Pass") : Device.ResourceProvider.GetString("Fail");
-                                    _SMVResult = System.Convert.ToBoolean(MVState) ? System.Convert.ToUInt16(SMVResult.Pass) : System.Convert.ToUInt16(SMVResult.Fail);
+                                    bstrMeterStatus = isMVStateRead && System.Convert.ToBoolean(MVState) ? Device.ResourceProvider.GetString("Pass") : Device.ResourceProvider.GetString("Fail");
+                                    _SMVResult = isMVStateRead && System.Convert.ToBoolean(MVState) ? System.Convert.ToUInt16(SMVResult.Pass) : System.Convert.ToUInt16(SMVResult.Fail);
                                 }
                                 bstrResultText = bstrMeterStatus;
 
