@@ -118,11 +118,11 @@ namespace ProLink.DeviceUI
 		/// <summary>
 		/// DensityTakeReading
 		/// </summary>
-		/// <returns>False if the calibration constants could not be read; otherwise true.</returns>
+		/// <returns>False if the calibration could not be completed; otherwise true.</returns>
 		public bool TakeDensityReading()
 		{
-			// Starts as true, so a loop that ends early on an empty density reading still reports
-			// success; only an empty constants string sets it false.
+			// Starts as true; an empty constants string, an empty density reading, a stopped run
+			// or an error sets it false.
 			var Result = true;
 			double DensPt1Sq = 0.0;
 			double DensPt2Sq = 0.0;
@@ -162,9 +162,10 @@ namespace ProLink.DeviceUI
 						_ProLinkProgressBar.UpdateProgressBarValue(Index);
 						var densityValue = Device.ReadValue<string>("Density", new OperationContext(IOPriority.High));
                         // An empty density reading ends the loop without writing anything, and the
-                        // result stays true.
+                        // result becomes false.
                         if (string.IsNullOrWhiteSpace(densityValue))
                         {
+                            Result = false;
                             break;
                         }
 						float d;
@@ -193,10 +194,9 @@ namespace ProLink.DeviceUI
 							// digits.
 							var calCN2 = (int) DensityPoint2;
 							kString = string.Format("{0:00000}", calCN2);
-							// Inserts the new point 2 after the first five characters and keeps
-							// nine characters from index 5; Substring(5, 9) requires at least
-							// fourteen characters.
-							var strSensorDensityCalNumber = TempWaterPoints.Substring(0, 5) + kString + TempWaterPoints.Substring(5, 9);
+							// Replaces the old point 2 (characters 5 to 9) with the new one and
+							// keeps everything from index 10 onwards.
+							var strSensorDensityCalNumber = TempWaterPoints.Substring(0, 5) + kString + TempWaterPoints.Substring(10);
 							Device.Write("strSensorDensityCalNumber_Str14", strSensorDensityCalNumber);
 							_DeviceWidget.SetValue("DensityCalConstantK2", kString);
 							_ProLinkProgressBar.UpdateProgressBarValue(0);
@@ -214,23 +214,20 @@ namespace ProLink.DeviceUI
 					}
 					else
 					{
-						// Thread.Abort raises ThreadAbortException in this method, caught below,
-						// and the status handler then sees the current Result.
-						thread.IsBackground = false;
-						thread.Abort();
+						// A cleared flag stops the run: the result becomes false and the progress
+						// bar is hidden before the status handler sees the result.
+						Result = false;
+						_ProLinkProgressBar.UpdateProgressBarValue(0);
+						_ProLinkProgressBar.Visible = false;
+						break;
 					}
 				}
 				return Result;
 			}
-			catch (ThreadAbortException threadAbortExp)
-			{
-				// The abort is logged as an error even though it is how a cleared flag stops the
-				// loop.
-				log.Error("Exception Captured", threadAbortExp);
-			}
 			catch(Exception ex)
 			{
 				log.Error("TakeDensityReading()-DensityPoint2 method thrown the exception.", ex);
+				Result = false;
 			}
 			return Result;
 		}
