@@ -204,10 +204,9 @@ namespace ProLink.DeviceUI
             var BatcherFlowSourceItem = _DeviceWidget.GetItem("DiscreteBatchFlowSource");
             string selectedInventoryName = string.Empty;
             string selectedSource = string.Empty;
-            if (totalizersource != null)
+            if (totalizersource != null && totalizersource.Value != null)
             {
-                // A null Value on the source item throws here because it is dereferenced without a
-                // check.
+                // A source item whose Value has not been read yet is skipped by the check above.
                 if (totalizersource.Value.ToString() == "231")
                 {
                     if (BatcherFlowSourceItem != null && BatcherFlowSourceItem.Value != null)
