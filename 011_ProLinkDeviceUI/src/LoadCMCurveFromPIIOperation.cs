@@ -56,7 +56,7 @@ namespace ProLink.DeviceUI
 
         /// <summary>
         /// Polling is unsubscribed here and resubscribed in uploadPIICurve_Finished, so it stays
-        /// off for the whole background upload.
+        /// off for the whole background upload; when no upload starts it is resubscribed at once.
         /// </summary>
         public override bool Execute()
         {
@@ -71,6 +71,8 @@ namespace ProLink.DeviceUI
             openFileDlg.Filter = "EDF file (*.edf)|*.edf";
             openFileDlg = (OpenFileDialog)ProLinkSettings.CreateOrSaveDialogPath(openFileDlg, _DeviceWidget.Name);
             System.Windows.Forms.DialogResult result = openFileDlg.ShowDialog();
+            if (result != System.Windows.Forms.DialogResult.OK)
+                _DeviceWidget.WidgetSubscription.Subscribe();
             if (result == System.Windows.Forms.DialogResult.OK)
             {
                 filePath = openFileDlg.FileName;
@@ -97,6 +99,7 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {
+                    _DeviceWidget.WidgetSubscription.Subscribe();
                     ProlinkMessageBox.Show(ResourceProvider.GetString("NOECPConnected"), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error);
                 }
                 
@@ -225,6 +228,7 @@ namespace ProLink.DeviceUI
                   ));
                 _ProLinkProgressBar.Visible = false;
                 EnableOrDisableAllControls(true);
+                _DeviceWidget.WidgetSubscription.Subscribe();
                 log.Error("Exception Captured", ex);
             }
         }
