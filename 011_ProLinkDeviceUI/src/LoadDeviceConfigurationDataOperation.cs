@@ -814,18 +814,23 @@ namespace ProLink.DeviceUI
         /// <param name="path">File Path</param>
         public void LoadConfiguration(string path)
         {
+            this.itemCollection.Clear();
+            this._XmlItemCollection.Clear();
+            this.itemResultCollection.Clear();
             GetLoadedFileCollection(path);
             GetXmlFileCollection();
             // The method returns without a message when the file or the device list yields no
             // items, or when they share no names.
             if (itemCollection.Count == 0 || _XmlItemCollection.Count == 0)
             {
+                EnableLoadButtons();
                 return;
             }
 
             CheckFeatureConditions();
             if (itemResultCollection.Count == 0)
             {
+                EnableLoadButtons();
                 return;
             }
 
@@ -850,7 +855,10 @@ namespace ProLink.DeviceUI
 
             // After the assignment, the baseline collection and itemCollection are the same
             // object, so later changes to either show in both.
-            this.Device.GetMeterVerificationBaselineCollection._BaselineCollection.Clear();
+            if (!ReferenceEquals(this.Device.GetMeterVerificationBaselineCollection._BaselineCollection, this.itemCollection))
+            {
+                this.Device.GetMeterVerificationBaselineCollection._BaselineCollection.Clear();
+            }
             this.Device.GetMeterVerificationBaselineCollection._BaselineCollection = this.itemCollection;
 
             IDeviceDataDownload clientTransferDataFrom = this.GetSource();
@@ -863,6 +871,7 @@ namespace ProLink.DeviceUI
                         this.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.Ok, MessageBoxImage.Error);
                 }));
 
+                EnableLoadButtons();
                 return;
             }
 
@@ -874,6 +883,7 @@ namespace ProLink.DeviceUI
                         this.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.Ok, MessageBoxImage.Error);
                 }));
 
+                EnableLoadButtons();
                 return;
             }
 
@@ -1272,6 +1282,21 @@ namespace ProLink.DeviceUI
             // File.Exists returns false for empty or invalid paths and for paths the process
             // cannot access.
             return File.Exists(path);
+        }
+
+        private void EnableLoadButtons()
+        {
+            IProLinkControl LoadConfig = this._DeviceWidget.GetControl("LoadConfigurationData");
+            if (LoadConfig != null)
+            {
+                LoadConfig.Enabled = true;
+                WizardWidget ShellWizard = wizardControl != null ? wizardControl.Widget as WizardWidget : null;
+                if (ShellWizard != null)
+                {
+                    ShellWizard.SetBackButtonState(true);
+                    ShellWizard.SetCloseButtonState(true);
+                }
+            }
         }
 
         /// <summary>
