@@ -209,7 +209,12 @@ namespace ProLink.DeviceUI
                         String titrationConstantItemName = "CurveTemperature" + i.ToString() + "Concentration" + j.ToString();
 
                         ProLink.Core.LanguageNeutralConvertor.ConvertValueToNativeType(((ProLink.Core.Configuration.ElementDefinition)_Device.GetDataItemDefinition(titrationConstantItemName)).DataType, CurveN5x5DensityAtTempXConcY[i, j], out convertedValue);
-                        ProLink.Core.StatusCode.IsGood(_Device.Write(titrationConstantItemName, convertedValue));
+                        if (!ProLink.Core.StatusCode.IsGood(_Device.Write(titrationConstantItemName, convertedValue)))
+                        {
+                            log.Error("Failed to write value in CM Matrix screen " + titrationConstantItemName);
+                            OnUploadFinished(false);
+                            return;
+                        }
                         if (_Device.DataSource.GetCommunicationStatus() == ProLink.Core.DtsCommunicationStatus.Down)
                         {
                             OnUploadFinished(false);
@@ -292,8 +297,9 @@ namespace ProLink.DeviceUI
 
                 isLoaded = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error("CM curve upload failed", ex);
             }
 
             // The final step. With 10 individual items it brings the count to 71 of 71, which is
@@ -303,6 +309,10 @@ namespace ProLink.DeviceUI
             if (isLoaded == true)
             {
                 OnUploadFinished(true);
+            }
+            else
+            {
+                OnUploadFinished(false);
             }
 
             // After Dispose, the widget is not touched. Finished has already been raised when the
