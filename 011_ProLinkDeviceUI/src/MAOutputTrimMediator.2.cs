@@ -212,9 +212,9 @@ namespace ProLink.DeviceUI
                     {
                         Device.Write("FixCurrentFromPrimaryMAO", 4.0F);
                     }
-                    else if (Device.Identity.DeviceTypeCode == 52)
+                    else if (Device.Identity.DeviceTypeCode == 52 || Device.Identity.DeviceTypeCode == 58)
                     {
-                        // Type 52 writes the fix value alone, without an analog-output selector,
+                        // Types 52 and 58 write the fix value alone, without an analog-output selector,
                         // unlike the grouped types below.
                         ItemValue value = new ItemValue(){Name = "DoPrimaryMaOutputFix", Value = (float)4.0 };
                         userWriteCollection.Add(value);
