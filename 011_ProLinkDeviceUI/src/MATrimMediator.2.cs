@@ -223,10 +223,8 @@ namespace ProLink.DeviceUI
         public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
         {
             base.AfterReadItems(source, eventArgs);
-            // Each read completion runs the full initialization again. That refreshes group
-            // visibility, resets the set-point fields and fixes the output again, then updates the
-            // 4-20 reading.
-            InitializeSubscription();
+            // Each read completion refreshes group visibility, then updates the 4-20 reading.
+            EnableDisableItemsfor2200S();
             OnWidgetActivate();
         }
 
