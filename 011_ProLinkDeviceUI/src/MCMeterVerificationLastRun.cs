@@ -125,12 +125,15 @@ namespace ProLink.DeviceUI
                                                     , sl[0]
                                                      );
                     }
-                    // Whichever text block was chosen, Static1 ends up shown and Static2 hidden
-                    // when the control exists.
+                    // When the control exists, Static1 is shown for a run within a day; older
+                    // runs keep the Static2 layout chosen above.
                     if (textBlock != null)
                     {
-                        _DeviceWidget.HideLayout("Static2");
-                        _DeviceWidget.ShowLayout("Static1");
+                        if (_days <= 1)
+                        {
+                            _DeviceWidget.HideLayout("Static2");
+                            _DeviceWidget.ShowLayout("Static1");
+                        }
 
                         textBlock.SetLabelText(dateMessage);
                     }
