@@ -44,10 +44,16 @@ namespace ProLink.DeviceUI
            
             if ((eventArgs.Item.Name == "FCFVTimer_TimeUntilNextRunHours"))
             {
-                // An infinite or very large value here is not guarded against as it is in
-                // SetDateTimeValue; TimeSpan.FromHours throws on infinity, NaN, or values beyond
-                // the TimeSpan range.
-                TimeSpan myTimeSpan = TimeSpan.FromHours(_DeviceWidget.Device.ReadValue<float>(eventArgs.Item.Name));
+                // TimeSpan.FromHours throws on infinity, NaN, or values beyond the TimeSpan range,
+                // so infinity and NaN are shown as zero and out-of-range values are clamped.
+                float hoursValue = _DeviceWidget.Device.ReadValue<float>(eventArgs.Item.Name);
+                if (float.IsInfinity(hoursValue) || float.IsNaN(hoursValue))
+                {
+                    hoursValue = 0;
+                }
+                TimeSpan myTimeSpan = (Math.Abs((double)hoursValue) < TimeSpan.MaxValue.TotalHours)
+                    ? TimeSpan.FromHours(hoursValue)
+                    : (hoursValue > 0 ? TimeSpan.MaxValue : TimeSpan.MinValue);
 
                 IProLinkControl timerFields = _DeviceWidget.GetControl("TimeUntilNextRun");
                 if (timerFields != null)
