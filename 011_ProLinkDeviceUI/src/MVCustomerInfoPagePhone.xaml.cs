@@ -124,6 +124,8 @@ namespace ProLink.DeviceUI
 
         private void WritecustomerInfo()
         {
+            if (MVCutomerInfoView == null)
+                return;
             MVCutomerInfoView.InstrumentOwneText = txtInstrumentOwnerPhone.Text;
             MVCutomerInfoView.CompanyText = txtCompanyPhone.Text;
             MVCutomerInfoView.TelephoneText = txtTelephonePhone.Text;
