@@ -111,6 +111,8 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void WritecustomerInfo()
         {
+            if (MVCutomerInfoView == null)
+                return;
             MVCutomerInfoView.InstrumentOwneText = txtInstrumentOwner.Text;
             MVCutomerInfoView.CompanyText = txtCompany.Text;
             MVCutomerInfoView.TelephoneText = txtTelephone.Text;
