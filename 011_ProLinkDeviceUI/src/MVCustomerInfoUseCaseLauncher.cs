@@ -70,6 +70,7 @@ namespace ProLink.DeviceUI
 
         private void MVStatus_DoWork(object sender, DoWorkEventArgs e)
         {
+            _ListReport.Clear();
             // The same gate is used by MVCutomerInfoViewModel.StartSyncingDeviceHistoryData.
             // Devices failing it get no history read.
             if ((_MVDeviceInfo.IsOnlineSupported && !Context.Device.IsFeatureEnabled("IsValnelio")) || Context.Device.IsFeatureEnabled("IsMCValnelioV623"))
@@ -99,6 +100,14 @@ namespace ProLink.DeviceUI
         {
             // Clears the visited-slot list and sets IsStopSync once the worker ends, whether it
             // finished or threw.
+            if (e.Error != null)
+            {
+                log.Error("Exception Captured", e.Error);
+                if (Context != null && Context.Device != null)
+                {
+                    Context.Device.IsBackgroundSyncCall = false;
+                }
+            }
             StopThread();
         }
 
@@ -148,8 +157,8 @@ namespace ProLink.DeviceUI
             // Sets the progress total for the view model. A last run of 7 gives 7; 19 or more
             // gives 20.
             Context.Device.MaxCount = _LastRunNumber >= 19 ? 20 : _LastRunNumber;
-            // i counts only accepted reads. The paths that step i back repeat the iteration
-            // without counting it.
+            // i counts only accepted reads. A read that repeats the previous run number moves on
+            // to the next slot without counting it.
             while (i <= 19)
             {
                 // Checked before every read, so StopThread or the view model can end the loop
@@ -173,17 +182,15 @@ namespace ProLink.DeviceUI
                     j = MostRecentRunCounter;
                     _LastRunNumber = 21;                    
                 }
-                // Records each slot index once. A repeated index is not read; the counters are
-                // stepped back instead.
+                // Records each slot index once. A repeated index is not read; it means every slot
+                // has been visited, so the scan ends.
                 if (!_IndexList.Contains(j))
                 {
                     _IndexList.Add(j);
                 }
                 else
                 {
-                    i--;
-                    _MostRecentRunCounter--;
-                    continue;
+                    break;
                 }
                 // A decrement from 0 wraps the ushort to 65535; this maps it back to the last
                 // slot, 19.
@@ -225,7 +232,6 @@ namespace ProLink.DeviceUI
                     {
                         // A run number equal to the previous read is not stored again, and the
                         // iteration is not counted.
-                        i--;
                         continue;
                     }
                     else
@@ -319,7 +325,7 @@ namespace ProLink.DeviceUI
             }
             if (_Sync.OnlineMaxRunNumber != 0)
             {
-                _MostRecentRunCounter = (ushort)(indexValue - _Sync.OnlineMaxRunNumber);
+                _MostRecentRunCounter = (ushort)Math.Min(20, Math.Max(0, indexValue - _Sync.OnlineMaxRunNumber));
             }
             #endregion
 
@@ -345,6 +351,10 @@ namespace ProLink.DeviceUI
                     break;
                 }
 
+                if (_MostRecentRunCounter == 0)
+                {
+                    break;
+                }
                 Context.Device.Iteration = i;
                 k = _MostRecentRunCounter - 1;
                 
@@ -519,7 +529,6 @@ namespace ProLink.DeviceUI
             if (_IndexList != null)
             {
                 _IndexList.Clear();
-                _IndexList = null;
             }
         }
         #endregion
