@@ -289,7 +289,9 @@ namespace ProLink.DeviceUI
             // Abort and result handling needs both AbortCode and StateAtAbort in the same update.
             if (resultCollection.Contains("AbortCode") && resultCollection.Contains("StateAtAbort"))
             {
-                SetAbourtStatus(resultCollection["AbortCode"], resultCollection["StateAtAbort"], resultCollection["StiffnessOutOfLimitsLPO"], resultCollection["StiffnessOutOfLimitsRPO"]);
+                SetAbourtStatus(resultCollection["AbortCode"], resultCollection["StateAtAbort"],
+                    resultCollection.Contains("StiffnessOutOfLimitsLPO") ? resultCollection["StiffnessOutOfLimitsLPO"] : null,
+                    resultCollection.Contains("StiffnessOutOfLimitsRPO") ? resultCollection["StiffnessOutOfLimitsRPO"] : null);
             }
 
             // After a finished run, once the algorithm state has been non-zero, this blocks the
@@ -454,7 +456,7 @@ namespace ProLink.DeviceUI
         {
             bool meterStatus = false;
             int LPOValue, RPOValue;
-            if (Int32.TryParse(Convert.ToString(dataItemLPO.Value), out LPOValue) && Int32.TryParse(Convert.ToString(dataItemRPO.Value), out RPOValue))
+            if (dataItemLPO != null && dataItemRPO != null && Int32.TryParse(Convert.ToString(dataItemLPO.Value), out LPOValue) && Int32.TryParse(Convert.ToString(dataItemRPO.Value), out RPOValue))
             {
                 meterStatus = ((LPOValue == 0) && (RPOValue == 0)) ? true : false;
             }
