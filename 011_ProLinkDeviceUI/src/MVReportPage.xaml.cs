@@ -614,7 +614,8 @@ namespace ProLink.DeviceUI
                  SetPageButtonsState(false, string.Empty, string.Empty, "ExportToCSVProgressMessage");
              }));
             // The export flags are raised before any loading. The simulation path and
-            // Timer_Elapsed clear ISMVExported only after their export has been started.
+            // Timer_Elapsed clear ISMVExported after their export has been started; the other
+            // paths clear it once loading ends.
             _Device.MVFieldBaseLineRun.ISMVExported = true;
             _Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun = false;
             // The context resolved in the constructor is replaced by a fresh one here, so report
@@ -702,10 +703,14 @@ namespace ProLink.DeviceUI
                     else
                     {
                         GetReportCollection();
+                        _Device.MVFieldBaseLineRun.ISMVExported = false;
+                        this.SetPageButtonsState(true, string.Empty, string.Empty, string.Empty);
                     }
                 }
                 else
                 {
+                    _Device.MVFieldBaseLineRun.ISMVExported = false;
+                    this.SetPageButtonsState(true, string.Empty, string.Empty, string.Empty);
                     BtnViewPreviousReport.IsEnabled = false;
                 }
             }
@@ -731,7 +736,7 @@ namespace ProLink.DeviceUI
                        // duplicateRunNumber is set by the export thread after a successful export.
                        // When the run number matches it, the PDF and CSV files for this run are
                        // not written again.
-                       if (!duplicateRunNumber.Equals(_dbContext.Report.RunNumber.ToString()))
+                       if (_dbContext.Report != null && !duplicateRunNumber.Equals(_dbContext.Report.RunNumber.ToString()))
                        {
                            StartExportingMVData();
                        }
