@@ -207,7 +207,7 @@ namespace ProLink.DeviceUI
     {
             // Sync progress arrives from the sync thread, so every control update is marshalled to
             // the UI thread.
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
                 if (ViewModel != null)
                 {
@@ -232,9 +232,9 @@ namespace ProLink.DeviceUI
                             this.txtmsg.IsVisible = false;
                             this.Context.Device.IsStopSync = true;
                     }
-                    // This sleep runs inside the main-thread callback, so the UI is blocked for a
-                    // second on every progress report.
-                    System.Threading.Thread.Sleep(1000);
+                    // This delay waits a second inside the main-thread callback without blocking
+                    // the UI on each progress report.
+                    await System.Threading.Tasks.Task.Delay(1000);
                     // Next is shown only for a Lite license after a completed sync with one of the
                     // verification features present; every other path hides it.
                     if (ViewModel.IsLiteLicense & isSyncCompleted)
@@ -353,12 +353,12 @@ namespace ProLink.DeviceUI
     public override void GetChangedStatus(out bool zeroChanged, out bool configChanged)
     {
         // Both flags are overwritten on the next two lines; the false defaults only satisfy the
-        // out-parameter rule. Note the cross-over: zeroChanged takes the config button's enabled
-        // state and configChanged takes the zero button's.
+        // out-parameter rule. zeroChanged takes the zero button's enabled state and
+        // configChanged takes the config button's.
         zeroChanged = false;
         configChanged = false;
-        zeroChanged = btnConUnchanged.IsEnabled;
-        configChanged = btnZeroUnchanged.IsEnabled;
+        zeroChanged = btnZeroUnchanged.IsEnabled;
+        configChanged = btnConUnchanged.IsEnabled;
     }
 
     /// <summary>
