@@ -403,7 +403,10 @@ namespace ProLink.DeviceUI
             }
             else
             {
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, new GetChangedStatusDelegate(GetChangedStatus), zeroChanged, configChanged);
+                bool zero = false, config = false;
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)(() => { zero = btnZeroUnchanged.IsEnabled; config = btnConUnchanged.IsEnabled; }));
+                zeroChanged = zero;
+                configChanged = config;
             }
         }
 
