@@ -239,7 +239,7 @@ namespace ProLink.DeviceUI
         /// <param name="total">total thread count</param>
         public override void ShowStatus(bool isSyncCompleted, int current, int total)
         {
-            MainThread.BeginInvokeOnMainThread(() =>
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 if (this.ViewModel != null)
                 {
@@ -265,7 +265,7 @@ namespace ProLink.DeviceUI
                         Context.Device.IsStopSync = true;
                     }
 
-                    System.Threading.Thread.Sleep(1000);
+                    await System.Threading.Tasks.Task.Delay(1000);
                     // Next is shown only for a lite license after the sync has completed and one
                     // of the verification features is available. In every other case it is hidden.
                     if (this.ViewModel.IsLiteLicense & isSyncCompleted)
@@ -291,8 +291,8 @@ namespace ProLink.DeviceUI
         {
             zeroChanged = false;
             configChanged = false;
-            zeroChanged = this.btnConUnchanged.IsEnabled;
-            configChanged = this.btnZeroUnchanged.IsEnabled;
+            zeroChanged = this.btnZeroUnchanged.IsEnabled;
+            configChanged = this.btnConUnchanged.IsEnabled;
         }
 
         /// <summary>
