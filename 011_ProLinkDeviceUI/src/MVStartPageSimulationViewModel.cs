@@ -551,6 +551,7 @@ namespace ProLink.DeviceUI
                 if (ProlinkMessageBox.Show(ResourceProvider.GetString("IDS_FCFV_LAST_CFG_MSG"), title, MessageBoxButtons.OkCancel, MessageBoxImage.Warning) == MessageBoxResults.Cancel)
                 {
                     isHeld = false;
+                    _isStartClicked = false;
                     SetNavigationWorkFlow(WorkFlowName.AfterAbort);
                     return;
                 }
