@@ -1428,9 +1428,12 @@ namespace ProLink.DeviceUI
                 log.Error("Terminal Image Could not found", e);
             }
 
-            // InitializeFactoryZero calls resultCollection.Contains directly, so a null collection
-            // here throws outside the try block.
-            InitializeFactoryZero(resultCollection);
+            // InitializeFactoryZero calls resultCollection.Contains directly, so it only runs when
+            // a collection was returned.
+            if (resultCollection != null)
+            {
+                InitializeFactoryZero(resultCollection);
+            }
             AddDataItem("ConfigChanged", conChanged.ToString());
             AddDataItem("ZeroChanged", zeroChanged.ToString());
             AddDataItem("MVCalType", mvStartVal.ToString());
