@@ -871,6 +871,7 @@ namespace ProLink.DeviceUI
         {
             try
             {
+                _CSVData.Clear();
                 CreateHeader();
                 WriteData(path);
             }
