@@ -204,7 +204,7 @@ namespace ProLink.DeviceUI
                 // _StartPage is non-null here because IsSimulation is false.
                 if (_StartPage.btnNextStartPage.IsEnabled == true)
                 {
-                    if ((this.Title == Context.ResourceProvider.GetString("SmartMVReport")) || !(Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun))
+                    if ((this.Title == Context.ResourceProvider.GetString("SmartMVReport")) || (this.Title == Context.ResourceProvider.GetString("MVReport")) || !(Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun))
                     {
                         this.Close();
                     }
@@ -321,7 +321,7 @@ namespace ProLink.DeviceUI
                 {
                     if (!IsSimulation)
                     {
-                        if ((_StartPage.btnNextStartPage.IsEnabled == true) && (!(this.Title == Context.ResourceProvider.GetString("SmartMVReport"))) && (Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun))
+                        if ((_StartPage.btnNextStartPage.IsEnabled == true) && (!(this.Title == Context.ResourceProvider.GetString("SmartMVReport"))) && (!(this.Title == Context.ResourceProvider.GetString("MVReport"))) && (Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun))
                         {
                             ProlinkMessageBox.Show(Context.ResourceProvider.GetString("MVCancelClickBeforeExport"), Context.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information);
                             e.Cancel = true;
@@ -394,7 +394,7 @@ namespace ProLink.DeviceUI
                 MessageBoxResults messageBoxResults = ProlinkMessageBox.Show(Context.Device.ResourceProvider.GetString("DoYouWantToFinish"), Context.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Question);
                 if (messageBoxResults == MessageBoxResults.Yes || messageBoxResults == MessageBoxResults.Yes_CausedByTimer)
                 {
-                    Navigate(_StartPage);
+                    Navigate(IsSimulation ? (object)simulationStartPage : _StartPage);
                     _CustomerInfoPage.StopSyncProcess();
                 }
             }
