@@ -166,10 +166,12 @@ namespace ProLink.DeviceUI
                         index = Indexes[0];
                     else
                     {
-                        // The left axis is full, so the item moves to the right axis. The
+                        // The left axis is full, so the item moves to the right axis when that
+                        // axis has room. The
                         // recursive call re-takes the same lock, which is fine because Monitor
                         // locks are reentrant.
-                        AddItem(itemName, AxisLocation.Right);
+                        if (GetVariableCount(AxisLocation.Right) < MAX_VARIABLE_PER_AXIS)
+                            AddItem(itemName, AxisLocation.Right);
                         return;
                     }
 
@@ -534,6 +536,12 @@ namespace ProLink.DeviceUI
         {
             try
             {
+                if (!this.Dispatcher.CheckAccess())
+                {
+                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new GraphUpdateDelegate(this.UpdateFromDB), nddaDataItemCollection);
+                    return;
+                }
+
                 lock (_lock)
                 {
                     // Empty or null input adds no column.
@@ -566,8 +574,6 @@ namespace ProLink.DeviceUI
                                     if (trendValue.AxisLabel == null || !trendValue.AxisLabel.Contains(itemValue.Unit.ToString()))
                                     {
                                         var unit = GetLocalizedString(itemValue.Unit);
-                                        if (!string.IsNullOrEmpty(unit))
-                                            trendValue.AxisLabel = trendValue.AxisLabel + " (" + unit + ")    ";
 
                                         var itemName = trendValue.Name;
                                         if (trendValue.Name == StringProvider.GetString("APIAvgCorrectedDensity"))
@@ -576,6 +582,8 @@ namespace ProLink.DeviceUI
                                         }
 
                                         trendValue.AxisLabel = GetLocalizedTextForDataItem(itemName);
+                                        if (!string.IsNullOrEmpty(unit))
+                                            trendValue.AxisLabel = trendValue.AxisLabel + " (" + unit + ")    ";
 
                                         if (trendValue.Axis == AxisLocation.Left)
                                         {
