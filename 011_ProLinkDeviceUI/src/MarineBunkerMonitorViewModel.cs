@@ -545,9 +545,11 @@ namespace ProLink.DeviceUI
                 _Nominationnumber = "--------";
                 OnPropertyChanged("Nominationnumber");
 
-                // A non-numeric INI value throws here, and the catch below swallows it, so the
+                // A non-numeric INI value throws here, and the catch below logs it, so the
                 // groups and the subscription are then never created.
                 InitializeTordatraSupportInfo();
+
+                _GroupCollection.Clear();
                 
                 WidgetDefinition widgetDefinition = Device.DeviceConfiguration.GetWidgetDefinition("MarineBunkerMonitorViewWidget");
                 foreach (IConfigurationElement iconfigElement in widgetDefinition.GetElement("Layout").GetElement("Layout").Children)
@@ -559,6 +561,12 @@ namespace ProLink.DeviceUI
                     MarineBunkerMonitorGroupModel monitorGroupModel = new MarineBunkerMonitorGroupModel(DeviceWidget, Device, groupElement, StringProvider);
                     monitorGroupModel.Update();
                     _GroupCollection.Add(monitorGroupModel);
+                }
+
+                if (_widgetSubscription != null)
+                {
+                    _widgetSubscription.DeviceSubscriptionEvent -= subscription_DeviceSubscriptionEvent;
+                    Device.RemoveSubscription(_widgetSubscription);
                 }
 
                 _widgetSubscription = Device.CreateSubscription();
@@ -581,6 +589,7 @@ namespace ProLink.DeviceUI
             }
             catch (Exception exception)
             {
+                log.Error("Unable to initialize the widget", exception);
             }
         }
         #endregion InitializeMarineBunkerWidget
