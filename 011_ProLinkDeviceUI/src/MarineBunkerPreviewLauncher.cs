@@ -363,10 +363,9 @@ namespace ProLink.DeviceUI
                         else if (pair.Key == "AerationLimitExceeded")
                         {
                             historicalInfo.Name = pair.Value;
-                            // This indexer throws KeyNotFoundException if AerationLimitExceeded
-                            // could not be read, and the catch then returns only the rows gathered
-                            // so far.
-                            string exceedanceDisplayString = GetEnumerationItemName("PassFailEnumeration", includedHstVars[pair.Value]);
+                            // If AerationLimitExceeded could not be read, the display string is
+                            // empty.
+                            string exceedanceDisplayString = GetEnumerationItemName("PassFailEnumeration", includedHstVars.ContainsKey(pair.Value) ? includedHstVars[pair.Value] : null);
 
                             string maxAerationLimit = _Device.ReadValue<string>("PercentMaxAerationLimit");
                             // maxAerationLimit is a string, so the "0.00000" format has no effect
@@ -379,7 +378,7 @@ namespace ProLink.DeviceUI
                             int OverallOIMLRPassed = _Device.ReadValue<int>("OverallOIMLRPassed");
 
                             historicalInfo.Name = _StringProvider.GetString(pair.Value);
-                            string resultValue = GetEnumerationItemName("PassFailEnumeration", includedHstVars[pair.Value]);
+                            string resultValue = GetEnumerationItemName("PassFailEnumeration", includedHstVars.ContainsKey(pair.Value) ? includedHstVars[pair.Value] : null);
                             historicalInfo.Value = resultValue;
                             // When either the OIML result or the MID certificate number is zero,
                             // the pass/fail row is added directly, before the generic add below.
@@ -492,9 +491,8 @@ namespace ProLink.DeviceUI
         {
             string enumeratedValue = string.Empty;
 
-            // The enumeration name is fixed to "PassFailEnumeration" whatever the enumeration
-            // argument says, so "YesNoEnumeration" callers also look up pass/fail names.
-            EnumerationDefinition stringTypeEnum = this._Device.NDDADeviceConfiguration.GetEnumeration("PassFailEnumeration");
+            // The enumeration named by the enumeration argument is looked up.
+            EnumerationDefinition stringTypeEnum = this._Device.NDDADeviceConfiguration.GetEnumeration(enumeration);
             foreach (EnumItemDefinition enumItem in stringTypeEnum.Children)
             {
                 // If nothing matches, an empty string is returned.
