@@ -143,7 +143,7 @@ namespace ProLink.DeviceUI
 
                     // ImgPath is only set when the jpg exists on disk, so the report falls back to
                     // its own default image value when it is missing.
-                    if (File.Exists(imgPath))
+                    if (File.Exists(Path.Combine(appPath, "MarineBunkerGraph.jpg")))
                     {
                         this.rptViewer.LocalReport.SetParameters(new ReportParameter("ImgPath", Convert.ToString(imgPath, CultureInfo.CurrentCulture)));
                     }
