@@ -89,10 +89,13 @@ namespace ProLink.DeviceUI
             // if there is no hot items, no write operation is performed
             if (hotItems.Count > 0)
             {
-                // This early return leaves the subscription paused, because Subscribe at the end
+                // This early return resubscribes first, because Subscribe at the end
                 // is never reached.
                 if (!DeathByStupidity())
+                {
+                    _DeviceWidget.WidgetSubscription.Subscribe();
                     return false;
+                }
 
                 string nonWriteHotItems = string.Empty;
                 int hotItemCount = 0;
