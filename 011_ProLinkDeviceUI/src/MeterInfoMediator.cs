@@ -56,8 +56,8 @@ namespace ProLink.DeviceUI
 		private void EnableFeatures()
 		{
 			bool isFeatureShow = false;
-			// Type 40 uses the ED/API feature flags instead of FeatureKeyCode bits. If a control
-			// is missing and its flag is off, the Visible assignment throws.
+			// Type 40 uses the ED/API feature flags instead of FeatureKeyCode bits. A missing
+			// control is skipped.
 			if (((Device)((WidgetOperationBase)this).Device).Identity.DeviceTypeCode == 40)
 			{
 				bool isEDEnabled = ((WidgetOperationBase)this).Device.IsFeatureEnabled("ED");
@@ -72,7 +72,7 @@ namespace ProLink.DeviceUI
 						isFeatureShow = true;
 					}
 				}
-				else
+				else if (_StatusControl != null)
 				{
 					((IProLinkControl)_StatusControl).Visible = false;
 				}
@@ -86,7 +86,7 @@ namespace ProLink.DeviceUI
 						isFeatureShow = true;
 					}
 				}
-				else
+				else if (_StatusControl != null)
 				{
 					((IProLinkControl)_StatusControl).Visible = false;
 				}
@@ -120,16 +120,17 @@ namespace ProLink.DeviceUI
 								if ((feature & (uint)featureKeyCode) == (uint)featureKeyCode)
 								{
 									_StatusControl.SetStatus("True");
+									bool wasFeatureShow = isFeatureShow;
 									isFeatureShow = true;
 									((IProLinkControl)_StatusControl).Visible = true;
 									// Meter verification is hidden unless an enhanced core, an 8XX
-									// device, or simulation/offline is present. This clears
-									// isFeatureShow even if an earlier feature set it, so key
-									// order in the dictionary affects whether the group shows.
+									// device, or simulation/offline is present. This restores
+									// isFeatureShow to its value before this feature, so earlier
+									// features still show the group.
 									if (featureKeyCode.ToString() == "FK_METER_VERIFY" && !((WidgetOperationBase)this).Device.IsFeatureEnabled("IsEnhancedCoreConnected") && !((WidgetOperationBase)this).Device.IsFeatureEnabled("Is8XX") && !((WidgetOperationBase)this).Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))
 									{
 										((IProLinkControl)_StatusControl).Visible = false;
-										isFeatureShow = false;
+										isFeatureShow = wasFeatureShow;
 									}
 								}
 								else
