@@ -671,10 +671,10 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             var Actual = Convert.ToString(Context.Device.ReadValue<uint>("ResourceModeBlk"), 16);
-            // Only a 7-digit result gets the leading zero.
-            if (Actual.Length == 7)
+            // A result shorter than eight digits gets leading zeros.
+            if (Actual.Length < 8)
             {
-                Actual = '0' + Actual;
+                Actual = Actual.PadLeft(8, '0');
             }
                 string MasterActual = Actual.Substring(0, 2);
                 Value = Convert.ToInt32(MasterActual, 16);
@@ -686,9 +686,9 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             var Actual = Convert.ToString(Context.Device.ReadValue<uint>("ResourceModeBlk"), 16);
-            if (Actual.Length == 7)
+            if (Actual.Length < 8)
             {
-                Actual = '0' + Actual;
+                Actual = Actual.PadLeft(8, '0');
             }
 
             {
@@ -704,9 +704,9 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             var Actual = Convert.ToString(Context.Device.ReadValue<uint>("ResourceModeBlk"), 16);
-            if (Actual.Length == 7)
+            if (Actual.Length < 8)
             {
-                Actual = '0' + Actual;
+                Actual = Actual.PadLeft(8, '0');
             }
 
             {
@@ -722,9 +722,9 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             var Actual = Convert.ToString(Context.Device.ReadValue<uint>("ResourceModeBlk"), 16);
-            if (Actual.Length == 7)
+            if (Actual.Length < 8)
             {
-                Actual = '0' + Actual;
+                Actual = Actual.PadLeft(8, '0');
             }
 
             {
