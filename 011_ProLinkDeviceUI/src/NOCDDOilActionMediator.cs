@@ -106,8 +106,11 @@ namespace ProLink.DeviceUI
                 }
             }
 
-            // isAveragingComplete is always false at this point, so this enables the well number
-            // whenever well test mode is on.
+            if (deviceState == (int)NOCState.AveragingComplete)
+            {
+                isAveragingComplete = true;
+            }
+            // The well number is editable only while well test mode is on and averaging is not complete.
             var isEnableItem = isWellTestModeEnabled && !isAveragingComplete;
             _DeviceWidget.EnableOrDisableItems(isEnableItem, WellNo);
             // SaveAvgDensAndTemp
@@ -131,10 +134,6 @@ namespace ProLink.DeviceUI
 
             // The step flags are set only after the buttons above have been evaluated, so their
             // effect appears on the next call, not this one.
-            if (deviceState == (int)NOCState.AveragingComplete)
-            {
-                isAveragingComplete = true;
-            }
             // While averaging is complete, Start and Reset are disabled and Stop is enabled;
             // otherwise the reverse. This keeps exactly one of Start and Stop active.
             if (isAveragingComplete)
@@ -143,6 +142,8 @@ namespace ProLink.DeviceUI
                 _isPressureDone = true;
                 _isDensityDone = true;
                 _isCalcRefDone = true;
+                _isSaveAvgDensity = true;
+                _isCalRef = true;
                 EnableDisableButton("StartOilAveraging", false);
                 EnableDisableButton("ResetVolumeTotal", false);
                 EnableDisableButton("StopOilAveraging", true);
@@ -170,8 +171,8 @@ namespace ProLink.DeviceUI
         private bool _isPressureDone;
         private bool _isDensityDone;
         private bool _isCalcRefDone;
-        private readonly bool _isSaveAvgDensity;
-        private readonly bool _isCalRef;
+        private bool _isSaveAvgDensity;
+        private bool _isCalRef;
         # endregion
     }
 }
