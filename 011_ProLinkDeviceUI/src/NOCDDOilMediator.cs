@@ -73,10 +73,16 @@ namespace ProLink.DeviceUI
             var button5 = _DeviceWidget.GetControl("CancelCurrentOilDensity");
             var button6 = _DeviceWidget.GetControl("DensityAveragingFinished");
 
-            // The averaging finished button starts hidden on every read cycle; only Customize
-            // shows it again, and only once a measurement is complete and averaging has been seen
-            // as done.
-            _DeviceWidget.HideControl(button6);
+            // The averaging finished button is shown on every read cycle only once a measurement
+            // is complete and averaging has been seen as done; otherwise it is hidden.
+            if (_isAveragingDone && Device.ReadValue<bool>("DensityOperationComplete"))
+            {
+                _DeviceWidget.ShowControl(button6);
+            }
+            else
+            {
+                _DeviceWidget.HideControl(button6);
+            }
 
             if (enablePressureComp)
             {
@@ -183,9 +189,9 @@ namespace ProLink.DeviceUI
 
             var isWellNumberSelected = isWellTestModeEnabled && !isAveragingComplete;
             // This overwrites the value from the line above, so only measurement complete together
-            // with averaging seen as done enables the two buttons. _isAveragingDone is still the
-            // value from earlier calls, because it is updated further down.
-            isWellNumberSelected = isMeasurementComplete && _isAveragingDone;
+            // with averaging seen as done enables the two buttons. The device state is checked here
+            // too, because _isAveragingDone is updated further down.
+            isWellNumberSelected = isMeasurementComplete && (_isAveragingDone || deviceState == (int)NOCState.AveragingComplete);
             EnableDisableButton("SaveAvgDensAndTemp", isWellNumberSelected);
             EnableDisableButton("CancelCurrentDenAndTemp", isWellNumberSelected);
             var button = _DeviceWidget.GetControl("DensityAveragingFinished");
