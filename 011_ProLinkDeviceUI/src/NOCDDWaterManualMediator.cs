@@ -92,6 +92,7 @@ namespace ProLink.DeviceUI
                 {
                     WellNoItem.Enumeration.Remove(zeroEnumItem);
                     WellNoItem.SetUserValue(1);
+                    wellNumber = 1;
                     // Clearing the hot state keeps the forced value from being written as a user
                     // edit.
                     _DeviceWidget.ClearHotItem(WellNo);
