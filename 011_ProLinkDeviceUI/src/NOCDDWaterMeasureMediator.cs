@@ -118,6 +118,7 @@ namespace ProLink.DeviceUI
                 {
                     WellNoItem.Enumeration.Remove(zeroEnumItem);
                     WellNoItem.SetUserValue(1);
+                    wellNumber = 1;
                     _DeviceWidget.ClearHotItem(WellNo);
                 }
                 else
