@@ -331,7 +331,7 @@ namespace ProLink.DeviceUI
             DataItem variableCode3 = this._DeviceWidget.GetItem("DEN_PolledVariable_Code3");
             if (variableCode3 != null)
             {
-                if (Convert.ToInt32(variableCode3.DeviceValue) == 251)
+                if (Convert.ToInt32(variableCode3.DeviceValue) == 251 || Convert.ToInt32(variableCode3.DeviceValue) == 250)
                 {
                     return 2;
                 }
@@ -340,7 +340,7 @@ namespace ProLink.DeviceUI
             DataItem variableCode4 = this._DeviceWidget.GetItem("DEN_PolledVariable_Code4");
             if (variableCode4 != null)
             {
-                if (Convert.ToInt32(variableCode4.DeviceValue) == 251)
+                if (Convert.ToInt32(variableCode4.DeviceValue) == 251 || Convert.ToInt32(variableCode4.DeviceValue) == 250)
                 {
                     return 3;
                 }
