@@ -142,12 +142,20 @@ namespace ProLink.DA.HART
                     // code read back as 53.
                     if (Convert.ToInt16(values[0].Value) == 53)
                     {
-                        _ReturnStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode1", 0x00), out readResult, out diagnosticInfo);
+                        StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode1", 0x00), out readResult, out diagnosticInfo);
+                        if (StatusCode.IsGood(_ReturnStatus))
+                        {
+                            _ReturnStatus = writeStatus;
+                        }
                     }
 
                     if (Convert.ToInt16(values[1].Value) == 53)
                     {
-                        _ReturnStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
+                        StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
+                        if (StatusCode.IsGood(_ReturnStatus))
+                        {
+                            _ReturnStatus = writeStatus;
+                        }
                     }
                 }
                 // Value 0 resets both polling control codes that point to 53, then sets a milliamp
@@ -168,7 +176,11 @@ namespace ProLink.DA.HART
 
                     if (Convert.ToInt16(values[1].Value) == 53)
                     {
-                        _ReturnStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
+                        StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
+                        if (StatusCode.IsGood(_ReturnStatus))
+                        {
+                            _ReturnStatus = writeStatus;
+                        }
                     }
 
                     if (DataSource.Identity.DeviceTypeCode != (ushort)0x4C &&
@@ -179,7 +191,11 @@ namespace ProLink.DA.HART
                         // the read, so the index always exists here.
                         if (Convert.ToInt16(values[2].Value) == 53)
                         {
-                            _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 251), out readResult, out diagnosticInfo);
+                            StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 251), out readResult, out diagnosticInfo);
+                            if (StatusCode.IsGood(_ReturnStatus))
+                            {
+                                _ReturnStatus = writeStatus;
+                            }
                         }
                     }
                 }
@@ -196,12 +212,13 @@ namespace ProLink.DA.HART
                             _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 251), out readResult, out diagnosticInfo);
                         }
                     }
-                    // Every write above overwrites _ReturnStatus, so only the status of the last
-                    // write survives.
+                    // A failed write above is not overwritten by a later one, so _ReturnStatus
+                    // keeps the first failure.
                     result.StatusCode = (StatusCode)_ReturnStatus.Code;
                 }
-                // Any status that is not Good becomes a plain Bad.
-                if (!StatusCode.IsGood(_ReturnStatus))
+                // Any status that is not Good, or a failed slot clearing in the result, becomes
+                // a plain Bad.
+                if (!StatusCode.IsGood(_ReturnStatus) || !StatusCode.IsGood(result.StatusCode))
                 {
                     _ReturnStatus = StatusCode.Bad;
                 }
