@@ -91,14 +91,18 @@ namespace ProLink.DA.HART
                 // If we timed out mark the result bad
                 if (queryResult.Response.Data == null)
                 {
-                    // A null reply marks the status Bad, but a later successful batch replaces it.
-                    // The returned status reflects only the last batch.
+                    // A null reply marks the status Bad. A later batch does not overwrite a
+                    // failed result.
                     result = StatusCode.Bad;
                 }
                 else
                 {
                     // Unpack the value returned and set result
-                    result = Unpack(queryResult.Response.Data);
+                    StatusCode unpacked = Unpack(queryResult.Response.Data);
+                    if (StatusCode.IsGood(result))
+                    {
+                        result = unpacked;
+                    }
                 }
 
                 // Assign the response parameter value to the 
