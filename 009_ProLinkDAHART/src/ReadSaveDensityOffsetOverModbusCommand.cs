@@ -47,8 +47,12 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked before the value is read.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // A failed Write ends the read with its status, before the value is read.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
@@ -62,7 +66,7 @@ namespace ProLink.DA.HART
                 values.Add(output);
             }
 
-            // The method always returns Good.
+            // Good here, because only a failed Write changes status.
             return status;
         }
     }
