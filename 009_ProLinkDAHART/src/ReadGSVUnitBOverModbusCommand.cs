@@ -49,8 +49,12 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked, and the read below runs either way.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // A failed Write ends the read with its status, and the read below does not run.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
@@ -61,7 +65,7 @@ namespace ProLink.DA.HART
             output.Value = result.Value;
             values.Add(output);
 
-            // status is always Good here, whatever the Write and Read calls reported.
+            // status is Good here, whatever the Read call reported.
             return status;
         }
     }
