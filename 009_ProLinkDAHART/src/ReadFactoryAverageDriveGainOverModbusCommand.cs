@@ -47,8 +47,12 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked, so the following read runs either way.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // A failed Write ends the read with its status, and the following read does not run.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
@@ -59,7 +63,7 @@ namespace ProLink.DA.HART
             output.Value = result.Value;
             values.Add(output);
 
-            // The method always returns Good, because status never changes after it is set.
+            // Good here, because only a failed Write changes status.
             return status;
         }
     }
