@@ -37,9 +37,13 @@ namespace ProLink.DA.HART
             itemsToWrite.Add(itemToWrite);            
             
             ItemResultCollection results = new ItemResultCollection();
-            // Selecting the register must precede the ModbusDataValue read; the write result is
-            // not checked and the method always returns Good.
-            ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            // Selecting the register must precede the ModbusDataValue read; if the write fails,
+            // its status is returned and no value is read.
+            status = ax.Write(context, itemsToWrite, out results, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
             
             ItemValueResult itemToRead;
             DiagnosticInfo itemDiagInfo = new DiagnosticInfo();
