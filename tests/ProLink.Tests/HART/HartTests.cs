@@ -147,5 +147,14 @@ namespace ProLink.Tests.HART
             Assert.False(StatusCode.IsGood(read.Result));
             source.Disconnect();
         }
+
+        [Fact]
+        public void Int32ReplyParameter_KeepsItsSign()
+        {
+            // As HartCommand.Unpack hands each reply parameter its bytes (big-endian).
+            var parameter = new HartParameter("Offset", 4, "Int32");
+            parameter.Unpack(new byte[] { 0xFF, 0xFF, 0xFF, 0xFE });
+            Assert.Equal(-2, parameter.Value);
+        }
     }
 }
