@@ -174,8 +174,10 @@ namespace ProLink.DA.HART
                     //We need a new collection for each execution since we need to aggregate all 
                     //responses into a single data pool on each loop.
                     Response.Parameters = GetReadParameterCollection();
-                    // status keeps only the last execution's result.
-                    status = ExecuteCommand();
+                    // A failed execution's status is kept; a later group does not replace it.
+                    StatusCode cmdStatus = ExecuteCommand();
+                    if (status == StatusCode.Good)
+                    { status = cmdStatus; }
 
                     //The read on the variables to match the Hart tag File..
                     foreach (HartParameterTag paramTag in parameterList[key])
