@@ -165,14 +165,23 @@ namespace ProLink.DA.HART
             }
 
             // Reading non-cacheable values happens in one batch before execution; on a bad status
-            // those parameters are sent without a value, and the command status below replaces
-            // this read status.
+            // the command is not executed and the read status is reported for each item.
             if (itemsToRead.Count > 0)
             {
                 ItemValueResultCollection readResults;
                 DiagnosticInfoCollection readDiagnostics;
 
                 status = DataSource.Read(context, itemsToRead, out readResults, out readDiagnostics);
+                if (!StatusCode.IsGood(status))
+                {
+                    foreach (ItemValue item in itemsToWrite)
+                    {
+                        var readFailResult = new ItemResult(new ItemIdentifier(item.Name));
+                        readFailResult.StatusCode = status;
+                        results.Add(readFailResult);
+                    }
+                    return status;
+                }
                 if (StatusCode.IsGood(status))
                 {
                     foreach (var param in this.Request.Parameters)
