@@ -88,7 +88,11 @@ namespace ProLink.DA.HART
 
                         ItemValueResult ivReadRes = null;
                         DiagnosticInfo diagReadInf = null;
-                        ax.Read(context, new Item("ModbusDataValue"), out ivReadRes, out diagReadInf);
+                        StatusCode modbusReadStatus = ax.Read(context, new Item("ModbusDataValue"), out ivReadRes, out diagReadInf);
+                        if (modbusReadStatus != StatusCode.Good)
+                        {
+                            return modbusReadStatus;
+                        }
                         // The register value is converted according to the configured data type.
                         param.Value = ConvertModbusValue(item.DataType, ivReadRes.Value);
                     }
