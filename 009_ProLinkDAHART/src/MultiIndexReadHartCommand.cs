@@ -150,7 +150,11 @@ namespace ProLink.DA.HART
                                 GetIndexChannel().Write(context, new ItemValue("ModbusOverHartStartingAddress", method.Value), out result, out diag);
                                 ItemValueResult itemValueResult = null;
                                 DiagnosticInfo diag1 = null;
-                                GetIndexChannel().Read(context, new Item("ModbusDataValue"), out itemValueResult, out diag1);
+                                statusCode = GetIndexChannel().Read(context, new Item("ModbusDataValue"), out itemValueResult, out diag1);
+                                if (statusCode != StatusCode.Good)
+                                {
+                                    return statusCode;
+                                }
                                 // The returned value is narrowed to Int16 whatever data type was
                                 // sent.
                                 p.Value = Convert.ToInt16(itemValueResult.Value);
