@@ -563,9 +563,9 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void EnableorDisableValueChanged(DataItemEventArgs eventArgs)
         {
-            // A changed value of "47" on any item sets the DriveGain unit to "%"; the item's name
-            // is not checked.
-            if (eventArgs.Item.Value != null && eventArgs.Item.Value.ToString() == "47")
+            // A variable code of "47" (drive gain) on either output sets the DriveGain unit to "%".
+            if ((eventArgs.Item.Name == "PrimaryMAOVariableCode" || eventArgs.Item.Name == "SecondaryVariableCodeHART")
+                && eventArgs.Item.Value != null && eventArgs.Item.Value.ToString() == "47")
             {
                 _DeviceWidget.SetUserValue("DriveGain", "%");
             }
@@ -1391,7 +1391,7 @@ namespace ProLink.DeviceUI
                 if (Device.Identity.DeviceTypeCode == 75)
                 {
                     var faultCode = 0;
-                    int.TryParse(eventArgs.ItemValueResultCollection["SecondaryOutputFaultCode"].Value.ToString(), out faultCode);
+                    int.TryParse(Convert.ToString(eventArgs.ItemValueResultCollection["SecondaryOutputFaultCode"].Value), out faultCode);
                     DataItem secondaryMAOFaultCode = _DeviceWidget.GetItem("SecondaryMaOutputFaultSetting");
                     if (secondaryMAOFaultCode != null)
                     {
