@@ -255,9 +255,8 @@ namespace ProLink.DeviceUI
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
-            // A source value of 47 puts "%" as the DriveGain unit. This check runs for every
-            // changed item, not only for the source.
-            if (eventArgs.Item.Value.ToString() == "47")
+            // A source value of 47 puts "%" as the DriveGain unit.
+            if (eventArgs.Item.Name == "TertiaryMAOSource" && eventArgs.Item.Value != null && eventArgs.Item.Value.ToString() == "47")
             {
                 _DeviceWidget.SetUserValue("DriveGain", "%");
             }
