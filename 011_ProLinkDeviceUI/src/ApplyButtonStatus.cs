@@ -798,7 +798,7 @@ namespace ProLink.DeviceUI
                     // opening fails, the exception is caught below and only logged, leaving the
                     // items as they were.
                     configuration.Password = EncryptionDecryption.Decrypt(ProLinkSettings.EngineeringDoc_Key.Enc_Key, "");
-                    var stream = File.Open(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open);
+                    var stream = File.Open(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                     if (stream != null)
                     {                        
