@@ -494,7 +494,7 @@ namespace ProLink.DeviceUI
             Bitmap TempBitmap = new Bitmap(675, 480);
             control.DrawToBitmap(TempBitmap, new Rectangle(0, 0, 675, 480));
             Bitmap OriPic = new Bitmap(TempBitmap, TempBitmap.Width, TempBitmap.Height);
-            OriPic.Save("CDM_KDVReportChart.png");
+            OriPic.Save(ProLinkPath.ApplicationPath + "\\" + "CDM_KDVReportChart.png");
         }
     }
 }
