@@ -559,10 +559,8 @@ namespace ProLink.DeviceUI
             Bitmap bmpSmall = new
             Bitmap(bmp, bmp.Width, bmp.Height);
 
-            // The path is relative, so the file lands in the current working directory. The report
-            // reads the image from ProLinkPath.ApplicationPath, so the two folders must match for
-            // the chart to appear.
-            bmpSmall.Save("GDM_KDVReportChart.png");
+            // Saved in ProLinkPath.ApplicationPath, the folder the report reads the image from.
+            bmpSmall.Save(ProLinkPath.ApplicationPath + "\\GDM_KDVReportChart.png");
         }
     }
 }
