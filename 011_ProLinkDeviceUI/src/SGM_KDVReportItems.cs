@@ -497,8 +497,8 @@ namespace ProLink.DeviceUI
             control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 675, 480));
 
             System.Drawing.Bitmap croppedBitmap = new System.Drawing.Bitmap(bitmap, bitmap.Width, bitmap.Height);
-            // A relative file name saves the image into the process's current directory.
-            croppedBitmap.Save("SGM_KDVReportChart.png");
+            // Saved in the application folder, where the report links the image from.
+            croppedBitmap.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\" + "SGM_KDVReportChart.png");
         }
     }
 }
