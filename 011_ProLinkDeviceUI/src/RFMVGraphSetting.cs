@@ -461,16 +461,15 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Draws the control at its current size and saves it as PNG despite the method name, to a
-        /// relative path, so the file lands in the process working directory and replaces any
-        /// earlier chart.
+        /// Draws the control at its current size and saves it as PNG despite the method name, in the
+        /// application folder, where the report links it from, replacing any earlier chart.
         /// </summary>
         private void SaveAsBMP(System.Windows.Forms.Control control)
         {
             Bitmap bitmap = new Bitmap(control.Width, control.Height);
             control.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
             Bitmap test = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
-            test.Save("RFMVReportChart.png");
+            test.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\RFMVReportChart.png");
         }
 
         /// <summary>
