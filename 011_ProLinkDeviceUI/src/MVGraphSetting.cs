@@ -1076,9 +1076,9 @@ namespace ProLink.DeviceUI
 
                 ////For resizing the image when it upgrade to high resolution dpi. Set the value 550,330
                 Bitmap canvas = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
-                // The relative file name writes to the current working directory and overwrites
+                // Written to the application folder, where the stiffness graph reads it, overwriting
                 // the previous chart image each time.
-                canvas.Save("MVReportChartSub.png");
+                canvas.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\" + "MVReportChartSub.png");
             }
         }
 
