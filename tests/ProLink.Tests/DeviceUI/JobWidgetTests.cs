@@ -581,5 +581,34 @@ namespace ProLink.Tests.DeviceUI
                 device.Stop();
             }
         }
+
+        /// <summary>
+        /// mA output 1's screen (AnalogOuputMediator): output 2's 4 mA value is a value of its variable, here 40000, not
+        /// a variable code; the edit reaches every mediator of the screen without an error.
+        /// </summary>
+        [Fact]
+        public void AnalogOutput_LargeSecondary4mAValue_IsTakenWithoutAnError()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            var logged = new LoggedErrors();
+            try
+            {
+                RecordingWidget widget = Open(device, device.DeviceConfiguration.GetWidgetDefinition("AnalogOutputConfigurationPropertyGridWidget"), TemplateKeys(), logged, new List<string>());
+                widget.RefreshSync();
+                var logging = new LoggingConfiguration();
+                logging.AddRuleForAllLevels(logged);
+                LogManager.Configuration = logging;
+
+                widget.SetUserValue("SecondaryVariableAt4mA", 40000f);
+
+                Assert.True(widget.IsItemHot("SecondaryVariableAt4mA"));
+                Assert.Empty(logged.Errors);
+            }
+            finally
+            {
+                LogManager.Configuration = null;
+                device.Stop();
+            }
+        }
     }
 }
