@@ -300,8 +300,7 @@ namespace ProLink.DeviceUI
         var ItemValueResult1 = new ItemValueResult();
         DiagnosticInfo diagnosticInfo1;
         var res1 = new Item(item);
-        Device.Read(new OperationContext(), res1, out ItemValueResult1, out diagnosticInfo1);
-        if (ItemValueResult1 != null)
+        if (StatusCode.IsGood(Device.Read(new OperationContext(), res1, out ItemValueResult1, out diagnosticInfo1)) && ItemValueResult1 != null)
         {
           // Formatters may pad with 'x', which is trimmed before parsing. A non-numeric result
           // throws, and nothing here catches it.
@@ -314,8 +313,7 @@ namespace ProLink.DeviceUI
           var ItemValueResult2 = new ItemValueResult();
           DiagnosticInfo diagnosticInfo2;
           var res2 = new Item(item);
-          Device.Read(new OperationContext(), res2, out ItemValueResult2, out diagnosticInfo2);
-          if (ItemValueResult2 != null)
+          if (StatusCode.IsGood(Device.Read(new OperationContext(), res2, out ItemValueResult2, out diagnosticInfo2)) && ItemValueResult2 != null)
           {
             result = Convert.ToDouble(formatter.Format(ItemValueResult2.Value, String.Empty).Trim(new char[] { 'x' }));
           }
@@ -342,8 +340,8 @@ namespace ProLink.DeviceUI
       var ItemValueResult = new ItemValueResult();
       DiagnosticInfo diagnosticInfo;
       var res = new Item(item);
-      // Only a read with a good status is used, and otherwise the result stays 0. The type-40
-      // branch above does not check the status.
+      // Only a read with a good status is used, and otherwise the result stays 0, as in the
+      // type-40 branch above.
       if (StatusCode.IsGood(Device.Read(new OperationContext(), res, out ItemValueResult, out diagnosticInfo)) && ItemValueResult != null)
       {
         result = Convert.ToDouble(formatter.Format(ItemValueResult.Value, String.Empty).Trim(new char[] { 'x' }));
