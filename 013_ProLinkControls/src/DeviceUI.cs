@@ -484,8 +484,7 @@ namespace ProLink.Controls
                     ItemValueResult vResult = new ItemValueResult();
                     DiagnosticInfo diag;
                     Item item = new Item(strRev);
-                    this.Read(new OperationContext(), item, out vResult, out diag);
-                    if (vResult != null)
+                    if (StatusCode.IsGood(this.Read(new OperationContext(), item, out vResult, out diag)) && vResult != null)
                     {
                         dblRev = Convert.ToDouble(vFormatter.Format(vResult.Value, "").Trim(new char[] { 'x' }));
                     }
@@ -498,8 +497,7 @@ namespace ProLink.Controls
                         ItemValueResult vResult1 = new ItemValueResult();
                         DiagnosticInfo diag1;
                         Item item1 = new Item(strRev);
-                        this.Read(new OperationContext(), item1, out vResult1, out diag1);
-                        if (vResult1 != null)
+                        if (StatusCode.IsGood(this.Read(new OperationContext(), item1, out vResult1, out diag1)) && vResult1 != null)
                         {
                             dblRev = Convert.ToDouble(vFormatter.Format(vResult1.Value, "").Trim(new char[] { 'x' }));
                         }
