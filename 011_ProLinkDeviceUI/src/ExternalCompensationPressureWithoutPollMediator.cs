@@ -157,7 +157,11 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {
-                    _DeviceWidget.EnableItem("PressureUnitCode");
+                    var externalPressureItem = _DeviceWidget.GetItem(External_PressureInput);
+                    if (externalPressureItem == null || !externalPressureItem.IsHot)
+                    {
+                        _DeviceWidget.EnableItem("PressureUnitCode");
+                    }
                 }
             }
         }
