@@ -185,6 +185,7 @@ namespace ProLink.DeviceUI
                 // An exception is logged and Execute returns false, so the caller can tell a
                 // thrown failure from a successful start.
                 this.log.Error(@"Failed to run Meter Verification", ex);
+                SetCloseButtonState(true);
             }
             return false;
         }
