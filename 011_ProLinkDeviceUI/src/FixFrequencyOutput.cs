@@ -108,9 +108,10 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                // If an exception is thrown, errorInfo stays empty and the result is whatever
-                // isSuccess held when it was thrown. It starts as true.
+                // If an exception is thrown, it is logged and the release counts as failed.
                 log.Error(ex.Message);
+                isSuccess = false;
+                errorInfo = "Fail";
             }
             return isSuccess;
         }
