@@ -65,8 +65,7 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Never throws: an exception is logged and the last fixFlag value is returned, true unless
-        /// a step before the throw set it false.
+        /// Never throws: an exception is logged and false is returned with errorInfo "Fail".
         /// </summary>
         public bool UnFixFreq(out string errorInfo)
         {
@@ -79,9 +78,9 @@ namespace ProLink.DeviceUI
                     fixFlag = UnFixFreqModbus();
                 }
 
-                // This check runs for Modbus devices too, so outside simulation the HART write
-                // below also runs and its result replaces the Modbus result.
-                if (_device.IsFeatureEnabled("IsSimulation"))
+                // For a non-Modbus device in simulation the result is always success, and no HART
+                // write is made.
+                else if (_device.IsFeatureEnabled("IsSimulation"))
                 {
                     fixFlag = true;
                 }
@@ -104,6 +103,8 @@ namespace ProLink.DeviceUI
             catch (Exception e)
             {
                 log.Error(e.Message);
+                fixFlag = false;
+                errorInfo = "Fail";
             }
             return fixFlag;
         }
