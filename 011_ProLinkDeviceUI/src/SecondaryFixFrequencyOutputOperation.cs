@@ -164,9 +164,9 @@ namespace ProLink.DeviceUI
                                         fixFrequency.IsHot = false;
                                     }
 
-                                    // The unfix path through a "0" value returns true even when
-                                    // UnFixFreq reports failure; only IsHot depends on success.
-                                    return true;
+                                    // The unfix path through a "0" value returns the UnFixFreq
+                                    // result; IsHot is cleared only on success.
+                                    return success;
                                 }
 
                                 success = _fixFrequencyOutput.FixFreq(fixFrequency.Value, out response);
