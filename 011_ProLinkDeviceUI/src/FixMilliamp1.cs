@@ -79,6 +79,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                result = false;
+                errorInfo = "FailtoFix";
             }
             return result;
         }
