@@ -55,8 +55,8 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Result starts true, so an exception before a write fails returns true with errorInfo
-        /// left empty and only a log entry.
+        /// Result starts true; if an exception is thrown, it is logged and the method returns
+        /// false with errorInfo set to the failure text.
         /// </summary>
         public bool UnFixMA(out string errorInfo)
         {
@@ -91,6 +91,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                result = false;
+                errorInfo = "FailtoFix";
             }
             return result;
         }
