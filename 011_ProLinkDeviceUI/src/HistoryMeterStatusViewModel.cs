@@ -471,6 +471,7 @@ namespace ProLink.DeviceUI
                         GetDataItemValue<double>(_MVRunDataList, "FCFVDatalog_LPONormalizedData", out GetStatus);
                         GetDataItemValue<double>(_MVRunDataList, "FCFVDatalog_RPONormalizedData", out GetStatus);
                         bool MVState = GetDataItemValue<bool>(_MVRunDataList, "MVState", out GetStatus);
+                        bool isMVStateRead = StatusCode.IsGood(GetStatus);
                         int MVAbortCode = GetDataItemValue<int>(_MVRunDataList, "AbortCode", out GetStatus);
                         int MVStateAtAbort = GetDataItemValue<int>(_MVRunDataList, "StateAtAbort", out GetStatus);
                         var DeviceType = GetDataItemValue<int>(_MVRunDataList, "DeviceTypeCode", out GetStatus);
@@ -542,8 +543,8 @@ namespace ProLink.DeviceUI
                                 }
                                 else
                                 {
-                                    bstrMeterStatus = Convert.ToBoolean(MVState) ? Device.ResourceProvider.GetString("Pass") : Device.ResourceProvider.GetString("Fail");
-                                    _SMVResult = Convert.ToBoolean(MVState) ? Convert.ToUInt16(SMVResult.Pass) : Convert.ToUInt16(SMVResult.Fail);
+                                    bstrMeterStatus = isMVStateRead && Convert.ToBoolean(MVState) ? Device.ResourceProvider.GetString("Pass") : Device.ResourceProvider.GetString("Fail");
+                                    _SMVResult = isMVStateRead && Convert.ToBoolean(MVState) ? Convert.ToUInt16(SMVResult.Pass) : Convert.ToUInt16(SMVResult.Fail);
                                 }
                                 bstrResultText = bstrMeterStatus;
 
