@@ -179,9 +179,7 @@ namespace ProLink.DeviceUI
                             {
                                 setOutputToDataItem.IsHot = false;
                             }
-                            // The unfix path returns true even when UnFixMA reports failure. Only
-                            // the hot flag depends on commandSuccessful.
-                            return true;
+                            return commandSuccessful;
                         }
 
                         // This is reached for any nonzero value. In simulation the value has
