@@ -134,19 +134,19 @@ namespace ProLink.DeviceUI
             if (eventArgs.Item.Name == "FieldbusAITargetMode1")
             {
                 ushort actualvalue = Device.ReadValue<ushort>("FieldbusAIActualMode1");
-                int screenValue = Convert.ToInt16(ConvertValue(actualvalue));
+                int screenValue = Convert.ToInt16(ConvertValue(actualvalue), 16);
                 _DeviceWidget.SetValue("FieldbusAIActualMode1_Screen", screenValue);
             }
             if (eventArgs.Item.Name == "FieldbusAITargetMode2")
             {
                 ushort actualvalue = Device.ReadValue<ushort>("FieldbusAIActualMode2");
-                int screenValue = Convert.ToInt16(ConvertValue(actualvalue));
+                int screenValue = Convert.ToInt16(ConvertValue(actualvalue), 16);
                 _DeviceWidget.SetValue("FieldbusAIActualMode2_Screen", screenValue);
             }
             if (eventArgs.Item.Name == "FieldbusAITargetMode3")
             {
                 ushort actualvalue = Device.ReadValue<ushort>("FieldbusAIActualMode3");
-                int screenValue = Convert.ToInt16(ConvertValue(actualvalue));
+                int screenValue = Convert.ToInt16(ConvertValue(actualvalue), 16);
                 _DeviceWidget.SetValue("FieldbusAIActualMode3_Screen", screenValue);
             }//Refno:SA_45 End
         }
