@@ -122,10 +122,9 @@ namespace ProLink.DeviceUI
             // normally find nothing.
             string selectedInventoryName = string.Empty;
             string selectedSource = string.Empty;
-            if (totalizersource != null)
+            if (totalizersource != null && totalizersource.Value != null)
             {
-                // Totalizer source Value is dereferenced without a null check, so a null value
-                // throws here.
+                // A source item whose Value has not been read yet is skipped by the check above.
                 if (totalizersource.Value.ToString() == "231")
                 {
                     if (BatcherFlowSourceItem != null && BatcherFlowSourceItem.Value != null)
