@@ -208,12 +208,12 @@ namespace ProLink.DeviceUI
                 {
                     _DeviceWidget.SetValue("SetOutputTo", 4.0f);
                     // Each device type group takes a different write. Type 30 writes the fix item
-                    // directly, while type 52 uses its own fix item.
+                    // directly, while types 52 and 58 use their own fix item.
                     if (Device.Identity.DeviceTypeCode == 30)
                     {
                         Device.Write("FixCurrentFromPrimaryMAO", 4.0f);
                     }
-                    else if (Device.Identity.DeviceTypeCode == 52)
+                    else if (Device.Identity.DeviceTypeCode == 52 || Device.Identity.DeviceTypeCode == 58)
                     {
                         var item1 = new ItemValue() { Name = "DoPrimaryMaOutputFix", Value = 4.0f };
                         valCollection.Add(item1);
