@@ -168,9 +168,8 @@ namespace ProLink.DeviceUI
 
             base.AfterReadItems(source, eventArgs);
 
-            // Each completed read runs the setup again, so group visibility and the fixed output
-            // are reapplied after every read.
-            InitializeSubscription();
+            // Each completed read refreshes group visibility, then updates the 4-20 reading.
+            EnableDisableItemsfor2200S();
             OnWidgetActivate();
 
         }
