@@ -412,7 +412,6 @@ namespace ProLink.DeviceUI
                     }
                     else if (runCount == tempRun && i != 0)
                     {
-                        i--;
                         continue;
                     }
                     else
