@@ -283,7 +283,7 @@ namespace ProLink.DeviceUI
             if (this._StartPage != null && this._StartPage.btnNextStartPage.IsEnabled)
             {
                 // if the meter verification is not complete
-                if (!(this.Title == Context.ResourceProvider.GetString("SmartMVReport")) && Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun == true)
+                if (!(this.Title == Context.ResourceProvider.GetString("SmartMVReport")) && !(this.Title == Context.ResourceProvider.GetString("MVReport")) && Context.Device.MVFieldBaseLineRun.ISMVFieldBaseLineRun == true)
                 {
                     ProlinkMessageBox.Show(Context.ResourceProvider.GetString("MVCancelClickBeforeExport"), Context.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Asterisk);
                     return;
