@@ -1,3 +1,4 @@
+using System.Reflection;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.DataEntityLibrary;
@@ -90,6 +91,38 @@ namespace ProLink.Tests.DeviceUI
                 MVReport empty = Sync(device, out dataLog);
                 Assert.Equal(0, empty.RunNumber);
                 Assert.Null(empty.ID);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        /// <summary>The field reference point page's view; the progress handling only reports to it.</summary>
+        public class SilentView : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void)
+                    ? System.Activator.CreateInstance(targetMethod.ReturnType) : null;
+            }
+        }
+
+        [Fact]
+        public void FieldReferencePoint_FinishedRunWithoutStiffnessItems_IsReportedFailed()
+        {
+            ClientNDDADevice device = Connect();
+            try
+            {
+                var viewModel = new MVFRPPageViewModel(DispatchProxy.Create<IMVStartPage, SilentView>(), device.Context);
+                // A finished run (state 15, no abort) in an update that carries neither stiffness item.
+                viewModel.HandleMVProgress(new ItemValueResultCollection
+                {
+                    new ItemValueResult("AbortCode") { Value = 0 },
+                    new ItemValueResult("StateAtAbort") { Value = 15 }
+                });
+                Assert.True(viewModel.isMVDone);
+                Assert.Equal(2, device.SMVResult);
             }
             finally
             {
