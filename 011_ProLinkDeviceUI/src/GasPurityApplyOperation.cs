@@ -27,8 +27,8 @@ namespace ProLink.DeviceUI
         /// </summary>
         public override bool Execute() {
             // The widget subscription is paused during the writes so updates from the device do
-            // not change values mid-operation. It is resumed at the end, except when
-            // DeathByStupidity fails.
+            // not change values mid-operation. It is resumed at the end, and before the return
+            // when DeathByStupidity fails.
             _DeviceWidget.WidgetSubscription.Unsubscribe();
             
             var itemsToWrite = new List<ProLink.Core.Client.DataItem>();
@@ -45,10 +45,10 @@ namespace ProLink.DeviceUI
                 }
 
             if (itemsToWrite.Count > 0) {
-                // If this returns false, the method returns while the subscription is still
-                // unsubscribed.
+                // If this returns false, the subscription is resumed before the method returns.
                 if (!DeathByStupidity())
                 {
+                    _DeviceWidget.WidgetSubscription.Subscribe();
                     return false;
                 }
             }
