@@ -72,7 +72,7 @@ namespace ProLink.Density
                             isFeatureEnabled = true;
                         }
                     }
-                    else
+                    else if (_StatusControl != null)
                     {
                         _StatusControl.Visible = false;
                     }
@@ -86,7 +86,7 @@ namespace ProLink.Density
                             isFeatureEnabled = true;
                         }
                     }
-                    else
+                    else if (_StatusControl != null)
                     {
                         _StatusControl.Visible = false;
                     }
@@ -124,6 +124,7 @@ namespace ProLink.Density
                                 if ((featureKey & (uint)featureControlKeyValue) == (uint)featureControlKeyValue)
                                 {
                                     _StatusControl.SetStatus("True");
+                                    bool wasFeatureEnabled = isFeatureEnabled;
                                     isFeatureEnabled = true;
                                     _StatusControl.Visible = true;
                                     // Meter verification is hidden unless an enhanced core or an 8XX is
@@ -131,7 +132,7 @@ namespace ProLink.Density
                                     if (featureControlKeyValue.ToString() == "FK_METER_VERIFY" && !Device.IsFeatureEnabled("IsEnhancedCoreConnected") && !Device.IsFeatureEnabled("Is8XX") && !Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))
                                     {
                                         _StatusControl.Visible = false;
-                                        isFeatureEnabled = false;
+                                        isFeatureEnabled = wasFeatureEnabled;
                                     }
                                 }
                                 else
