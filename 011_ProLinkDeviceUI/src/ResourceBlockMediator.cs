@@ -34,11 +34,11 @@ namespace ProLink.DeviceUI
                 // Permitted 2, Actual 3 and Target 4.
                 string resource_mode_blk = Convert.ToString((long)ResourceModeBlk, 16);
 
-                // Only one missing leading zero is restored. Fewer than 7 digits leaves the string
-                // too short for the substrings below.
-                if (resource_mode_blk.Length == 7)
+                // Missing leading zeros are restored, so the substrings below always find eight
+                // digits.
+                if (resource_mode_blk.Length < 8)
                 {
-                    resource_mode_blk = (0).ToString() + resource_mode_blk;
+                    resource_mode_blk = resource_mode_blk.PadLeft(8, '0');
                 }
 
                 #region "NormalMode"
