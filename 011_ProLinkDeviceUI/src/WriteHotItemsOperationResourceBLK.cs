@@ -68,12 +68,11 @@ namespace ProLink.DeviceUI
 
         private string GetActualValue()
         {
-            // The block is read at high priority and turned into hex. A 7-digit result gets a
-            // leading zero, and then digits 4 and 5 are taken as the actual mode. A reading that
-            // is not 8 digits after padding either throws or picks the wrong digits.
+            // The block is read at high priority and turned into hex. A shorter result gets
+            // leading zeros up to 8 digits, and then digits 4 and 5 are taken as the actual mode.
             string resourceModeBLK = Convert.ToString(Device.ReadValue<uint>("ResourceModeBlk", new OperationContext(priority: IOPriority.High)), 16);
-            if (resourceModeBLK.Length == 7)
-                resourceModeBLK = 0.ToString() + resourceModeBLK;
+            if (resourceModeBLK.Length < 8)
+                resourceModeBLK = resourceModeBLK.PadLeft(8, '0');
             int value = Convert.ToInt32(resourceModeBLK.Substring(4, 2), 16);
             string hexValue = value.ToString("X");
             if (hexValue == "1")
