@@ -243,6 +243,7 @@ namespace ProLink.DeviceUI
                 {
                     temporaryGasStation.Enumeration.Remove(noneEnum);
                     temporaryGasStation.SetUserValue(1);
+                    _WellCfgIndex = 1;
                     _DeviceWidget.ClearHotItem(WellNo);
                 }
                 else
@@ -255,8 +256,8 @@ namespace ProLink.DeviceUI
 
             // Writes the displayed well number to WellCfgIndex only when the two differ, which
             // avoids a device write on every subscription. For example, WellNo 3 with WellCfgIndex
-            // 2 writes 3. Note that when the well number was 0, this still writes 0 and not the 1
-            // chosen above.
+            // 2 writes 3. When the well number was 0 in well test mode, the 1 chosen above is
+            // written.
             if (isWellTestModeEnabled && _WellCfgIndex != selWellCfgIndex)
             {
                 Device.Write("WellCfgIndex", _WellCfgIndex);
