@@ -239,8 +239,7 @@ namespace ProLink.DeviceUI
             }
         }
         /// <summary>
-        /// First slot whose code is 250 or 251 for slots 0 and 1, and only 251 for slots 2 and 3;
-        /// -1 if none.
+        /// First slot whose code is 250 or 251; -1 if none.
         /// </summary>
         private int GetAvailableDefaultSlot()
         {
@@ -260,13 +259,13 @@ namespace ProLink.DeviceUI
             DataItem item2 = _DeviceWidget.GetItem("DEN_PolledVariable_Code3");
             if (item2 != null)
             {
-                if (Convert.ToInt32(item2.DeviceValue) == 251)
+                if ((Convert.ToInt32(item2.DeviceValue) == 251) || (Convert.ToInt32(item2.DeviceValue) == 250))
                     return 2;
             }
             DataItem item3 = _DeviceWidget.GetItem("DEN_PolledVariable_Code4");
             if (item3 != null)
             {
-                if (Convert.ToInt32(item3.DeviceValue) == 251)
+                if ((Convert.ToInt32(item3.DeviceValue) == 251) || (Convert.ToInt32(item3.DeviceValue) == 250))
                     return 3;
             }
             return -1;
