@@ -312,8 +312,8 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Returns the first slot whose code marks it as free, or -1. Slots 0 and 1 accept 250 or
-        /// 251, while slots 2 and 3 accept only 251.
+        /// Returns the first slot whose code marks it as free, or -1. Every slot accepts 250 or
+        /// 251.
         /// </summary>
         private int GetAvailableDefaultSlot()
         {
@@ -336,7 +336,7 @@ namespace ProLink.DeviceUI
             DataItem itemPolledVariableCode3 = _DeviceWidget.GetItem("DEN_PolledVariable_Code3");
             if (itemPolledVariableCode3 != null)
             {
-                if (System.Convert.ToInt32(itemPolledVariableCode3.DeviceValue) == 251)
+                if ((System.Convert.ToInt32(itemPolledVariableCode3.DeviceValue) == 251) || (System.Convert.ToInt32(itemPolledVariableCode3.DeviceValue) == 250))
                 {
                     return 2;
                 }
@@ -344,7 +344,7 @@ namespace ProLink.DeviceUI
             DataItem itemPolledVariableCode4 = _DeviceWidget.GetItem("DEN_PolledVariable_Code4");
             if (itemPolledVariableCode4 != null)
             {
-                if (System.Convert.ToInt32(itemPolledVariableCode4.DeviceValue) == 251)
+                if ((System.Convert.ToInt32(itemPolledVariableCode4.DeviceValue) == 251) || (System.Convert.ToInt32(itemPolledVariableCode4.DeviceValue) == 250))
                 {
                     return 3;
                 }
