@@ -627,7 +627,7 @@ Device.Identity.DeviceTypeCode == (short)Peripheral.ModbusDevice.DeviceTypeCode.
 
         /// <summary>
         /// Returns the first polling slot that holds no polled variable:
-        /// slots 0 and 1 when their code is 251 or 250, slots 2 and 3 when their code is 251.
+        /// any slot whose code is 251 or 250.
         /// -1 is returned when no such slot is found.
         /// </summary>
         /// <returns>0, 1, 2, 3 or -1</returns>
@@ -651,13 +651,13 @@ Device.Identity.DeviceTypeCode == (short)Peripheral.ModbusDevice.DeviceTypeCode.
             }
 
             DataItem slot2 = this._DeviceWidget.GetItem("DEN_PolledVariable_Code3");
-            if (slot2 != null && (Convert.ToInt32(slot2.DeviceValue) == 251))
+            if (slot2 != null && (Convert.ToInt32(slot2.DeviceValue) == 251 || Convert.ToInt32(slot2.DeviceValue) == 250))
             {
                 return 2;
             }
 
             DataItem slot3 = this._DeviceWidget.GetItem("DEN_PolledVariable_Code4");
-            if (slot3 != null && (Convert.ToInt32(slot3.DeviceValue) == 251))
+            if (slot3 != null && (Convert.ToInt32(slot3.DeviceValue) == 251 || Convert.ToInt32(slot3.DeviceValue) == 250))
             {
                 return 3;
             }
