@@ -486,8 +486,8 @@ namespace ProLink.Density
 		}
 
 		/// <summary>
-		/// Returns the 0-based index of the first slot suitable as a default, or -1. Slots 1 and 2
-		/// accept 251 or 250, while slots 3 and 4 accept only 251. Earlier slots win, so slot 1
+		/// Returns the 0-based index of the first slot suitable as a default, or -1. Every slot
+		/// accepts 251 or 250. Earlier slots win, so slot 1
 		/// holding 250 beats slot 3 holding 251.
 		/// </summary>
 		private int GetAvailableDefaultSlot()
@@ -508,11 +508,13 @@ namespace ProLink.Density
 			if (slot3 != null)
 			{
 				if (Convert.ToInt32(slot3.DeviceValue) == 251) { return 2; }
+                else if (Convert.ToInt32(slot3.DeviceValue) == 250) { return 2; }
 			}
 			var slot4 = _DeviceWidget.GetItem("DEN_PolledVariable_Code4");
 			if (slot4 != null)
 			{
 				if (Convert.ToInt32(slot4.DeviceValue) == 251) { return 3; }
+                else if (Convert.ToInt32(slot4.DeviceValue) == 250) { return 3; }
 			}
 			return -1;
 		}
