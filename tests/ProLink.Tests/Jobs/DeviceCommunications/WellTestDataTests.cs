@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.Configuration;
 using ProLink.Core.UI;
 using ProLink.DeviceUI;
+using ProLink.Tests.Density;
 using ProLink.Tests.DeviceUI;
 using Xunit;
 
@@ -70,6 +73,48 @@ namespace ProLink.Tests.Jobs.DeviceCommunications
                 {
                     device.Stop();
                 }
+            }
+        }
+
+        [Fact]
+        public void OilDensity_AfterAveraging_SaveMeasuredDensityAtReferenceIsOffered()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            try
+            {
+                var widget = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition("NOCDDOilPropertyGridWidget") };
+                widget.Initialize();
+                // The Layout's controls, which the mediators enable (the controls themselves need WPF).
+                foreach (ControlDefinition control in ((ElementDefinition)widget.Definition.GetElement("Layout")).Children.OfType<ControlDefinition>())
+                {
+                    widget.AddControl(new StatusIndicator { Definition = control, DeviceWidget = widget, Enabled = true, Visible = control.Visible });
+                }
+                IWidgetMediator mediator = widget._WidgetMediators.OfType<NOCDDOilActionMediator>().Single();
+
+                // The meter has averaged the oil sample, with the external water cut.
+                Assert.True(StatusCode.IsGood(device.Write("NOCState", (int)NOCState.AveragingComplete)));
+                Assert.True(StatusCode.IsGood(device.Write("EnableExtWaterCutForOilOrWaterCalc", 1)));
+                var items = new ItemCollection();
+                foreach (string name in new[] { "EnableWellTestMode", "WellCfgIndex", "DensityOperationComplete", "EnablePressureCompForDensityCalculations",
+                    "NOCState", "EnableExtWaterCutForOilOrWaterCalc" })
+                {
+                    items.Add(new Item(name));
+                }
+                // The steps done take effect from the next publication on.
+                for (int i = 0; i < 2; i++)
+                {
+                    StatusCode status = device.Read(new OperationContext(), items, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnostics);
+                    // As the meter publishes it once its density determination has done.
+                    values["DensityOperationComplete"].Value = true;
+                    mediator.AfterSubscribe(widget, new SubscriptionEvent(status, values, diagnostics, device));
+                }
+
+                Assert.True(widget.GetControl("SaveMeasuredDensityAtRef").Enabled);
+                widget.Close();
+            }
+            finally
+            {
+                device.Stop();
             }
         }
     }
