@@ -664,9 +664,9 @@ namespace ProLink.DeviceUI
                 control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height));
             }
             Bitmap newbitmap = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
-            // The relative file name resolves against the working directory and overwrites any
+            // Written to the application folder, where the stiffness graph reads it, overwriting any
             // earlier chart image.
-            newbitmap.Save("MVReportChartSub.png");
+            newbitmap.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\" + "MVReportChartSub.png");
         }
         /// <summary>
         /// Disposes the graph control; this object cannot draw or save a chart afterwards.
