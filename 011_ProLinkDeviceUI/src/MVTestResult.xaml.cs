@@ -507,9 +507,8 @@ namespace ProLink.DeviceUI
                 grbLastMeterVerificationResult.Visibility = Visibility.Visible;
                 grpStiffnessResult.Visibility = Visibility.Visible;
                 SetMeterVerificationResult();
-                // The chart is written as "MVChart.png" with a relative path, so it lands in the
-                // process current directory. btnExportToCSV_Click resets that directory to
-                // ProLinkPath.ApplicationPath.
+                // The chart is written as "MVChart.png" in ProLinkPath.ApplicationPath, where the
+                // report page reads it.
                 SaveAsBMP(this.mvGraph);
                 //Enable Navigation buttons
                 btnNextTestPage.IsEnabled = true;
@@ -837,7 +836,7 @@ namespace ProLink.DeviceUI
                 Bitmap bmp = new Bitmap(control.Width, control.Height);
                 control.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height));
                 Bitmap bmpResized = new Bitmap(bmp, bmp.Width, bmp.Height);
-                bmpResized.Save("MVChart.png");
+                bmpResized.Save(ProLinkPath.ApplicationPath + "\\" + "MVChart.png");
             }
         }
 
@@ -1677,8 +1676,8 @@ namespace ProLink.DeviceUI
             if (saveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 ProLinkSettings.DialogPathUpdate("MVTestResult", saveDialog.FileName.ToString());
-                // The current directory is reset to the application path because relative paths,
-                // such as the MVChart.png written by SaveAsBMP, depend on it.
+                // The current directory is reset to the application path because relative paths
+                // depend on it.
                 Directory.SetCurrentDirectory(ProLinkPath.ApplicationPath);
                 ExportToCSV(saveDialog.FileName);
             }
