@@ -160,9 +160,9 @@ namespace ProLink.DeviceUI
         {
             try
             {
-                // The value is scaled before the cast, so the fraction is kept. For example, 1.5
-                // becomes 48000.
-                return (UInt32)Math.Round(Convert.ToDouble(this._DeviceWidget.GetItem(ItemName).Value) * 32000.0);
+                // The value is scaled before the conversion, so the fraction is kept. For example,
+                // 1.5 becomes 48000; a value too large for UInt32 is logged and gives 0.
+                return Convert.ToUInt32(Convert.ToDouble(this._DeviceWidget.GetItem(ItemName).Value) * 32000.0);
             }
             catch(Exception ex)
             {
