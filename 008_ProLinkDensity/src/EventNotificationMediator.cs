@@ -206,14 +206,14 @@ namespace ProLink.Density
         {
             try
             {
-                // The value is scaled before the cast, so the fraction is kept. For example, 2.5
-                // gives 80000, and 0.9 gives 28800.
-                return (uint)Math.Round(Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000.0);
+                // The value is scaled before the conversion, so the fraction is kept. For example,
+                // 2.5 gives 80000, and 0.9 gives 28800.
+                return Convert.ToUInt32(Convert.ToDouble(_DeviceWidget.GetItem(ItemName).Value) * 32000.0);
             }
             catch(Exception ex)
             {
                 // Any failure, such as a missing item, a null value, a non-numeric text or a value
-                // outside the double range, ends up here.
+                // outside the uint range after scaling, ends up here.
                 log.Error<Exception>(" Error while executing Event notification's Methods", ex);
             }
             // Reached only after an exception. Zero is then written as the device value.
