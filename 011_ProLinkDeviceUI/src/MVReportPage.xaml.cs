@@ -1648,7 +1648,7 @@ namespace ProLink.DeviceUI
                     {
                         _VersionInformations.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CoreProcessorRev"), DataValue = coreprocessorRevision });
                     }
-                    string proLinkVersion = TestInfo.ProlinkVersion;
+                    string proLinkVersion = TestInfo?.ProlinkVersion;
                     if (!string.IsNullOrWhiteSpace(proLinkVersion))
                     {
 
@@ -1766,7 +1766,7 @@ namespace ProLink.DeviceUI
                 if (_dbContext.Report.BaselineCount.HasValue)
                 {
                     staticLabel = GetData("IsZeroCalSkipped");
-                    if (Convert.ToBoolean(staticLabel))
+                    if (!string.IsNullOrEmpty(staticLabel) && Convert.ToBoolean(staticLabel))
                     {
                         zeroChangedAlarm = IsMCSupported ? ResourceProvider.GetString("NoChange") : ResourceProvider.GetString("NotApplicable_MultiMatrix");
                     }
@@ -1965,10 +1965,9 @@ namespace ProLink.DeviceUI
                 mainHeader = _DeviceInfo.IsOnlineSupported ? ResourceProvider.GetString("CoriolisSmartMeterVerification") : ResourceProvider.GetString("CoriolisMeterVerification");
                 if (_dbContext.Report.BaselineCount.HasValue)
                 {
-                    // This assumes TestInfo is not null when the run has a baseline count. The
-                    // baseline header is picked by whether the note contains the
+                    // The baseline header is picked by whether the note contains the
                     // field-reference-point marker text.
-                    if (TestInfo.Note.Contains(ResourceProvider.GetString("FieldReferencePointMVNote")))
+                    if (TestInfo != null && TestInfo.Note != null && TestInfo.Note.Contains(ResourceProvider.GetString("FieldReferencePointMVNote")))
                     {
                         reportHeader2 = ResourceProvider.GetString("FieldReferencePointHeader");
                     }
