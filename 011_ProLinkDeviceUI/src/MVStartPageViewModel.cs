@@ -638,9 +638,10 @@ namespace ProLink.DeviceUI
 
             if (resultCollection.Contains("AbortCode") && resultCollection.Contains("StateAtAbort"))
             {
-                // The stiffness items are indexed without a check that they are present. Both must
-                // be in the same update as the abort code.
-                SetAbourtStatus(resultCollection["AbortCode"], resultCollection["StateAtAbort"], resultCollection["StiffnessOutOfLimitsLPO"], resultCollection["StiffnessOutOfLimitsRPO"]);
+                // A stiffness item missing from the update counts as not passed.
+                SetAbourtStatus(resultCollection["AbortCode"], resultCollection["StateAtAbort"],
+                    resultCollection.Contains("StiffnessOutOfLimitsLPO") ? resultCollection["StiffnessOutOfLimitsLPO"] : null,
+                    resultCollection.Contains("StiffnessOutOfLimitsRPO") ? resultCollection["StiffnessOutOfLimitsRPO"] : null);
             }
 
             // After a completed run, one subscription cycle is spent waiting two seconds so the
@@ -934,7 +935,7 @@ namespace ProLink.DeviceUI
         {
             int LPO, RPO;
             bool bRes = false;
-            if (int.TryParse(Convert.ToString(dataItemLPO.Value), out LPO) &&
+            if (dataItemLPO != null && dataItemRPO != null && int.TryParse(Convert.ToString(dataItemLPO.Value), out LPO) &&
                 int.TryParse(Convert.ToString(dataItemRPO.Value), out RPO))
             {
                 // A pass needs both stiffness out-of-limit values to parse and to equal zero. A
