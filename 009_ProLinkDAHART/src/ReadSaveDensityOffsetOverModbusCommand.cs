@@ -47,20 +47,26 @@ namespace ProLink.DA.HART
 
             ItemResultCollection responses = new ItemResultCollection();
 
-            // The status of this Write is not checked before the value is read.
-            _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);          
+            // A failed Write ends the read with its status, before the value is read.
+            status = _datasource.Write(context, valuesToWrite, out responses, out diagnosticInfo);
+            if (status != StatusCode.Good)
+            {
+                return status;
+            }
            
             ItemValueResult result = new ItemValueResult();
             DiagnosticInfo d = new DiagnosticInfo();
             _datasource.Read(context, new Item("ModbusDataValue"), out result, out d);
               
-            // The output name is fixed to UserDefinedCompressibility, whatever names were
-            // requested.
-            ItemValueResult output = new ItemValueResult("UserDefinedCompressibility");
-            output.Value = result.Value;
-            values.Add(output);
+            // Each output carries the name of the item that was requested.
+            foreach (Item requested in itemsToRead)
+            {
+                ItemValueResult output = new ItemValueResult(requested.Name);
+                output.Value = result.Value;
+                values.Add(output);
+            }
 
-            // The method always returns Good.
+            // Good here, because only a failed Write changes status.
             return status;
         }
     }

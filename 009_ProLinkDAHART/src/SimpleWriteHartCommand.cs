@@ -165,14 +165,23 @@ namespace ProLink.DA.HART
             }
 
             // Reading non-cacheable values happens in one batch before execution; on a bad status
-            // those parameters are sent without a value, and the command status below replaces
-            // this read status.
+            // the command is not executed and the read status is reported for each item.
             if (itemsToRead.Count > 0)
             {
                 ItemValueResultCollection readResults;
                 DiagnosticInfoCollection readDiagnostics;
 
                 status = DataSource.Read(context, itemsToRead, out readResults, out readDiagnostics);
+                if (!StatusCode.IsGood(status))
+                {
+                    foreach (ItemValue item in itemsToWrite)
+                    {
+                        var readFailResult = new ItemResult(new ItemIdentifier(item.Name));
+                        readFailResult.StatusCode = status;
+                        results.Add(readFailResult);
+                    }
+                    return status;
+                }
                 if (StatusCode.IsGood(status))
                 {
                     foreach (var param in this.Request.Parameters)
@@ -198,7 +207,7 @@ namespace ProLink.DA.HART
             // Writing "Tag" corresponds to command 11, whose reply carries identity fields;
             // copying them to Identity keeps later addressing consistent with the connected
             // device.
-            if (itemsToWrite.Contains("Tag"))
+            if (itemsToWrite.Contains("Tag") && status.Code == 0)
             {
                 // Special update for CMD 11 read fields
                 log.Info("Command 11 to connect via tag called.");

@@ -798,7 +798,7 @@ namespace ProLink.DeviceUI
                     // opening fails, the exception is caught below and only logged, leaving the
                     // items as they were.
                     configuration.Password = EncryptionDecryption.Decrypt(ProLinkSettings.EngineeringDoc_Key.Enc_Key, "");
-                    var stream = File.Open(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open);
+                    var stream = File.Open(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\ER-20018334_BJ.xlsx", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                     if (stream != null)
                     {                        
@@ -806,11 +806,11 @@ namespace ProLink.DeviceUI
                          if(excelReader!=null){
                         DataTable localRates = excelReader.AsDataSet().Tables["Old SSCParams"];
 
-                        // The loop skips the first 15 rows and counts from 16, so sensorColNumber
+                        // The loop skips the first 15 rows and counts from 15, so sensorColNumber
                         // holds that counter for the row whose first cell matches the chosen
                         // model; it then serves as the row index into the table. Zero means no
                         // match, and no values are copied.
-                        byte sensorRow = 16;
+                        byte sensorRow = 15;
 
                         foreach(
                         DataRow sensorModelRow in localRates.Rows.Cast<DataRow>().Skip(15))

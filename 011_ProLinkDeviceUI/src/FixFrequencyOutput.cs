@@ -76,13 +76,13 @@ namespace ProLink.DeviceUI
             {
                 if (_device.IsFeatureEnabled("IsModbus"))
                 {
-                    // The Modbus result is not final. The simulation and HART branches below
-                    // always run and replace it.
+                    // The Modbus result is final. The simulation and HART branches below do not
+                    // run for a Modbus device.
                     isSuccess = this.UnFixFreqModbus();
                 }
-                // In simulation the result is always success. The Modbus result, or a HART write,
-                // is ignored.
-                if (_device.IsFeatureEnabled("IsSimulation"))
+                // For a non-Modbus device in simulation the result is always success, and no HART
+                // write is made.
+                else if (_device.IsFeatureEnabled("IsSimulation"))
                 {
                     isSuccess = true;
                 }
@@ -108,9 +108,10 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                // If an exception is thrown, errorInfo stays empty and the result is whatever
-                // isSuccess held when it was thrown. It starts as true.
+                // If an exception is thrown, it is logged and the release counts as failed.
                 log.Error(ex.Message);
+                isSuccess = false;
+                errorInfo = "Fail";
             }
             return isSuccess;
         }
