@@ -312,10 +312,10 @@ namespace ProLink.DeviceUI
             }
             else
             {
-                // Only 6_MVDTBRControlTimeout is re-enabled; MVDTBR_Timeout stays disabled once
-                // turned off.
+                // Both timeout items are re-enabled when the drive-gain flag is on.
                 _DeviceWidget.EnableOrDisableItems(true, new string[] 
                 {
+                    "MVDTBR_Timeout",
                     "6_MVDTBRControlTimeout"
                 });
             }
