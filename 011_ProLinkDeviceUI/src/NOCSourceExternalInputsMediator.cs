@@ -381,9 +381,8 @@ namespace ProLink.DeviceUI
                 if (nocSourceItem.Value.ToString() == "1")
                 {
                     DataItem nocSlotItem = _DeviceWidget.GetItem("WaterCutPollingSlot");
-                    // Unlike the source item, the slot value is not null-checked; a null value
-                    // throws here.
-                    switch (nocSlotItem.Value.ToString())
+                    // A null slot value matches no case and leaves the layouts as they are.
+                    switch (Convert.ToString(nocSlotItem.Value))
                     {
                         case "0":
                              _DeviceWidget.ShowLayout(ExternalPolling1Group);
