@@ -105,9 +105,9 @@ namespace ProLink.DeviceUI
                             _DeviceWidget.HideItem("WaterCutPollingSlot");
                             _DeviceWidget.HideLayout(ExternalPolling1Group);
                             _DeviceWidget.HideLayout(ExternalPolling2Group);
-                            // Source "0" writes -1 to PressurePollingSlot, not
-                            // WaterCutPollingSlot, so the water-cut slot keeps its value.
-                            _DeviceWidget.SetValue("PressurePollingSlot", -1);
+                            // Source "0" clears the water-cut slot to -1, so switching back to
+                            // "1" after a user edit picks a default again.
+                            _DeviceWidget.SetValue("WaterCutPollingSlot", -1);
                         }
                         break;
                     case "1":
