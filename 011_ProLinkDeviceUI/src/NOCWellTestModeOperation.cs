@@ -78,8 +78,9 @@ namespace ProLink.DeviceUI
             }
             catch (Exception exception)
             {
-                // Exceptions are logged and the method still reports success.
+                // Exceptions are logged and the method reports failure.
                 log.Error("Exception Captured", exception);
+                return false;
             }
             return true;
         }
