@@ -30,7 +30,7 @@ namespace ProLink.DeviceUI
             // A change to a hot item disables Next until the step is completed again.
             if (eventArgs.Item.IsHot)
             {
-                WizardWidget wizard = Device.Context.GetWidget("Step3ZeroCalibrationMVWidget") as WizardWidget;
+                WizardWidget wizard = Device.Context.GetWidget("MeterVerificationBaselineWizard").Widget as WizardWidget;
                 wizard.SetButtonState(true, false, false);
             }
         }
