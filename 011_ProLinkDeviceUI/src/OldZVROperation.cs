@@ -131,8 +131,8 @@ namespace ProLink.DeviceUI
 
             //Check device current update rate, if it is 2 Hz (10Hz device) or 0.2 Hz (50Hz device) set to 20 Hz (normal rate)
             int currentRate = Device.ReadValue<int>("DSPBasicCalcUpdateRate", new OperationContext(IOPriority.BlockingMedium));
-            // Special update rates are switched to 20 while sampling and restored to 100
-            // afterward. A device that started at 2 also gets 100 written back.
+            // Special update rates are switched to 20 while sampling and restored to their
+            // original value afterward.
             if ((currentRate == 100)||(currentRate == 2))
             {
                 logger.Info("Device is running on special update mode, changing device mode to normal");
@@ -202,7 +202,19 @@ namespace ProLink.DeviceUI
                             _StatusControl.SetStatus("ZeroCheckReadytoRun");
                             _StatusControl = DeviceDataConfiguration.GetControl("ZeroCheckStatus") as IProLinkStatusControl;
                             _StatusControl.SetStatus("ZeroCheckInfoState");
-                            thread.Abort();
+                            Device.ZeroVerificationSettings.ZeroVerificationStatus = false;
+                            if (updateRateChanged)
+                            {
+                                try
+                                {
+                                    Device.Write("DSPBasicCalcUpdateRate", currentRate);
+                                }
+                                catch (Exception writeEx)
+                                {
+                                    log.Error<Exception>("ZeroCheckProgressBarThread Exception occurred while restoring update rate ", writeEx);
+                                }
+                            }
+                            return;
                         }
                         catch (Exception ex)
                         {
@@ -213,18 +225,23 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {
+                    if (updateRateChanged)
+                    {
+                        Device.Write("DSPBasicCalcUpdateRate", currentRate);
+                    }
+                    Device.ZeroVerificationSettings.ZeroVerificationStatus = false;
                     return;
                 }
             }
            
 
             // The update rate is restored and results are calculated only if the run was not
-            // disposed. A run that returns early leaves the rate changed.
+            // disposed. A run disposed during sampling restores the rate before it returns.
             if (!IsDisposed)
             {
                 if (updateRateChanged)
                 {
-                    Device.Write("DSPBasicCalcUpdateRate", 100);
+                    Device.Write("DSPBasicCalcUpdateRate", currentRate);
                 }
 
                 ZeroCheckCalc();
