@@ -360,10 +360,10 @@ namespace ProLink.DeviceUI
                     }
                 }
 
-                // Timestamps for every block start from the same RTC time and count back 10
-                // seconds per point. Older hours therefore reuse the same timestamps as the newest
-                // block.
+                // Timestamps start from the RTC time and count back 10 seconds per point. Each
+                // older block continues from where the newer block ended.
                 AppendLatestValues(trendMinuteDatapoints, IsMultiPhaseActive, parseData, dateTime);
+                dateTime = dateTime.AddSeconds(-10 * trendMinuteDatapoints.Count);
             }
 
                 using (var sw = new StreamWriter(filepath, false, Encoding.Unicode))
