@@ -64,10 +64,9 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             long driveRemovable = ProcessVizRestrictions.GetStorageInformation();
-            // Free storage below 500 triggers a Yes/No prompt. Only a Cancel result aborts, so the
-            // way this check resolves depends on what the message box returns for Yes/No.
+            // Free storage below 500 triggers a Yes/No prompt. A No result aborts.
             if (driveRemovable < 500 && ProlinkMessageBox.Show(string.Format(_DeviceWidget.Context.ResourceProvider.GetString("MemoryLimitExceed"), driveRemovable), _DeviceWidget.Context.ResourceProvider.GetString("ProLinkIII"),
-                    MessageBoxButtons.YesNo, MessageBoxImage.Error) == MessageBoxResults.Cancel)
+                    MessageBoxButtons.YesNo, MessageBoxImage.Error) == MessageBoxResults.No)
             {
                 return false;
             }
@@ -309,6 +308,8 @@ namespace ProLink.DeviceUI
                         }
                         else
                         {
+                            Device.IsDownloadInProgress = false;
+                            ShowPopup(false);
                             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                             {
                                 result = ProlinkMessageBox.Show(
