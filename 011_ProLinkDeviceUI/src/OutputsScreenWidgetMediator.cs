@@ -97,9 +97,25 @@ namespace ProLink.DeviceUI
         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.DeviceValueChanged(sender, eventArgs);
-            // Every value change reapplies the same visibility rules as AfterSubscribe, except for
-            // the two special-cased types, which here go through EnableDisableGroup.
-            if (is1500Filling())
+            // Every value change reapplies the same visibility rules as AfterSubscribe.
+            if (this.Device.Identity.DeviceTypeCode == DeviceUniqueType.CoriolisEnhancedSeriesBasic ||
+                this.Device.Identity.DeviceTypeCode == DeviceUniqueType.Enhanced1700)
+            {
+                if (Device.IsFeatureEnabled("Batcher"))
+                {
+                    ShoworHideitem("PresentOutputFrequency", false);
+                    if (Device.IsFeatureEnabled("ChannelBDiscreteOutput"))
+                        ShoworHideitem("4_DO1Status", true);
+                    else
+                        ShoworHideitem("4_DO1Status", false);
+                }
+                else
+                {
+                    ShoworHideitem("PresentOutputFrequency", true);
+                    ShoworHideitem("4_DO1Status", false);
+                }
+            }
+            else if (is1500Filling())
             {
                 EnableorDisablefor1500Filling();
 
