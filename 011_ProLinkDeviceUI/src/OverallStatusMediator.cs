@@ -84,8 +84,8 @@ namespace ProLink.DeviceUI
                     ushort runNumber = Device.ReadValue<ushort>("FCFVDatalog_RunNumber");
                     /*The value read from the device is a Unix timestamp in seconds since the epoch*/  
                     uint unixTime = Device.ReadValue<uint>("FCFVDatalog_TimeInitiated");
-                    // Unlike the stored-report path in GetLastDateandTime, no time-zone or
-                    // daylight offset is applied here, so this date stays in UTC.
+                    // As in the stored-report path in GetLastDateandTime, the time-zone and
+                    // daylight offsets are applied below to give device local time.
                     initiateDate = FromUnixTime(unixTime);                     
                 }
                 else
@@ -94,6 +94,8 @@ namespace ProLink.DeviceUI
                     initiateDate = FromUnixTime(unixTime);
                 }
                 
+                initiateDate = initiateDate.AddHours(Device.ReadValue<float>("TimeZoneUnits")).AddHours(Device.ReadValue<bool>("DayLightSavingsTime") ? 1 : 0);
+
                 // The date makes a round trip through a string in the current culture, so the
                 // Convert.ToDateTime below must parse with the same culture that formatted it.
                 lastDate = initiateDate.ToString();
