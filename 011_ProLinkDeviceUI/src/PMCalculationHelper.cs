@@ -474,7 +474,7 @@ namespace ProLink.DeviceUI
                 switch (iUnitCode)
                 {
                     case (int)TempratureUnitCode.TU_RANKINE://Rankine
-                        dTemp = dTemp = 460.0f;
+                        dTemp = (float)((5.0 / 9.0) * (dTemp - 491.67));
                         break;
                     case (int)TempratureUnitCode.TU_FAHRENHEIT: //Fahrenheit                        
                         // Worked example: a meter value of 68 in Fahrenheit gives (5/9) * (68 -
