@@ -349,7 +349,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Slot availability is judged from device values, not pending edits. Slot 0 is preferred
         /// when it is free, unless slot 1 already polls temperature. It returns false when both
-        /// slots are in use or either item is missing.
+        /// slots are in use by other variables or either item is missing.
         /// </summary>
         private bool SlotAvailable(out int Slot,out bool isTemperatureFoundInotherslot)
         {
@@ -378,6 +378,11 @@ namespace ProLink.DeviceUI
                         Slot = 0;
                         isTemperatureFoundInotherslot = true;                        
                     }
+                    return true;
+                }
+                if (Convert.ToInt32(PollingVariable2.DeviceValue) == temparatureVariableCode)
+                {
+                    Slot = 1;
                     return true;
                 }
                 return false;

@@ -13,7 +13,9 @@ namespace ProLink.Tests.Jobs.InputsOutputs
     /// act across items: a loop test releases the output it left fixed when it closes, and a channel that carries mA
     /// output 2 (its own loop power) offers no power source. The widgets are opened from their definitions as the menu
     /// opens them; an enumerated item is bound as a plain item, as the job test binds it (its list needs WPF). The
-    /// external compensation and external polling screens' Apply writes the device items the user edits on them.
+    /// external compensation and external polling screens' Apply writes the device items the user edits on them. The
+    /// petroleum measurement screen (Applications.xml), whose temperature source takes one of the same polling slots, keeps
+    /// the slot that already polls temperature.
     /// </summary>
     public class InputsOutputsJobTests
     {
@@ -151,6 +153,32 @@ namespace ProLink.Tests.Jobs.InputsOutputs
                 {
                     device.Stop();
                 }
+            }
+        }
+
+        [Fact]
+        public void PetroleumMeasurementTemperatureSource_BackToPolled_ReusesTheSlotAlreadyPollingTemperature()
+        {
+            // Slot 1 polls pressure (53) and slot 2 temperature (55): neither slot is free.
+            ClientNDDADevice device = Connect(52);
+            try
+            {
+                Assert.True(StatusCode.IsGood(device.Write("PolledVariableCode1", 53)));
+                Assert.True(StatusCode.IsGood(device.Write("PolledVariableCode2", 55)));
+                var widget = new JobWidget(device, "PMConfigurationPropertyGridWidget", "TemparatureSource", "TemperaturePollingSlot",
+                    "PolledVariableCode1", "PolledVariableCode2", "EnableUseExternalTempForCalcs", "ExternalTemperatureInput");
+
+                // The user picks the internal source, then the polled one again.
+                widget.GetItem("TemparatureSource").SetUserValue(2);
+                widget.GetItem("TemparatureSource").SetUserValue(1);
+
+                // The second slot, which already polls temperature, not the first, whose pressure it would displace.
+                Assert.Equal(1, Convert.ToInt32(widget.GetItem("TemperaturePollingSlot").Value));
+                widget.Close();
+            }
+            finally
+            {
+                device.Stop();
             }
         }
     }
