@@ -38,7 +38,7 @@ namespace ProLink.DeviceUI
             ItemValueCollection valueCollection = _DeviceWidget.GetHotItems();
             bool isFluidTypeHot = false;
             bool isProductionTypeHot = false;
-            StatusCode status = StatusCode.Bad;
+            StatusCode status = StatusCode.Good;
             DataItem fluidtype = null;
             DataItem prodctiontype = null;
             int outputvalue = 0;
