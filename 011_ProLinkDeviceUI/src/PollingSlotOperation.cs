@@ -37,9 +37,9 @@ namespace ProLink.DeviceUI
             var TempPollingSlot = _DeviceWidget.GetItem("TemperaturePollingSlot");
             var MassFlowPollingSlot = _DeviceWidget.GetItem("MassFlowPollingSlot");
             var VolumeFlowPollingSlot = _DeviceWidget.GetItem("VolumeFlowPollingSlot");
-            // Mass flow being hot alone does not trigger the checks; the operation returns true
+            // When none of the four items is hot, the operation returns true
             // early.
-            if (!PressurePollingSlot.IsHot && !TempPollingSlot.IsHot && !VolumeFlowPollingSlot.IsHot)
+            if (!PressurePollingSlot.IsHot && !TempPollingSlot.IsHot && !MassFlowPollingSlot.IsHot && !VolumeFlowPollingSlot.IsHot)
             {
                 return true;
             }
