@@ -263,7 +263,10 @@ namespace ProLink.DeviceUI
                     }
 
                     _DeviceWidget.EnableItem(DD_ItemNames.PressureType);
-                    _DeviceWidget.EnableItem(DD_ItemNames.DEN_PressureOffset);
+                    if (_DeviceWidget.GetItem(DD_ItemNames.PressureUnitCode)?.IsHot != true)
+                    {
+                        _DeviceWidget.EnableItem(DD_ItemNames.DEN_PressureOffset);
+                    }
                     break;
 
                 case "1":
@@ -284,7 +287,10 @@ namespace ProLink.DeviceUI
                     _DeviceWidget.SetValue(DD_ItemNames.PressurePollingSlot, -1); // for device to write -1
 
                     _DeviceWidget.EnableItem(DD_ItemNames.PressureType);
-                    _DeviceWidget.EnableItem(DD_ItemNames.DEN_PressureOffset);
+                    if (_DeviceWidget.GetItem(DD_ItemNames.PressureUnitCode)?.IsHot != true)
+                    {
+                        _DeviceWidget.EnableItem(DD_ItemNames.DEN_PressureOffset);
+                    }
                     break;
 
                 case "2":
