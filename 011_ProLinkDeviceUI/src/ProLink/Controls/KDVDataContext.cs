@@ -64,7 +64,8 @@ namespace ProLink.Controls
             }
             catch (Exception Ecp)
             {
-                log.Debug("Error while saving data to database", Ecp);
+                log.Error("Error while saving data to database", Ecp);
+                throw;
             }
         }
 
