@@ -335,7 +335,7 @@ namespace ProLink.Controls
         {
             if (format == "Excel")
             {
-                folderPath = folderPath + "\\KDVReport.csv";
+                folderPath = folderPath + "\\KDVReport.xls";
             }
             else
             {
