@@ -75,9 +75,9 @@ namespace ProLink.DeviceUI
         /// </summary>
         public override void Close()
         {
-            if (this.Context != null && this.Context.ResourceProvider != null)
+            if (this.Context != null && this.Context.Device != null && this.Context.Device.ResourceProvider != null)
             {
-                this.Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
+                this.Context.Device.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
             }
             // The view model keeps its own language subscription and has to release it separately.
             if (this.ProLinkIIConfigurationViewModel != null)
