@@ -134,7 +134,7 @@ namespace ProLink.DeviceUI
                                 if (strKeyName != null && strKeyValue != null)
                                 {
                                     // Add throws on a repeated key, which the outer catch logs and
-                                    // which ends the upload with the button still disabled.
+                                    // reports, ending the upload with the button enabled again.
                                     dictFileContent.Add(strKeyName, strKeyValue);
                                 }
                             }
@@ -177,6 +177,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                _SaveButton.Enabled = true;
+                ProlinkMessageBox.Show(ex.Message, ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Warning);
             }
         }
 
