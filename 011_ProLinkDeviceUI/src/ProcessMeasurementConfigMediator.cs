@@ -32,6 +32,7 @@ namespace ProLink.DeviceUI
         public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
         {
             base.AfterReadItems(source, eventArgs);
+            EnableDisableSpecialunitButton();
         }
 
         /// <summary>
