@@ -45,7 +45,8 @@ namespace ProLink.DeviceUI
                         // it directly in the printout.
                         base.ListPrintItem.Add(printItem);
                         //if ho unit is there there ie print item Name = "Unitlabel for HO"
-                        if ((Context.Device.GetDataItemDefinition(itemEnumDefinition.Name).Unit != null))
+                        var unitDefinition = Context.Device.GetDataItemDefinition(itemEnumDefinition.Name);
+                        if (unitDefinition != null && unitDefinition.Unit != null)
                         {
                             // The unit row is keyed by the selected entry's name, not by
                             // base.Name, so each option prints its own unit.
