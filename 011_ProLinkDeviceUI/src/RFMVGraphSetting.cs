@@ -71,11 +71,9 @@ namespace ProLink.DeviceUI
                     float flowSimulationDeviation = GetDataItemValue<float>(report, "int_flow_sim_dev_value", out statusCode);
                     float sensDeviation = GetDataItemValue<float>(report, "coil_induct_deviation", out statusCode);
                     int testCondition = GetDataItemValue<int>(report, "meter_verif_test_cond_in", out statusCode);
-                    // Limits are read as int and widened to float, so a fractional stored limit
-                    // fails conversion and sends the run to the catch.
-                    float noFlowLimit = GetDataItemValue<int>(report, "meter_verif_no_flow_lim", out statusCode);
-                    float flowingLimit = GetDataItemValue<int>(report, "meter_verif_flowing_lim", out statusCode);
-                    float epLimit = GetDataItemValue<int>(report, "meter_verif_ep_lim", out statusCode);
+                    float noFlowLimit = GetDataItemValue<float>(report, "meter_verif_no_flow_lim", out statusCode);
+                    float flowingLimit = GetDataItemValue<float>(report, "meter_verif_flowing_lim", out statusCode);
+                    float epLimit = GetDataItemValue<float>(report, "meter_verif_ep_lim", out statusCode);
 
                     //Set Y values
                     mvGraph.PeData.Y[0, counter] = flowSimulationDeviation;
@@ -284,7 +282,7 @@ namespace ProLink.DeviceUI
                 if (_DeviceInfo.IsOnlineSupported)
                 {
                     //Co-Processor Assembly Number
-                    uint cpAssemblyNumber = GetDataItemValue<uint>(_dbContext.Report, "CoreProcessorFinalAssemblyNumber", out statusCode);
+                    long cpAssemblyNumber = GetDataItemValue<long>(_dbContext.Report, "CoreProcessorFinalAssemblyNumber", out statusCode);
                     // The assembly number is appended only when it was read with a good status,
                     // since a failed read converts -1.
                     if (StatusCode.IsGood(statusCode.Code))
@@ -326,9 +324,9 @@ namespace ProLink.DeviceUI
             //get the highest test limit of all reports
             foreach (RFMVReport report in reportCollection)
             {
-                float noFlowLimit = GetDataItemValue<int>(report, "meter_verif_no_flow_lim", out statusCode);
-                float flowingLimit = GetDataItemValue<int>(report, "meter_verif_flowing_lim", out statusCode);
-                float epLimit = GetDataItemValue<int>(report, "meter_verif_ep_lim", out statusCode);
+                float noFlowLimit = GetDataItemValue<float>(report, "meter_verif_no_flow_lim", out statusCode);
+                float flowingLimit = GetDataItemValue<float>(report, "meter_verif_flowing_lim", out statusCode);
+                float epLimit = GetDataItemValue<float>(report, "meter_verif_ep_lim", out statusCode);
                 
                 if (maxTestLimit == 0f)
                 {
