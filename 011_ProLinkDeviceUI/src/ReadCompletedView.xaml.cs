@@ -256,9 +256,9 @@ namespace ProLink.DeviceUI
                 // labelled 1.
                 txtWriter.WriteLine("\"" + ResourceProvider.GetString("Trigger_Hash") + (triggerSet.TriggerNumber - 2) + "\"");
                 txtWriter.Write("\"" + ResourceProvider.GetString("CustomerUnits") + "\"");
-                // The customer-units row starts with a tab whatever delimiter is chosen, and each
-                // unit value then adds the chosen delimiter.
-                txtWriter.Write("\t");
+                // The customer-units row starts with the chosen delimiter, and each unit value
+                // then adds the chosen delimiter.
+                txtWriter.Write(FileFormatDelimiter);
                 foreach (var units in triggerSet.DDCCustomerUnits)
                 {
                     DataItemDefinition definition = Device.GetDataItemDefinition(units.ItemName);
@@ -663,7 +663,7 @@ namespace ProLink.DeviceUI
                                     data.ItemName = pvName;
                                     if (row.Value != null)
                                     {
-                                        data.ItemValue = "0";
+                                        data.ItemValue = row.Value.ToString();
                                     }
                                     LogData.DDCProcVariableDatas.Add(data);
                                 }
