@@ -46,6 +46,7 @@ namespace ProLink.DeviceUI
                 }
             }
 
+            bool writeFailed = false;
             try
             {
                 // Nothing is written when no hot items are left; per-item results are shown only
@@ -79,6 +80,7 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 this.log.Error("Exception Captured", ex);
+                writeFailed = true;
             }
 
                 // Read back the data value
@@ -112,9 +114,9 @@ namespace ProLink.DeviceUI
                     }
                 }
 
-            // Hot items are cleared only when the read succeeds, so a failed read leaves the
-            // user's edits in place.
-            if (statusCode.IsGood())
+            // Hot items are cleared only when the write did not throw and the read succeeds, so a
+            // failed write or read leaves the user's edits in place.
+            if (statusCode.IsGood() && !writeFailed)
             {
                 _DeviceWidget.ClearAllHotItems();
             return true;
