@@ -60,9 +60,13 @@ namespace ProLink.DeviceUI
                     Description = _DeviceWidget.ResourceProvider.GetString("FileLengthExceedsDescription");
                 }
             }
-            // The length error is shown and false is returned on every path through this method.
-            ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + Description, DeviceIdentity.stringProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Exclamation);
-            return false;
+            // The length error is shown and false is returned when a description was chosen above.
+            if (!string.IsNullOrEmpty(Description))
+            {
+                ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + Description, DeviceIdentity.stringProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Exclamation);
+                return false;
+            }
+            return base.Execute();
         }
 
         public void Updatestatus()
