@@ -77,7 +77,12 @@ namespace ProLink.DeviceUI
                 FileOperation.Title = _DeviceWidget.Context.ResourceProvider.GetString("RestoreConfigurationWizard");
                 FileOperation.InitialDirectory = Application.StartupPath;
 
-                if (FileOperation.ShowDialog() == DialogResult.OK)
+                DialogResult dialogResult = FileOperation.ShowDialog();
+                if (dialogResult != DialogResult.OK && icontroldetails != null)
+                {
+                    icontroldetails.Enabled = true;
+                }
+                if (dialogResult == DialogResult.OK)
                 {
                     FileInfo RestoreFile = new FileInfo(FileOperation.FileName);
                     // The extension is compared exactly as written, regardless of the selected
@@ -93,6 +98,10 @@ namespace ProLink.DeviceUI
                     else
                     {
                         ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("SaveConfigurationUnknownFile"), DeviceIdentity.stringProvider.GetString("ProLinkIII"), ProLink.MessageBox.MessageBoxButtons.OK, St.MessageBoxImage.Warning);
+                        if (icontroldetails != null)
+                        {
+                            icontroldetails.Enabled = true;
+                        }
                     }
                    
                    
@@ -171,9 +180,8 @@ namespace ProLink.DeviceUI
                             compeletedstatus.SetStatus("SaveToComputerCompletedStatusInfo");
                         }
                     }
-                 // A different control is enabled here than the one disabled at the start of
-                 // Updatestatus.
-                 IProLinkControl  iControl = _DeviceWidget.GetControl("SaveConfigDeviceMemoryHARTButton");
+                 // The control disabled at the start of Updatestatus is enabled again here.
+                 IProLinkControl  iControl = _DeviceWidget.GetControl("RestoreConfigPCHARTButton");
                  if (iControl != null)
                  {
                      iControl.Enabled = true;
