@@ -263,11 +263,11 @@ namespace ProLink.DeviceUI
                     isstartBatch = false;
                 }
 
-                // States used: 1 idle, 2 batching, 3 stopped. Stop is enabled only in stopped, and
-                // Resume only while batching before end.
-                isStopBtach = batchState == stopped;
+                // States used: 1 idle, 2 batching, 3 stopped. Stop is enabled only while batching
+                // before end, and Resume only in stopped before end.
+                isStopBtach = batchState == batching && !isEndBatch;
                 
-                isResumeBatch = batchState == batching && !isEndBatch;
+                isResumeBatch = batchState == stopped && !isEndBatch;
                 isEndBtn = (batchState == batching || batchState == stopped) && !isEndBatch;
                 // isPauseBatch is computed here but not used by any button.
                 isPauseBatch = batchState == batching && !isPauseBatch;

@@ -62,6 +62,11 @@ namespace ProLink.Tests.Jobs.Totals
                 // Batching: start is refused until the batch ends; it may be ended.
                 Assert.False(Enabled(2, "StartBatch"));
                 Assert.True(Enabled(2, "EndBatch"));
+                // A running batch may be stopped, not resumed; a stopped one may be resumed, not stopped again.
+                Assert.True(Enabled(2, "StopBatch"));
+                Assert.False(Enabled(2, "ResumeBatch"));
+                Assert.True(Enabled(3, "ResumeBatch"));
+                Assert.False(Enabled(3, "StopBatch"));
             }
             finally
             {
