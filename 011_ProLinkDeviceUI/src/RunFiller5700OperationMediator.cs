@@ -197,12 +197,12 @@ namespace ProLink.DeviceUI
             if (currentState != -1)
             {
                 _BeginFillingEnable = (currentState == CURRENT_STATE_READY);
-                _ResumeFillingEnable = (currentState == CURRENT_STATE_FILLING);
+                _ResumeFillingEnable = (currentState == CURRENT_STATE_STOPPED);
                 _EndFillingEnable = ((currentState == CURRENT_STATE_STOPPED) || (currentState == CURRENT_STATE_FILLING) || (currentState == CURRENT_STATE_COMPLETED));
                 // Reset total is blocked only while stopped; reset count only when ready.
                 _ResetFillTotalEnable = (currentState != CURRENT_STATE_STOPPED);
                 _ResetFillCountEnable = (currentState == CURRENT_STATE_READY);
-                _PauseFillingEnable = (currentState == CURRENT_STATE_STOPPED);
+                _PauseFillingEnable = (currentState == CURRENT_STATE_FILLING);
                 // Outside secure mode the AOC buttons change only on the Modbus type-71 path at
                 // revision 164 or later; other devices keep them enabled. In secure mode Start and
                 // Save swap with the training flag, even though EnableDisbaleAOCCalibrationButton
