@@ -192,8 +192,8 @@ namespace ProLink.DeviceUI
             {
                 // Begin needs both the ready state and the device's ready-to-start flag.
                 beginFillEnable = currentState == CURRENT_STATE_READY && readyToStart;
-                pauseFillEnable = currentState == CURRENT_STATE_STOPPED;
-                resumeFillEnable = currentState == CURRENT_STATE_FILLING;
+                pauseFillEnable = currentState == CURRENT_STATE_FILLING;
+                resumeFillEnable = currentState == CURRENT_STATE_STOPPED;
                 endFillEnable = currentState == CURRENT_STATE_STOPPED
                     || currentState == CURRENT_STATE_FILLING
                     || currentState == CURRENT_STATE_COMPLETED
