@@ -39,7 +39,7 @@ namespace ProLink.DeviceUI
         public RunMVOperationFromFieldBaselineOperation(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration)
         {
-
+            _View = this;
         }
 
         private ProLinkProgressBar _ProLinkProgressBar = null;
@@ -719,6 +719,7 @@ namespace ProLink.DeviceUI
         private void CreateMVReport()
         {
             _Report = new MVReport();
+            _MVDeviceData = new MVDeviceData(Device);
             _Report.CPHartUniqueID = _MVDeviceData.CPHartDeviceID;
             _Report.SensorSerialNumber = _MVDeviceData.SensorSerialNumber;
             // The result stays false until checked later.
