@@ -46,8 +46,8 @@ namespace ProLink.DeviceUI
         /// </summary>
         public override bool Execute()
         {    
-            // Closing is blocked from the start. It is re-enabled only by the abort and completion
-            // paths.
+            // Closing is blocked from the start. It is re-enabled by the abort and completion
+            // paths, and when the test cannot be started.
             SetCloseButtonState(false);
             //Hide Warning message
             _control = _DeviceWidget.GetControl("OutOfRangeMessage");
@@ -124,7 +124,10 @@ namespace ProLink.DeviceUI
             // button. If neither button is found or checked, the test is not started and Execute
             // returns false.
             if ( OutputTypeStatus == Core.StatusCode.Bad)
+            {
+                RestoreStartControls();
                 return false;
+            }
 
             // Writes 3 to both Device.MVMode and "EnableFCFVerification" to start the test on the
             // transmitter. The UI only switches to the running state if that write returns Good.
@@ -171,10 +174,11 @@ namespace ProLink.DeviceUI
             else
             {
                 // The rejection message combines the write-protection reason with the local time.
-                // The UI stays as it was, and only the close button, disabled at the start,
-                // remains off.
+                // The close button and the radio buttons, disabled at the start, are enabled
+                // again so the user can close or retry.
                 ProlinkMessageBox.Show(ResourceProvider.GetString("TransmitterRejectedValue") + "\n\n" + ResourceProvider.GetString(Device.WriteProtectionErrorMessage.GetWriteProtectionErrorMessage()) + " \n " + DateTime.Now, ResourceProvider.GetString("ProLinkIII"),
                     MessageBoxButtons.OK, MessageBoxImage.Error);
+                RestoreStartControls();
                 return false;
             }
             return true;
@@ -308,6 +312,17 @@ namespace ProLink.DeviceUI
                     wizardwiget.SetCloseButtonState(value);
                 }
             }
+        }
+
+        private void RestoreStartControls()
+        {
+            foreach (var rBtnName in new[] { "HeldatLastValue", "HeldatFault" })
+            {
+                ProLinkRadioButton radiobtn = _DeviceWidget.GetControl(rBtnName) as ProLinkRadioButton;
+                if (radiobtn != null)
+                    radiobtn.Enabled = true;
+            }
+            SetCloseButtonState(true);
         }
 
         void ShowHideButtons(string name , bool status)
