@@ -55,8 +55,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
            
-            // Any exception is logged and swallowed, and Execute still returns true, so a failure
-            // here never shows up to the caller as a false result.
+            // Any exception is logged and Execute then returns false, so the caller sees the
+            // failure.
             try
             {
                 MVDeviceData writedata = new MVDeviceData(this.Device);
@@ -79,8 +79,7 @@ namespace ProLink.DeviceUI
 
 
                 // The algorithm-state and abort-message labels are optional here.
-                // SetAlgorithmState, SetMVStateLabel and ShowFailedMsg still use abortMessageCntrl
-                // without a null check, though.
+                // The callbacks check abortMessageCntrl for null before use.
                 ProLink.Core.UI.IProLinkControl LiveControl = this._DeviceWidget.GetControl("SetAlgorithmState");
                 if (LiveControl != null)
                 {
@@ -241,7 +240,7 @@ namespace ProLink.DeviceUI
                 this.log.Error<Exception>("Failed to run Meter Verification", ex);
             }
 
-            return true;
+            return false;
         }
 
         public void SaveDataToCSV()
@@ -386,7 +385,10 @@ namespace ProLink.DeviceUI
         /// </summary>
         public void SetAlgorithmState(string algorithmState)
         {
-            this.abortMessageCntrl.Visible = false;
+            if (this.abortMessageCntrl != null)
+            {
+                this.abortMessageCntrl.Visible = false;
+            }
             if ((this.AlgorithmlabelControl != null) && this.IsMVInProgress())
             {
                 this.AlgorithmlabelControl.Visible = true;
@@ -404,8 +406,11 @@ namespace ProLink.DeviceUI
             this._ProLinkProgressBar.Visible = false;
             this._ProLinkProgressBar.UpdateProgressBarValue(0);
             this.SetButtonState(true);
-            this.abortMessageCntrl.Visible = true;
-            this.abortMessageCntrl.SetLabelText(abortMessage);
+            if (this.abortMessageCntrl != null)
+            {
+                this.abortMessageCntrl.Visible = true;
+                this.abortMessageCntrl.SetLabelText(abortMessage);
+            }
             this.ShowHideButtonControl("RunMeterVerification", true);
             this.ShowHideButtonControl("ShowCurrentValues", true);
             this.ShowHideButtonControl("HideCurrentValues", true);
@@ -457,8 +462,8 @@ namespace ProLink.DeviceUI
         public void ShowFailedMsg()
         {
             // Invoke blocks until the user closes the box, and only then does the UI reset below
-            // run. Because the box is marshalled to the UI thread, this callback can be raised
-            // from another thread.
+            // run. Because the box and the reset are marshalled to the UI thread, this callback
+            // can be raised from another thread.
             Application.Current.Dispatcher.Invoke(
             DispatcherPriority.Normal,
             new Action(() =>
@@ -468,7 +473,6 @@ namespace ProLink.DeviceUI
                 this.ResourceProvider.GetString("MeterVerification"),
                 MessageBoxButtons.OK,
                 MessageBoxImage.Exclamation);
-            }));
             this._ProLinkProgressBar.Visible = false;
             this._ProLinkProgressBar.UpdateProgressBarValue(0);
             this.SetButtonState(true);
@@ -486,6 +490,7 @@ namespace ProLink.DeviceUI
                 this.Resultcontrol.Visible = false;
             }
             this._mvViewModel.UnSubscribe();
+            }));
         }
 
         public void AbortMeterVerification(bool isViewtoCloseAfterAbort)
