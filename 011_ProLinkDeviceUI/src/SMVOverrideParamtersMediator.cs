@@ -165,8 +165,15 @@ namespace ProLink.DeviceUI
         {
 
             Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.ApplicationClass();
+            Microsoft.Office.Interop.Excel.Workbooks ExcelWorkbooks = null;
+            Microsoft.Office.Interop.Excel.Workbook Workbook = null;
+            Microsoft.Office.Interop.Excel.Worksheet Worksheet = null;
+            Microsoft.Office.Interop.Excel.Range xlRange = null;
+            try
+            {
             excel.Visible = false;
-            Microsoft.Office.Interop.Excel.Workbook Workbook = excel.Workbooks.Open(ProLinkPath.ApplicationPath + "\\" + "Meter Verification Engineering Document_ER-20018334_AA.xlsx", Missing.Value, Missing.Value,
+            ExcelWorkbooks = excel.Workbooks;
+            Workbook = ExcelWorkbooks.Open(ProLinkPath.ApplicationPath + "\\" + "Meter Verification Engineering Document_ER-20018334_AA.xlsx", Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
@@ -174,11 +181,11 @@ namespace ProLink.DeviceUI
             if (Workbook != null)
             {
                 // Selects appropriate worksheet.
-                Microsoft.Office.Interop.Excel.Worksheet Worksheet = (Microsoft.Office.Interop.Excel.Worksheet)Workbook.Sheets["SSCParams"];
+                Worksheet = (Microsoft.Office.Interop.Excel.Worksheet)Workbook.Sheets["SSCParams"];
                 if (Worksheet != null)
                 {
                     // Determines size of range (number of populated rows and columns).
-                    Microsoft.Office.Interop.Excel.Range xlRange = Worksheet.UsedRange;
+                    xlRange = Worksheet.UsedRange;
                     if (xlRange != null)
                     {
                         // Retrieves contents of each cell (column by one-based index and row by one-based index respectively).
@@ -217,12 +224,32 @@ namespace ProLink.DeviceUI
                 }
                 Workbook.Close(true, Missing.Value, Missing.Value);
             }
+            }
+            finally
+            {
+            if (xlRange != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlRange);
+            }
+            if (Worksheet != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(Worksheet);
+            }
+            if (Workbook != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(Workbook);
+            }
+            if (ExcelWorkbooks != null)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(ExcelWorkbooks);
+            }
             if (excel != null)
             {
                 excel.Quit();
             }
             // ReleaseComObject is called even when the workbook failed to open, after Quit.
             System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+            }
         }
 
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
