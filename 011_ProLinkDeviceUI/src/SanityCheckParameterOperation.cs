@@ -89,9 +89,12 @@ namespace ProLink.DeviceUI
             // Open Engineering Document
             Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.ApplicationClass();
             excel.Visible = false;
+            Microsoft.Office.Interop.Excel.Workbook Workbook = null;
+            try
+            {
             // Opens a hidden Excel instance. Every return after this point must close the workbook
             // and quit Excel, or an Excel process is left running.
-            Microsoft.Office.Interop.Excel.Workbook Workbook = excel.Workbooks.Open(ProLinkPath.ApplicationPath + "\\" + "ER-20018334_AE.xlsx", Missing.Value, Missing.Value,
+            Workbook = excel.Workbooks.Open(ProLinkPath.ApplicationPath + "\\" + "ER-20018334_AE.xlsx", Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
                                                          Missing.Value, Missing.Value, Missing.Value,
@@ -133,8 +136,7 @@ namespace ProLink.DeviceUI
                         }
                     }
 
-                    // When no row matches, RowIndex stays 0, and indexing the one-based values
-                    // array with row 0 in the loop below throws.
+                    // When no row matches, RowIndex stays 0 and the comparison loop below is skipped.
                     if (RowIndex == 0)
                     {
                         log.InfoFormat("No row found for SensorModelTypeValueStoreItem:{0}", sensormodelType);
@@ -142,7 +144,7 @@ namespace ProLink.DeviceUI
 
                     object[,] values2 = xlRange.Rows.Value2;
 
-                    for (Byte SanityParamsarrayColumn = 26; SanityParamsarrayColumn <= 34; SanityParamsarrayColumn++) // arraycolumn 26 -34
+                    for (Byte SanityParamsarrayColumn = 26; RowIndex != 0 && SanityParamsarrayColumn <= 34; SanityParamsarrayColumn++) // arraycolumn 26 -34
                     {
 
                         UserDataInfo RegiterNameUserData = new UserDataInfo();
@@ -155,9 +157,10 @@ namespace ProLink.DeviceUI
                         RegiterNameUserData.RegisterName = (values2[RowIndex, SanityParamsarrayColumn] == null) ? "" : values2[RowIndex, SanityParamsarrayColumn].ToString();
 
                         DataItem currentData = this._DeviceWidget.GetItem(itemArray[SSCParamsarrayrow]);
-                        // Both sides are parsed as doubles, so an empty cell or non-numeric text
-                        // throws a FormatException.
-                        if (Convert.ToDouble(currentData.Text) != Convert.ToDouble(RegiterNameUserData.RegisterName))
+                        // Both sides are parsed as doubles; an empty cell or non-numeric text
+                        // counts as a mismatch.
+                        double deviceValue, sheetValue;
+                        if (!double.TryParse(currentData.Text, out deviceValue) || !double.TryParse(RegiterNameUserData.RegisterName, out sheetValue) || deviceValue != sheetValue)
                         {
                             // This means that displayValues and excel data  Values are different and hence  data to be set.                    
                             flag = true;
@@ -228,6 +231,17 @@ namespace ProLink.DeviceUI
 
 
             return true;
+            }
+            catch
+            {
+                if (Workbook != null)
+                {
+                    Workbook.Close(false, Missing.Value, Missing.Value);
+                }
+                excel.Quit();
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(excel);
+                throw;
+            }
         }
 
         /// <summary>
