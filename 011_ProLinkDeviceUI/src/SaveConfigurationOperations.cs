@@ -65,16 +65,29 @@ namespace ProLink.DeviceUI
                     message = _DeviceWidget.ResourceProvider.GetString("FileLengthExceedsDescription");
             }
 
-            ProLink.MessageBox.ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + message, DeviceIdentity.stringProvider.GetString("ProLinkIII"),
-                                   ProLink.MessageBox.MessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation);
-            return false;
+            if (!string.IsNullOrEmpty(message))
+            {
+                ProLink.MessageBox.ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + message, DeviceIdentity.stringProvider.GetString("ProLinkIII"),
+                                       ProLink.MessageBox.MessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation);
+                return false;
+            }
+            if (base.Execute() == false)
+            {
+                return false;
+            }
+            // The save dialog needs a single-threaded apartment, so Updatestatus runs on its own
+            // STA thread.
+            Thread StatusUpdate = new Thread(Updatestatus);
+            StatusUpdate.SetApartmentState(ApartmentState.STA);
+            StatusUpdate.Start();
+            return true;
         }
 
         #region PropertyChanges Events
         public void Updatestatus()
         {
-            // The button is disabled before any device reads or dialogs. It is enabled again only
-            // through SaveConfigDeviceMemoryHARTButton in the completion handler.
+            // The button is disabled before any device reads or dialogs. It is enabled again when
+            // the dialog is cancelled, the file is rejected, or the transfer completes.
             IProLinkControl widgetSaveConfigButton = _DeviceWidget.GetControl("SaveConfigPCHARTButton");
             if (widgetSaveConfigButton != null)
             {
@@ -176,6 +189,10 @@ namespace ProLink.DeviceUI
                     {
                         ProLink.MessageBox.ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + message, DeviceIdentity.stringProvider.GetString("ProLinkIII"),
                                               ProLink.MessageBox.MessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation);
+                        if (widgetSaveConfigButton != null)
+                        {
+                            widgetSaveConfigButton.Enabled = true;
+                        }
                         return;
                     }
                 }
@@ -194,7 +211,15 @@ namespace ProLink.DeviceUI
                 {
                     ProLink.MessageBox.ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("SaveConfigurationUnknownFile"), DeviceIdentity.stringProvider.GetString("ProLinkIII"),
                                           ProLink.MessageBox.MessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation);
+                    if (widgetSaveConfigButton != null)
+                    {
+                        widgetSaveConfigButton.Enabled = true;
+                    }
                 }
+            }
+            else if (widgetSaveConfigButton != null)
+            {
+                widgetSaveConfigButton.Enabled = true;
             }
         }
           
@@ -264,9 +289,8 @@ namespace ProLink.DeviceUI
                             status.SetStatus("SaveToComputerCompletedStatusInfo");
                         }
                     }
-                    // This re-enables SaveConfigDeviceMemoryHARTButton, not the
-                    // SaveConfigPCHARTButton disabled in Updatestatus.
-                    var saveToPCConfigurationBtn = _DeviceWidget.GetControl("SaveConfigDeviceMemoryHARTButton");
+                    // This re-enables the SaveConfigPCHARTButton disabled in Updatestatus.
+                    var saveToPCConfigurationBtn = _DeviceWidget.GetControl("SaveConfigPCHARTButton");
                     if (saveToPCConfigurationBtn != null)
                     {
                         saveToPCConfigurationBtn.Enabled = true;
