@@ -216,9 +216,12 @@ namespace ProLink.DeviceUI
 
                     }
 
-                    // A completion message is shown whenever the transfer stops, independent of
-                    // the msgPop guard used above.
-                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate() { MessageBox.Show(_DeviceWidget.ResourceProvider.GetString("CMMatrixSaveToComputerCompletedStatusInfo"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information); }));
+                    // A completion message is shown when the transfer stops at 100 percent, using
+                    // the same msgPop guard as above so it is shown only once.
+                    if (msgPop == 0 && _ConfigWindow._fileTransferOperation.ProgressBarValue == 100)
+                    {
+                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate() { MessageBox.Show(_DeviceWidget.ResourceProvider.GetString("CMMatrixSaveToComputerCompletedStatusInfo"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information); msgPop++; }));
+                    }
                     return;
                 }
                 else
