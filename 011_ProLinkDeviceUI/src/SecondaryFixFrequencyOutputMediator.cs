@@ -106,18 +106,18 @@ namespace ProLink.DeviceUI
 
             this.Device.Write("PresentOutput2Frequency", 1);
             // Outside the early-return case the lamp and the write both use
-            // SecondaryFOSetOutputTo, not Register5590Bit2.
-            IProLinkStatusControl Register5590Bit2_StatusControl = this._DeviceWidget.GetControl("SecondaryFOSetOutputTo") as IProLinkStatusControl;
+            // Register5590Bit2.
+            IProLinkStatusControl Register5590Bit2_StatusControl = this._DeviceWidget.GetControl("Register5590Bit2") as IProLinkStatusControl;
             if (Register5590Bit2_StatusControl != null)
             {
                 if (errorInfo == "Sucess")
                 {
-                    this.Device.Write("SecondaryFOSetOutputTo", 0);
+                    this.Device.Write("Register5590Bit2", 0);
                     Register5590Bit2_StatusControl.SetStatus("True");
                 }
                 else
                 {
-                    this.Device.Write("SecondaryFOSetOutputTo", 1);
+                    this.Device.Write("Register5590Bit2", 1);
                     Register5590Bit2_StatusControl.SetStatus("False");
 
                 }

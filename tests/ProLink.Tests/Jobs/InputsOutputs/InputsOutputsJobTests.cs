@@ -106,6 +106,31 @@ namespace ProLink.Tests.Jobs.InputsOutputs
         }
 
         [Fact]
+        public void SecondaryFrequencyOutputLoopTest_ReleasesTheOutputLeftFixedWhenItCloses()
+        {
+            // Both transmitters show the second output's fixed state by its register bit.
+            foreach (int deviceType in new[] { 52, 70 })
+            {
+                ClientNDDADevice device = Connect(deviceType);
+                try
+                {
+                    Assert.True(StatusCode.IsGood(device.Write("Register5590Bit2", 1)));
+                    Assert.True(StatusCode.IsGood(device.Write("PresentOutput2Frequency", 2500f)));
+
+                    var widget = new JobWidget(device, "SecondaryFixFrequencyOutputWidget", "SecondaryFOSetOutputTo", "PresentOutput2Frequency");
+                    widget.Subscribe();
+                    widget.Close();
+                    Assert.Equal(0, Convert.ToInt32(SimulatedDevices.Read(device, "Register5590Bit2")));
+                    Assert.Equal(1d, Convert.ToDouble(SimulatedDevices.Read(device, "PresentOutput2Frequency")));
+                }
+                finally
+                {
+                    device.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void Channels_ChannelBCarryingMAOutput2_OffersNoPowerSource()
         {
             ClientNDDADevice device = Connect(52);
