@@ -48,6 +48,10 @@ namespace ProLink.DeviceUI
         {
             base.AfterReadItems(source, eventArgs);
             EnableDisableFOGroups();
+            if (Device.ReadValue<UInt16>(FREQOPMODE) != 0)
+            {
+                EnableDisableFOparams(false);
+            }
         }
 
         private void UpdateRadioBtn(string btnName)
@@ -217,7 +221,7 @@ namespace ProLink.DeviceUI
                                 // unit. Every other source shows the pulse item's full UserValue
                                 // instead. This source list must match the one in the
                                 // units-per-pulse branch below.
-                                if (secondaryFreqOutputSourceItem.Value.ToString() == "215" ||
+                                if (secondaryFreqOutputSourceItem.Value != null && (secondaryFreqOutputSourceItem.Value.ToString() == "215" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "219" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "73" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "78" ||
@@ -228,7 +232,7 @@ namespace ProLink.DeviceUI
                                     secondaryFreqOutputSourceItem.Value.ToString() == "77" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "230" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "210" ||
-                                    secondaryFreqOutputSourceItem.Value.ToString() == "212"
+                                    secondaryFreqOutputSourceItem.Value.ToString() == "212")
                                 )
                                 {
                                     pulsesPerUnitControl.SetLabelText(StringProvider.GetString("PulsePer") + " " + unit);
@@ -270,7 +274,7 @@ namespace ProLink.DeviceUI
                             case 78:
                             case 79:
                             case 82:
-                                if (secondaryFreqOutputSourceItem.Value.ToString() == "215" ||
+                                if (secondaryFreqOutputSourceItem.Value != null && (secondaryFreqOutputSourceItem.Value.ToString() == "215" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "219" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "73" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "78" ||
@@ -281,7 +285,7 @@ namespace ProLink.DeviceUI
                                     secondaryFreqOutputSourceItem.Value.ToString() == "77" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "230" ||
                                     secondaryFreqOutputSourceItem.Value.ToString() == "210" ||
-                                    secondaryFreqOutputSourceItem.Value.ToString() == "212"
+                                    secondaryFreqOutputSourceItem.Value.ToString() == "212")
                                 )
                                 {
                                     unitsPerPulseControl.SetLabelText(unit + " " + StringProvider.GetString("PerPulse"));
