@@ -240,6 +240,13 @@ namespace ProLink.DeviceUI
                 {
                     _DeviceWidget.EnableOrDisableGroups(false, "MassFlow", "Density", "Temperature");   
                 }
+                else if (name == "EnableSimulationMode")
+                {
+                    _DeviceWidget.EnableOrDisableGroups(true, "MassFlow", "Density", "Temperature");
+                    EnableDisableTemperatureItems();
+                    EnableDisableDensityItems();
+                    EnableDisableMassFlowItems();
+                }
             }
           
         }
