@@ -202,13 +202,13 @@ namespace ProLink.DeviceUI
             // Despite the name, this holds volume flow in litres per second, the unit the
             // conversion helpers return.
             double volumeInKGperSec;
-            // Gas devices take the value from the gas volume field with the gas unit code, but the
-            // branch still tests the liquid volume unit code against 253.
+            // Gas devices take the value from the gas volume field with the gas unit code, and the
+            // branch tests the gas volume unit code against 253.
             if (Device.IsFeatureEnabled("Gas"))
             {
                 // Unit code 253 selects the device's special volume unit, which is resolved
                 // through its base unit and time base instead of the standard conversion.
-                if (volUnitCode != 253) // normal volume units
+                if (gasVolUnitCode != 253) // normal volume units
                     volumeInKGperSec = GALRAVIO.Device.GalravioUtility.ConvertVolume2LiterPerSec(Convert.ToDouble(itemVolFlowRateGas.Value), gasVolUnitCode); //Value -- unit = 2-Litter per second
                 else
                     volumeInKGperSec = GetSpecialUnitVolumeValue(Convert.ToDouble(itemVolFlowRateGas.Value));
@@ -329,9 +329,10 @@ namespace ProLink.DeviceUI
             var itemSimMode = _DeviceWidget.GetItem("EnableSimulationMode");
             var itemVolFlowRate = _DeviceWidget.GetItem("BaseVolumeFlowRate");
             var itemVolFlowRateGas = _DeviceWidget.GetItem("BaseVolumeFlowRateGas");
-            // Null is treated as on here, while any non-"True" string, including "1", turns the
+            // Null is treated as on here, while any value that is neither "True" nor 1 turns the
             // groups off.
-            if (itemSimMode.Value != null && itemSimMode.Value.ToString() != "True")
+            if (itemSimMode.Value != null && itemSimMode.Value.ToString() != "True" &&
+                Convert.ToInt16(itemSimMode.Value) != 1)
             {
                 _DeviceWidget.EnableOrDisableGroups(false, new string[] { "MassFlow", "Density", "Temperature", "VolumeFlow", "DriveGain", "LPOFiltered", "RPOFiltered" });
             }
