@@ -173,7 +173,7 @@ namespace ProLink.DeviceUI
                 if (LPOProLinkStdev == -1.0 && !StatusCode.IsGood(status))
                 {
                     float temp = GetDataItemValue<float>(Record, "FRF_Std_LPO_Dev", out status);
-                    if (temp == -1.0 && StatusCode.IsGood(status))
+                    if (StatusCode.IsGood(status))
                     {
                         LPOProLinkStdev = temp * 2.12;
                     }
@@ -187,7 +187,8 @@ namespace ProLink.DeviceUI
                 LPOProLinkdUncertainty = GetDataItemValue<float>(Record, "FRF_Uncertainty", out status);
                 if (LPOProLinkdUncertainty == -1.0 && !StatusCode.IsGood(status))
                 {
-                    if (MaxUncertaities == -1.0 && StatusCode.IsGood(status))
+                    MaxUncertaities = GetDataItemValue<float>(Record, "FRF_Max_Uncertainty", out status);
+                    if (StatusCode.IsGood(status))
                     {
                         LPOProLinkdUncertainty = MaxUncertaities * 2.12;
                     }
