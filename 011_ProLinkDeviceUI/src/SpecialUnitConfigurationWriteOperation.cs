@@ -44,9 +44,8 @@ namespace ProLink.DeviceUI
                     this.UpdateSpecialUnit("SpecialGSVTotalOrInventUnit_Str8");
                 }
 
-                // The return value of the base write is ignored, so this method returns true even
-                // if the device rejects a value.
-                base.Execute();
+                // The result of the base write is returned, so a rejected value reports failure.
+                return base.Execute();
             }
 
             return true;
