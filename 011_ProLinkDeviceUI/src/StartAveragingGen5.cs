@@ -117,7 +117,15 @@ namespace ProLink.DeviceUI
                                     // automatic path below.
                                     statusCode = this.Device.Write("AvgWaterDensityatReference", value);
                                     ShoworHideDisplayStatus("DDAveragingRunning", "DDRunning", false);
-                                    ShoworHideDisplayStatus("DDAveragingCompleted", "DDCompleted", true);
+                                    if (StatusCode.IsGood(statusCode))
+                                    {
+                                        ShoworHideDisplayStatus("DDAveragingCompleted", "DDCompleted", true);
+                                    }
+                                    else
+                                    {
+                                        log.Error("Fail to Perform - Average Water Density at Reference Operation");
+                                        ShoworHideDisplayStatus("DDAveragingStopped", "DDStopped", true);
+                                    }
                                 }
                                 else
                                 {
@@ -137,7 +145,15 @@ namespace ProLink.DeviceUI
                         statusCode = this.Device.Write("AvgWaterDensityatReference", value);
                         _DeviceWidget.PublishState("Stop");
                         ShoworHideDisplayStatus("DDAveragingRunning", "DDRunning", false);
-                        ShoworHideDisplayStatus("DDAveragingCompleted", "DDCompleted", true);
+                        if (StatusCode.IsGood(statusCode))
+                        {
+                            ShoworHideDisplayStatus("DDAveragingCompleted", "DDCompleted", true);
+                        }
+                        else
+                        {
+                            log.Error("Fail to Perform - Average Water Density at Reference Operation");
+                            ShoworHideDisplayStatus("DDAveragingStopped", "DDStopped", true);
+                        }
                     }
                     // This runs on the worker itself. The loop ends because completed is true.
                     StopThread();
