@@ -163,8 +163,8 @@ namespace ProLink.DeviceUI
                 powerOutageLogIndex.Value != null
                 )
             {
-                // Dictionary.Add throws when the power outage log index is already present.
-                wellTestData.Add(Convert.ToInt32(powerOutageLogIndex.Value), new Tuple<int, string>(Convert.ToInt32(wellTestNo.Value), wellName));
+                // An entry already present for the power outage log index is replaced.
+                wellTestData[Convert.ToInt32(powerOutageLogIndex.Value)] = new Tuple<int, string>(Convert.ToInt32(wellTestNo.Value), wellName);
             }
         }
 
