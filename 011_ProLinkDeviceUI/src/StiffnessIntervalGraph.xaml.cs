@@ -44,7 +44,7 @@ namespace ProLink.DeviceUI
                 return null;
             try
             {
-                using (Stream stream2 = File.Open(iconFilePath, FileMode.Open))
+                using (Stream stream2 = File.Open(iconFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     if (stream2 == null)
                         return null;
