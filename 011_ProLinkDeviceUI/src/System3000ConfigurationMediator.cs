@@ -19,7 +19,7 @@ namespace ProLink.DeviceUI
         {
             var wordAreaCode = _DeviceWidget.GetItem("WorldAreaCode") as EnumDataItem;
             EnumerationDefinition deviceEnumeration = null;
-            if (System.Convert.ToDouble(Device.DeviceInformation.Version) < 6.2)
+            if (System.Convert.ToDouble(Device.DeviceInformation.Version, System.Globalization.CultureInfo.InvariantCulture) < 6.2)
                 deviceEnumeration = ((ProLink.Core.Device)_DeviceWidget.Device).NDDADeviceConfiguration.GetEnumeration("WMApprovalCodeEnumeration");
             else
                 deviceEnumeration = ((ProLink.Core.Device)_DeviceWidget.Device).NDDADeviceConfiguration.GetEnumeration("WorldAreaCodeEnumeration");
@@ -44,7 +44,7 @@ namespace ProLink.DeviceUI
             
             // The Europe security items are managed only below 6.2. The OIML approvals are handled
             // for every version.
-            if (System.Convert.ToDouble(Device.DeviceInformation.Version) < 6.2)
+            if (System.Convert.ToDouble(Device.DeviceInformation.Version, System.Globalization.CultureInfo.InvariantCulture) < 6.2)
                 EnableDisableItems();
             EnableorDisableItems();
             
