@@ -17,7 +17,9 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
-            // Replaces the original widget, and throws if the task selection screen is not found.
+            // Replaces the original widget, and skips if the task selection screen is not found.
+            if (widget == null)
+                return true;
             _DeviceWidget = widget;
             var task8Status = _DeviceWidget.GetItem("Task8ConfigureTransmitterClockStatus");
 
@@ -44,6 +46,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
+            if (widget == null)
+                return true;
             _DeviceWidget = widget;
             var task9Status = _DeviceWidget.GetItem("Task9ConfigureTransmitterAndSensorWizardStatus");
 
@@ -70,6 +74,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
+            if (widget == null)
+                return true;
             _DeviceWidget = widget;
             var task9Status = _DeviceWidget.GetItem("Task9ConfigureNetworkSettingsWizardStatus");
 
@@ -96,6 +102,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
+            if (widget == null)
+                return true;
             _DeviceWidget = widget;
             var task8Status = _DeviceWidget.GetItem("Task8ConfigureTransmitterAndSensorWizardStatus");
 
@@ -123,6 +131,8 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             var widget = Device.Context.GetWidget("CommissioningWizardTaskSelection");
+            if (widget == null)
+                return true;
             _DeviceWidget = widget;
             var task9Status = _DeviceWidget.GetItem("Task10ConfigureTransmitterAndSensorWizardStatus");
 
