@@ -58,8 +58,8 @@ namespace ProLink.DeviceUI
             DataItem item = base._DeviceWidget.GetItem("EnableFuelConsumption");
             if (((base.Device.IsFeatureEnabled("IsFuelEfficiencyFeatureLicensed") && (item != null)) && (item.Value != null)))
             {
-                // The mapping here is the opposite of AfterReadItems: true hides the group.
-                if (Convert.ToBoolean(item.Value))
+                // The mapping here matches AfterReadItems: false hides the group.
+                if (!Convert.ToBoolean(item.Value))
                 {
                     base._DeviceWidget.HideGroup("TemparatureSource");
                 }
