@@ -15,7 +15,7 @@ namespace ProLink.DeviceUI
         /// <summary>
         /// Last known device state of EnableDisplayTotalizerReset. WriteDisplayTotalizerReset
         /// compares against it to avoid redundant writes. For device type 65 it is never re-read,
-        /// so it keeps its starting value of true.
+        /// so it starts as true and then follows the last value written.
         /// </summary>
         private bool resetFromDisply = true;
 
@@ -159,6 +159,7 @@ namespace ProLink.DeviceUI
             if (this.Device.GetDataItemDefinition("EnableDisplayTotalizerReset") != null && this.resetFromDisply != value)
             {
                 this.Device.Write("EnableDisplayTotalizerReset", value);
+                this.resetFromDisply = value;
             }
         }
 
