@@ -40,8 +40,7 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             // Subscriptions are paused for the whole update. Every exit path has to restart them:
-            // the validation failure path for the 1600 Ethernet, and the confirmation dialog after
-            // a completed transfer.
+            // the validation failure path, and the end of the transfer.
             _DeviceWidget.Device.PauseAllSubscription();
             TransferOperation = new FileTransferOperation(Device);
             var selectfolder = _DeviceWidget.GetItem("SelectFolder");
@@ -52,16 +51,16 @@ namespace ProLink.DeviceUI
             IsWebFolderContentDelete = true;
             if(selectfolder != null && selectfolder.Value!=null)
             {
-                // On failure, only the 1600 Ethernet restores the UI and restarts subscriptions at
-                // this point.
+                // On failure, only the 1600 Ethernet restores the UI at this point. Subscriptions
+                // restart for every device type.
                 if (!ValidateFilePath(selectfolder.Value.ToString()))
                 {
                     if (Device.Identity.DeviceTypeCode == Enums.DeviceType.Transmitter_1600_Ethernet)
                     {
                         HideOrShowControls(); //hiding the loading machine
                         _DeviceWidget.GetControl("UpdateTransfer").Enabled = true;//Enabling the apply button
-                        _DeviceWidget.Device.StartAllSubscription();
                     }
+                    _DeviceWidget.Device.StartAllSubscription();
                     return false;
                 }                
                 CurrentFilename = _DeviceWidget.GetControl("CurrentItemNameTransferinProgress") as ProLinkStaticTextBlock;
@@ -355,11 +354,13 @@ namespace ProLink.DeviceUI
                 {
                     Application.Current.Dispatcher.Invoke((DispatcherPriority.Normal), new Action(() =>
                     {
-                        // A file read failure only reports an error. Controls are not reset here
-                        // and subscriptions are not restarted.
+                        // A file read failure reports an error, resets the controls and restarts
+                        // subscriptions.
                         if (TransferOper.fileTransferStatus == FileTransferStatus.FILE_COULD_NOT_READ)
                         {
+                            EnableDisableControls(false);
                             ProlinkMessageBox.Show(_DeviceWidget.ResourceProvider.GetString("FirmwareUpdateFailure"), _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Hand);                            
+                            Device.StartAllSubscription();
                         }
                         else
                         {
