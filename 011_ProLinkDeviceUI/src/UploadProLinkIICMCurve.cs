@@ -51,6 +51,7 @@ namespace ProLink.DeviceUI
         Dictionary<string, string> _IndividualItemsWrite = new Dictionary<string, string>();
         
         private bool _DetectFileLocale;
+        private bool _ParseFailed;
         private static int[] independentItems = new int[] { 557, 547, 545, 549, 555, 551, 553, 570, 573, 564 };
         private CultureInfo _CulterInfo = new CultureInfo("en-US");
 
@@ -162,6 +163,7 @@ namespace ProLink.DeviceUI
         internal void Run()
         {
             _TotalItemsCount = 0;
+            _ParseFailed = false;
             // The reader is not disposed, so the file handle stays open until the object is
             // finalized.
             TextReader tr = new StreamReader(FilePath);
@@ -213,6 +215,13 @@ namespace ProLink.DeviceUI
                 }
             }
 
+            if (_ParseFailed)
+            {
+                log.Error("One or more curve values could not be parsed, upload aborted");
+                this.OnUploadFinished(false);
+                return;
+            }
+
             WriteToDevice();
         }
 
@@ -229,6 +238,7 @@ namespace ProLink.DeviceUI
                 catch (Exception ex)
                 {
                     log.Error("Exception occured in ProcessLowerMatrixDensData", ex);
+                    _ParseFailed = true;
                 }
 
                 DensRow++;
@@ -253,6 +263,7 @@ namespace ProLink.DeviceUI
                 catch (Exception ex)
                 {
                     log.Error("Exception occured in ProcessLowerMatrixConsData", ex);
+                    _ParseFailed = true;
                 }
 
                 ConsRow++;
@@ -276,6 +287,7 @@ namespace ProLink.DeviceUI
                 catch (Exception ex)
                 {
                     log.Error("Exception occured in ProcessTempValue", ex);
+                    _ParseFailed = true;
                 }
 
                 tempRow++;
@@ -328,6 +340,7 @@ namespace ProLink.DeviceUI
                     catch (Exception ex)
                     {
                         log.Error("Exception occured in ProcessConcValue", ex);
+                        _ParseFailed = true;
                     }
 
                     concCol++;
@@ -362,6 +375,7 @@ namespace ProLink.DeviceUI
                     catch (Exception ex)
                     {
                         log.Error("Exception occured in ProcessUpperMatrixData", ex);
+                        _ParseFailed = true;
                     }
 
                     matrixColumn++;
