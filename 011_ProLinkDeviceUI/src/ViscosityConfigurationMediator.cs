@@ -82,8 +82,8 @@ namespace ProLink.DeviceUI
         {
             string viscosityCalFactorValue = viscosityCalDataItem.Value.ToString();
             float value = 0;
-            // The length checks use the trimmed-start text, but the Substring split below uses the
-            // untrimmed string.
+            // The length checks use the trimmed-start text, and the Substring split below uses the
+            // trimmed-start string as well.
             if (viscosityCalFactorValue.TrimStart().Length <= 14)
             {
                 if (viscosityCalFactorValue.TrimStart().Length <= 8)
@@ -106,6 +106,7 @@ namespace ProLink.DeviceUI
                 {
                     // Characters 0–7 are the slope and the rest is the offset; for example,
                     // "1.23456712.345" splits into "1.234567" and "12.345".
+                    viscosityCalFactorValue = viscosityCalFactorValue.TrimStart();
                     int secondlength = viscosityCalFactorValue.Length - 8;
                     string slopeString = viscosityCalFactorValue.Substring(0, 8);
                     string offsetString = viscosityCalFactorValue.Substring(8, secondlength);
