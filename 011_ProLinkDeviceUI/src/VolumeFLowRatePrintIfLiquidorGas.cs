@@ -40,8 +40,8 @@ namespace ProLink.DeviceUI
             //Code Added to remove invalid format string exception refer MPI-5490
             double gsvVolumeFlowRate;
             // A value that does not parse leaves 0, so bad text prints as 0 instead of throwing. A
-            // null read still throws here.
-            double.TryParse(value.ToString(), out gsvVolumeFlowRate);
+            // null read also prints as 0.
+            double.TryParse(value?.ToString(), out gsvVolumeFlowRate);
             Value = gsvVolumeFlowRate;
         }
     }
