@@ -31,6 +31,7 @@ namespace ProLink.DeviceUI
             }
 
             bool result = true;
+            bool rebootForSsl = false;
             if (items.Contains("AdminPwd") || items.Contains("OperatorPwd"))
             {
                 // If the user declines, the method returns false without writing anything.
@@ -51,11 +52,11 @@ namespace ProLink.DeviceUI
                         continue;
                     }
 
-                    // Changing SSL/TLS first asks the user to confirm a device reboot, then still
-                    // writes the value below whatever the answer.
+                    // Changing SSL/TLS writes the value below, then asks the user to confirm a
+                    // device reboot once all items have been written.
                     if (iv.Name == "WebServerSSL/TLS")
                     {
-                        WriteWebServerSSL(); 
+                        rebootForSsl = true; 
                     }
 
                     if (StatusCode.IsGood(Device.Write(iv.Name, iv.Value)))
@@ -69,6 +70,11 @@ namespace ProLink.DeviceUI
                         di.Status = IOStatus.No_Write;
                         result = false;
                     }
+                }
+
+                if (rebootForSsl)
+                {
+                    WriteWebServerSSL();
                 }
 
                 if (!result)
