@@ -289,10 +289,13 @@ namespace ProLink.DeviceUI
             sb.Append(string.Format("\t\"\"\t\"\"\t\"{0}\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"{1}\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"\"\t\"{2}\"\n",
                                     ResourceProvider.GetString("LastArchive"), ResourceProvider.GetString("NexttoLastArchive"), ResourceProvider.GetString("OldestArchive")));
 
-            EnableOrDisableAllControls(false);
-            _CurrentWellNo.Visible = true;
-            _ProLinkProgressBar.Visible = true;
-            _ProlinkCancelBtn.Visible = true;
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate
+            {
+                EnableOrDisableAllControls(false);
+                _CurrentWellNo.Visible = true;
+                _ProLinkProgressBar.Visible = true;
+                _ProlinkCancelBtn.Visible = true;
+            });
             DateTime startTime = DateTime.Now;
             // The well selector is written first, and the three archive reads for that well follow
             // it. Any failed write or read re-enables the controls, shows the error and stops the
@@ -306,7 +309,7 @@ namespace ProLink.DeviceUI
                 // worker waits until it is dismissed.
                 if (!StatusCode.IsGood(_StatusCode))
                 {
-                    EnableOrDisableAllControls(true);
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate { EnableOrDisableAllControls(true); });
                     DeviceStatus();
                     return false;
                 }
@@ -320,7 +323,7 @@ namespace ProLink.DeviceUI
                     _StatusCode = Device.Write("TestResultsCode", i);
                     if (!StatusCode.IsGood(_StatusCode))
                     {
-                        EnableOrDisableAllControls(true);
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate { EnableOrDisableAllControls(true); });
                         DeviceStatus();
                         return false;
                     }
@@ -334,7 +337,7 @@ namespace ProLink.DeviceUI
                             _StatusCode = Device.Read(new OperationContext(), _ItemValueCollectionToRead, out _ItemResultCollectionLast, out _DiagnosticInfoCollection);
                             if (!StatusCode.IsGood(_StatusCode))
                             {
-                                EnableOrDisableAllControls(true);
+                                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate { EnableOrDisableAllControls(true); });
                                 DeviceStatus();
                                 return false;
                             }
@@ -346,7 +349,7 @@ namespace ProLink.DeviceUI
                             _StatusCode = Device.Read(new OperationContext(), _ItemValueCollectionToRead, out _ItemResultCollectionNextToLast, out _DiagnosticInfoCollection);
                             if (!StatusCode.IsGood(_StatusCode))
                             {
-                                EnableOrDisableAllControls(true);
+                                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate { EnableOrDisableAllControls(true); });
                                 DeviceStatus();
                                 return false;
                             }
@@ -358,7 +361,7 @@ namespace ProLink.DeviceUI
                             _StatusCode = Device.Read(new OperationContext(), _ItemValueCollectionToRead, out _ItemResultCollectionOldest, out _DiagnosticInfoCollection);
                             if (!StatusCode.IsGood(_StatusCode))
                             {
-                                EnableOrDisableAllControls(true);
+                                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate { EnableOrDisableAllControls(true); });
                                 DeviceStatus();
                                 return false;
                             }
@@ -528,9 +531,20 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                // When the write fails, the error is only logged. The controls stay disabled and
-                // the progress bar stays visible, and the method still returns true.
+                // When the write fails, the error is logged and shown, the progress display is
+                // reset and the controls are re-enabled, and the method returns false.
                 log.Error("Unable to write all values to file :: ContinuousArchiveWellComputerOperation :: StartSavingToFile()", ex);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)delegate
+                {
+                    ProlinkMessageBox.Show(ex.Message, _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Exclamation);
+                    _CurrentWellNo.Text = string.Empty;
+                    _ProLinkProgressBar.UpdateProgressBarValue(0);
+                    _ProLinkProgressBar.Visible = false;
+                    _ProlinkCancelBtn.Visible = false;
+                    EnableOrDisableAllControls(true);
+                    _DeviceWidget.SetValue("DontSubscribe", false);
+                });
+                return false;
             }
             return true;
         }
@@ -593,6 +607,7 @@ namespace ProLink.DeviceUI
             {
                 _ProLinkProgressBar.Visible = false;
                 _CurrentWellNo.Visible = false;
+                _DeviceWidget.SetValue("DontSubscribe", false);
             }
             saveFileDialog.Dispose();
             return filePath;
