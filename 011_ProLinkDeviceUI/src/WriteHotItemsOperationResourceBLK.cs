@@ -32,9 +32,8 @@ namespace ProLink.DeviceUI
             string TargetModeValue = GetItemValue("TargetMode");
             string ActualValue = GetActualValue();
             // The order of the pieces is normal, permitted, actual, then target. For example "08"
-            // + "10" + "08" + "08" parses as 0x08100808. Each piece is expected to be two hex
-            // digits, but only a value of 1 is padded, so a value like 2 gives a single digit and
-            // shifts the fields after it.
+            // + "10" + "08" + "08" parses as 0x08100808. Each piece is padded to two hex
+            // digits so the fields stay aligned.
             int hexValue = int.Parse(NormalModeValue + PermittedModeValue + ActualValue + TargetModeValue, System.Globalization.NumberStyles.HexNumber);
             _DeviceWidget.SetValue("ResourceModeBlk", hexValue);
             if (NormalMode || PermittedMode || TargetMode)
@@ -60,7 +59,7 @@ namespace ProLink.DeviceUI
         {
             int value = Convert.ToInt32(_DeviceWidget.GetItem(item).Value);
             _DeviceWidget.SetValue(item, value);
-            string hexValue = value.ToString("X");
+            string hexValue = value.ToString("X2");
             if (hexValue == "1")
                 return 0.ToString() + hexValue;
             return hexValue;
@@ -74,7 +73,7 @@ namespace ProLink.DeviceUI
             if (resourceModeBLK.Length < 8)
                 resourceModeBLK = resourceModeBLK.PadLeft(8, '0');
             int value = Convert.ToInt32(resourceModeBLK.Substring(4, 2), 16);
-            string hexValue = value.ToString("X");
+            string hexValue = value.ToString("X2");
             if (hexValue == "1")
                 return 0.ToString() + hexValue;
             return hexValue;
