@@ -105,7 +105,8 @@ namespace ProLink.DeviceUI
         /// </summary>
         public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
         {
-            ShowHideCntrl();
+            if (!(Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline")))
+                ShowHideCntrl();
         }
 
 
