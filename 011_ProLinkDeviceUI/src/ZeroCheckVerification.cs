@@ -66,7 +66,7 @@ namespace ProLink.DeviceUI
                     IProLinkStatusControl progressBarStatus = _DeviceWidget.GetControl("ZeroCheckProgressBarStatus") as IProLinkStatusControl;
                     (_DeviceWidget.GetControl("ZeroCheckProgressBar") as ProLinkProgressBar).UpdateProgressBarValue(0);
                     progressBarStatus.SetStatus("ZeroCheckReadytoRun");
-                    (_DeviceWidget.GetControl("ZeroCheckStatus") as IProLinkStatusControl).SetStatus("ZeroCheckSucess");
+                    (_DeviceWidget.GetControl("ZeroCheckStatus") as IProLinkStatusControl).SetStatus("ZeroCheckInfoState");
                     // Re-enables the widget so the user can try again after a rejected start.
                     _DeviceWidget.PublishState("EnableState");
                     return false;
