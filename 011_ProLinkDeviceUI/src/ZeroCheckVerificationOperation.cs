@@ -387,6 +387,13 @@ namespace ProLink.DeviceUI
             logger.Info("zs_Spec = {0}", maxAcceptableStDev);
             UnitConversiontoGramsperSec = GetUnitConversiontoGramsperSec(massFlowUnitCode);
             logger.Info("Unit Conversion to Grams per Sec = {0}", UnitConversiontoGramsperSec);
+            if (massFlowUnitCode == 253 && UnitConversiontoGramsperSec == 0)
+            {
+                logger.Error("Calibtration Operation::Special unit conversion is not available");
+                BacktoAsFoundState(writeResultCollection, pdiCollection);
+                StopZeroCalibration();
+                return;
+            }
             DataItem status = DeviceDataConfiguration.GetItem("ZeroCheckVerificationStatus");
             if (status != null)
             {
@@ -425,8 +432,8 @@ namespace ProLink.DeviceUI
                         // Each sample is scaled into grams per second and divided by the flow
                         // calibration factor, which puts it in the same units as the stored zero
                         // offset. A zero factor gives infinity or NaN with no exception raised. A
-                        // zero unit conversion, from an unmapped unit code or a failed
-                        // special-unit read, gives a zero sample every time.
+                        // zero unit conversion, from an unmapped unit code, gives a zero sample
+                        // every time.
                         delta_T = ((float)transducer_Velocity * UnitConversiontoGramsperSec / this.FlowCalFactor);
                         x_sum = x_sum + delta_T;
                         xx_sum = xx_sum + (float)Math.Pow(delta_T, 2.0);
@@ -938,6 +945,7 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex);
+                StopZeroCalibration();
             }
         }
 
@@ -1088,7 +1096,7 @@ namespace ProLink.DeviceUI
             ParameterCollection.Add(new Item("BaseTimeUnitForSpecialMassUnit"));
             ParameterCollection.Add(new Item("SpecialMassUnitConversionFactor"));
 
-            // Any read failure returns 0, which makes every later sample zero.
+            // Any read failure returns 0.
             StCode = Device.Read(new OperationContext(), ParameterCollection, out ParamResultCollection, out pdiCollection);
             if (!StatusCode.IsGood(StCode))
             {
@@ -1558,7 +1566,7 @@ namespace ProLink.DeviceUI
                 }
             }
 
-            if (responseTime != 2)//Normal
+            if (responseTime != 2 && this.Device.Identity.DeviceTypeCode != 40)//Normal
             {
                 ParameterCollection.Add(new ItemValue("DSPMode", 2));
                 RestoreCollection.Add(new ItemValue("DSPMode", responseTime));
