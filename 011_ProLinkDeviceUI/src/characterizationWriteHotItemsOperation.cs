@@ -25,8 +25,8 @@ namespace ProLink.DeviceUI
 		public override bool Execute()
 		{
 			bool softHotFlag = false;
-			// sensortype can be null here; the guard above does not protect its use in the
-			// simulation branch.
+			// sensortype can be null here; the guard above and the one on the
+			// simulation branch protect its use.
 			EnumDataItem sensortype = this._DeviceWidget.GetItem("SensorType_Str16") as EnumDataItem;
 			if (sensortype != null)
 			{
@@ -34,7 +34,7 @@ namespace ProLink.DeviceUI
 				softHotFlag = sensortype.IsHot;
 			}
 
-			if (Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))
+			if (sensortype != null && Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))
 			{
                 // Offline or simulated devices do not convert the value, so the stored string is
                 // matched without regard to case or padding and replaced with the entry's display
