@@ -97,7 +97,8 @@ namespace ProLink.Core
             {
                 // LoadType returning null, or a type that is not an IDeviceFinder, leaves the
                 // finder null.
-                if (Activator.CreateInstance(TypeLoader.LoadType(definition.DeviceFinderType)) is IDeviceFinder tempFinder)
+                var finderType = TypeLoader.LoadType(definition.DeviceFinderType);
+                if (finderType != null && Activator.CreateInstance(finderType) is IDeviceFinder tempFinder)
                 {
                     finder = tempFinder;
                 }
@@ -123,8 +124,9 @@ namespace ProLink.Core
             {
                 // A null from the "as" cast gives null when the type is not an
                 // IDataSourceConnector.
+                var connectorType = TypeLoader.LoadType(definition.DeviceConnectorType);
                 connector =
-                Activator.CreateInstance(TypeLoader.LoadType(definition.DeviceConnectorType)) as IDataSourceConnector;
+                connectorType == null ? null : Activator.CreateInstance(connectorType) as IDataSourceConnector;
 
                 return connector;
             }
