@@ -779,7 +779,7 @@ namespace ProLink.Core.Client
 								returnLabel = DynamiclabelDictionary[dynaslots[0]];
 								returnLabel = GetPrefixLabel(NDDAName) + " - " + returnLabel;
 							}
-							else if (DynamiclabelDictionary.ContainsKey(dynaslots[1]) && !string.IsNullOrWhiteSpace(DynamiclabelDictionary[dynaslots[1]]))
+							else if (dynaslots.Length > 1 && DynamiclabelDictionary.ContainsKey(dynaslots[1]) && !string.IsNullOrWhiteSpace(DynamiclabelDictionary[dynaslots[1]]))
 							{
 								returnLabel = DynamiclabelDictionary[dynaslots[1]];
 								returnLabel = GetPrefixLabel(NDDAName) + " - " + returnLabel;
@@ -1676,7 +1676,7 @@ namespace ProLink.Core.Client
         }
 
         /// <summary>
-        /// This overload goes through the same write path as the two-argument one.
+        /// This overload writes the value to the device at the given address.
         /// </summary>
         public StatusCode Write(string nddaName, object value, int address)
         {
@@ -1686,7 +1686,7 @@ namespace ProLink.Core.Client
             ItemResultCollection itemResultCollection = null;
             DiagnosticInfoCollection diagnosticInfoCollection = null;
             itemsToWrite.Add(new ItemValue { Name = nddaName, Value = value });
-            var status = Write(new OperationContext(), itemsToWrite, out itemResultCollection, out diagnosticInfoCollection);
+            var status = Write(new OperationContext(), itemsToWrite, out itemResultCollection, out diagnosticInfoCollection, address);
             if (itemResultCollection.Count > 0)
                 status = itemResultCollection[0].StatusCode;
             return status;
