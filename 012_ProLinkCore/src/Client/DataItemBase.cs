@@ -294,7 +294,7 @@ namespace ProLink.Core.Client
             set
             {
                 _isHighlight = value;
-                OnPropertyChanged("Highlight");
+                OnPropertyChanged("IsHighlight");
             }
         }
 
