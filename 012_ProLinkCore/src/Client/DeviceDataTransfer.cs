@@ -406,10 +406,9 @@ namespace ProLink.Core.Client
                         UploadDownloadResultItemCollection inputList = null;
                         UploadDownloadItemCollection outputList = new UploadDownloadItemCollection();
                         bool isItemUploadable=true;
-                            // outputCollection is still null when the read threw, so this line
-                            // also throws and the outer catch skips the item, including its
-                            // progress event.
-                            foreach (UploadDownloadResultItem itemResult in outputCollection.Where(resultColl => StatusCode.IsGood(resultColl.Statuscode)))
+                            // outputCollection is still null when the read threw or was not done;
+                            // no results are taken then, and the item is still reported.
+                            foreach (UploadDownloadResultItem itemResult in (outputCollection ?? Enumerable.Empty<UploadDownloadResultItem>()).Where(resultColl => StatusCode.IsGood(resultColl.Statuscode)))
                             {
                                 {
                                     object deviceValue = itemResult.Value;
@@ -480,7 +479,7 @@ namespace ProLink.Core.Client
                                 {
                                     // Only the first result's name is checked against the two
                                     // Altus items.
-                                    if ((outputList[0].ItemName != "AltusCompatibleFlowCalFactor" || outputList[0].ItemName != "AltusCompatibleFlowTempCoeff"))
+                                    if ((outputList[0].ItemName != "AltusCompatibleFlowCalFactor" && outputList[0].ItemName != "AltusCompatibleFlowTempCoeff"))
                                     {
                                        WriteData(_isAlertIndex, type, item, sensorRefAddress, outputList, inputList, diagnosticInfoCollection);
                                     }
@@ -566,7 +565,16 @@ namespace ProLink.Core.Client
             {
                 if (apiProcessConfigList != null && apiProcessConfigList.Count > 0)
                 {
-                    WriteItems(apiProcessConfigList, type);
+                    try
+                    {
+                        WriteItems(apiProcessConfigList, type);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex);
+                        if (DataTransferError != null)
+                            DataTransferError(ex, "", new EventArgs());
+                    }
                 }
             }
             //Resetting the Primary curve
