@@ -60,7 +60,7 @@ namespace ProLink.Core.Client
             int dd = 1;
             int mm = 1;
             int yyyy = 1900;
-            mm = (monthyear & 0xff00) >> 8;
+            mm = MonthFormatter((monthyear & 0xff00) >> 8);
             yyyy = yyyy + (monthyear & 0x00ff);
             DateTime deviceDateTime = new DateTime(yyyy, mm, dd);
             return deviceDateTime;
