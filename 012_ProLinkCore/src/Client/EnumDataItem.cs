@@ -1102,8 +1102,9 @@ namespace ProLink.Core.Client
                 {
                     enumItem.Text = _ResourceProvider.
                                         GetString(enumItem.EnumItemDefinition.Label);
-                    Text = _ResourceProvider.
-                              GetString(enumItem.EnumItemDefinition.Label);
+                    if ((object)enumItem == (object)CurrentEnumDataValue)
+                        Text = _ResourceProvider.
+                                  GetString(enumItem.EnumItemDefinition.Label);
                 }
             }
             OnPropertyChanged("Enumeration");
@@ -1118,6 +1119,10 @@ namespace ProLink.Core.Client
         {
             if (isDisposing)
             {
+                if (_ResourceProvider != null)
+                {
+                    _ResourceProvider.LanguageChanged -= _ResourceProvider_LanguageChanged;
+                }
                 if (Enumeration != null)
                 {
                     IEnumerator<EnumItem> enumeration = Enumeration.GetEnumerator();
@@ -1161,7 +1166,6 @@ namespace ProLink.Core.Client
 
                 if (_EnumerationDefinition != null)
                 {
-                    _EnumerationDefinition.Dispose();
                     _EnumerationDefinition = null;
                 }
             }
