@@ -126,7 +126,7 @@ namespace ProLink.Core.Client
                 {
                     return 0;
                 }
-                return -1;
+                return string.CompareOrdinal(Name, itemToCompare.Name);
             }
             return -1;
         }
