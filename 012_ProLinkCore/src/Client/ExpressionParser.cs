@@ -77,7 +77,7 @@ namespace ProLink.Core.Client
                     case "Or":
                         if (operations.Count > 0)
                         {
-                            if (operations.Peek() == "And" || operations.Peek() == "Not")
+                            while (operations.Count > 0 && (operations.Peek() == "And" || operations.Peek() == "Not"))
                             {
                                 string s = operations.Pop();
                                 output.Add(s);
