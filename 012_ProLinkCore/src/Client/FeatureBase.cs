@@ -156,11 +156,11 @@ namespace ProLink.Core.Client
             {
                 filteredItemvalues.Add(new ItemValue(subscriptionItem, eventArgs.ItemValueResultCollection[subscriptionItem].Value));
             }
-            if (filteredItemvalues.Count >= 1 && _Device.Identity.VendorCode != 38)
+            if (filteredItemvalues.Count >= 1 && _Device != null && _Device.Identity.VendorCode != 38)
             {
                 this.OnMonitoredItemValueChanged(filteredItemvalues);
             }
-            else if (filteredItemvalues.Count >= 1 && _Device.Identity.VendorCode == 38)
+            else if (filteredItemvalues.Count >= 1 && _Device != null && _Device.Identity.VendorCode == 38)
             {
                 this.OnMonitoredRFItemValueChanged(filteredItemvalues);
             }
@@ -190,6 +190,10 @@ namespace ProLink.Core.Client
                 {
                     _CurrentFeatureSet.Clear();
                     _CurrentFeatureSet = null;
+                }
+                foreach (string monitorItem in FeatureSubscriptionItems.ToList())
+                {
+                    RemoveMonitoredItem(monitorItem);
                 }
                 _Device = null;
             }
