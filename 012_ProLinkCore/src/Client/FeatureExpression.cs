@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 
 using ProLink.Core.Client;
@@ -32,7 +33,7 @@ namespace ProLink.Core.Client
 
             Stack<string> operations = new Stack<string>();
             Stack<Expression> conditions = new Stack<Expression>();
-            foreach (string token in prefixArray)
+            foreach (string token in Enumerable.Reverse(prefixArray))
             {
                 switch (token)
                 {
@@ -55,7 +56,6 @@ namespace ProLink.Core.Client
                         }
                         break;
                 }
-            }
 
             while (operations.Count != 0)
             {
@@ -64,16 +64,16 @@ namespace ProLink.Core.Client
                 {
                     case "And":
                         {
-                            Expression operand2 = conditions.Pop();
                             Expression operand1 = conditions.Pop();
+                            Expression operand2 = conditions.Pop();
                             Expression result = Expression.AndAlso(operand1, operand2);
                             conditions.Push(result);
                             break;
                         }
                     case "Or":
                         {
-                            Expression operand2 = conditions.Pop();
                             Expression operand1 = conditions.Pop();
+                            Expression operand2 = conditions.Pop();
                             Expression result = Expression.OrElse(operand1, operand2);
                             conditions.Push(result);
                             break;
@@ -86,6 +86,7 @@ namespace ProLink.Core.Client
                             break;
                         }
                 }
+            }
             }
             Expression<Func<bool>> query = Expression.Lambda<Func<bool>>(conditions.Pop());
             return query.Compile()();
