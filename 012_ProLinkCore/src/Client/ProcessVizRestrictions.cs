@@ -33,7 +33,7 @@ namespace ProLink.Core.Client
 
         public static Boolean InstanceRestriction()
         {
-            return !(ProcessVizRestrictions.InstanceCount() == 35);
+            return !(ProcessVizRestrictions.InstanceCount() >= 35);
         }
 
         public static long GetStorageInformation()
