@@ -281,13 +281,12 @@ namespace ProLink.Core.Client
         /// </summary>
         private DataItem GetOrCreateBindableDataItem(string dataItemName)
         {
-            if (DataItemDictionary.ContainsKey(dataItemName))
+            DataItem dataItem;
+            if (!DataItemDictionary.TryGetValue(dataItemName, out dataItem))
             {
-                return DataItemDictionary[dataItemName];
+                dataItem = _Device.CreateBindableDataItem(dataItemName);
+                DataItemDictionary[dataItemName] = dataItem;
             }
-
-            DataItem dataItem = _Device.CreateBindableDataItem(dataItemName);
-            DataItemDictionary[dataItemName] = dataItem;
             IDeviceDataSubscription dataSubscription = _Device.GetOrCreateSubscription("TotalizerUnitAssignment");
             if (dataSubscription != null)
             {
