@@ -612,9 +612,14 @@ namespace ProLink.Core
 
         public Guid GetValueAsGuid(string key)
         {
-            // This is a direct unbox, so it works only when the stored value is a Guid object, as
-            // the UID setter stores it. Any other type throws InvalidCastException.
-            return (Guid)this[key];
+            // A Guid object, as the UID setter stores it, is unboxed directly, and a string, as
+            // Split stores it, is parsed. Any other type throws InvalidCastException.
+            object value = this[key];
+            if (value is string)
+            {
+                return new Guid((string)value);
+            }
+            return (Guid)value;
         }
         #endregion
 
