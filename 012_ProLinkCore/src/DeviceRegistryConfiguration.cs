@@ -316,6 +316,7 @@ namespace ProLink.Core
                 return null;
             }
             bool hartRevisionAdjusted = false;
+            bool revisionScaled = false;
             do
             {
                 string revision = decRev.ToString();
@@ -328,11 +329,14 @@ namespace ProLink.Core
                 }
                 // Type 73 in simulation or offline mode scales up by 10. For example 12 becomes
                 // 120.
-                if (deviceTypeCode == "73" && decRev >= 11)
+                if (deviceTypeCode == "73" && decRev >= 11 && !revisionScaled)
                 {
                     if (_DeviceIdentity.ConnectionType.Contains("simulation")||
                         _DeviceIdentity.ConnectionType.Contains("offline"))
+                    {
                                 revision = (decRev * 10).ToString();
+                                revisionScaled = true;
+                    }
                 }
                 if (deviceTypeCode == "72")
                 {
@@ -341,13 +345,19 @@ namespace ProLink.Core
                     // mode, values of 30 and above are multiplied by 10.
                     if (decRev >= 267 && _DeviceIdentity.ConnectionType.Contains("galravio.modbus"))
                         revision = decRev.ToString();
-                    else if (decRev < 266 && _DeviceIdentity.ConnectionType.Contains("galravio.modbus"))
+                    else if (decRev < 266 && _DeviceIdentity.ConnectionType.Contains("galravio.modbus") && !revisionScaled)
+                    {
                         revision = (decRev / 10).ToString();
-                    else if (decRev >= 30)
+                        revisionScaled = true;
+                    }
+                    else if (decRev >= 30 && !revisionScaled)
                     {
                         if(_DeviceIdentity.ConnectionType.Contains("simulation") ||
                             _DeviceIdentity.ConnectionType.Contains("offline"))
+                        {
                                     revision = (decRev * 10).ToString();
+                                    revisionScaled = true;
+                        }
                     }
                }
                 decRev = Convert.ToInt32(revision);
@@ -390,7 +400,7 @@ namespace ProLink.Core
                     log.Error("Exception Captured", ex);
                 }
                 // Stepping down by one on each miss finds the nearest lower supported revision.
-                // Scaling then runs again on the new value.
+                // The type 72 and 73 scaling is applied only once.
                 decRev -= 1;
             } while (decRev > -1);
 
