@@ -225,10 +225,11 @@ namespace ProLink.Core
         /// <exception cref="ArgumentException" />
         public String ToString(String format, IFormatProvider formatProvider)
         {
-            // A null or empty format throws ArgumentException. Any other format then throws
-            // FormatException, so this method never returns a value.
-            Guard.StringNotNullOrEmpty(format, "format");
-            if (format != null)
+            // A null or empty format is treated as the general format "G". Any other format
+            // throws FormatException.
+            if (String.IsNullOrEmpty(format))
+                format = "G";
+            if (format != "G" && format != "g")
                 throw new FormatException("Invalid format string");
 
             // Output is "AdditionalInfo:InnerDiagnosticInfo". A null inner info shows as empty
