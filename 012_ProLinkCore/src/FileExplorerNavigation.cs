@@ -19,16 +19,25 @@ namespace ProLink.Core
 
         /// <summary>
         /// The flag drops a second request while one navigation is still running. It is not
-        /// thread-safe, and if the handler throws, the flag stays set and later calls are ignored.
+        /// thread-safe. If the handler throws, the exception is dropped and the flag is cleared.
         /// </summary>
         public async void NavigateToPath(string path, bool ishyperlink)
         {
             if (_IsPathClicked)
                 return;
             _IsPathClicked = true;
-            // If no handler is attached, the call finishes at once using the completed task.
-            await (Navigate?.Invoke(path, ishyperlink) ?? Task.CompletedTask);
-            _IsPathClicked = false;
+            try
+            {
+                // If no handler is attached, the call finishes at once using the completed task.
+                await (Navigate?.Invoke(path, ishyperlink) ?? Task.CompletedTask);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                _IsPathClicked = false;
+            }
         }
 
         public async Task<string> Show(string filePath, string fileExtenstion, bool isSave)
