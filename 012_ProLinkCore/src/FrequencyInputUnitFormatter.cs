@@ -14,8 +14,8 @@ namespace ProLink.Core
         {
             try
             {
-                // formatString is ignored, and null input throws here and again in the fallback
-                // return.
+                // formatString is ignored, and null input throws here and falls back to an empty
+                // string.
                 return value.ToString();
             }
             catch (Exception ex)
@@ -23,7 +23,7 @@ namespace ProLink.Core
                 log.Error("Exception Captured", ex);
             }
 
-            return value.ToString();
+            return value == null ? string.Empty : value.ToString();
         }
         #endregion
     }
