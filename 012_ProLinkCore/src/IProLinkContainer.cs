@@ -120,7 +120,7 @@ namespace ProLink.Core
         {
             try
             {
-                this._Container.RegisterInstance(type, instance);
+                this._Container.RegisterInstance(type, name, instance);
             }
             catch (Exception exc)
             {
