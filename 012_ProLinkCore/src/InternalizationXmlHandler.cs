@@ -81,17 +81,23 @@ namespace ProLink.Core
             {
                 return false;
             }
+            bool found = false;
             // If no language matches, the loop ends with the iterator past the last node.
             while (itr.MoveNext())
             {
                 if (itr.Current.GetAttribute("code", "") == langCode)
                 {
+                    found = true;
                     break;
                 }
             }
 
-            // After the loop, Current is the match, or the last node if there was no match, so an
-            // unknown code can return the last language's library.
+            if (!found)
+            {
+                return false;
+            }
+
+            // After the loop, Current is the matching language node.
             libName = itr.Current.GetAttribute("ProEssentialsLibrary", "");
             string charSetString = itr.Current.GetAttribute("ProEssentialsCharSet", "");
 
