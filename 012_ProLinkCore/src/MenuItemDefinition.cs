@@ -109,7 +109,6 @@ namespace ProLink.Core
             set
             {
                 _enable = value;
-                IsVisibleMentioned = true;
             }
         }
 
