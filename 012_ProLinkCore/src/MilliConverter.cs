@@ -42,10 +42,11 @@ namespace ProLink.Core
                 log.Error("Exception Captured", ex);
             }
 
-            if (value != null && !string.IsNullOrWhiteSpace( value.ToString()))
+            double fallback;
+            if (value != null && !string.IsNullOrWhiteSpace( value.ToString()) && double.TryParse(value.ToString(), out fallback))
             {
                 // The fallback uses five decimals but does not apply the factor of 1000.
-                return string.Format("{0:0.00000}", Convert.ToDouble(value));
+                return string.Format("{0:0.00000}", fallback);
             }
         
             return null;
