@@ -72,6 +72,8 @@ namespace ProLink.Core
         
         public override string ToString()
         {
+            if (Count == 0)
+                return String.Empty;
             return ToString(this);
         }
 
