@@ -529,12 +529,12 @@ namespace ProLink.Core
 
         public static bool operator !=(StatusCode a, StatusCode b)
         {
-            return a.code != b.code;
+            return !(a == b);
         }
 
         public static bool operator !=(StatusCode a, uint b)
         {
-            return a.code != b;
+            return ReferenceEquals(a, null) || a.code != b;
         }
 
         /// <summary>
@@ -543,12 +543,14 @@ namespace ProLink.Core
         /// </summary>
         public static bool operator ==(StatusCode a, StatusCode b)
         {
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return ReferenceEquals(a, b);
             return a.code == b.code;
         }
 
         public static bool operator ==(StatusCode a, uint b)
         {
-            return a.code == b;
+            return !ReferenceEquals(a, null) && a.code == b;
         }
 
         public static bool operator <(StatusCode a, StatusCode b)
