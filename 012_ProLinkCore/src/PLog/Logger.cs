@@ -117,7 +117,7 @@ namespace PLog
 
         public void Warn(string message, Exception e)
         {
-            this.logger.Warn(e.ToString(), message);
+            this.logger.Warn("Warn:" + message + " " + e.ToString());
         }
 
         public void Error(string message)
@@ -148,7 +148,7 @@ namespace PLog
 
         public void Error(string message, Exception e)
         {
-            this.logger.Error(e.ToString(), message);
+            this.logger.Error("Error:" + message + " " + e.ToString());
         }
 
         public void Fatal(string message)
@@ -158,7 +158,7 @@ namespace PLog
 
         public void Fatal(string message, Exception e)
         {
-            this.logger.Fatal(e.ToString(), message);
+            this.logger.Fatal("Fatal:" + message + " " + e.ToString());
         }
         #endregion
     }
