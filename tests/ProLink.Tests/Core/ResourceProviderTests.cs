@@ -24,5 +24,15 @@ namespace ProLink.Tests.Core
 
             Assert.Equal("ProLink III", provider.GetString("ProLinkIII"));
         }
+
+        [Fact]
+        public void SetCurrentUICulture_StillLoadsAfterAnotherProviderWasDisposed()
+        {
+            new ResourceProvider().Dispose();
+            var provider = new ResourceProvider();
+            provider.SetCurrentUICulture("en-US");
+
+            Assert.Equal("ProLink III", provider.GetString("ProLinkIII"));
+        }
     }
 }

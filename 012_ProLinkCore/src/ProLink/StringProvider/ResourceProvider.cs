@@ -406,7 +406,7 @@ namespace ProLink.StringProvider
 
                 // The key is placed directly into the XPath, so a key containing an apostrophe
                 // breaks the query.
-                XmlNode xNode = document.SelectSingleNode("/locstrings/section/locstring[@ID='" + key + "']");
+                XmlNode xNode = document.SelectSingleNode("/configuration/textSection/Text[@ID='" + key + "']");
                 if (xNode == null)
                 {
                     // An unknown key changes nothing and writes no history.
@@ -529,13 +529,8 @@ namespace ProLink.StringProvider
                     _stringMap = null;
                 }
 
-                // The replace map is static, so disposing any one instance clears it for every
-                // other ResourceProvider.
-                if (_ReplaceMap != null)
-                {
-                    _ReplaceMap.Clear();
-                    _ReplaceMap = null;
-                }
+                // The replace map is static and shared by every ResourceProvider, so it is left in
+                // place.
             }
         }
         #endregion
