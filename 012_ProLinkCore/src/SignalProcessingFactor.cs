@@ -24,6 +24,7 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 // A null value converts to 0 and shows 0.00; 125 gives 12.50.
