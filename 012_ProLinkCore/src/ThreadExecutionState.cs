@@ -41,7 +41,7 @@ namespace ProLink.Core
             {
                 // The system-required flag is reasserted on power-mode changes while any request
                 // is still open.
-                SetThreadExecutionState(EXECUTION_STATE.ES_CONTINUOUS | EXECUTION_STATE.ES_SYSTEM_REQUIRED);
+                SetThreadExecutionState(EXECUTION_STATE.ES_SYSTEM_REQUIRED);
             }
         }
 
