@@ -32,6 +32,7 @@ namespace ProLink.Core.Util
             {
                 portInfoList = ComPortHelper.GetPortInformation();
 
+                if (portInfoList != null)
                 foreach (PortInfo _PortInfo in portInfoList)
                 {
                     // Ports whose description contains this text get a localized name from the
