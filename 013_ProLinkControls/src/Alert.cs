@@ -236,9 +236,6 @@ namespace ProLink.Controls
                         foreach (IConfigurationElement item in alertAction.Children)
                         {
                             AlertActionDefinition tempAlertAction = (AlertActionDefinition)item;
-                            // Reading this property overwrites Name with the action name, which
-                            // changes equality, sort order and the key in AlertCollection.
-                            Name = tempAlertAction.Name;
                             // An "Acknowledge" button shows the localized word "Acknowledge"; any
                             // other button shows the action's own label.
                             if (tempAlertAction.ButtonType != "" && tempAlertAction.ButtonType == "Acknowledge")
