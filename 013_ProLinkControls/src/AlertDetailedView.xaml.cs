@@ -79,7 +79,7 @@ namespace ProLink.Controls
 						{
 							foreach (Alert alert in alertGroup.Alerts)
 							{
-								if (alert.AlertActionsDefinition.Children[0].Name == alertAction.Name)
+								if (alert.AlertActionsDefinition != null && alert.AlertActionsDefinition.Children.Count > 0 && alert.AlertActionsDefinition.Children[0].Name == alertAction.Name)
 								{
 									alertAction.Visible = alert.Visible;
 								}
@@ -199,11 +199,14 @@ namespace ProLink.Controls
 				// and the simulation or offline feature set. The removal changes the alert's own
 				// condition list.
 				int removeindex = alertInfo.LstAlertCondition.FindIndex(item => item.Name == "Register5586Bit13");
-				if (!Context.Device.IsFeatureEnabled("IsDisplayTypeWiFi") || (Context.Device.Identity.SoftwareRevision <= 406 && (!Context.Device.IsFeatureSetMatch("IsSimulation Or IsOffline") || Context.Device.Identity.SoftwareRevision <= 40)))
+				if (removeindex >= 0 && (!Context.Device.IsFeatureEnabled("IsDisplayTypeWiFi") || (Context.Device.Identity.SoftwareRevision <= 406 && (!Context.Device.IsFeatureSetMatch("IsSimulation Or IsOffline") || Context.Device.Identity.SoftwareRevision <= 40))))
 				{
 					removeindex = removeindex + 1;
 				}
-				alertInfo.LstAlertCondition.RemoveAt(removeindex);
+				if (removeindex >= 0 && removeindex < alertInfo.LstAlertCondition.Count)
+				{
+					alertInfo.LstAlertCondition.RemoveAt(removeindex);
+				}
 			}
 			else if (alertLabelInfo == "SecurityBreach" && Context.Device.Identity.DeviceTypeCode == 70 && Context.Device.IsFeatureEnabled("IsHart") && Context.Device.Identity.SoftwareRevision >= 40)
 			{
