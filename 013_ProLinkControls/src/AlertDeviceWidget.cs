@@ -347,7 +347,8 @@ namespace ProLink.Controls
                 }
                 // Stops at the first group that has an active alert listed in ZVRActiveAlertList.
                 // A later group with no such alert overwrites the flag with false, and if every
-                // group is empty the flag keeps its previous value.
+                // group is empty the flag is false.
+                Device.IsActiveAlert = false;
                 foreach (AlertGroup alertgroup in _AlertGroupCollection)
                 {
                     if (alertgroup.Alerts != null && alertgroup.Alerts.Count > 0)
