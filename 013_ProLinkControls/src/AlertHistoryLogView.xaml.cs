@@ -329,6 +329,7 @@ namespace ProLink.Controls
                         {
                             FileoperationSuccess = false;
                             _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
+                            SaveAlertHistoryFromMemory.IsEnabled = true;
                         }
                     }
 
