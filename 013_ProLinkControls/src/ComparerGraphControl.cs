@@ -116,6 +116,10 @@ namespace ProLink.Controls
                             value = -9999F;
                         }
                     }
+                    else
+                    {
+                        value = -9999F;
+                    }
                     this.proTrendControl.PeData.Y[dataItem, _Counter] = value;
                     dataItem++;
                 }
