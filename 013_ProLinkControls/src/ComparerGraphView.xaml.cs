@@ -189,6 +189,12 @@ namespace ProLink.Controls
         {
             // Moves the chart itself, not a copy, into the maximized window. The close handler
             // puts it back into the same container.
+            if (_MaxTrendView != null && _MaxTrendView.MaximizedTrendViewContainer.Children.Contains(_ComparerGraphControl))
+            {
+                _MaxTrendView.Activate();
+                return;
+            }
+
             _MaxTrendView = new MaximizedTrendView();
             _MaxTrendView.closeMaximizedTrendGraph += new MaximizeTrendGraphClose(_MaxTrendView_closeMaximizedTrendGraph);
 
