@@ -204,7 +204,7 @@ namespace ProLink.Controls
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (this.Name == null) ? 0 : this.Name.GetHashCode();
         }
 
         /// <summary>
