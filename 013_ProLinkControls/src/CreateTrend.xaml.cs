@@ -1044,10 +1044,9 @@ namespace ProLink.Controls
 
                     StringBuilder unitBuilder = new StringBuilder();
 
-                    // Timestamps come only from the first column's samples, so each output row j
-                    // uses strTime[j] and dt[j] of that variable; a row index past its count would
-                    // throw, which is why rows need the first variable to have at least as many
-                    // samples as the others.
+                    // Timestamps are first read from the first column's samples; before the rows
+                    // are written they are taken from the column with the most samples, so each
+                    // output row j has a strTime[j] and dt[j].
                     List<string> strTime = _TrendSet.Where(ss => ss.Label == CsvRow[0].ToString()).Select(ss => ss.Time).ToList();
                     List<DateTime> dt = _TrendSet.Where(ss => ss.Label == CsvRow[0].ToString()).Select(ss => ss.Date).ToList();
 
@@ -1131,6 +1130,10 @@ namespace ProLink.Controls
                     }
 
                     strBuilder.Append("DateTime\t" + unitBuilder.ToString());
+
+                    string timeLabel = CsvRow.Take(4).OrderByDescending(l => _TrendSet.Count(ss => ss.Label == l)).First();
+                    strTime = _TrendSet.Where(ss => ss.Label == timeLabel).Select(ss => ss.Time).ToList();
+                    dt = _TrendSet.Where(ss => ss.Label == timeLabel).Select(ss => ss.Date).ToList();
 
                     // Rows run to the longest column; a shorter column writes 0 where it has no
                     // sample rather than leaving a blank cell.
