@@ -189,7 +189,7 @@ namespace ProLink.Controls
                 {
                     uint printerstate = (uint)printer.Properties["PrinterState"].Value;
                     ushort printerStatus = (ushort)printer.Properties["PrinterStatus"].Value;
-                    StatusofPrinter.Text = printerstatuses[printerStatus];
+                    StatusofPrinter.Text = printerstatuses[printerStatus - 1];
                     TypeofPrinter.Text = GetPropertyValue(printer.Properties["DriverName"]);
                     printerComment.Text = GetPropertyValue(printer.Properties["Comment"]);
                     printerLocation.Text = GetPropertyValue(printer.Properties["PortName"]);
