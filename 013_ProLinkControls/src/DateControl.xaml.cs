@@ -57,7 +57,7 @@ namespace ProLink.Controls
             switch (ControlType)
             {
                 case ControlStyle.Line:
-                    def = new LineTextDefinition();
+                    def = new LineDateDefinition();
                     break;
                 case ControlStyle.Wave:
                     def = new WaveDateDefinition();
