@@ -57,13 +57,14 @@ namespace ProLink.Controls
         #endregion
 
         /// <summary>
-        /// Equals is order-insensitive, but this hash is the per-instance default, so equal pairs
-        /// can hash differently. That affects use as dictionary or set keys.
+        /// Equals is order-insensitive, so this hash combines the device reference hashes
+        /// in an order-insensitive way, keeping equal pairs hashing alike.
         /// </summary>
         public override int GetHashCode()
         {
-            // Return basic hashcode.
-            return base.GetHashCode();
+            // Combine reference hashcodes of both devices, independent of order.
+            return unchecked(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(_firstDevice) +
+                             System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(_secondDevice));
         }
 
         #region Object overrides
