@@ -115,6 +115,16 @@ namespace ProLink.Controls
         {
             try
             {
+                if (e.Error != null)
+                {
+                    log.Error("Error while collecting printable groups", e.Error);
+                    if (!DeviceDisconnectedmanually)
+                    {
+                        ProlinkMessageBox.Show(Context.ResourceProvider.GetString("PrintOperationStopped"), "ProLinkIII", MessageBoxButtons.OK, System.Windows.MessageBoxImage.Error);
+                    }
+                    Cleanup();
+                    return;
+                }
                 Output();
                 Cleanup();
             }
