@@ -282,7 +282,7 @@ namespace ProLink.Controls
             {
                 value = (double)0;
             }
-            return GetFormateValue(itemName, value);
+            return GetFormateValue(string.Empty, value);
         }
     }
 }
