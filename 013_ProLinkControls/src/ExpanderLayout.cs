@@ -317,7 +317,7 @@ namespace ProLink.Controls
                         Elementindex = this.VisualChildrenCount; // append to end of list
                     }
 
-                    var grid = DeviceControlFactory.CreateControl(DeviceWidget, this, controlDefinition, this);
+                    var grid = newControl;
                     // Appended at the end, so the grid shows children in insertion order.
                     stackpanel.Children.Add(grid);
                     // Each insertion re-applies the enabled state to the whole group, using this
@@ -376,6 +376,15 @@ namespace ProLink.Controls
                 // Removal must happen before RemoveControl(name). That call re-enters this
                 // handler, where the Contains test now fails and ends the recursion.
                 this.ControlList.Remove(control);
+                var entry = this.ControlDictionary.FirstOrDefault(p => p.Key != null && p.Key.Name == name);
+                if (entry.Key != null)
+                {
+                    if (entry.Value != null)
+                    {
+                        this.stackpanel.Children.Remove(entry.Value);
+                    }
+                    this.ControlDictionary.Remove(entry.Key);
+                }
                       RemoveControl(name);
                 this.UpdateLayout();
             }
