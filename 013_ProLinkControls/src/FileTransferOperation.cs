@@ -519,11 +519,14 @@ namespace ProLink.Controls
                 {
                     //loop untill to reads valid messages
                     int value = Device.ReadValue<int>("DirreadException");
-                    if (value != (int)FileException.ERR_NoError || value != (int)FileException.ERR_OperationInProgress) {
+                    int attempts = 0;
+                    if (value != (int)FileException.ERR_NoError && value != (int)FileException.ERR_OperationInProgress) {
                     do {
+                        Thread.Sleep(500);
                         value = Device.ReadValue<int>("DirreadException");
+                        attempts++;
                     } while (value != (int)FileException.ERR_NoError && value
-                       != (int)FileException.ERR_OperationInProgress);
+                       != (int)FileException.ERR_OperationInProgress && attempts < 5);
                    }
 
                     this.LstSdCarStatus = Device.ResourceProvider.GetString("SDCardDirectoryException") + ((FileException)value).ToString();
@@ -1192,7 +1195,7 @@ namespace ProLink.Controls
         {
             // Reads the entries of a listing opened with BlindUnitCommand 1, one entry per header
             // read, until the device reports an error, path not found or a cancel. Returns false
-            // only when a read fails or DirreadException comes back null. Every other end returns
+            // only when a read fails or throws, or DirreadException comes back null. Every other end returns
             // true with the entries gathered so far.
             DirectoryContentsList = new List<SDCardTreeViewItem>();
             int attempt_count = 0;
@@ -1301,8 +1304,9 @@ namespace ProLink.Controls
                 }
                 catch (Exception ex)
                 {
-                    // An exception ends only this pass; the loop then reads again.
+                    // An exception ends the listing as a failed read.
                     log.Error("Exception captured in FileTransferOperation: ReadDireContentsInfo(): " + ex.Message);
+                    return false;
                 }
             }
 
@@ -1453,7 +1457,7 @@ namespace ProLink.Controls
             // Polls the named exception register until it reads ERR_NoError. Resend and
             // in-progress values are retried every 500 ms without counting, so this waits for as
             // long as the device keeps reporting them. Any other error value gives up after six
-            // reads. The value read is neither returned nor stored.
+            // reads. The last value read is stored in fileException.
             int value = 0;
             int attempts = 0;
             while (true)
@@ -1470,6 +1474,7 @@ namespace ProLink.Controls
                 }
                 attempts++;
             }
+            fileException = (FileException)value;
         }
 
         /// <summary>
@@ -3184,6 +3189,12 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error<Exception>("Failed to write file to device.", ex);
+                fileTransferStatus = FileTransferStatus.Failure;
+                ItemTransferStatusVisibility = Visibility.Collapsed;
+                ProgressBarVisibility = Visibility.Collapsed;
+                IsFileTransferOperationinProgress = false;
+                IsFileTransferOperationStarted = false;
+                IsFileTransferOperationcompleted = true;
             }
         }
 
@@ -4386,7 +4397,9 @@ namespace ProLink.Controls
                         // tempfileException holds the first result of the delete.
                         FileException tempfileException = (FileException)Device.ReadValue<int>("FileExceptionRegister");
                         GetException("FileExceptionRegister");
-                        lstSDcardtreeviewitems = GetDirFileInfo(TmpDirpath, RootName, true, out IsReadSucessful, false);
+                        string parentDirPath = TmpDirpath.Substring(0, TmpDirpath.LastIndexOf('\\'));
+                        string deletedDirName = TmpDirpath.Substring(TmpDirpath.LastIndexOf('\\') + 1);
+                        lstSDcardtreeviewitems = GetDirFileInfo(parentDirPath, RootName, true, out IsReadSucessful, false);
                         if (tempfileException == FileException.ERR_NoError)
                         {
                             if (IsRootPath == true)
@@ -4395,7 +4408,7 @@ namespace ProLink.Controls
                                MessageBoxButton.OK, MessageBoxImage.Asterisk));
                             }
                         }
-                        else if (lstSDcardtreeviewitems.Where(i => i.Name == DirName + "\\").FirstOrDefault() != null)
+                        else if (lstSDcardtreeviewitems.Where(i => i.FileName == deletedDirName).FirstOrDefault() != null)
                         {
                             LstSdCarStatus = Device.ResourceProvider.GetString("DeleteDerectoryWithError") + " " + tempfileException.ToString();
                             isDeleted = false;
