@@ -88,8 +88,8 @@ namespace ProLink.Controls
         #region Properties
         public static string Name
         {
-            get { return GetValue(Section, "Port", "COM1"); }
-            set { SetValue(Section, "Port", value); }
+            get { return GetValue(Section, "Name", ""); }
+            set { SetValue(Section, "Name", value); }
         }
         public static string Port
         {
