@@ -64,8 +64,12 @@ namespace ProLink.Controls
             try
             {
                 // The view model is recreated on every full redraw, so state held in the previous
-                // instance does not carry over; the old one is replaced without being disposed
-                // here.
+                // instance does not carry over; the old one is disposed before it is replaced.
+                if (this._ViewModel != null)
+                {
+                    this._ViewModel.Dispose();
+                    this._ViewModel = null;
+                }
                 this._ViewModel = new FlowRangeGraphViewModel(this.Context, this.Container, this.Context.Device);
 
                 if (Definition != null)
