@@ -293,9 +293,9 @@ namespace ProLink.Controls
                         }
 
                         log.Debug(string.Format("FlowRangeViewModel() :: ReadData() : Int value : {0}", firstInt));
-                        // Inserting at the front keeps FirstItems ordered newest first, matching
-                        // the order the backward walk produces.
-                        FirstItems.Insert(0, firstInt);
+                        // Inserting each new slot after the newer ones already read in this call
+                        // keeps FirstItems ordered newest first.
+                        FirstItems.Insert(Math.Min(variableIndex - itrCount, FirstItems.Count), firstInt);
 
                         // Dropping the eighth item keeps a rolling window of the seven newest
                         // points in the reduced view.
