@@ -35,6 +35,7 @@ namespace ProLink.Controls
 		private readonly Logger log = LogManager.GetCurrentClassLogger();
         private IDeviceDataSubscription _DataSubscription;
         private DataItem FlowType;
+        private readonly List<IValueContainer> _valueContainers = new List<IValueContainer>();
         
         /// <summary>
         /// namesize_Changed
@@ -120,21 +121,25 @@ namespace ProLink.Controls
                     if (valueContainerTotalizer1 != null)
                     {
                         valueContainerTotalizer1.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                        _valueContainers.Add(valueContainerTotalizer1);
                     }
                     IValueContainer valueContainerTotalizer2 = Context.Device.GetOrCreateValueContainer("Totalizer2ResetOptions");
                     if (valueContainerTotalizer2 != null)
                     {
                         valueContainerTotalizer2.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                        _valueContainers.Add(valueContainerTotalizer2);
                     }
                     IValueContainer valueContainerTotalizer3 = Context.Device.GetOrCreateValueContainer("Totalizer3ResetOptions");
                     if (valueContainerTotalizer3 != null)
                     {
                         valueContainerTotalizer3.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                        _valueContainers.Add(valueContainerTotalizer3);
                     }
                     IValueContainer valueContainerTotalization_WriteProtect = Context.Device.GetOrCreateValueContainer("Totalizer_Reset_WriteProtect");
                     if (valueContainerTotalization_WriteProtect != null)
                     {
                         valueContainerTotalization_WriteProtect.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                        _valueContainers.Add(valueContainerTotalization_WriteProtect);
                     }
                 }
             }
@@ -150,36 +155,43 @@ namespace ProLink.Controls
                 if (valueContainer != null)
                 {
                     valueContainer.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainer);
                 }
                 IValueContainer valueContainerStdOrSpclMassFlowRateUnitCode = Context.Device.GetOrCreateValueContainer("StdOrSpclMassFlowRateUnitCode");
                 if (valueContainerStdOrSpclMassFlowRateUnitCode != null)
                 {
                     valueContainerStdOrSpclMassFlowRateUnitCode.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerStdOrSpclMassFlowRateUnitCode);
                 }
                 IValueContainer valueContainerStdOrSpclVolumeFlowRateUnitCode = Context.Device.GetOrCreateValueContainer("StdOrSpclVolumeFlowRateUnitCode");
                 if (valueContainerStdOrSpclVolumeFlowRateUnitCode != null)
                 {
                     valueContainerStdOrSpclVolumeFlowRateUnitCode.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerStdOrSpclVolumeFlowRateUnitCode);
                 }
                 IValueContainer valueContainerGSVFlowRateUnitCode = Context.Device.GetOrCreateValueContainer("GSVFlowRateUnitCode");
                 if (valueContainerGSVFlowRateUnitCode != null)
                 {
                     valueContainerGSVFlowRateUnitCode.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerGSVFlowRateUnitCode);
                 }
                 IValueContainer valueContainerFrequencyInputUnitCode = Context.Device.GetOrCreateValueContainer("FrequencyInputUnitCode");
                 if (valueContainerFrequencyInputUnitCode != null)
                 {
                     valueContainerFrequencyInputUnitCode.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerFrequencyInputUnitCode);
                 }
                 IValueContainer valueContainerfillTargetUnit = Context.Device.GetOrCreateValueContainer("fillTargetUnit");
                 if (valueContainerfillTargetUnit != null)
                 {
                     valueContainerfillTargetUnit.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerfillTargetUnit);
                 }
                 IValueContainer valueContainerSpecialMassTotalOrInventUnit_Str8 = Context.Device.GetOrCreateValueContainer("SpecialMassTotalOrInventUnit_Str8");
                 if (valueContainerSpecialMassTotalOrInventUnit_Str8 != null)
                 {
                     valueContainerSpecialMassTotalOrInventUnit_Str8.ValueChanged += new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    _valueContainers.Add(valueContainerSpecialMassTotalOrInventUnit_Str8);
                 }
             }
             ProLinkSettings.PropertyChanged += new PropertyChangedEventHandler(ProLinkSettings_PropertyChanged);
@@ -218,6 +230,7 @@ namespace ProLink.Controls
                             if (valueContainerContractTotal != null)
                             {
                                 valueContainerContractTotal.ValueChanged += new ValueChangedDelegate(ContractTotal_ValueChanged);
+                                _valueContainers.Add(valueContainerContractTotal);
                             }
                         }
                     }
@@ -344,12 +357,11 @@ namespace ProLink.Controls
         /// <param name="name"></param>
         private void ValueFalse(string name)
         {
-            // When it is disabled, items swap back. GSVRefVolumeTotal has no case here, so it
-            // stays selected.
+            // When it is disabled, items swap back.
             switch (name)
             {
                 case "GSVRefVolumeInventory": SetProcessVariable("VolumeInventory"); break;
-                case "SecondVolumeTotal": SetProcessVariable("SecondGSVTotal"); break;
+                case "GSVRefVolumeTotal": SetProcessVariable("VolumeTotal"); break;
                 case "SecondGSVTotal": SetProcessVariable("SecondVolumeTotal"); break;
             }
         }
@@ -779,9 +791,19 @@ namespace ProLink.Controls
         {
             if (disposable)
             {
-                // The handlers removed here mirror those added in Initialize. The value container
-                // and FlowType handlers are not removed here.
+                // The handlers removed here mirror those added in Initialize, including the value
+                // container and FlowType handlers.
                 this.Unloaded -= new RoutedEventHandler(GaugeBottomControl_Unloaded);
+                if (FlowType != null)
+                {
+                    FlowType.PropertyChanged -= new PropertyChangedEventHandler(FlowType_PropertyChanged);
+                }
+                foreach (IValueContainer container in _valueContainers)
+                {
+                    container.ValueChanged -= new ValueChangedDelegate(TotalizerReset_ValueChanged);
+                    container.ValueChanged -= new ValueChangedDelegate(ContractTotal_ValueChanged);
+                }
+                _valueContainers.Clear();
                 if (_DataSubscription != null)
                 {
                     _DataSubscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(DataSubscription_DeviceSubscriptionEvent);
