@@ -327,7 +327,15 @@ namespace ProLink.Controls
                                 TreeViewItem tv2 = tv1.ItemContainerGenerator.ContainerFromItem(childVM) as TreeViewItem;
                                 if (childVM.Id.Equals(ItemName))
                                 {
-                                    tv2.IsSelected = true;
+                                    if (tv2 == null)
+                                    {
+                                        tv1.UpdateLayout();
+                                        tv2 = tv1.ItemContainerGenerator.ContainerFromItem(childVM) as TreeViewItem;
+                                    }
+                                    if (tv2 != null)
+                                    {
+                                        tv2.IsSelected = true;
+                                    }
                                     return;
                                 }
                                 if (tv2 != null && tv2.Items.Count > 0)
@@ -342,7 +350,15 @@ namespace ProLink.Controls
                                             TreeViewItem tv3 = tv2.ItemContainerGenerator.ContainerFromItem(childVM2) as TreeViewItem;
                                             if (childVM2.Id.Equals(ItemName))
                                             {
-                                                tv3.IsSelected = true;
+                                                if (tv3 == null)
+                                                {
+                                                    tv2.UpdateLayout();
+                                                    tv3 = tv2.ItemContainerGenerator.ContainerFromItem(childVM2) as TreeViewItem;
+                                                }
+                                                if (tv3 != null)
+                                                {
+                                                    tv3.IsSelected = true;
+                                                }
                                                 return;
                                             }
                                         }
