@@ -36,7 +36,7 @@ namespace ProLink.Controls
             InitializeConverter();
 
             // Type code 78 listens to the channel B assignment and every other device to
-            // "ChannelAssignment". The handler repeats this type check, so the two must be kept in
+            // "ChannelAssignment". The handler also checks this type code, so the two must be kept in
             // step.
             if (Context.Device.Identity.DeviceTypeCode != 78)
             {
@@ -99,9 +99,9 @@ namespace ProLink.Controls
 
                 var enumeration = Context.Device.NDDADeviceConfiguration.GetEnumeration("PVEnumeration");
 
-                // For type code 78 nothing below runs, so channel B events from those devices
-                // never change the text.
-                if (Context.Device.Identity.DeviceTypeCode != 78)
+                // For type code 78 only channel B results run below, so only the channel B case
+                // changes the text for those devices.
+                if (Context.Device.Identity.DeviceTypeCode != 78 || itemValueResult.Name == "OutputChannelBTypeAssignment")
                 {
                     // definedItem is only used for the channel D value 7 case. It stays null when
                     // the item is missing or its value has no match in PVEnumeration.
