@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -238,6 +239,7 @@ namespace ProLink.Controls
             _ItemResultCollection.Add(itemResult);
           }
           subscription.DeviceSubscriptionEvent += subscription_DeviceSubscriptionEvent;
+          _subscriptions.Add(subscription);
         }
       }
     }
@@ -840,6 +842,7 @@ namespace ProLink.Controls
 
     private delegate void UpdateValueDelegate(SubscriptionEvent eventArgs);
     private IDeviceDataSubscription subscription;
+    private readonly List<IDeviceDataSubscription> _subscriptions = new List<IDeviceDataSubscription>();
     /// <summary>
     /// Widens the range to take in the reading. Below the minimum, MinumumValue takes the reading
     /// and the gauge minimum is floored: -3.7 gives -4. The maximum check is made against
@@ -862,7 +865,7 @@ namespace ProLink.Controls
           if (newVal > Guage.MaxValue)
           {
             MaximumValue = newVal;
-            Guage.MaxValue = Math.Floor(MaximumValue);
+            Guage.MaxValue = Math.Ceiling(MaximumValue);
             Guage.UpdateLayout();
           }
           // A zero reading is shown as 0.00001.
@@ -1183,6 +1186,11 @@ namespace ProLink.Controls
         {
           subscription.DeviceSubscriptionEvent -= subscription_DeviceSubscriptionEvent;
         }
+        foreach (IDeviceDataSubscription groupSubscription in _subscriptions)
+        {
+          groupSubscription.DeviceSubscriptionEvent -= subscription_DeviceSubscriptionEvent;
+        }
+        _subscriptions.Clear();
       }
       base.Dispose(disposable);
     }
