@@ -32,6 +32,8 @@ namespace ProLink.Controls
 
         private IDeviceDataSubscription subscription;
 
+        private readonly List<Action> eventUnhooks = new List<Action>();
+
         private bool _IsLiquid = true;
 
         private Group AllProcessVargroup = new Group();
@@ -100,6 +102,7 @@ namespace ProLink.Controls
             // this widget alive and keep calling SetupUI on it.
             Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
             Context.Device.Settings.PropertyChanged -= Settings_PropertyChanged;
+            UnhookEvents();
             Context.Device.RemoveControl(DeviceWidget);
             base.Close();
         }
@@ -463,8 +466,8 @@ namespace ProLink.Controls
 
             foreach (string listName in tempDataItemList)
             {
-                // The field keeps only the last subscription created. Dispose unhooks the event
-                // from that one alone.
+                // The field keeps only the last subscription created. Every hooked subscription is
+                // also recorded so that its event can be unhooked later.
                 subscription = Context.Device.GetOrCreateSubscription(listName);
                 if (subscription != null)
                 {
@@ -477,6 +480,8 @@ namespace ProLink.Controls
                         _ItemResultCollection.Add(itemrow);
                     }
                     subscription.DeviceSubscriptionEvent += Gen5ProcessVariableSubscription_DeviceSubscriptionEvent;
+                    IDeviceDataSubscription hookedSubscription = subscription;
+                    eventUnhooks.Add(() => hookedSubscription.DeviceSubscriptionEvent -= Gen5ProcessVariableSubscription_DeviceSubscriptionEvent);
                 }
             }
 
@@ -499,55 +504,73 @@ namespace ProLink.Controls
             if (shrinkageFactorMode != null && !this.Context.Device.IsFeatureEnabled("IsHart"))
             {
                 shrinkageFactorMode.ValueChanged += OutputTypeContainer_ValueChanged;
+                eventUnhooks.Add(() => shrinkageFactorMode.ValueChanged -= OutputTypeContainer_ValueChanged);
             }
 
             IValueContainer externalWaterCutInput = Context.Device.GetOrCreateValueContainer("ExternalWaterCutInput");
             if (externalWaterCutInput != null)
             {
                 externalWaterCutInput.ValueChanged += ExternalWaterCutInput_ValueChanged;
+                eventUnhooks.Add(() => externalWaterCutInput.ValueChanged -= ExternalWaterCutInput_ValueChanged);
             }
 
             IValueContainer outputTypeContainer = Context.Device.GetOrCreateValueContainer("OutputType");
             if (outputTypeContainer != null && !this.Context.Device.IsFeatureEnabled("IsHart"))
             {
                 outputTypeContainer.ValueChanged += OutputTypeContainer_ValueChanged;
+                eventUnhooks.Add(() => outputTypeContainer.ValueChanged -= OutputTypeContainer_ValueChanged);
             }
 
             IValueContainer featureKeyCode = Context.Device.GetOrCreateValueContainer("FeatureKeyCode");
             if (featureKeyCode != null)
             {
                 featureKeyCode.ValueChanged += FeatureKeyCode_ValueChanged;
+                eventUnhooks.Add(() => featureKeyCode.ValueChanged -= FeatureKeyCode_ValueChanged);
             }
 
             IValueContainer floatingPointByteOrder = Context.Device.GetOrCreateValueContainer("FloatingPointByteOrderCode");
             if (floatingPointByteOrder != null)
             {
                 floatingPointByteOrder.ValueChanged += FloatingPointByteOrderContainer_ValueChanged;
+                eventUnhooks.Add(() => floatingPointByteOrder.ValueChanged -= FloatingPointByteOrderContainer_ValueChanged);
             }
 
             IValueContainer doublefloatingPointByteOrder = Context.Device.GetOrCreateValueContainer("ModbusDoublePrecisionFloatingPointByteOrder");
             if (doublefloatingPointByteOrder != null)
             {
                 doublefloatingPointByteOrder.ValueChanged += DoubleFloatingPointByteOrderContainer_ValueChanged;
+                eventUnhooks.Add(() => doublefloatingPointByteOrder.ValueChanged -= DoubleFloatingPointByteOrderContainer_ValueChanged);
             }
 
             IValueContainer fuelConsumptionTypeContainer = Context.Device.GetOrCreateValueContainer("EnableFuelConsumption");
             if (fuelConsumptionTypeContainer != null)
             {
                 fuelConsumptionTypeContainer.ValueChanged += FuelConsumptionType_ValueChanged;
+                eventUnhooks.Add(() => fuelConsumptionTypeContainer.ValueChanged -= FuelConsumptionType_ValueChanged);
             }
 
             IValueContainer enableEnhancedDensityValueContainer = Context.Device.GetOrCreateValueContainer("EnableEnhancedDensity");
             if (enableEnhancedDensityValueContainer != null)
             {
                 enableEnhancedDensityValueContainer.ValueChanged += EnableEnhancedDensity_ValueChanged;
+                eventUnhooks.Add(() => enableEnhancedDensityValueContainer.ValueChanged -= EnableEnhancedDensity_ValueChanged);
             }
 
             IValueContainer enhancedDensityModeValueContainer = Context.Device.GetOrCreateValueContainer("EnhancedDensityMode");
             if (enhancedDensityModeValueContainer != null)
             {
                 enhancedDensityModeValueContainer.ValueChanged += EnableEnhancedDensity_ValueChanged;
+                eventUnhooks.Add(() => enhancedDensityModeValueContainer.ValueChanged -= EnableEnhancedDensity_ValueChanged);
             }
+        }
+
+        private void UnhookEvents()
+        {
+            foreach (Action unhook in eventUnhooks)
+            {
+                unhook();
+            }
+            eventUnhooks.Clear();
         }
 
         /// <summary>
@@ -1631,6 +1654,7 @@ namespace ProLink.Controls
                 {
                     subscription.DeviceSubscriptionEvent -= Gen5ProcessVariableSubscription_DeviceSubscriptionEvent;
                 }
+                UnhookEvents();
 
                 if (Context != null && Context.ResourceProvider != null)
                 {
