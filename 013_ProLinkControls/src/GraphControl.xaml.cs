@@ -74,6 +74,8 @@ namespace ProLink.Controls
             get { return _stringProvider; }
             set
             {
+                if (_stringProvider != null)
+                    _stringProvider.LanguageChanged -= _stringProvider_LanguageChanged;
                 _stringProvider = value;
                 // The menu and label are refreshed right away so they show the current language
                 // without waiting for a change event.
@@ -339,6 +341,8 @@ namespace ProLink.Controls
             // Errors are logged and not rethrown, so Close does not throw.
             try
             {
+                if (_stringProvider != null)
+                    _stringProvider.LanguageChanged -= _stringProvider_LanguageChanged;
                 //Detach forms host and finally disposs the control
                 RemoveLogicalChild(_TrendWindowHost);
                 // The host lets go of the control before the control is disposed.
