@@ -79,6 +79,8 @@ namespace ProLink.Controls
                 {              
                     UnitDataItem = _Widget.GetOrCreateBindableDataItem(dataItemDef.UnitElement.Value);
                     UnitDataItem.PropertyChanged += new PropertyChangedEventHandler(UnitDataItem_PropertyChanged);
+                    this.Unit = UnitDataItem.Text;
+                    OnPropertyChanged("Unit");
                 }
             }
             catch (Exception ex)
@@ -116,8 +118,8 @@ namespace ProLink.Controls
             switch (e.PropertyName)
             {
                 case "Value":
-                    // Unit is filled only here, so it stays null until the unit item's value first
-                    // changes.
+                    // Unit is first filled when Update binds the unit item, and refreshed here on
+                    // each change.
                     this.Unit = dataitem.Text;
                     OnPropertyChanged("Unit");
                     break;
@@ -165,7 +167,7 @@ namespace ProLink.Controls
             }
             set
             {
-                DataItem.IsHot = value;
+                if (DataItem != null) DataItem.IsHot = value;
             }
         }
 
