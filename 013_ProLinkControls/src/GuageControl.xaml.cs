@@ -19,6 +19,8 @@ namespace ProLink.Controls
         string RetOutputRangeval;
         string RetSensorRangeVal;
         IDeviceDataSubscription _Subscription;
+        private readonly System.Collections.Generic.List<IDeviceDataSubscription> _Subscriptions = new System.Collections.Generic.List<IDeviceDataSubscription>();
+        private IValueContainer _UnitValueContainer;
         private bool _CanGuageDisplay;
         public bool _CanApplySettings;
         IValueContainer _MinimumValueContainer;
@@ -100,6 +102,7 @@ namespace ProLink.Controls
                     }
                
                 _Subscription.DeviceSubscriptionEvent += new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                _Subscriptions.Add(_Subscription);
                 }
             }
         }
@@ -485,6 +488,11 @@ namespace ProLink.Controls
                         {
                             _UnitValueContainer1.ValueChanged -= new ValueChangedDelegate(_UnitValueContainer_ValueChanged);
                             _UnitValueContainer1.ValueChanged += new ValueChangedDelegate(_UnitValueContainer_ValueChanged);
+                            if (null != _UnitValueContainer && !ReferenceEquals(_UnitValueContainer, _UnitValueContainer1))
+                            {
+                                _UnitValueContainer.ValueChanged -= new ValueChangedDelegate(_UnitValueContainer_ValueChanged);
+                            }
+                            _UnitValueContainer = _UnitValueContainer1;
                         }
                     }
                 }
@@ -794,6 +802,20 @@ namespace ProLink.Controls
                 if (null != _Subscription)
                 {
                     _Subscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                }
+                foreach (IDeviceDataSubscription subscription in _Subscriptions)
+                {
+                    if (!ReferenceEquals(subscription, _Subscription))
+                    {
+                        subscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                    }
+                }
+                _Subscriptions.Clear();
+
+                if (null != _UnitValueContainer)
+                {
+                    _UnitValueContainer.ValueChanged -= new ValueChangedDelegate(_UnitValueContainer_ValueChanged);
+                    _UnitValueContainer = null;
                 }
 
                 if (null != _MinimumValueContainer)
