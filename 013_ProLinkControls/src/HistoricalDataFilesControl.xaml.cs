@@ -81,6 +81,10 @@ namespace ProLink.Controls
         ///------------------------------------------------------------------------------------------------
         private void HistoricalSaveOperation_Click(object sender, RoutedEventArgs e)
         {
+            if (_Worker?.IsBusy == true)
+            {
+                return;
+            }
             // A failure recorded in an earlier run would otherwise stop the viewer from opening
             // after this run.
             _FailedTransferCollection.Clear();
@@ -225,7 +229,7 @@ namespace ProLink.Controls
             if (((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 52 || ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 55 ||
                     ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 54 || ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 50)
             {
-                STR800 = "000000" + ResultCollection["TransmitterSoftwareVersionNumber"].Value.ToString();
+                STR800 = ResultCollection.Contains("TransmitterSoftwareVersionNumber") && ResultCollection["TransmitterSoftwareVersionNumber"].Value != null ? "000000" + ResultCollection["TransmitterSoftwareVersionNumber"].Value.ToString() : "00000000";
                 status = StatusCode.Good;
             }
             //deviceType
@@ -305,9 +309,10 @@ namespace ProLink.Controls
 
             //HARTDeviceId
             string HARTDeviceID = string.Empty;
+            int swNumber;
             HARTDeviceID = ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 54 || ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 55 ||
                            ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 53 || ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 43 ||
-                           (((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 44 && Convert.ToInt32(SW) < 3)
+                           (((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 44 && int.TryParse(SW, out swNumber) && swNumber < 3)
                         ? Context.Device.ResourceProvider.GetString("NotApplicableInSMV")
                         : ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 24 ||
                            ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 40 ||
@@ -448,6 +453,7 @@ namespace ProLink.Controls
                 // still lets that block finish reading.
                 if (_IsOperationCancelled)
                 {
+                    AbortHistorianTransfer();
                     return;
                 }
 
@@ -514,6 +520,11 @@ namespace ProLink.Controls
                 int buffer = bufferlimit - _VariableIndex;
                 FetchTrendData(3, buffer);
                 AppendLatestValues();
+            }
+            if (_IsOperationCancelled)
+            {
+                AbortHistorianTransfer();
+                return;
             }
             // The units line is inserted at the saved length, which is the end of the label
             // header. This places it between the labels and the data rows, and rows were inserted
@@ -698,10 +709,9 @@ namespace ProLink.Controls
 
         private void CancelLogOperation_Click(object sender, RoutedEventArgs e)
         {
-            // The worker checks this flag only between hour blocks. The buffers are cleared here
-            // at once, so a block still being read is discarded.
+            // The worker checks this flag only between hour blocks and clears the buffers there,
+            // so a block still being read is discarded.
             _IsOperationCancelled = true;
-            AbortHistorianTransfer();
             HistoricalSaveOperation.IsEnabled = true;
             CancelLogOperation.IsEnabled = false;
             UpdateProgressBarValue(0);
