@@ -223,7 +223,8 @@ namespace ProLink.Controls
 
 
             var hARTid = string.Empty;
-            if (Context.Device.Identity.DeviceTypeCode == 54 || Context.Device.Identity.DeviceTypeCode == 55 || Context.Device.Identity.DeviceTypeCode == 53 || Context.Device.Identity.DeviceTypeCode == 43 || (Context.Device.Identity.DeviceTypeCode == 44 && Convert.ToInt32(versionid) < 3))
+            int swRev;
+            if (Context.Device.Identity.DeviceTypeCode == 54 || Context.Device.Identity.DeviceTypeCode == 55 || Context.Device.Identity.DeviceTypeCode == 53 || Context.Device.Identity.DeviceTypeCode == 43 || (Context.Device.Identity.DeviceTypeCode == 44 && int.TryParse(versionid, out swRev) && swRev < 3))
             {
                 hARTid = Context.Device.ResourceProvider.GetString("NotApplicableInSMV");
 
