@@ -32,7 +32,7 @@ namespace ProLink.Controls
             switch (this.ControlType)
             {
                 case ControlStyle.Line:
-                    control = new LineTextDefinition();
+                    control = new LineLabelDefinition();
                     break;
                 case ControlStyle.Wave:
                     control = new WaveLabelDefinition();
