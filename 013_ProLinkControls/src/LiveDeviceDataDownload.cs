@@ -92,7 +92,7 @@ namespace ProLink.Controls
                 if (itemValueResult.Name == "AdminPwd" || itemValueResult.Name == "OperatorPwd"
                     || itemValueResult.Name == "WiFi_PreSharedKey" || itemValueResult.Name == "OfflineDisplayMenuPassword" || itemValueResult.Name == "ConstantBatchModePassword")
                 {
-                    if (itemValueResult.Value.ToString() != null)
+                    if (itemValueResult.Value != null)
                     {
                         itemValueResult.Value =
                             EncryptionDecryption.Encrypt(itemValueResult.Value.ToString(), "");
@@ -231,7 +231,7 @@ namespace ProLink.Controls
                 if (itemValueResult.Name == "AdminPwd" || itemValueResult.Name == "OperatorPwd"
                     || itemValueResult.Name == "OfflineDisplayMenuPassword" || itemValueResult.Name == "ConstantBatchModePassword")
                 {
-                    if (itemValueResult.Value.ToString() != null)
+                    if (itemValueResult.Value != null)
                     {
                         itemValueResult.Value =
                             EncryptionDecryption.Encrypt(itemValueResult.Value.ToString(), "");
