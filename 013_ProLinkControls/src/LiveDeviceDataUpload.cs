@@ -91,11 +91,11 @@ namespace ProLink.Controls
 
                 ItemValue itemValue = new ItemValue(item.ItemName);
 
-                // sensorName is never reset, so once a sensor item is seen, every later item in
-                // this upload is written under that sensor name.
+                // sensorName applies only to the sensor item that set it and is cleared once used.
                 if (sensorName != string.Empty)
                 {
                     itemValue.Name = sensorName;
+                    sensorName = string.Empty;
                 }
 
                 itemValue.Value = item.Value;
@@ -602,6 +602,7 @@ namespace ProLink.Controls
                 if (sensorName != string.Empty)
                 {
                     itemValue.Name = sensorName;
+                    sensorName = string.Empty;
                 }
 
                 itemValue.Value = item.Value;
