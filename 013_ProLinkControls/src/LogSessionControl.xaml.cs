@@ -1342,9 +1342,9 @@ namespace ProLink.Controls
         private void chkstopTime_changed(object sender, EventArgs e)
         {
             // Click fires after Checked or Unchecked, so the box state already reflects the
-            // change. The IsEnabled test, not IsChecked, decides whether a stop time is applied.
+            // change. A stop time is applied only while the box is both enabled and checked.
             DateTime date;
-            if (chkStopTime.IsEnabled)
+            if (chkStopTime.IsEnabled && chkStopTime.IsChecked == true)
             {
                 // The stop trigger is set here, before the checks below. If the checks reject the
                 // time, EnableStopTime unticks the box, and ChkToDate_Unchecked then removes the
@@ -1367,7 +1367,7 @@ namespace ProLink.Controls
                 string message = Context.ResourceProvider.GetString("LoggingSession_Scheduler_Label");
                 DateTime? stopTime = dtpStopTime.SelectedDateTime;
                 date = stopTime.Value;
-                if (chkStopTime.IsEnabled)
+                if (chkStopTime.IsEnabled && chkStopTime.IsChecked == true)
                 {
                     //Validation to check if logging is set to start after stop time mentioned.
                     if (chkStartTime.IsEnabled)
