@@ -1282,9 +1282,9 @@ namespace ProLink.Controls
                         {
                             if ((modbusDataItem as ConfigurationElement).ContainsElement("WriteItem") || (modbusDataItem as ConfigurationElement).ContainsElement("WriteRowItem"))
                             {
-                                // This branch is also entered when only WriteRowItem exists, but
-                                // it still looks up WriteItem.
-                                PropertyDefinition propDef = (modbusDataItem as ConfigurationElement).GetElement("WriteItem") as PropertyDefinition;
+                                // This branch is also entered when only WriteRowItem exists, and
+                                // then it looks up WriteRowItem.
+                                PropertyDefinition propDef = (modbusDataItem as ConfigurationElement).GetElement((modbusDataItem as ConfigurationElement).ContainsElement("WriteItem") ? "WriteItem" : "WriteRowItem") as PropertyDefinition;
                                 modbusDataItem = (dataItemSection as ConfigurationElement).GetElement(propDef.Value) as DA.Modbus.ModbusDataItemDefinition;
                             }
                             else if ((modbusDataItem as ConfigurationElement).ContainsElement("WriteColumnItem"))
@@ -1867,7 +1867,7 @@ namespace ProLink.Controls
                 stopWatch.Restart();
                 // A pause takes effect only at the end of a cycle. The thread then blocks with no
                 // timeout until Resume or Stop signals the event.
-                if (_isPause)
+                if (_isPause && !_isStopped)
                 {
                     waitHandler.WaitOne();
                 }
