@@ -660,6 +660,7 @@ namespace ProLink.Controls
         public void Close()
         {
             _Device.ZeroVerificationSettings.PropertyChanged -= ZeroVerificationSettings_PropertyChanged;
+            _Device.IsFileTransferOperation.PropertyChanged -= IsFileTransferOperation_PropertyChanged;
         }
      
         /// <summary>
