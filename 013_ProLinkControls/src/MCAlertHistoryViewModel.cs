@@ -27,6 +27,7 @@ namespace ProLink.Controls
         private bool _IsAlertFileTransferInProgress;
         public ClientNDDADevice Device;
         private bool _Disposed;
+        private readonly object _listLock = new object();
 
         #endregion
 
@@ -89,9 +90,14 @@ namespace ProLink.Controls
         
         public void LoadCollection()
         {
-            // Clearing happens on the calling thread while a previous worker might still be adding
-            // to the same list.
-            _lstAlertHistory.Clear();
+            // Any previous worker is cancelled first, and the list is cleared under the same lock
+            // the worker uses to add to it.
+            StopThread();
+            lock (_listLock)
+            {
+                _lstAlertHistory.Clear();
+            }
+            _Disposed = false;
 
             this.MCAlertHistory = new BackgroundWorker()
             {
@@ -106,19 +112,23 @@ namespace ProLink.Controls
         private void MCAlertHistory_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Disposing the worker after each run also sets _Disposed, which a later
-            // LoadCollection does not reset.
-            StopThread();
+            // LoadCollection resets.
+            if (sender == this.MCAlertHistory)
+            {
+                StopThread();
+            }
         }
 
         private void MCAlertHistory_DoWork(object sender, DoWorkEventArgs e)
         {
+            BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
                 // Slots 0 to 19 inclusive, twenty in all; each one is chosen by writing its index,
                 // then read back.
                 for (int i = 0; i <= 19; i++)
                 {
-                    if (_Disposed)
+                    if (_Disposed || worker.CancellationPending)
                     {
                         return;
                     }
@@ -195,7 +205,15 @@ namespace ProLink.Controls
 
                             AlertHistoryLog objAlertHistoryLog = new AlertHistoryLog(AlertName, Category, Action, TimeZone);
 
-                            _lstAlertHistory.Add(objAlertHistoryLog);
+                            lock (_listLock)
+                            {
+                                if (worker.CancellationPending)
+                                {
+                                    return;
+                                }
+
+                                _lstAlertHistory.Add(objAlertHistoryLog);
+                            }
                         }                        
                     }
                 }
