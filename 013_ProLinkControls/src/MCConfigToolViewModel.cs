@@ -147,7 +147,7 @@ namespace ProLink.Controls
                             }
                         }
 
-                        if (tagIndex != -1)
+                        if (tagIndex != -1 && tagIndex + 1 < items.Length)
                         {
                             LastDeviceTag = CurrentDeviceTag;
                             // The five leading spaces indent the value inside the merged row's
