@@ -395,8 +395,8 @@ namespace ProLink.Controls
             grdSMVHistory.Visibility = Visibility.Visible;
         }
         /// <summary>
-        /// This does nothing until a FileTransferOperation has been created. The progress view is
-        /// hidden, the transfer is closed and cancelled, and subscriptions resume.
+        /// When a FileTransferOperation exists, the progress view is hidden and the transfer is
+        /// closed and cancelled. Subscriptions resume in every case.
         /// </summary>
         private void DoFileTransferCompleteWork()
         {
@@ -408,9 +408,9 @@ namespace ProLink.Controls
                 TransferOperation.ExcuteCloseCommand();
                 //Cancel any ongoing operation
                 TransferOperation.CancelFileTransfer();
-                //Reactivate Tag subscriptions and other timing signals
-                Context.Device.StartAllSubscription();
             }
+            //Reactivate Tag subscriptions and other timing signals
+            Context.Device.StartAllSubscription();
         }
         #endregion
 
@@ -609,8 +609,8 @@ namespace ProLink.Controls
                 logTable.AbortStatus  ,
                 logTable.LPOPF  ,
                 logTable.RPOPF  ,
-                logTable.SensorTemp  ,
-                logTable.SensorSN 
+                logTable.SensorSN  ,
+                logTable.SensorTemp 
             };
         }
 
@@ -673,7 +673,7 @@ namespace ProLink.Controls
                         ",{9},{10},{11},{12},{13},{14},{15},{16},{17},{18}" +
                         ",{19},{20},{21},{22},{23},{24},{25}", logTable.DateTime, logTable.SMVResult, logTable.LPOStiffness, logTable.RPOStiffness, logTable.LPOMass, logTable.RPOMass, logTable.Damping, logTable.DRVMa, logTable.DeltaT
                         , logTable.Temperature, logTable.Density, logTable.LPOAmplitude, logTable.RPOAmplitude, logTable.DRVFreq, logTable.LPOExpo, logTable.RPOExpo, logTable.LPOConf, logTable.RPOConf, logTable.LPOFlex,
-                        logTable.RPOFlex, logTable.AbortCode, logTable.AbortStatus, logTable.LPOPF, logTable.RPOPF, logTable.SensorTemp, logTable.SensorSN);
+                        logTable.RPOFlex, logTable.AbortCode, logTable.AbortStatus, logTable.LPOPF, logTable.RPOPF, logTable.SensorSN, logTable.SensorTemp);
         }
         private string GetSaveFilePath()
         {
