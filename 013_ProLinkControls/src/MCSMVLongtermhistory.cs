@@ -156,7 +156,8 @@ namespace ProLink.Controls
 
         /// <summary>
         /// Expects at least 25 fields in column order and ignores any extra. A shorter row is
-        /// logged and returned with the remaining fields null, so the result is never null.
+        /// logged and returned with the remaining fields null; a row whose date cannot be read
+        /// gives null.
         /// </summary>
         public SMVHistoryLogTable ProcessData(string[] itemArray)
         {
@@ -168,7 +169,8 @@ namespace ProLink.Controls
                 // Every NUL-hyphen pair is removed, and the cleaned text, not the parsed value, is
                 // stored; SMVHistoryLog parses it again.
                 fileDateTime = fileDateTime.Replace("\0-", string.Empty);
-                DateTime.TryParse(fileDateTime, out dateValue);
+                if (!DateTime.TryParse(fileDateTime, out dateValue))
+                    return null;
                 CurrentSMVHistoryLog.DateTime = fileDateTime;
                 CurrentSMVHistoryLog.LPOStiffness = itemArray[1];
                 CurrentSMVHistoryLog.RPOStiffness = itemArray[2];
@@ -260,7 +262,7 @@ namespace ProLink.Controls
         {
                 // These are substring tests, so AbortCode "10" with AbortStatus "160" also yields
                 // Pass.
-                if(AbortCode.Contains("0") && AbortStatus.Contains("16"))
+                if(AbortCode != null && AbortStatus != null && AbortCode.Contains("0") && AbortStatus.Contains("16"))
                 {
                     return "Pass";
                 }
