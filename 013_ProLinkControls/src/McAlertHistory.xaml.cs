@@ -263,8 +263,13 @@ namespace ProLink.Controls
                         if (!BeginTransfer())
                         {
                             EnableDisableControls(true);
+                            _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
                         }
                     }
+                }
+                else
+                {
+                    _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
                 }
             }
 
@@ -327,8 +332,8 @@ namespace ProLink.Controls
                     {
                         TransferOperation.ReadFile(@"a:\alertLog\", selItem.FileName, selItem.FileSizeInBytes, fi.FullName);
                     }
+                    return true;
                 }
-                return true;
             }
             return false;
         }
