@@ -263,6 +263,7 @@ namespace ProLink.Controls
                     bool isActive = false;
                     bool isAck = false;
                     int severity = 0;
+                    bool ackMissing = false;
                     //add ack item to collection if not on colelction
                     if (!string.IsNullOrWhiteSpace(alertDef.AcknowledgeItemName) && !eventArgs.ItemValueResultCollection.Contains(alertDef.AcknowledgeItemName))
                     {
@@ -278,6 +279,7 @@ namespace ProLink.Controls
                     {
                         //Initialize to true if value is null. False will show red exclamation till value is updated for the first time
                         eventArgs.ItemValueResultCollection[alertDef.AcknowledgeItemName].Value = true;
+                        ackMissing = true;
                     }
 
                     if (eventArgs.ItemValueResultCollection.Contains(alertDef.ActiveItemName))
@@ -309,7 +311,7 @@ namespace ProLink.Controls
                             Device.Identity.DeviceTypeCode == 82
                              )
                         {
-                            isAck = !isAck;
+                            isAck = ackMissing ? isAck : !isAck;
                         }
                     }
                     else
