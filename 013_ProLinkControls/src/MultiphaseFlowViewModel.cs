@@ -239,7 +239,7 @@ namespace ProLink.Controls
                }
 
                log.Debug(string.Format("MultiPhaseViewModel() :: ReadData() : Int value : {0}", value1));
-               FirstItems.Insert(0, value1);
+               FirstItems.Insert(Math.Min(CurrentVariableIndex - k, FirstItems.Count), value1);
                // Keeps the reduced view at seven samples by dropping the oldest after each insert.
                if (!FullData && FirstItems.Count > 7)
                   FirstItems.RemoveAt(7);
