@@ -58,6 +58,7 @@ namespace ProLink.DeviceUI
                     uint _timeTaken = Device.ReadValue<uint>("FCFVDatalog_TimeInitiated");
                     dateTimeData = FromUnixTime(_timeTaken);
                 }
+                dateTimeData = dateTimeData.AddHours(Device.ReadValue<float>("TimeZoneUnits")).AddHours(Device.ReadValue<bool>("DayLightSavingsTime") ? 1 : 0);
                 lastDate = dateTimeData.ToString();
             }
             {
