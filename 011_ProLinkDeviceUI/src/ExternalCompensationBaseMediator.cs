@@ -378,7 +378,7 @@ namespace ProLink.DeviceUI
         /// Returns true when either slot's device value is 251 (free). Slot 0 is preferred. If the
         /// free slot's partner already polls pressure, Slot points at the partner and
         /// isPressureFoundInotherslot is true. Returns false if an item is missing or both slots
-        /// are in use.
+        /// are in use, unless slot 1 already polls pressure.
         /// </summary>
         private bool SlotAvailable(out int Slot, out bool isPressureFoundInotherslot)
         {
@@ -412,6 +412,13 @@ namespace ProLink.DeviceUI
                         isPressureFoundInotherslot = true;
                     }
 
+                    return true;
+                }
+
+                if (Convert.ToInt32(variableCode2.DeviceValue) == pressureVariableCode)
+                {
+                    Slot = 1;
+                    isPressureFoundInotherslot = true;
                     return true;
                 }
 
