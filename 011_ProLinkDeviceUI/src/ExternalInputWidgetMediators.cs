@@ -348,6 +348,12 @@ namespace ProLink.DeviceUI
                     }
                     return true;
                 }
+                else if (Convert.ToInt32(pollvariablecode2.DeviceValue) == temparatureVariableCode)
+                {
+                    Slot = 1;
+                    isTemperatureFoundInotherslot = true;
+                    return true;
+                }
                 else
                     return false;
 
