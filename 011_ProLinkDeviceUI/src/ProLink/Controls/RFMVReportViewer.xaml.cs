@@ -359,7 +359,7 @@ namespace ProLink.Controls
 		{
 			if (format == "Excel")
 			{
-				folderPath += "\\RFMVReport.csv";
+				folderPath += "\\RFMVReport.xls";
 			}
 			else
 			{
