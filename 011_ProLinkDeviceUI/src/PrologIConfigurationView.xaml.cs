@@ -80,7 +80,7 @@ namespace ProLink.DeviceUI
         {
             base.Close();
             //unregister Language Change Handler.
-            base.Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
+            base.Context.Device.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
             // The view model keeps its own language subscription and has to drop it here as well.
             this.ProLinkIConfigurationViewModel.UnsubscribeLanguageChange();
             base.Close();
