@@ -201,7 +201,7 @@ namespace ProLink.DeviceUI
                     string[] hardware = input.Split('=');
 
                     // A line without "=" or with a non-numeric value throws here, and the load
-                    // ends with only a log entry.
+                    // ends with a message and the button enabled again.
                     int deviceType = Convert.ToInt32(token[1]);
                    int hwRev = Convert.ToInt32(hardware[1].TrimEnd('.'));
                     var transrevision = GetTransmitterRevisionforPLI();
@@ -304,6 +304,8 @@ namespace ProLink.DeviceUI
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                _SaveButton.Enabled = true;
+                ProlinkMessageBox.Show(ex.Message, ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.Ok, MessageBoxImage.Warning);
             }
         }
 
