@@ -240,15 +240,15 @@ namespace ProLink.DeviceUI
             }
             catch (Exception e)
             {
-                // Any exception is logged and Execute returns true below, the same as a successful
-                // start.
+                // Any exception is logged and Execute returns false below, so the caller sees the
+                // failure.
                 log.Error("Failed to run Meter Verification", e);
             }
 
 
 
 
-            return true;
+            return false;
 
         }
 
