@@ -122,9 +122,8 @@ namespace ProLink.DeviceUI
                     if (value.ToString() == CMDensityFixedUnit)
                         setCMFixedUnit();
                 }                
-                // This reads Value without a null check, so it runs even when the null-guarded
-                // block above was skipped.
-                if (eventArgs.ItemValueResultCollection["TertiaryMAOSource"].Value.ToString() == "32")
+                // This is skipped when the source value is null, like the block above.
+                if (value != null && value.ToString() == "32")
                 {
                         _DeviceWidget.DisableItem("ActiveCurveUnitCode");
                         _DeviceWidget.DisableItem("CurveNConcUnitsCode");
@@ -939,12 +938,12 @@ namespace ProLink.DeviceUI
             var mA = 0;
             var NAMUR = 1;
             var faultvalues = new Dictionary<String, String>();
-            faultvalues.Add("TertiaryMAOSource", "TertiaryMAOFaultSetting");
+            faultvalues.Add("TertiaryMAOFaultIndication", "TertiaryMAOFaultSetting");
             
             foreach (KeyValuePair<string, string> values in faultvalues)
             {
-                // A default fault setting is added only when the write carries the source but not
-                // its fault setting, so a value the user entered is never overwritten.
+                // A default fault setting is added only when the write carries the fault indication
+                // but not its fault setting, so a value the user entered is never overwritten.
                 if (eventArgs.ItemValueCollection.Contains(values.Key) && !eventArgs.ItemValueCollection.Contains(values.Value))
                 {
                     var value = Convert.ToInt32(eventArgs.ItemValueCollection[values.Key].Value);
@@ -953,7 +952,7 @@ namespace ProLink.DeviceUI
                     // The item is added to the write collection before its value is chosen, so the
                     // later assignments still reach the same object that gets written.
                     eventArgs.ItemValueCollection.Add(isvaluechanged);
-                    if (values.Key == "TertiaryMAOSource")
+                    if (values.Key == "TertiaryMAOFaultIndication")
                     {
                         if (value == mA)
                         {
