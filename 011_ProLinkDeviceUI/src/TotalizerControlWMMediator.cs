@@ -78,8 +78,8 @@ namespace ProLink.DeviceUI
     {
         #region Constructor
         /// <summary>
-        /// The last known device value of display reset; it stays true for device type 65, which is
-        /// never read.
+        /// The last known device value of display reset; for device type 65, which is never read, it
+        /// starts as true and then follows the last value written.
         /// </summary>
         private bool resetFromDisply = true;
         /// <summary>
@@ -220,6 +220,7 @@ namespace ProLink.DeviceUI
             if (dataItemDefinition != null && resetFromDisply != value)
             {
                 Device.Write("EnableDisplayTotalizerReset", value);
+                resetFromDisply = value;
             }
         }
 
