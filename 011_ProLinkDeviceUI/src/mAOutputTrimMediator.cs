@@ -213,6 +213,10 @@ namespace ProLink.DeviceUI
                     {
                         Device.Write("FixCurrentFromPrimaryMAO", 4.0f);
                     }
+                    else if (Device.Identity.DeviceTypeCode == 75)
+                    {
+                        _DeviceWidget.Device.Write("mAPrimaryFixvalue", 4.0f);
+                    }
                     else if (Device.Identity.DeviceTypeCode == 52 || Device.Identity.DeviceTypeCode == 58)
                     {
                         var item1 = new ItemValue() { Name = "DoPrimaryMaOutputFix", Value = 4.0f };
@@ -420,12 +424,13 @@ namespace ProLink.DeviceUI
                 }
                 else if (Device.IsFeatureEnabled("IsHart") && _trimName == "MilliampTrim2")
                 {
-                    // In this device group, SetOutputTo is not updated in the HART path at the 4
-                    // mA step, unlike the 20 mA step.
+                    // In this device group, SetOutputTo is updated in the HART path at the 4 mA
+                    // step, as at the 20 mA step.
                     int index = 0;
                     if (Device.Identity.DeviceTypeCode == 361 || Device.Identity.DeviceTypeCode == 37 || Device.Identity.DeviceTypeCode == 38 || Device.Identity.DeviceTypeCode == 39 || Device.Identity.DeviceTypeCode == 42 || Device.Identity.DeviceTypeCode == 41 || Device.Identity.DeviceTypeCode == 36)
                     {
                         index = Device.Identity.UniversalHartRevision == 7 ? 1 : 2;
+                        _DeviceWidget.SetValue("SetOutputTo", 4.0f);
                         var item1 = new ItemValue() { Name = "AnalogOutValueSecondary", Value = index };
                         valCollection.Add(item1);
                         item1 = new ItemValue() { Name = "DoSecondaryMAFix", Value = 4.0f };
