@@ -75,5 +75,25 @@ namespace ProLink.Tests.GALRAVIODevice
                 device.Stop();
             }
         }
+
+        [Fact]
+        public void FeatureSetMixingAndWithOr_BindsAndTighter()
+        {
+            ClientNDDADevice device = Connect(2);
+            try
+            {
+                Assert.True(device.IsFeatureEnabled("IsSimulation"));
+                Assert.False(device.IsFeatureEnabled("IsModbus"));
+                Assert.False(device.IsFeatureEnabled("IsNoSuchFeature"));
+                // (false And false) Or true
+                Assert.True(device.IsFeatureSetMatch("IsNoSuchFeature And IsModbus Or IsSimulation"));
+                // true Or ((Not false) And false)
+                Assert.True(device.IsFeatureSetMatch("IsSimulation Or Not IsModbus And IsNoSuchFeature"));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
     }
 }
