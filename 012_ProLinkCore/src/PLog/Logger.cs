@@ -85,14 +85,12 @@ namespace PLog
 
         public void Debug(string message, FileNotFoundException e)
         {
-            // The exception text is passed as the format string and the message as its argument.
-            // Braces in the exception text are therefore parsed as format placeholders.
-            this.logger.Debug(e.ToString(), message);
+            this.logger.Debug("Debug:" + message + " " + e.ToString());
         }
 
          public void Debug(string message, Exception e)
         {
-            this.logger.Debug(e.ToString(), message);
+            this.logger.Debug("Debug:" + message + " " + e.ToString());
         }
 
         public void Info(string message)
@@ -102,7 +100,7 @@ namespace PLog
 
         public void Info(string message, Exception e)
         {
-            this.logger.Info(e.ToString(), message);
+            this.logger.Info("Info:" + message + " " + e.ToString());
         }
 
         public void Warn(string message)
@@ -143,7 +141,7 @@ namespace PLog
 
         public void Error(string message, FileNotFoundException e)
         {
-            this.logger.Error(e.ToString(), message);
+            this.logger.Error("Error:" + message + " " + e.ToString());
         }
 
         public void Error(string message, Exception e)
