@@ -389,6 +389,10 @@ namespace ProLink.Controls.Trend
                                 yvalue = -9999;
                             }
                         }
+                        else
+                        {
+                            yvalue = -9999;
+                        }
                         DataItemDefinition dataitemDefinition = Device.GetDataItemDefinition(value.Name);
                         string dataItemUnit = string.Empty;
                         // The unit name is looked up from the data item's Unit element. Each unit
