@@ -399,6 +399,12 @@ namespace ProLink.Controls
                 // The graph control is moved from one parent to the other rather than copied; a
                 // WPF element can have only one logical parent, so it has to be taken out of the
                 // container before the maximized window adds it.
+                if (_MaxTrendView != null && _MaxTrendView.MaximizedTrendViewContainer.Children.Contains(_TrendGraphControl))
+                {
+                    _MaxTrendView.Activate();
+                    return;
+                }
+
                 _MaxTrendView = new MaximizedTrendView();
                 _MaxTrendView.closeMaximizedTrendGraph += new MaximizeTrendGraphClose(maxTrendView_closeMaximizedTrendGraph);
                 if (_TrendGraphControl != null)
