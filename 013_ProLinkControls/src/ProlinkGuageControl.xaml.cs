@@ -979,11 +979,11 @@ namespace ProLink.Controls
                     }
 
                     // This compares with Guage.MaxValue, not MaximumValue. A reading of 123.4 over
-                    // a maximum of 100 gives MaximumValue 123.4 and Guage.MaxValue 123.
+                    // a maximum of 100 gives MaximumValue 123.4 and Guage.MaxValue 124.
                     if (newValueFloat > Guage.MaxValue)
                     {
                         MaximumValue = newValueFloat;
-                        Guage.MaxValue = Math.Floor(MaximumValue);
+                        Guage.MaxValue = Math.Ceiling(MaximumValue);
                         Guage.UpdateLayout();
                     }
 
