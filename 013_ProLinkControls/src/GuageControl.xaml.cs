@@ -421,11 +421,11 @@ namespace ProLink.Controls
                         Guage.MinValue = Math.Floor(MinumumValue);
                     }
                     // Example: with a maximum of 100, a reading of 123.7 sets MaximumValue to
-                    // 123.7 and Guage.MaxValue to Math.Floor of it, 123.
+                    // 123.7 and Guage.MaxValue to Math.Ceiling of it, 124.
                     if (_Value > Guage.MaxValue)
                     {
                         MaximumValue = _Value;
-                        Guage.MaxValue = Math.Floor(MaximumValue);
+                        Guage.MaxValue = Math.Ceiling(MaximumValue);
                         Guage.UpdateLayout();
                     }
                     // A reading of exactly zero is nudged by 0.00001 before display.
