@@ -89,6 +89,7 @@ namespace ProLink.Controls
         /// Defines the _Subscription
         /// </summary>
         private IDeviceDataSubscription _Subscription;
+        private readonly System.Collections.Generic.List<IDeviceDataSubscription> _Subscriptions = new System.Collections.Generic.List<IDeviceDataSubscription>();
 
         /// <summary>
         /// Defines the _UnitValueContainer
@@ -217,6 +218,7 @@ namespace ProLink.Controls
                         _ItemResultCollection.Add(itemValue);
                     }
                     _Subscription.DeviceSubscriptionEvent += new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                    _Subscriptions.Add(_Subscription);
                 }
             }
         }
@@ -1555,7 +1557,11 @@ namespace ProLink.Controls
                     _UnitValueContainer.Dispose();
                     _UnitValueContainer = null;
                 }
-                _Subscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                foreach (IDeviceDataSubscription subscription in _Subscriptions)
+                {
+                    subscription.DeviceSubscriptionEvent -= new DeviceSubscriptionEventDelegate(subscription_DeviceSubscriptionEvent);
+                }
+                _Subscriptions.Clear();
             }
             base.Dispose(disposable);
         }
