@@ -101,7 +101,7 @@ namespace ProLink.Controls
                 }
                 if (itemValueResult.Name == "WiFi_SSID")
                 {
-                    if (itemValueResult.Value.ToString() != null)
+                    if (itemValueResult.Value != null)
                     {
                         // Only trailing whitespace is removed from the SSID; leading spaces are
                         // kept.
