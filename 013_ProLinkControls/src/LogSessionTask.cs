@@ -1304,7 +1304,7 @@ namespace ProLink.Controls
                 {
                     if (modbusDataItem.TypeOf == "ModbusDataItem" && ((modbusDataItem as ConfigurationElement).ContainsElement("WriteItem") || (modbusDataItem as ConfigurationElement).ContainsElement("WriteRowItem")))
                     {
-                        PropertyDefinition propDef = (modbusDataItem as ConfigurationElement).GetElement("WriteItem") as PropertyDefinition;
+                        PropertyDefinition propDef = (modbusDataItem as ConfigurationElement).GetElement((modbusDataItem as ConfigurationElement).ContainsElement("WriteItem") ? "WriteItem" : "WriteRowItem") as PropertyDefinition;
                         modbusDataItem = (dataItemSection as ConfigurationElement).GetElement(propDef.Value) as DA.Modbus.ModbusDataItemDefinition;
                     }
                     else if (modbusDataItem.TypeOf == "ModbusDataItem" && (modbusDataItem as ConfigurationElement).ContainsElement("WriteColumnItem"))
