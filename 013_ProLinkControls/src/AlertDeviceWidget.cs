@@ -226,6 +226,7 @@ namespace ProLink.Controls
                     bool visibleAlert = false;
                     bool alertAcknowledged = false;
                     int severityLevel = 0;
+                    bool ackMissing = false;
                     // Adds a placeholder result for an acknowledge item the update does not
                     // contain, so the indexer lookups below find an entry instead of failing.
                     if (!string.IsNullOrWhiteSpace(alert.AcknowledgeItemName) && !eventArgs.ItemValueResultCollection.Contains(alert.AcknowledgeItemName))
@@ -238,6 +239,7 @@ namespace ProLink.Controls
                     if (!string.IsNullOrWhiteSpace(alert.AcknowledgeItemName) && eventArgs.ItemValueResultCollection[alert.AcknowledgeItemName].Value == null)
                     {
                         eventArgs.ItemValueResultCollection[alert.AcknowledgeItemName].Value = true;
+                        ackMissing = true;
                     }
 
                     if (eventArgs.ItemValueResultCollection.Contains(alert.ActiveItemName))
@@ -258,7 +260,7 @@ namespace ProLink.Controls
                         {
                             // On these device types the acknowledge value is read inverted: the
                             // device reports true for an alert that has not been acknowledged.
-                            alertAcknowledged = !alertAcknowledged;
+                            alertAcknowledged = ackMissing ? alertAcknowledged : !alertAcknowledged;
                         }
 
                     }
