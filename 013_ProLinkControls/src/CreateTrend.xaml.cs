@@ -868,14 +868,10 @@ namespace ProLink.Controls
                 softwareRevision = historyResults.Contains("Model700SoftwareRevision") && historyResults["Model700SoftwareRevision"].Value != null ? "000000" + historyResults["Model700SoftwareRevision"].Value.ToString() : "00000000";
             }
 
-            // For these codes the transmitter software version wins over the value set just above;
-            // this indexer is read with no Contains check, so if the item is missing the read
-            // fails.
+            // For these codes the transmitter software version wins over the value set just above.
             if (((Device)Context.Device).Identity.DeviceTypeCode == 52 || ((Device)Context.Device).Identity.DeviceTypeCode == 55 || ((Device)Context.Device).Identity.DeviceTypeCode == 54 || ((Device)Context.Device).Identity.DeviceTypeCode == 50)
             {
-                // Only this line skips the Contains and null checks that every other read of
-                // historyResults goes through.
-                softwareRevision = "000000" + ((ItemValue)historyResults["TransmitterSoftwareVersionNumber"]).Value.ToString();
+                softwareRevision = historyResults.Contains("TransmitterSoftwareVersionNumber") && historyResults["TransmitterSoftwareVersionNumber"].Value != null ? "000000" + historyResults["TransmitterSoftwareVersionNumber"].Value.ToString() : "00000000";
             }
 
             string transmitterSoftwareRevision = historyResults.Contains("SensorType_Str16") && historyResults["SensorType_Str16"].Value != null ? historyResults["SensorType_Str16"].Value.ToString() : "0";
