@@ -39,7 +39,7 @@ namespace ProLink.DeviceUI
         public RunMVOperationFromFieldBaselineOperation(IDeviceWidget DeviceDataConfiguration)
             : base(DeviceDataConfiguration)
         {
-
+            _View = this;
         }
 
         private ProLinkProgressBar _ProLinkProgressBar = null;
@@ -240,15 +240,15 @@ namespace ProLink.DeviceUI
             }
             catch (Exception e)
             {
-                // Any exception is logged and Execute returns true below, the same as a successful
-                // start.
+                // Any exception is logged and Execute returns false below, so the caller sees the
+                // failure.
                 log.Error("Failed to run Meter Verification", e);
             }
 
 
 
 
-            return true;
+            return false;
 
         }
 
@@ -719,6 +719,7 @@ namespace ProLink.DeviceUI
         private void CreateMVReport()
         {
             _Report = new MVReport();
+            _MVDeviceData = new MVDeviceData(Device);
             _Report.CPHartUniqueID = _MVDeviceData.CPHartDeviceID;
             _Report.SensorSerialNumber = _MVDeviceData.SensorSerialNumber;
             // The result stays false until checked later.

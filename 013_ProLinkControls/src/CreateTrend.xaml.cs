@@ -399,6 +399,12 @@ namespace ProLink.Controls
                 // The graph control is moved from one parent to the other rather than copied; a
                 // WPF element can have only one logical parent, so it has to be taken out of the
                 // container before the maximized window adds it.
+                if (_MaxTrendView != null && _MaxTrendView.MaximizedTrendViewContainer.Children.Contains(_TrendGraphControl))
+                {
+                    _MaxTrendView.Activate();
+                    return;
+                }
+
                 _MaxTrendView = new MaximizedTrendView();
                 _MaxTrendView.closeMaximizedTrendGraph += new MaximizeTrendGraphClose(maxTrendView_closeMaximizedTrendGraph);
                 if (_TrendGraphControl != null)
@@ -862,14 +868,10 @@ namespace ProLink.Controls
                 softwareRevision = historyResults.Contains("Model700SoftwareRevision") && historyResults["Model700SoftwareRevision"].Value != null ? "000000" + historyResults["Model700SoftwareRevision"].Value.ToString() : "00000000";
             }
 
-            // For these codes the transmitter software version wins over the value set just above;
-            // this indexer is read with no Contains check, so if the item is missing the read
-            // fails.
+            // For these codes the transmitter software version wins over the value set just above.
             if (((Device)Context.Device).Identity.DeviceTypeCode == 52 || ((Device)Context.Device).Identity.DeviceTypeCode == 55 || ((Device)Context.Device).Identity.DeviceTypeCode == 54 || ((Device)Context.Device).Identity.DeviceTypeCode == 50)
             {
-                // Only this line skips the Contains and null checks that every other read of
-                // historyResults goes through.
-                softwareRevision = "000000" + ((ItemValue)historyResults["TransmitterSoftwareVersionNumber"]).Value.ToString();
+                softwareRevision = historyResults.Contains("TransmitterSoftwareVersionNumber") && historyResults["TransmitterSoftwareVersionNumber"].Value != null ? "000000" + historyResults["TransmitterSoftwareVersionNumber"].Value.ToString() : "00000000";
             }
 
             string transmitterSoftwareRevision = historyResults.Contains("SensorType_Str16") && historyResults["SensorType_Str16"].Value != null ? historyResults["SensorType_Str16"].Value.ToString() : "0";
@@ -1044,10 +1046,9 @@ namespace ProLink.Controls
 
                     StringBuilder unitBuilder = new StringBuilder();
 
-                    // Timestamps come only from the first column's samples, so each output row j
-                    // uses strTime[j] and dt[j] of that variable; a row index past its count would
-                    // throw, which is why rows need the first variable to have at least as many
-                    // samples as the others.
+                    // Timestamps are first read from the first column's samples; before the rows
+                    // are written they are taken from the column with the most samples, so each
+                    // output row j has a strTime[j] and dt[j].
                     List<string> strTime = _TrendSet.Where(ss => ss.Label == CsvRow[0].ToString()).Select(ss => ss.Time).ToList();
                     List<DateTime> dt = _TrendSet.Where(ss => ss.Label == CsvRow[0].ToString()).Select(ss => ss.Date).ToList();
 
@@ -1131,6 +1132,10 @@ namespace ProLink.Controls
                     }
 
                     strBuilder.Append("DateTime\t" + unitBuilder.ToString());
+
+                    string timeLabel = CsvRow.Take(4).OrderByDescending(l => _TrendSet.Count(ss => ss.Label == l)).First();
+                    strTime = _TrendSet.Where(ss => ss.Label == timeLabel).Select(ss => ss.Time).ToList();
+                    dt = _TrendSet.Where(ss => ss.Label == timeLabel).Select(ss => ss.Date).ToList();
 
                     // Rows run to the longest column; a shorter column writes 0 where it has no
                     // sample rather than leaving a blank cell.

@@ -13,7 +13,9 @@ namespace ProLink.Tests.Jobs.InputsOutputs
     /// act across items: a loop test releases the output it left fixed when it closes, and a channel that carries mA
     /// output 2 (its own loop power) offers no power source. The widgets are opened from their definitions as the menu
     /// opens them; an enumerated item is bound as a plain item, as the job test binds it (its list needs WPF). The
-    /// external compensation and external polling screens' Apply writes the device items the user edits on them.
+    /// external compensation and external polling screens' Apply writes the device items the user edits on them. The
+    /// petroleum measurement screen (Applications.xml), whose temperature source takes one of the same polling slots, keeps
+    /// the slot that already polls temperature.
     /// </summary>
     public class InputsOutputsJobTests
     {
@@ -104,6 +106,31 @@ namespace ProLink.Tests.Jobs.InputsOutputs
         }
 
         [Fact]
+        public void SecondaryFrequencyOutputLoopTest_ReleasesTheOutputLeftFixedWhenItCloses()
+        {
+            // Both transmitters show the second output's fixed state by its register bit.
+            foreach (int deviceType in new[] { 52, 70 })
+            {
+                ClientNDDADevice device = Connect(deviceType);
+                try
+                {
+                    Assert.True(StatusCode.IsGood(device.Write("Register5590Bit2", 1)));
+                    Assert.True(StatusCode.IsGood(device.Write("PresentOutput2Frequency", 2500f)));
+
+                    var widget = new JobWidget(device, "SecondaryFixFrequencyOutputWidget", "SecondaryFOSetOutputTo", "PresentOutput2Frequency");
+                    widget.Subscribe();
+                    widget.Close();
+                    Assert.Equal(0, Convert.ToInt32(SimulatedDevices.Read(device, "Register5590Bit2")));
+                    Assert.Equal(1d, Convert.ToDouble(SimulatedDevices.Read(device, "PresentOutput2Frequency")));
+                }
+                finally
+                {
+                    device.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void Channels_ChannelBCarryingMAOutput2_OffersNoPowerSource()
         {
             ClientNDDADevice device = Connect(52);
@@ -151,6 +178,32 @@ namespace ProLink.Tests.Jobs.InputsOutputs
                 {
                     device.Stop();
                 }
+            }
+        }
+
+        [Fact]
+        public void PetroleumMeasurementTemperatureSource_BackToPolled_ReusesTheSlotAlreadyPollingTemperature()
+        {
+            // Slot 1 polls pressure (53) and slot 2 temperature (55): neither slot is free.
+            ClientNDDADevice device = Connect(52);
+            try
+            {
+                Assert.True(StatusCode.IsGood(device.Write("PolledVariableCode1", 53)));
+                Assert.True(StatusCode.IsGood(device.Write("PolledVariableCode2", 55)));
+                var widget = new JobWidget(device, "PMConfigurationPropertyGridWidget", "TemparatureSource", "TemperaturePollingSlot",
+                    "PolledVariableCode1", "PolledVariableCode2", "EnableUseExternalTempForCalcs", "ExternalTemperatureInput");
+
+                // The user picks the internal source, then the polled one again.
+                widget.GetItem("TemparatureSource").SetUserValue(2);
+                widget.GetItem("TemparatureSource").SetUserValue(1);
+
+                // The second slot, which already polls temperature, not the first, whose pressure it would displace.
+                Assert.Equal(1, Convert.ToInt32(widget.GetItem("TemperaturePollingSlot").Value));
+                widget.Close();
+            }
+            finally
+            {
+                device.Stop();
             }
         }
     }
