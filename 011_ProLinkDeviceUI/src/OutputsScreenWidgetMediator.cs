@@ -28,6 +28,11 @@ namespace ProLink.DeviceUI
         public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
         {
             base.AfterSubscribe(sender, eventArgs);
+            ShowOutputFields();
+        }
+
+        private void ShowOutputFields()
+        {
             // For these two types the Batcher feature decides the output fields: a batcher hides
             // the frequency output and shows DO1 only if channel B is a discrete output.
             if (this.Device.Identity.DeviceTypeCode == DeviceUniqueType.CoriolisEnhancedSeriesBasic ||
@@ -98,32 +103,7 @@ namespace ProLink.DeviceUI
         {
             base.DeviceValueChanged(sender, eventArgs);
             // Every value change reapplies the same visibility rules as AfterSubscribe.
-            if (this.Device.Identity.DeviceTypeCode == DeviceUniqueType.CoriolisEnhancedSeriesBasic ||
-                this.Device.Identity.DeviceTypeCode == DeviceUniqueType.Enhanced1700)
-            {
-                if (Device.IsFeatureEnabled("Batcher"))
-                {
-                    ShoworHideitem("PresentOutputFrequency", false);
-                    if (Device.IsFeatureEnabled("ChannelBDiscreteOutput"))
-                        ShoworHideitem("4_DO1Status", true);
-                    else
-                        ShoworHideitem("4_DO1Status", false);
-                }
-                else
-                {
-                    ShoworHideitem("PresentOutputFrequency", true);
-                    ShoworHideitem("4_DO1Status", false);
-                }
-            }
-            else if (is1500Filling())
-            {
-                EnableorDisablefor1500Filling();
-
-            }
-            else
-            {
-                EnableDisableGroup();
-            }
+            ShowOutputFields();
         }
         #endregion
 
