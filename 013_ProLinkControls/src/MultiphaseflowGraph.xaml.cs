@@ -59,6 +59,8 @@ namespace ProLink.Controls
         {                        
             // A new view model is built each time this runs, including after a tab switch, so
             // FullData must be copied from the definition again every time.
+            if (_ViewModel != null)
+                _ViewModel.Dispose();
             _ViewModel = new MultiphaseFlowViewModel(Context, Container, Context.Device);
             
             if (Definition != null)
@@ -334,8 +336,8 @@ namespace ProLink.Controls
                     RefreshTimer = null;
 
                 }
-                // The view model is disposed only here, not on Unloaded, so it outlives a tab
-                // switch until the control itself is disposed.
+                // The view model is not disposed on Unloaded; DrawMultiphaseGraph disposes each
+                // one it replaces after a tab switch, and the last one is disposed here.
                 if(_ViewModel != null)
                 {
                     _ViewModel.Dispose();
