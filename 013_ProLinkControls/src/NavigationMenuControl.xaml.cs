@@ -157,6 +157,8 @@ namespace ProLink.Controls
             // Returns the top-level items of every menu group whose string form equals the widget
             // label; the list is empty when no group matches or the label is null.
             List<MenuItem> menuItemCollection = new List<MenuItem>();
+            if (_ResourceProvider == null)
+                _ResourceProvider = _device.Context.ResourceProvider;
 
             //Iterates thro the widget menu group definitions
             ProLink.Core.Configuration.Configuration _navigationMenu = _device.DeviceConfiguration as ProLink.Core.Configuration.Configuration;
