@@ -219,7 +219,7 @@ namespace ProLink.Controls
         {
             DateTime currentTime = DateTime.Now;
             DateTime? maxTime=null;
-            // This value is overwritten below and never returned.
+            // This value is returned only when the primary series holds no points.
             currentTime = Convert.ToDateTime(xAxis.VisibleRange.Min);
             int count = PrimaryDeviceSeries.DataSeries.XValues.Count;
             if (count > (PointsToDisplay - 1))
@@ -228,9 +228,9 @@ namespace ProLink.Controls
             }
             else
             {
-                // Indexes element 0, so the primary series must hold at least one point;
-                // UpdateGraph appends before the range is next updated.
-                maxTime = PrimaryDeviceSeries.DataSeries.XValues[0] as DateTime?;
+                // Uses element 0 when the primary series holds a point; otherwise the current
+                // visible minimum is kept.
+                maxTime = count > 0 ? PrimaryDeviceSeries.DataSeries.XValues[0] as DateTime? : currentTime;
             }
             return Convert.ToDateTime(maxTime);
         }
