@@ -88,6 +88,8 @@ namespace ProLink.Controls
 
         private ElementDefinition _ChildControlDefinition;
 
+        private ProLink.Core.Client.DataItem _PollingSlotDataItem;
+
         /// <summary>
         /// Initializes the PollingAssignment controls
         /// </summary>
@@ -111,6 +113,7 @@ namespace ProLink.Controls
                 // Unlike the totalizer control, this subscribes without removing first, so calling
                 // Initialize twice runs the handler twice per change.
                 DataItem.PropertyChanged += PollingSlot_PropertyChanged;
+                _PollingSlotDataItem = DataItem;
             }
         }
 
@@ -354,8 +357,13 @@ namespace ProLink.Controls
         {
             if (isDisposable)
             {
-                // The slot handler stays attached to its data item, because only the references
-                // and Unloaded are released here.
+                // The slot handler is detached from its data item before the references and
+                // Unloaded are released.
+                if (this._PollingSlotDataItem != null)
+                {
+                    this._PollingSlotDataItem.PropertyChanged -= PollingSlot_PropertyChanged;
+                    this._PollingSlotDataItem = null;
+                }
                 this.DeviceWidget = null;
                 this.Context = null;
                 this.Definition = null;
