@@ -22,6 +22,8 @@ namespace ProLink.Controls
         /// LoadControl calls and compared by reference.
         /// </summary>
         private object PollingSlotcurrentvalue;
+        private DataItem PollingSlotDataItem;
+        private DataItem PollingSourceDataItem;
         public PollingPressureSlotAssignment()
         {
             InitializeComponent();
@@ -91,7 +93,26 @@ namespace ProLink.Controls
             DataItem dataItem = DeviceWidget.GetOrCreateBindableDataItem(Definition.Name);
             if (dataItem != null)
             {
+                PollingSlotDataItem = dataItem;
                 dataItem.PropertyChanged += new PropertyChangedEventHandler(PollingSlotHandler_PropertyChanged);
+            }
+            // Changes of the polling on/off item re-evaluate the slot settings.
+            PollingPressureSlotAssignmentDefinition sourcedef = Definition as PollingPressureSlotAssignmentDefinition;
+            if (sourcedef != null)
+            {
+                PollingSourceDataItem = DeviceWidget.GetOrCreateBindableDataItem(sourcedef.SourceName);
+                if (PollingSourceDataItem != null)
+                {
+                    PollingSourceDataItem.PropertyChanged += new PropertyChangedEventHandler(PollingSourceHandler_PropertyChanged);
+                }
+            }
+        }
+
+        private void PollingSourceHandler_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (PollingSlotDataItem != null)
+            {
+                PollingSlotHandler_PropertyChanged(PollingSlotDataItem, e);
             }
         }
         /// <summary>
@@ -273,6 +294,16 @@ namespace ProLink.Controls
             // second call skips it. Close is not called from here.
             if (isDisposable)
             {
+                if (PollingSlotDataItem != null)
+                {
+                    PollingSlotDataItem.PropertyChanged -= new PropertyChangedEventHandler(PollingSlotHandler_PropertyChanged);
+                    PollingSlotDataItem = null;
+                }
+                if (PollingSourceDataItem != null)
+                {
+                    PollingSourceDataItem.PropertyChanged -= new PropertyChangedEventHandler(PollingSourceHandler_PropertyChanged);
+                    PollingSourceDataItem = null;
+                }
                 this.DeviceWidget = null;
                 this.Context = null;
                 this.Definition = null;
