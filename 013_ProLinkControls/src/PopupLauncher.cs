@@ -407,11 +407,8 @@ namespace ProLink.Controls
 
             #region Meter Compensation - Easy Set Up
 
-            // Without a definition or a margin the method returns here, before any Show call.
-            if (widgetDefinition == null || widgetDefinition.Margin == null)
-                return;
-
-            if (widgetDefinition.IsLoadWidgetFromPopUp)
+            // Without a definition or a margin the layout below is skipped.
+            if (widgetDefinition != null && widgetDefinition.Margin != null && widgetDefinition.IsLoadWidgetFromPopUp)
             {
                 string[] MarginPoint = widgetDefinition.Margin.Split(',');
                 this._ProLinkWindow.Margin = new Thickness(Convert.ToDouble(MarginPoint[0]), Convert.ToDouble(MarginPoint[1]), Convert.ToDouble(MarginPoint[2]), Convert.ToDouble(MarginPoint[3]));
@@ -540,6 +537,15 @@ namespace ProLink.Controls
                                 disposableWindow.Dispose();
                             }
                         }
+                    }
+                }
+
+                // One language subscription remains for each window still registered.
+                if (this.Context != null && this.Context.ResourceProvider != null && PopupDictionary != null)
+                {
+                    for (int i = 0; i < PopupDictionary.Count; i++)
+                    {
+                        this.Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
                     }
                 }
 
