@@ -18,6 +18,8 @@ namespace ProLink.Controls
     {
          private readonly NLog.Logger log = NLog.LogManager.GetCurrentClassLogger();
 
+        private bool settingFromDevice;
+
         #region Constructor
         public ProLinkCheckBox()
         {
@@ -148,10 +150,18 @@ namespace ProLink.Controls
             // OnDataChanged sees no pending edit and no highlight appears.
             if (this.Dispatcher.CheckAccess())
             {
-                checkbox.IsChecked = value;
-                DataItem.Checked = value;
-                DataItem.Value = value;
-                DataItem.DeviceValue = value;
+                settingFromDevice = true;
+                try
+                {
+                    DataItem.DeviceValue = value;
+                    DataItem.Checked = value;
+                    DataItem.Value = value;
+                    checkbox.IsChecked = value;
+                }
+                finally
+                {
+                    settingFromDevice = false;
+                }
             }
             else
             {
@@ -238,16 +248,19 @@ namespace ProLink.Controls
             txtblock.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
             StatusIcon.Visibility = Definition.Visible ? Visibility.Visible : Visibility.Collapsed;
 
-            if (!String.IsNullOrWhiteSpace(Definition.IncludeIf) || Context.Device.IsFeatureSetMatch(Definition.IncludeIf))
+            if (!String.IsNullOrWhiteSpace(Definition.IncludeIf) && !Context.Device.IsFeatureSetMatch(Definition.IncludeIf))
             {
                 IsEnabled = false;
                 checkbox.IsEnabled = false;
                 txtblock.IsEnabled = false;
             }
+            else
+            {
             IsEnabled = Definition.Enabled;
             checkbox.IsEnabled = Definition.Enabled;
             txtblock.IsEnabled = Definition.Enabled;
             IsEnabled = Definition.Enabled;
+            }
             StatusIcon.Visibility = Definition.Enabled ? Visibility.Visible : Visibility.Collapsed;
             Context.ResourceProvider.LanguageChanged += new Core.LanguageChangedDelegate(ResourceProvider_LanguageChanged);
         }
@@ -352,13 +365,13 @@ namespace ProLink.Controls
                 else
                 {
                     // With AutoWrite on, or for an IsDefault item, the highlight is always cleared
-                    // and the value is sent at once. The only exception is items whose source is
-                    // "Screen", which are never written to the device.
+                    // and the value is sent at once. Items whose source is "Screen" are never
+                    // written to the device, nor are values that were just set from the device.
                     dataItem.IsHot = false;
                     DataItem.IsHot = false;
                     txtblock.Background = null;
                     StatusIcon.SetStatus(IOStatus.Valid);
-                    if (DataItem.Definition.Source.ToString() != "Screen")
+                    if (DataItem.Definition.Source.ToString() != "Screen" && !settingFromDevice)
                     {
                         this.Context.Device.Write(DataItem.Definition.Name, DataItem.Value);
                     }
