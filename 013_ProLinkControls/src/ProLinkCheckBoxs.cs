@@ -207,15 +207,14 @@ namespace ProLink.Controls
                 this.Visible = this.Definition.Visible;
             }
 
-            // The condition disables the box whenever an IncludeIf expression exists, and also
-            // checks the feature set when the expression is blank.
-            if (!string.IsNullOrWhiteSpace(Definition.IncludeIf) || Context.Device.IsFeatureSetMatch(Definition.IncludeIf))
+            // The box is disabled only when an IncludeIf expression exists and the feature set
+            // does not match it.
+            if (!string.IsNullOrWhiteSpace(Definition.IncludeIf) && !Context.Device.IsFeatureSetMatch(Definition.IncludeIf))
             {
                 Enabled = false;
             }
 
-            // This handler is never removed in Close or Dispose, so the resource provider keeps
-            // the control reachable.
+            // This handler is removed in Dispose.
             this.Context.ResourceProvider.LanguageChanged += this.ResourceProvider_LanguageChanged;
         }
 
@@ -333,6 +332,11 @@ namespace ProLink.Controls
                 // The DataItem.PropertyChanged handler stays attached, so the data item keeps this
                 // control alive.
                 DeviceWidget = null;
+                if (this.Context != null)
+                {
+                    this.Context.ResourceProvider.LanguageChanged -= this.ResourceProvider_LanguageChanged;
+                }
+
                 Context = null;
                 Definition = null;
                 Container = null;
