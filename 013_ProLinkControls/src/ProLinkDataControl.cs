@@ -78,6 +78,14 @@ namespace ProLink.Controls
                     UnitDataItem = null;
                 }
               
+                LabelDataItem = null;
+
+                if (_DynamicPrecisionDataItem != null)
+                {
+                    _DynamicPrecisionDataItem.PropertyChanged -= DynamicprecisionDataItem_PropertyChanged;
+                    _DynamicPrecisionDataItem = null;
+                }
+
                 if (_DataItem != null)
                 {
                     _DataItem.PropertyChanged -= DataItem_PropertyChanged;
@@ -575,6 +583,8 @@ namespace ProLink.Controls
 
         private DataItem _DataItem;
 
+        private DataItem _DynamicPrecisionDataItem;
+
         private string _Text;
 
         /// <summary>Initializes the text converter and assigns the necessary fields</summary>
@@ -622,6 +632,12 @@ namespace ProLink.Controls
             if (DataItem != null)
                 DataItem.PropertyChanged -= DataItem_PropertyChanged;
 
+            if (_DynamicPrecisionDataItem != null)
+            {
+                _DynamicPrecisionDataItem.PropertyChanged -= DynamicprecisionDataItem_PropertyChanged;
+                _DynamicPrecisionDataItem = null;
+            }
+
             if (DeviceWidget != null)
             {
                 DataItem = DeviceWidget.GetOrCreateBindableDataItem(dataItemName);
@@ -636,6 +652,7 @@ namespace ProLink.Controls
                         if (dynamicDecimeralItem != null)
                         {
                             dynamicDecimeralItem.PropertyChanged += DynamicprecisionDataItem_PropertyChanged;
+                            _DynamicPrecisionDataItem = dynamicDecimeralItem;
                         }
                     }
                     DataItem.PropertyChanged += DataItem_PropertyChanged;
