@@ -318,6 +318,8 @@ namespace ProLink.Controls
                  {
                      foreach (CellModelComparer cell in this._ColumnItemVariables)
                      {
+                         cellItemValues = string.Empty;
+
                          // Rows are identified only by RowName. Cells with the same row name in
                          // different columns fill one row, and rows appear in the order their
                          // first cell is met.
@@ -343,7 +345,7 @@ namespace ProLink.Controls
                          {
                              cellItemValues = this.Format(itemValue.Value, cell.FormatString);
                          }
-                         else if (cell.IsDateField)
+                         else if (cell.IsDateField && itemValue != null)
                          {
                              cellItemValues = this.DateFormat(itemValue.Value, cell.FormatString);
                          }
@@ -729,7 +731,7 @@ namespace ProLink.Controls
                                  }
                                  else if (cell.IsUnitText)
                                  {
-                                     NDDADataItemDefinition dataItem = this.Device.GetDataItemDefinition(cell.ParameterName) as NDDADataItemDefinition;
+                                     NDDADataItemDefinition dataItem = this.Device.GetDataItemDefinition(cell.ParameterDataItem) as NDDADataItemDefinition;
                                      if (dataItem == null)
                                      {
                                          continue;
