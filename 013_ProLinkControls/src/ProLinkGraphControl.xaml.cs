@@ -208,6 +208,7 @@ namespace ProLink.Controls
 		{
 			//first check if the item is already on the trend
 			if (ItemList.Contains(itemName)) return; //if the item is already on trend, we do not need to add it again.
+			if (ItemList.Count >= 4) return; //all four subsets on both axes are in use, so there is no place to show the item.
 
 			int subsetIndex = 0;
 
@@ -246,9 +247,8 @@ namespace ProLink.Controls
 					subsetIndex = remainingSubsetIndices[0];
 				else //there is no place where we can show the item with the given axis, so lets use the LEFT Y axis.
 				{
-					// If the right axis is full, the item moves to the left axis. Only one side is
-					// checked before switching, so neither branch checks whether the other side
-					// also has room.
+					// If the right axis is full, the item moves to the left axis. The count check
+					// at the top ensures that side then has room.
 					this.AddItem(itemName, AxisLocation.Left_Y);
 					return;
 				}
