@@ -188,8 +188,14 @@ namespace ProLink.Controls
 
                 control = DeviceControlFactory.CreateControl(DeviceWidget, this, child, this);
 
-                // CreateControl may return null; the visibility change is skipped then, but the
-                // null still reaches SetColumn and Children.Add below.
+                // CreateControl may return null; a collapsed placeholder then takes its place so
+                // the Children order still matches the definition list.
+                if (control == null)
+                {
+                    this.Children.Add(new UIElement() { Visibility = Visibility.Collapsed });
+                    continue;
+                }
+
                 if (!child.Visible && control != null)
                 {
                     control.Visibility = Visibility.Collapsed;
