@@ -83,7 +83,7 @@ namespace ProLink.Controls
             Content = DeviceWidget.ResourceProvider.GetString(this.Definition.Label);
             Label = DeviceWidget.ResourceProvider.GetString(this.Definition.Label);
             hypLink = new Hyperlink();
-            hypLink.Name = Label;
+            hypLink.Inlines.Add(new Run(Label));
             hypLink.Tag = this.Definition.Name;
             hypLink.Click += new RoutedEventHandler(hypLink_Click);
         }
@@ -93,9 +93,18 @@ namespace ProLink.Controls
         {
             base.OnApplyTemplate();
             hypLink = new Hyperlink();
-            hypLink.Name = Label;
+            hypLink.Inlines.Add(new Run(Label));
             hypLink.Tag = this.Definition.Name;
             hypLink.Click += new RoutedEventHandler(hypLink_Click);
+        }
+
+        protected override void OnClick()
+        {
+            base.OnClick();
+            if (hypLink != null)
+            {
+                hypLink_Click(hypLink, new RoutedEventArgs(Hyperlink.ClickEvent, hypLink));
+            }
         }
 
         public bool HideorShowVisibility { get; set; }
