@@ -43,12 +43,13 @@ namespace ProLink.Controls
         {
             ImageDefinition imageLabelDefinition = Definition as ImageDefinition;
 
-            // Height and Width are both applied as soon as either one is not -1, so a single -1
-            // still gets assigned as a size.
+            // Height and Width are each applied only when that value is not -1.
             if (imageLabelDefinition.Height != -1 || imageLabelDefinition.Width != -1)
             {
-                this.Height = (double)imageLabelDefinition.Height;
-                this.Width = (double)imageLabelDefinition.Width;
+                if (imageLabelDefinition.Height != -1)
+                    this.Height = (double)imageLabelDefinition.Height;
+                if (imageLabelDefinition.Width != -1)
+                    this.Width = (double)imageLabelDefinition.Width;
             }
 
             this.CurrentStateDefinition = imageLabelDefinition;
