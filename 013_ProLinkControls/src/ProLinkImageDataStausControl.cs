@@ -137,8 +137,8 @@ namespace ProLink.Controls
         /// <param name="e"></param>
         void DataItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only Value changes matter; a null Value would throw on ToString.
-            if (e.PropertyName is "Value")
+            // Only Value changes matter; a null Value leaves the previous state shown.
+            if (e.PropertyName is "Value" && DataItem.Value != null)
             {
                 SetStatus(DataItem.Value.ToString());
             }
