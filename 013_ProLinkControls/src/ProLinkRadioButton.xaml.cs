@@ -223,8 +223,7 @@ namespace ProLink.Controls
         }
 
         /// <summary>
-        /// Off the UI thread the dispatched result is discarded and false is returned whatever the
-        /// button state is.
+        /// Off the UI thread the check is dispatched to the UI thread and its result is returned.
         /// </summary>
         public bool IsChecked()
         {
@@ -235,9 +234,8 @@ namespace ProLink.Controls
                 return (bool) radiobutton.IsChecked;
             }
 
-            Dispatcher.Invoke(DispatcherPriority.Normal,
+            return (bool) Dispatcher.Invoke(DispatcherPriority.Normal,
                 new SetDataItemIsCheckedDelegate(IsChecked));
-            return false;
         }
 
         /// <summary>
