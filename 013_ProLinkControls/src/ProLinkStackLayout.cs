@@ -63,6 +63,7 @@ namespace ProLink.Controls
             {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
+                        _Visible = value;
                         this.Visibility = value ? Visibility.Visible : Visibility.Collapsed; ;
                     }));
             }
@@ -140,7 +141,18 @@ namespace ProLink.Controls
                 // Unlike the image grid, empty entries are dropped here, so "1,,2,3,4" still
                 // yields four values.
                 string[] thicknessValue = Definition.Margin.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                this.Margin = new Thickness(Convert.ToDouble(thicknessValue[0]), Convert.ToDouble(thicknessValue[1]), Convert.ToDouble(thicknessValue[2]), Convert.ToDouble(thicknessValue[3]));
+                if (thicknessValue.Length == 1)
+                {
+                    this.Margin = new Thickness(Convert.ToDouble(thicknessValue[0]));
+                }
+                else if (thicknessValue.Length == 2)
+                {
+                    this.Margin = new Thickness(Convert.ToDouble(thicknessValue[0]), Convert.ToDouble(thicknessValue[1]), Convert.ToDouble(thicknessValue[0]), Convert.ToDouble(thicknessValue[1]));
+                }
+                else
+                {
+                    this.Margin = new Thickness(Convert.ToDouble(thicknessValue[0]), Convert.ToDouble(thicknessValue[1]), Convert.ToDouble(thicknessValue[2]), Convert.ToDouble(thicknessValue[3]));
+                }
             }
 
             BuildLayout(layout);
