@@ -32,6 +32,7 @@ namespace ProLink.Controls
             if (dataItem != null)
             {
                 dataItem.PropertyChanged += dataItem_PropertyChanged;
+                _DataItem = dataItem;
             }
         }
         /// <summary>
@@ -55,6 +56,7 @@ namespace ProLink.Controls
         }
 
         private object _CurrentValue;
+        private DataItem _DataItem;
         /// <summary>
         /// set switch control - Set the Content property of UserControl to assigned control
         /// </summary>
@@ -89,9 +91,8 @@ namespace ProLink.Controls
                         //Find corresponding template control from templateSection based on template name in switch control definition
                         ControlDefinition control = ProLink.Core.ObjectCopier.Clone<ControlDefinition>(templateSection.GetElement(swtichControlSection.Template) as ControlDefinition);
 
-                        // Runs before the null check, so a missing template throws here when
-                        // IsFixedLabel is set.
-                        if (swtichControlSection.IsFixedLabel)
+                        // Applies the fixed label only when the template was found.
+                        if (control != null && swtichControlSection.IsFixedLabel)
                             control.Label = swtichControlSection.Label;
                        
                         //Instanitate new control based on a template control 
@@ -153,6 +154,11 @@ namespace ProLink.Controls
         {
             if (isDisposable)
             {
+                if (_DataItem != null)
+                {
+                    _DataItem.PropertyChanged -= dataItem_PropertyChanged;
+                    _DataItem = null;
+                }
                 DeviceWidget = null;
                 Context = null;
                 Definition = null;
