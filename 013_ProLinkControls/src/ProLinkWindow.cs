@@ -30,7 +30,7 @@ namespace ProLink.Controls
                 // The container is null when the parameterless constructor was used, so the lookup
                 // is skipped rather than throwing.
                 Window shell = _Container?.Resolve(typeof(Window), "Shell") as Window;
-                if (shell != null) Owner?.ShowDialog();
+                if (shell != null) Owner = shell;
             }
             catch (Exception ex)
             {
