@@ -358,15 +358,21 @@ namespace ProLink.Controls
         {
             try
             {
-                // The removal only runs when the list entry is itself a direct child. Steps go in
-                // this order: leave the panel, unsubscribe the item, drop it from the list, detach
-                // it from the widget.
+                // The removal only runs when the list entry, or the ScrollViewer wrapping it, is a
+                // direct child. Steps go in this order: leave the panel, unsubscribe the item, drop
+                // it from the list, detach it from the widget.
                 if (ControlList.Contains(name))
                 {
                     UIElement element = ControlList[name] as UIElement;
-                    if (element != null && Children.Contains(element))
+                    UIElement child = element;
+                    IProLinkControl listed = element as IProLinkControl;
+                    if (listed != null && listed.Definition != null && ControlDictionary.ContainsKey(listed.Definition))
                     {
-                        Children.Remove(element);
+                        child = ControlDictionary[listed.Definition];
+                    }
+                    if (element != null && Children.Contains(child))
+                    {
+                        Children.Remove(child);
                         DeviceWidget.UnsubscribeItem(name);
                         ControlList.Remove(name);
                         IProLinkControl proLinkControl = element as IProLinkControl;
