@@ -255,9 +255,10 @@ namespace ProLink.Controls
                                 if (!string.IsNullOrWhiteSpace(CurrentStateDefinition.ImageSource))
                                {
 
-                                    // Each call loads a new image into the field without disposing
-                                    // the previous one. Only the last loaded image is released in
-                                    // Dispose.
+                                    // Each call loads a new image into the field. The previous one
+                                    // is disposed once the new one is loaded, and the last loaded
+                                    // image is released in Dispose.
+                                    System.Drawing.Image previous = image;
                                     image = System.Drawing.Image.FromFile(ProLinkPath.GetAbsoultePath(CurrentStateDefinition.ImageSource));
                                     // A size of -1 means "not configured", and the image keeps its
                                     // current size on that axis.
@@ -292,6 +293,10 @@ namespace ProLink.Controls
                                      {
                                          AnimateImage.Visibility = Visibility.Collapsed;
                                      }
+                                    if (previous != null && previous != image)
+                                    {
+                                        previous.Dispose();
+                                    }
                                     
                                 }
                                else
@@ -377,6 +382,7 @@ namespace ProLink.Controls
                             if (!string.IsNullOrWhiteSpace(CurrentStateDefinition.ImageSource))
                             {
 
+                                System.Drawing.Image previous = image;
                                 image = System.Drawing.Image.FromFile(ProLinkPath.GetAbsoultePath(CurrentStateDefinition.ImageSource));
 
                                 if (image != null)
@@ -409,6 +415,10 @@ namespace ProLink.Controls
                                 else
                                 {
                                     AnimateImage.Visibility = Visibility.Collapsed;
+                                }
+                                if (previous != null && previous != image)
+                                {
+                                    previous.Dispose();
                                 }
 
                             }
