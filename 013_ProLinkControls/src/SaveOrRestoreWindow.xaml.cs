@@ -1205,7 +1205,7 @@ namespace ProLink.Controls
                                         itemValueCollection.Add(value);
                                         value = new ItemValue("ModbusOverHartStartingAddress", _UpDownWriteItemDefinition.Address);
                                         itemValueCollection.Add(value);
-                                        value = new ItemValue("ModbusDataValue", _UpDownWriteItemDefinition.value);
+                                        value = new ItemValue("ModbusDataValue", j);
                                         itemValueCollection.Add(value);
                                         ItemResultCollection itemResultCollection = new ItemResultCollection();
                                         Device.Write(new OperationContext(), itemValueCollection, out itemResultCollection, out diagnosticCollection);
@@ -1411,8 +1411,8 @@ namespace ProLink.Controls
         /// <summary>
         /// Restores a configuration from the device's memory card. Only the name without its
         /// extension is written to the device, because the file type travels separately as
-        /// ConfigFileType. A failed name write sets the result to false, but the type and restore
-        /// writes still run. The polling loop stops as soon as ConfigFileStatus is anything but 2,
+        /// ConfigFileType. A failed name write sets the result to false, and the type and restore
+        /// writes are then skipped. The polling loop stops as soon as ConfigFileStatus is anything but 2,
         /// or once ConfigFileProgress reaches 100.
         /// </summary>
         public bool RestoreConfigurationFromComputer(FileInfo SysFileName)
@@ -1424,7 +1424,7 @@ namespace ProLink.Controls
             {
                 result = false;
             }
-            if (StatusCode.IsGood(WriteConfigurationFile()))
+            else if (StatusCode.IsGood(WriteConfigurationFile()))
             {
                 file = Device.Write("RestoreConfigFile", 1);
                 if (StatusCode.IsGood(file))
