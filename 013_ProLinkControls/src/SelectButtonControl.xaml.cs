@@ -256,7 +256,7 @@ namespace ProLink.Controls
         public void SetEditable(Boolean IsEditable)
         {
             if (Dispatcher.CheckAccess())
-                Combo.IsReadOnly = IsEditable;
+                Combo.IsReadOnly = !IsEditable;
             else
                 Dispatcher.Invoke(DispatcherPriority.Normal, new SetIsEditableDelegate(SetEditable), IsEditable);
         }
