@@ -64,7 +64,7 @@ namespace ProLink.Controls
 							}
 							else
 							{
-								if (DataItem.Value.ToString() != DataItem.DeviceValue.ToString())
+								if (DataItem.DeviceValue == null || DataItem.Value.ToString() != DataItem.DeviceValue.ToString())
 								{
 									Combo.Background = Brushes.Yellow;
 								}
@@ -179,7 +179,7 @@ namespace ProLink.Controls
                 var NDDADefinition = DeviceWidget.Device.NDDADeviceConfiguration.GetDataItemTag(Definition.DataItem);
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (Context.Device.IsFeatureEnabled("IsOperatorLoggedIn") && !NDDADefinition.IsOperatorLoginStandardUse)
+                    if (NDDADefinition != null && Context.Device.IsFeatureEnabled("IsOperatorLoggedIn") && !NDDADefinition.IsOperatorLoginStandardUse)
                     {
                         if (NDDADefinition != null)
                         {
