@@ -547,8 +547,8 @@ namespace ProLink.Controls
                 if (lstSDCarditems.Count > 0 & isSDCardfound)
                 {
 
-                    // If this trigger write fails, neither a worker nor BeginTransfer is called,
-                    // and the queue stops at this file.
+                    // If this trigger write fails, no worker is started and the queue moves on
+                    // to the next file.
                     if (StatusCode.IsGood(Context.Device.Write("WriteEDCFiles", 1)))
                     {
                         Thread.Sleep(TransferOperation.BaudRateEnch4700() ? 1 : 3000);
@@ -583,6 +583,15 @@ namespace ProLink.Controls
                         OneDayWorker.DoWork += new DoWorkEventHandler(_OneDayWorker_DoWork);
 
                         OneDayWorker.RunWorkerAsync();
+                    }
+                    else
+                    {
+                        if (!TransferOperation.IsOperationCancelled)
+                        {
+                            HistorianOneDaysProgressTxt.Text = Context.ResourceProvider.GetString("HistorianFIlesNotTransferredMessage");
+                            ErrorItemList.Add(new ErrorBinding() { ErrorLabel = Context.ResourceProvider.GetString("HistorianFIlesNotTransferredMessage") + " " + Context.ResourceProvider.GetString("FileName") + ": " + _FileName, ImageSource = ProLinkPath.GetAbsoultePath("Images/Cancel.ico") });
+                        }
+                        BeginTransfer();
                     }
 
                 }
