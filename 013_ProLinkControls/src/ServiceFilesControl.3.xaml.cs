@@ -392,7 +392,7 @@ namespace ProLink.Controls
         {
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, new ServiceStartAlarmFileTransferDelegate(StartAlarmFileTransfer), FilePath, Filename, DestinationPath);
+                return (bool)this.Dispatcher.Invoke(DispatcherPriority.Normal, new ServiceStartAlarmFileTransferDelegate(StartAlarmFileTransfer), FilePath, Filename, DestinationPath);
             }
             else
             {
