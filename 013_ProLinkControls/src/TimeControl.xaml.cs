@@ -400,6 +400,10 @@ namespace ProLink.Controls
                 }
 
                 this.MouseEnter -= ProLinkLineText_MouseEnter;
+                if (DataItem != null)
+                {
+                    DataItem.PropertyChanged -= DataItem_PropertyChanged;
+                }
                 dtTime.PreviewTextInput -= OnPreviewTextInput; //MPI-7015
                 dtTime.SelectedDateTimeChanged -= dtTime_ValueChanged;
             }
