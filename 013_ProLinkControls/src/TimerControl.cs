@@ -42,6 +42,7 @@ namespace ProLink.Controls
             }
             set
             {
+                _Visible = value;
                 // Dispatched so the setter can be called from threads other than the UI thread.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
