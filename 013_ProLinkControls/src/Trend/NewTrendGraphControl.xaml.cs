@@ -242,11 +242,11 @@ namespace ProLink.Controls.Trend
             // lower chart's window.
             if (count == 0)
             {
-                xAxis.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10 * 10 * 1000 * 1000)));
+                xAxis.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10L * 10 * 1000 * 1000)));
             }
             else
             {
-                xAxis2.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10 * 10 * 1000 * 1000)));
+                xAxis2.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10L * 10 * 1000 * 1000)));
             }
 
             // The item is only recorded after its series is fully set up, because Update looks
@@ -393,7 +393,7 @@ namespace ProLink.Controls.Trend
                         {
                             yvalue = -9999;
                         }
-                        DataItemDefinition dataitemDefinition = Device.GetDataItemDefinition(value.Name);
+                        DataItemDefinition dataitemDefinition = Device.GetDataItemDefinition(item.Name);
                         string dataItemUnit = string.Empty;
                         // The unit name is looked up from the data item's Unit element. Each unit
                         // type below is handled in its own way. If none applies, the unit stays
@@ -606,8 +606,8 @@ namespace ProLink.Controls.Trend
             }
             else
             {
-                xAxis.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10 * 10 * 1000 * 1000)));
-                xAxis2.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10 * 10 * 1000 * 1000)));
+                xAxis.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10L * 10 * 1000 * 1000)));
+                xAxis2.VisibleRange = new DateRange(roundedToSec.Subtract(new TimeSpan(10 * 1000 * 1000)), roundedToSec.Add(new TimeSpan(PublishingIntervel * 10L * 10 * 1000 * 1000)));
             }
         }
 
