@@ -167,7 +167,7 @@ namespace ProLink.Controls
 
                 (cmnuRemoveVariable.Items[0] as System.Windows.Controls.MenuItem).Tag = subset;
                 cmnuRemoveVariable.Tag = subset;
-                cmnuRemoveVariable.IsOpen = false;
+                cmnuRemoveVariable.IsOpen = true;
             }
         }
         /// <summary>
