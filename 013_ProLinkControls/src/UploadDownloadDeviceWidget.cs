@@ -612,8 +612,11 @@ namespace ProLink.Controls
         void windowSizeChangedSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // For example, an ActualHeight of 400 gives a height of 345. WPF rejects a negative
-            // Height, so the widget must be taller than 55.
-            GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 55;
+            // Height, so a widget shorter than 55 keeps its current height.
+            if (ProWidgetContrl.ActualHeight >= 55)
+            {
+                GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 55;
+            }
         }
 
         /// <summary>
@@ -1336,6 +1339,14 @@ namespace ProLink.Controls
                 if (ValueContainer != null)
                 {
                     ValueContainer.ValueChanged -= ValueContainer_ValueChanged;
+                }
+                if (EventAggregator != null)
+                {
+                    var connectedEvent = EventAggregator.GetEvent<DeviceConnectedEvent>();
+                    if (connectedEvent != null)
+                    {
+                        connectedEvent.Unsubscribe(DeviceConnected);
+                    }
                 }
 
                 this.Unloaded -= UploadDownloadDeviceWidget_Unloaded;
