@@ -139,10 +139,9 @@ namespace ProLink.Controls.ViewModels
                 {
                     if (item.Children.Count > 0)
                     {
-                        // Only the first child is followed at each level, so a branch whose first
-                        // child is an empty path reports false even if a later sibling holds
-                        // items.
-                        return ContainsItems(item.Children.FirstOrDefault());
+                        // Every child is followed at each level, so a branch reports true if any
+                        // descendant holds items.
+                        return item.Children.Any(c => ContainsItems(c));
                     }
                 }
             }
