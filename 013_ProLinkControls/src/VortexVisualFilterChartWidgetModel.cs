@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using IxleRia.Controls;
@@ -419,16 +420,16 @@ namespace ProLink.Controls
                     // that are not plotted and the point that stops a series. Format 000.00 pads
                     // to three integer digits, so 2.5 is written as 002.50.
                     if (sw != null)
-                        sw.WriteLine(string.Format("{0:000.00},{1:000.00},{2:000.00}", _XAxis, ExpectedFlowSignalValuecalculation, TLvalResult));
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:000.00},{1:000.00},{2:000.00}", _XAxis, ExpectedFlowSignalValuecalculation, TLvalResult));
 
                     if (isTrigetLevelCalculation)
                     {
                         // With the Y flag the trigger level stops at the first value outside the
-                        // widened Y range. Otherwise it stops at the first X outside the widened X
-                        // range.
+                        // widened Y range or the first X beyond the widened X maximum. Otherwise it
+                        // stops at the first X outside the widened X range.
                         if (this.YaxisRangeChangePopUp == true)
                         {
-                            if ((TLvalResult <= maxYaxisValue) && (TLvalResult >= minYaxisValue))
+                            if ((TLvalResult <= maxYaxisValue) && (TLvalResult >= minYaxisValue) && (_XAxis <= maxXaxisValue))
                             {
                                 this.TriggerLevelSeries.Add(new XYPoint { X = _XAxis, Y = TLvalResult });
                             }
@@ -623,9 +624,9 @@ namespace ProLink.Controls
                             if (this.YaxisRangeChangePopUp == true)
                             {
                                 // With the Y flag, a flow value outside either decade-rounded
-                                // limit stops the series. This includes a value below the minimum
-                                // at the very first X of 0.1.
-                                if (ExpectedFlowSignalValuecalculation <= maxYAxisRangemultipleValue && minYAxisRangemultipleValue <= ExpectedFlowSignalValuecalculation)
+                                // limit, or an X above the rounded X maximum, stops the series.
+                                // This includes a value below the minimum at the very first X of 0.1.
+                                if (ExpectedFlowSignalValuecalculation <= maxYAxisRangemultipleValue && minYAxisRangemultipleValue <= ExpectedFlowSignalValuecalculation && _XAxis <= maxYAxisIterationValue)
                                 {
                                     this.ExpectedFlowSignalSeries.Add(new XYPoint { X = _XAxis, Y = ExpectedFlowSignalValuecalculation });
                                 }
@@ -672,16 +673,17 @@ namespace ProLink.Controls
                     }
 
                     if (sw != null)
-                        sw.WriteLine(string.Format("{0:000.00},{1:000.00},{2:000.00}", _XAxis, ExpectedFlowSignalValuecalculation, TLvalResult));
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:000.00},{1:000.00},{2:000.00}", _XAxis, ExpectedFlowSignalValuecalculation, TLvalResult));
 
                     if (isTrigetLevelCalculation)
                     {
                         if (this.YaxisRangeChangePopUp == true)
                         {
 
-                            // A trigger level above the rounded maximum stops the series; one
-                            // below the rounded minimum is skipped and the run continues.
-                            if (TLvalResult <= maxYAxisRangemultipleValue)
+                            // A trigger level above the rounded maximum, or an X above the rounded
+                            // X maximum, stops the series; a level below the rounded minimum is
+                            // skipped and the run continues.
+                            if (TLvalResult <= maxYAxisRangemultipleValue && _XAxis <= maxYAxisIterationValue)
                             {
                                 if (minYAxisRangemultipleValue <= TLvalResult)
                                 {
