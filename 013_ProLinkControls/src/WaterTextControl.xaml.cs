@@ -556,7 +556,7 @@ namespace ProLink.Controls
             {
                 IsControlKeyDown = false;
             }
-            if (IsControlKeyDown && Key.V == e.Key)
+            if (Key.V == e.Key && Keyboard.Modifiers == ModifierKeys.Control)
             {
                 this.OnDataChanged();
             }
