@@ -631,9 +631,8 @@ namespace ProLink.Controls
                         }
                         else
                         {
-                            // For real and imaginary items, printItem.Value is passed before it
-                            // has been set on this item.
-                            printItem.Value = string.Format("{0:0.00000}", dataItem1.GetAngularConvertedText(printItem.Value));
+                            // For real and imaginary items, the item's value is converted.
+                            printItem.Value = string.Format("{0:0.00000}", dataItem1.GetAngularConvertedText(dataItem1.Value));
                         }
                     }
                     printGroup.Items.Add(printItem);
@@ -846,9 +845,11 @@ namespace ProLink.Controls
         {
             var region = (Context.Device as IDeviceUI)._regionManager.Regions["DeviceRegion"];
             string DeviceViewName = Context.Device.DataSource.Identity.UID.ToString();
-            // A direct cast. If the view is not registered, parentView is null and the next line
-            // throws, unlike IsWidgetMaximized, which checks for null.
+            // A direct cast. If the view is not registered, parentView is null and the click
+            // does nothing, as in IsWidgetMaximized, which also checks for null.
             DeviceDashboardView parentView = (DeviceDashboardView)region.GetView(DeviceViewName + "DeviceBasePanel");
+            if (parentView == null)
+                return;
 
             // The flag is set from the state before the toggle: a visible top grid means this
             // click maximizes, so the tooltip switches to Restore. This line must run before
