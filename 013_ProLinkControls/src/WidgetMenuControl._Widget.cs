@@ -215,7 +215,7 @@ namespace ProLink.Controls
         {
             List<MenuItem> collection = new List<MenuItem>();
 
-            foreach (var l1obj in parentMenuItem.Items)
+            foreach (var l1obj in menuItem.Items)
             {
                 var newParentItem = l1obj as MenuItem;
                 if (newParentItem != null)
@@ -250,9 +250,9 @@ namespace ProLink.Controls
                 var l1 = rootMenuItem as MenuItem;
                 if (l1 != null)
                 {
-                    foreach (var l1obj in l1.Items)
+                    foreach (var l1obj in l1.Items.OfType<MenuItem>().ToList())
                     {
-                        var parentMenuItem = rootMenuItem as MenuItem;
+                        var parentMenuItem = l1obj as MenuItem;
                         if (parentMenuItem != null)
                             PreProcessMenu(l1, parentMenuItem);
                     }
