@@ -805,8 +805,8 @@ namespace ProLink.Controls
         }
 
         /// <summary>
-        /// Only stack entries are closed and disposed here. Tabbed widgets are only removed from
-        /// Items further down.
+        /// Stack entries and tabbed widgets are closed and disposed here. The tabs are then removed
+        /// from Items further down.
         /// </summary>
         private void Dispose(bool disposable)
         {
@@ -825,6 +825,20 @@ namespace ProLink.Controls
                         }
                     }
                     _WidgetStack.Clear();
+                }
+
+                if (LstTabIItem != null)
+                {
+                    foreach (var tabItem in LstTabIItem)
+                    {
+                        IWidget tabWidget = tabItem.Content as IWidget;
+                        if (tabWidget != null)
+                        {
+                            tabWidget.Close();
+                            tabWidget.Dispose();
+                        }
+                    }
+                    LstTabIItem.Clear();
                 }
 
                 if (_TabBackgroundSetter != null)
