@@ -209,6 +209,12 @@ namespace ProLink.Controls
 
         public void RemoveAll()
         {
+            foreach (IWidget widget in this._WidgetStack)
+            {
+                if (widget != null)
+                    widget.Close();
+            }
+            this._WidgetStack.Clear();
             this.Content = null;
         }
 
