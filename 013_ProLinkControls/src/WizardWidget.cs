@@ -877,11 +877,11 @@ namespace ProLink.Controls
                         // IF this is not the last one, move to the next widget.
                         _CurrentWidget = _CurrentWidget.Next;
                         OnNext();
-                    }
-                    if (_CurrentWidget != null)
-                    {
-                        // reset back to original.
-                        _CurrentWidget = _CurrentWidget.Previous;
+                        if (_CurrentWidget != null)
+                        {
+                            // reset back to original.
+                            _CurrentWidget = _CurrentWidget.Previous;
+                        }
                     }
                 }
             }
@@ -889,7 +889,7 @@ namespace ProLink.Controls
 
         /// <summary>
         /// Walks the list and _CurrentWidget together, so the current node ends up on the page that
-        /// matches. Pages never launched have no WidgetDef, so only built pages can be selected.
+        /// matches. Pages are matched by their launch name, so a page not yet built is built here.
         /// </summary>
         public void LaunchSelectedWidget(string name)
         {
@@ -897,7 +897,7 @@ namespace ProLink.Controls
 
             foreach (WidgetData wid in _WidgetList)
             {
-                if (wid.WidgetDef.Name == name)
+                if (wid.LaunchWidgetDef.Name == name)
                 {
                     this.LaunchWidget(wid);
                     SetButtonState();
