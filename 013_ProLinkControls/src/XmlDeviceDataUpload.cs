@@ -36,6 +36,7 @@ namespace ProLink.Controls
         private bool _CPCEQNumber;
         private  UploadDownloadModel viewModel;
         public Configuration _ModbusConfiguration;
+        private bool _ModbusConfigurationLoadAttempted;
 
         /// <summary>
         /// Constructor
@@ -900,14 +901,30 @@ namespace ProLink.Controls
                     // configuration file, which is loaded once and then reused for later items.
                     if (Device.IsFeatureEnabled("IsModbus") || Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline"))
                     {
-                        if(_ModbusConfiguration == null)
-                            LoadModbusConfiguration();
-                        Section dataSection = _ModbusConfiguration.GetSection("dataItemSection");
-                        xmlAttribute = document.CreateAttribute("AlertIndex");
-                        var item_ = dataSection.GetElement(item.ItemName) as ModbusAlarmIndexedDataItemDefinition;
-                        item.AlertIndex = Convert.ToString(item_.Index);
-                        xmlAttribute.Value = item.AlertIndex;
-                        xmlElement.Attributes.Append(xmlAttribute);
+                        try
+                        {
+                            if(_ModbusConfiguration == null && !_ModbusConfigurationLoadAttempted)
+                            {
+                                _ModbusConfigurationLoadAttempted = true;
+                                LoadModbusConfiguration();
+                            }
+                            if (_ModbusConfiguration != null)
+                            {
+                                Section dataSection = _ModbusConfiguration.GetSection("dataItemSection");
+                                var item_ = dataSection.GetElement(item.ItemName) as ModbusAlarmIndexedDataItemDefinition;
+                                if (item_ != null)
+                                {
+                                    xmlAttribute = document.CreateAttribute("AlertIndex");
+                                    item.AlertIndex = Convert.ToString(item_.Index);
+                                    xmlAttribute.Value = item.AlertIndex;
+                                    xmlElement.Attributes.Append(xmlAttribute);
+                                }
+                            }
+                        }
+                        catch (Exception alertEx)
+                        {
+                            log.Error("Exception occurred reading alert index in WriteItem", alertEx);
+                        }
                     }
                     // HART devices take the alert index from the parameter definition in the
                     // extension reply of the command that reads the item. Any missing link in that
