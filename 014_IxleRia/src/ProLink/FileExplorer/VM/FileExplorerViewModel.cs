@@ -40,7 +40,7 @@ namespace ProLink.FileExplorer.VM
 
         private bool _IsFilesLoading = true;
 
-        private bool _IsTappedAllowed;
+        private bool _IsTappedAllowed = true;
         private bool _ShowGrid;
         private bool _ShowList;
         private bool _isMultiple;
@@ -453,7 +453,10 @@ namespace ProLink.FileExplorer.VM
                             // Asset folders take their contents from Files instead of reading the
                             // disk, then extend the breadcrumbs.
                             FileList = SelectedFile.Files;
-                            FilePathList.Last().Data.IsBold = false;
+                            if (FilePathList == null)
+                                FilePathList = new FileLists();
+                            else
+                                FilePathList.Last().Data.IsBold = false;
                             FilePathList.Add(SelectedFile, false);
                             OnPropertyChanged(nameof(FilePathList));
                         }
@@ -672,8 +675,8 @@ namespace ProLink.FileExplorer.VM
         {
             if (!string.IsNullOrEmpty(filePath))
             {
-                // Splits only on "/" and returns the first two dot-separated parts. For example,
-                // "x/a.b.c" gives ("a", "b"). It returns null when the last segment has no dot or
+                // Splits only on "/" and returns the part before the last dot and the part after it.
+                // For example, "x/a.b.c" gives ("a.b", "c"). It returns null when the last segment has no dot or
                 // the input is null or empty.
                 var splitpath = filePath.Split("/");
                 if (splitpath?.Length > 0)
@@ -681,7 +684,7 @@ namespace ProLink.FileExplorer.VM
                     var fileSplit = splitpath[splitpath.Length - 1].Split(".");
                     if (fileSplit?.Length > 1)
                     {
-                        return new Tuple<string, string>(fileSplit[0], fileSplit[1]);
+                        return new Tuple<string, string>(string.Join(".", fileSplit, 0, fileSplit.Length - 1), fileSplit[fileSplit.Length - 1]);
                     }
                 }
             }
@@ -771,9 +774,8 @@ namespace ProLink.FileExplorer.VM
 
         private bool IsValidatFileForSelectedExtension(FileDetails fileDetails)
         {
-            // Only Matrix, Xml, Spare, Xfer and Cfg can match. Every other type, including All,
-            // returns false, so asset files are dropped for those types while folders are kept by
-            // the callers.
+            // Typed filters match by extension. Every other type, including All, accepts any file
+            // with an extension, while folders are kept by the callers.
             bool isAvailable = false;
             var GetFilename = GetFileNameExtention(fileDetails.FileName);
             if (GetFilename != null)
@@ -795,6 +797,18 @@ namespace ProLink.FileExplorer.VM
                         break;
                     case ProLinkFileType.Cfg:
                         isAvailable = GetFilename.Item2.ToLower() == "cfg";
+                        break;
+                    case ProLinkFileType.Txt:
+                        isAvailable = GetFilename.Item2.ToLower() == "txt";
+                        break;
+                    case ProLinkFileType.Csv:
+                        isAvailable = GetFilename.Item2.ToLower() == "csv";
+                        break;
+                    case ProLinkFileType.Pcfg:
+                        isAvailable = GetFilename.Item2.ToLower() == "pcfg";
+                        break;
+                    default:
+                        isAvailable = true;
                         break;
 
                 }
@@ -891,7 +905,7 @@ namespace ProLink.FileExplorer.VM
                                     FileSize = (file.Length / 1000).ToString() + " Kbs",
                                     DateNTime = file.CreationTime.ToLongDateString(),
                                     LastModifieddateTime = file.LastWriteTime,
-                                    FileName = GetFilename.Item1
+                                    FileName = GetFilename?.Item1 ?? file.Name
                                 };
                                 fileLists.Add(detail, false);
                             }
