@@ -681,7 +681,7 @@ namespace ProLink.FileExplorer.VM
                                             {
                                                 var status = _Device.Write(upDownWriteItem.Name, i);
                                                 FileTransferOperation.ItemTransferStatus = $"{stringProvider.GetString("ItemTransfered")} - {stringProvider.GetString(itemtoWrite.Label)} : {stringProvider.GetString("Good")}";
-                                                if (!StatusCode.IsGood(status))
+                                                if (!StatusCode.IsGood(status) && _Device.IsFeatureEnabled("IsHart"))
                                                 {
                                                     DiagnosticInfoCollection errors = new DiagnosticInfoCollection();
                                                     ItemValue item;
@@ -691,7 +691,7 @@ namespace ProLink.FileExplorer.VM
                                                     itemValuesToWrite.Add(item);
                                                     item = new ItemValue("ModbusOverHartStartingAddress", upDownWriteItem.Address);
                                                     itemValuesToWrite.Add(item);
-                                                    item = new ItemValue("ModbusDataValue", upDownWriteItem.value);
+                                                    item = new ItemValue("ModbusDataValue", i);
                                                     itemValuesToWrite.Add(item);
                                                     ItemResultCollection results = new ItemResultCollection();
                                                     _Device.Write(new OperationContext(), itemValuesToWrite, out results, out errors);
@@ -1058,8 +1058,7 @@ namespace ProLink.FileExplorer.VM
             {
                 status = false;
             }
-
-            if (StatusCode.IsGood(WriteConfigurationFile()))
+            else if (StatusCode.IsGood(WriteConfigurationFile()))
             {
                 if (StatusCode.IsGood(_Device.Write("RestoreConfigFile", 1)))
                 {
