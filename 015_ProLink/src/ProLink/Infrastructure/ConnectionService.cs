@@ -548,6 +548,7 @@ namespace ProLink.Infrastructure
             }
             catch (Exception e)
             {
+                device1 = null;
                 ret = StatusCode.Bad;
                 log.Error("Error while creating ClientNDDADEvice object", e);
                 DiagnosticInfo info = new DiagnosticInfo();
