@@ -31,6 +31,7 @@ namespace ProLink.Infrastructure
         readonly ILog _Log = LogManager.GetLogger(typeof(DisplayAlert));
         private int _RequestId;
         TaskCompletionSource<string> _CompletionSource;
+        private readonly List<TaskCompletionSource<string>> _PendingSources = new List<TaskCompletionSource<string>>();
 
         public Task<string> Show(string message, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, null, false, null, null, null, imageType, isHtmlString);
         public Task<string> Show(string message, string title, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, null, null, null, imageType, isHtmlString);
@@ -97,6 +98,13 @@ namespace ProLink.Infrastructure
                         dialog?.Dismiss();
                     }
                     _DialogsList.Clear();
+                    var pending = _PendingSources.ToList();
+                    _PendingSources.Clear();
+                    Interlocked.Exchange(ref _CompletionSource, null);
+                    foreach (var source in pending)
+                    {
+                        source.TrySetResult(null);
+                    }
                 }
                 else
                 {
@@ -168,12 +176,14 @@ namespace ProLink.Infrastructure
              string PositiveButton = null, string NegativeButton = null, string NeutralButton = null,
              MessageBoxImage MessageImage = MessageBoxImage.None, bool isHtmlString = false)
         {
-            // A new completion source is installed only when none is pending. If one is, the call
-            // is logged and the new dialog shares the earlier task.
-            if (Interlocked.CompareExchange(ref _CompletionSource, new TaskCompletionSource<string>(this.GetRequestId()), null) != null)
+            // Each dialog gets its own completion source; if another is still pending, the call
+            // is logged.
+            var completionSource = new TaskCompletionSource<string>(this.GetRequestId());
+            if (Interlocked.Exchange(ref _CompletionSource, completionSource) != null)
             {
                 PLog.LogManager.GetLogger("DisplyAlert").Info(_InValidOperationException);
             }
+            _PendingSources.Add(completionSource);
 
             AlertDialog.Builder alert = new AlertDialog.Builder(InitializeInfrastructure.AndroidContext);
 
@@ -198,11 +208,12 @@ namespace ProLink.Infrastructure
                 button.Text = PositiveButton;
                 button.Click += delegate (object senderAlert, EventArgs args)
                 {
-                    // Swapping the source to null lets the first tap complete the task and frees
-                    // the slot for the next dialog; later taps find null and do nothing.
-                    var tcs = Interlocked.Exchange(ref _CompletionSource, null);
-
-                    tcs?.SetResult(PositiveButton);
+                    // Each dialog completes only its own task; the first tap sets the result and
+                    // later taps do nothing.
+                    var tcs = completionSource;
+                    Interlocked.CompareExchange(ref _CompletionSource, null, tcs);
+                    _PendingSources.Remove(tcs);
+                    tcs.TrySetResult(PositiveButton);
                     // Dismisses the newest tracked dialog, which is this alert only if nothing was
                     // shown after it.
                     var dialog = _DialogsList.LastOrDefault();
@@ -220,9 +231,10 @@ namespace ProLink.Infrastructure
                 button.Text = NegativeButton;
                 button.Click += delegate (object senderAlert, EventArgs args)
                 {
-                    var tcs = Interlocked.Exchange(ref _CompletionSource, null);
-
-                    tcs?.SetResult(NegativeButton);
+                    var tcs = completionSource;
+                    Interlocked.CompareExchange(ref _CompletionSource, null, tcs);
+                    _PendingSources.Remove(tcs);
+                    tcs.TrySetResult(NegativeButton);
                     var dialog = _DialogsList.LastOrDefault();
                     if (dialog != null)
                     {
@@ -239,9 +251,10 @@ namespace ProLink.Infrastructure
                 button.Text = NeutralButton;
                 button.Click += delegate (object senderAlert, EventArgs args)
                 {
-                    var tcs = Interlocked.Exchange(ref _CompletionSource, null);
-
-                    tcs?.SetResult(NeutralButton);
+                    var tcs = completionSource;
+                    Interlocked.CompareExchange(ref _CompletionSource, null, tcs);
+                    _PendingSources.Remove(tcs);
+                    tcs.TrySetResult(NeutralButton);
                     var dialog = _DialogsList.LastOrDefault();
                     if (dialog != null)
                     {
@@ -256,8 +269,8 @@ namespace ProLink.Infrastructure
             // thread, as ProlinkMessageBox is.
             var okDialog = alert.Show();
             _DialogsList.Add(okDialog);
-            // With no buttons, nothing ever completes this task unless a later dialog's tap does.
-            return _CompletionSource.Task;
+            // With no buttons, only HideLoading(true) completes this task.
+            return completionSource.Task;
         }
     }
 }
