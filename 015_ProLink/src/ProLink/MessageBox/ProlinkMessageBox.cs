@@ -50,7 +50,7 @@ namespace ProLink.MessageBox
                             var result = await DisplayAlert.Show(message, title, ProLinkMessageBoxButtonTitle.OK, ProLinkMessageBoxButtonTitle.Cancel, imageType, isHtmlString);
                             // Anything other than the OK caption, including a null reply, is
                             // treated as Cancel.
-                            MessageBoxResults = result.Equals(ProLinkMessageBoxButtonTitle.OK) ? MessageBoxResults.OK : MessageBoxResults.Cancel;
+                            MessageBoxResults = result == ProLinkMessageBoxButtonTitle.OK ? MessageBoxResults.OK : MessageBoxResults.Cancel;
                             taskCompletionSource.SetResult(MessageBoxResults);
                         });
                         break;
@@ -58,7 +58,7 @@ namespace ProLink.MessageBox
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                         {
                             var result = await DisplayAlert.Show(message, title, ProLinkMessageBoxButtonTitle.Yes, ProLinkMessageBoxButtonTitle.No, imageType, isHtmlString);
-                            MessageBoxResults = result.Equals(ProLinkMessageBoxButtonTitle.Yes) ? MessageBoxResults.Yes : MessageBoxResults.No;
+                            MessageBoxResults = result == ProLinkMessageBoxButtonTitle.Yes ? MessageBoxResults.Yes : MessageBoxResults.No;
                             taskCompletionSource.SetResult(MessageBoxResults);
                         });
                         break;
@@ -90,7 +90,7 @@ namespace ProLink.MessageBox
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                         {
                             var result = await DisplayAlert.Show(message, title, ProLinkMessageBoxButtonTitle.Apply, ProLinkMessageBoxButtonTitle.Discard, imageType, isHtmlString);
-                            MessageBoxResults = result.Equals(ProLinkMessageBoxButtonTitle.Apply) ? MessageBoxResults.Apply : MessageBoxResults.Discard;
+                            MessageBoxResults = result == ProLinkMessageBoxButtonTitle.Apply ? MessageBoxResults.Apply : MessageBoxResults.Discard;
                             taskCompletionSource.SetResult(MessageBoxResults);
                         });
                         break;
@@ -121,7 +121,7 @@ namespace ProLink.MessageBox
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                         {
                             var result = await DisplayAlert.Show(message, title, ProLinkMessageBoxButtonTitle.Continue, ProLinkMessageBoxButtonTitle.Abort, imageType, isHtmlString);
-                            MessageBoxResults = result.Equals(ProLinkMessageBoxButtonTitle.Continue) ? MessageBoxResults.Continue : MessageBoxResults.Abort;
+                            MessageBoxResults = result == ProLinkMessageBoxButtonTitle.Continue ? MessageBoxResults.Continue : MessageBoxResults.Abort;
                             taskCompletionSource.SetResult(MessageBoxResults);
                         });
                         break;
