@@ -172,8 +172,7 @@ namespace ProLink.OpcUa.Client
 
             try
             {
-                // Exceptions from the call are swallowed, so a failed call looks to callers like
-                // an empty result: false, -1, an empty string or a null identity.
+                // Exceptions from the call are logged and passed on to the caller.
                 response = Session.Call(null, methodRequestCollection, out methodResultCollection, out diagnosticInfoCollection);
 
                 if (Opc.Ua.StatusCode.IsGood(response.ServiceResult)
@@ -190,8 +189,8 @@ namespace ProLink.OpcUa.Client
             }
             catch (Exception ex)
             {
-
-                
+                log.Error("Server method call failed", ex);
+                throw;
             }
 
 
@@ -270,10 +269,16 @@ namespace ProLink.OpcUa.Client
         public override void Stop()
         {
             // The server is told to stop first, and then the local flags are cleared so the
-            // Connect() polling loop exits on its next pass.
-            StopConnect(_ConnectionId.ToString());
-            _IsInProgress = false;
-            CancelOperation = true;
+            // Connect() polling loop exits on its next pass, also when the server call fails.
+            try
+            {
+                StopConnect(_ConnectionId.ToString());
+            }
+            finally
+            {
+                _IsInProgress = false;
+                CancelOperation = true;
+            }
         }
 
         private DeviceIdentity GetDeviceIdentifier()
@@ -478,8 +483,7 @@ namespace ProLink.OpcUa.Client
         }
 
         /// <summary>
-        /// This calls the GetConnectionProperties method, not GetConnectedDeviceIdentifier, so it
-        /// returns the raw properties string.
+        /// This calls the GetConnectedDeviceIdentifier method and returns its raw string.
         /// </summary>
         public string GetConnectedDeviceIdentifier()
         {
@@ -488,7 +492,7 @@ namespace ProLink.OpcUa.Client
             var variantInputArgumentCollection = new VariantCollection { connectionIdVariant };
             VariantCollection outputVariantCollection;
             DiagnosticInfoCollection diagnosticInfoCollection;
-            CallMethod(_ConnectionObjectNodeId, _GetConnectionPropertiesMethodNodeId, variantInputArgumentCollection, out outputVariantCollection, out diagnosticInfoCollection);
+            CallMethod(_ConnectionObjectNodeId, _GetDeviceIdentifierMethodNodeId, variantInputArgumentCollection, out outputVariantCollection, out diagnosticInfoCollection);
             if (outputVariantCollection != null && outputVariantCollection.Count > 0)
             {
                 var variant = outputVariantCollection[0];
