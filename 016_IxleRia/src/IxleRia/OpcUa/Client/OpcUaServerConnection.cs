@@ -329,8 +329,13 @@ namespace ProLink.OpcUa.Client
                 // pick the first available endpoint by default.
                 if (selectedEndpoint == null && endpoints.Count > 0)
                 {
-                    // This fallback ignores both the scheme match and the useSecurity flag.
+                    // This fallback ignores both the scheme match and the useSecurity flag; taking
+                    // an unsecured endpoint despite the request is logged.
                     selectedEndpoint = endpoints[0];
+                    if (useSecurity && selectedEndpoint.SecurityMode == MessageSecurityMode.None)
+                    {
+                        log.Warn("No secured endpoint found, using the unsecured endpoint " + selectedEndpoint.EndpointUrl);
+                    }
                 }
             }
 
@@ -386,7 +391,7 @@ namespace ProLink.OpcUa.Client
             Configuration = configuration;
 
             // The session always asks for a secured endpoint. If none exists, SelectEndpoint falls
-            // back to the first endpoint listed.
+            // back to the first endpoint listed and logs a warning when it is unsecured.
             EndpointDescription endpoint = SelectEndpoint(connectionUrl, true);
 
             // A null identity opens the session as an anonymous user.
@@ -454,7 +459,7 @@ namespace ProLink.OpcUa.Client
 
             CallMethodResultCollection results = new CallMethodResultCollection();
 
-            // This empty header is what gets returned when Session.Call throws.
+            // This header, marked bad, is what gets returned when Session.Call throws.
             ResponseHeader rh = new ResponseHeader();
 
             try
@@ -476,8 +481,10 @@ namespace ProLink.OpcUa.Client
                     outputArgumentCollection = results[0].OutputArguments;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.Error("OPC UA method call failed", e);
+                rh.ServiceResult = Opc.Ua.StatusCodes.BadUnexpectedError;
             }
 
 
@@ -503,6 +510,10 @@ namespace ProLink.OpcUa.Client
             // The method is called on the Network object with no input arguments.
             rh = CallMethod(NetworkNodeId, _PortStatusMethodNodeId, inputArgumentCollection,
                                     out outputArgumentcollection, out diagnosticInfo);
+            if (Opc.Ua.StatusCode.IsBad(rh.ServiceResult))
+            {
+                retValue = new StatusCode(rh.ServiceResult.Code);
+            }
             if (null != outputArgumentcollection && outputArgumentcollection.Count > 0)
             {
                 Variant val = outputArgumentcollection[0];
