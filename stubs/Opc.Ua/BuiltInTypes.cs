@@ -327,7 +327,9 @@ namespace Opc.Ua
         public static readonly NodeId Boolean = new NodeId(1u);
         public static readonly NodeId Byte = new NodeId(3u);
         public static readonly NodeId Int16 = new NodeId(4u);
+        public static readonly NodeId UInt16 = new NodeId(5u);
         public static readonly NodeId Int32 = new NodeId(6u);
+        public static readonly NodeId UInt32 = new NodeId(7u);
         public static readonly NodeId Float = new NodeId(10u);
         public static readonly NodeId String = new NodeId(12u);
         public static readonly NodeId Guid = new NodeId(14u);

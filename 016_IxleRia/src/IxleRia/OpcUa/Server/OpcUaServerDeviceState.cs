@@ -47,7 +47,7 @@ namespace ProLink.OpcUa.Server
             NamespaceUris.Append(namespaceUri);
             this.DisplayName = new LocalizedText(dataSource.Identity.DeviceID);
             this.EventNotifier = 0;
-            this.TypeDefinitionId = Opc.Ua.NodeId.Create(1u, namespaceUri, NamespaceUris);
+            this.TypeDefinitionId = GetDefaultTypeDefinitionId(context.NamespaceUris);
             this.OnValidate = ValidateController;
             // add the address space
             Initialize(nddaNodeId, dataSource, m_DeviceMap);
@@ -117,8 +117,8 @@ namespace ProLink.OpcUa.Server
                 case "Byte": typeId = DataTypeIds.Byte; break;
                 case "Bool": typeId = DataTypeIds.Boolean; break;
                 case "Float": typeId = DataTypeIds.Float; break;
-                case "UInt16": typeId = DataTypeIds.Int16; break;
-                case "UInt32": typeId = DataTypeIds.Int32; break;
+                case "UInt16": typeId = DataTypeIds.UInt16; break;
+                case "UInt32": typeId = DataTypeIds.UInt32; break;
                 case "String": typeId = DataTypeIds.String; break;
             }
             
