@@ -162,9 +162,7 @@ namespace ProLink.OpcUa.Server
         {
             Guard.ArgumentNotNull(requestHeader, "requestHeader");
             Guard.ArgumentNotNull(clientSignature, "clientSignature");
-            // Guard.CollectionNotNullOrEmpty makes an empty locale list fail before the base
-            // session activation runs.
-            Guard.CollectionNotNullOrEmpty(localeIds, "localeIds");
+            // An empty or missing locale list is passed on to the base session activation.
             Guard.ArgumentNotNull(userIdentityToken, "userIdentityToken");
             Guard.ArgumentNotNull(userTokenSignature, "userTokenSignature");
             return base.ActivateSession(requestHeader, clientSignature, clientSoftwareCertificates, localeIds, userIdentityToken, userTokenSignature, out serverNonce, out certificateResults, out certificateDiagnosticInfos);
@@ -193,12 +191,15 @@ namespace ProLink.OpcUa.Server
                // may still use. The loop runs only after the base CloseSession has returned. An
                // exception from one device skips the remaining keys, because the try encloses the
                // whole loop.
+               lock (m_lock)
+               {
                string[] keys= m_DeviceDataMap.Keys.ToArray();
                 foreach (string key in keys)
                 {
                     var valcontext = new SystemContext(context);
                     m_DeviceDataMap[key].Disconnect(valcontext);
                 }
+               }
             }
             catch (Exception ex)
             {
@@ -243,6 +244,8 @@ namespace ProLink.OpcUa.Server
             // own DeviceID. On an identity match the stored device state is reconnected and the
             // method returns at once. In that case the passed data source is neither stored nor
             // disconnected.
+            lock (m_lock)
+            {
             if (m_DeviceDataMap.ContainsKey(dataSource.Identity.DeviceID))
             {
                 deviceData = m_DeviceDataMap[dataSource.Identity.DeviceID];
@@ -268,6 +271,7 @@ namespace ProLink.OpcUa.Server
             }
 
             deviceData.Connect(null);
+            }
 
             return status;
         }
@@ -285,6 +289,8 @@ namespace ProLink.OpcUa.Server
                     ProLink.Core.StatusCode status = ProLink.Core.StatusCode.Good;
 
                     OpcUaServerDeviceState deviceData = null;
+                    lock (m_lock)
+                    {
                     if (m_DeviceDataMap.ContainsKey(dataSource.Identity.DeviceID))
                     {
                         deviceData = m_DeviceDataMap[dataSource.Identity.DeviceID];
@@ -304,6 +310,7 @@ namespace ProLink.OpcUa.Server
                     }
 
                     deviceData.Connect(sessionId);
+                    }
 
                     return status;
          }
@@ -327,6 +334,7 @@ namespace ProLink.OpcUa.Server
             // An unknown device id is not an error; the method returns Good. The device entry
             // stays in the map after Disconnect, so a later setup call finds it again and
             // reconnects it.
+            lock (m_lock)
             if (m_DeviceDataMap.ContainsKey(deviceID))
             {
                 deviceData = m_DeviceDataMap[deviceID];
@@ -341,6 +349,7 @@ namespace ProLink.OpcUa.Server
         // comes from the data source.
         status = -1;
 
+            lock (m_lock)
             if (m_DeviceDataMap.ContainsKey(deviceID))
             {
                 OpcUaServerDeviceState deviceData = null;
@@ -378,6 +387,7 @@ namespace ProLink.OpcUa.Server
 
             status = string.Empty;
             errorInformation = string.Empty;
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 IDeviceFinder deviceFinder = null;
@@ -402,6 +412,7 @@ namespace ProLink.OpcUa.Server
 
             DeviceIdentifierList deviceList = new DeviceIdentifierList();
 
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 IDeviceFinder deviceFinder = null;
@@ -427,6 +438,7 @@ namespace ProLink.OpcUa.Server
             log.Debug("StopPollMethodHandler() -- Poll ID" + pollID);
             result = string.Empty;
 
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 IDeviceFinder deviceFinder = null;
@@ -457,6 +469,7 @@ namespace ProLink.OpcUa.Server
             IDeviceFinder deviceFinder = ChannelFactory.GetDeviceFinder(NamedProperties.Split(connectionParameter));
             deviceFinder.Initialize(NamedProperties.Split(connectionParameter));
 
+            lock (m_lock)
             _PollDeviceFinderMap[pollID] = deviceFinder;
 
             return ServiceResult.Good;
@@ -466,6 +479,7 @@ namespace ProLink.OpcUa.Server
             diagnosticInfo = string.Empty;
             statusCode = 0;
 
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 IDeviceFinder deviceFinder = _PollDeviceFinderMap[pollID];
@@ -493,6 +507,7 @@ namespace ProLink.OpcUa.Server
             log.Debug("IsPollInProgressMethodHandler() -- Poll ID" + pollID);
             result = false;
 
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 IDeviceFinder deviceFinder = null;
@@ -511,6 +526,7 @@ namespace ProLink.OpcUa.Server
             timeRemaining = 0;
 
             IDeviceFinder deviceFinder = null;
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 _PollDeviceFinderMap.TryGetValue(pollID, out deviceFinder);
@@ -530,6 +546,7 @@ namespace ProLink.OpcUa.Server
 
             ProLink.Core.DiagnosticInfoCollection diagnosticInfoCollection = new ProLink.Core.DiagnosticInfoCollection();
 
+        lock (m_lock)
         if (_PollDeviceFinderMap.ContainsKey(pollID))
         {
             _PollDeviceFinderMap.TryGetValue(pollID, out deviceFinder);
@@ -553,6 +570,7 @@ namespace ProLink.OpcUa.Server
             IDeviceFinder deviceFinder = null;
 
             errorString = string.Empty;
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollID))
             {
                 _PollDeviceFinderMap.TryGetValue(pollID, out deviceFinder);
@@ -766,6 +784,7 @@ namespace ProLink.OpcUa.Server
 
             // If the poll id is unknown, deviceInfo keeps the value the caller passed in, because
             // this method never resets it.
+            lock (m_lock)
             if (_PollDeviceFinderMap.ContainsKey(pollId))
             {
                 IDeviceFinder deviceFinder = _PollDeviceFinderMap[pollId];
