@@ -51,15 +51,14 @@ namespace Prolink.Shell.Connection.Model
         }
 
         /// <summary>
-        /// Returns 0 only when both names match; any other object, null included, gives 1.
+        /// Returns 0 only when both names match, otherwise orders by name; any other object, null included, gives 1.
         /// </summary>
         public int CompareTo(object obj)
         {
             if (obj is SelectionModel)
             {
                 SelectionModel selectionModelObj = obj as SelectionModel;
-                if (this.Name == selectionModelObj.Name)
-                    return (0);
+                return string.CompareOrdinal(this.Name, selectionModelObj.Name);
             }
 
             return 1;
@@ -82,7 +81,7 @@ namespace Prolink.Shell.Connection.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Name == null ? 0 : Name.GetHashCode();
         }
         public override string ToString()
         {
