@@ -456,25 +456,26 @@ namespace Prolink.Shell.Connection.Model
                         SsidTag = ssid;
                     }
                     ConnectionStatus = LoadComboBoxData(Device.Identity.ConnectionType);
-                    if (ConnectionStatus == "Connected")
+                    if (ConnectionStatus == GetString("Physical_Connection"))
                     {
                         image = Application.Current.Resources["PhysicalDevice"].ToString();
+                        InActivity = false;
                     }
                 }
             }
             else
             {
                 ConnectionStatus = LoadComboBoxData(Device.Identity.ConnectionType);
-                if (ConnectionStatus == "Connected")
+                if (ConnectionStatus == GetString("Physical_Connection"))
                 {
                     image = Application.Current.Resources["PhysicalDevice"].ToString();
                     InActivity = false;
                 }
-                else if (ConnectionStatus == "Simulated")
+                else if (ConnectionStatus == GetString("Simulation_Connection"))
                 {
                     image = Application.Current.Resources["SimulatedDeviceIcon"].ToString();
                 }
-                else if (ConnectionStatus == "Offline")
+                else if (ConnectionStatus == GetString("Offline_Connection"))
                 {
                     image = Application.Current.Resources["OfflineDeviceIcon"].ToString();
                 }
