@@ -66,7 +66,10 @@ namespace Prolink.Shell.Connection.Pages
             }
             else
             {
-                return base.OnBackButtonPressed();
+                var handled = base.OnBackButtonPressed();
+                if (!handled && isDeviceConnected)
+                    devices.StartAllSubscription();
+                return handled;
             }
         }
     }
