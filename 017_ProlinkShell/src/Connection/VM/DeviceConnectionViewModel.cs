@@ -533,13 +533,17 @@ namespace Prolink.Shell.Connection.VM
                 {
                     ProLinkSettings.Connection.ConnectionType = ConnectionType.Name;
                 }
-                // Address, tag, RTS, IP, port and Modbus address are always written.
+                // Address, tag, RTS, port and Modbus address are always written; the IP only in
+                // Modbus TCP mode.
                 // ConnectionType and Port are skipped while null, so the saved value stays as it
                 // was.
                 ProLinkSettings.Connection.Address = Address.ToString();
                 ProLinkSettings.Connection.DeviceTag = DeviceTag;
                 ProLinkSettings.Connection.ToggleRTS = IsToggleRTS;
-                ProLinkSettings.Connection.IPAddress = IPAddress;
+                if (EnableModbusTCP)
+                {
+                    ProLinkSettings.Connection.IPAddress = IPAddress;
+                }
                 ProLinkSettings.Connection.IPPort = IPPort;
                 ProLinkSettings.Connection.ModbusAddress = ModbusAddress;
                 if (Port != null)
@@ -636,9 +640,11 @@ namespace Prolink.Shell.Connection.VM
                         modbusAddressMissing = "• " + string.Format(ResourceProvider.GetString("ModbusAddress") + "\n");
                         hasMissingFields = true;
                     }
-                    string.Format(ResourceProvider.GetString("ConnectmissedVariableWarningmessage"), "\n", ipAddressMissing, ipPortMissing, modbusAddressMissing);
+                    var missingFieldsWarning = string.Format(ResourceProvider.GetString("ConnectmissedVariableWarningmessage"), "\n", ipAddressMissing, ipPortMissing, modbusAddressMissing);
                     if (hasMissingFields)
                     {
+                        ProlinkMessageBox.Show(missingFieldsWarning, string.Empty, MessageBoxButtons.OK, MessageBoxImage.Question, false);
+                        IsWifiConnecting = false;
                         return;
                     }
 
