@@ -489,7 +489,8 @@ namespace Prolink.Shell.Connection.VM
                     FeatureSupport();
 
                     if (Device.DeviceTypeCode == (int)DeviceTypes.Gen5Meter || Device.DeviceTypeCode == (int)DeviceTypes.Gen5Density ||
-                        Device.DeviceTypeCode == (int)DeviceTypes.Gen5XGMeter || Device.DeviceTypeCode == (int)DeviceTypes.Gen5GasDensity)
+                        Device.DeviceTypeCode == (int)DeviceTypes.Gen5XGMeter || Device.DeviceTypeCode == (int)DeviceTypes.Gen5GasDensity ||
+                        Device.DeviceTypeCode == (int)DeviceTypes.Gen5PressureMeter)
                     {
                         IsGen5Device = true;
                         // Index 1 is the default license option. IsSimulationLicenseEnabled turns
@@ -948,9 +949,8 @@ namespace Prolink.Shell.Connection.VM
             FeatureSupport();
             Gen5ChannelsList();
             SetFlowType();
-            // This uses the shared deviceInfo field, which holds the last device read at load
-            // time, not the currently selected Device.
-            Device.DisplayName = ResourceProvider.GetString(deviceInfo.Name);
+            // This uses the name of the currently selected Device.
+            Device.DisplayName = ResourceProvider.GetString(Device.Name);
             // A language change resets the selection to the default device, and the Device setter
             // then rebuilds its features.
             Device = SimulationDeviceCollection.Contains("Gen5Meter") ? SimulationDeviceCollection["Gen5Meter"] : SimulationDeviceCollection[0];
