@@ -103,7 +103,7 @@ namespace Prolink.Shell.Droid
         {
             for (int i = 0; i < count; i++)
             {
-                if (toolbar.Menu.Size() > 0)
+                if (i < toolbar.Menu.Size())
                 {
                     toolbar.Menu.GetItem(i).Icon?.SetColorFilter(Page.BarTextColor.ToAndroid(), Android.Graphics.PorterDuff.Mode.SrcIn);
                 }
