@@ -90,6 +90,8 @@ namespace ProLink.Controls
 
         private ProLink.Core.Client.DataItem _PollingSlotDataItem;
 
+        private ProLink.Core.Client.DataItem _PollingSourceDataItem;
+
         /// <summary>
         /// Initializes the PollingAssignment controls
         /// </summary>
@@ -115,6 +117,20 @@ namespace ProLink.Controls
                 DataItem.PropertyChanged += PollingSlot_PropertyChanged;
                 _PollingSlotDataItem = DataItem;
             }
+            // Changes of the polling on/off item re-evaluate the slot settings.
+            PollingSlotAssignmentDefinition sourcedef = Definition as PollingSlotAssignmentDefinition;
+            if (sourcedef != null)
+            {
+                _PollingSourceDataItem = DeviceWidget.GetOrCreateBindableDataItem(sourcedef.SourceName);
+                if (_PollingSourceDataItem != null)
+                    _PollingSourceDataItem.PropertyChanged += PollingSource_PropertyChanged;
+            }
+        }
+
+        private void PollingSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (_PollingSlotDataItem != null)
+                PollingSlot_PropertyChanged(_PollingSlotDataItem, e);
         }
 
         /// <summary>
@@ -357,12 +373,17 @@ namespace ProLink.Controls
         {
             if (isDisposable)
             {
-                // The slot handler is detached from its data item before the references and
-                // Unloaded are released.
+                // The slot and source handlers are detached from their data items before the
+                // references and Unloaded are released.
                 if (this._PollingSlotDataItem != null)
                 {
                     this._PollingSlotDataItem.PropertyChanged -= PollingSlot_PropertyChanged;
                     this._PollingSlotDataItem = null;
+                }
+                if (this._PollingSourceDataItem != null)
+                {
+                    this._PollingSourceDataItem.PropertyChanged -= PollingSource_PropertyChanged;
+                    this._PollingSourceDataItem = null;
                 }
                 this.DeviceWidget = null;
                 this.Context = null;
