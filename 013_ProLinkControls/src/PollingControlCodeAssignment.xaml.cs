@@ -18,6 +18,7 @@ namespace ProLink.Controls
         private object currentvalue;
         private object PollingSlotcurrentvalue;
         private ElementDefinition _ChildControlDefinition;
+        private DataItem _SourceDataItem, _PollingSlotDataItem, _CoilDataItem;
         #region Constructor
         public PollingControlCodeAssignment()
         {
@@ -65,6 +66,7 @@ namespace ProLink.Controls
             if (dataItem != null)
             {
                 dataItem.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(dataItem_PropertyChanged);
+                _SourceDataItem = dataItem;
             }
             // The DependentUnit property names the item shown in the dependent unit row. When it
             // is absent that row stays empty.
@@ -305,6 +307,7 @@ namespace ProLink.Controls
             if (dataItem != null)
             {
                 dataItem.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(PollingSlotDataItem_PropertyChanged);
+                _PollingSlotDataItem = dataItem;
             }
         }
         #endregion
@@ -400,6 +403,7 @@ namespace ProLink.Controls
             if (dataItem != null)
             {
                 dataItem.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(CoilDataItem_PropertyChanged);
+                _CoilDataItem = dataItem;
             }
         }
         #endregion
@@ -541,6 +545,14 @@ namespace ProLink.Controls
             if (isDisposable)
             {
                 // 1. remove all objects we own
+                // The item handlers read Definition and DeviceWidget, so they are detached first.
+                if (_SourceDataItem != null)
+                    _SourceDataItem.PropertyChanged -= dataItem_PropertyChanged;
+                if (_PollingSlotDataItem != null)
+                    _PollingSlotDataItem.PropertyChanged -= PollingSlotDataItem_PropertyChanged;
+                if (_CoilDataItem != null)
+                    _CoilDataItem.PropertyChanged -= CoilDataItem_PropertyChanged;
+                _SourceDataItem = _PollingSlotDataItem = _CoilDataItem = null;
 
                 this.DeviceWidget = null;
                 this.Context = null;
