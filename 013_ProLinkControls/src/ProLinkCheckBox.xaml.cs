@@ -272,6 +272,14 @@ namespace ProLink.Controls
             txtblock.Text = Context.ResourceProvider.GetString(Definition.Label);
         }
 
+        protected override void Dispose(bool disposable)
+        {
+            // The language handler reads Definition, which the base Dispose clears.
+            if (disposable && Context != null && Context.ResourceProvider != null)
+                Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
+            base.Dispose(disposable);
+        }
+
         #region Process Properties
 
         void DataItem_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
