@@ -472,7 +472,7 @@ namespace ProLink.Controls
                 }
             }
 
-            // Subscribed on every Initialize call; nothing shown here unsubscribes.
+            // Subscribed on every Initialize call; Dispose unsubscribes.
             Context.ResourceProvider.LanguageChanged += ResourceProvider_LanguageChanged;
         }
 
@@ -480,6 +480,14 @@ namespace ProLink.Controls
         private void ResourceProvider_LanguageChanged(string culture)
         {
             txtblock.Text = Context.ResourceProvider.GetString(Definition.Label);
+        }
+
+        protected override void Dispose(bool disposable)
+        {
+            // The language handler reads Definition, which the base Dispose clears.
+            if (disposable && Context != null && Context.ResourceProvider != null)
+                Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
+            base.Dispose(disposable);
         }
 
         /// <summary>
