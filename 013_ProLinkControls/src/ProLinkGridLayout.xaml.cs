@@ -128,7 +128,9 @@ namespace ProLink.Controls
                     }
                 }
 
-                UIElement control = DeviceControlFactory.CreateControl(DeviceWidget, this, controlDef, this);
+                // CreateControl may return null; an empty element then keeps the cell, so the
+                // placement below does not throw and the later children are still built.
+                UIElement control = DeviceControlFactory.CreateControl(DeviceWidget, this, controlDef, this) ?? new UIElement();
                 // Hidden, not Collapsed, so the cell keeps its space and the other columns do not
                 // shift.
                 if (!controlDef.Visible)
