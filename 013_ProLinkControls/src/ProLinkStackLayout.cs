@@ -311,14 +311,16 @@ namespace ProLink.Controls
         {
             try
             {
-                // A name that is unknown or not a direct child is ignored. Controls wrapped in a
-                // ScrollViewer are not direct children, so they are not removed here.
+                // A name that is unknown or not a direct child is ignored. A control wrapped in a
+                // ScrollViewer is removed through its wrapper.
                 if (ControlList.Contains(name))
                 {
                     UIElement control = ControlList[name] as UIElement;
-                    if (control != null && this.Children.Contains(control))
+                    IProLinkControl listed = control as IProLinkControl;
+                    UIElement child = listed != null && listed.Definition != null && ControlDictionary.ContainsKey(listed.Definition) ? ControlDictionary[listed.Definition] : control;
+                    if (control != null && this.Children.Contains(child))
                     {
-                        this.Children.Remove(control);
+                        this.Children.Remove(child);
                         this.DeviceWidget.UnsubscribeItem(name);
                         ControlList.Remove(name);
                         IProLinkControl controlName = control as IProLinkControl;
