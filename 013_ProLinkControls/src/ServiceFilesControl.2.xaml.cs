@@ -848,6 +848,15 @@ namespace ProLink.Controls
 
                         worker.RunWorkerAsync();
                     }
+                    else
+                    {
+                        if (!TransferOperation.IsOperationCancelled)
+                        {
+                            HistorianThirtyDaysProgressTxt.Text = Context.ResourceProvider.GetString("HistorianFIlesNotTransferredMessage");
+                            ErrorItemList.Add(new ErrorBinding() { ErrorLabel = Context.ResourceProvider.GetString("HistorianFIlesNotTransferredMessage") + " " + Context.ResourceProvider.GetString("FileName") + ": " + _FileName, ImageSource = ProLinkPath.GetAbsoultePath("Images/Cancel.ico") });
+                        }
+                        BeginTransfer();
+                    }
 
                 }
                 else
