@@ -316,9 +316,8 @@ namespace ProLink.Controls
 
       
         /// <summary>
-        /// Ctrl is tracked from the key events themselves, so any other key press clears it. Ctrl
-        /// then V counts as an edit only when V is the next key after Ctrl. Ctrl+X, Backspace and
-        /// Delete also count as edits.
+        /// Ctrl is tracked from the key events themselves, so any other key press clears it. Ctrl+V,
+        /// Ctrl+X, Backspace and Delete count as edits.
         /// </summary>
         private void Date_KeyDown(object sender, KeyEventArgs e)
         {
@@ -331,7 +330,7 @@ namespace ProLink.Controls
                 IsControlKeyDown = false;
             }
 
-            if (IsControlKeyDown && Key.V == e.Key)
+            if (Key.V == e.Key && Keyboard.Modifiers == ModifierKeys.Control)
             {
                 OnDataChanged();
             }
