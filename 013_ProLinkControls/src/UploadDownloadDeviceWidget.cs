@@ -724,9 +724,9 @@ namespace ProLink.Controls
         {
 
             DeviceDashboardView parent = GetDeviceDashBoardView();
-            if (parent != null)
+            if (parent != null && parent.BottomWidgetHolder.ActualHeight >= 70)
             {
-                // For example, a holder 500 high gives 430 here.
+                // For example, a holder 500 high gives 430 here; a holder under 70 keeps the height.
                 GrpBoxConfiguration.Height = parent.BottomWidgetHolder.ActualHeight - 70;
             }
         }
@@ -965,9 +965,9 @@ namespace ProLink.Controls
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (ProWidgetContrl.ActualHeight > 0)
+            if (ProWidgetContrl.ActualHeight >= 40)
             {
-                // The positive-height guard skips sizing before layout has run.
+                // The guard skips sizing before layout has run, and a height that would be negative.
                 GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 40;
             }
             stkControls.DataContext = Context.Device;
