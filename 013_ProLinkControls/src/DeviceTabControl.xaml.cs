@@ -1339,7 +1339,7 @@ namespace ProLink.Controls
         {
             List<MenuItem> menuItemsList = new List<MenuItem>();
             // Perform pre cursing on the menu, removing unnecessary entries
-            foreach (object obj in parentMenuItem.Items)
+            foreach (object obj in menuItem.Items)
             {
                 MenuItem targetItem = obj as MenuItem;
                 if (targetItem != null)
@@ -1372,11 +1372,9 @@ namespace ProLink.Controls
                 {
                     try
                     {
-                        foreach (object o in item.Items)
+                        foreach (object o in item.Items.OfType<MenuItem>().ToList())
                         {
-                            // This casts obj, the top-level item, rather than o, so each child is
-                            // processed as PreProcessMenu(item, item).
-                            MenuItem clidItem = obj as MenuItem;
+                            MenuItem clidItem = o as MenuItem;
                             if (clidItem != null)
                             {
                                 PreProcessMenu(item, clidItem);
