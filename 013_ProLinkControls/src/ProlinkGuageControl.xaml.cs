@@ -1008,8 +1008,13 @@ namespace ProLink.Controls
             {
                 log.Error("Exception Captured", ex);
             }
-            // These steps run after the try block on both paths, including after a failed
-            // conversion.
+            // These steps run on the UI thread, including after a failed conversion. A call from
+            // another thread stops here: its repeat on the dispatcher has already run them, and a
+            // value that does not convert is not shown.
+            if (!this.Dispatcher.CheckAccess())
+            {
+                return;
+            }
             if (newValueFloat == Guage.CurrentValue)
             {
                 Guage.CurrentValue = Guage.CurrentValue + 0.00001;
