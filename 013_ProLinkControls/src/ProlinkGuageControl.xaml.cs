@@ -1301,6 +1301,7 @@ namespace ProLink.Controls
                 // ShowDialog blocks until the window closes. The settings are then applied whether
                 // or not custom_WindowClose has already applied them.
                 _CustomizationWindow.ShowDialog();
+                _CustomizationWindow = null;
                 SetCustomizationSettings(custom);
             }
             catch (Exception ex)
