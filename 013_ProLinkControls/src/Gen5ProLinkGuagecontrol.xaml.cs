@@ -883,6 +883,11 @@ namespace ProLink.Controls
       {
         log.Error("Exception Captured", ex);
       }
+      // A call from another thread stops here: its repeat on the dispatcher has already run these steps.
+      if (!this.Dispatcher.CheckAccess())
+      {
+        return;
+      }
       if (newVal == Guage.CurrentValue)
       {
         Guage.CurrentValue += 0.00001;
