@@ -443,8 +443,13 @@ namespace ProLink.Controls
             {
                 log.Error("Exception Captured", e);
             }
-            // This runs on every path after the try block, including after a failed conversion,
-            // where _Value is still 0.
+            // This runs on the UI thread after the try block, including after a failed conversion,
+            // where _Value is still 0. A call from another thread stops here: its repeat on the
+            // dispatcher has already run these steps.
+            if (!Dispatcher.CheckAccess())
+            {
+                return;
+            }
             if (_Value == Guage.CurrentValue)
             {
                 Guage.CurrentValue = Guage.CurrentValue + 0.00001;
