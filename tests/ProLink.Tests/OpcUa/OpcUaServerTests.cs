@@ -99,6 +99,27 @@ namespace ProLink.Tests.OpcUa
         }
 
         [Fact]
+        public void ActivateSession_WithoutLocales_IsGood()
+        {
+            byte[] nonce;
+            StatusCodeCollection certificateResults;
+            DiagnosticInfoCollection diagnostics;
+            ResponseHeader response = _Server.ActivateSession(new RequestHeader { AuthenticationToken = FirstSession }, new SignatureData(),
+                new SignedSoftwareCertificateCollection(), new StringCollection(), new ExtensionObject(), new SignatureData(),
+                out nonce, out certificateResults, out diagnostics);
+            Assert.Equal(StatusCodes.Good, response.ServiceResult.Code);
+        }
+
+        [Fact]
+        public void SetupDeviceAddressSpace_UnsignedItemsArePublishedUnsigned()
+        {
+            _Server.SetupDeviceAddressSpace(FirstSession, _Device);
+
+            Assert.Equal(DataTypeIds.UInt16, Item("AlarmCode").DataType);
+            Assert.Equal(DataTypeIds.UInt32, Item("Totalizer").DataType);
+        }
+
+        [Fact]
         public void ReadAndWrite_ItemWithoutValueUnknownNodeAndRefusedWrite_GiveTheirStatus()
         {
             _Server.SetupDeviceAddressSpace(FirstSession, _Device);

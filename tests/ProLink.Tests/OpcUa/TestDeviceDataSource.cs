@@ -21,6 +21,8 @@ namespace ProLink.Tests.OpcUa
             "<add typeof='dataItem' name='MassFlow' dataType='Float' access='Read'/>" +
             "<add typeof='dataItem' name='Tag' dataType='String' access='ReadWrite'/>" +
             "<add typeof='dataItem' name='Density' dataType='Float' access='ReadWrite'/>" +
+            "<add typeof='dataItem' name='AlarmCode' dataType='UInt16' access='Read'/>" +
+            "<add typeof='dataItem' name='Totalizer' dataType='UInt32' access='Read'/>" +
             "</dataItemSection></configuration>";
 
         public TestDeviceDataSource(string deviceId, string folder)
