@@ -541,8 +541,8 @@ namespace ProLink.OpcUa.Client
 
         /// <summary>
         /// Calls a single method. outputArgumentCollection stays null unless both the service
-        /// result and the first method result are Good. Exceptions are swallowed, so a failure
-        /// shows only as null outputs and an empty ResponseHeader.
+        /// result and the first method result are Good. An exception is logged and shows as null
+        /// outputs and a ResponseHeader marked bad.
         /// </summary>
         protected ResponseHeader CallMethod(
             NodeId objectNodeId,
@@ -583,8 +583,10 @@ namespace ProLink.OpcUa.Client
                     serviceResult = responseHeader.ServiceResult;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.Error("OPC UA method call failed", e);
+                responseHeader.ServiceResult = Opc.Ua.StatusCodes.BadUnexpectedError;
             }
             return responseHeader;
         }
