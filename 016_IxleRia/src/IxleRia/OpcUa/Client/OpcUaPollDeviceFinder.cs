@@ -136,9 +136,9 @@ namespace ProLink.OpcUa.Client
 
 		/// <summary>
 		/// Sends a single CallMethodRequest. Output arguments are set only when both the service
-		/// result and the first method result are Good; otherwise they stay null. An exception
-		/// leaves the outputs null and returns the empty ResponseHeader created below. Callers must
-		/// therefore treat a null output collection as "no answer".
+		/// result and the first method result are Good; otherwise they stay null. An exception is
+		/// logged, leaves the outputs null and returns the ResponseHeader created below, marked bad.
+		/// Callers must therefore treat a null output collection as "no answer".
 		/// </summary>
 		protected ResponseHeader CallMethod(
 			NodeId objectNodeId, /* ID of the node that represents the object the method is to be invoked on. */
@@ -174,8 +174,10 @@ namespace ProLink.OpcUa.Client
 					outputArgumentCollection = results[0].OutputArguments;
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				log.Error("OPC UA method call failed", e);
+				responseHeader.ServiceResult = Opc.Ua.StatusCodes.BadUnexpectedError;
 			}
 
 			return responseHeader;
