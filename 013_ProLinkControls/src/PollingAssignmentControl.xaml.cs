@@ -88,6 +88,10 @@ namespace ProLink.Controls
 
         private ElementDefinition _ChildControlDefinition;
 
+        private ProLink.Core.Client.DataItem _PollingSlotDataItem;
+
+        private ProLink.Core.Client.DataItem _PollingSourceDataItem;
+
         /// <summary>
         /// Initializes the PollingAssignment controls
         /// </summary>
@@ -111,7 +115,22 @@ namespace ProLink.Controls
                 // Unlike the totalizer control, this subscribes without removing first, so calling
                 // Initialize twice runs the handler twice per change.
                 DataItem.PropertyChanged += PollingSlot_PropertyChanged;
+                _PollingSlotDataItem = DataItem;
             }
+            // Changes of the polling on/off item re-evaluate the slot settings.
+            PollingSlotAssignmentDefinition sourcedef = Definition as PollingSlotAssignmentDefinition;
+            if (sourcedef != null)
+            {
+                _PollingSourceDataItem = DeviceWidget.GetOrCreateBindableDataItem(sourcedef.SourceName);
+                if (_PollingSourceDataItem != null)
+                    _PollingSourceDataItem.PropertyChanged += PollingSource_PropertyChanged;
+            }
+        }
+
+        private void PollingSource_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (_PollingSlotDataItem != null)
+                PollingSlot_PropertyChanged(_PollingSlotDataItem, e);
         }
 
         /// <summary>
@@ -354,8 +373,18 @@ namespace ProLink.Controls
         {
             if (isDisposable)
             {
-                // The slot handler stays attached to its data item, because only the references
-                // and Unloaded are released here.
+                // The slot and source handlers are detached from their data items before the
+                // references and Unloaded are released.
+                if (this._PollingSlotDataItem != null)
+                {
+                    this._PollingSlotDataItem.PropertyChanged -= PollingSlot_PropertyChanged;
+                    this._PollingSlotDataItem = null;
+                }
+                if (this._PollingSourceDataItem != null)
+                {
+                    this._PollingSourceDataItem.PropertyChanged -= PollingSource_PropertyChanged;
+                    this._PollingSourceDataItem = null;
+                }
                 this.DeviceWidget = null;
                 this.Context = null;
                 this.Definition = null;

@@ -223,8 +223,7 @@ namespace ProLink.Controls
         }
 
         /// <summary>
-        /// Off the UI thread the dispatched result is discarded and false is returned whatever the
-        /// button state is.
+        /// Off the UI thread the check is dispatched to the UI thread and its result is returned.
         /// </summary>
         public bool IsChecked()
         {
@@ -235,9 +234,8 @@ namespace ProLink.Controls
                 return (bool) radiobutton.IsChecked;
             }
 
-            Dispatcher.Invoke(DispatcherPriority.Normal,
+            return (bool) Dispatcher.Invoke(DispatcherPriority.Normal,
                 new SetDataItemIsCheckedDelegate(IsChecked));
-            return false;
         }
 
         /// <summary>
@@ -474,7 +472,7 @@ namespace ProLink.Controls
                 }
             }
 
-            // Subscribed on every Initialize call; nothing shown here unsubscribes.
+            // Subscribed on every Initialize call; Dispose unsubscribes.
             Context.ResourceProvider.LanguageChanged += ResourceProvider_LanguageChanged;
         }
 
@@ -482,6 +480,14 @@ namespace ProLink.Controls
         private void ResourceProvider_LanguageChanged(string culture)
         {
             txtblock.Text = Context.ResourceProvider.GetString(Definition.Label);
+        }
+
+        protected override void Dispose(bool disposable)
+        {
+            // The language handler reads Definition, which the base Dispose clears.
+            if (disposable && Context != null && Context.ResourceProvider != null)
+                Context.ResourceProvider.LanguageChanged -= ResourceProvider_LanguageChanged;
+            base.Dispose(disposable);
         }
 
         /// <summary>

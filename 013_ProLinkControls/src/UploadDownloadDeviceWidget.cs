@@ -612,8 +612,11 @@ namespace ProLink.Controls
         void windowSizeChangedSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // For example, an ActualHeight of 400 gives a height of 345. WPF rejects a negative
-            // Height, so the widget must be taller than 55.
-            GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 55;
+            // Height, so a widget shorter than 55 keeps its current height.
+            if (ProWidgetContrl.ActualHeight >= 55)
+            {
+                GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 55;
+            }
         }
 
         /// <summary>
@@ -721,9 +724,9 @@ namespace ProLink.Controls
         {
 
             DeviceDashboardView parent = GetDeviceDashBoardView();
-            if (parent != null)
+            if (parent != null && parent.BottomWidgetHolder.ActualHeight >= 70)
             {
-                // For example, a holder 500 high gives 430 here.
+                // For example, a holder 500 high gives 430 here; a holder under 70 keeps the height.
                 GrpBoxConfiguration.Height = parent.BottomWidgetHolder.ActualHeight - 70;
             }
         }
@@ -962,9 +965,9 @@ namespace ProLink.Controls
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (ProWidgetContrl.ActualHeight > 0)
+            if (ProWidgetContrl.ActualHeight >= 40)
             {
-                // The positive-height guard skips sizing before layout has run.
+                // The guard skips sizing before layout has run, and a height that would be negative.
                 GrpBoxConfiguration.Height = ProWidgetContrl.ActualHeight - 40;
             }
             stkControls.DataContext = Context.Device;
@@ -1336,6 +1339,14 @@ namespace ProLink.Controls
                 if (ValueContainer != null)
                 {
                     ValueContainer.ValueChanged -= ValueContainer_ValueChanged;
+                }
+                if (EventAggregator != null)
+                {
+                    var connectedEvent = EventAggregator.GetEvent<DeviceConnectedEvent>();
+                    if (connectedEvent != null)
+                    {
+                        connectedEvent.Unsubscribe(DeviceConnected);
+                    }
                 }
 
                 this.Unloaded -= UploadDownloadDeviceWidget_Unloaded;
