@@ -28,7 +28,7 @@ namespace ProLink.Tests.Controls
             Assert.True(configuration.Load("Simulation/SimulatedTransmitterScreens.xml"));
 
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            var templateKeys = XDocument.Load(Path.Combine(RepositoryPath(), "013_ProLinkControls", "src", "Themes", "DeviceControls.xaml"))
+            var templateKeys = XDocument.Load(Path.Combine(RepositoryPath(), "ProLink.Controls", "src", "Themes", "DeviceControls.xaml"))
                 .Root.Elements().Where(e => e.Name.LocalName == "DataTemplate").Select(e => (string)e.Attribute(x + "Key")).ToList();
 
             var menu = (MenuGroupDefinition)configuration.GetSection("navigationSection").GetElement("DeviceMenuGroup");

@@ -77,7 +77,7 @@ namespace ProLink.Tests.Controls
         public void EveryStaticResourceKey_IsDefinedInItsFileOrTheApplicationDictionary()
         {
             Dictionary<string, string> projects = ProjectsByAssembly();
-            var application = new HashSet<string>(Keys(Path.Combine(RepositoryPath(), "019_ProLinkShell", "src", "App.xaml"), projects));
+            var application = new HashSet<string>(Keys(Path.Combine(RepositoryPath(), "ProLink", "src", "App.xaml"), projects));
 
             var missing = new List<string>();
             foreach (string file in CompiledXaml(projects))

@@ -136,7 +136,7 @@ namespace ProLink.Tests.DeviceUI
         private static List<string> TemplateKeys([CallerFilePath] string thisFile = "")
         {
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
-            string themes = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "013_ProLinkControls", "src", "Themes", "DeviceControls.xaml");
+            string themes = Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "..", "ProLink.Controls", "src", "Themes", "DeviceControls.xaml");
             return XDocument.Load(themes).Root.Elements().Where(e => e.Name.LocalName == "DataTemplate").Select(e => (string)e.Attribute(x + "Key")).ToList();
         }
 
@@ -449,7 +449,7 @@ namespace ProLink.Tests.DeviceUI
                 Assert.Contains(definition.TypeOf, TemplateKeys());
 
                 var widget = new RecordingWidget(device.Context) { Definition = definition };
-                List<string> items = SimulatedDevices.ScreenControls("013_ProLinkControls/src/VortexVisualFilterChartWidget.xaml").Select(control => control.Item).ToList();
+                List<string> items = SimulatedDevices.ScreenControls("ProLink.Controls/src/VortexVisualFilterChartWidget.xaml").Select(control => control.Item).ToList();
                 Assert.DoesNotContain(null, items);
                 foreach (string name in items.Append("PrimaryMAOutputUnit"))
                 {

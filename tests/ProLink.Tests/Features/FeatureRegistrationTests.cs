@@ -125,7 +125,7 @@ namespace ProLink.Tests.Features
         {
             // The simulated transmitter and its 5700, and the code they run: the GALRAVIO device classes, the jobs and
             // screens of ProLink.DeviceUI and ProLink.Controls, and Core.
-            SortedSet<string> names = Asked(new[] { "006_GALRAVIODevice", "011_ProLinkDeviceUI", "012_ProLinkCore", "013_ProLinkControls" }.SelectMany(Sources));
+            SortedSet<string> names = Asked(new[] { "GALRAVIO.Device", "ProLink.DeviceUI", "ProLink.Core", "ProLink.Controls" }.SelectMany(Sources));
             names.ExceptWith(VendorThirtyEightOnly);
             Assert.Contains("IsChannelAPrimarymAOutput", names);
             AssertAnswered(SimulatedDevices.Connect(
@@ -140,13 +140,13 @@ namespace ProLink.Tests.Features
             // The density meters' code: ProLink.Density (its features apart, which ask only once registered), the
             // ProLink.DeviceUI classes their menus name, Core, and the device class and its controller.
             string root = Root();
-            var files = Sources("008_ProLinkDensity").Where(f => !File.ReadAllText(f).Contains(": FeatureBase")).ToList();
+            var files = Sources("ProLink.Density").Where(f => !File.ReadAllText(f).Contains(": FeatureBase")).ToList();
             var deviceUi = Directory.GetFiles(Path.Combine(root, "ConfigFiles", "Density"), "*.xml")
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "ProLink\\.DeviceUI\\.(\\w+), ProLink\\.DeviceUI").Select(m => m.Groups[1].Value + ".cs"))
                 .Concat(new[] { "GALRAVIODevice.cs" }).ToHashSet();
-            files.AddRange(Sources("011_ProLinkDeviceUI").Where(f => deviceUi.Contains(Path.GetFileName(f))));
-            files.AddRange(Sources("012_ProLinkCore"));
-            files.Add(Path.Combine(root, "013_ProLinkControls", "src", "DeviceUI.cs"));
+            files.AddRange(Sources("ProLink.DeviceUI").Where(f => deviceUi.Contains(Path.GetFileName(f))));
+            files.AddRange(Sources("ProLink.Core"));
+            files.Add(Path.Combine(root, "ProLink.Controls", "src", "DeviceUI.cs"));
             SortedSet<string> names = Asked(files);
             Assert.Contains("IsEnhancedCoreConnected", names);
             AssertAnswered(DensityMeter.ConnectDevice(), names);

@@ -7,7 +7,7 @@ namespace ProLink.Tests.Infrastructure
     public class ApplicationTextTests
     {
         /// <summary>
-        /// The resource provider as the start (019_ProLinkShell Bootstrapper) creates it, with the language of
+        /// The resource provider as the start (ProLink Bootstrapper) creates it, with the language of
         /// Settings.ini, gives the texts of Application.lang instead of the keys: a refused connect's message and
         /// the shell's simulation button.
         /// </summary>

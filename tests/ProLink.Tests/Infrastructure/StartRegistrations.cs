@@ -10,7 +10,7 @@ using Unity.Lifetime;
 namespace ProLink.Tests.Infrastructure
 {
     /// <summary>
-    /// The container as the start (019_ProLinkShell Bootstrapper) fills it for these parts.
+    /// The container as the start (ProLink Bootstrapper) fills it for these parts.
     /// </summary>
     internal static class StartRegistrations
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace ProLink.Tests.SQLiteSamples
 {
     /// <summary>
-    /// Runs the database upgrade tool (018_SQLiteSamples) as its own process, in a folder of its own,
+    /// Runs the database upgrade tool (SQLiteSamples) as its own process, in a folder of its own,
     /// on databases made here. A process keeps the tool's statics and its log apart for each run.
     /// </summary>
     public partial class DatabaseUpgradeToolTests : IDisposable

@@ -81,7 +81,7 @@ namespace ProLink.Tests.Jobs.DeviceDataCapture
                     Definition = device.DeviceConfiguration.GetWidgetDefinition("DDCWidget"),
                 };
                 screen.Initialize();
-                List<(string Kind, string Item)> controls = SimulatedDevices.ScreenControls("011_ProLinkDeviceUI/src/DDCUserControl.xaml");
+                List<(string Kind, string Item)> controls = SimulatedDevices.ScreenControls("ProLink.DeviceUI/src/DDCUserControl.xaml");
                 Assert.Equal(20, controls.Count);
                 foreach ((string kind, string name) in controls)
                 {
