@@ -1,6 +1,6 @@
 // Written for the build: the device type, vendor, board and milliamp-source codes that the offline data source
 // names and no part defines. NetworkDeviceType, VendorCode, OrionBoardType and MilliampInputSource take the numbers
-// that the same rules use where the code writes them as numbers: Save (OfflineDataSource.6) handles types 70-82
+// that the same rules use where the code writes them as numbers: Save (OfflineDataSource.Save) handles types 70-82
 // and 22 where ReadFromDB names the eleven Altus-compatible types (type 78 reads no polled codes like FstIvr; 75,
 // 76 and 79 skip the milliamp input like FSTSefNanoS200, T4THub05 and T4TIMV), the legacy types
 // 37/361/36/42/65/41/39/38 in the order of the H-MV group, and vendor 31 type 61 with boards 23, 21 and 22 for the
