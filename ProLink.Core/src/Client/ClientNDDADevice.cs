@@ -589,7 +589,7 @@ namespace ProLink.Core.Client
 
         private bool _Is5700ConfigurationFile = false;
         public bool Is5700ConfigurationFile { get { return _Is5700ConfigurationFile; } set { _Is5700ConfigurationFile = value; } }
-        //FTA Issues fix. At the time of KDV/ZV, We are not paying any attention on response of calibration 
+        //At the time of KDV/ZV, We are not paying any attention on response of calibration 
         private bool _IsCalibrationStopped;
         public bool IsCalibrationStopped { get { return _IsCalibrationStopped; } set { _IsCalibrationStopped = value; } }
 
@@ -2736,7 +2736,6 @@ namespace ProLink.Core.Client
 					}
 					else
 					{
-						//FT Issue
 						if (IsonlineConnected)
                         {
 							IsonlineConnected = false;
@@ -2777,7 +2776,6 @@ namespace ProLink.Core.Client
 				}
 				finally
 				{
-					//FT Issue
 					Thread.Sleep(5000);
 				}
 			}
