@@ -32,7 +32,7 @@ namespace ProLink.Core
                                 // right at a limit may fall on either side of the comparison.
                                 if (fv >= 0.00001f && fv <= 0.00009f)
                                 {
-                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)fv, 5));
+                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round(fv, 5));
                                 }
                                 else
                                 {
@@ -41,7 +41,7 @@ namespace ProLink.Core
                             }
                             else
                             {
-                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)fv, 5));
+                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(fv, 5));
                             }
                             return retValue;
                         }
@@ -57,7 +57,7 @@ namespace ProLink.Core
                             {
                                 if (fv >= 0.00001f && fv <= 0.00009f)
                                 {
-                                    return string.Format("{0:0.00000}", Math.Round((double)fv, 5));
+                                    return string.Format("{0:0.00000}", Math.Round(fv, 5));
                                 }
                                 else
                                 {
@@ -66,7 +66,7 @@ namespace ProLink.Core
                             }
                             else
                             {
-                                return string.Format("{0:0.00000}", Math.Round((double)fv, 5));
+                                return string.Format("{0:0.00000}", Math.Round(fv, 5));
                             }
                         }
                         else

@@ -47,7 +47,7 @@ namespace ProLink.Core
                                 {
                                     // Rounding uses the original value converted to double, not
                                     // the parsed float, so float precision loss does not show.
-                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)Convert.ToDouble(value), 5));
+                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(value), 5));
                                 }
                                 else
                                 {
@@ -56,7 +56,7 @@ namespace ProLink.Core
                             }
                             else
                             {
-                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)Convert.ToDouble(value), 5));
+                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(value), 5));
                             }
 
                             return retValue;
@@ -70,19 +70,19 @@ namespace ProLink.Core
                                 // 0.00000.
                                 if (fv < 0.00001f && Context.Device.Identity.VendorCode == (int)VENDOR.VELLEDEX && Context.Device.Identity.DeviceTypeCode == (int)DEVICE_TYPE.G5_ProLink_III_RFT9739)
                                 {
-                                    return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(value), 5));
+                                    return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(value), 5));
                                 }
 
                                 if (fv >= 0.00001f && fv <= 0.00009f)
                                 {
-                                    return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(value), 5));
+                                    return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(value), 5));
                                 }
                                 return fv.ToString("e9");
                             }
 
                             // With no format string, plain values always get five decimals, for
                             // example 12.3 gives 12.30000.
-                            return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(value), 5));
+                            return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(value), 5));
                         }
                     }
                     return value.ToString();

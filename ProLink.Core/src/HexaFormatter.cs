@@ -39,14 +39,14 @@ namespace ProLink.Core
                         Context.Device.Identity.DeviceTypeCode == (int)DEVICE_TYPE.G5_Core_RFT9739 ||
                         Context.Device.Identity.DeviceTypeCode == (int)DEVICE_TYPE.Gen8_RFC8)
                       {
-                        uint i = (uint)Convert.ToUInt32(value);
+                        uint i = Convert.ToUInt32(value);
                         string H = i.ToString("X");
 
                         return H;
                     }
                     else
                     {
-                        uint i = (uint)Convert.ToUInt32(value);
+                        uint i = Convert.ToUInt32(value);
                         string H = i.ToString("X");
 
                         // Only a 7-digit result is padded, so 0x1234567 shows as 0x01234567, while

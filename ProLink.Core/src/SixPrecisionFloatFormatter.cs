@@ -29,7 +29,7 @@ namespace ProLink.Core
                     }
                     else
                     {
-                        return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(value), 5));
+                        return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(value), 5));
                     }
                 }
             }

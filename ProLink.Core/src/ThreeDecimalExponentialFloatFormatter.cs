@@ -42,7 +42,7 @@ namespace ProLink.Core
                             {
                                 if (fv >= 0.00001f && fv <= 0.00009f)
                                 {
-                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)Convert.ToDouble(fv), 5));
+                                    return string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(fv), 5));
                                 }
                                 else
                                 {
@@ -51,7 +51,7 @@ namespace ProLink.Core
                             }
                             else
                             {
-                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round((double)Convert.ToDouble(fv), 5));
+                                retValue = string.Format("{0:" + formatString.ToString() + "}", Math.Round(Convert.ToDouble(fv), 5));
                             }
 
                             return retValue;
@@ -68,7 +68,7 @@ namespace ProLink.Core
                             {
                                 if (fv >= 0.00001f && fv <= 0.00009f)
                                 {
-                                    return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(fv), 5));
+                                    return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(fv), 5));
                                 }
                                 else
                                 {
@@ -79,7 +79,7 @@ namespace ProLink.Core
                             {
                                 // This rounds the original value, not the parsed float, which
                                 // differs from the exponent branch above.
-                                return string.Format("{0:0.00000}", Math.Round((double)Convert.ToDouble(value), 5));
+                                return string.Format("{0:0.00000}", Math.Round(Convert.ToDouble(value), 5));
                             }
                         }
                         else
