@@ -44,8 +44,7 @@ namespace ProLink.Core
         {
             // Throws NullReferenceException when no ShowDialog handler is attached. With several
             // handlers attached, only the last one's result is awaited.
-            var temp = await ShowDialog.Invoke(filePath, fileExtenstion, isSave);
-            return temp;
+            return await ShowDialog.Invoke(filePath, fileExtenstion, isSave);
         }
     }
 }

@@ -40,9 +40,7 @@ namespace ProLink.Core
                         Context.Device.Identity.DeviceTypeCode == (int)DEVICE_TYPE.Gen8_RFC8)
                       {
                         uint i = Convert.ToUInt32(value);
-                        string H = i.ToString("X");
-
-                        return H;
+                        return i.ToString("X");
                     }
                     else
                     {

@@ -60,8 +60,7 @@ namespace ProLink.Core
         /// <returns>Root node</returns>
         public XPathNodeIterator GetRootIterator()
         {
-            var iterator = _Navigator.Select(_Expression);
-            return iterator;
+            return _Navigator.Select(_Expression);
         }
 
         /// <summary>

@@ -3484,8 +3484,7 @@ namespace ProLink.Core.Client
                         }
                         else if (dataItemdefinition.TypeOf == "FixedUnitDataItem")
                         {
-							var Lable = Context.ResourceProvider.GetString(dataItemdefinition.Label);
-							return Lable;
+							return Context.ResourceProvider.GetString(dataItemdefinition.Label);
                         }
                         else if (dataItemdefinition.TypeOf == "PVUnitDataItem")
                         {

@@ -48,8 +48,7 @@ namespace ProLink.Core.Client
         {
             Guard.ArgumentNotNull(deviceYearValue, "deviceYearValue");
             int year = Convert.ToInt32(deviceYearValue);
-            int intYear = 1900 + year;
-            return intYear;
+            return 1900 + year;
         }
 
         //format device year and month to display correctly
@@ -62,8 +61,7 @@ namespace ProLink.Core.Client
             int yyyy = 1900;
             mm = MonthFormatter((monthyear & 0xff00) >> 8);
             yyyy = yyyy + (monthyear & 0x00ff);
-            DateTime deviceDateTime = new DateTime(yyyy, mm, dd);
-            return deviceDateTime;
+            return new DateTime(yyyy, mm, dd);
         }
 
         //format device year to send to Downcast

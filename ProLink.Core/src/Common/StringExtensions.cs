@@ -29,8 +29,7 @@ namespace ProLink.Core.Common
             var num = new byte[(hexString.Length) / 2];
             for (var i = 0; i < num.Length; i++)
                 num[i] = Convert.ToByte(hexString.Substring(i * 2, 2), 16);
-            var result = enc.GetString(num);
-            return result;
+            return enc.GetString(num);
         }
 
         /// <summary>
