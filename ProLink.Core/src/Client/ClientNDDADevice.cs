@@ -2729,7 +2729,7 @@ namespace ProLink.Core.Client
 					// While the status reads 1, the include-if rules are not evaluated, and each
 					// pass waits 10 s (5 s here plus 5 s in finally). On the first pass after
 					// leaving that state, it waits another 10 s before evaluating.
-					if (DataSource.GetCommunicationStatus() == 1)
+					if (DataSource.GetCommunicationStatus() == ConnectionStatus.NotConnected)
 					{
 						IsonlineConnected = true;
 						Thread.Sleep(5000);
