@@ -27,7 +27,7 @@ namespace ProLink.Core.Client
                 int.TryParse(itemValueResult.Value.ToString(), out iTempValue);
                 // Code 251 shows "None", but a later matching entry can still overwrite it within
                 // the same call.
-                if (iTempValue == 251)//PLIDcross38
+                if (iTempValue == 251)
                 {
                     Value = _ResourceProvider.GetString("None");
                 }

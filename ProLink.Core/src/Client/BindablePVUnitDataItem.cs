@@ -75,7 +75,6 @@ namespace ProLink.Core.Client
                             CurrentEnumDataValue = eItem;
                             _UserValue = CurrentEnumDataValue.Value;
                             bCurrentValueSet = true;
-                            //PLIDcross320
                             Special = false;
                             break;
                         }
@@ -99,7 +98,6 @@ namespace ProLink.Core.Client
                                     CurrentEnumDataValue = eItem;
                                     _UserValue = CurrentEnumDataValue.Value;
                                     bCurrentValueSet = true;
-                                    //PLIDcross320
                                     Special = false;
                                     break;
                                 }
@@ -192,7 +190,6 @@ namespace ProLink.Core.Client
                             {
                                 dataItemDefName = "APICorrectedVolumeTotal";
                             }
-                            //PLIDcross194
                             else if (Convert.ToInt16(eItem.Value) == 73)
                             {
                                 dataItemDefName = "NetTotalOilAtLine";
@@ -240,7 +237,6 @@ namespace ProLink.Core.Client
                                 CurveTempConcUnitDataItem dataItemTemp = new CurveTempConcUnitDataItem(unitdefinition, _Device, _ResourceProvider);
                                 Value = dataItemTemp.GetFormatedText();
                             }
-                            //PLIDcrosss230
                             else if (unitdefinition.TypeOf == "SpecialViscosityUnitDataItem")
                             {
                                 // Creating this item subscribes it to four device containers each
@@ -266,7 +262,6 @@ namespace ProLink.Core.Client
                                 {
                                     Value = dataItemTemp.Text;
                                 }
-                                //PLIDcrosss324
                                 return;
                             }
                             else
@@ -283,7 +278,7 @@ namespace ProLink.Core.Client
                                         // DiscreteBatchFlowSource and batch flow is shown as a
                                         // percent, a preset mode of 0 leaves the unit unchanged.
                                         if (_Device.Identity.DeviceTypeCode == 65 && _Device.IsFeatureEnabled("Batcher")
-                                            ) //PLIDcross66 625
+                                            )
                                         {
                                             if (itemValueResult.Name == "DiscreteBatchFlowSource" && _Device.IsBatchFlowPercent)
                                             {
@@ -310,7 +305,7 @@ namespace ProLink.Core.Client
                                 }
                                 else if (dataValue == null)
                                 {
-                                    SetValue("");//PLIDcrosss352
+                                    SetValue("");
                                 }
                             }
                         }

@@ -33,11 +33,11 @@ namespace ProLink.Core.Client
                 // && binds tighter than ||, so the vendor-code test applies only to 249; 253 and
                 // 255 qualify for any vendor.
                 if (Value.ToString() == "253" || Value.ToString() == "255" || Value.ToString() == "249"
-                    && _Device.Identity.VendorCode == 38) //PLIDcross59 603: originally was set to CM_EPM.CM_EPM_DeviceTypeCode) 
+                    && _Device.Identity.VendorCode == 38) //originally was set to CM_EPM.CM_EPM_DeviceTypeCode) 
                 {
                     //only if there is substitution we will update its name , reading the system value will provide the same.
                     if ((base.DeviceValue == null || base.DeviceValue.ToString() == Value.ToString())
-                     || (base.CurrentEnumDataValue.EnumItemDefinition.AlternateValue.ToString() == base.DeviceValue.ToString()))//PLIDcross05 PLIDcross04: BindableSpecialUnitDataItem additional clause added for the custom 'None' unit in EPM/CMs
+                     || (base.CurrentEnumDataValue.EnumItemDefinition.AlternateValue.ToString() == base.DeviceValue.ToString()))//BindableSpecialUnitDataItem additional clause added for the custom 'None' unit in EPM/CMs
                     {
                         object text = null;
                         DataItemDefinition _SpecialUnitdataItemDef = _Device.GetDataItemDefinition(Name);

@@ -44,7 +44,6 @@ namespace ProLink.Core.Client
                 vc2.ValueChanged -= ReferredViscMethod_ValueChanged;
                 vc2.ValueChanged += ReferredViscMethod_ValueChanged;
             }
-            //PLIDcrosss230
             IValueContainer vc3 = _Device.GetOrCreateValueContainer("DEN_KinematicViscosityUnits");
             if (vc3 != null)
             {
@@ -67,7 +66,6 @@ namespace ProLink.Core.Client
 
         #region methods
 
-        //PLIDcrosss230
         private void Initialize()
         {
             string value;
@@ -91,8 +89,7 @@ namespace ProLink.Core.Client
                 }
                 else
                 {
-                    //PLIDcrosss906 -If the Matrix Uncertainty Unit is NOT Kinematic maybe it is Dynamic.
-                    //PLIDcrosss558
+                    //If the Matrix Uncertainty Unit is NOT Kinematic maybe it is Dynamic.
                     AttachEnumeration(_Device.NDDADeviceConfiguration.GetEnumeration("DEN_DynamicViscosityUnitsEnumeration"));
                     dataname = "DEN_DynamicViscosityUnits";
                     value = _Device.ReadValue<string>("DEN_DynamicViscosityUnits");
@@ -142,7 +139,7 @@ namespace ProLink.Core.Client
         /// </summary>
         public string FormatText(string itemvalue, string name)
         {
-            //PLIDcrosss230 - Need to handle for 253 and 255 cases.
+            //Need to handle for 253 and 255 cases.
             if (itemvalue == "253" || itemvalue == "255")
             {
                 object tempvalue = null;

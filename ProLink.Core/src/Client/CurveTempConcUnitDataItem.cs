@@ -25,7 +25,6 @@ namespace ProLink.Core.Client
         /// <returns>The formatted text of the CurveTempConcUnitDataItem</returns>
         public override string GetFormatedText()
         {
-            //PLIDcorss151
             if (_Device.IsFeatureEnabled("IsOrionSpecificGravity") || _Device.IsFeatureEnabled("IsOrionRelativeDensity"))
             {
                 // Either feature flag suppresses the unit entirely, so callers get an empty string
