@@ -589,7 +589,7 @@ namespace ProLink.Core.Client
 
         private bool _Is5700ConfigurationFile = false;
         public bool Is5700ConfigurationFile { get { return _Is5700ConfigurationFile; } set { _Is5700ConfigurationFile = value; } }
-        //FTA Issues fix. At the time of KDV/ZV, We are not paying any attention on response of calibration 
+        //At the time of KDV/ZV, We are not paying any attention on response of calibration 
         private bool _IsCalibrationStopped;
         public bool IsCalibrationStopped { get { return _IsCalibrationStopped; } set { _IsCalibrationStopped = value; } }
 
@@ -2729,14 +2729,13 @@ namespace ProLink.Core.Client
 					// While the status reads 1, the include-if rules are not evaluated, and each
 					// pass waits 10 s (5 s here plus 5 s in finally). On the first pass after
 					// leaving that state, it waits another 10 s before evaluating.
-					if (DataSource.GetCommunicationStatus() == 1)
+					if (DataSource.GetCommunicationStatus() == ConnectionStatus.NotConnected)
 					{
 						IsonlineConnected = true;
 						Thread.Sleep(5000);
 					}
 					else
 					{
-						//FT Issue
 						if (IsonlineConnected)
                         {
 							IsonlineConnected = false;
@@ -2777,7 +2776,6 @@ namespace ProLink.Core.Client
 				}
 				finally
 				{
-					//FT Issue
 					Thread.Sleep(5000);
 				}
 			}
@@ -3486,8 +3484,7 @@ namespace ProLink.Core.Client
                         }
                         else if (dataItemdefinition.TypeOf == "FixedUnitDataItem")
                         {
-							var Lable = Context.ResourceProvider.GetString(dataItemdefinition.Label);
-							return Lable;
+							return Context.ResourceProvider.GetString(dataItemdefinition.Label);
                         }
                         else if (dataItemdefinition.TypeOf == "PVUnitDataItem")
                         {
