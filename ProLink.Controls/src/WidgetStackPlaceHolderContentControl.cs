@@ -20,7 +20,7 @@ namespace ProLink.Controls
     /// Keeps a stack of open widgets whose top is the one shown; launching an open widget brings it
     /// to the top, and closing one shows the widget beneath it.
     /// </summary>
-    public class WidgetPlaceHolderContentControl1 : ContentControl, IWidgetLauncher, IDisposable
+    public class WidgetStackPlaceHolderContentControl : ContentControl, IWidgetLauncher, IDisposable
     {
         public IDeviceContext Context { get; set; }
         public IUnityContainer Container { get; set; }
@@ -30,7 +30,7 @@ namespace ProLink.Controls
 
         private readonly List<IWidget> _WidgetStack = new List<IWidget>();
 
-        public WidgetPlaceHolderContentControl1()
+        public WidgetStackPlaceHolderContentControl()
         {
 
         }
