@@ -1152,7 +1152,7 @@ namespace ProLink.Controls
                                     // device.
                                     if (!Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
                                     {
-                                        // CSDK-2960,Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
+                                        // Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
                                         Thread.Sleep(50);
                                     }
                                 }
@@ -1212,7 +1212,7 @@ namespace ProLink.Controls
                                     }
                                     if (!Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
                                     {
-                                        // CSDK-2960,Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
+                                        // Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
                                         Thread.Sleep(50);
                                     }
                                 }
