@@ -126,7 +126,7 @@ namespace ProLink.Controls
 
             proLinkControl.Enabled = proLinkControl.Definition.Enabled;
 
-            // CR22366 for now, the best place to enforce access is here.
+            // For now, the best place to enforce access is here.
             if (!String.IsNullOrEmpty(proLinkControl.Definition.Access))
             {
                 if (proLinkControl.Definition.Access == "Read")
@@ -204,7 +204,6 @@ namespace ProLink.Controls
                     // Initialize and RegisterControl run before the enable and visible rules, so
                     // the rules override whatever Initialize set.
                     proLinkControl.Initialize();
-                    //PL-11512
                     proLinkControl.Context.Device.RegisterControl(proLinkControl);
                     ApplyEnableRule(proLinkControl);
                     ApplyVisibleRule(proLinkControl);

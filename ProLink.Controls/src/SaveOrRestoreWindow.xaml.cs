@@ -419,7 +419,7 @@ namespace ProLink.Controls
             CmbExtType.IsEnabled = false;
             Title = string.Format(DeviceIdentity.stringProvider.GetString("SaveMatrixConfigurationGen5"), Device.Identity.DeviceFamily);
             CmbExtType.SelectedIndex = CmbExtType.Items.IndexOf(CmbMatrix);
-            // Added for NPL-585 Backup and Load with .matrix.
+            // Added for Backup and Load with .matrix.
             // Here we are passing Matrix file as we are launching from CMCURVES screen we need to assume .matrix file to save our matrix config  
             IsfromLaunchCMCurveScreen = true;
             string result = SaveConfiguration("ConcMeasMatrix");
@@ -489,7 +489,7 @@ namespace ProLink.Controls
             Title = string.Format(DeviceIdentity.stringProvider.GetString("RestoreMatrixConfigurationGen5"), Device.Identity.DeviceFamily);
             CmbExtType.SelectedIndex = CmbExtType.Items.IndexOf(CmbMatrix);
             CmbExtType.IsEnabled = false;
-            // Added for NPL-585 Backup and Load with .matrix.
+            // Added for Backup and Load with .matrix.
             // Here we are passing Matrix file as we are launching from CMCURVES screen we need to assume .matrix file to load our matrix config
             IsfromLaunchCMCurveScreen = true;
             string Filetype = "ConcMeasMatrix";

@@ -90,11 +90,11 @@ namespace ProLink.Controls
                         // Device type code 78 uses its own resource names for the EDS, GSD and
                         // certificate files. Every other device uses the default name.
                         case "EthernetEDSFile":
-                            //BPCSFMX-2989, [MMR] EDS file names are incorrect in the 1600e
+                            //[MMR] EDS file names are incorrect in the 1600e
                             _FileName = ((Device)Context.Device).Identity.DeviceTypeCode == 78 ? Context.ResourceProvider.GetString("EthernetEDSFile_1600E") : Context.ResourceProvider.GetString("EthernetEDSFile");
                             break;
                         case "EthernetGSDFile":
-                            //BPCSFMX-2989, [MMR] GSD file names are incorrect in the 1600e
+                            //[MMR] GSD file names are incorrect in the 1600e
                             _FileName = ((Device)Context.Device).Identity.DeviceTypeCode == 78 ? Context.ResourceProvider.GetString("EthernetGSDFile_1600E") : Context.ResourceProvider.GetString("EthernetGSDFile");
                             break;
                         case "GenerateSSLCertificate":
@@ -169,7 +169,7 @@ namespace ProLink.Controls
                             // code carries on anyway with the failed code.
                             do
                             {
-                                //Creating delay before writing the coild address in order to make BPCSCM-8668 on 2400S product
+                                //Creating delay before writing the coild address on 2400S product
                                 if(TransferOperation.BaudRateEnch4700())
                                 {
                                     // Inside this branch the condition is already true, so the
@@ -430,7 +430,7 @@ namespace ProLink.Controls
             }
 
             // This is the second layout. The same rule applies, driven by the other CheckBox.
-            if (OldImplementation == Visibility.Visible) //BPCSFMX-3009
+            if (OldImplementation == Visibility.Visible)
             {
                 if (AdditionalOptionsProcessVizCheckBox.IsChecked == true)
                 {
@@ -520,7 +520,7 @@ namespace ProLink.Controls
             // to four times.
             do
             {
-                //Creating delay before writing the coild address in order to make BPCSCM-8668 on 2400S product
+                //Creating delay before writing the coild address on 2400S product
                 Thread.Sleep(TransferOperation.BaudRateEnch4700() ? 1 : 2000);
                 code = Context.Device.Write(new OperationContext(IOPriority.BelowNormal), writeValues, out results, out diagnostics);
                 i++;
@@ -705,7 +705,6 @@ namespace ProLink.Controls
 
                     foreach (SDCardTreeViewItem item in TransferOperation.GetDirFileInfo("a:", "a:", true, out isSucess, true))
                     {
-                        //BPCAS-8607 & BPCAS-8851
                         if (lstSDCarditems.Where(l => l.FileName == item.FileName && l.DateTimeModified == item.DateTimeModified).FirstOrDefault() == null && item.Type != "File folder" || ((((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 76 || 
                             ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 79) && item.FileName == "raw_his_data.bin"))
                         {
@@ -795,7 +794,7 @@ namespace ProLink.Controls
 
             do
             {
-                //Creating delay before writing the coild address in order to make BPCSCM-8668 on 2400S product
+                //Creating delay before writing the coild address on 2400S product
                 Thread.Sleep(TransferOperation.BaudRateEnch4700() ? 1 : 2000);
                 code = Context.Device.Write(new OperationContext(IOPriority.BelowNormal), writeValues, out results, out diagnostics);
                 i++;
@@ -887,7 +886,6 @@ namespace ProLink.Controls
         {
             bool isSucess = false;
 
-            //BPCAS-11019
             if (((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 76 || ((ProLink.Core.Device)Context.Device).Identity.DeviceTypeCode == 79)
             {
                 isSucess = true;

@@ -269,7 +269,7 @@ namespace ProLink.Controls
                     // The time is formatted as HH:mm:ss to drop milliseconds, so for example
                     // 14:05:09.812 shows as 14:05:09.
                     var valueTime = Convert.ToDateTime(DataItem.Value);
-                    var time = string.Format("{0:HH:mm:ss}", valueTime);  // for trim milliseconds and MPI-6359
+                    var time = string.Format("{0:HH:mm:ss}", valueTime);  // for trim milliseconds
                     TimePickerDate = time;
                     // The unformatted value is passed on for comparison, but only its hour, minute
                     // and second are compared.
@@ -404,7 +404,7 @@ namespace ProLink.Controls
                 {
                     DataItem.PropertyChanged -= DataItem_PropertyChanged;
                 }
-                dtTime.PreviewTextInput -= OnPreviewTextInput; //MPI-7015
+                dtTime.PreviewTextInput -= OnPreviewTextInput;
                 dtTime.SelectedDateTimeChanged -= dtTime_ValueChanged;
             }
 

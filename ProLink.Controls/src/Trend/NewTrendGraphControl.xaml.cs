@@ -459,7 +459,7 @@ namespace ProLink.Controls.Trend
                                                 lResult == 255)
                                             {
                                                 object lospecialunit = null;
-                                                //Bug 35178 : NDD - Read the value from device     
+                                                //NDD - Read the value from device     
                                                 if (StatusCode.IsGood(Device.Read(unitDefinition.SpecialUnit, out lospecialunit)) && lospecialunit != null)
                                                 {
                                                     dataItemUnit = lospecialunit.ToString();
@@ -484,14 +484,14 @@ namespace ProLink.Controls.Trend
                                             dataItemUnit = ((ItemValue)(nddaDataItemCollection[unitDefinition.SpecialUnit])).Value.ToString();
                                     }
                                 }
-                                //Bug 25532 : [NDD-QUALIFICATION-UNIT_CFG] The unit of the mass rate variable is erroneous on the trend graph
+                                //[NDD-QUALIFICATION-UNIT_CFG] The unit of the mass rate variable is erroneous on the trend graph
                                 else if (unitDefinition != null && unitDefinition.TypeOf == "FixedUnitDataItem")
                                 {
                                     dataItemUnit = (unitDefinition.Name == StringProvider.GetString("RawTubeUnit"))
                                                    ? StringProvider.GetString("Hz")
                                                    : StringProvider.GetString(unitDefinition.Label);
                                 }
-                                //RTC #428997: [NDD - CONFIGURATION - Concentration Unit] CurveTempConc Unit is not shown/grayed/updated in the trend graph.
+                                //[NDD - CONFIGURATION - Concentration Unit] CurveTempConc Unit is not shown/grayed/updated in the trend graph.
                                 else if (unitDefinition != null && unitDefinition.TypeOf == "CurveTempConcUnitDataItem")
                                 {
                                     dataItemUnit = new CurveTempConcUnitDataItem(unitDefinition, Device, StringProvider).GetFormatedText();
