@@ -217,7 +217,7 @@ namespace ProLink.Controls
             // Curve labels are read only for an offline Orion HART device. The next line casts
             // Context.Device to Device and dereferences _Device without a null check, so
             // Initialize needs a non-null device even though the earlier steps test for null.
-            if (_Device.Context.Device.IsFeatureEnabled("IsOffline") && ((Device)_Device.Context.Device).Identity.DeviceTypeCode == (int)DeviceTypeCode.Orion_Hart)
+            if (_Device.Context.Device.IsFeatureEnabled("IsOffline") && ((Device)_Device.Context.Device).Identity.DeviceTypeCode == DeviceTypeCode.Orion_Hart)
             {
                 // AssignCurveNames reads the curve configuration index before the four names and
                 // writes it back afterwards, so the device's current curve selection stays the
@@ -253,15 +253,15 @@ namespace ProLink.Controls
                 // The value container that holds the tag depends on the device type. 9701/9703 and
                 // RFT9712 use Tag_Str8_9701, the fieldbus-family transmitters use FieldbusTag, and
                 // all others use Tag_Str8.
-                if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Micro_Motion_Interface_Unit_9701_9703 ||
-                    _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_RFT9712)
+                if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Micro_Motion_Interface_Unit_9701_9703 ||
+                    _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_RFT9712)
                 {
                     tagContainer = _Device.GetOrCreateValueContainer("Tag_Str8_9701");
                 }
-                else if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_5700E_Coriolis ||
-                    _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_5700F_Coriolis_ISD ||
-                    _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_5700PA ||
-                    _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus)
+                else if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_5700E_Coriolis ||
+                    _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_5700F_Coriolis_ISD ||
+                    _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_5700PA ||
+                    _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus)
                 {
                     tagContainer = _Device.GetOrCreateValueContainer("FieldbusTag");
                 }
@@ -278,10 +278,10 @@ namespace ProLink.Controls
                     tagContainer.ValueChanged += new ValueChangedDelegate(valueContainer_ValueChanged);
                 }
 
-                if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART
-                    || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_HART
-                    || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus
-                    || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe)
+                if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART
+                    || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_HART
+                    || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus
+                    || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe)
                 {
                     // The write-protect icon shows the secure-mode feature as it is now. Later
                     // changes reach it through the EnableWriteProtection handler registered below.
@@ -317,7 +317,7 @@ namespace ProLink.Controls
                 // For Micro Motion Orion HART devices, changes to the output board, fork type and
                 // gas measurement type also go through valueContainer_ValueChanged. That handler
                 // copies their value into DeviceTag.
-                if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Orion_Hart && _Device.Identity.VendorCode == (int)VendorCode.Micro_Motion)
+                if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Orion_Hart && _Device.Identity.VendorCode == VendorCode.Micro_Motion)
                 {
                     var outputOption = _Device.GetOrCreateValueContainer("OutputOptionBoard");
                     if (outputOption != null)
@@ -332,8 +332,8 @@ namespace ProLink.Controls
                         gasMeasurementType.ValueChanged += valueContainer_ValueChanged;
                 }
 
-                if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.ALTUS &&
-                    _Device.Identity.VendorCode == (int)VendorCode.Pelvato_8732)
+                if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.ALTUS &&
+                    _Device.Identity.VendorCode == VendorCode.Pelvato_8732)
                 {
                     var modbusAddress = _Device.GetOrCreateValueContainer("Modbus_Address");
                     if (modbusAddress != null)
@@ -431,13 +431,13 @@ namespace ProLink.Controls
                 // line.
                 if (_Device.IsFeatureEnabled("IsModbus"))
                 {
-                    if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1500_MVD ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_2500_MVD ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1700_MVD ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.I_Series ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_2700_MVD ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Modbus_Coriolis_Transmitter ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.MVD2700_Coriolis_Modbus)
+                    if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1500_MVD ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_2500_MVD ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1700_MVD ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.I_Series ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_2700_MVD ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.Modbus_Coriolis_Transmitter ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.MVD2700_Coriolis_Modbus)
                     {
                         if (HartUniversalModeIValue != null)
                         {
@@ -450,7 +450,7 @@ namespace ProLink.Controls
                 // For the ECP820, the sensor index decides whether the tab shows sensor 1 or
                 // sensor 2. Service-port, simulation and offline connections use SensorIndexSP and
                 // listen for changes. RTU uses SensorIndexRTU and is read only once.
-                if ((_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.ECP820))
+                if ((_Device.Identity.DeviceTypeCode == DeviceTypeCode.ECP820))
                 {
                     string sensorIndexContainer = string.Empty;
 
@@ -536,14 +536,14 @@ namespace ProLink.Controls
         {
             // For ALTUS devices the model name is fetched when the name is empty. Any underscores
             // in it are then shown as slashes.
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.ALTUS &&
+            if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.ALTUS &&
                                 string.IsNullOrEmpty(_Device.Identity.DeviceName))
             {
                 _Device.GetModelName();
             }
 
             if (_Device.Identity.DeviceName.Contains("_")
-                    && _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.ALTUS)
+                    && _Device.Identity.DeviceTypeCode == DeviceTypeCode.ALTUS)
             {
                 _Device.Identity.DeviceName = _Device.Identity.DeviceName.Replace("_", "/");
             }
@@ -702,8 +702,8 @@ namespace ProLink.Controls
 
                 // Only 4700 HART and 1600 Fieldbus keep the lock icon here. The 1600 HART and 4700
                 // IS types, which Initialize also checks, get the empty icon on any value change.
-                if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART
-                    || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus)
+                if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART
+                    || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus)
                 {
                     if (_Device.IsFeatureEnabled("IsSecureModeEnabled"))
                     {
@@ -800,13 +800,13 @@ namespace ProLink.Controls
                         // TransmitterRevision is used instead. That happens when a Gen5, 4700,
                         // 4700 IS or 1600 HART device reads 0, or when another device is
                         // disconnected (status 1).
-                        if (((_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART
-                            || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe
-                            || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_HART
+                        if (((_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART
+                            || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe
+                            || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_HART
                             ) && transmitterRevision == 0)
-                            || (_Device.IsGen5Device == false && _Device.Identity.DeviceTypeCode != (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART
-                            && _Device.Identity.DeviceTypeCode != (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe
-                            && _Device.Identity.DeviceTypeCode != (int)DeviceTypeCode.Transmitter_1600_Coriolis_HART
+                            || (_Device.IsGen5Device == false && _Device.Identity.DeviceTypeCode != DeviceTypeCode.Transmitter_4700_Coriolis_HART
+                            && _Device.Identity.DeviceTypeCode != DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe
+                            && _Device.Identity.DeviceTypeCode != DeviceTypeCode.Transmitter_1600_Coriolis_HART
                             && _Device.DeviceCommunicationStatus == 1)
                             )
                         {
@@ -828,7 +828,7 @@ namespace ProLink.Controls
                 }
                 else
                 {
-                    if (_Device.Identity.VendorCode == (int)VendorCode.Pelvato_8732)
+                    if (_Device.Identity.VendorCode == VendorCode.Pelvato_8732)
                     {
                         int fldDevRevison = _Device.ReadValue<int>("FieldDeviceRevision");
                         int universalRevision = _Device.ReadValue<int>("UniversalRevision");
@@ -843,8 +843,8 @@ namespace ProLink.Controls
                         version = String.Format("{0:0.00}", Convert.ToDouble(firmwareVersion) / 10);
                     }
 
-                    if (_Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.K_Series_Channel ||
-                        _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.ECP820)
+                    if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.K_Series_Channel ||
+                        _Device.Identity.DeviceTypeCode == DeviceTypeCode.ECP820)
                     {
                         UpdateSensorInfo(SensorModel, SensorNumber);
                     }
@@ -859,186 +859,186 @@ namespace ProLink.Controls
 
             string deviceTypeName = string.Empty;
 
-            if (_Device.Identity.VendorCode == (int)VendorCode.Micro_Motion)
+            if (_Device.Identity.VendorCode == VendorCode.Micro_Motion)
             {
                 switch (_Device.Identity.DeviceTypeCode)
                 {
-                    case (int)DeviceTypeCode.Transmitter_5700C_Coriolis:
+                    case DeviceTypeCode.Transmitter_5700C_Coriolis:
                         {
                             deviceTypeName = "5700C";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_5700E_Coriolis:
+                    case DeviceTypeCode.Transmitter_5700E_Coriolis:
                         {
                             deviceTypeName = "5700E";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_5700F_Coriolis_ISD:
+                    case DeviceTypeCode.Transmitter_5700F_Coriolis_ISD:
                         {
                             deviceTypeName = "5700F";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_5700I_Coriolis_ISD:
+                    case DeviceTypeCode.Transmitter_5700I_Coriolis_ISD:
                         {
                             deviceTypeName = "5700I";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_5700PA:
+                    case DeviceTypeCode.Transmitter_5700PA:
                         {
                             deviceTypeName = "5700PA";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_FMT_4wire:
+                    case DeviceTypeCode.Transmitter_FMT_4wire:
                         {
                             deviceTypeName = "FMT";
                             break;
                         }
-                    case (int)DeviceTypeCode.VFFMT:
+                    case DeviceTypeCode.VFFMT:
                         {
                             deviceTypeName = "FMTP";
                             break;
                         }
-                    case (int)DeviceTypeCode.K_Series_Channel:
+                    case DeviceTypeCode.K_Series_Channel:
                         {
                             deviceTypeName = "K Series";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_9739:
+                    case DeviceTypeCode.Transmitter_9739:
                         {
                             deviceTypeName = "MVD9739";
                             break;
                         }
-                    case (int)DeviceTypeCode.Coriolis_Professional:
+                    case DeviceTypeCode.Coriolis_Professional:
                         {
                             deviceTypeName = "CP";
                             break;
                         }
-                    case (int)DeviceTypeCode.ECP_Coriolis:
+                    case DeviceTypeCode.ECP_Coriolis:
                         {
                             deviceTypeName = "ECP";
                             break;
                         }
-                    case (int)DeviceTypeCode.ECP820:
+                    case DeviceTypeCode.ECP820:
                         {
                             deviceTypeName = "ECP820";
                             break;
                         }
-                    case (int)DeviceTypeCode.Micro_Motion_Interface_Unit_9701_9703:
+                    case DeviceTypeCode.Micro_Motion_Interface_Unit_9701_9703:
                         {
                             deviceTypeName = "IFT9701/03";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_1500_MVD:
+                    case DeviceTypeCode.Transmitter_1500_MVD:
                         {
                             deviceTypeName = "1500";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2500_MVD:
+                    case DeviceTypeCode.Transmitter_2500_MVD:
                         {
                             deviceTypeName = "2500";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_1700_MVD:
+                    case DeviceTypeCode.Transmitter_1700_MVD:
                         {
                             deviceTypeName = "1700A";
                             break;
                         }
-                    case (int)DeviceTypeCode.I_Series:
+                    case DeviceTypeCode.I_Series:
                         {
                             deviceTypeName = "1700I";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2700_MVD:
+                    case DeviceTypeCode.Transmitter_2700_MVD:
                         {
                             deviceTypeName = "2700A";
                             break;
                         }
-                    case (int)DeviceTypeCode.Modbus_Coriolis_Transmitter:
+                    case DeviceTypeCode.Modbus_Coriolis_Transmitter:
                         {
                             deviceTypeName = "2700C";
                             break;
                         }
-                    case (int)DeviceTypeCode.MVD2700_Coriolis_Modbus:
+                    case DeviceTypeCode.MVD2700_Coriolis_Modbus:
                         {
                             deviceTypeName = "2700I";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2700_Fieldbus:
+                    case DeviceTypeCode.Transmitter_2700_Fieldbus:
                         {
                             deviceTypeName = "2700P";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2700_Foundation:
+                    case DeviceTypeCode.Transmitter_2700_Foundation:
                         {
                             deviceTypeName = "2700F";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2200S_Coriolis:
+                    case DeviceTypeCode.Transmitter_2200S_Coriolis:
                         {
                             deviceTypeName = "2200S";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2400SA_Coriolis:
+                    case DeviceTypeCode.Transmitter_2400SA_Coriolis:
                         {
                             deviceTypeName = "2400SA";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2400SD_Coriolis:
+                    case DeviceTypeCode.Transmitter_2400SD_Coriolis:
                         {
                             deviceTypeName = "2400SD";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_2400SP_Coriolis:
+                    case DeviceTypeCode.Transmitter_2400SP_Coriolis:
                         {
                             deviceTypeName = "2400SP";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_RFT9712:
+                    case DeviceTypeCode.Transmitter_RFT9712:
                         {
                             deviceTypeName = "RFT9712";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_RFT9739_HART:
+                    case DeviceTypeCode.Transmitter_RFT9739_HART:
                         {
                             deviceTypeName = "RFT9739";
                             break;
                         }
-                    case (int)DeviceTypeCode.Series_3000_Coriolis:
+                    case DeviceTypeCode.Series_3000_Coriolis:
                         {
                             deviceTypeName = "Series 3000";
                             break;
                         }
-                    case (int)DeviceTypeCode.Orion_Hart:
+                    case DeviceTypeCode.Orion_Hart:
                         {
                             deviceTypeName = SetOrionTitle(_Device);
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_4200PA_Coriolis:
+                    case DeviceTypeCode.Transmitter_4200PA_Coriolis:
                         {
                             deviceTypeName = "4200";
                             break;
                         }
-                    case (int)DeviceTypeCode.ALTUS:
+                    case DeviceTypeCode.ALTUS:
                         {
                             deviceTypeName = "ALTUS NOC";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus:
+                    case DeviceTypeCode.Transmitter_1600_Coriolis_Fieldbus:
                         {
                             deviceTypeName = "1600E";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART:
+                    case DeviceTypeCode.Transmitter_4700_Coriolis_HART:
                         {
                             deviceTypeName = "4700";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_1600_Coriolis_HART:
+                    case DeviceTypeCode.Transmitter_1600_Coriolis_HART:
                         {
                             deviceTypeName = "1600C";
                             break;
                         }
-                    case (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe:
+                    case DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe:
                         {
                             deviceTypeName = "4700IS";
                             break;
@@ -1050,12 +1050,12 @@ namespace ProLink.Controls
                 // Check for ANT Device.
                 switch (_Device.Identity.DeviceTypeCode)
                 {
-                    case (int)DeviceTypeCode.Transmitter_5900:
+                    case DeviceTypeCode.Transmitter_5900:
                         {
                             deviceTypeName = "8800D";
                             break;
                         }
-                    case (int)DeviceTypeCode.ANT_Transmitter:
+                    case DeviceTypeCode.ANT_Transmitter:
                         {
                             // && binds tighter than ||, so the test is (has FieldDeviceVersion and
                             // revision ≤ 3) or (Modbus with software below 43). Either case marks
@@ -1076,13 +1076,13 @@ namespace ProLink.Controls
                             }
                             break;
                         }
-                    case (int)DeviceTypeCode.Pelvato_Coriolis:
+                    case DeviceTypeCode.Pelvato_Coriolis:
                         {
                             deviceTypeName = "8712ES";
                             break;
                         }
 
-                    case (int)DeviceTypeCode.ANT_2_Transmitter_Hart_7:
+                    case DeviceTypeCode.ANT_2_Transmitter_Hart_7:
                         {
                             _Device.Identity.DeviceName = "8712EM/8732EM HART 7";
                             _Device.Identity.DeviceModel = "8712EM/8732EM HART 7";
@@ -1090,24 +1090,24 @@ namespace ProLink.Controls
                             break;
                         }
 
-                    case (int)DeviceTypeCode.Transmitter_8800D_Hart_7:
+                    case DeviceTypeCode.Transmitter_8800D_Hart_7:
                         {
                             deviceTypeName = "8800D HR7";
                             _Device.Identity.DeviceModel = "8800D HR7";
                             break;
                         }
 
-                    case (int)DeviceTypeCode.Promass_E:
+                    case DeviceTypeCode.Promass_E:
                         {
                             deviceTypeName = "8600D";
                             break;
                         }
-                    case (int)DeviceTypeCode.Promass_E_Balance_Link:
+                    case DeviceTypeCode.Promass_E_Balance_Link:
                         {
                             deviceTypeName = "8712H";
                             break;
                         }
-                    case (int)DeviceTypeCode.Promass_A:
+                    case DeviceTypeCode.Promass_A:
                         {
                             deviceTypeName = "8782";
                             break;
@@ -1230,10 +1230,10 @@ namespace ProLink.Controls
                 // Gen5 and the listed transmitters report status in NE107 categories. The others
                 // use the older fault/maintenance/advisory set. A status outside either set leaves
                 // the last icon in place.
-                if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4200PA_Coriolis ||
-                _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART ||
-                 _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_1600_Coriolis_HART ||
-                _Device.Identity.DeviceTypeCode == (int)DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe)
+                if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4200PA_Coriolis ||
+                _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART ||
+                 _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_1600_Coriolis_HART ||
+                _Device.Identity.DeviceTypeCode == DeviceTypeCode.Transmitter_4700_Coriolis_HART_Intrinsically_Safe)
                 {
                     if (_Device.DeviceStatus == Convert.ToInt16(DEVICE_STATUS.GOOD))
                     {
@@ -1720,7 +1720,7 @@ namespace ProLink.Controls
             // The menu is blocked while a file transfer, or a Pelvato long-running operation, is
             // in progress.
             if (_Device.IsFileTransferOperation.FileTransferOperationStatus == true ||
-            (_Device.Identity.VendorCode == (int)VendorCode.Pelvato_8732 &&
+            (_Device.Identity.VendorCode == VendorCode.Pelvato_8732 &&
             _Device.IsPelvatoLongRunningOperation.PelvatoLongRunningOperationStatus))
             {
                 return;

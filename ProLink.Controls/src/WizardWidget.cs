@@ -648,7 +648,7 @@ namespace ProLink.Controls
                     // The trim pages, and the fault-action pages on this device type, do not allow
                     // stepping back past them.
                     if (_CurrentWidget.Value.LaunchWidgetDef.Name == "20mATrim1OutputWidget" || _CurrentWidget.Value.LaunchWidgetDef.Name == "20mATrim2OutputWidget"
-                        || (Context.Device.Identity.DeviceTypeCode == (int)DeviceType.MVCoriolisMTypeElectronics
+                        || (Context.Device.Identity.DeviceTypeCode == DeviceType.MVCoriolisMTypeElectronics
                         && (_CurrentWidget.Value.LaunchWidgetDef.Name == "CWFaultActionFO2" || _CurrentWidget.Value.LaunchWidgetDef.Name == "CWFaultActionDO"))
                         || _CurrentWidget.Value.LaunchWidgetDef.Name == "20mAScaledTrim1OutputWidget")
                     {
@@ -737,7 +737,7 @@ namespace ProLink.Controls
                         }
                         // Only on this device type, the labels of the per-sensor pages are
                         // rewritten to name sensor 1 or sensor 2.
-                        if (Context.Device.Identity.DeviceTypeCode == (int)DeviceType.MVMassFlowElectronics)
+                        if (Context.Device.Identity.DeviceTypeCode == DeviceType.MVMassFlowElectronics)
                         {
                             CommissionWizardWithSensorLabel(definition);
 
@@ -968,7 +968,7 @@ namespace ProLink.Controls
 
             // For this vendor, Finish on these loop-test and density-ratio pages restarts the
             // wizard at its first page, and the wizard is then still closed below.
-            if (_CurrentWidget != null && Context.Device.Identity.VendorCode == (int)VendorID.Talvalor)
+            if (_CurrentWidget != null && Context.Device.Identity.VendorCode == VendorID.Talvalor)
             {
                 if (_CurrentWidget.Value.LaunchWidgetDef.Name == "Task4PerformloopTestSelection" || _CurrentWidget.Value.LaunchWidgetDef.Name == "AnalogLoopTestWidget_CW"
                    || _CurrentWidget.Value.LaunchWidgetDef.Name == "PulseLoopTestWidget_CW" || _CurrentWidget.Value.LaunchWidgetDef.Name == "CalculateDensityRatioWidget"
