@@ -172,9 +172,9 @@ namespace ProLink.Controls
                         AxisTitle = "Flow Range"
                     }; NumericAxis rtAxis =p;
 
-                    ((DateTimeAxis)this.xAxis).VisibleRangeLimit = new DateRange(this._ViewModel.Initial, this._ViewModel.Current);
-                    ((DateTimeAxis)this.xAxis).MinimalZoomConstrain = TimeSpan.FromSeconds(60);
-                    ((DateTimeAxis)this.xAxis).AutoRange = SciChart.Charting.Visuals.Axes.AutoRange.Never;
+                    this.xAxis.VisibleRangeLimit = new DateRange(this._ViewModel.Initial, this._ViewModel.Current);
+                    this.xAxis.MinimalZoomConstrain = TimeSpan.FromSeconds(60);
+                    this.xAxis.AutoRange = SciChart.Charting.Visuals.Axes.AutoRange.Never;
                     // The X axis limit spans Initial to Current from the freshly read data, so
                     // zooming or scrolling cannot leave the recorded time window; zooming stops at
                     // a one-minute span.

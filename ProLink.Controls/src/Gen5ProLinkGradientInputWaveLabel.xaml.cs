@@ -95,7 +95,7 @@ namespace ProLink.Controls
             // one matches this control, the last match sets the text.
             foreach (var result in eventArgs.ItemValueResultCollection)
             {
-                var itemValueResult = ((ItemValueResult)result);
+                var itemValueResult = result;
 
                 var enumeration = Context.Device.NDDADeviceConfiguration.GetEnumeration("PVEnumeration");
 

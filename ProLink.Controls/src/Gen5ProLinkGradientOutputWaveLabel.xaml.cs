@@ -52,7 +52,7 @@ namespace ProLink.Controls
         {
             foreach (var result in eventArgs.ItemValueResultCollection)
             {
-                var itemValueResult = ((ItemValueResult)result);
+                var itemValueResult = result;
 
 
                 // The value is first looked up in PVEnumeration. A value that matches there is
@@ -60,7 +60,7 @@ namespace ProLink.Controls
                 // never consulted.
                 var enumeration = Context.Device.NDDADeviceConfiguration.GetEnumeration("PVEnumeration");
                 
-                var definedItem = enumeration.GetItemMatchingValue(((ItemValueResult)itemValueResult).Value);
+                var definedItem = enumeration.GetItemMatchingValue(itemValueResult.Value);
 
                 // The fallback enumeration depends on the device: Gen5 devices and type codes 76,
                 // 79 and 82 use the shared one, and all others use the DO1 one. This fallback also
@@ -78,7 +78,7 @@ namespace ProLink.Controls
                         enumeration = Context.Device.NDDADeviceConfiguration.GetEnumeration("DiscreteOutput1AssignmentEnumeration");
                     }
 
-                    definedItem = enumeration.GetItemMatchingValue(((ItemValueResult)itemValueResult).Value);
+                    definedItem = enumeration.GetItemMatchingValue(itemValueResult.Value);
                 }
 
                 // A value found in neither enumeration leaves the text unchanged.
@@ -106,7 +106,7 @@ namespace ProLink.Controls
                         Channel4Label = "ChannelCLabel";
                     }
 
-                    switch ((string)((ItemValueResult)itemValueResult).Name)
+                    switch (itemValueResult.Name)
                     {
                         #region Primary Output
 

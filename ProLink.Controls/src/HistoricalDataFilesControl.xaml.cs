@@ -429,7 +429,7 @@ namespace ProLink.Controls
             UpdateProgressBarValue(12);
             
             _DateTime = DateTime.Now;
-            const int bufferlimit = (int)60;
+            const int bufferlimit = 60;
 
             // The device keeps four hour blocks. The loop walks back from the current hour and
             // reads at most four.

@@ -910,7 +910,7 @@ namespace ProLink.Controls
             // digits. Example: 1234 becomes "123". Shorter codes keep the full code set earlier.
             if (Device.Identity.DeviceTypeCode.ToString().Length > 2)
             {
-                deviceType = Device.Identity.DeviceTypeCode.ToString().Remove((int)(Device.Identity.DeviceTypeCode.ToString().Length) - 1, 1);
+                deviceType = Device.Identity.DeviceTypeCode.ToString().Remove(Device.Identity.DeviceTypeCode.ToString().Length - 1, 1);
             }
             if (Device.Identity.DeviceTypeCode == (uint)DeviceTypeCode.Hydra280Text)
             {

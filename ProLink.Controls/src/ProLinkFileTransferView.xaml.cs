@@ -2329,7 +2329,7 @@ namespace ProLink.Controls
                     while (true)
                     {
                         // Writes the blind unit command after a 500 ms settle time.
-                        if (Context.Device.Write("BlindUnitCommand", (int)0x8002) == StatusCode.Good || retry >= 10)
+                        if (Context.Device.Write("BlindUnitCommand", 0x8002) == StatusCode.Good || retry >= 10)
                         {
                             retry = 0;
                             int FileExceptionRegisterVal = 0x0;

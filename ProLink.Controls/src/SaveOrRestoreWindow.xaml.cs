@@ -939,7 +939,7 @@ namespace ProLink.Controls
             {
 
                 //M-30960 changes there will not be any "-" sign in the enum values.
-                getzone = (!edf.AlternateName.Contains('-')) ? "+" + edf.AlternateName + ") " + edf : (string)(edf.AlternateName);
+                getzone = (!edf.AlternateName.Contains('-')) ? "+" + edf.AlternateName + ") " + edf : edf.AlternateName;
             }
             catch (Exception ex)
             {

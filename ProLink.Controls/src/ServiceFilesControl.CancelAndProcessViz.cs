@@ -123,7 +123,7 @@ namespace ProLink.Controls
 
                         // This waits, polling every second, for as long as the device reports a
                         // non-zero value for WriteEDCFiles after the write of 1.
-                        while(!((short)Context.Device.ReadValue<short>("WriteEDCFiles") == 0))
+                        while(!(Context.Device.ReadValue<short>("WriteEDCFiles") == 0))
                         {
                             System.Threading.Thread.Sleep(1000);
                         }

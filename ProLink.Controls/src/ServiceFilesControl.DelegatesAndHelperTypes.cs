@@ -81,7 +81,7 @@ namespace ProLink.Controls
 
             set
             {
-                _progressBarValue = (float)value;
+                _progressBarValue = value;
                 OnPropertyChanged("ProgressBarvalue");
             }
         }
@@ -170,7 +170,7 @@ namespace ProLink.Controls
         public String ImageSource
         {
             get { return imageSource; }
-            set { imageSource = (String)value; }
+            set { imageSource = value; }
         }
     }
 }

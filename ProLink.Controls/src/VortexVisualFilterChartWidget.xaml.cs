@@ -224,10 +224,10 @@ namespace ProLink.Controls
             rFlowRate.IsChecked = true;
             rLogarithmType.IsChecked = true;
             this.DeviceWidget.SetValue("AmplitudeMin", (double)0);
-            this.DeviceWidget.SetValue("AmplitudeMax", (int)10000);
+            this.DeviceWidget.SetValue("AmplitudeMax", 10000);
             this.DeviceWidget.SetValue("SheddingFrequencyatLRV", (double)0);
             this.DeviceWidget.SetValue("AmplitudeMinXaml", (double)0);
-            this.DeviceWidget.SetValue("AmplitudeMaxXaml", (int)10000);
+            this.DeviceWidget.SetValue("AmplitudeMaxXaml", 10000);
             this.DeviceWidget.SetValue("PrimaryVariableAt4mAXaml", GetControlValue("PrimaryVariableAt4mA"));
             this.DeviceWidget.SetValue("PrimaryVariableAt20mAXaml", GetControlValue("PrimaryVariableAt20mA"));
             AdjGrphRange.Text = this.DeviceWidget.ResourceProvider.GetString("AdjustGraphAxisCol");
@@ -241,7 +241,7 @@ namespace ProLink.Controls
             {
                 var hwnd = new System.Windows.Interop.WindowInteropHelper(window).Handle;
                 var value = GetWindowLong(hwnd, GWL_STYLE);
-                SetWindowLong(hwnd, GWL_STYLE, (int)(value & ~0x20000)); // WS_MINIMIZEBOX
+                SetWindowLong(hwnd, GWL_STYLE, value & ~0x20000); // WS_MINIMIZEBOX
             }
 
             this.DeviceWidget.Subscribe();

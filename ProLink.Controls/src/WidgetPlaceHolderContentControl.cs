@@ -593,7 +593,7 @@ namespace ProLink.Controls
                     IWidget item = lst.Content as IWidget;
                     if (item is IProLinkControl)
                     {
-                        if (((IProLinkControl)(item as IProLinkControl)).Definition.Name == widgetName)
+                        if ((item as IProLinkControl).Definition.Name == widgetName)
                         {
                             CurrentWidget = item;
                         }

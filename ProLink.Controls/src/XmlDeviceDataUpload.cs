@@ -258,8 +258,8 @@ namespace ProLink.Controls
                     flpntversion = Device.ReadValue<float>("FloatingPointVersion", new OperationContext(IOPriority.High));
                 else
                 {
-                    Device.Write("ModbusOverHartDataType", (int)0x04);
-                    Device.Write("ModbusOverHartStartingAddress", (int)0x1230);
+                    Device.Write("ModbusOverHartDataType", 0x04);
+                    Device.Write("ModbusOverHartStartingAddress", 0x1230);
                     flpntversion = Device.ReadValue<float>("ModbusFloatValue", new OperationContext(IOPriority.High));
                 }
                 parentNode.AppendChild(WriteItem(new UploadDownloadItem("FloatingPointVersion_Number", flpntversion)));
