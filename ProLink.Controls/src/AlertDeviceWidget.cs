@@ -125,7 +125,7 @@ namespace ProLink.Controls
             // here must be changed there too, or the severity keys and group names will not match.
             if (Device.Identity.DeviceTypeCode != 70 && Device.Identity.DeviceTypeCode != 72 && Device.Identity.DeviceTypeCode != 71 &&
 				Device.Identity.DeviceTypeCode != 73 && Device.Identity.DeviceTypeCode != 74 && Device.Identity.DeviceTypeCode != 75 && Device.Identity.DeviceTypeCode != 78 &&
-				Device.Identity.DeviceTypeCode != 76 && Device.Identity.DeviceTypeCode != 79 && Device.Identity.DeviceTypeCode != 82)//gen5 - value changed zengen5--invalid for SP01 -NM8025 - NM8250
+				Device.Identity.DeviceTypeCode != 76 && Device.Identity.DeviceTypeCode != 79 && Device.Identity.DeviceTypeCode != 82)//gen5 - value changed zengen5--invalid for SP01
             {
                 _SeverityGroupDic = new Dictionary<int, string>();
                 _SeverityGroupDic.Add(0, "AlertMaintenanceWidget");
@@ -172,13 +172,13 @@ namespace ProLink.Controls
                     // not an AlertActionsDefinition, the result is null and the labelling below is
                     // skipped.
                     alertItem.AlertActionsDefinition = ((ReadOnlyCollection<IConfigurationElement>)((AlertDefinition)alert).Children)[0] as AlertActionsDefinition;
-                    if (alertItem.AlertActionsDefinition != null && ((AlertActionsDefinition)alertItem.AlertActionsDefinition).Children.Count > 0)//NM3566
+                    if (alertItem.AlertActionsDefinition != null && ((AlertActionsDefinition)alertItem.AlertActionsDefinition).Children.Count > 0)
                     {
                         foreach (var alerAction in ((AlertActionsDefinition)alertItem.AlertActionsDefinition).Children.OfType<AlertActionDefinition>())
                         {
                             if (alerAction.ButtonType != "" && alerAction.ButtonType == "Acknowledge")
                             {
-                                alerAction.Text = this.ResourceProvider.GetString(alerAction.ButtonType);//Acknowledge -NM6869
+                                alerAction.Text = this.ResourceProvider.GetString(alerAction.ButtonType);//Acknowledge
                             }
                             else
                             {
@@ -309,7 +309,7 @@ namespace ProLink.Controls
                     alertItem.Acknowledged = alertAcknowledged;
                     alertItem.Active = visibleAlert;
                     alertItem.IsLastAlert = false;
-                    //NM3566 Enable/Disable Ackbox
+                    //Enable/Disable Ackbox
                     alertItem.AckCheckboxVisibility = (alert.AckCheckboxVisibility == true) ? Visibility.Visible : Visibility.Hidden;
                     // An alert is put in a group when it is active, or inactive but still
                     // unacknowledged. Inactive, acknowledged alerts are dropped from every group.
@@ -326,7 +326,7 @@ namespace ProLink.Controls
                                 if ((string.IsNullOrEmpty(alert.IncludeIf) || Context.Device.IsFeatureSetMatch(alert.IncludeIf)) && !_AlertGroupCollection[group.Value].Alerts.Contains(alertItem.Name))  //NM3826
                                 {
                                     _AlertGroupCollection[group.Value].Alerts.Add(alertItem);
-                                    if (!alertItem.Acknowledged) //NM3607--NM3685
+                                    if (!alertItem.Acknowledged)
                                     {
                                         // Only a newly added unacknowledged alert opens the alert
                                         // window. An alert already in the group does not open it
@@ -401,7 +401,7 @@ namespace ProLink.Controls
                 }
                 // A simulation connection updates only the single-channel widget; other
                 // connections update both widgets.
-                if (Device.Identity.ConnectionType == "galravio.simulation")//NM3662
+                if (Device.Identity.ConnectionType == "galravio.simulation")
                 {
                     if (null != _AlertWidget)
                     {
@@ -416,7 +416,7 @@ namespace ProLink.Controls
                     }
                     if (null != _MCAlertWidget)
                     {
-                        _MCAlertWidget.showAlert(SortedAlertGroupCollection);//NM3547--NM3662
+                        _MCAlertWidget.showAlert(SortedAlertGroupCollection);
                     }
                 }
                 if (displayAlertWindow)
@@ -457,12 +457,11 @@ namespace ProLink.Controls
                         SortedAlertGroupCollection.Add(groupByName);
                     }
                 }
-				//zengen5--START NM8086
                 if (Device.Identity.ConnectionType == "galravio.simulation")
 				{
 					if (null != _MCAlertWidget)
 					{
-						_MCAlertWidget.showAlert(SortedAlertGroupCollection);//NM3547--NM3662
+						_MCAlertWidget.showAlert(SortedAlertGroupCollection);
                     }
 				}else if (Device.Identity.ConnectionType != "galravio.simulation")
                 {
@@ -471,7 +470,6 @@ namespace ProLink.Controls
 						_MCAlertWidget.showAlert(SortedAlertGroupCollection);
 					}
 				}
-				//zengen5--END NM8086
                 if (clearAcknowledgements)
                 {
                     if (null != _MCAlertWidget)
@@ -612,7 +610,7 @@ namespace ProLink.Controls
             if (isDisposable)
             {
                 // Release managed resources
-                if (BindableItemCollection != null) //NM2888
+                if (BindableItemCollection != null)
                 {
                     BindableItemCollection.Clear();
                 }

@@ -938,7 +938,7 @@ namespace ProLink.Controls
             try
             {
 
-                //M-30960 changes there will not be any "-" sign in the enum values.
+                //there will not be any "-" sign in the enum values.
                 getzone = (!edf.AlternateName.Contains('-')) ? "+" + edf.AlternateName + ") " + edf : edf.AlternateName;
             }
             catch (Exception ex)
@@ -1271,7 +1271,7 @@ namespace ProLink.Controls
                 {
                     if (value.ToString().ToLower() == "true" || value.ToString().ToLower() == "false")
                     {
-                        //M-28630 false [0]
+                        //false [0]
                         value = (value.ToString().ToLower() == "true" ? 1 : 0);
                     }
                 }
@@ -1328,7 +1328,7 @@ namespace ProLink.Controls
                                 enumconvertvalue = Device.ResourceProvider.GetString(_enumitemdef.Label);
                                 object enumvalue;
                                 SystemLanguageConvertor.ConvertValueToNativeType(_DataItemDefinition.DataType, value, out enumvalue);
-                                //M-29022 H : Integer -m format instead of H :Integer -
+                                //H : Integer -m format instead of H :Integer -
                                 fileStreamWriter.WriteLine(" {0, 4} {1,-22}  {2,-10} {3}", _UpDownItemDefinition.Address, string.Format(_UpDownItemDefinition.DeviceIDName, rangevalue), "[" + Convert.ToString(enumvalue, _EnglishCultureInfo) + "]", string.Format("Equals [{0}]", enumconvertvalue));
                                 // Caches the enum label, so a later row whose Unit property names
                                 // this item can use the label as its unit.
@@ -1354,7 +1354,7 @@ namespace ProLink.Controls
                                 enumconvertvalue = Device.ResourceProvider.GetString(_enumitemdef.Label);
                                 object enumvalue;
                                 SystemLanguageConvertor.ConvertValueToNativeType(_DataItemDefinition.DataType, value, out enumvalue);
-                                //M-29022 H : Integer -m format instead of H :Integer -
+                                //H : Integer -m format instead of H :Integer -
                                 fileStreamWriter.WriteLine(" {0, 4} {1,-22}  {2,-10} {3}", _UpDownItemDefinition.Address, string.Format(_UpDownItemDefinition.DeviceIDName, rangevalue), "[" + Convert.ToString(enumvalue, _EnglishCultureInfo) + "]", string.Format("Equals [{0}]", enumconvertvalue));
                                 DicValues[_UpDownItemDefinition.Name] = enumconvertvalue;
                             }
