@@ -1444,8 +1444,7 @@ namespace ProLink.Controls
             // A zero month, a day of 0, hours above 23 or a seconds field above 29 make DateTime
             // throw ArgumentOutOfRangeException. CreateSDCardTreeViewItem catches it and reports a
             // date error for that file.
-            DateTime Fildatemodified = new DateTime(tempyear, tempday, tempdate, temphours, tempmins, tempsec);
-            return Fildatemodified;
+            return new DateTime(tempyear, tempday, tempdate, temphours, tempmins, tempsec);
         }
 
         /// <summary>

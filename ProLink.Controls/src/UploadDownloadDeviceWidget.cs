@@ -436,8 +436,7 @@ namespace ProLink.Controls
             string uid = Context.Device.DataSource.Identity.UID.ToString();
             // The view is found by the device UID plus a fixed suffix. The cast throws if a view
             // of another type is registered under that name.
-            DeviceDashboardView view = (DeviceDashboardView)region.GetView(uid + "DeviceBasePanel");
-            return view;
+            return (DeviceDashboardView)region.GetView(uid + "DeviceBasePanel");
         }
 
         /// <summary>
