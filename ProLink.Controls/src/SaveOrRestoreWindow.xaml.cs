@@ -419,7 +419,7 @@ namespace ProLink.Controls
             CmbExtType.IsEnabled = false;
             Title = string.Format(DeviceIdentity.stringProvider.GetString("SaveMatrixConfigurationGen5"), Device.Identity.DeviceFamily);
             CmbExtType.SelectedIndex = CmbExtType.Items.IndexOf(CmbMatrix);
-            // Added for NPL-585 Backup and Load with .matrix.
+            // Added for Backup and Load with .matrix.
             // Here we are passing Matrix file as we are launching from CMCURVES screen we need to assume .matrix file to save our matrix config  
             IsfromLaunchCMCurveScreen = true;
             string result = SaveConfiguration("ConcMeasMatrix");
@@ -489,7 +489,7 @@ namespace ProLink.Controls
             Title = string.Format(DeviceIdentity.stringProvider.GetString("RestoreMatrixConfigurationGen5"), Device.Identity.DeviceFamily);
             CmbExtType.SelectedIndex = CmbExtType.Items.IndexOf(CmbMatrix);
             CmbExtType.IsEnabled = false;
-            // Added for NPL-585 Backup and Load with .matrix.
+            // Added for Backup and Load with .matrix.
             // Here we are passing Matrix file as we are launching from CMCURVES screen we need to assume .matrix file to load our matrix config
             IsfromLaunchCMCurveScreen = true;
             string Filetype = "ConcMeasMatrix";
@@ -938,8 +938,8 @@ namespace ProLink.Controls
             try
             {
 
-                //M-30960 changes there will not be any "-" sign in the enum values.
-                getzone = (!edf.AlternateName.Contains('-')) ? "+" + edf.AlternateName + ") " + edf : (string)(edf.AlternateName);
+                //there will not be any "-" sign in the enum values.
+                getzone = (!edf.AlternateName.Contains('-')) ? "+" + edf.AlternateName + ") " + edf : edf.AlternateName;
             }
             catch (Exception ex)
             {
@@ -1152,7 +1152,7 @@ namespace ProLink.Controls
                                     // device.
                                     if (!Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
                                     {
-                                        // CSDK-2960,Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
+                                        // Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
                                         Thread.Sleep(50);
                                     }
                                 }
@@ -1212,7 +1212,7 @@ namespace ProLink.Controls
                                     }
                                     if (!Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
                                     {
-                                        // CSDK-2960,Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
+                                        // Adding Millisecond Delay As with restore operation needs to be modified as we are facing issue with few components while do NLoad.
                                         Thread.Sleep(50);
                                     }
                                 }
@@ -1271,7 +1271,7 @@ namespace ProLink.Controls
                 {
                     if (value.ToString().ToLower() == "true" || value.ToString().ToLower() == "false")
                     {
-                        //M-28630 false [0]
+                        //false [0]
                         value = (value.ToString().ToLower() == "true" ? 1 : 0);
                     }
                 }
@@ -1328,7 +1328,7 @@ namespace ProLink.Controls
                                 enumconvertvalue = Device.ResourceProvider.GetString(_enumitemdef.Label);
                                 object enumvalue;
                                 SystemLanguageConvertor.ConvertValueToNativeType(_DataItemDefinition.DataType, value, out enumvalue);
-                                //M-29022 H : Integer -m format instead of H :Integer -
+                                //H : Integer -m format instead of H :Integer -
                                 fileStreamWriter.WriteLine(" {0, 4} {1,-22}  {2,-10} {3}", _UpDownItemDefinition.Address, string.Format(_UpDownItemDefinition.DeviceIDName, rangevalue), "[" + Convert.ToString(enumvalue, _EnglishCultureInfo) + "]", string.Format("Equals [{0}]", enumconvertvalue));
                                 // Caches the enum label, so a later row whose Unit property names
                                 // this item can use the label as its unit.
@@ -1354,7 +1354,7 @@ namespace ProLink.Controls
                                 enumconvertvalue = Device.ResourceProvider.GetString(_enumitemdef.Label);
                                 object enumvalue;
                                 SystemLanguageConvertor.ConvertValueToNativeType(_DataItemDefinition.DataType, value, out enumvalue);
-                                //M-29022 H : Integer -m format instead of H :Integer -
+                                //H : Integer -m format instead of H :Integer -
                                 fileStreamWriter.WriteLine(" {0, 4} {1,-22}  {2,-10} {3}", _UpDownItemDefinition.Address, string.Format(_UpDownItemDefinition.DeviceIDName, rangevalue), "[" + Convert.ToString(enumvalue, _EnglishCultureInfo) + "]", string.Format("Equals [{0}]", enumconvertvalue));
                                 DicValues[_UpDownItemDefinition.Name] = enumconvertvalue;
                             }
