@@ -3,7 +3,7 @@ namespace ProLink.DeviceUI
     /// <summary>
     /// Bits of the licence key codes (FeatureKeyCodeLicense, FeatureKeyCodePermanentLicense) the Gen5 licence screen tests,
     /// by the row each bit shows. The licence write operation of the same screen
-    /// (LicenseGenerationWriteHotItemsOperation, CalibrationOperations.2) gives the bits of the rows it shares:
+    /// (LicenseGenerationWriteHotItemsOperation, CalibrationSkipOptionsLicenseOperations) gives the bits of the rows it shares:
     /// weights and measures 0x1, gas linearization 0x2, API referral 0x8, CM curve 0x10, batcher 0x20, SIL 0x40,
     /// historian download 0x200, meter verification 0x800, wet gas 0x2000, marine bunkering 0x4000, fuel efficiency 0x8000,
     /// channels A-E 0x10000-0x100000 and the Modbus channel A row 0x40000. The others are the feature key bits of the code
