@@ -7,7 +7,7 @@ using System.Text;
 
 namespace ProLink.DeviceUI
 {
-   /* DSCALL-4445 - Adding Active/Inactive as labels - <Start> */
+   /* Adding Active/Inactive as labels - <Start> */
     public class ActiveInactiveStatus : WidgetMediatorBase, IWidgetMediator
     {
         /// <summary>
@@ -94,5 +94,5 @@ namespace ProLink.DeviceUI
             }            
         }
     }
-    /* DSCALL-4445 - Adding Active/Inactive as labels - <End> */
+    /* Adding Active/Inactive as labels - <End> */
 }

@@ -135,7 +135,6 @@ namespace ProLink.DeviceUI
             // and hiding their assignments here is what keeps them out of the note check above.
             if (((Device)Device).Identity.DeviceTypeCode == 65)
             {
-                // QEPT-8354
                 if (Device.IsFeatureEnabled("NOC"))
                 {
                     _DeviceWidget.ShowOrHideGroups(false, "ConfigDO2ProcVarScreenWidget", "ConfigDO3ProcVarScreenWidget");

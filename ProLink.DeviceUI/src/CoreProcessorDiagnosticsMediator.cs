@@ -281,7 +281,7 @@ namespace ProLink.DeviceUI
                         UpdateDynamicUnit(item);
                 }
 
-                //As per Bug : QC 866 : If device is NE Device then show reset all timestamp instead of Reset all Lifetime statisticts
+                //If device is NE Device then show reset all timestamp instead of Reset all Lifetime statisticts
                 if (Device.Identity.DeviceTypeCode == 70 ||
                     Device.Identity.DeviceTypeCode == 71 ||
                     Device.Identity.DeviceTypeCode == 72 ||
@@ -322,7 +322,7 @@ namespace ProLink.DeviceUI
         {
             base.DeviceValueChanged(sender, eventArgs);
 
-            //As per Bug : QC 866 : If device is NE Device then show reset all timestamp instead of Reset all Lifetime statisticts
+            //If device is NE Device then show reset all timestamp instead of Reset all Lifetime statisticts
             if (eventArgs.Item.Name == "ResetAllTimestamp")
             {
                 if (Device.Identity.DeviceTypeCode == 70 ||

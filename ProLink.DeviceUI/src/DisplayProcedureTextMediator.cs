@@ -108,7 +108,7 @@ namespace ProLink.DeviceUI
                 IProLinkControl InstallationNoteControl = _DeviceWidget.GetControl("InstallationNote");
                 ProLinkStaticTextBlock verifyNote = InstallationNoteControl as ProLinkStaticTextBlock;
 
-                //600315 - RELIABILITY ProLink III: clicking Zero button during installation verification causes Pro-Link error, requires restart
+                //clicking Zero button during installation verification causes Pro-Link error, requires restart
                 //Clicking a widget quickly (any widget) will control a use case exception and stop all UI flow
                 //To avoid this we a neew extra status controlsica we always know what is the exact state 
                 if (RunningStatusControl != null)
@@ -138,7 +138,7 @@ namespace ProLink.DeviceUI
                             var dispatcher = Application.Current.Dispatcher;
                             dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                             {
-                                //ProEss-3480: When FlowSim is enabled the correct message should be displayed
+                                //When FlowSim is enabled the correct message should be displayed
                                 verifyNote.Text = _DeviceWidget.ResourceProvider.GetString("WithFlowDescription");
                             }));
                             
@@ -163,7 +163,7 @@ namespace ProLink.DeviceUI
                             // running.
                             int counter = 0;
 
-                            //592639  Install check start then click the next button, mode register wrong.
+                            //Install check start then click the next button, mode register wrong.
                             //Somehow reading a parameter that is not configured by the meter crashes
                             //Transmitter. To avoid this problems, we disable the NEXT button during install check. 
                             while (CanLoop )
@@ -196,7 +196,6 @@ namespace ProLink.DeviceUI
                                                 ImageStateGridControlRunningStatus.SetStatus("InstallationPass");
                                                 //Enable Scheduled messagebox
                                                 MessageBoxResults result = ProlinkMessageBox.Show(_DeviceWidget.Device.ResourceProvider.GetString("EnablescheduleMessage"), _DeviceWidget.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Information);
-                                                //Bug 731542
                                                 if (result == MessageBoxResults.Yes)
                                                 {
                                                     //Write default value for Scheduled Interval
@@ -252,7 +251,7 @@ namespace ProLink.DeviceUI
                                     progressBarControl.Visible = false;
                                     dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                                     {
-                                        //ProEss-3480: When FlowSim is enabled the correct message should be displayed
+                                        //When FlowSim is enabled the correct message should be displayed
                                         verifyNote.Text = string.Empty;
                                     }));
                                     widget.SetButtonState(true, false, true);

@@ -89,7 +89,7 @@ namespace ProLink.DeviceUI
             switch (((Core.Configuration.ElementDefinition)OperationDefinition).Value)
             {
                 case "FixmA2Operation":
-                    //854857C (ASINT-1878):to correct the simulator message to be near sure not same as DTM
+                    //to correct the simulator message to be near sure not same as DTM
                     if (Device.ReadValue<bool>("DiscreteBatchBatching") &&
                         Device.Identity.DeviceTypeCode == 65 &&
                         !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
@@ -126,7 +126,7 @@ namespace ProLink.DeviceUI
 
                             if (Device.IsFeatureEnabled("IsSimulation"))
                             {
-                                //SILSW-216/795514: Simulator to update process mode to normal when user unfix the mA by entering a zero value
+                                //Simulator to update process mode to normal when user unfix the mA by entering a zero value
                                 Device.Write("SecondarymAOutputActual", 2);
 
                                 // Device type codes 70, 71, 73, 74, 75, 76, 78 and 82 report the
@@ -134,7 +134,7 @@ namespace ProLink.DeviceUI
                                 // types use the 3_SecondaryMaOutputFixed status control.
                                 if (!string.IsNullOrWhiteSpace(status))
                                 {
-                                    //851451/853956: To cater for the new DevCode HR323, DVC 6013 for ASINT-3437
+                                    //To cater for the new DevCode HR323, DVC 6013
                                     if (Device.Identity.DeviceTypeCode != 70
                                          && Device.Identity.DeviceTypeCode != 73
                                          && Device.Identity.DeviceTypeCode != 74
@@ -221,7 +221,7 @@ namespace ProLink.DeviceUI
                     // flag, and any other non-blank status clears it.
                     if (!string.IsNullOrWhiteSpace(status) && Device.IsFeatureEnabled("IsSimulation"))
                     {
-                        //851451/853956: To cater for the new DevCode HR323, DVC 6013 for ASINT-3437
+                        //To cater for the new DevCode HR323, DVC 6013
                         if (Device.Identity.DeviceTypeCode != 70
                                      && Device.Identity.DeviceTypeCode != 73
                                      && Device.Identity.DeviceTypeCode != 74
@@ -284,12 +284,12 @@ namespace ProLink.DeviceUI
                     }
                     if (Device.IsFeatureEnabled("IsSimulation"))
                     {
-                        //SILSW-216/795514: Simulator to update process mode to normal when user unfix the mA
+                        //Simulator to update process mode to normal when user unfix the mA
                         Device.Write("SecondarymAOutputActual", 2);
 
                         if (!string.IsNullOrWhiteSpace(status))
                         {
-                            //851451/853956: To cater for the new DevCode HR323, DVC 6013 for ASINT-3437
+                            //To cater for the new DevCode HR323, DVC 6013
                             if (Device.Identity.DeviceTypeCode != 70
                                          && Device.Identity.DeviceTypeCode != 73
                                          && Device.Identity.DeviceTypeCode != 74

@@ -73,7 +73,7 @@ namespace ProLink.DeviceUI
             switch (((Core.Configuration.ElementDefinition)OperationDefinition).Value)
             {
                 case "FixmA3Operation":
-                    //854857C (ASINT-1878):to correct the simulator message to be near sure not same as DTM
+                    //to correct the simulator message to be near sure not same as DTM
                     if (Device.ReadValue<bool>("DiscreteBatchBatching") &&
                         Device.Identity.DeviceTypeCode == 65 &&
                         !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))

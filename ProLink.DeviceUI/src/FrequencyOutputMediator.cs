@@ -625,7 +625,6 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void SetPulseUnitManually()
         {
-            // SL Ticket:288376 
             bool IsGSV = false;
             string flowUnitText = string.Empty;
 
@@ -684,7 +683,7 @@ namespace ProLink.DeviceUI
                 DataItem itemPulse = _DeviceWidget.GetItem("FrequencyOutputPulsesPerUnit");
                 DataItem itemUnit = _DeviceWidget.GetItem("FrequencyOutputUnitsPerPulse");
 
-                // ticket 372012 spectra density conversion
+                // spectra density conversion
                 if (itemPulse != null)
                 {
                     IProLinkControl control = _DeviceWidget.GetControl("FrequencyOutputPulsesPerUnit");
@@ -807,11 +806,11 @@ namespace ProLink.DeviceUI
             // TM500, TBRETO, PVR : these variables cannot be selected
             if (Device.Identity.DeviceTypeCode == 41 || Device.Identity.DeviceTypeCode == 39 || Device.Identity.DeviceTypeCode == 37)
             {
-                // S/L Ticket:255661 Bug - Frequency Output device doesnt go back to pulsed when connected to real device after simulating with frequency.  
+                // Frequency Output device doesnt go back to pulsed when connected to real device after simulating with frequency.  
                 //                     Enable this only for Offline and Simulation. 
                 if (Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline"))
                 {
-                    // sl ticket #289393, #288876 resolved by just moving this inside the issimulation loop
+                    // resolved by just moving this inside the issimulation loop
                     if (eventArgs.ItemValueResultCollection != null && eventArgs.ItemValueResultCollection.Contains("PrimaryMAOVariableCode") && eventArgs.ItemValueResultCollection["PrimaryMAOVariableCode"].Value != null)
                     {
                         // These primary variables have no frequency output counterpart, so the
@@ -822,7 +821,7 @@ namespace ProLink.DeviceUI
                         {
                             code = Device.Write("FreqPulseOutputVariableCode", 0);
                         }
-                        // sl ticket #344090 color and pressure compensated flow rate variables are not associated with TM500
+                        // color and pressure compensated flow rate variables are not associated with TM500
                         else if (eventArgs.ItemValueResultCollection["PrimaryMAOVariableCode"].Value.ToString() == "167"   //color compensated flow rate
                             && Device.IsFeatureEnabled("IsTMREnabled"))
                         {
@@ -863,7 +862,7 @@ namespace ProLink.DeviceUI
 
             if (eventArgs.Item.Name == FREQOPSCALING)
             {
-                // for ticket #304918 bug - frequency flowrate editable
+                // frequency flowrate editable
                 _DeviceWidget.EnableItems( FREQIPFREQ, FOFLOWRATE, UNITPULSE, PULSEUNIT);
                 // The value is converted to text, so a null item value would throw here.
                 if (eventArgs.Item.Value.ToString() == "0")

@@ -39,7 +39,6 @@ namespace ProLink.DeviceUI
                     ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information);
                     return false;
                 }
-                //ASINT-1441
                 if (Convert.ToDouble(GasStdDensityvalye) == 0)
                 {
                     ProlinkMessageBox.Show(ResourceProvider.GetString("StandardDensityWarning"),

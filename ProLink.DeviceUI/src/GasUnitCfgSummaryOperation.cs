@@ -64,7 +64,7 @@ namespace ProLink.DeviceUI
             composeItemValueCollection(pl,"SpecialMassUnitConversionFactor", conv2Kg);
             composeItemValueCollection(pl,"BaseMassUnit", massUnit);
             
-            //856017 (ASINT-3915): Replace 8 spaces method with single space if A1/HR194
+            //Replace 8 spaces method with single space if A1/HR194
             if (Device.Identity.DeviceTypeCode == 44)
             {
                 composeItemValueCollection(pl, "SpecialMassTotalOrInventUnit_Str8",  ConvertStringArrayToString(massTotalText));

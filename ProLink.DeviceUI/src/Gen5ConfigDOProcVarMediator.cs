@@ -69,7 +69,6 @@ namespace ProLink.DeviceUI
                 && !Device.IsFeatureSetMatch("IsChannelBDiscreteIntput"))
                 ApplyWizardButtonState();
 
-            // QEPT-8354
             if (Device.IsFeatureEnabled("NOC"))
             {
                 _DeviceWidget.ShowOrHideGroups(false, "ConfigDO2ProcVarScreenWidget", "ConfigDO3ProcVarScreenWidget");

@@ -43,7 +43,7 @@ namespace ProLink.DeviceUI
                     parameterName = "NoFlowInstallationChecker";
                 }
                 else
-                {  //Bug 728418
+                {
                     if (IsMode8())
                     {
                         var result = ProlinkMessageBox.Show(_DeviceWidget.Device.ResourceProvider.GetString("WarningMode8Msg"), _DeviceWidget.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Warning);
@@ -67,7 +67,6 @@ namespace ProLink.DeviceUI
             return true;
         }
 
-        //Bug 728418
         private bool IsMode8()
         {
             bool isMode8 = false;
@@ -114,7 +113,7 @@ namespace ProLink.DeviceUI
                 ProLinkImageStateGrid ImageStateGridControlRunningStatus = null;
                 ProLinkStaticTextBlock verifyNote = InstallationNoteControl as ProLinkStaticTextBlock;
 
-                //600315 - RELIABILITY ProLink III: clicking Zero button during installation verification causes Pro-Link error, requires restart
+                //clicking Zero button during installation verification causes Pro-Link error, requires restart
                 //Clicking a widget quickly (any widget) will control a use case exception and stop all UI flow
                 //To avoid this we a neew extra status controlsica we always know what is the exact state 
                 if (RunningStatusControl != null)
@@ -141,7 +140,7 @@ namespace ProLink.DeviceUI
                             StplProgress.Visible = true;
                             InstallationStatusControl.Visible = true;
                             progressBarControl.Visible = true;
-                            //ProEss-3480: When FlowSim is enabled the correct message should be displayed
+                            //When FlowSim is enabled the correct message should be displayed
                             var dispatcher = Application.Current.Dispatcher;
                             dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                             {
@@ -170,7 +169,7 @@ namespace ProLink.DeviceUI
                             //***** Variable declared above
                             CanLoop = true;
 
-                            //592639  Install check start then click the next button, mode register wrong.
+                            //Install check start then click the next button, mode register wrong.
                             //Somehow reading a parameter that is not configured by the meter crashes
                             //Transmitter. To avoid this problems, we disable the NEXT button during install check. 
 
@@ -206,7 +205,6 @@ namespace ProLink.DeviceUI
                                                 ImageStateGridControlRunningStatus.SetStatus("InstallationPass");
                                                 //Enable Scheduled messagebox
                                                 MessageBoxResults result = ProlinkMessageBox.Show(_DeviceWidget.Device.ResourceProvider.GetString("EnablescheduleMessage"), _DeviceWidget.Device.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.YesNo, MessageBoxImage.Information);
-                                                //Bug 731542
                                                 if (result == MessageBoxResults.Yes)
                                                 {
                                                     //Write default value for Scheduled Interval
@@ -265,7 +263,7 @@ namespace ProLink.DeviceUI
                                     widget.SetStartButtonState(true, "Start");
                                     dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                                     {
-                                        //ProEss-3480: When FlowSim is enabled the correct message should be displayed
+                                        //When FlowSim is enabled the correct message should be displayed
                                         verifyNote.Text = string.Empty;
                                     }));                                    
                                     break;
