@@ -10,18 +10,18 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            object obj2;
-            // A missing reading leaves obj2 null, which is turned into -1 so the switch leaves
+            object tableType;
+            // A missing reading leaves tableType null, which is turned into -1 so the switch leaves
             // Value untouched.
-            base.Context.Device.Read("API2540CTLTableType", out obj2);
-            if (obj2 == null)
+            base.Context.Device.Read("API2540CTLTableType", out tableType);
+            if (tableType == null)
             {
-                obj2 = -1;
+                tableType = -1;
             }
             int num = 0;
             // Text that parses as an integer is used directly; anything else goes through
             // Convert.ToInt32, which throws if it cannot convert.
-            num = int.TryParse(Convert.ToString(obj2), out num) ? num : Convert.ToInt32(obj2);
+            num = int.TryParse(Convert.ToString(tableType), out num) ? num : Convert.ToInt32(tableType);
             switch (num)
             {
                 // -1 means nothing was read, so Value keeps whatever it already held.

@@ -194,11 +194,11 @@ namespace ProLink.DeviceUI
             IProLinkControl obj = this._DeviceWidget.GetControl(eventArgs.Item.Name);
             if (obj != null)
             {
-                ProLinkRadioButton obj1 = obj as ProLinkRadioButton;
-                if (obj1 != null)
+                ProLinkRadioButton radioButton = obj as ProLinkRadioButton;
+                if (radioButton != null)
                 {
-                    obj1.SetStatusIcon(IOStatus.Warning);
-                    obj1.SetBackgroundempty();
+                    radioButton.SetStatusIcon(IOStatus.Warning);
+                    radioButton.SetBackgroundempty();
                 }
             }
         }

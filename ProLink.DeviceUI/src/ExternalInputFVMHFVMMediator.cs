@@ -35,37 +35,37 @@ namespace ProLink.DeviceUI
             {
                 // Each switch is taken from the read result when the result carries it, and
                 // otherwise from a low-priority device read.
-                bool flag = false;
+                bool useExternalTempForCalcsEnabled = false;
                 if ((eventArgs.ItemValueResultCollection != null) && eventArgs.ItemValueResultCollection.Contains("EnableUseExternalTempForCalcs"))
                 {
-                    flag = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableUseExternalTempForCalcs"].Value);
+                    useExternalTempForCalcsEnabled = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableUseExternalTempForCalcs"].Value);
                 }
                 else
                 {
-                    flag = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs", new OperationContext(IOPriority.Low));
+                    useExternalTempForCalcsEnabled = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs", new OperationContext(IOPriority.Low));
                 }
-                bool flag2 = false;
+                bool externalTempModulusCompEnabled = false;
                 if ((eventArgs.ItemValueResultCollection != null) && eventArgs.ItemValueResultCollection.Contains("EnableExternalTempModulusComp"))
                 {
-                    flag2 = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableExternalTempModulusComp"].Value);
+                    externalTempModulusCompEnabled = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableExternalTempModulusComp"].Value);
                 }
                 else
                 {
-                    flag2 = base.Device.ReadValue<bool>("EnableExternalTempModulusComp", new OperationContext(IOPriority.Low));
+                    externalTempModulusCompEnabled = base.Device.ReadValue<bool>("EnableExternalTempModulusComp", new OperationContext(IOPriority.Low));
                 }
-                bool flag3 = false;
+                bool externalTempViscEnabled = false;
                 if ((eventArgs.ItemValueResultCollection != null) && eventArgs.ItemValueResultCollection.Contains("EnableExternalTempVisc"))
                 {
-                    flag3 = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableExternalTempVisc"].Value);
+                    externalTempViscEnabled = Convert.ToBoolean(eventArgs.ItemValueResultCollection["EnableExternalTempVisc"].Value);
                 }
                 else
                 {
-                    flag3 = base.Device.ReadValue<bool>("EnableExternalTempVisc", new OperationContext(IOPriority.Low));
+                    externalTempViscEnabled = base.Device.ReadValue<bool>("EnableExternalTempVisc", new OperationContext(IOPriority.Low));
                 }
                 // Only one of TemperatureAPI and TemperatureCM is visible at a time, so when the
                 // switch is on only the box matching the enabled feature is cleared. When the
                 // switch is off, both API and ED are checked, and each matching box is ticked.
-                if (flag)
+                if (useExternalTempForCalcsEnabled)
                 {
                     if (base.Device.IsFeatureEnabled("API"))
                     {
@@ -87,7 +87,7 @@ namespace ProLink.DeviceUI
                         base._DeviceWidget.SetValue("TemperatureCM", true);
                     }
                 }
-                if (flag2)
+                if (externalTempModulusCompEnabled)
                 {
                     base._DeviceWidget.SetValue("TemperatureModulousCompensation", false);
                 }
@@ -95,7 +95,7 @@ namespace ProLink.DeviceUI
                 {
                     base._DeviceWidget.SetValue("TemperatureModulousCompensation", true);
                 }
-                if (flag3)
+                if (externalTempViscEnabled)
                 {
                     base._DeviceWidget.SetValue("RefViscosity", false);
                 }
@@ -121,15 +121,15 @@ namespace ProLink.DeviceUI
             {
                 // Only the switch that matches the changed item decides a box. The other two reads
                 // run but are not used to set anything.
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
+                bool useExternalTempForCalcsEnabled = false;
+                bool externalTempModulusCompEnabled = false;
+                bool externalTempViscEnabled = false;
                 if (((eventArgs.Item.Name == "EnableExternalTempModulusComp") && (eventArgs.Item.Value != null)))
                 {
-                    flag2 = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
-                    flag = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
-                    flag3 = base.Device.ReadValue<bool>("EnableExternalTempVisc");
-                    if (flag2)
+                    externalTempModulusCompEnabled = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
+                    useExternalTempForCalcsEnabled = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
+                    externalTempViscEnabled = base.Device.ReadValue<bool>("EnableExternalTempVisc");
+                    if (externalTempModulusCompEnabled)
                     {
                         base._DeviceWidget.SetValue("TemperatureModulousCompensation", false);
                     }
@@ -140,10 +140,10 @@ namespace ProLink.DeviceUI
                 }
                 if (((eventArgs.Item.Name == "EnableExternalTempVisc") && (eventArgs.Item.Value != null)))
                 {
-                    flag2 = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
-                    flag = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
-                    flag3 = base.Device.ReadValue<bool>("EnableExternalTempVisc");
-                    if (flag3)
+                    externalTempModulusCompEnabled = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
+                    useExternalTempForCalcsEnabled = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
+                    externalTempViscEnabled = base.Device.ReadValue<bool>("EnableExternalTempVisc");
+                    if (externalTempViscEnabled)
                     {
                         base._DeviceWidget.SetValue("RefViscosity", false);
                     }
@@ -308,12 +308,12 @@ namespace ProLink.DeviceUI
         /// </summary>
         private void SetCheckBoxValue()
         {
-            bool flag = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
-            bool flag2 = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
-            bool flag3 = base.Device.ReadValue<bool>("EnableExternalTempVisc");
+            bool useExternalTempForCalcsEnabled = base.Device.ReadValue<bool>("EnableUseExternalTempForCalcs");
+            bool externalTempModulusCompEnabled = base.Device.ReadValue<bool>("EnableExternalTempModulusComp");
+            bool externalTempViscEnabled = base.Device.ReadValue<bool>("EnableExternalTempVisc");
             IProLinkControl control = base._DeviceWidget.GetControl("TemperatureAPI");
             IProLinkControl control2 = base._DeviceWidget.GetControl("TemperatureCM");
-            if (flag)
+            if (useExternalTempForCalcsEnabled)
             {
                 if (base.Device.IsFeatureEnabled("API"))
                 {

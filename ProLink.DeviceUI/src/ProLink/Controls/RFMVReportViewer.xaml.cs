@@ -277,12 +277,12 @@ namespace ProLink.Controls
 				this.mvGraph.Width = 674;
 				this._DeviceInfo = new MVDeviceData(this.Context.Device);
 				RFMeterVerificationContext rfmeterVerificationContext = new RFMeterVerificationContext();
-				List<RFMVReport> list2 = rfmeterVerificationContext.GetReportCollection(this._DeviceInfo.CPHartDeviceID, this._DeviceInfo.SensorSerialNumber);
+				List<RFMVReport> allReports = rfmeterVerificationContext.GetReportCollection(this._DeviceInfo.CPHartDeviceID, this._DeviceInfo.SensorSerialNumber);
 				// Reversed in the same way as UpdateTrendGraph, so the filtered trend keeps the
 				// same point order as the full trend.
-				list2.Reverse();
+				allReports.Reverse();
 				this._GraphSettings = new RFMVGraphSetting(this._DeviceInfo, this.mvGraph, rfmeterVerificationContext, this.Context.ResourceProvider, this.Context.Device);
-				foreach (RFMVReport rfmvreport in list2)
+				foreach (RFMVReport rfmvreport in allReports)
 				{
 					// Keeps reports taken at or before the selected time, plus any up to a minute
 					// after it. TotalMinutes is datetime minus report time, so a report 30 seconds
