@@ -234,7 +234,7 @@ namespace ProLink.DeviceUI
             EnumDataItem item = _DeviceWidget.GetItem(dataItemName) as EnumDataItem;
             if (item != null && item.CurrentEnumDataValue != null)
             {
-                var unit = Device.GetDataItemDefinition(((EnumDataItem)item).CurrentEnumDataValue.Name);
+                var unit = Device.GetDataItemDefinition(item.CurrentEnumDataValue.Name);
                 if (unit != null && unit.Unit != null)
                 {
                     var definition = Device.GetDataItemDefinition(unit.Unit);
@@ -256,7 +256,7 @@ namespace ProLink.DeviceUI
 
             if (item != null && item.CurrentEnumDataValue != null)
             {
-                var unit = Device.GetDataItemDefinition(((EnumDataItem)item).CurrentEnumDataValue.Name);
+                var unit = Device.GetDataItemDefinition(item.CurrentEnumDataValue.Name);
                 if (unit != null && unit.Unit != null)
                 {
                     var definition = Device.GetDataItemDefinition(unit.Unit);

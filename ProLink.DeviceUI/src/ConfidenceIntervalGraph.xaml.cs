@@ -426,7 +426,7 @@ namespace ProLink.DeviceUI
                 FirstLine += _ResourceProvider.GetString("SensorModel") + ": ";
                 if (!(String.IsNullOrEmpty(senseModel)))
                 {
-                    FirstLine += ((string)senseModel).Trim();
+                    FirstLine += senseModel.Trim();
                 }
             }
             // Live sensor serial number and core processor number come from the stored report, not
@@ -467,7 +467,7 @@ namespace ProLink.DeviceUI
                      : _Device.ReadValue<string>("SensorSerialNumber");
                 if (!string.IsNullOrEmpty(sensorSerialNumber1))
                 {
-                    FirstLine += ((string)sensorSerialNumber1).Trim();
+                    FirstLine += sensorSerialNumber1.Trim();
                 }
                 if (_Device.IsFeatureEnabled("Is8XX") == false &&
                    _Device.ReadValue<string>("CoreProcessorFinalAssemblyNumber") != null)

@@ -878,7 +878,7 @@ namespace ProLink.DeviceUI
             }
             // Returns true only if the device's newest run number is above the highest run in the
             // database. If the index write fails, lastRunNo stays 0 and the result is false.
-            int onlineMaxRunNumber = (int)_dbContext.GetOnlineMaxRunNumber(_DeviceInfo.CPHartDeviceID, _DeviceInfo.SensorSerialNumber, Device.DeviceName);
+            int onlineMaxRunNumber = _dbContext.GetOnlineMaxRunNumber(_DeviceInfo.CPHartDeviceID, _DeviceInfo.SensorSerialNumber, Device.DeviceName);
 
             if (lastRunNo > onlineMaxRunNumber)
             {
