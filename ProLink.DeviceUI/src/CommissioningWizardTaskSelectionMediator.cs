@@ -229,8 +229,7 @@ namespace ProLink.DeviceUI
         public Boolean GetWriteProtection()
         {
             
-            Boolean value = Device.ReadValue<Boolean>("EnableWriteProtection");
-            return value;
+            return Device.ReadValue<Boolean>("EnableWriteProtection");
         }
 
         public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)

@@ -60,8 +60,7 @@ namespace ProLink.DeviceUI
 			var valueStdDensity = System.Convert.ToDouble(_gasWizardUtility.GetScreenInfos("GasUnitCfgCalcStdDensityPropertyGridWidget", "StandardDensityOfAir"));
 			// Ideal gas scaling to 14.73 psi and 519.7 R (60 F). Example: 0.07652 * 1 *
 			// (14.73/14.73) * (519.7/(459.7+60)) = 0.07652.
-			double densityvalue = System.Convert.ToDouble(valueStdDensity * unitSepcificGravity * (refPress / 14.73) * (519.7 / (459.7 + refTemp)));
-			return densityvalue;
+			return System.Convert.ToDouble(valueStdDensity * unitSepcificGravity * (refPress / 14.73) * (519.7 / (459.7 + refTemp)));
 		}
 
 		private double GetSIStdDensity()
@@ -80,8 +79,7 @@ namespace ProLink.DeviceUI
 			var valueStdDensity = System.Convert.ToDouble(_gasWizardUtility.GetScreenInfos("GasUnitCfgCalcStdDensityPropertyGridWidget", "StandardDensityOfAir"));
 			// Scaling to 1.013 bar and 273.16 K. Example: 1.29 * 1 * (1.013/1.013) *
 			// (273.16/273.16) at 0 C = 1.29.
-			double densityvalue = System.Convert.ToDouble(valueStdDensity * unitSepcificGravity * (refPress / 1.013) * (273.16 / (273.16 + refTemp)));
-			return densityvalue;
+			return System.Convert.ToDouble(valueStdDensity * unitSepcificGravity * (refPress / 1.013) * (273.16 / (273.16 + refTemp)));
 		}
 
 		private void ApplyValues()

@@ -120,8 +120,7 @@ namespace ProLink.DeviceUI {
 
         private string GetSelectedSequence()
         {
-            string Sequence = string.Empty;
-            return Sequence;
+            return string.Empty;
         }
     }
 }

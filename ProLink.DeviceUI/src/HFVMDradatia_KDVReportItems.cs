@@ -338,10 +338,8 @@ namespace ProLink.DeviceUI
         // first, so the device formatter gets a typed value rather than text.
         LanguageNeutralConvertor.ConvertValueToNativeType(elementDefinition.DataType,
                                                           Value, out convertedValue);
-        var eld = elementDefinition;
-        var formatter = Context.Device.GetFormatter(eld.Formatter);
-        string returnValue = formatter.Format(convertedValue, "");
-        return returnValue;
+        var formatter = Context.Device.GetFormatter(elementDefinition.Formatter);
+        return formatter.Format(convertedValue, "");
       }
       return Convert.ToString(Value, Info);
     }
