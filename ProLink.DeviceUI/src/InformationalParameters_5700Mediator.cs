@@ -40,22 +40,18 @@ namespace ProLink.DeviceUI
             {
                 _DeviceWidget.DisableItems(new string[] { "TransmitterDate", "TransmitterTime" });
 
-                #region fogbugz #162169
                 // The SMDateTime control is absent on some layouts, so it is only toggled when
                 // found.
                 if (control != null)
                     _DeviceWidget.DisableControl(control);
-                #endregion
 
             }
             else
             {
                 _DeviceWidget.EnableItems(new string[] { "TransmitterDate", "TransmitterTime" });
 
-                #region fogbugz #162169
                 if (control != null)
                     _DeviceWidget.EnableControl(control);
-                #endregion
 
             }
         }
