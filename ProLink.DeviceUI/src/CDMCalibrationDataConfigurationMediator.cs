@@ -453,8 +453,7 @@ namespace ProLink.DeviceUI
                     vicosityRangeLable = string.Format(this._DeviceWidget.Context.ResourceProvider.GetString(label), vicosityValue1.ToString("R"), vicosityValue2.ToString("R"), viscUnit.CurrentEnumDataValue.ToString());
                 }
 
-                var temp = this._DeviceWidget.GetControl(ControlName);
-                var control = temp as ProLink.Controls.ProLinkStaticTextBlock;
+                var control = this._DeviceWidget.GetControl(ControlName) as ProLink.Controls.ProLinkStaticTextBlock;
                 if (control != null)
                 {
                     control.SetLabelText(vicosityRangeLable);
