@@ -66,11 +66,11 @@ namespace ProLink.DeviceUI
             DataItemDefinition di = Device.GetDataItemDefinition(EnableCoriolisPressureComp);
             if (di != null)
             {
-                bool b = Device.ReadValue<bool>(EnableCoriolisPressureComp);
-                b.ToString();
+                bool pressureCompEnabled = Device.ReadValue<bool>(EnableCoriolisPressureComp);
+                pressureCompEnabled.ToString();
                 // With pressure compensation off, the source and both polling groups are hidden
                 // together.
-                if (!b)
+                if (!pressureCompEnabled)
                 {
                     _DeviceWidget.HideGroup(PressureSource);
                     _DeviceWidget.HideGroup(ExternalPolling1Group);
