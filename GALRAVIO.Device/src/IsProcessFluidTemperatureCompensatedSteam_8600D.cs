@@ -23,7 +23,7 @@ namespace GALRAVIO.Device
         #endregion IFeature properties  
 
         /// <summary>
-        /// Store Process Fluid mode as of DE8250_626 Issue
+        /// Store Process Fluid mode
         /// </summary>
         private bool isProcFluid;
 

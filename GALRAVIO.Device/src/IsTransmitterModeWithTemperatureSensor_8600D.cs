@@ -24,7 +24,7 @@ namespace GALRAVIO.Device
         #endregion IFeature properties  
 
         /// <summary>
-        /// Store Transmitter Mode to show Gas Density on Variable-1 as of DE8250_626 Issue
+        /// Store Transmitter Mode to show Gas Density on Variable-1
         /// </summary>
         private bool isTransmitterMode;
 

@@ -312,7 +312,7 @@ namespace Pelvato.Device
         /// </summary>
         /// <param name="value"></param>
         public void SetButtonState(bool value)
-        {//PRO-297
+        {
 
             //modify to search for the basic setup button by name - the rule of one button per PD was changed
             IDeviceWidget tempWidget = Device.Context.GetWidget("Task1CharacterizationWizard");

@@ -76,7 +76,6 @@ namespace Pelvato.Device
         }
 
         /// <summary>
-        /// PRO-297CQ-OpTasks_Flow_Simulation_Wizard
         /// Set the button state based on change in operating mode selection widget And
         /// also set the buttons for both wizards (Wizard 3 and Wizard 7)
         /// basic on which wizard is active
@@ -89,7 +88,7 @@ namespace Pelvato.Device
 
             // Set wizard state provided operating mode is simulate flow widget is in foucs
             IDeviceWidget wizard3 = Device.Context.GetWidget("Task3SimulateFlowWizard");
-            // PRO-1030: Wizard 7 Performance Diagnostics
+            // Wizard 7 Performance Diagnostics
             IDeviceWidget wizard7 = Device.Context.GetWidget("Task7FlowSimulationWizard");
 
             // Only one wizard is updated: wizard 3 takes priority, and wizard 7 is used only when
@@ -143,13 +142,12 @@ namespace Pelvato.Device
                     SetButtonState(false);
             }
 
-            //PRO-297CQ-OpTasks_Flow_Simulation_Wizard
             if (eventArgs.Item.Name == "InternalFlowSimulation" || eventArgs.Item.Name == "ExternalFlowSimulation")
             {
                 SetButtonState(true);
             }
 
-            //PRO-1030: Configure meter sim accordingly
+            //Configure meter sim accordingly
             if (Device.IsFeatureEnabled("IsSimulation"))
             {
                 switch (eventArgs.Item.Name)

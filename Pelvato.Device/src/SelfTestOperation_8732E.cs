@@ -38,7 +38,7 @@ namespace Pelvato.Device
                 // happens on the failure path, on cancel, in simulation, or at the end of StartSelfTestProgress.
                 _DeviceWidget.PublishState("Disabled");
 
-                //TG-98 - Reset the UI display error messags in all scenario
+                //Reset the UI display error messags in all scenario
                 this.SetStatus("EPROMChecksumError", false);
                 this.SetStatus("NVRAMCHKSUMError", false);
                 this.SetStatus("RAMCHKSUMError", false);
