@@ -25,15 +25,15 @@ namespace Pelvato.Device
         public override bool Execute()
         {
             DataItem calibrationNumber = _DeviceWidget.GetItem("flow_tube_calibration_number");
-            DataItem accelerationValue = _DeviceWidget.GetItem("coil_drive_frequency");
+            DataItem coilDriveFrequency = _DeviceWidget.GetItem("coil_drive_frequency");
             DataItem flowValue = _DeviceWidget.GetItem("FlowUnits");
-            string accelerationErrorMessage = null;
+            string coilDriveFrequencyErrorMessage = null;
             string calibrationErrorMessage = null;
             string flowErrorMessage = null;
-            bool isInnovativeecision = false;
+            bool hasIncorrectValue = false;
             // If any displayed value is empty, the check stops without a warning and the trim is
             // not allowed to start.
-            if (string.IsNullOrEmpty(accelerationValue.Text) || string.IsNullOrEmpty(flowValue.Text) || string.IsNullOrEmpty(calibrationNumber.Text))
+            if (string.IsNullOrEmpty(coilDriveFrequency.Text) || string.IsNullOrEmpty(flowValue.Text) || string.IsNullOrEmpty(calibrationNumber.Text))
             {
                 return false;
             }
@@ -50,65 +50,65 @@ namespace Pelvato.Device
                         // A null device value skips the frequency check rather than flagging it.
                         // Convert.ToInt16 throws if the value is not numeric or is outside the
                         // Int16 range.
-                        if (accelerationValue.DeviceValue != null && Convert.ToInt16(accelerationValue.DeviceValue) != 0)
+                        if (coilDriveFrequency.DeviceValue != null && Convert.ToInt16(coilDriveFrequency.DeviceValue) != 0)
                         {
-                            accelerationErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage")+"\n");
-                            isInnovativeecision = true;
+                            coilDriveFrequencyErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage")+"\n");
+                            hasIncorrectValue = true;
                         }
                         if(!string.IsNullOrEmpty(calibrationNumber.DeviceValue.ToString()) &&
                             calibrationNumber.DeviceValue.ToString() != "1000015010000000")
                         {
                             calibrationErrorMessage = (_DeviceWidget.ResourceProvider.GetString("IncorrectCalibrationNumberMessage") + "\n");
-                            isInnovativeecision = true;
+                            hasIncorrectValue = true;
                         }
                     }
                     else
                     {
-                        if (accelerationValue.DeviceValue != null && Convert.ToInt16(accelerationValue.DeviceValue) != 0)
+                        if (coilDriveFrequency.DeviceValue != null && Convert.ToInt16(coilDriveFrequency.DeviceValue) != 0)
                         {
-                            accelerationErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage_8782") + "\n");
-                            isInnovativeecision = true;
+                            coilDriveFrequencyErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage_8782") + "\n");
+                            hasIncorrectValue = true;
                         }
                         if (!string.IsNullOrEmpty(calibrationNumber.DeviceValue.ToString()) && (calibrationNumber.DeviceValue.ToString()) != "1000075010000000")
                         {
                             calibrationErrorMessage = (_DeviceWidget.ResourceProvider.GetString("IncorrectCalibrationNumberMessage_8782") + "\n");
-                            isInnovativeecision = true;
+                            hasIncorrectValue = true;
                         }
                     }
                     // Flow units must equal 20 for these devices, the same as for type 0x0c.
                     if (flowValue.DeviceValue != null && Convert.ToInt16(flowValue.DeviceValue) != 20)
                     {
                         flowErrorMessage = (_DeviceWidget.ResourceProvider.GetString("IncorrectFlowUnitsMessage") + "\n");
-                        isInnovativeecision = true;
+                        hasIncorrectValue = true;
                     }
                 }
                 else
                 {
                     // Null values are not skipped in this branch. Convert.ToInt16(null) gives 0,
                     // so a missing frequency is reported as wrong.
-                    if (Convert.ToInt16(accelerationValue.DeviceValue) != 6)
+                    if (Convert.ToInt16(coilDriveFrequency.DeviceValue) != 6)
                     {
-                        accelerationErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage8712") + "\n");
-                        isInnovativeecision = true;
+                        coilDriveFrequencyErrorMessage = string.Format(_DeviceWidget.ResourceProvider.GetString("IncorrectCoilDriveFrequencyMessage8712") + "\n");
+                        hasIncorrectValue = true;
                     }
                     if (Convert.ToInt16(flowValue.DeviceValue) != 20)
                     {
                         flowErrorMessage = (_DeviceWidget.ResourceProvider.GetString("IncorrectFlowUnitsMessage") + "\n");
-                        isInnovativeecision = true;
+                        hasIncorrectValue = true;
                     }
                     // Either of two calibration numbers is accepted for this device type.
                     if (calibrationNumber.DeviceValue.ToString() != "1000045010000000" && calibrationNumber.DeviceValue.ToString() != "1000095010000000")
                     {
                         calibrationErrorMessage = (_DeviceWidget.ResourceProvider.GetString("IncorrectCalibrationNumberMessage8712H") + "\n");
-                        isInnovativeecision = true;
+                        hasIncorrectValue = true;
                     }
                 }
                 // The format receives a newline and then the three messages in order. A message
                 // left null formats as empty text, so only the failed checks appear.
-                string warningMessage = string.Format(Device.ResourceProvider.GetString("ElectronicsTrimCalibrationWarningmessage"), "\n", accelerationErrorMessage,
+                string warningMessage = string.Format(Device.ResourceProvider.GetString("ElectronicsTrimCalibrationWarningmessage"), "\n", coilDriveFrequencyErrorMessage,
            flowErrorMessage, calibrationErrorMessage);
                 // On failure the trim status control is hidden as well as the warning being shown.
-                if (isInnovativeecision)
+                if (hasIncorrectValue)
                 {
                     ProlinkMessageBox.Show(warningMessage, _DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Error);
                     IProLinkStatusControl trimStatus = _DeviceWidget.GetControl("TrimStatus") as IProLinkStatusControl;
