@@ -28,7 +28,7 @@ namespace GALRAVIO.Device
         {
             if (!_Device.IsFeatureEnabled("IsHart"))
             {
-                //Bug : 1437868:In Hart mode TBR screens are disabled
+                //In Hart mode TBR screens are disabled
                 if (itemValueCollection.Contains("CEQNumber") && itemValueCollection.Contains("EnableMVDTBR"))
                 {
                     // The flag needs EnableMVDTBR to be true and a CEQ of 0 or 23877.
@@ -52,7 +52,7 @@ namespace GALRAVIO.Device
         /// </summary>
         private void Initialize()
         {
-            //Bug : 1560989:Turbine Test RO/O is not Functioning with A Rev 50 and FW 3.1.0
+            //Turbine Test RO/O is not Functioning with A Rev 50 and FW 3.1.0
             CpRevision = _Device.GetCPRevision();
             // Device type 50 only needs CP revision 43 or later to use the key code path.
             if ((_Device.Identity.SoftwareRevision >= 77 && CpRevision >= 43) || (_Device.Identity.DeviceTypeCode == 50 && CpRevision >= 43))
@@ -81,7 +81,7 @@ namespace GALRAVIO.Device
         {
             if (!_Device.IsFeatureEnabled("IsHart"))
             {
-                //Bug : 1560989:Turbine Test RO/O is not Functioning with A Rev 50 and FW 3.1.0
+                //Turbine Test RO/O is not Functioning with A Rev 50 and FW 3.1.0
                 if (_Device.Identity.DeviceTypeCode != 50)
                 {
                     // For device types other than 50 on newer firmware, the flag comes from bit

@@ -136,10 +136,8 @@ namespace Pelvato.Device
                     // Fluid values outside 0 to 2 leave the current mode unchanged.
                     if (ProcessFluidmv == 0 || ProcessFluidmv == 1 || ProcessFluidmv == 2)
                     {
-                        // SSDM 563999 - Change 2 - Start
                         // Changed to remove dependency for write
                        Device.Write("ActualCompensationMode", (int)0);
-                       // SSDM 563999 - Change 2 - End
                     }
                     break;
 

@@ -45,7 +45,7 @@ namespace Pelvato.Device
             // when both exist.
             if ((processTemperatureControl != null) && (processDensityControl != null))
             {
-                //IP1020-5698 Temperature and Density are visible on Analog mode in widget
+                //Temperature and Density are visible on Analog mode in widget
                 //updated to use getvalue instead of initial set value when change transmitter mode
                 if (Convert.ToInt16(transmitterModeItem?.Value) == 0)
                 {
@@ -84,7 +84,7 @@ namespace Pelvato.Device
 
             var processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
             var processDensityControl = _DeviceWidget.GetControl("ProcessDensity_Display");
-            //IP1020-5698 Temperature and Density are visible on Analog mode in widget
+            //Temperature and Density are visible on Analog mode in widget
             //updated to use getvalue instead of initial set value when change transmitter mode
             if (Convert.ToInt16(transmitterMode) == 0)
             {

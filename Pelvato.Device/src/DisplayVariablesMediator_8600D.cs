@@ -42,7 +42,7 @@ namespace Pelvato.Device
             // paths assume they exist.
             if ((processTemperatureControl != null) && (processDensityControl != null))
             {
-                //IP1020-5698 Temperature and Density are visible on Analog mode in widget
+                //Temperature and Density are visible on Analog mode in widget
                 //updated to use getvalue instead of initial set value when change transmitter mode
                 if (Convert.ToUInt16(transmitterMode) == 0)
                 {
@@ -79,7 +79,7 @@ namespace Pelvato.Device
 
             var processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
             var processDensityControl = _DeviceWidget.GetControl("ProcessDensity_Display");
-            //IP1020-5698 Temperature and Density are visible on Analog mode in widget
+            //Temperature and Density are visible on Analog mode in widget
             //updated to use getvalue instead of initial set value when change transmitter mode
             if (Convert.ToUInt16(transmitterMode) == 0)
             {
@@ -115,7 +115,7 @@ namespace Pelvato.Device
             DataItem processTemperature = _DeviceWidget.GetItem("ProcessTemperature_Display");
             DataItem processDensity = _DeviceWidget.GetItem("ProcessDensity_Display");
 
-            //IP1020-5698 Temperature and Density are visible on Analog mode in widget
+            //Temperature and Density are visible on Analog mode in widget
             //updated to use getvalue instead of initial set value when change transmitter mode
             if (Convert.ToUInt16(transmitterMode) == 0)
             { //Analog mode

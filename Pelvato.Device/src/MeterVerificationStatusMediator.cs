@@ -97,7 +97,7 @@ namespace Pelvato.Device
 
                 if (value)
                 {
-                    // IP1020-4900 Previous “NEXT” button was disabled still success count was 15
+                    // Previous “NEXT” button was disabled still success count was 15
                     // On click of next button we are getting set in eventing, successAchieved50=true. But we are not getting update it to DB.
                     // By enabling the  button we getting the success50_achieved back to false at DB.
                     // Earlier it was updating only previous to DB. Modified it

@@ -23,7 +23,7 @@ namespace Pelvato.Device
         {
             base.InitializeSubscription();
 
-            // IP1020-5555 Not able to see the result of the Self test in Device UI on selectinf Total Reset Procedure
+            // Not able to see the result of the Self test in Device UI on selectinf Total Reset Procedure
             IProLinkControl selfTestProgress = _DeviceWidget.GetControl("SelfTestProgressBar");
             // Both controls start hidden so a fresh self-test shows neither progress nor stale
             // failures until the test reports back.

@@ -148,7 +148,7 @@ namespace Pelvato.Device {
                   }
                   else
                   {
-                      //FogBugz 520069 There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
+                      //There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
 
                       if (!DeathByStupidity()) return false;
                       // Reference points are removed from the hot items first, so only the other
@@ -278,7 +278,7 @@ namespace Pelvato.Device {
           return Ok;
       }
       /// <summary>
-      /// FogBugz 520069 There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
+      /// There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
       /// </summary>
       public void CountNumber()
       {

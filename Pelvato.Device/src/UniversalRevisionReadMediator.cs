@@ -145,7 +145,7 @@ namespace Pelvato.Device
                 BurstCommandnumberConditionCheck();
             }
 
-            // Defect Fix : 36029 - 300-70 Advanced Burst Mode does not disable in edit screen Start.
+            // Advanced Burst Mode does not disable in edit screen Start.
 
             DataItem compMode = _DeviceWidget.GetItem("ActualCompensationMode");
             // Compensation modes 2 and 3 force burst mode off: a set flag is written back as 0 and
@@ -174,7 +174,7 @@ namespace Pelvato.Device
                 }
             }
 
-            // Defect Fix : 36029 - 300-70 Advanced Burst Mode does not disable in edit screen End.
+            // Advanced Burst Mode does not disable in edit screen End.
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Pelvato.Device
         /// </summary>
         private void BurstCommandnumberConditionCheck()
         {
-            // Defect Fix : 33547 START - 7300 and 800D edit view burst mode selections are not matching view mode. 
+            // 7300 and 800D edit view burst mode selections are not matching view mode. 
             // When burst mode in Data Items has a value in Ham and Cat, will keep the gui in sync with Data Items parameters
             DataItem dataItemBrstMd1 = _DeviceWidget.GetItem("compat_burst_mode_0");
             DataItem dataItemBrstMd2 = _DeviceWidget.GetItem("compat_burst_mode_1");
@@ -227,7 +227,7 @@ namespace Pelvato.Device
             {
                 return;
             }
-            // Defect Fix : 33547 START - 7300 and 800D edit view burst mode selections are not matching view mode.
+            // 7300 and 800D edit view burst mode selections are not matching view mode.
             bool boolburstmode = Convert.ToBoolean(Convert.ToByte(burstMode.Value.ToString()));
             DisplayBurstCommandVariable(boolburstmode, parameter);
         }
