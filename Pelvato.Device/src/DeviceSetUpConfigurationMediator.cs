@@ -146,7 +146,6 @@ namespace Pelvato.Device
                     {
                         if (ProcessFluidmv == 0 || ProcessFluidmv == 1 || ProcessFluidmv == 2)
                         {
-                            //SRS ID :105446-006-100 Subchange
                             Device.Write("ActualCompensationMode", (int)0);
                         }
                     }
@@ -155,7 +154,6 @@ namespace Pelvato.Device
                         // With a sensor, fluid 1 gets no compensation (0); any other fluid gets
                         // temperature compensation (1).
                         int ActualCompmv = ProcessFluidmv == 1 ? 0 : 1;
-                        //SRS ID :105446-006-100 Subchange
                         Device.Write("ActualCompensationMode", (int)ActualCompmv);
                     }
 
@@ -166,7 +164,6 @@ namespace Pelvato.Device
                     {
                         if (ProcessFluidmv == 0 || ProcessFluidmv == 1 || ProcessFluidmv == 2)
                         {
-                             //SRS ID :105446-006-100 Subchange
                             Device.Write("ActualCompensationMode", (int)0);
                         }
                     }
@@ -175,7 +172,6 @@ namespace Pelvato.Device
                         // Fluids 0 and 1 give 0; other fluids give pressure compensation (2).
                         // Pressure modes other than 0, 1 and 2 write nothing.
                         int ActualCompmvP = ProcessFluidmv == 0 || ProcessFluidmv == 1 ? 0 : 2;
-                         //SRS ID :105446-006-100 Subchange
                         Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
                     }
 
@@ -188,14 +184,12 @@ namespace Pelvato.Device
                         {
                             if (ProcessFluidmv == 0 || ProcessFluidmv == 1 || ProcessFluidmv == 2)
                             {
-                                //SRS ID :105446-006-100 Subchange
                                 Device.Write("ActualCompensationMode", (int)0);
                             }
                         }
                         else if (p_mode == 1 || p_mode == 2)
                         {
                             int ActualCompmvP = ProcessFluidmv == 0 || ProcessFluidmv == 1 ? 0 : 2;
-                            //SRS ID :105446-006-100 Subchange
                             Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
                         }
                     }
@@ -206,7 +200,6 @@ namespace Pelvato.Device
                             // Temperature only, because there is no pressure source: fluid 1 gives
                             // 0, others give 1.
                             int ActualCompmvP = ProcessFluidmv == 1 ? 0 : 1;
-                             //SRS ID :105446-006-100 Subchange
                             Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
                         }
                         else if (p_mode == 1 || p_mode == 2)
@@ -215,17 +208,14 @@ namespace Pelvato.Device
                             // fluid gives 3.
                             if (ProcessFluidmv == 0)
                             {
-                                //SRS ID :105446-006-100 Subchange
                                 Device.Write("ActualCompensationMode", (int)1); 
                             }
                             else if (ProcessFluidmv == 1)
                             {
-                                //SRS ID :105446-006-100 Subchange
                                 Device.Write("ActualCompensationMode", (int)0); 
                             }
                             else
                             {
-                                //SRS ID :105446-006-100 Subchange
                                 Device.Write("ActualCompensationMode", (int)3); 
                             }
                         }
@@ -242,8 +232,8 @@ namespace Pelvato.Device
         /// </summary>
         public void HideShowThermoCoupleGroup()
         {
-            int temperature_mode = Device.ReadValue<int>("TemperatureMode"); //SRS ID :105446-006-240 Subchange
-            int actual_compensation_mode = Device.ReadValue<int>("ActualCompensationMode"); //SRS ID :105446-006-240 Subchange
+            int temperature_mode = Device.ReadValue<int>("TemperatureMode");
+            int actual_compensation_mode = Device.ReadValue<int>("ActualCompensationMode");
 
             if ((temperature_mode == 1 && actual_compensation_mode == 1) || actual_compensation_mode == 3)
             {

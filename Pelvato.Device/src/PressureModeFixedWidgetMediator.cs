@@ -22,7 +22,6 @@ namespace Pelvato.Device
             base.InitializeSubscription();
         }
 
-        //SRS ID :105446-006-240 Subchange
         public override void BeforeReadItems(ProLink.Core.ItemCollection itemsToReadCollection)
         {
             base.BeforeReadItems(itemsToReadCollection);
@@ -33,7 +32,6 @@ namespace Pelvato.Device
             }
 
         }
-        //SRS ID :105446-006-240 Subchange
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
@@ -67,7 +65,6 @@ namespace Pelvato.Device
             }
         }
 
-        //SRS ID :105446-006-240 Subchange
         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.DeviceValueChanged(sender, eventArgs);
@@ -93,7 +90,6 @@ namespace Pelvato.Device
             // device update.
             SetButtonState(false);
         }
-        //SRS ID :105446-006-240 Subchange
         public void SetButtonState(bool value)
         {
 
@@ -116,7 +112,6 @@ namespace Pelvato.Device
 
 
         }
-        //SRS ID :105446-006-240 Subchange
         public void EnableDisableControl(string controlName, bool value)
         {
             // When value is true, every item except controlName is disabled; when false, all are
@@ -147,7 +142,6 @@ namespace Pelvato.Device
                 }
             }
         }
-        //SRS ID :105446-006-240 Subchange
         public void RefreshDependentItem(string itemName)
         {
             // Clear the hot status of the associated item

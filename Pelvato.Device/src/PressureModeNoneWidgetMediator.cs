@@ -31,7 +31,6 @@ namespace Pelvato.Device
             }
 
         }
-        //SRS ID :105446-006-240 Subchange
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);

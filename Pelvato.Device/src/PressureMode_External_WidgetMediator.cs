@@ -19,7 +19,6 @@ namespace Pelvato.Device
         public PressureMode_External_WidgetMediator(string name, IDeviceWidget dataConfiguration, WidgetDefinition widgetDefinition)
             : base(name, dataConfiguration, widgetDefinition) { }
 
-        //SRS ID :105446-006-240 Subchange
         public override void AfterReadItems(object source, ResultValueItemsEventArgs eventArgs)
         {
             base.AfterReadItems(source, eventArgs);
@@ -45,7 +44,6 @@ namespace Pelvato.Device
             }
         }
 
-        //SRS ID :105446-006-240 Subchange
         public override void DeviceValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.DeviceValueChanged(sender, eventArgs);
@@ -178,7 +176,6 @@ namespace Pelvato.Device
             }
         }
 
-        //SRS ID :105446-006-240 Subchange
         public void SetButtonState(bool value)
         {
 
@@ -201,7 +198,6 @@ namespace Pelvato.Device
 
 
         }
-        //SRS ID :105446-006-240 Subchange
         public void EnableDisableControl(string ControlName, bool value)
         {
             // All items locked by a pending edit on this page. Add any new editable item here, or
@@ -230,7 +226,6 @@ namespace Pelvato.Device
                 }
             }            
         }
-        //SRS ID :105446-006-240 Subchange
         public void RefreshDependentItem(string itemName)
         {
             // Clear the hot status of the associated item
@@ -245,7 +240,6 @@ namespace Pelvato.Device
 
         }
 
-        //SRS ID :105446-006-240 Subchange
         private void ShowOrHideP_Mode(int value)
         {
             if (value == 1)

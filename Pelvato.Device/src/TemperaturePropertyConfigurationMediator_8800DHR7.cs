@@ -123,7 +123,6 @@ namespace Pelvato.Device
 
         }
 
-        //SRS ID :105446-006-240 Subchange
        public void EnabledDisableGroup(DataItemEventArgs eventArgs)
        {
 
@@ -250,7 +249,7 @@ namespace Pelvato.Device
                if (widgetWizard != null && widgetTemp != null && widgetTemp.IsVisible)
                {
                    ushort Temperature_Mode = 0;
-                   DataItem temperatureMode = this._DeviceWidget.GetItem("TemperatureMode");//SRS ID :105446-006-240 Subchange
+                   DataItem temperatureMode = this._DeviceWidget.GetItem("TemperatureMode");
                    if (temperatureMode != null && temperatureMode.Value != null)
                    {
                        // If parsing fails, Temperature_Mode stays 0, which falls through to the
