@@ -124,7 +124,7 @@ namespace GALRAVIO.Device
                     }
                     // Must run after the index switch above so the value belongs to the sensor
                     // being asked about.
-                    bool enableGasStdVolCalcs = (bool)_Device.ReadValue<bool>("EnableGasStdVolCalcs");
+                    bool enableGasStdVolCalcs = _Device.ReadValue<bool>("EnableGasStdVolCalcs");
                     featureEnabled = enableGasStdVolCalcs;
                     // Restores the index saved before the switch so the device is left on its
                     // original sensor.

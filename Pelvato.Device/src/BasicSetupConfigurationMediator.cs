@@ -355,7 +355,7 @@ namespace Pelvato.Device
                         // With a temperature sensor, fluid 1 gives 0 and every other fluid gives
                         // 1, for example fluid 2 gives 1.
                         Value = (nProcessFluid == 1) ? (int)0 : (int)1;
-                        Device.Write("ActualCompensationMode", (int)Value);
+                        Device.Write("ActualCompensationMode", Value);
                     }
                     break;
                 case 2:
@@ -370,7 +370,7 @@ namespace Pelvato.Device
                         // Pressure modes 1 and 2 are handled alike: fluids 0 and 1 give 0 and any
                         // other gives 2.
                         Value = (nProcessFluid == 0 || nProcessFluid == 1) ? (int)0 : (int)2;
-                        Device.Write("ActualCompensationMode", (int)Value);
+                        Device.Write("ActualCompensationMode", Value);
                     }
                     break;
                 // Desired mode 3 combines both rules: temperature mode 0 follows the pressure only
@@ -388,7 +388,7 @@ namespace Pelvato.Device
                         else if ((nPressureMode == 1 || nPressureMode == 2))
                         {
                             Value = (nProcessFluid == 0 || nProcessFluid == 1) ? (int)0 : (int)2;
-                            Device.Write("ActualCompensationMode", (int)Value);
+                            Device.Write("ActualCompensationMode", Value);
                         }
                     }
 
@@ -397,7 +397,7 @@ namespace Pelvato.Device
                         if (nPressureMode == 0)
                         {
                             Value = (nProcessFluid == 1) ? (int)0 : (int)1;
-                            Device.Write("ActualCompensationMode", (int)Value);
+                            Device.Write("ActualCompensationMode", Value);
                         }
                         else if (nPressureMode == 1 || nPressureMode == 2)
                         {

@@ -154,7 +154,7 @@ namespace Pelvato.Device
                         // With a sensor, fluid 1 gets no compensation (0); any other fluid gets
                         // temperature compensation (1).
                         int ActualCompmv = ProcessFluidmv == 1 ? 0 : 1;
-                        Device.Write("ActualCompensationMode", (int)ActualCompmv);
+                        Device.Write("ActualCompensationMode", ActualCompmv);
                     }
 
                     break;
@@ -172,7 +172,7 @@ namespace Pelvato.Device
                         // Fluids 0 and 1 give 0; other fluids give pressure compensation (2).
                         // Pressure modes other than 0, 1 and 2 write nothing.
                         int ActualCompmvP = ProcessFluidmv == 0 || ProcessFluidmv == 1 ? 0 : 2;
-                        Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
+                        Device.Write("ActualCompensationMode", ActualCompmvP); 
                     }
 
                     break;
@@ -190,7 +190,7 @@ namespace Pelvato.Device
                         else if (p_mode == 1 || p_mode == 2)
                         {
                             int ActualCompmvP = ProcessFluidmv == 0 || ProcessFluidmv == 1 ? 0 : 2;
-                            Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
+                            Device.Write("ActualCompensationMode", ActualCompmvP); 
                         }
                     }
                     else if (Device.IsFeatureEnabled("IsWithTemperatureSensor"))
@@ -200,7 +200,7 @@ namespace Pelvato.Device
                             // Temperature only, because there is no pressure source: fluid 1 gives
                             // 0, others give 1.
                             int ActualCompmvP = ProcessFluidmv == 1 ? 0 : 1;
-                            Device.Write("ActualCompensationMode", (int)ActualCompmvP); 
+                            Device.Write("ActualCompensationMode", ActualCompmvP); 
                         }
                         else if (p_mode == 1 || p_mode == 2)
                         {

@@ -563,7 +563,7 @@ namespace Pelvato.Device
             _Report = new RFMVReport();
             _Report.ID = Guid.NewGuid().ToString();
             // The result is read again from the device; only 1 counts as a pass.
-            bool result = (bool)(base.Device.ReadValue<int>("meter_verif_result") == 1);
+            bool result = base.Device.ReadValue<int>("meter_verif_result") == 1;
             _Report.Result = result;
             _Report.CPHartUniqueID = _MVDeviceData.CPHartDeviceID;
             _Report.SensorSerialNumber = _MVDeviceData.SensorSerialNumber;

@@ -48,7 +48,7 @@ namespace Pelvato.Device
                     ItemValue objItem = new ItemValue(itemName[i]);
                     // Only pairs inside the active count whose values are pending are sent. The
                     // ItemValue objects carry the item names and are not given values here.
-                    if (((DataItem)this._DeviceWidget.GetItem(itemName[i])).IsHot)
+                    if (this._DeviceWidget.GetItem(itemName[i]).IsHot)
                         itemvalues.Add(objItem);
                 }
                 // Pairs beyond the new count are no longer edited, so their pending changes are
