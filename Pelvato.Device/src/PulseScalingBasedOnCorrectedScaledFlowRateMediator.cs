@@ -155,10 +155,9 @@ namespace Pelvato.Device
             float parsedFlow;
             // If parsing fails, the flow stays 0 and the frequency comes out as 0.
             float.TryParse(Convert.ToString(flow_side.Value), out parsedFlow);
-            var flowside = parsedFlow;
             // Example: a flow of 1 per minute (ftemp 60) with scaling 0.5 gives 1 / (60 × 0.5) ≈
             // 0.0333 Hz.
-            Freq_side_value = (float) (flowside/(ftemp*_pulseScaling));
+            Freq_side_value = parsedFlow/(ftemp*_pulseScaling);
         }
 
         private void SetLabel()

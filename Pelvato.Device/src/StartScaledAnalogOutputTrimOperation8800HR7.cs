@@ -421,8 +421,7 @@ namespace Pelvato.Device
                     Value = 20.0f
                 };
 
-                ItemValue item = parameters;
-                itemValueCollection.Add(item);
+                itemValueCollection.Add(parameters);
                 this._statusCode = this.Device.Write(
                     new OperationContext(),
                     itemValueCollection,
