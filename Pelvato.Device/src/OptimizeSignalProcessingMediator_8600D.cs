@@ -65,16 +65,16 @@ namespace Pelvato.Device
                 // get the other list with a default of 20; any other code leaves both untouched.
                 switch (Convert.ToInt16(units.Value))
                 {
-                    case 91:
-                    case 92:
-                    case 97:
+                    case ((int)NDDA_Engg_UNITS_CODE.GRAM_PER_CUBIC_CENTIMETER):
+                    case ((int)NDDA_Engg_UNITS_CODE.KG_PER_M3):
+                    case ((int)NDDA_Engg_UNITS_CODE.GRAM_PER_LITER):
                         eselect.AttachEnumeration(eItemSG);
                         // Runs on every device value change, so a filter choice the user made is
                         // reset to the default each time.
                         _DeviceWidget.SetValue("FilterAdjustDensity_Screen", 40);
                         break;
-                    case 94:
-                    case 98:
+                    case ((int)NDDA_Engg_UNITS_CODE.POUND_PER_CUBIC_FT):
+                    case ((int)NDDA_Engg_UNITS_CODE.POUND_PER_CUBIC_INCH):
                         eselect.AttachEnumeration(eItem);
                         _DeviceWidget.SetValue("FilterAdjustDensity_Screen", 20);
                         break;

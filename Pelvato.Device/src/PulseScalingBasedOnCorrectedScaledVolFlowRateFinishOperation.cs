@@ -176,16 +176,16 @@ namespace Pelvato.Device
                 case 253:
                     switch (Convert.ToUInt16(_specialTimeUnits.Value))
                     {
-                        case 51:
+                        case (int)HostCommunication.enumSpecialTimeUnit.PerSecond:
                             ftemp = 1f;
                             break;
-                        case 50:
+                        case (int)HostCommunication.enumSpecialTimeUnit.PerMinute:
                             ftemp = 60f;
                             break;
-                        case 52:
+                        case (int)HostCommunication.enumSpecialTimeUnit.PerHour:
                             ftemp = 3600f;
                             break;
-                        case 53:
+                        case (int)HostCommunication.enumSpecialTimeUnit.PerDay:
                             ftemp = 86400f;
                             break;
                         default:

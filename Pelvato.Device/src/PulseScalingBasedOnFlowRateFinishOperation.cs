@@ -190,19 +190,19 @@ namespace Pelvato.Device
                 case 253:
                     // The item value must convert to Int16; a null or non-numeric value throws
                     // here.
-                    if (Convert.ToInt16(_specialTimeUnits.Value) == 51)
+                    if (Convert.ToInt16(_specialTimeUnits.Value) == (int)HostCommunication.enumSpecialTimeUnit.PerSecond)
                     {
                         ftemp = (1);
                     }
-                    else if (Convert.ToInt16(_specialTimeUnits.Value) == 50)
+                    else if (Convert.ToInt16(_specialTimeUnits.Value) == (int)HostCommunication.enumSpecialTimeUnit.PerMinute)
                     {
                         ftemp = (60);
                     }
-                    else if (Convert.ToInt16(_specialTimeUnits.Value) == 52)
+                    else if (Convert.ToInt16(_specialTimeUnits.Value) == (int)HostCommunication.enumSpecialTimeUnit.PerHour)
                     {
                         ftemp = (3600);
                     }
-                    else if (Convert.ToInt16(_specialTimeUnits.Value) == 53)
+                    else if (Convert.ToInt16(_specialTimeUnits.Value) == (int)HostCommunication.enumSpecialTimeUnit.PerDay)
                     {
                         ftemp = (86400);
                     }

@@ -117,19 +117,19 @@ namespace Pelvato.Device
                 // 253 takes its time base from the special time unit code; unknown codes count as
                 // per second.
                 case 253://special
-                    if (_specialTimeUnits == 51)
+                    if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerSecond)
                     {
                         ftemp = 1;
                     }
-                    else if (_specialTimeUnits == 50)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerMinute)
                     {
                         ftemp = 60;
                     }
-                    else if (_specialTimeUnits == 52)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerHour)
                     {
                         ftemp = 3600;
                     }
-                    else if (_specialTimeUnits == 53)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerDay)
                     {
                         ftemp = 86400;
                     }

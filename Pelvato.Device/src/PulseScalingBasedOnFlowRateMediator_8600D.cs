@@ -103,19 +103,19 @@ namespace Pelvato.Device
                 // For 253 the time base comes from the special time unit code, with 1 second when
                 // the code is unknown.
                 case 253://special
-                    if (_specialTimeUnits == 51)
+                    if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerSecond)
                     {
                         ftemp = 1;
                     }
-                    else if (_specialTimeUnits == 50)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerMinute)
                     {
                         ftemp = 60;
                     }
-                    else if (_specialTimeUnits == 52)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerHour)
                     {
                         ftemp = 3600;
                     }
-                    else if (_specialTimeUnits == 53)
+                    else if (_specialTimeUnits == (int)HostCommunication.enumSpecialTimeUnit.PerDay)
                     {
                         ftemp = 86400;
                     }
