@@ -42,9 +42,9 @@ namespace GALRAVIO.Device
 
                 Initialize();
 
-                IValueContainer totConruc = _Device.GetOrCreateValueContainer("TotalizerConfiguration");
-                if (totConruc != null)
-                    totConruc.ValueChanged += TotalizerConfigurationContainer_ValueChanged;
+                IValueContainer totalizerConfigurationContainer = _Device.GetOrCreateValueContainer("TotalizerConfiguration");
+                if (totalizerConfigurationContainer != null)
+                    totalizerConfigurationContainer.ValueChanged += TotalizerConfigurationContainer_ValueChanged;
             }
         }
 
