@@ -88,7 +88,7 @@ namespace Pelvato.Device
                     sb.Append(DateTime.Now.ToString());
                     ProlinkMessageBox.Show(sb.ToString(), base._DeviceWidget.ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.Ok, MessageBoxImage.Hand);
                     base._DeviceWidget.PublishState("Enabled");
-                    IProLinkStatusControl AutoZeroStatus = (object)base._DeviceWidget.GetControl("AutoZeroStatus") as IProLinkStatusControl;
+                    IProLinkStatusControl AutoZeroStatus = base._DeviceWidget.GetControl("AutoZeroStatus") as IProLinkStatusControl;
                     IProLinkControl ZeroCheckProgressBar = (IProLinkControl)base._DeviceWidget.GetControl("ZeroCheckProgressBar");
                     if (AutoZeroStatus != null)
                     {
@@ -146,7 +146,7 @@ namespace Pelvato.Device
             string TimeRemaining = string.Empty;
 
             base._DeviceWidget.PublishState("Disabled");
-            IProLinkStatusControl AutoZeroStatus = (object)base._DeviceWidget.GetControl("AutoZeroStatus") as IProLinkStatusControl;
+            IProLinkStatusControl AutoZeroStatus = base._DeviceWidget.GetControl("AutoZeroStatus") as IProLinkStatusControl;
             base._DeviceWidget.ShowControl((IProLinkControl)AutoZeroStatus);
             IProLinkControl ZeroCheckProgressBar = base._DeviceWidget.GetControl("ZeroCheckProgressBar");
 
