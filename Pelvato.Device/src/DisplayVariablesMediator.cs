@@ -36,7 +36,7 @@ namespace Pelvato.Device
 
             // Fluid is read from the device cache on every user edit, so density follows the
             // stored fluid, not an unsaved selection.
-            int sensorMaterial = Device.ReadValue<int>("ProcessFluid");
+            int processFluid = Device.ReadValue<int>("ProcessFluid");
 
             var processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
             var processDensityControl = _DeviceWidget.GetControl("ProcessDensity_Display");
@@ -58,7 +58,7 @@ namespace Pelvato.Device
                 {
                     processTemperatureControl.Visible = true;
                     // Density is shown only for fluid codes 2 and 3; any other code hides it.
-                    if (Convert.ToInt16(sensorMaterial) == 2 || Convert.ToInt16(sensorMaterial) == 3)
+                    if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
                         processDensityControl.Visible = true;
                     else
                         processDensityControl.Visible = false;
@@ -80,7 +80,7 @@ namespace Pelvato.Device
             // Both values come from the device rather than the widget, so the rule tracks what the
             // transmitter actually holds.
             int transmitterMode = Device.ReadValue<int>("TransmitterMode");
-            int sensorMaterial = Device.ReadValue<int>("ProcessFluid");
+            int processFluid = Device.ReadValue<int>("ProcessFluid");
 
             var processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
             var processDensityControl = _DeviceWidget.GetControl("ProcessDensity_Display");
@@ -95,7 +95,7 @@ namespace Pelvato.Device
             else
             {
                 processTemperatureControl.Visible = true;
-                if (Convert.ToInt16(sensorMaterial) == 2 || Convert.ToInt16(sensorMaterial) == 3)
+                if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
                     processDensityControl.Visible = true;
                 else
                     processDensityControl.Visible = false;
@@ -114,7 +114,7 @@ namespace Pelvato.Device
             base.AfterReadItems(source, eventArgs);
 
             int transmitterMode = Device.ReadValue<int>("TransmitterMode");
-            int sensorMaterial = Device.ReadValue<int>("ProcessFluid");
+            int processFluid = Device.ReadValue<int>("ProcessFluid");
             // These lookups assume both items are defined in the widget; a missing item throws on
             // the Visible assignment.
             DataItem controlTemp = _DeviceWidget.GetItem("ProcessTemperature_Display");
@@ -132,7 +132,7 @@ namespace Pelvato.Device
             {
                 controlTemp.Visible = true;
 
-                if (Convert.ToInt16(sensorMaterial) == 2 || Convert.ToInt16(sensorMaterial) == 3)
+                if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
                     controlDensity.Visible = true;
                 else
                     controlDensity.Visible = false;

@@ -33,7 +33,7 @@ namespace Pelvato.Device
             base.UserValueChanged(sender, eventArgs);
             // Values are read as ushort, so a negative or oversized device value fails here rather
             // than in the comparison.
-            ushort sensorMaterial = Device.ReadValue<ushort>("ProcessFluid");
+            ushort processFluid = Device.ReadValue<ushort>("ProcessFluid");
             ushort transmitterMode = Device.ReadValue<ushort>("TransmitterMode");
 
             IProLinkControl processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
@@ -55,7 +55,7 @@ namespace Pelvato.Device
                     processTemperatureControl.Visible = true;
                     // Only fluid code 2 shows density on this model; code 3 hides it, unlike the
                     // general mediator.
-                    if (Convert.ToUInt16(sensorMaterial) == 2)
+                    if (Convert.ToUInt16(processFluid) == 2)
                         processDensityControl.Visible = true;
                     else
                         processDensityControl.Visible = false;
@@ -74,7 +74,7 @@ namespace Pelvato.Device
             // elsewhere still updates the widget.
             base.DeviceValueChanged(sender, eventArgs);
             ushort transmitterMode = Device.ReadValue<ushort>("TransmitterMode");
-            ushort sensorMaterial = Device.ReadValue<ushort>("ProcessFluid");
+            ushort processFluid = Device.ReadValue<ushort>("ProcessFluid");
 
 
             var processTemperatureControl = _DeviceWidget.GetControl("ProcessTemperature_Display");
@@ -90,7 +90,7 @@ namespace Pelvato.Device
             else
             {
                 processTemperatureControl.Visible = true;
-                if (Convert.ToUInt16(sensorMaterial) == 2)
+                if (Convert.ToUInt16(processFluid) == 2)
                     processDensityControl.Visible = true;
                 else
                     processDensityControl.Visible = false;
@@ -109,7 +109,7 @@ namespace Pelvato.Device
             // fluid.
             base.AfterReadItems(source, eventArgs);
             ushort transmitterMode = Device.ReadValue<ushort>("TransmitterMode");
-            ushort sensorMaterial = Device.ReadValue<ushort>("ProcessFluid");
+            ushort processFluid = Device.ReadValue<ushort>("ProcessFluid");
             // Items must exist in the widget definition; a null item throws on the Visible
             // assignment.
             DataItem processTemperature = _DeviceWidget.GetItem("ProcessTemperature_Display");
@@ -126,7 +126,7 @@ namespace Pelvato.Device
             else
             {
                 processTemperature.Visible = true;
-                if (Convert.ToUInt16(sensorMaterial) == 2)
+                if (Convert.ToUInt16(processFluid) == 2)
                     processDensity.Visible = true;
                 else
                     processDensity.Visible = false;

@@ -418,7 +418,7 @@ namespace Pelvato.Device
                 {
                     eventSourceFromConfig = task7ConGUIViewWidget.GetItem("PercentageUnit");
                 }
-                DataItem unit = this._DeviceWidget.GetItem("simUpperLimitPV");
+                DataItem upperLimit = this._DeviceWidget.GetItem("simUpperLimitPV");
                 DataItem desiredFlowUnit = this._DeviceWidget.GetItem("PVUnitsCode");
                 // Picks the unit in this order: device unit, then the output unit under
                 // IsSimulation, then Percent, which also switches the upper bound to
@@ -431,13 +431,13 @@ namespace Pelvato.Device
                 }
                 if (Convert.ToBoolean(eventSourceFromConfig.Value))
                 {
-                    unit = this._DeviceWidget.GetItem("SensorUpperLimit");
+                    upperLimit = this._DeviceWidget.GetItem("SensorUpperLimit");
                     productUnit = this.Device.ResourceProvider.GetString("Percent");
                 }
-                DataItem sensorUpperLimit = this._DeviceWidget.GetItem("SimulationFlowmin_Screen");
+                DataItem simulationFlowMinimum = this._DeviceWidget.GetItem("SimulationFlowmin_Screen");
                 ProLinkStaticTextBlock enterMaximumFlowRateLabel = this._DeviceWidget.GetControl("EnterMaximumFlowRate") as ProLinkStaticTextBlock;
                 string enterMaximumFlowRate = string.Format(this.Device.ResourceProvider.GetString("EnterMaximumFlowRate"),
-                     Convert.ToDouble(sensorUpperLimit.Value).ToString("0.00000"), Convert.ToDouble(unit.Value).ToString("0.00000"))
+                     Convert.ToDouble(simulationFlowMinimum.Value).ToString("0.00000"), Convert.ToDouble(upperLimit.Value).ToString("0.00000"))
                     + " " + productUnit;
                 enterMaximumFlowRateLabel.SetLabelText(enterMaximumFlowRate);
             }

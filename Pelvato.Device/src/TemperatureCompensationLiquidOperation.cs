@@ -57,7 +57,7 @@ namespace Pelvato.Device {
           var widget1 = this._DeviceWidget.GetItem("tcomp_liquid_measProcDensityUnits");
           var widget3 = this._DeviceWidget.GetItem("mv_liquid");
           int transmittermode = Device.ReadValue<int>("TemperatureMode");
-          int legacyVm = Device.ReadValue<int>("ProcessFluidmv");
+          int processFluid = Device.ReadValue<int>("ProcessFluidmv");
           int isUserDefinedLiquid = Device.ReadValue<int>("mv_liquid");
           // The hot items are cached in a field so CountNumber can strip the reference points from
           // the same collection before it is written.
@@ -100,7 +100,7 @@ namespace Pelvato.Device {
               {
                   // Only this combination of fluid compensation, RTD mode and user-defined liquid
                   // writes the reference points directly to the device.
-                  if (legacyVm == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
+                  if (processFluid == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
                   {
                       //HPD-Writing
                       code = Device.Write(new OperationContext(),
@@ -203,7 +203,7 @@ namespace Pelvato.Device {
           #endregion
           else if (tcompNumber.Text.ToString() == tcompNumber.OldValue.ToString())
           {
-              if (legacyVm == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
+              if (processFluid == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
               {
                   Ok =  base.Execute();
               }
