@@ -58,7 +58,7 @@ namespace Pelvato.Device
                 {
                     processTemperatureControl.Visible = true;
                     // Density is shown only for fluid codes 2 and 3; any other code hides it.
-                    if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
+                    if (Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.MassCompSteam || Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.VolumeCompSteam)
                         processDensityControl.Visible = true;
                     else
                         processDensityControl.Visible = false;
@@ -95,7 +95,7 @@ namespace Pelvato.Device
             else
             {
                 processTemperatureControl.Visible = true;
-                if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
+                if (Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.MassCompSteam || Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.VolumeCompSteam)
                     processDensityControl.Visible = true;
                 else
                     processDensityControl.Visible = false;
@@ -132,7 +132,7 @@ namespace Pelvato.Device
             {
                 controlTemp.Visible = true;
 
-                if (Convert.ToInt16(processFluid) == 2 || Convert.ToInt16(processFluid) == 3)
+                if (Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.MassCompSteam || Convert.ToInt16(processFluid) == (int)ProcessFluidCompensation.VolumeCompSteam)
                     controlDensity.Visible = true;
                 else
                     controlDensity.Visible = false;
