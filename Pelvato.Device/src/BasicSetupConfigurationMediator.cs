@@ -345,7 +345,7 @@ namespace Pelvato.Device
                     break;
 
                 case 1:
-                    if (nTemperatureMode == 0)
+                    if (nTemperatureMode == (int)TemperatureMode.Without_RTD)
                     {
                         if (nProcessFluid == 0 || nProcessFluid == 1 || nProcessFluid == 2)
                             Device.Write("ActualCompensationMode", (int)0);
@@ -377,7 +377,7 @@ namespace Pelvato.Device
                 // rule and temperature mode 1 the temperature rule, or 3 when pressure is also
                 // available.
                 case 3:
-                    if (nTemperatureMode == 0)
+                    if (nTemperatureMode == (int)TemperatureMode.Without_RTD)
                     {
                         if (nPressureMode == 0)
                         {
@@ -392,7 +392,7 @@ namespace Pelvato.Device
                         }
                     }
 
-                    else if (nTemperatureMode == 1)
+                    else if (nTemperatureMode == (int)TemperatureMode.With_RTD)
                     {
                         if (nPressureMode == 0)
                         {

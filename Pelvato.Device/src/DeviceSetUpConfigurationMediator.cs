@@ -235,7 +235,7 @@ namespace Pelvato.Device
             int temperature_mode = Device.ReadValue<int>("TemperatureMode");
             int actual_compensation_mode = Device.ReadValue<int>("ActualCompensationMode");
 
-            if ((temperature_mode == 1 && actual_compensation_mode == 1) || actual_compensation_mode == 3)
+            if ((temperature_mode == (int)TemperatureMode.With_RTD && actual_compensation_mode == 1) || actual_compensation_mode == 3)
             {
                 this._DeviceWidget.ShowGroup("TemperatureSensor");
             }

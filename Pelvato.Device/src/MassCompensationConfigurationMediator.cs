@@ -148,7 +148,7 @@ namespace Pelvato.Device
                     }
                     break;
                 case 1:
-                    if (thermoCoupleEnum == 0)
+                    if (thermoCoupleEnum == (int)TemperatureMode.Without_RTD)
                     {
                         if (processFluidEnum == 0 || processFluidEnum == 1 ||
                              processFluidEnum == 2)
@@ -182,7 +182,7 @@ namespace Pelvato.Device
                     }
                     break;
                 case 3:
-                    if (thermoCoupleEnum == 0)
+                    if (thermoCoupleEnum == (int)TemperatureMode.Without_RTD)
                     {
                         if (pressureModeEnum == 0)
                         {
@@ -198,7 +198,7 @@ namespace Pelvato.Device
                             this.Device.Write("ActualCompensationMode", actualCompn);
                         }
                     }
-                    else if (thermoCoupleEnum == 1)
+                    else if (thermoCoupleEnum == (int)TemperatureMode.With_RTD)
                     {
                         if (pressureModeEnum == 0)
                         {
@@ -236,7 +236,7 @@ namespace Pelvato.Device
         {
             int thermoCoupleEnum = this.Device.ReadValue<int>("TemperatureMode");
             int actualCompn = this.Device.ReadValue<int>("ActualCompensationMode");
-            if ((thermoCoupleEnum == 1 && actualCompn == 1) || actualCompn == 3)
+            if ((thermoCoupleEnum == (int)TemperatureMode.With_RTD && actualCompn == 1) || actualCompn == 3)
             {
                 this._DeviceWidget.ShowItem("TemperatureSensorFailureMode");
             }
