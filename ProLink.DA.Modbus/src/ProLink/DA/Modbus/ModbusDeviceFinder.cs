@@ -184,7 +184,7 @@ namespace ProLink.DA.Modbus
 
                             // set the timer back to start again
                             // Along with device type, we need board type value as well, to load the correct configuration file
-                            // APTXT-81 ,Track FMT Device is not listed under Modbus Serial ( OLO Pro link)
+                            // Track FMT Device is not listed under Modbus Serial ( OLO Pro link)
                             if (modbusDeviceIdentity.DeviceTypeCode != 21 && modbusDeviceIdentity.DeviceTypeCode != 40)
                             {
                                 // A fresh timer gives the board read its own full window, separate
@@ -267,7 +267,7 @@ namespace ProLink.DA.Modbus
                             {
                                 modbusDeviceIdentity.DeviceModel = deviceDefinition.Name;
 
-                                //Modification for device type code: 36 which has multiple board type versions. Fix for APTXT-42.
+                                //Modification for device type code: 36 which has multiple board type versions.
                                 if (modbusDeviceIdentity.DeviceTypeCode == 36 && modbusDeviceIdentity.BoardType == 5)
                                 {
                                     modbusDeviceIdentity.DeviceModel = "2500";
@@ -279,7 +279,7 @@ namespace ProLink.DA.Modbus
                                     modbusDeviceIdentity.DeviceModel = "2700A CN";
                                 }
 
-                                // Modification for device type code: APT429 .
+                                // Modification for device type code: 41 but with BoardType 24
                                 if (modbusDeviceIdentity.DeviceTypeCode == 41 && modbusDeviceIdentity.BoardType == 24)
                                 {
                                     modbusDeviceIdentity.DeviceModel = "1700A CN";
@@ -316,7 +316,7 @@ namespace ProLink.DA.Modbus
                                 }
                                 
                             }
-                            //  APT-456 : Use Full Software Revision (TransmitterSoftwareVersionNumber) for 5700 family of products instead of 
+                            //  Use Full Software Revision (TransmitterSoftwareVersionNumber) for 5700 family of products instead of 
                             // for the TransmitterSoftwareRevision
                             if (modbusDeviceIdentity.DeviceTypeCode == 43 || modbusDeviceIdentity.DeviceTypeCode == 44 || modbusDeviceIdentity.DeviceTypeCode == 72 || modbusDeviceIdentity.DeviceTypeCode == 73 || modbusDeviceIdentity.DeviceTypeCode == 65)
                             {
