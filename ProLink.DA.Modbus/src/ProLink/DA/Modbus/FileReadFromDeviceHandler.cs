@@ -248,7 +248,7 @@ namespace ProLink.DA.Modbus
         {
             ModbusFrame inputfame = new ModbusFrame();
             inputfame.SlaveAddress = (byte) m_DataSource.Address;
-            inputfame.FunctionCode = 0x03;
+            inputfame.FunctionCode = (byte)ModbusFunction.ReadHoldingRegisters;
             inputfame.Address = 6859;   // 6859 - 0x1ACB, File Content Request register
             // 123 registers are 246 bytes: a 4-byte index followed by 242 bytes of file data.
             inputfame.Quantity = 123;
@@ -392,7 +392,7 @@ namespace ProLink.DA.Modbus
         {
             ModbusFrame outputFrame = new ModbusFrame();
             outputFrame.SlaveAddress = (byte)m_DataSource.Address;
-            outputFrame.FunctionCode = 0x10;
+            outputFrame.FunctionCode = (byte)ModbusFunction.PresetMultipleRegisters;
             outputFrame.Address = 6982;  // 6982 - 0x1B46, File Content  register
             outputFrame.Quantity = 123;
             int exceptionValue = 0;

@@ -39,7 +39,7 @@ namespace ProLink.DA.Modbus
         {
             var request_frame = new ModbusFrame();
             request_frame.SlaveAddress = (byte)m_DataSource.Address;
-            request_frame.FunctionCode = 16;
+            request_frame.FunctionCode = (byte)ModbusFunction.PresetMultipleRegisters;
             request_frame.Address = 8001;
 
             // The path is taken by position as the fourth dictionary entry, so callers must keep

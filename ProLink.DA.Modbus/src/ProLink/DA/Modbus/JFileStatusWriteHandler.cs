@@ -38,7 +38,7 @@ namespace ProLink.DA.Modbus
 
             var request_frame = new ModbusFrame();
             request_frame.SlaveAddress = (byte)m_DataSource.Address;
-            request_frame.FunctionCode = 16;
+            request_frame.FunctionCode = (byte)ModbusFunction.PresetMultipleRegisters;
             request_frame.Address = 8124;
             // The Quantity is fixed at 123 whatever the data length, so the payload is expected to
             // fill that many registers.

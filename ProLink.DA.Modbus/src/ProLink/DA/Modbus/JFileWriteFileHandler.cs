@@ -37,7 +37,7 @@ namespace ProLink.DA.Modbus
         {
             var request_frame = new ModbusFrame();
             request_frame.SlaveAddress = (byte)m_DataSource.Address;
-            request_frame.FunctionCode = 16;
+            request_frame.FunctionCode = (byte)ModbusFunction.PresetMultipleRegisters;
             request_frame.Address = 7755;
             request_frame.Quantity = 123;
 

@@ -159,7 +159,7 @@ namespace ProLink.DA.Modbus
                         m_ProcessCursorPosition += 2;
 
                         // Cater for query/response nature of Modbus.
-                        if (m_ResponseFrame.FunctionCode == 0x05 || m_ResponseFrame.FunctionCode == 0x06)
+                        if (m_ResponseFrame.FunctionCode == (byte)ModbusFunction.ForceSingleCoil || m_ResponseFrame.FunctionCode == (byte)ModbusFunction.PresetSingleRegister)
                         {
                             m_ResponseFrame.DataCount = 2;
                         }

@@ -106,7 +106,7 @@ namespace ProLink.DA.Modbus
 
                         // Single coil and single register replies echo a two-byte value with no
                         // byte-count field, so the data length is fixed here.
-                        if (m_ResponseFrame.FunctionCode == 0x05 || m_ResponseFrame.FunctionCode == 0x06)
+                        if (m_ResponseFrame.FunctionCode == (byte)ModbusFunction.ForceSingleCoil || m_ResponseFrame.FunctionCode == (byte)ModbusFunction.PresetSingleRegister)
                         {
                             m_ResponseFrame.DataCount = 2;
                         }

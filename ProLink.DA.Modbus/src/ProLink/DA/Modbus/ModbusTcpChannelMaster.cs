@@ -557,7 +557,7 @@ namespace ProLink.DA.Modbus
                         }
                         // Write-single replies have no byte count field, so 2 data bytes are
                         // assumed.
-                        if (m_ResponseFrame.FunctionCode == 0x05 || m_ResponseFrame.FunctionCode == 0x06)
+                        if (m_ResponseFrame.FunctionCode == (byte)ModbusFunction.ForceSingleCoil || m_ResponseFrame.FunctionCode == (byte)ModbusFunction.PresetSingleRegister)
                         {
                             m_ResponseFrame.DataCount = 2;
                         }

@@ -345,7 +345,7 @@ namespace ProLink.DA.Modbus
                         // bytes: a 4-byte big-endian running byte count, then up to 242 data
                         // bytes.
                         message.SlaveAddress = (byte)m_DataSource.Address;
-                        message.FunctionCode = 0x04;
+                        message.FunctionCode = (byte)ModbusFunction.ReadInputRegisters;
                         message.Address = 0x1ACB;
                         message.Quantity = 0x007B;
 
@@ -482,7 +482,7 @@ namespace ProLink.DA.Modbus
             message.SlaveAddress = (byte)m_DataSource.Address;
             // Each block goes to holding registers from 0x1B46 with function 0x10, using the same
             // 246-byte layout as reads: 4-byte big-endian running count and up to 242 data bytes.
-            message.FunctionCode = 0x10;
+            message.FunctionCode = (byte)ModbusFunction.PresetMultipleRegisters;
             message.Address = 0x1B46;
             message.Quantity = 0x007B;
             this.m_DataSource.SetDatatoCache("TotalFileSize", dicValues["TotalFileSize"]);
