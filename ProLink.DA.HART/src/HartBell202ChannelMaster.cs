@@ -158,7 +158,7 @@ namespace ProLink.DA.HART
             // A zero handle means Open failed. hartMasterResult is not checked.
             if (hartMasterHandle == 0)
             {
-                status = (StatusCode)0x80000000u;
+                status = StatusCode.Bad;
             }
 
             // If everything went fine then Register this channel with the object registry.
@@ -215,7 +215,7 @@ namespace ProLink.DA.HART
             result.Response = new ChannelResponse();
 
             // This defaults to failure and is cleared only when bytes were received.
-            result.Response.StatusCode = 0x80050000u;
+            result.Response.StatusCode = StatusCode.BadCommunicationCode;
             
             if (bytes != null)
             {
@@ -229,7 +229,7 @@ namespace ProLink.DA.HART
                 }
 
                 result.Response.Data = responseBytes;
-                result.Response.StatusCode = 0;
+                result.Response.StatusCode = StatusCode.GoodCode;
             }
 
             // The work is done synchronously, so the result is already complete when it is

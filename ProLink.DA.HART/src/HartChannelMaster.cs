@@ -191,7 +191,7 @@ namespace ProLink.DA.HART
             result.Response = new ChannelResponse();
             // The failure status stays unless a reply arrives. In that case it becomes 0 and the
             // reply bytes are copied out of the COM array.
-            result.Response.StatusCode = 0x80050000;
+            result.Response.StatusCode = StatusCode.BadCommunicationCode;
 
             if (pReceive != null)
             {
@@ -201,7 +201,7 @@ namespace ProLink.DA.HART
                     buffer[j] = Convert.ToByte(pReceive.GetValue(j));
                 }
                 result.Response.Data = buffer;
-                result.Response.StatusCode = 0;               
+                result.Response.StatusCode = StatusCode.GoodCode;               
             }
             result.IsCompleted = true;
             return result;

@@ -118,7 +118,7 @@ namespace ProLink.DA.HART
             {
                 // Driver codes 14 and 15 are stored so every later query fails at once with that
                 // error instead of reaching the driver.
-                result = (StatusCode) 0x80000000;
+                result = StatusCode.Bad;
                 uint driveErrorCode = _Hart.GetLastErrorCode();
                 switch (driveErrorCode)
                 {
@@ -139,7 +139,7 @@ namespace ProLink.DA.HART
                     default:
                         {
                             log.Error("Error encountered while opening HART COM port from HART driver... HART driver error code is " + driveErrorCode.ToString());
-                            result = (StatusCode) 0x80000000;
+                            result = StatusCode.Bad;
                         }
                         break;
                 }              
@@ -167,7 +167,7 @@ namespace ProLink.DA.HART
             var atResult = new AsyncQueryResult();
             atResult.Response = new ChannelResponse();
             // The status stays at this failure value unless the driver returns data.
-            atResult.Response.StatusCode = 0x80050000;
+            atResult.Response.StatusCode = StatusCode.BadCommunicationCode;
 
             //If driver returned error, don't query driver further.
             //Return error response
@@ -194,7 +194,7 @@ namespace ProLink.DA.HART
                     byteResponse[i] = Convert.ToByte(((Array)outData).GetValue(i));
                 }
                 atResult.Response.Data = byteResponse;
-                atResult.Response.StatusCode = 0;
+                atResult.Response.StatusCode = StatusCode.GoodCode;
             }
             atResult.IsCompleted = true;
             return atResult;

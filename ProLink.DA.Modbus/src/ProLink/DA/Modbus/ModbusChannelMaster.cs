@@ -154,7 +154,7 @@ namespace ProLink.DA.Modbus
 				msg += NamedProperties.ToActivityLogString(_ConnectionProperties);
 				msg += "\r\n";
 				log.Error(msg, e);
-				statusCode = new StatusCode(0x80050000u);
+				statusCode = StatusCode.BadCommunicationError;
 				diagnosticInfo = new DiagnosticInfo(	statusCode, 
 																ProLinkNamespace.Connection, 
 																SerialPortErrors.SerialPortNotOpen,
@@ -273,7 +273,7 @@ namespace ProLink.DA.Modbus
 						{
 							//Fetch the data from the Q
 							m_SendState = ModbusMasterRequestState.Ready;
-							m_ErrorCode = 0;
+							m_ErrorCode = StatusCode.GoodCode;
 						}
 						else
 						{
@@ -306,7 +306,7 @@ namespace ProLink.DA.Modbus
 						{
 							m_CurrentRequest.AsyncResult.Response.DiagnosticInfo = new DiagnosticInfo((StatusCode)m_ErrorCode);
 							m_CurrentRequest.AsyncResult.Response.DiagnosticInfo.AdditionalInfo = "Error While writing to serial port";
-							m_ErrorCode = 0x80050000u;
+							m_ErrorCode = StatusCode.BadCommunicationCode;
 							m_SendState = ModbusMasterRequestState.Completed;
 						}
 						break;
@@ -358,14 +358,14 @@ namespace ProLink.DA.Modbus
 							{
 								log.Error("Error while reading from serial port " + ex.Message);
 								log.Debug("Error while reading from serial port ", ex);
-								m_ErrorCode = 0x80050000u;
+								m_ErrorCode = StatusCode.BadCommunicationCode;
 								m_SendState = ModbusMasterRequestState.Completed;
 							}
 							catch(Exception ex)
 							{
 								log.Error("Error while reading from serial port " + ex.Message);
 								log.Debug("Error while writing to serial port ", ex);
-								m_ErrorCode = 0x80050000u;
+								m_ErrorCode = StatusCode.BadCommunicationCode;
 								m_SendState = ModbusMasterRequestState.Completed;
 							}
 						}
@@ -380,7 +380,7 @@ namespace ProLink.DA.Modbus
 						if(m_CurrentRequest.AsyncResult.RetryCount < m_CurrentRequest.MaxRetry)
 						{
 							m_CurrentRequest.AsyncResult.RetryCount++;
-							m_ErrorCode = 0;
+							m_ErrorCode = StatusCode.GoodCode;
 							//Wait for a while and then retry
 							Thread.Sleep(20);
 							m_SendState = ModbusMasterRequestState.Send;
@@ -390,7 +390,7 @@ namespace ProLink.DA.Modbus
 							m_SendState = ModbusMasterRequestState.Completed;
 							// This code is used when all retries run out. It is the same code
 							// Respond sets when there is no usable reply.
-							m_ErrorCode = 0x800A0000u;
+							m_ErrorCode = StatusCode.BadTimeoutCode;
 						}
 						break;
 
@@ -453,7 +453,7 @@ namespace ProLink.DA.Modbus
 			// count.
 			if(m_CurrentRequest.AsyncResult.Response.Data == null || m_CurrentRequest.AsyncResult.Response.Data.Length < 5)
 			{
-                m_CurrentRequest.AsyncResult.Response.DiagnosticInfo = new DiagnosticInfo((StatusCode)0x800A0000u);
+                m_CurrentRequest.AsyncResult.Response.DiagnosticInfo = new DiagnosticInfo(StatusCode.BadTimeout);
 				m_CurrentRequest.AsyncResult.Response.DiagnosticInfo.AdditionalInfo = "Failed to perform Modbus IO Operation : Number of retries " + m_CurrentRequest.AsyncResult.RetryCount.ToString();
 			}
 

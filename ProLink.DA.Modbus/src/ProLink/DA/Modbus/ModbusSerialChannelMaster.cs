@@ -204,7 +204,7 @@ namespace ProLink.DA.Modbus
                 s_Log.Error(configurationError, exception);
 
 
-                statusCode = new StatusCode(0x80050000u);
+                statusCode = StatusCode.BadCommunicationError;
 
                 diagnosticInfo = new DiagnosticInfo(statusCode,
                                             ProLinkNamespace.Connection,
@@ -577,7 +577,7 @@ namespace ProLink.DA.Modbus
                             m_CurrentDiagnosticInfo = new DiagnosticInfo((StatusCode)m_ErrorCode);
                             m_CurrentDiagnosticInfo.AdditionalInfo = "Error when writing to serial port :" + ex.Message;
                             // If we weren't able to write to the serial port then it's just as bad as a timeout...
-                            m_ErrorCode = 0x80050000u;
+                            m_ErrorCode = StatusCode.BadCommunicationCode;
 
                             s_Log.Error("Error while writing to serial port " + ex.Message);
                             s_Log.Error(ex);
@@ -661,7 +661,7 @@ namespace ProLink.DA.Modbus
                                 m_CurrentDiagnosticInfo = new DiagnosticInfo((StatusCode)m_ErrorCode);
                                 m_CurrentDiagnosticInfo.AdditionalInfo = "Error when reading from serial port :" + ex.Message;
                                 s_Log.Debug("Error while reading from serial port ", ex);
-                                m_ErrorCode = 0x80050000u;
+                                m_ErrorCode = StatusCode.BadCommunicationCode;
                                
                                 m_SendState = ModbusMasterRequestState.Completed;
                                 return;
@@ -671,7 +671,7 @@ namespace ProLink.DA.Modbus
                             {
                                 s_Log.Error("Error while reading from serial port " + ex.Message);
                                 s_Log.Debug("Error while writing to serial port ", ex);
-                                m_ErrorCode = 0x80050000u;
+                                m_ErrorCode = StatusCode.BadCommunicationCode;
                                 m_CurrentDiagnosticInfo = new DiagnosticInfo((StatusCode)m_ErrorCode);
                                 m_CurrentDiagnosticInfo.AdditionalInfo = "Error when reading from serial port :" + ex.Message;
                               
@@ -695,14 +695,14 @@ namespace ProLink.DA.Modbus
                         {
                             m_CurrentRequest.AsyncResult.RetryCount += 1;
                             // If we timed out, start the process over
-                            m_ErrorCode = 0;
+                            m_ErrorCode = StatusCode.GoodCode;
                             Thread.Sleep(5);
                             m_SendState = ModbusMasterRequestState.Send;
                         }
                         else
                         {
                            
-                            m_ErrorCode = 0x800A0000u;
+                            m_ErrorCode = StatusCode.BadTimeoutCode;
                             m_CurrentDiagnosticInfo = new DiagnosticInfo((StatusCode)m_ErrorCode);
                             m_CurrentDiagnosticInfo.AdditionalInfo = "Timeout occured no/insufficient data received from device";
                             m_SendState = ModbusMasterRequestState.Completed;
@@ -755,7 +755,7 @@ namespace ProLink.DA.Modbus
             // code itself is left as it is.
             if (m_CurrentModbusResponseData == null || m_CurrentModbusResponseData.Length < 5)
             {
-                m_CurrentDiagnosticInfo = new DiagnosticInfo((StatusCode)0x800A0000u);
+                m_CurrentDiagnosticInfo = new DiagnosticInfo(StatusCode.BadTimeout);
                 m_CurrentDiagnosticInfo.AdditionalInfo = "Failed to perform Modbus IO Operation : Number of retries " + m_CurrentRequest.AsyncResult.RetryCount.ToString();
 
                   
