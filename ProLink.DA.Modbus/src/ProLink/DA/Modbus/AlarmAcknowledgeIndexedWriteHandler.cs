@@ -34,8 +34,8 @@ namespace ProLink.DA.Modbus
 			StatusCode status = StatusCode.Good;
 			// Result and diagnostics start out as bad, so a path that returns before a write is
 			// reported as failed.
-			result = new ItemResult(new ItemIdentifier(itemToWrite.Name), 0x80000000u);
-			diagnosticInfo = new DiagnosticInfo((StatusCode)0x80000000u);
+			result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.BadCode);
+			diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 			try
 			{
 				// get the item identity
@@ -84,8 +84,8 @@ namespace ProLink.DA.Modbus
 		public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo)
 		{
 			StatusCode status = StatusCode.Good;
-			result = new ItemResult(new ItemIdentifier(itemToWrite.Name), 0x80000000u);
-			diagnosticInfo = new DiagnosticInfo((StatusCode)0x80000000u);
+			result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.BadCode);
+			diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 			try
 			{
 				// get the item identity

@@ -46,8 +46,8 @@ namespace ProLink.DA.Modbus
             #region Build a list of modbus item collection, from the requested items
             foreach (Item itemToRead in itemsToRead)
             {
-                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), 0x80000000);
-                DiagnosticInfo diagInfo = new DiagnosticInfo((StatusCode)0x80000000);
+                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), StatusCode.BadCode);
+                DiagnosticInfo diagInfo = new DiagnosticInfo(StatusCode.Bad);
 
                 result.ClientHandle = itemToRead.ClientHandle;
                 result.ServerHandle = itemToRead.ServerHandle;
@@ -187,8 +187,8 @@ namespace ProLink.DA.Modbus
             #region Build a list of modbus item collection, from the requested items
             foreach (Item itemToRead in itemsToRead)
             {
-                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), 0x80000000);
-                DiagnosticInfo diagInfo = new DiagnosticInfo((StatusCode)0x80000000);
+                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), StatusCode.BadCode);
+                DiagnosticInfo diagInfo = new DiagnosticInfo(StatusCode.Bad);
 
                 result.ClientHandle = itemToRead.ClientHandle;
                 result.ServerHandle = itemToRead.ServerHandle;

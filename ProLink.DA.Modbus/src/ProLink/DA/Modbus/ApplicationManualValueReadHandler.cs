@@ -53,7 +53,7 @@ namespace ProLink.DA.Modbus
                 // An unknown item name still yields a result with a null value, so positions
                 // always match the input.
                 var item = m_DataSource.ModbusConfiguration.GetDataItemDefinition(itemName);
-                var result = new ItemValueResult(itemName, item != null ? 0x00000000u : 0x80000000u);
+                var result = new ItemValueResult(itemName, item != null ? StatusCode.GoodCode : StatusCode.BadCode);
                 if (item != null)
                 {
                     result.Value = item.Value;

@@ -76,8 +76,8 @@ namespace ProLink.DA.Modbus
             {
                 // Every result starts with status 0x80000000 and keeps it unless the register read
                 // fills it in, so an item that is never matched still reports that status.
-                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), 0x80000000);
-                DiagnosticInfo diagInfo = new DiagnosticInfo((StatusCode)0x80000000);
+                ItemValueResult result = new ItemValueResult(new ItemIdentifier(itemToRead.Name), StatusCode.BadCode);
+                DiagnosticInfo diagInfo = new DiagnosticInfo(StatusCode.Bad);
 
                 result.ClientHandle = itemToRead.ClientHandle;
                 result.ServerHandle = itemToRead.ServerHandle;

@@ -228,7 +228,7 @@ namespace ProLink.DA.Modbus
             {
                 log.Error(ex);
                 // 0x80000000 is reported as a generic bad status.
-                result.StatusCode = (StatusCode)0x80000000u;
+                result.StatusCode = StatusCode.Bad;
             }
             return writeResult;
         }

@@ -100,8 +100,8 @@ namespace ProLink.DA.Modbus
             {
                 // Each result starts with a bad status and is only overwritten once the device
                 // values are evaluated, so an item whose definition fails keeps that status.
-                ItemValueResult result = new ItemValueResult(new ItemIdentifier(item.Name), 0x80000000u);
-                DiagnosticInfo diagnostic = new DiagnosticInfo((ProLink.Core.StatusCode)0x80000000u);
+                ItemValueResult result = new ItemValueResult(new ItemIdentifier(item.Name), ProLink.Core.StatusCode.BadCode);
+                DiagnosticInfo diagnostic = new DiagnosticInfo(ProLink.Core.StatusCode.Bad);
 
                 result.ClientHandle = item.ClientHandle;
                 result.ServerHandle = item.ServerHandle;

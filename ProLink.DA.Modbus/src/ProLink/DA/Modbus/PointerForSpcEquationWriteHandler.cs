@@ -32,8 +32,8 @@ namespace ProLink.DA.Modbus
             var status = StatusCode.Good;
             // The result starts at 0x80000000u, which is not Good. A null value then leaves that
             // status in place, since no write happens.
-            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), 0x80000000u);
-            diagnosticInfo = new DiagnosticInfo((StatusCode)0x80000000u);
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name), StatusCode.BadCode);
+            diagnosticInfo = new DiagnosticInfo(StatusCode.Bad);
 
             try
             {
