@@ -534,7 +534,7 @@ namespace ProLink.DA.HART
                 foreach (Item readItem in itemsToRead)
                 {
                     ItemValueResult valueResult = new ItemValueResult(new ItemIdentifier(readItem.Name));
-                    valueResult.StatusCode = (StatusCode)0x80890000u;
+                    valueResult.StatusCode = StatusCode.BadConfigurationError;
                     {
                         int readItemIndex = itemsToRead.IndexOf(readItem);
                         if (readItemIndex < values.Length)
@@ -622,7 +622,7 @@ namespace ProLink.DA.HART
             {
                 if(value == null)
                 {
-                    result = (StatusCode)0x80890000u;
+                    result = StatusCode.BadConfigurationError;
                     break;
                 }
                 if ((value!= null) && (value.StatusCode != StatusCode.Good))

@@ -772,7 +772,7 @@ namespace ProLink.DA.Simulation
             else
             {
                 // A missing simulator is reported per item while the method return stays Good.
-                resultValue.StatusCode = (StatusCode)0x80330000u;
+                resultValue.StatusCode = StatusCode.BadNodeIdInvalid;
                 resultValue.Value = null;
                 log.Error("Simulator not found for item " + itemToRead.Name);
 
@@ -897,7 +897,7 @@ namespace ProLink.DA.Simulation
                     // A null result is replaced with an error entry, so every slot in values is
                     // filled.
                     result = new ItemValueResult(new ItemIdentifier(item.Name));
-                    result.StatusCode = (StatusCode)0x80890000u;
+                    result.StatusCode = StatusCode.BadConfigurationError;
 
                     values[i] = result;
                 }
@@ -1072,7 +1072,7 @@ namespace ProLink.DA.Simulation
                         // other items are passed to their own simulator.
                         if (itemToWrite.Name != "FlowCalFactor_Str10" && !simulator.Write(itemToWrite.Value))
                         {
-                            result.StatusCode = (StatusCode)0x80890000u;
+                            result.StatusCode = StatusCode.BadConfigurationError;
                         }
                         else
                         {
@@ -1083,14 +1083,14 @@ namespace ProLink.DA.Simulation
                     {
                         log.Error("Error while writing to simulator " + e1.Message);
                         log.Debug(e1);
-                        result.StatusCode = (StatusCode)0x80890000u;
+                        result.StatusCode = StatusCode.BadConfigurationError;
                     }
                 }
                 else
                 {
                     // Items with no simulator are marked failed here. The other write overloads
                     // skip them without marking them.
-                    result.StatusCode = (StatusCode)0x80890000u;
+                    result.StatusCode = StatusCode.BadConfigurationError;
                 }
 
                 results[i] = result;
@@ -1174,7 +1174,7 @@ namespace ProLink.DA.Simulation
                             // successful conversion that yields null writes the original value.
                             if (LanguageNeutralConvertor.ConvertValueToNativeType(metaData.DataType, itemToWrite.Value, out value) == false)
                             {
-                                rc = (StatusCode)0x80890000u;
+                                rc = StatusCode.BadConfigurationError;
                                 return rc;
                             }
 
@@ -1189,13 +1189,13 @@ namespace ProLink.DA.Simulation
                     if (simulator.Write(itemToWrite.Value))
                         NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
                     else
-                        rc = result.StatusCode = (StatusCode)0x80890000u;
+                        rc = result.StatusCode = StatusCode.BadConfigurationError;
                 }
                 catch (Exception e1)
                 {
                     log.Error("Error while writing to simulator " + e1.Message);
                     log.Debug(e1);
-                    rc = result.StatusCode = (StatusCode)0x80890000u;
+                    rc = result.StatusCode = StatusCode.BadConfigurationError;
                 }
             }
             else
@@ -1251,13 +1251,13 @@ namespace ProLink.DA.Simulation
                         if (simulator.Write(itemToWrite.Value))
                             NotifyDependents(itemToWrite.Name, itemToWrite.Value, "Write");
                         else
-                            rc = result.StatusCode = (StatusCode)0x80890000u;
+                            rc = result.StatusCode = StatusCode.BadConfigurationError;
                     }
                     catch (Exception e1)
                     {
                         log.Error("Error while writing to simulator " + e1.Message);
                         log.Debug(e1);
-                        rc = result.StatusCode = (StatusCode)0x80890000u;
+                        rc = result.StatusCode = StatusCode.BadConfigurationError;
                     }
                 }
             }
