@@ -70,22 +70,22 @@ namespace ProLink.DA.Modbus
             {
                 // Compares against 55, the meter-temperature code. A value that cannot be
                 // converted throws out of Read.
-                Tempisvalue0 = Convert.ToInt32(newResultCollection[1].Value) == 55;
+                Tempisvalue0 = Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut;
             }
             //1 = 55 Slot B TemperatureIsAssigned 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[2].Value != null)
             {
-                Tempisvalue1 = Convert.ToInt32(newResultCollection[2].Value) == 55;
+                Tempisvalue1 = Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.TempOut;
             }
             //2 = 55 Slot C TemperatureIsAssigned 
             if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[3].Value != null)
             {
-                Tempisvalue2 = Convert.ToInt32(newResultCollection[3].Value) == 55;
+                Tempisvalue2 = Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.TempOut;
             }
             //3 = 55 Slot D TemperatureIsAssigned 
             if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[4].Value != null)
             {
-                Tempisvalue3 = Convert.ToInt32(newResultCollection[4].Value) == 55;
+                Tempisvalue3 = Convert.ToInt32(newResultCollection[4].Value) == (int)PollingVariableTypes.TempOut;
             }
 
             if (Tempisvalue0 || Tempisvalue1 || Tempisvalue2 || Tempisvalue3)

@@ -14,7 +14,7 @@ namespace ProLink.DA.Modbus
         public LineTemperatureSourceWriteHandler(IModbusDataSource dataSource)
             : base(dataSource)
         {
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(

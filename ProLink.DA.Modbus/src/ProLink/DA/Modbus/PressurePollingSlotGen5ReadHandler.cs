@@ -49,7 +49,7 @@ namespace ProLink.DA.Modbus
 			// with both control codes zero, the checks below pick slot 0.
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[0].Value) == 53 && Convert.ToInt32(newResultCollection[1].Value) == 53)
+				if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut)
 				{
 					if (Convert.ToInt16(newResultCollection[2].Value) != 0)
 					{
@@ -64,14 +64,14 @@ namespace ProLink.DA.Modbus
             }
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[0].Value) == 53)
+				if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut)
 				{
 					return 0;
 				}
 			}
 			if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[1].Value) == 53)
+				if (Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut)
 				{
 					return 1;
 				}

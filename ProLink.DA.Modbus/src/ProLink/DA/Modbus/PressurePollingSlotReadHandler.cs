@@ -54,14 +54,14 @@ namespace ProLink.DA.Modbus
 			// reported.
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[0].Value) == 53)
+				if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut)
 				{
 					return 0;
 				}
 			}
 			if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[1].Value) == 53)
+				if (Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut)
 				{
 					return 1;
 				}
@@ -73,14 +73,14 @@ namespace ProLink.DA.Modbus
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[2].Value) == 53)
+					if (Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.PressOut)
 					{
 						return 2;
 					}
 				}
 				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[3].Value) == 53)
+					if (Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.PressOut)
 					{
 						return 3;
 					}

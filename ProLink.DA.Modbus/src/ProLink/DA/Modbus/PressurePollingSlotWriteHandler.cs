@@ -22,7 +22,7 @@ namespace ProLink.DA.Modbus
         {
             // 53 must match the code written below, so the clearing step frees exactly the slot
             // this handler assigns.
-            _ClearPressureSlots = new ClearSlots(dataSource, 53);
+            _ClearPressureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.PressOut);
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace ProLink.DA.Modbus
                     //Write pressure code to Slot1
                     ModbusItemResult result1 = null;
                     ModbusDataItemDefinition itemDef1 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
-                    m_DataSource.Write(context, new ModbusItemValue(itemDef1, 53), out result1, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(itemDef1, (int)PollingVariableTypes.PressOut), out result1, out diagnosticInfo);
                     result.StatusCode = result1.StatusCode;
                 }
 
@@ -61,7 +61,7 @@ namespace ProLink.DA.Modbus
                     //Write pressure code to slot2
                     ModbusItemResult result2 = null;
                     ModbusDataItemDefinition itemDef2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
-                    m_DataSource.Write(context, new ModbusItemValue(itemDef2, 53), out result2, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(itemDef2, (int)PollingVariableTypes.PressOut), out result2, out diagnosticInfo);
                     result.StatusCode = result2.StatusCode;
                 }
 
@@ -72,7 +72,7 @@ namespace ProLink.DA.Modbus
                     //Write pressure code to slot3
                     ModbusItemResult result3 = null;
                     ModbusDataItemDefinition itemDef3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code3");
-                    m_DataSource.Write(context, new ModbusItemValue(itemDef3, 53), out result3, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(itemDef3, (int)PollingVariableTypes.PressOut), out result3, out diagnosticInfo);
                     result.StatusCode = result3.StatusCode;
                 }
 
@@ -81,7 +81,7 @@ namespace ProLink.DA.Modbus
                     //Write pressure code to slot4
                     ModbusItemResult result4 = null;
                     ModbusDataItemDefinition itemDef4 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code4");
-                    m_DataSource.Write(context, new ModbusItemValue(itemDef4, 53), out result4, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(itemDef4, (int)PollingVariableTypes.PressOut), out result4, out diagnosticInfo);
                     result.StatusCode = result4.StatusCode;
                 }
 

@@ -50,8 +50,8 @@ namespace ProLink.DA.Modbus
                 newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
             {
                 //which variables are assigned to PV, SV
-                if (Convert.ToInt32(newResultCollection[0].Value) == 53 &&
-                    Convert.ToInt32(newResultCollection[1].Value) == 53)
+                if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut &&
+                    Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut)
                 {
                     //which slot is enabled see C5151
                     if (Convert.ToInt16(newResultCollection[2].Value) != 0)
@@ -66,11 +66,11 @@ namespace ProLink.DA.Modbus
             }
 
             // Slot 0 takes priority over slot 1 when only the codes are checked.
-            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == 53)
+            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut)
             {
                 return 0;
             }
-            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == 53)
+            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut)
             {
                 return 1;
             }

@@ -16,7 +16,7 @@ namespace ProLink.DA.Modbus
             : base(dataSource)
         {
             // Slots holding code 53 are the ones ClearSourceSlots acts on for pressure.
-            _ClearPressureSlots = new ClearSlots(dataSource, 53);
+            _ClearPressureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.PressOut);
         }
 
         public StatusCode Write(
@@ -65,17 +65,17 @@ namespace ProLink.DA.Modbus
                 {
                     if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)53), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)MilliAmpSourceTypes.PressEntExternal), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
-                    if (Convert.ToInt16(results[0].Value) == 53)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
                         StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
-                    if (Convert.ToInt16(results[1].Value) == 53)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
                         StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
@@ -86,11 +86,11 @@ namespace ProLink.DA.Modbus
                 // returned by ClearSourceSlots rather than that of the individual writes.
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
-                    if (Convert.ToInt16(results[0].Value) == 53)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[1].Value) == 53)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
@@ -98,7 +98,7 @@ namespace ProLink.DA.Modbus
                     {
                         // Reading results[2] is valid only when the milliamp input was part of the
                         // read.
-                        if (Convert.ToInt16(results[2].Value) == 53)
+                        if (Convert.ToInt16(results[2].Value) == (int)MilliAmpSourceTypes.PressEntExternal)
                             m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)251), out writeResult, out diagnosticInfo);
                     }
                     result.StatusCode = (StatusCode)_ClearPressureSlots.ClearSourceSlots(context, diagnosticInfo).Code;

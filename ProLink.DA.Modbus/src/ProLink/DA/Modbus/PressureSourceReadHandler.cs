@@ -69,12 +69,12 @@ namespace ProLink.DA.Modbus
 			bool isSlotQV = false;
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null)
 			{
-				isSlotPV = Convert.ToInt32(newResultCollection[0].Value) == 53;
+				isSlotPV = Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut;
 			}
 			
 			if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				isSlotSV = Convert.ToInt32(newResultCollection[1].Value) == 53;
+				isSlotSV = Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut;
 			}
 			// This must test the same device type as the request, or positions 2 and 3 would not
 			// hold the DEN_ items.
@@ -82,11 +82,11 @@ namespace ProLink.DA.Modbus
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
 				{
-					isSlotTV = Convert.ToInt32(newResultCollection[2].Value) == 53;
+					isSlotTV = Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.PressOut;
 				}
 				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null)
 				{
-					isSlotQV = Convert.ToInt32(newResultCollection[3].Value) == 53;
+					isSlotQV = Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.PressOut;
 				}
 			}
 			// Non-short-circuit OR; all four flags were already computed, so the result is the

@@ -21,7 +21,7 @@ namespace ProLink.DA.Modbus
             : base(dataSource)
         {
             // 53 is the code a polled-variable slot holds while it points at this source.
-            _ClearPressureSlots = new ClearSlots(dataSource, 53);
+            _ClearPressureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.PressOut);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace ProLink.DA.Modbus
         public TemparatureSourceBaseDenWriteHandler(IModbusDataSource dataSource)
             : base(dataSource)
         {
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(

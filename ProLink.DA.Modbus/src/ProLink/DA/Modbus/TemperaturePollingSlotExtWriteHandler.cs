@@ -16,7 +16,7 @@ namespace ProLink.DA.Modbus
         public TemperaturePollingSlotExtWriteHandler(IModbusDataSource dataSource)
             : base(dataSource)
         {
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(
@@ -66,7 +66,7 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
@@ -74,7 +74,7 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
@@ -82,14 +82,14 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code3");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code4");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
             }

@@ -73,7 +73,7 @@ namespace ProLink.DA.Modbus
 			// control codes are zero, this falls through and slot 0 is reported.
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[0].Value) == 55 && Convert.ToInt32(newResultCollection[1].Value) == 55)
+				if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
 				{
 					if (Convert.ToInt16(newResultCollection[2].Value) != 0)
 					{
@@ -88,14 +88,14 @@ namespace ProLink.DA.Modbus
             }
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[0].Value) == 55)
+				if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut)
 				{
 					return 0;
 				}
 			}
 			if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				if (Convert.ToInt32(newResultCollection[1].Value) == 55)
+				if (Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
 				{
 					return 1;
 				}
@@ -106,14 +106,14 @@ namespace ProLink.DA.Modbus
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[4].Value) == 55)
+					if (Convert.ToInt32(newResultCollection[4].Value) == (int)PollingVariableTypes.TempOut)
 					{
 						return 2;
 					}
 				}
 				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[5].Value != null)
 				{
-					if (Convert.ToInt32(newResultCollection[5].Value) == 55)
+					if (Convert.ToInt32(newResultCollection[5].Value) == (int)PollingVariableTypes.TempOut)
 					{
 						return 3;
 					}

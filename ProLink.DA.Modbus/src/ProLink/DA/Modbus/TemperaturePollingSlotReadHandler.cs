@@ -51,14 +51,14 @@ namespace ProLink.DA.Modbus
         private int TemperatureAssignedtoAnySlot(ItemValueResultCollection newResultCollection)
         {
             //0 = 55 Slot A TemperatureIsAssigned 
-            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut)
             {
                 // Slots are checked in order A to D, so if several hold 55 the lowest index wins.
                 // For example, B=55 and D=55 gives 1.
                 return 0;
             }
             //1 = 55 Slot B TemperatureIsAssigned 
-            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
             {
                 return 1;
             }
@@ -67,13 +67,13 @@ namespace ProLink.DA.Modbus
             if (m_DataSource.Identity.DeviceTypeCode == 61)
             {
                 //2 = 55 Slot C TemperatureIsAssigned 
-                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null && Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null && Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 2;
                 }
 
                 //3 = 55 Slot D TemperatureIsAssigned 
-                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null && Convert.ToInt32(newResultCollection[3].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null && Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 3;
                 }

@@ -16,7 +16,7 @@ namespace ProLink.DA.Modbus
         public TemperaturePollingSlotWriteHandler(IModbusDataSource dataSource)
             : base(dataSource)
         {
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(
@@ -51,7 +51,7 @@ namespace ProLink.DA.Modbus
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
                     // Writing code 55 into the slot assigns temperature polling to it.
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
@@ -59,7 +59,7 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
@@ -67,14 +67,14 @@ namespace ProLink.DA.Modbus
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code3");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
                     ModbusItemResult writeResult = (ModbusItemResult)null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code4");
-                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (object)55), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
             }

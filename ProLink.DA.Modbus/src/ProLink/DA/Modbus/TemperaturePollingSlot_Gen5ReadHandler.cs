@@ -56,8 +56,8 @@ namespace ProLink.DA.Modbus
                 newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
             {
                 //which variables are assigned to PV, SV
-                if (Convert.ToInt32(newResultCollection[0].Value) == 55 &&
-                    Convert.ToInt32(newResultCollection[1].Value) == 55)
+                if (Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut &&
+                    Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     //which slot is enabled see C5151
                     if (Convert.ToInt16(newResultCollection[2].Value) != 0)
@@ -72,11 +72,11 @@ namespace ProLink.DA.Modbus
             }
 
             // Slot 0 takes priority over slot 1 when only the codes are checked.
-            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut)
             {
                 return 0;
             }
-            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
             {
                 return 1;
             }
@@ -86,13 +86,13 @@ namespace ProLink.DA.Modbus
             {
                 //which variables are assigned to PV, Density T1, T2
                 if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null &&
-                    Convert.ToInt32(newResultCollection[4].Value) == 55)
+                    Convert.ToInt32(newResultCollection[4].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 2;
                 }
 
                 if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[5].Value != null &&
-                    Convert.ToInt32(newResultCollection[5].Value) == 55)
+                    Convert.ToInt32(newResultCollection[5].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 3;
                 }

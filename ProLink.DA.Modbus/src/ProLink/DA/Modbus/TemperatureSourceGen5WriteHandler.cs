@@ -17,7 +17,7 @@ namespace ProLink.DA.Modbus
             : base(dataSource)
         {
             // Slots holding code 55 are the ones ClearSourceSlots acts on for temperature.
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(
@@ -77,13 +77,13 @@ namespace ProLink.DA.Modbus
 
                     if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)55), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)MilliAmpSourceTypes.TempExtRTD), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[0].Value) == 55)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[1].Value) == 55)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
@@ -95,11 +95,11 @@ namespace ProLink.DA.Modbus
                 if (Convert.ToInt32(itemToWrite.Value) == 2)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
-                    if (Convert.ToInt16(results[0].Value) == 55)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[1].Value) == 55)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
@@ -112,11 +112,11 @@ namespace ProLink.DA.Modbus
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
 
-                    if (Convert.ToInt16(results[0].Value) == 55)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[1].Value) == 55)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
@@ -125,7 +125,7 @@ namespace ProLink.DA.Modbus
                     {
                         // results[2] exists only when the milliamp input was read, which this
                         // device-type check guarantees.
-                        if (Convert.ToInt16(results[2].Value) == 55)
+                        if (Convert.ToInt16(results[2].Value) == (int)MilliAmpSourceTypes.TempExtRTD)
                         {
                             m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)251), out writeResult, out diagnosticInfo);
                         }

@@ -20,7 +20,7 @@ namespace ProLink.DA.Modbus
             : base(dataSource)
         {
             // 55 is passed through to ClearSlots as given.
-            _ClearTemperatureSlots = new ClearSlots(dataSource, 55);
+            _ClearTemperatureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.TempOut);
         }
 
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result, out DiagnosticInfo diagnosticInfo, int address)

@@ -81,22 +81,22 @@ namespace ProLink.DA.Modbus
 
             if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[1].Value != null)
             {
-                isTempAssignedToAnySlot = Convert.ToInt32(newResultCollection[1].Value) == 55;
+                isTempAssignedToAnySlot = Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut;
             }
 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[2].Value != null)
             {
-                isSecondaryTempSet = Convert.ToInt32(newResultCollection[2].Value) == 55;
+                isSecondaryTempSet = Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.TempOut;
             }
 
             if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[3].Value != null)
             {
-                is3rdTempSet = Convert.ToInt32(newResultCollection[3].Value) == 55;
+                is3rdTempSet = Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.TempOut;
             }
 
             if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[4].Value != null)
             {
-                is4thTempSet = Convert.ToInt32(newResultCollection[4].Value) == 55;
+                is4thTempSet = Convert.ToInt32(newResultCollection[4].Value) == (int)PollingVariableTypes.TempOut;
             }
             
             if (isTempAssignedToAnySlot || isSecondaryTempSet || is3rdTempSet || is4thTempSet)
