@@ -66,7 +66,7 @@ namespace ProLink.DA.HART
                     returnValue = _identityChannel.Write(context, new ItemValue("PollingControlCode2", 0), out pollSlotWriteItemResult, out diagnosticInfo);
                 //Reset the IS mode
                 if (_identityChannel.Identity.DeviceTypeCode != 0x47 && Convert.ToInt16(values[2].Value) == 157)
-                    returnValue = _identityChannel.Write(context, new ItemValue("MilliampInputSource", 251), out pollSlotWriteItemResult, out diagnosticInfo);
+                    returnValue = _identityChannel.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out pollSlotWriteItemResult, out diagnosticInfo);
             }
 
           // Value 1 only takes the mA input out of polled mode; assigning the slot is done by the
@@ -75,7 +75,7 @@ namespace ProLink.DA.HART
             {
                 //Reset the IS mode
                 if (Convert.ToInt16(values[2].Value) == 157)
-                    returnValue = _identityChannel.Write(context, new ItemValue("MilliampInputSource", 251), out pollSlotWriteItemResult, out diagnosticInfo);
+                    returnValue = _identityChannel.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out pollSlotWriteItemResult, out diagnosticInfo);
                 result.StatusCode = (uint)returnValue.Code;
             }
             // Any non-Good status is reported as plain Bad.

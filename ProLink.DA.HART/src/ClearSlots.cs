@@ -16,7 +16,7 @@ namespace ProLink.DA.HART
         /// Overwritten by the constructor and again by callers before each clear, so the
         /// initializer only matters if neither sets it.
         /// </summary>
-        public int SourceValue = 55;
+        public int SourceValue = (int)PolledVariableCodes.PVC_TEMPERATURE;
 
         public ClearSlots(int sourcevalue, HartDataSource hartDataSource)
         {
@@ -130,7 +130,7 @@ namespace ProLink.DA.HART
             {
                 ItemResult result = null;
 
-                return _hartDataSource.Write(context, new ItemValue(name, 251), out result, out diagnosticInfo);
+                return _hartDataSource.Write(context, new ItemValue(name, (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);
             }
             return StatusCode.Good;
         }

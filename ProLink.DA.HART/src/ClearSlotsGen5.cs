@@ -16,7 +16,7 @@ namespace ProLink.DA.HART
         /// <summary>
         /// Callers overwrite this before each clear, so the initializer rarely takes effect.
         /// </summary>
-        public int SourceValue = 55;
+        public int SourceValue = (int)PolledVariableCodes.PVC_TEMPERATURE;
 
         public ClearSlotsGen5(int sourcevalue, HartDataSource hartDataSource)
         {
@@ -99,7 +99,7 @@ namespace ProLink.DA.HART
                 ItemResult result = null;
                 // The value written into a matching slot depends on the device: 250 for type codes
                 // 76 and 79, 251 for all others.
-                return _hartDataSource.Write(context, new ItemValue(name, (_hartDataSource.Identity.DeviceTypeCode == 76 || _hartDataSource.Identity.DeviceTypeCode == 79) ? 250 : 251), out result, out diagnosticInfo);    
+                return _hartDataSource.Write(context, new ItemValue(name, (_hartDataSource.Identity.DeviceTypeCode == 76 || _hartDataSource.Identity.DeviceTypeCode == 79) ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);    
             }
             return StatusCode.Good;
         }

@@ -43,7 +43,7 @@ namespace ProLink.DA.HART
             : base(dataSource, tag, config, channel)
         {
             // Depends on _HartCommand; the Ninject constructor leaves the helper null.
-            _ClearSlots = new ClearSlots(55, _HartCommand);
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_TEMPERATURE, _HartCommand);
         }
 
         #endregion Public Constructors

@@ -42,7 +42,7 @@ namespace ProLink.DA.HART
         {
             // Needs _HartCommand from the base constructor; the Ninject constructor leaves this
             // field null.
-            _ClearSlots = new ClearSlots(55, _HartCommand);
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_TEMPERATURE, _HartCommand);
         }
 
         #endregion Public Constructors

@@ -42,7 +42,7 @@ namespace ProLink.DA.HART
         {
             // The helper is created here and bound to _HartCommand, so when the parameterless
             // constructor is used it stays null and any Write that reaches it fails.
-            _ClearSlots = new ClearSlots(55, _HartCommand);
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_TEMPERATURE, _HartCommand);
         }
 
         #endregion Public Constructors

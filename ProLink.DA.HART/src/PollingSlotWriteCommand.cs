@@ -25,7 +25,7 @@ namespace ProLink.DA.HART
         {
             // 53 is only a starting value; each Write replaces SourceValue with the reply value
             // before clearing.
-            _ClearSlots = new ClearSlots(53, _hartDataSource);  
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_PRESSURE, _hartDataSource);  
         }
 
         #region IWrite Members

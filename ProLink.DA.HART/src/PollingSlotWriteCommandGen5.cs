@@ -22,7 +22,7 @@ namespace ProLink.DA.HART
             : base(dataSource, tag, config, channel)
         {
             // 55 is replaced by the reply value on every Write.
-            _ClearSlots = new ClearSlotsGen5(55, _hartDataSource);
+            _ClearSlots = new ClearSlotsGen5((int)PolledVariableCodes.PVC_TEMPERATURE, _hartDataSource);
         }
 
         #region IWrite Members

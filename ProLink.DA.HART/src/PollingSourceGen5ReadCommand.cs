@@ -103,7 +103,7 @@ namespace ProLink.DA.HART
                                             // temperature write commands pass to clear the slots,
                                             // so here it marks temperature taken from the milliamp
                                             // input.
-                                            if (Convert.ToInt16(newResultCollection["MilliampInputSource"].Value) == 55)
+                                            if (Convert.ToInt16(newResultCollection["MilliampInputSource"].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                                                 values[item.Name].Value = 3; //Fire WriteHart Command when  Polling is not selected
                                             else
                                                 values[item.Name].Value = 0; //Fire no Command When polling is not selected
@@ -137,7 +137,7 @@ namespace ProLink.DA.HART
                                         {
                                             // For pressure the milliamp input must hold code 53 to
                                             // report 3.
-                                            if (Convert.ToInt16(newResultCollection["MilliampInputSource"].Value) == 53)
+                                            if (Convert.ToInt16(newResultCollection["MilliampInputSource"].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                                                 values[item.Name].Value = 3; //Fire WriteHart Command when  Polling is not selected
                                             else
                                                 values[item.Name].Value = 0; //Fire no Command When polling is not selected

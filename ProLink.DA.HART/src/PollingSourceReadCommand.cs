@@ -263,11 +263,11 @@ namespace ProLink.DA.HART {
             // Index 0 and index 1 assume the results keep the request order from
             // ReadPolledVariables.
             if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null) {
-                result1 = Convert.ToInt32(newResultCollection[0].Value) == 55;
+                result1 = Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE;
             }
 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null) {
-                result2 = Convert.ToInt32(newResultCollection[1].Value) == 55;
+                result2 = Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE;
             }
 
             if (result1 | result2) {
@@ -386,11 +386,11 @@ namespace ProLink.DA.HART {
 
             // The assignment check is fixed to code 53 and ignores PollingValue.
             if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null) {
-                result1 = Convert.ToInt32(newResultCollection[0].Value) == 53;
+                result1 = Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE;
             }
 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null) {
-                result2 = Convert.ToInt32(newResultCollection[1].Value) == 53;
+                result2 = Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE;
             }
 
             if (result1 | result2) {
@@ -511,7 +511,7 @@ namespace ProLink.DA.HART {
                 && newResultCollection.Contains("PollingControlCode1") && newResultCollection[3].Value != null) {
                 // Example: code 55 with control 0 is not assigned, while code 55 with control 1
                 // is.
-                if (Convert.ToInt32(newResultCollection[1].Value) == 55 && Convert.ToInt32(newResultCollection[3].Value) != 0) {
+                if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && Convert.ToInt32(newResultCollection[3].Value) != 0) {
                     result1 = true;
                 }
                 else {
@@ -521,7 +521,7 @@ namespace ProLink.DA.HART {
 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[2].Value != null 
                 && newResultCollection.Contains("PollingControlCode2") && newResultCollection[4].Value != null) {
-                if (Convert.ToInt32(newResultCollection[2].Value) == 55 && Convert.ToInt32(newResultCollection[4].Value) != 0) {
+                if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && Convert.ToInt32(newResultCollection[4].Value) != 0) {
                     result2 = true;
                 }
                 else {

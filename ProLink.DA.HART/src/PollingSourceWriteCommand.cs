@@ -34,7 +34,7 @@ namespace ProLink.DA.HART
         {
             // Needs _HartCommand from the base constructor; this class offers no parameterless
             // constructor.
-            _ClearSlots = new ClearSlotsGen5(53, _HartCommand);
+            _ClearSlots = new ClearSlotsGen5((int)PolledVariableCodes.PVC_PRESSURE, _HartCommand);
         }
 
         #endregion Public Constructors
@@ -135,12 +135,12 @@ namespace ProLink.DA.HART
                     if (DataSource.Identity.DeviceTypeCode != (ushort)0x4C &&
                         DataSource.Identity.DeviceTypeCode != (ushort)0x004F)
                     {
-                        _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 53), out readResult, out diagnosticInfo);
+                        _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.PVC_PRESSURE), out readResult, out diagnosticInfo);
                     }
 
                     // A polling control code is reset to 0 only if the matching polled variable
                     // code read back as 53.
-                    if (Convert.ToInt16(values[0].Value) == 53)
+                    if (Convert.ToInt16(values[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                     {
                         StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode1", 0x00), out readResult, out diagnosticInfo);
                         if (StatusCode.IsGood(_ReturnStatus))
@@ -149,7 +149,7 @@ namespace ProLink.DA.HART
                         }
                     }
 
-                    if (Convert.ToInt16(values[1].Value) == 53)
+                    if (Convert.ToInt16(values[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                     {
                         StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
                         if (StatusCode.IsGood(_ReturnStatus))
@@ -169,12 +169,12 @@ namespace ProLink.DA.HART
                         result.StatusCode = (StatusCode)_ClearSlots.ClearSourceSlots(context, diagnosticInfo).Code;
                     }
 
-                    if (Convert.ToInt16(values[0].Value) == 53)
+                    if (Convert.ToInt16(values[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                     {
                         _ReturnStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode1", 0x00), out readResult, out diagnosticInfo);
                     }
 
-                    if (Convert.ToInt16(values[1].Value) == 53)
+                    if (Convert.ToInt16(values[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                     {
                         StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("PollingControlCode2", 0x00), out readResult, out diagnosticInfo);
                         if (StatusCode.IsGood(_ReturnStatus))
@@ -189,9 +189,9 @@ namespace ProLink.DA.HART
                     {
                         // values[2] is read only under the same device-type rule that added it to
                         // the read, so the index always exists here.
-                        if (Convert.ToInt16(values[2].Value) == 53)
+                        if (Convert.ToInt16(values[2].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                         {
-                            StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 251), out readResult, out diagnosticInfo);
+                            StatusCode writeStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out readResult, out diagnosticInfo);
                             if (StatusCode.IsGood(_ReturnStatus))
                             {
                                 _ReturnStatus = writeStatus;
@@ -207,9 +207,9 @@ namespace ProLink.DA.HART
                         DataSource.Identity.DeviceTypeCode != (ushort)0x004F &&
                         DataSource.Identity.DeviceTypeCode != (ushort)0x0017)
                     {
-                        if (Convert.ToInt16(values[2].Value) == 53)
+                        if (Convert.ToInt16(values[2].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                         {
-                            _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", 251), out readResult, out diagnosticInfo);
+                            _ReturnStatus = _HartCommand.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out readResult, out diagnosticInfo);
                         }
                     }
                     // A failed write above is not overwritten by a later one, so _ReturnStatus

@@ -42,7 +42,7 @@ namespace ProLink.DA.HART
         {
             // Depends on _HartCommand from the base constructor; the Ninject constructor leaves
             // the helper null.
-            _ClearSlots = new ClearSlots(55, _HartCommand);
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_TEMPERATURE, _HartCommand);
         }
 
         #endregion Public Constructors

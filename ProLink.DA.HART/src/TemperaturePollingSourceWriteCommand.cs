@@ -33,7 +33,7 @@ namespace ProLink.DA.HART
         {
             // Code 55 is the variable code cleared from the polling slots, the same code used for
             // temperature in the Gen 5 commands.
-            _ClearSlots = new ClearSlots(55,dataSource as HartDataSource );//Variable Code to clear the source is being passed
+            _ClearSlots = new ClearSlots((int)PolledVariableCodes.PVC_TEMPERATURE,dataSource as HartDataSource );//Variable Code to clear the source is being passed
         }
         #endregion
 

@@ -33,7 +33,7 @@ namespace ProLink.DA.HART
         {
             // Code 55 marks temperature in the polling slots and the milliamp input; the same
             // value is compared below.
-            _ClearSlots = new ClearSlotsGen5(55,dataSource as HartDataSource );//variable Code to clear the source is being passed
+            _ClearSlots = new ClearSlotsGen5((int)PolledVariableCodes.PVC_TEMPERATURE,dataSource as HartDataSource );//variable Code to clear the source is being passed
         }
         #endregion
 
@@ -76,7 +76,7 @@ namespace ProLink.DA.HART
                 dataSource.Write(context, new ItemValue("EnableUseExternalTempForCalcs", 1), out itemResultValue, out diagnosticInfo);
                 if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79)
                 {
-                    dataSource.Write(context, new ItemValue("MilliampInputSource", 55), out itemResultValue, out diagnosticInfo);
+                    dataSource.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResultValue, out diagnosticInfo);
                 }
                 // For value 3 the result reports the last write, not the status of the clear.
                 statusCode2 = _ClearSlots.ClearSourceSlots(context, diagnosticInfo);
@@ -105,21 +105,21 @@ namespace ProLink.DA.HART
                         // the milliamp source, which is present only off devices 76 and 79.
                         if(values != null && values.Count > 0)
                         {
-                            if (values[0].Value != null  && Convert.ToInt16(values[0].Value) == 55)
+                            if (values[0].Value != null  && Convert.ToInt16(values[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 // Turning off polling control for a slot that held code 55. Each
                                 // later write overwrites statusCode2, so the result reflects only
                                 // the last write.
                                 statusCode2 = dataSource.Write(context, new ItemValue("PollingControlCode1", 0), out itemResultValue, out diagnosticInfo);
                             }
-                            if (values[1].Value != null && Convert.ToInt16(values[1].Value) == 55)
+                            if (values[1].Value != null && Convert.ToInt16(values[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 statusCode2 = dataSource.Write(context, new ItemValue("PollingControlCode2", 0), out itemResultValue, out diagnosticInfo);
                             }
-                            if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79 && values[2].Value != null && Convert.ToInt16(values[2].Value) == 55)
+                            if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79 && values[2].Value != null && Convert.ToInt16(values[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 // Moves the milliamp input off temperature by setting it to 251.
-                                statusCode2 = dataSource.Write(context, new ItemValue("MilliampInputSource", 251), out itemResultValue, out diagnosticInfo);
+                                statusCode2 = dataSource.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out itemResultValue, out diagnosticInfo);
                             }
 
                         }

@@ -12,7 +12,7 @@ namespace ProLink.DA.Simulation
     public class ClearSlots
     {
         private readonly SimulationDataSource m_DataSource;
-        private readonly int SourceValue = 55;
+        private readonly int SourceValue = (int)PolledVariableCodes.PVC_TEMPERATURE;
 
         public ClearSlots(SimulationDataSource dataSource, int sourcevalue)
         {

@@ -26,7 +26,7 @@ namespace ProLink.DA.Simulation
             {
                 InitializeDataItem();
                 // Must exist before the Write below, since every Write clears the slots first.
-                _ClearpressureSlots = new ClearSlots(_SimulationDataSource, 53);
+                _ClearpressureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_PRESSURE);
                 if (_DataItemDefinition != null)
                 {
                     Write(Definition.SimulationData);
@@ -84,7 +84,7 @@ namespace ProLink.DA.Simulation
             //Check if assigned in Primary or secondary External presuure
             if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null &&
                 newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null &&
-                Convert.ToInt32(newResultCollection[0].Value) == 53 && Convert.ToInt32(newResultCollection[1].Value) == 53)
+                Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE && Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
             {
                 // With both slots on 53, the active one is picked by control code: slot 1 if
                 // PollingControlCode1 is nonzero, else slot 2. If both are zero it falls through
@@ -101,11 +101,11 @@ namespace ProLink.DA.Simulation
             }
 
             // Single assignment: slot 1 is checked before slot 2, so slot 1 wins if both match.
-            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == 53)
+            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
             {
                 return 0;
             }
-            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == 53)
+            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
             {
                 return 1;
             }
@@ -131,14 +131,14 @@ namespace ProLink.DA.Simulation
                 {
                     ItemResult itemResult = null;
                      _SimulationDataSource.Write(new OperationContext(),
-                                                    new ItemValue("PolledVariableCode1", 53),
+                                                    new ItemValue("PolledVariableCode1", (int)PolledVariableCodes.PVC_PRESSURE),
                                                     out itemResult, out diagnosticInfo);
                 }
                 if (Convert.ToInt32(value) == 1)
                 {
                     ItemResult itemResult = null;
                      _SimulationDataSource.Write(new OperationContext(),
-                                                    new ItemValue("PolledVariableCode2", 53),
+                                                    new ItemValue("PolledVariableCode2", (int)PolledVariableCodes.PVC_PRESSURE),
                                                     out itemResult, out diagnosticInfo);
                 }
                 // Values 2 and 3 write density polled-variable items that Read never looks at, so
@@ -147,14 +147,14 @@ namespace ProLink.DA.Simulation
                 {
                     ItemResult itemResult = null;
                      _SimulationDataSource.Write(new OperationContext(),
-                                                    new ItemValue("DEN_PolledVariable_Code3", 53),
+                                                    new ItemValue("DEN_PolledVariable_Code3", (int)PolledVariableCodes.PVC_PRESSURE),
                                                     out itemResult, out diagnosticInfo);
                 }
                 if (Convert.ToInt32(value) == 3)
                 {
                     ItemResult itemResult = null;
                      _SimulationDataSource.Write(new OperationContext(),
-                                                    new ItemValue("DEN_PolledVariable_Code4", 53),
+                                                    new ItemValue("DEN_PolledVariable_Code4", (int)PolledVariableCodes.PVC_PRESSURE),
                                                     out itemResult, out diagnosticInfo);
 
                 }

@@ -33,7 +33,7 @@ namespace ProLink.DA.Simulation
                 InitializeDataItem();
                 // Must be built before the Write below, because a source of 0 calls
                 // ClearSourceSlots on it.
-                _ClearpressureSlots = new ClearSlots(_SimulationDataSource, 53);
+                _ClearpressureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_PRESSURE);
                 if (_DataItemDefinition != null)
                 {
                     Write(Definition.SimulationData);
@@ -84,7 +84,7 @@ namespace ProLink.DA.Simulation
 
                         // Milliamp input wins only when no polling slot carries code 53 with its
                         // control code set; a polled slot takes priority and gives 1.
-                        if (!eqauals && newResultCollection[5].Value != null && Convert.ToInt16(newResultCollection[5].Value) == 53)
+                        if (!eqauals && newResultCollection[5].Value != null && Convert.ToInt16(newResultCollection[5].Value) == (int)PolledVariableCodes.PVC_PRESSURE)
                         {
                             currentvalue = 3;
                         }
@@ -124,7 +124,7 @@ namespace ProLink.DA.Simulation
             // A null value on either side leaves that slot counted as unassigned.
             if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[1].Value != null && newResultCollection.Contains("PollingControlCode2") && newResultCollection[3].Value != null)
             {
-                if (Convert.ToInt32(newResultCollection[1].Value) == 53 &&
+                if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE &&
                     Convert.ToInt32(newResultCollection[3].Value) !=0)
                 {
                     eqauals = true;
@@ -137,7 +137,7 @@ namespace ProLink.DA.Simulation
 
             if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[2].Value != null && newResultCollection.Contains("PollingControlCode1") && newResultCollection[4].Value != null)
             {
-                if (Convert.ToInt32(newResultCollection[2].Value) == 53 &&
+                if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_PRESSURE &&
                     Convert.ToInt32(newResultCollection[4].Value) != 0)
                 {
                     eqauals1 = true;
@@ -192,19 +192,19 @@ namespace ProLink.DA.Simulation
                     if(Convert.ToInt32(value) == 3) //Write Milliamp InputSource
                     {
                        var millamstatus= _SimulationDataSource.Write(new OperationContext(),
-                                                        new ItemValue("MilliampInputSource", 53),
+                                                        new ItemValue("MilliampInputSource", (int)PolledVariableCodes.PVC_PRESSURE),
                                                         out itemResult,
                                                         out diagnosticInfo);
 
                         // The write status above is not checked; the slot writes run even if the
                         // milliamp write failed.
-                        if (Convert.ToInt16(ItemsourceCollection[0].Value) == 53) //Write PollingControlCode1
+                        if (Convert.ToInt16(ItemsourceCollection[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE) //Write PollingControlCode1
                         {
                             _SimulationDataSource.Write(new OperationContext(),
                                                             new ItemValue("PollingControlCode1", 0),
                                                             out itemResult, out diagnosticInfo);
                         }
-                        if (Convert.ToInt16(ItemsourceCollection[1].Value) == 53) //Write PollingControlCode2
+                        if (Convert.ToInt16(ItemsourceCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE) //Write PollingControlCode2
                         {
                             _SimulationDataSource.Write(new OperationContext(),
                                                             new ItemValue("PollingControlCode2", 0),
@@ -215,22 +215,22 @@ namespace ProLink.DA.Simulation
                     // 53 to 251, then slots holding 53 cleared.
                     if (Convert.ToInt32(value) == 0)
                     {
-                        if (Convert.ToInt16(ItemsourceCollection[0].Value) == 53) //Write PollingControlCode1
+                        if (Convert.ToInt16(ItemsourceCollection[0].Value) == (int)PolledVariableCodes.PVC_PRESSURE) //Write PollingControlCode1
                         {
                             _SimulationDataSource.Write(new OperationContext(),
                                                             new ItemValue("PollingControlCode1", 0),
                                                             out itemResult, out diagnosticInfo);
                         }
-                        if (Convert.ToInt16(ItemsourceCollection[1].Value) == 53) //Write PollingControlCode2
+                        if (Convert.ToInt16(ItemsourceCollection[1].Value) == (int)PolledVariableCodes.PVC_PRESSURE) //Write PollingControlCode2
                         {
                             _SimulationDataSource.Write(new OperationContext(),
                                                             new ItemValue("PollingControlCode2", 0),
                                                             out itemResult, out diagnosticInfo);
                         }
-                        if (Convert.ToInt16(ItemsourceCollection[2].Value) == 53) //Write MillamInputSource
+                        if (Convert.ToInt16(ItemsourceCollection[2].Value) == (int)PolledVariableCodes.PVC_PRESSURE) //Write MillamInputSource
                         {
                             _SimulationDataSource.Write(new OperationContext(),
-                                                            new ItemValue("MilliampInputSource", 251),
+                                                            new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED),
                                                             out itemResult, out diagnosticInfo);
                         }
 

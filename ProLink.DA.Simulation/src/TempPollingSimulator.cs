@@ -34,7 +34,7 @@ namespace ProLink.DA.Simulation
             {
                 base.InitializeDataItem();
 
-                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, 55);
+                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 if (_DataItemDefinition == null)
                 {
@@ -94,8 +94,8 @@ namespace ProLink.DA.Simulation
                 // When both slots hold 55, the one with a non-zero control code wins, and slot 1
                 // is checked first. If both controls are 0, the fall-through checks below pick
                 // slot 1.
-                if ((Convert.ToInt32(newResultCollection[0].Value) == 55) &&
-                    (Convert.ToInt32(newResultCollection[1].Value) == 55))
+                if ((Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE) &&
+                    (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE))
                 {
                     if (Convert.ToInt16(newResultCollection[2].Value) != 0)
                     {
@@ -109,12 +109,12 @@ namespace ProLink.DA.Simulation
             }
 
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[0].Value != null) &&
-                Convert.ToInt32(newResultCollection[0].Value) == 55)
+                Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 0;
             }
             if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[1].Value != null) &&
-                Convert.ToInt32(newResultCollection[1].Value) == 55)
+                Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 1;
             }
@@ -123,12 +123,12 @@ namespace ProLink.DA.Simulation
             if (_SimulationDataSource.Identity.DeviceTypeCode == (uint)DeviceTypeCodes.CMFD)
             {
                 if (newResultCollection.Contains("DEN_PolledVariable_Code3") && (newResultCollection[4].Value != null) &&
-                    Convert.ToInt32(newResultCollection[4].Value) == 55)
+                    Convert.ToInt32(newResultCollection[4].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
                     return 2;
                 }
                 if (newResultCollection.Contains("DEN_PolledVariable_Code4") && (newResultCollection[5].Value != null) &&
-                    Convert.ToInt32(newResultCollection[5].Value) == 55)
+                    Convert.ToInt32(newResultCollection[5].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
                     return 3;
                 }
@@ -150,25 +150,25 @@ namespace ProLink.DA.Simulation
                 {
                     ItemResult result = null;
                     // The write result is not checked; true only means no exception was thrown.
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 55), out result, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", (int)PolledVariableCodes.PVC_TEMPERATURE), out result, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 1)
                 {
                     ItemResult result = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 55), out result, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", (int)PolledVariableCodes.PVC_TEMPERATURE), out result, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 2)
                 {
                     ItemResult result = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", 55), out result, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", (int)PolledVariableCodes.PVC_TEMPERATURE), out result, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 3)
                 {
                     ItemResult result = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", 55), out result, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", (int)PolledVariableCodes.PVC_TEMPERATURE), out result, out diagnosticInfo);
                 }
 
 

@@ -42,7 +42,7 @@ namespace ProLink.DA.Simulation
 
                 // Made before the definition check so Write can use it later even when there is no
                 // definition to apply.
-                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, 55);
+                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 if (_DataItemDefinition == null)
                 {
@@ -102,7 +102,7 @@ namespace ProLink.DA.Simulation
                             // whatever the mA source is.
                             if (!assinTempbool &&
                                         newResultCollection[5].Value != null &&
-                                            Convert.ToInt16(newResultCollection[5].Value) == 55)
+                                            Convert.ToInt16(newResultCollection[5].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 currentvalue = 3; //Transmitter 
                             }
@@ -139,7 +139,7 @@ namespace ProLink.DA.Simulation
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[1].Value != null) &&
                 newResultCollection.Contains("PollingControlCode1") && (newResultCollection[3].Value != null))
             {
-                if ((Convert.ToInt32(newResultCollection[1].Value) == 55) &&
+                if ((Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE) &&
                     (Convert.ToInt32(newResultCollection[3].Value) != 0))
                 {
                     buserPollslot = true;
@@ -150,7 +150,7 @@ namespace ProLink.DA.Simulation
             if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[2].Value != null) &&
                 newResultCollection.Contains("PollingControlCode2") && (newResultCollection[4].Value != null))
             {
-                if ((Convert.ToInt32(newResultCollection[2].Value) == 55) &&
+                if ((Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE) &&
                     (Convert.ToInt32(newResultCollection[4].Value) != 0))
                 {
                     bmetervPollslot = true;
@@ -207,14 +207,14 @@ namespace ProLink.DA.Simulation
                     // Setting the mA source to 55 while turning polling off on any slot holding 55
                     // makes Read report 3, because TemperatureAssignedtoAnySlot then finds no
                     // active slot.
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("MilliampInputSource", 55), out result, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("MilliampInputSource", (int)PolledVariableCodes.PVC_TEMPERATURE), out result, out diagnosticInfo);
 
-                    if (Convert.ToInt16(newResultCollection[0].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode1", 0), out result, out diagnosticInfo);
                     }
 
-                    if (Convert.ToInt16(newResultCollection[1].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode2", 0), out result, out diagnosticInfo);
                     }
@@ -226,12 +226,12 @@ namespace ProLink.DA.Simulation
                     // snapshot taken before this clear.
                     _ClearTemperatureSlots.ClearSourceSlots(new OperationContext(), diagnosticInfo);
 
-                    if (Convert.ToInt16(newResultCollection[0].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode1", 0), out result, out diagnosticInfo);
                     }
 
-                    if (Convert.ToInt16(newResultCollection[1].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode2", 0), out result, out diagnosticInfo);
                     }
@@ -245,12 +245,12 @@ namespace ProLink.DA.Simulation
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(new OperationContext(), diagnosticInfo);
 
-                    if (Convert.ToInt16(newResultCollection[0].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode1", 0), out result, out diagnosticInfo);
                     }
 
-                    if (Convert.ToInt16(newResultCollection[1].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         _SimulationDataSource.Write(new OperationContext(), new ItemValue("PollingControlCode2", 0), out result, out diagnosticInfo);
                     }
@@ -258,9 +258,9 @@ namespace ProLink.DA.Simulation
                     // Stays enabled but with no slot and no 55 mA source, which Read maps to 0.
                     // Replacing 55 with 251 only when 55 was set keeps any other mA source.
                     _SimulationDataSource.Write(new OperationContext(), new ItemValue("EnableUseExternalTempForCalcs", true), out result, out diagnosticInfo);
-                    if (Convert.ToInt16(newResultCollection[2].Value) == 55)
+                    if (Convert.ToInt16(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
-                        _SimulationDataSource.Write(new OperationContext(), new ItemValue("MilliampInputSource", 251), out result, out diagnosticInfo);
+                        _SimulationDataSource.Write(new OperationContext(), new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);
                     }
                 }
 
