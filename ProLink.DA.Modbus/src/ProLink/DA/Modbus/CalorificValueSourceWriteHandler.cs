@@ -101,7 +101,7 @@ namespace ProLink.DA.Modbus
                                         // types 76 and 79 that entry does not exist and the index
                                         // would throw.
                                         if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79 && Convert.ToInt16(results[2].Value) == 157)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 251), out modbusResult, out diagnosticInfo));
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, (int)PolledVariableCodes.NOT_USED), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 1 writes nothing here and only copies the read status into
                                 // the result; any other value writes nothing and leaves the result

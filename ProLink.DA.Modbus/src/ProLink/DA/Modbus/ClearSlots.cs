@@ -98,12 +98,12 @@ namespace ProLink.DA.Modbus
                 // 251.
                 if (m_DataSource.Identity.DeviceTypeCode == 79)
                 {
-                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, 250), out result, out diagnosticInfo);
+                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, (int)PolledVariableCodes.NOT_ASSIGNED), out result, out diagnosticInfo);
                 }
                 #endregion
                 else
                 {
-                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, m_DataSource.Identity.DeviceTypeCode == 76 ? 250 : 251), out result, out diagnosticInfo);
+                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, m_DataSource.Identity.DeviceTypeCode == 76 ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);
                 }
             }
             return StatusCode.Good;

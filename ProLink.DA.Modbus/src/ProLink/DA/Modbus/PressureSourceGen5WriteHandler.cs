@@ -99,7 +99,7 @@ namespace ProLink.DA.Modbus
                         // Reading results[2] is valid only when the milliamp input was part of the
                         // read.
                         if (Convert.ToInt16(results[2].Value) == (int)MilliAmpSourceTypes.PressEntExternal)
-                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)251), out writeResult, out diagnosticInfo);
+                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)PolledVariableCodes.NOT_USED), out writeResult, out diagnosticInfo);
                     }
                     result.StatusCode = (StatusCode)_ClearPressureSlots.ClearSourceSlots(context, diagnosticInfo).Code;
                 }

@@ -127,7 +127,7 @@ namespace ProLink.DA.Modbus
                         // device-type check guarantees.
                         if (Convert.ToInt16(results[2].Value) == (int)MilliAmpSourceTypes.TempExtRTD)
                         {
-                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)251), out writeResult, out diagnosticInfo);
+                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)PolledVariableCodes.NOT_USED), out writeResult, out diagnosticInfo);
                         }
                     }
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
