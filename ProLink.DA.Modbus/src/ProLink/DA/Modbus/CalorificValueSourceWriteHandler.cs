@@ -57,7 +57,7 @@ namespace ProLink.DA.Modbus
                                 // Device types 76 and 79 have no milliamp input source register,
                                 // so it is not read for them and results then holds only two
                                 // entries.
-                                if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                                if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                                         readCollection.Add(new Item("MilliampInputSource"));
 
                                 ItemValueResultCollection results;
@@ -78,7 +78,7 @@ namespace ProLink.DA.Modbus
                                 // from the mA input.
                                 if (Convert.ToInt32(itemToWrite.Value) == 3) // Reset Both The Slots
                                 {
-                                        if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                                        if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                                                 status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 157), out modbusResult, out diagnosticInfo));
                                         // Index 0 and 1 follow the order items were added to
                                         // readCollection; reordering the Add calls would swap the
@@ -100,7 +100,7 @@ namespace ProLink.DA.Modbus
                                         // The device type test must stay ahead of results[2]; for
                                         // types 76 and 79 that entry does not exist and the index
                                         // would throw.
-                                        if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79 && Convert.ToInt16(results[2].Value) == 157)
+                                        if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF && Convert.ToInt16(results[2].Value) == 157)
                                                 status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, (int)PolledVariableCodes.NOT_USED), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 1 writes nothing here and only copies the read status into

@@ -30,7 +30,7 @@ namespace ProLink.DA.Modbus
 
             // Slots 3 and 4 exist only on device type 61. On other devices only two slots are
             // read.
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 ReadPollingslotValue.Add(new Item("DEN_PolledVariable_Code3"));
                 ReadPollingslotValue.Add(new Item("DEN_PolledVariable_Code4"));
@@ -96,14 +96,14 @@ namespace ProLink.DA.Modbus
                 #region If Polled Variable has this source, send the reset code to clear
                 // Device types 79 and 76 take 250 as the reset code. Every other device type takes
                 // 251.
-                if (m_DataSource.Identity.DeviceTypeCode == 79)
+                if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCodes.CMFF)
                 {
                     return m_DataSource.Write(context, new ModbusItemValue(itemDef, (int)PolledVariableCodes.NOT_ASSIGNED), out result, out diagnosticInfo);
                 }
                 #endregion
                 else
                 {
-                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, m_DataSource.Identity.DeviceTypeCode == 76 ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);
+                    return m_DataSource.Write(context, new ModbusItemValue(itemDef, m_DataSource.Identity.DeviceTypeCode == DeviceTypeCodes.HTG ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);
                 }
             }
             return StatusCode.Good;

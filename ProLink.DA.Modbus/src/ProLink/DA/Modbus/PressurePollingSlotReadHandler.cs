@@ -29,7 +29,7 @@ namespace ProLink.DA.Modbus
 			items.Add(new Item("PolledVariableCode2"));
 			// The extra slot codes exist only for device type 61; their positions 2 and 3 rely on
 			// this order.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				items.Add(new Item("DEN_PolledVariable_Code3"));
 				items.Add(new Item("DEN_PolledVariable_Code4"));
@@ -69,7 +69,7 @@ namespace ProLink.DA.Modbus
 
 			// This must match the device type test in Read, so that positions 2 and 3 hold the
 			// DEN_ items.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
 				{

@@ -47,7 +47,7 @@ namespace ProLink.DA.Modbus
                 itemCollection.Add(new Item("PolledVariableCode2"));
                 // Devices 76 and 79 have no milliamp input, so results holds only two entries for
                 // them.
-                if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     itemCollection.Add(new Item("MilliampInputSource"));
                 ItemValueResultCollection results = (ItemValueResultCollection)null;
                 DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
@@ -63,7 +63,7 @@ namespace ProLink.DA.Modbus
                 // set to 53.
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)MilliAmpSourceTypes.PressEntExternal), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
@@ -94,7 +94,7 @@ namespace ProLink.DA.Modbus
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         // Reading results[2] is valid only when the milliamp input was part of the
                         // read.

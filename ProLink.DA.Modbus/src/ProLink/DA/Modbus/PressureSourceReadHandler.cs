@@ -41,7 +41,7 @@ namespace ProLink.DA.Modbus
 			items.Add(new Item("PolledVariableCode2"));
 			// Device type 61 has four slots, so two more codes are read; the item order must match
 			// the positions checked below.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				items.Add(new Item("DEN_PolledVariable_Code3"));
 				items.Add(new Item("DEN_PolledVariable_Code4"));
@@ -78,7 +78,7 @@ namespace ProLink.DA.Modbus
 			}
 			// This must test the same device type as the request, or positions 2 and 3 would not
 			// hold the DEN_ items.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
 				{

@@ -43,7 +43,7 @@ namespace ProLink.DA.Modbus
 			items.Add(new Item("PolledVariableCode2"));
 			items.Add(new Item("PollingControlCode1"));
 			items.Add(new Item("PollingControlCode2"));
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				items.Add(new Item("DEN_PolledVariable_Code3"));
 				items.Add(new Item("DEN_PolledVariable_Code4"));
@@ -102,7 +102,7 @@ namespace ProLink.DA.Modbus
 			}
 			// Positions 2 and 3 hold the control codes; for device type 61 Read also requests the
 			// DEN_ items, which follow at positions 4 and 5.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null)
 				{

@@ -29,7 +29,7 @@ namespace ProLink.DA.Modbus
             itemCollection.Add(new Item("PolledVariableCode2"));
             // Slots C and D are requested only for device type code 61. Other devices use two
             // slots, so their results hold only positions 0 and 1.
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 itemCollection.Add(new Item("DEN_PolledVariable_Code3"));
                 itemCollection.Add(new Item("DEN_PolledVariable_Code4"));
@@ -64,7 +64,7 @@ namespace ProLink.DA.Modbus
             }
             // This repeats the device check from Read, so indexes 2 and 3 are read only when those
             // slots were requested.
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 //2 = 55 Slot C TemperatureIsAssigned 
                 if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null && Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.TempOut)

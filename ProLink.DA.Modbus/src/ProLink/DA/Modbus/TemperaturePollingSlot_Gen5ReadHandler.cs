@@ -32,7 +32,7 @@ namespace ProLink.DA.Modbus
             items.Add(new Item("PollingControlCode1"));
             items.Add(new Item("PollingControlCode2"));
 
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 items.Add(new Item("DEN_PolledVariable_Code3"));
                 items.Add(new Item("DEN_PolledVariable_Code4"));
@@ -82,7 +82,7 @@ namespace ProLink.DA.Modbus
             }
 
             //T never on PV, SV only for CMF
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 //which variables are assigned to PV, Density T1, T2
                 if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[4].Value != null &&

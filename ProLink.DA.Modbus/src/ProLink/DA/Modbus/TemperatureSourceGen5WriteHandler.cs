@@ -50,7 +50,7 @@ namespace ProLink.DA.Modbus
                 itemCollection.Add(new Item("PolledVariableCode2"));
                 // Device types 76 and 79 have no milliamp input, so it is only read when present;
                 // results then holds two entries instead of three.
-                if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     itemCollection.Add(new Item("MilliampInputSource"));
                 ItemValueResultCollection results = (ItemValueResultCollection)null;
                 DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
@@ -75,7 +75,7 @@ namespace ProLink.DA.Modbus
                 {
                     m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
 
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)MilliAmpSourceTypes.TempExtRTD), out writeResult, out diagnosticInfo);
                     }
@@ -121,7 +121,7 @@ namespace ProLink.DA.Modbus
                         m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
                     }
                     m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         // results[2] exists only when the milliamp input was read, which this
                         // device-type check guarantees.
