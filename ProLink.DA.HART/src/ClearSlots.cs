@@ -58,7 +58,7 @@ namespace ProLink.DA.HART
             {
                 // For device type codes 70 and 71 the first two slots are switched off through
                 // their polling control items instead of having their source code rewritten.
-                if ((_hartDataSource.Identity.DeviceTypeCode == 70) || ((_hartDataSource.Identity.DeviceTypeCode == 71)))
+                if ((_hartDataSource.Identity.DeviceTypeCode == DeviceTypeCodes.CMFD) || ((_hartDataSource.Identity.DeviceTypeCode == 71)))
                 {
                     statusCode = this.WriteDoNotPolltoSlot("PollingControlCode1", Convert.ToInt32(polledVariableCodes[0].Value), context, diagnosticInfo);
                     if (!StatusCode.IsGood(statusCode))
@@ -78,7 +78,7 @@ namespace ProLink.DA.HART
 
             if (polledVariableCodes.Contains("PolledVariableCode2") && (polledVariableCodes[1].Value != null))
             {
-                if ((_hartDataSource.Identity.DeviceTypeCode == 70) || ((_hartDataSource.Identity.DeviceTypeCode == 71)))
+                if ((_hartDataSource.Identity.DeviceTypeCode == DeviceTypeCodes.CMFD) || ((_hartDataSource.Identity.DeviceTypeCode == 71)))
                 {
                     statusCode = this.WriteDoNotPolltoSlot("PollingControlCode2", Convert.ToInt32(polledVariableCodes[1].Value), context, diagnosticInfo);
                     if (!StatusCode.IsGood(statusCode))

@@ -99,7 +99,7 @@ namespace ProLink.DA.HART
                 ItemResult result = null;
                 // The value written into a matching slot depends on the device: 250 for type codes
                 // 76 and 79, 251 for all others.
-                return _hartDataSource.Write(context, new ItemValue(name, (_hartDataSource.Identity.DeviceTypeCode == 76 || _hartDataSource.Identity.DeviceTypeCode == 79) ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);    
+                return _hartDataSource.Write(context, new ItemValue(name, (_hartDataSource.Identity.DeviceTypeCode == DeviceTypeCodes.HTG || _hartDataSource.Identity.DeviceTypeCode == DeviceTypeCodes.CMFF) ? (int)PolledVariableCodes.NOT_ASSIGNED : (int)PolledVariableCodes.NOT_USED), out result, out diagnosticInfo);    
             }
             return StatusCode.Good;
         }

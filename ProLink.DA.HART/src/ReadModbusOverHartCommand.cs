@@ -76,7 +76,7 @@ namespace ProLink.DA.HART
                 case "3":
                     // Device type 79 requires a 32 bit read which actually returns a 16 bit value. 
                     // Only 1 32 bit value is needed in the response. This is an exception event
-                    if(DataSource.Identity.DeviceTypeCode == 79  && Response.Parameters.Contains("ModbusUInt32Value_HiWord"))
+                    if(DataSource.Identity.DeviceTypeCode == DeviceTypeCodes.CMFF  && Response.Parameters.Contains("ModbusUInt32Value_HiWord"))
                     {
                         // For device type 79 the high word alone is taken. If the low word is also
                         // present, the combined value below overwrites it.

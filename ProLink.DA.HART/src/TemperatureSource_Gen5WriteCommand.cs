@@ -54,7 +54,7 @@ namespace ProLink.DA.HART
             ReadItems.Add(new Item("PolledVariableCode2"));
             // Device type codes 76 and 79 are skipped for every milliamp input read and write, so
             // on them values has only two entries.
-            if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79)
+            if (dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
             {
                 ReadItems.Add(new Item("MilliampInputSource"));
             }
@@ -74,7 +74,7 @@ namespace ProLink.DA.HART
             if (Convert.ToInt32(itemToWrite.Value) == 3)
             {
                 dataSource.Write(context, new ItemValue("EnableUseExternalTempForCalcs", 1), out itemResultValue, out diagnosticInfo);
-                if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79)
+                if (dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                 {
                     dataSource.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResultValue, out diagnosticInfo);
                 }
@@ -116,7 +116,7 @@ namespace ProLink.DA.HART
                             {
                                 statusCode2 = dataSource.Write(context, new ItemValue("PollingControlCode2", 0), out itemResultValue, out diagnosticInfo);
                             }
-                            if (dataSource.Identity.DeviceTypeCode != 76 && dataSource.Identity.DeviceTypeCode != 79 && values[2].Value != null && Convert.ToInt16(values[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
+                            if (dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && dataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF && values[2].Value != null && Convert.ToInt16(values[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 // Moves the milliamp input off temperature by setting it to 251.
                                 statusCode2 = dataSource.Write(context, new ItemValue("MilliampInputSource", (int)PolledVariableCodes.NOT_USED), out itemResultValue, out diagnosticInfo);
