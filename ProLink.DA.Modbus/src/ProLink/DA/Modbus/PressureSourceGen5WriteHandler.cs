@@ -37,11 +37,11 @@ namespace ProLink.DA.Modbus
 )
         {
             StatusCode statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
-                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusItemResult writeResult = null;
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("PolledVariableCode1"));
                 itemCollection.Add(new Item("PolledVariableCode2"));
@@ -49,9 +49,9 @@ namespace ProLink.DA.Modbus
                 // them.
                 if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     itemCollection.Add(new Item("MilliampInputSource"));
-                ItemValueResultCollection results = (ItemValueResultCollection)null;
-                DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
-                statusCode = m_DataSource.Read(context, (ItemCollection)itemCollection, out results, out diagnosticInfos);
+                ItemValueResultCollection results = null;
+                DiagnosticInfoCollection diagnosticInfos = null;
+                statusCode = m_DataSource.Read(context, itemCollection, out results, out diagnosticInfos);
                 ModbusDataItemDefinition defPolledVarCode1 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PollingControlCode1");
                 ModbusDataItemDefinition defPolledVarCode2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PollingControlCode2");
                 ModbusDataItemDefinition defpolledVar3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("MilliampInputSource");
@@ -71,13 +71,13 @@ namespace ProLink.DA.Modbus
                     }
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
@@ -88,11 +88,11 @@ namespace ProLink.DA.Modbus
                 {
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
                     }
                     if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {

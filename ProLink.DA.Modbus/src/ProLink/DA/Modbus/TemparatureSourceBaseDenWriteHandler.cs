@@ -36,31 +36,31 @@ namespace ProLink.DA.Modbus
 )
         {
             var statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
-                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusItemResult writeResult = null;
                 ModbusDataItemDefinition defInput = m_DataSource.ModbusConfiguration.GetDataItemDefinition("EnableExternalTemperatureforGasCalc");
 
                 // Option 1 only enables the flag, without touching the polling slots.
                 if (Convert.ToInt32(itemToWrite.Value) == 1)
                 {
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 // Option 2 clears slots holding code 55 before disabling the flag.
                 if (Convert.ToInt32(itemToWrite.Value) == 2)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, false), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 // Option 0 clears the slots and enables the flag; values above 2 write nothing.
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
             }

@@ -38,7 +38,7 @@ namespace ProLink.DA.Modbus
         {
             StatusCode statusCode = StatusCode.Good;
 
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
@@ -48,11 +48,11 @@ namespace ProLink.DA.Modbus
                 items.Add(new Item("EnableExternalTemperatureforGasCalc"));
                 items.Add(new Item("EnableExternalTempVisc"));
 
-                ItemValueResultCollection results = (ItemValueResultCollection)null;
-                DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
+                ItemValueResultCollection results = null;
+                DiagnosticInfoCollection diagnosticInfos = null;
                 // The flag values in results are not used afterwards; the read only acts as a
                 // gate, so a failed read aborts before any slot is cleared.
-                statusCode = m_DataSource.Read(context, (ItemCollection)items, out results, out diagnosticInfos);
+                statusCode = m_DataSource.Read(context, items, out results, out diagnosticInfos);
                 if (!StatusCode.IsGood(statusCode))
                     return StatusCode.Bad;
 
@@ -64,7 +64,7 @@ namespace ProLink.DA.Modbus
                 // slots.
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
@@ -72,7 +72,7 @@ namespace ProLink.DA.Modbus
 
                 if (Convert.ToInt32(itemToWrite.Value) == 1)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
@@ -80,14 +80,14 @@ namespace ProLink.DA.Modbus
 
                 if (Convert.ToInt32(itemToWrite.Value) == 2)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code3");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code4");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;

@@ -37,7 +37,7 @@ namespace ProLink.DA.Modbus
 )
         {
             StatusCode statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
@@ -48,7 +48,7 @@ namespace ProLink.DA.Modbus
 
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
                     // Writing code 55 into the slot assigns temperature polling to it.
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
@@ -57,7 +57,7 @@ namespace ProLink.DA.Modbus
 
                 if (Convert.ToInt32(itemToWrite.Value) == 1)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
@@ -65,14 +65,14 @@ namespace ProLink.DA.Modbus
 
                 if (Convert.ToInt32(itemToWrite.Value) == 2)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code3");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
-                    ModbusItemResult writeResult = (ModbusItemResult)null;
+                    ModbusItemResult writeResult = null;
                     ModbusDataItemDefinition defPollVar = m_DataSource.ModbusConfiguration.GetDataItemDefinition("DEN_PolledVariable_Code4");
                     m_DataSource.Write(context, new ModbusItemValue(defPollVar, (int)PollingVariableTypes.TempOut), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;

@@ -35,11 +35,11 @@ namespace ProLink.DA.Modbus
 )
         {
             StatusCode statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
-                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusItemResult writeResult = null;
                 ModbusDataItemDefinition defUseExtTempCalc = m_DataSource.ModbusConfiguration.GetDataItemDefinition("EnableUseExternalTempForCalcs");
                 ModbusDataItemDefinition defExtTempVisc = m_DataSource.ModbusConfiguration.GetDataItemDefinition("EnableExternalTempVisc");
                 ModbusDataItemDefinition defExtTempModulusComp = m_DataSource.ModbusConfiguration.GetDataItemDefinition("EnableExternalTempModulusComp");
@@ -49,10 +49,10 @@ namespace ProLink.DA.Modbus
                 if (Convert.ToInt32(itemToWrite.Value) == 2)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defUseExtTempCalc, (object)false), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempVisc, (object)false), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempModulusComp, (object)false), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempDensityComp, (object)false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defUseExtTempCalc, false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempVisc, false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempModulusComp, false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempDensityComp, false), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
 
@@ -61,10 +61,10 @@ namespace ProLink.DA.Modbus
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defUseExtTempCalc, (object)true), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempVisc, (object)true), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempModulusComp, (object)true), out writeResult, out diagnosticInfo);
-                    m_DataSource.Write(context, new ModbusItemValue(defExtTempDensityComp, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defUseExtTempCalc, true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempVisc, true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempModulusComp, true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defExtTempDensityComp, true), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
             }

@@ -40,11 +40,11 @@ namespace ProLink.DA.Modbus
 )
         {
             StatusCode statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
-                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusItemResult writeResult = null;
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("PolledVariableCode1"));
                 itemCollection.Add(new Item("PolledVariableCode2"));
@@ -52,9 +52,9 @@ namespace ProLink.DA.Modbus
                 // results then holds two entries instead of three.
                 if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     itemCollection.Add(new Item("MilliampInputSource"));
-                ItemValueResultCollection results = (ItemValueResultCollection)null;
-                DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
-                statusCode = m_DataSource.Read(context, (ItemCollection)itemCollection, out results, out diagnosticInfos);
+                ItemValueResultCollection results = null;
+                DiagnosticInfoCollection diagnosticInfos = null;
+                statusCode = m_DataSource.Read(context, itemCollection, out results, out diagnosticInfos);
                 // A failed read returns Bad before any write, so the device is left unchanged.
                 if (!StatusCode.IsGood(statusCode))
                     return StatusCode.Bad;
@@ -66,14 +66,14 @@ namespace ProLink.DA.Modbus
                 // none, writes nothing and leaves the result status at its initial value.
                 if (Convert.ToInt32(itemToWrite.Value) == 1)
                 {
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 // Option 3 points the milliamp input at code 55 and frees any polling slot already
                 // holding 55, so the same source is not also polled.
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
 
                     if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
@@ -81,11 +81,11 @@ namespace ProLink.DA.Modbus
                     }
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
                     }
                     // Only the status of the last write made is reported; earlier failures in this
                     // branch are overwritten.
@@ -97,13 +97,13 @@ namespace ProLink.DA.Modbus
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
                     }
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)false), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, false), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
                 }
                 // Option 0 clears the polled slots, turns the external flag on and, if the
@@ -114,13 +114,13 @@ namespace ProLink.DA.Modbus
 
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
                     }
-                    m_DataSource.Write(context, new ModbusItemValue(defInput, (object)true), out writeResult, out diagnosticInfo);
+                    m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
                     if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         // results[2] exists only when the milliamp input was read, which this
