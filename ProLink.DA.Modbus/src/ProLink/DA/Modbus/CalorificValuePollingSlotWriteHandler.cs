@@ -17,7 +17,7 @@ namespace ProLink.DA.Modbus
                 {
                     // The helper is built once per handler with code 157, the code it removes from
                     // the source slots.
-                    _ClearCalorificValueSlots = new ClearSlots(dataSource, 157);
+                    _ClearCalorificValueSlots = new ClearSlots(dataSource, (int)CalorificValuePollVariable.Mapping.Calorific_Value);
                 }
 
                 /// <summary>
@@ -60,7 +60,7 @@ namespace ProLink.DA.Modbus
                                         //Write "CalorificValueSlot" for CalorificValueSlot0
                                         ModbusItemResult modbusResult = null;
                                         ModbusDataItemDefinition modbusDataItemDefinition = (ModbusDataItemDefinition)m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode1");
-                                        status = m_DataSource.Write(context, new ModbusItemValue(modbusDataItemDefinition, 157), out modbusResult, out diagnosticInfo);
+                                        status = m_DataSource.Write(context, new ModbusItemValue(modbusDataItemDefinition, (int)CalorificValuePollVariable.Mapping.Calorific_Value), out modbusResult, out diagnosticInfo);
                                         // modbusResult is read without a null check, so this
                                         // relies on Write always setting it, even when it fails.
                                         result.StatusCode = modbusResult.StatusCode;
@@ -70,7 +70,7 @@ namespace ProLink.DA.Modbus
                                         //Write "CalorificValueSlot" for CalorificValueSlot1
                                         ModbusItemResult modbusResult = null;
                                         ModbusDataItemDefinition modbusDataItemDefinition = (ModbusDataItemDefinition)m_DataSource.ModbusConfiguration.GetDataItemDefinition("PolledVariableCode2");
-                                        status = m_DataSource.Write(context, new ModbusItemValue(modbusDataItemDefinition, 157), out modbusResult, out diagnosticInfo);
+                                        status = m_DataSource.Write(context, new ModbusItemValue(modbusDataItemDefinition, (int)CalorificValuePollVariable.Mapping.Calorific_Value), out modbusResult, out diagnosticInfo);
                                         result.StatusCode = modbusResult.StatusCode;
                                 }
                         }

@@ -76,31 +76,31 @@ namespace ProLink.DA.Modbus
                                 // Value 3 points the milliamp input source at code 157 and frees
                                 // any polling slot that held 157, so the heating value comes only
                                 // from the mA input.
-                                if (Convert.ToInt32(itemToWrite.Value) == 3) // Reset Both The Slots
+                                if (Convert.ToInt32(itemToWrite.Value) == (int)CalorificValueSource.Mapping.MilliAmp) // Reset Both The Slots
                                 {
                                         if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, 157), out modbusResult, out diagnosticInfo));
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, (int)MassFlowRateUnit.Constants.CalorificValueSourceInputMA), out modbusResult, out diagnosticInfo));
                                         // Index 0 and 1 follow the order items were added to
                                         // readCollection; reordering the Add calls would swap the
                                         // slots.
-                                        if (Convert.ToInt16(results[0].Value) == 157)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo));
-                                        if (Convert.ToInt16(results[1].Value) == 157)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo));
+                                        if (Convert.ToInt16(results[0].Value) == (int)CalorificValuePollVariable.Mapping.Calorific_Value)
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, (int)CalorificValuePollingMode.Constants.PollControlDoesNotPoll), out modbusResult, out diagnosticInfo));
+                                        if (Convert.ToInt16(results[1].Value) == (int)CalorificValuePollVariable.Mapping.Calorific_Value)
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, (int)CalorificValuePollingMode.Constants.PollControlDoesNotPoll), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 0 frees both slots and moves the mA source from 157 to
                                 // 251, but only when it currently reads 157, so another chosen
                                 // source is kept.
-                                if (Convert.ToInt32(itemToWrite.Value) == 0) // Reset Both The Slots & mA Source
+                                if (Convert.ToInt32(itemToWrite.Value) == (int)CalorificValueSource.Mapping.Manually) // Reset Both The Slots & mA Source
                                 {
-                                        if (Convert.ToInt16(results[0].Value) == 157)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, 0), out modbusResult, out diagnosticInfo));
-                                        if (Convert.ToInt16(results[1].Value) == 157)
-                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, 0), out modbusResult, out diagnosticInfo));
+                                        if (Convert.ToInt16(results[0].Value) == (int)CalorificValuePollVariable.Mapping.Calorific_Value)
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode1ItemDef, (int)CalorificValuePollingMode.Constants.PollControlDoesNotPoll), out modbusResult, out diagnosticInfo));
+                                        if (Convert.ToInt16(results[1].Value) == (int)CalorificValuePollVariable.Mapping.Calorific_Value)
+                                                status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(pollingControlCode2ItemDef, (int)CalorificValuePollingMode.Constants.PollControlDoesNotPoll), out modbusResult, out diagnosticInfo));
                                         // The device type test must stay ahead of results[2]; for
                                         // types 76 and 79 that entry does not exist and the index
                                         // would throw.
-                                        if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF && Convert.ToInt16(results[2].Value) == 157)
+                                        if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF && Convert.ToInt16(results[2].Value) == (int)MassFlowRateUnit.Constants.CalorificValueSourceInputMA)
                                                 status = KeepFirstFailure(status, m_DataSource.Write(context, new ModbusItemValue(slot1MilliampInputSourceItemDef, (int)PolledVariableCodes.NOT_USED), out modbusResult, out diagnosticInfo));
                                 }
                                 // Value 1 writes nothing here and only copies the read status into

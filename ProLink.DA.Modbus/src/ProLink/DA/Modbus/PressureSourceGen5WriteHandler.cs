@@ -71,13 +71,13 @@ namespace ProLink.DA.Modbus
                     }
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
@@ -88,11 +88,11 @@ namespace ProLink.DA.Modbus
                 {
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {

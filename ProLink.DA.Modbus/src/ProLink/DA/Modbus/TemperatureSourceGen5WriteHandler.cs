@@ -81,11 +81,11 @@ namespace ProLink.DA.Modbus
                     }
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     // Only the status of the last write made is reported; earlier failures in this
                     // branch are overwritten.
@@ -97,11 +97,11 @@ namespace ProLink.DA.Modbus
                     _ClearTemperatureSlots.ClearSourceSlots(context, diagnosticInfo);
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     m_DataSource.Write(context, new ModbusItemValue(defInput, false), out writeResult, out diagnosticInfo);
                     result.StatusCode = (StatusCode)writeResult.StatusCode;
@@ -114,11 +114,11 @@ namespace ProLink.DA.Modbus
 
                     if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.TempOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, 0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
                     m_DataSource.Write(context, new ModbusItemValue(defInput, true), out writeResult, out diagnosticInfo);
                     if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
