@@ -443,11 +443,11 @@ namespace ProLink.DA.HART
         public void Dump(HartFrame frame)
         {
             string frameString="";
-            string temp1 = "Frame Start Time: " +
+            string startTimeLine = "Frame Start Time: " +
                        frame.StartTime.Hour + ":" + frame.StartTime.Minute + ":" + frame.StartTime.Second +
                        "." +
                        frame.StartTime.Millisecond;
-            string temp2 = "Frame End Time: " +
+            string endTimeLine = "Frame End Time: " +
                            frame.EndTime.Hour + ":" + frame.EndTime.Minute + ":" + frame.EndTime.Second + "." +
                            frame.EndTime.Millisecond;
             
@@ -479,8 +479,8 @@ namespace ProLink.DA.HART
                 frameString += "Slave -> Master";
             }
 
-            Console.WriteLine(temp1);
-            Console.WriteLine(temp2);
+            Console.WriteLine(startTimeLine);
+            Console.WriteLine(endTimeLine);
             Console.WriteLine(frameString);
             Console.WriteLine("Preample Count : {0}\n" +
                               "Delimitter     : {1}\n" +
