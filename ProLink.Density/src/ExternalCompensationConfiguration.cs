@@ -48,7 +48,7 @@ namespace ProLink.Density
         Device.Identity.DeviceTypeCode == (byte)AS880_DeviceTypes.VTrim_WetGasMeter_PIC_DeviceCode ||
         Device.Identity.DeviceTypeCode == (byte)AS880_DeviceTypes.VTrim_WaterInOilMeter_PIC_DeviceCode)
       {
-        // 878507(In 878505) By default, do not show all "Recommended Values" fields, so hide Recommended Values block(except External Pressure Source)
+        // By default, do not show all "Recommended Values" fields, so hide Recommended Values block(except External Pressure Source)
         var item = _DeviceWidget.GetItem("SensorFailed");  //using sensor failed just to verify that sensor has been configured.
         // A missing item or null value leaves the group's visibility as it was.
         if (item != null && item.Value != null)
@@ -75,7 +75,7 @@ namespace ProLink.Density
         Device.Identity.DeviceTypeCode == (byte)AS880_DeviceTypes.VTrim_WetGasMeter_PIC_DeviceCode ||
         Device.Identity.DeviceTypeCode == (byte)AS880_DeviceTypes.VTrim_WaterInOilMeter_PIC_DeviceCode)
       {
-        // 878507(In 878505) By default, do not show all "Recommended Values" fields, so hide Recommended Values block (except External Pressure Source)
+        // By default, do not show all "Recommended Values" fields, so hide Recommended Values block (except External Pressure Source)
         var item = _DeviceWidget.GetItem("SensorFailed");  //using sensor failed just to verify that sensor has been configured.
         if (item != null && item.Value != null)
         {
@@ -127,7 +127,7 @@ namespace ProLink.Density
         _DeviceWidget.EnableItem("DEN_PressureOffset");
     }
     /// <summary>
-    /// Task 343568: Ability to set "Fixed Value" Pressure Source
+    /// Ability to set "Fixed Value" Pressure Source
     /// Implementation of EnableCoriolisPressureComp: 
     /// If this is present, the "Pressure Source" group is shown only when the feature is enabled;
     /// on an AS 880 with TRIM DENSITY it is shown only when the feature is enabled
@@ -287,11 +287,10 @@ namespace ProLink.Density
               }
             }
             
-            // Modifed for HART device with DEN FW 2.8 and higher to Task 225296: Compensation Configuration
+            // Modifed for HART device with DEN FW 2.8 and higher: Compensation Configuration
             // If PressureSource = External, ExternalPressureInput has previously been configured as 
             // External_PressurePV, External_PressureSV, External_PressureTV, External_PressureQV and 
             // saved to the device, then the pollingslot should be determined by corresponding slot. 
-            //Sref: Incident: 655370, Task:684104 
             // Note: When doing "Load From Device", the Pressure source is the latest one read from device,
             // not from the deffer, so I didn't modify this part.
             if (!pressuresourceitem.IsHot && !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))

@@ -169,7 +169,7 @@ namespace ProLink.Density
             EnableFeatures();
         }
 
-        public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs) //bug 16562
+        public override void AfterSubscribe(object sender, SubscriptionEvent eventArgs)
         {
             base.AfterSubscribe(sender, eventArgs);
             EnableFeatures();

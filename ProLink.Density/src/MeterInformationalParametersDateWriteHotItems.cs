@@ -143,7 +143,7 @@ namespace ProLink.Density
                         {
                             validateFlag = false;                           
                         }
-                        else if ((tempStoreInteger >= minVal && tempStoreInteger <= maxVal) || (tempStoreInteger <= maxVal32Bit && (Device as ProLink.Core.Device).Identity.DeviceTypeCode == 72 && ((Convert.ToInt16((Device as ProLink.Core.Device).Identity.SoftwareRevision) >= 240 && Device.IsFeatureEnabled("IsModbus")) || (Convert.ToInt16((Device as ProLink.Core.Device).Identity.SoftwareRevision) >= 24 && Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))))) // in case of logix available range, do nothing as mentioned in the document - USPINT-14965 GALRAVIO                        
+                        else if ((tempStoreInteger >= minVal && tempStoreInteger <= maxVal) || (tempStoreInteger <= maxVal32Bit && (Device as ProLink.Core.Device).Identity.DeviceTypeCode == 72 && ((Convert.ToInt16((Device as ProLink.Core.Device).Identity.SoftwareRevision) >= 240 && Device.IsFeatureEnabled("IsModbus")) || (Convert.ToInt16((Device as ProLink.Core.Device).Identity.SoftwareRevision) >= 24 && Device.IsFeatureSetMatch("IsSimulation Or IsOffline"))))) // in case of logix available range, do nothing as mentioned in the document                        
                         {
                             validateFlag = true;                                                        
                         }

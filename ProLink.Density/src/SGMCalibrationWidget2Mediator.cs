@@ -148,7 +148,7 @@ namespace ProLink.Density
                 }
             }
 
-            // For CR21565 , Molecular Weight is enabled for Gas 3.
+            // Molecular Weight is enabled for Gas 3.
             IProLinkControl gmol1DropDown = _DeviceWidget.GetControl("gmol1");
             IProLinkControl gmol3DropDown = _DeviceWidget.GetControl("gmol3");
 

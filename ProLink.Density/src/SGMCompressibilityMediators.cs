@@ -142,7 +142,6 @@ namespace ProLink.Density
         public override void UserValueChanged(object sender, DataItemEventArgs eventArgs)
         {
             base.UserValueChanged(sender, eventArgs);
-            //DR IS-078
             if (eventArgs.Item.Name == "DEN_GasCompressibilityCalcType" && eventArgs.Item.IsHot)
             {
                 if (Convert.ToInt16(eventArgs.Item.Value) == (int)CompressibilityType.AGANX19Mod3)

@@ -134,7 +134,7 @@ namespace ProLink.Density
                         }
                         break;
 
-                    case "1": //External - SCANCL - 5641 START
+                    case "1": //External
                         _DeviceWidget.HideItem(ExternalTemperatureInput);
                         _DeviceWidget.ShowItem("TemperaturePollingSlot");
                         _DeviceWidget.ShowItem("TemperatureUnitCode");
@@ -178,7 +178,6 @@ namespace ProLink.Density
                             
                         }
                         break;
-                    //SCANCL - 5641 END
                     case "2":
 
                         if (!tempSource.IsHot)
@@ -271,8 +270,6 @@ namespace ProLink.Density
             }
         }
 
-        //SCANCL - 5641 START
-        //SCANCL - 14523 START
         private int GetTempAvaialableSlot()
         {
             ProLink.Core.Client.DataItem polledSlot1 = _DeviceWidget.GetItem("PolledVariableCode1");
@@ -290,8 +287,7 @@ namespace ProLink.Density
 
             return -1;
         }
-        //SCANCL - 14523 END (SCANCL - 5641 END, 14523 END)
-        private int GetAvailableDefaultSlot()        //SCANCL - 5709 START ...........Bug 19177 fix..................
+        private int GetAvailableDefaultSlot()
         {
             //if any of the VI available ....pick either slot 1 or 2 either TG is selected or user selects this is in line with the proposed design.....
             //defulat is for....newly opened View....
@@ -316,6 +312,5 @@ namespace ProLink.Density
 
             return -1;
         }
-        //SCANCL - 5709 END ......... (SCANCL - 5709 END)
     }
 }

@@ -76,7 +76,7 @@ namespace ProLink.Density
     }
 
     /// <summary>
-    /// Modified for Task 225296: AS840 Water Cut configuration
+    /// AS840 Water Cut configuration
     /// </summary>
     private void EnableDisable_WaterCutSource()
     {
@@ -125,10 +125,9 @@ namespace ProLink.Density
               }
             }
 
-            // Modifed for HART device with DEN FW 2.9 and higher to Task 225296: Water Cut configuration
+            // Modifed for HART device with DEN FW 2.9 and higher: Water Cut configuration
             // If WaterCutSource = External and a polled variable has previously been configured as 
             // percent water cut and saved to the device, then the pollingslot should be determined by corresponding slot. 
-            //Sref: Incident: 655370, Task:684104 
             // Note: When doing "Load From Device", the WaterCut source is the latest one read from device,
             // not from the deffer, so I didn't modify this part.
             if (!watercutsourceitem.IsHot && !Device.IsFeatureEnabled("IsSimulation") && !Device.IsFeatureEnabled("IsOffline"))
