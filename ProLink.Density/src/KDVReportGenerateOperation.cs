@@ -49,11 +49,11 @@ namespace ProLink.Density
             ProLink.Core.Client.IDeviceWidget wizardWidget = this.Device.Context.GetWidget("KnownDensityWizard");
             if (wizardWidget != null)
             {
-                WizardWidget temp = wizardWidget.Widget as WizardWidget;
-                if (temp != null)
+                WizardWidget wizard = wizardWidget.Widget as WizardWidget;
+                if (wizard != null)
                 {
                     // Unlike the other steps, this applies whether or not this page is active.
-                    temp.SetButtonState(true, false, true);
+                    wizard.SetButtonState(true, false, true);
                 }
             }
             if (this.Device.IsFeatureEnabled("IsSimulation"))

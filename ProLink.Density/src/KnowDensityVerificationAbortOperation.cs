@@ -52,10 +52,10 @@ namespace ProLink.Density
                 ProLink.Core.Client.IDeviceWidget wizardWidget = this.Device.Context.GetWidget("KnownDensityWizard");
                 if (wizardWidget != null)
                 {
-                    WizardWidget temp = wizardWidget.Widget as WizardWidget;
-                    if (temp != null && temp.GetActiveWidegt() == this._DeviceWidget.Definition.Name)
+                    WizardWidget wizard = wizardWidget.Widget as WizardWidget;
+                    if (wizard != null && wizard.GetActiveWidegt() == this._DeviceWidget.Definition.Name)
                     {
-                        temp.SetButtonState(true, true, false);
+                        wizard.SetButtonState(true, true, false);
                     }
                 }
             }

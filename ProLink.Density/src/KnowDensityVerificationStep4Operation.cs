@@ -105,12 +105,12 @@ namespace ProLink.Density
                 Group group = this.Device.GetGroup("KDVData");
                 if (group != null && group.ItemList.Count > 0)
                 {
-                    foreach (GroupItemName currency in group.ItemList)
+                    foreach (GroupItemName itemName in group.ItemList)
                     {
                         // Duplicate names in a group are skipped, so each item is read only once.
-                        if (!KDVItemCollection.Contains(currency.Name))
+                        if (!KDVItemCollection.Contains(itemName.Name))
                         {
-                            KDVItemCollection.Add(new Item(currency.Name));
+                            KDVItemCollection.Add(new Item(itemName.Name));
                         }
                     }
                 }
@@ -118,11 +118,11 @@ namespace ProLink.Density
                 group = this.Device.GetGroup("KDVDeviceData");
                 if (group != null && group.ItemList.Count > 0)
                 {
-                    foreach (GroupItemName currency in group.ItemList)
+                    foreach (GroupItemName itemName in group.ItemList)
                     {
-                        if (!KDVDeviceItemCollection.Contains(currency.Name))
+                        if (!KDVDeviceItemCollection.Contains(itemName.Name))
                         {
-                            KDVDeviceItemCollection.Add(new Item(currency.Name));
+                            KDVDeviceItemCollection.Add(new Item(itemName.Name));
                         }
                     }
                 }
@@ -135,24 +135,24 @@ namespace ProLink.Density
                     ItemValueResultCollection KDVItemValueResultCollection2 = null;
                     DiagnosticInfoCollection diagnosticInfo = null;
                     OperationContext context = new OperationContext();
-                    HiPerfTimer HIPref = new HiPerfTimer();
+                    HiPerfTimer timer = new HiPerfTimer();
                     // Busy-waits before reading, ten seconds for HART devices and five for others.
                     // This blocks the calling thread for the whole wait.
                     if (Device.IsFeatureEnabled("IsHart"))
                     {
-                        HIPref.Start(10000);
+                        timer.Start(10000);
                     }
                     else
                     {
-                        HIPref.Start(5000);
+                        timer.Start(5000);
                     }
 
                     do
                     {
                     }
-                    while (!HIPref.IsExpired);
+                    while (!timer.IsExpired);
 
-                    StatusCode TPwritewillsucceedonlyifthepwValue8anwasuccsessfullywrittentothedatabaseonsomepreviousreadoperation = this.Device.Read(context, KDVItemCollection, out KDVItemValueResultCollection, out diagnosticInfo);
+                    StatusCode readStatus = this.Device.Read(context, KDVItemCollection, out KDVItemValueResultCollection, out diagnosticInfo);
 
                     // One item with a zero status code is enough to mark the whole read good, so
                     // some failed items still let the save go ahead.
@@ -160,19 +160,19 @@ namespace ProLink.Density
                     {
                         if ((uint)itemValue.StatusCode == 0u)
                         {
-                            TPwritewillsucceedonlyifthepwValue8anwasuccsessfullywrittentothedatabaseonsomepreviousreadoperation = StatusCode.Good;
+                            readStatus = StatusCode.Good;
                             break;
                         }
                     }
 
                     // This overwrites the status from the first read, so only the device-data read
                     // decides whether the save happens.
-                    TPwritewillsucceedonlyifthepwValue8anwasuccsessfullywrittentothedatabaseonsomepreviousreadoperation = this.Device.Read(context, KDVDeviceItemCollection, out KDVItemValueResultCollection2, out diagnosticInfo);
+                    readStatus = this.Device.Read(context, KDVDeviceItemCollection, out KDVItemValueResultCollection2, out diagnosticInfo);
                     foreach (ItemValueResult itemValue in KDVItemValueResultCollection2)
                     {
                         if ((uint)itemValue.StatusCode == 0u)
                         {
-                            TPwritewillsucceedonlyifthepwValue8anwasuccsessfullywrittentothedatabaseonsomepreviousreadoperation = StatusCode.Good;
+                            readStatus = StatusCode.Good;
                             break;
                         }
                     }
@@ -222,7 +222,7 @@ namespace ProLink.Density
                         KDVItemValueResultCollection.Add(itemValue);
                     }
 
-                    if (StatusCode.IsGood(TPwritewillsucceedonlyifthepwValue8anwasuccsessfullywrittentothedatabaseonsomepreviousreadoperation))
+                    if (StatusCode.IsGood(readStatus))
                     {
                         bool KDVProtectionOK;
 
@@ -317,13 +317,13 @@ namespace ProLink.Density
             ItemValueResultCollection results = null;
             DiagnosticInfoCollection diagnosticInfo = null;
 
-            HiPerfTimer HIPref = new HiPerfTimer();
+            HiPerfTimer timer = new HiPerfTimer();
 
-            HIPref.Start(10000);
+            timer.Start(10000);
 
             bool statusChangetoInProgress = false;
 
-            while (!HIPref.IsExpired && !this.IsDisposed)
+            while (!timer.IsExpired && !this.IsDisposed)
             {
                 results = null;
                 if (_DeviceWidget == null)
@@ -394,13 +394,13 @@ namespace ProLink.Density
                     {
                         (this._DeviceWidget.GetControl("DEN_HealthCheckResult") as IProLinkStatusControl).SetStatus("InProgress");
                         this.Device.Write("DEN_HealthCheckResult", 4);
-                        HIPref = new HiPerfTimer();
-                        HIPref.Start(20000);
+                        timer = new HiPerfTimer();
+                        timer.Start(20000);
 
                         do
                         {
                         }
-                        while (!HIPref.IsExpired);
+                        while (!timer.IsExpired);
                         results["DEN_HealthCheckResult"].Value = 3;
                         this.Device.Write("DEN_HealthCheckResult", 3);
                     }
@@ -595,16 +595,16 @@ namespace ProLink.Density
             ProLink.Core.Client.IDeviceWidget wizardWidget = this.Device.Context.GetWidget("KnownDensityWizard");
             if (wizardWidget != null)
             {
-                WizardWidget temp = wizardWidget.Widget as WizardWidget;
-                if (temp != null && temp.GetActiveWidegt() == this._DeviceWidget.Definition.Name)
+                WizardWidget wizard = wizardWidget.Widget as WizardWidget;
+                if (wizard != null && wizard.GetActiveWidegt() == this._DeviceWidget.Definition.Name)
                 {
                     if (inProgress)
                     {
-                        temp.SetButtonState(false, false, false);
+                        wizard.SetButtonState(false, false, false);
                     }
                     else
                     {
-                        temp.SetButtonState(true, true, false);
+                        wizard.SetButtonState(true, true, false);
                     }
                 }
             }
