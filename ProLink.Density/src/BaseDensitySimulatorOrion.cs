@@ -82,14 +82,14 @@ namespace ProLink.Density
 
                     // The flag is on here, so the result depends only on whether slot 1 or slot 2
                     // holds 55.
-                    bool temperatureassob = TemperatureAssignedtoAnySlot(readitemvalueresults);
+                    bool temperatureAssigned = TemperatureAssignedtoAnySlot(readitemvalueresults);
 
-                    if ((temperatureassob == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
+                    if ((temperatureAssigned == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
                     {
                         currentvalue = 3;
                         return currentvalue;
                     }
-                    if ((temperatureassob == false))
+                    if ((temperatureAssigned == false))
                     {
                         currentvalue = 0;
                         return currentvalue;
@@ -113,17 +113,17 @@ namespace ProLink.Density
         /// </summary>
         private bool TemperatureAssignedtoAnySlot(ItemValueResultCollection newResultCollection)
         {
-            bool temperatureassob = false;
-            bool temperatureassob1 = false;
+            bool slot1HasTemperature = false;
+            bool slot2HasTemperature = false;
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[1].Value != null))
             {
                 if (Convert.ToInt32(newResultCollection[1].Value) == 55)
                 {
-                    temperatureassob = true;
+                    slot1HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob = false;
+                    slot1HasTemperature = false;
                 }
             }
 
@@ -132,14 +132,14 @@ namespace ProLink.Density
             {
                 if (Convert.ToInt32(newResultCollection[2].Value) == 55)
                 {
-                    temperatureassob1 = true;
+                    slot2HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob1 = false;
+                    slot2HasTemperature = false;
                 }
             }
-            if (temperatureassob || temperatureassob1)
+            if (slot1HasTemperature || slot2HasTemperature)
             {
                 return true;
             }

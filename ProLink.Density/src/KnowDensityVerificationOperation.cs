@@ -28,21 +28,21 @@ namespace ProLink.Density
         {
             try
             {
-                var item0010 = _DeviceWidget.GetItem("Elevation_KnownDensity");
-                var item0011 = _DeviceWidget.GetItem("Elevation_KnownDensityUnit");
+                var elevationItem = _DeviceWidget.GetItem("Elevation_KnownDensity");
+                var elevationUnitItem = _DeviceWidget.GetItem("Elevation_KnownDensityUnit");
                 // The write happens only if the user changed either field; otherwise the operation
                 // returns true without writing.
-                var back1 = item0010.IsHot || item0011.IsHot;
+                var isEdited = elevationItem.IsHot || elevationUnitItem.IsHot;
 
-                if (back1)
+                if (isEdited)
                 {
                     // Looks up the names for the value and the unit, joins them, and finds the
                     // combined entry by that name. This is the reverse of the mediator's split.
-                    var item1 = GetItemMatchingValue("Elevation_KnowDensityEnumeration", item0010.Value.ToString());
-                    var item2 = GetItemMatchingValue("Elevation_KnowDensityUnitEnumeration", item0011.Value.ToString());
-                    var itemad = GetItemMatchingName("Elevation_Knw_DensityEnumeration", item1 + item2);
+                    var elevationName = GetItemMatchingValue("Elevation_KnowDensityEnumeration", elevationItem.Value.ToString());
+                    var unitName = GetItemMatchingValue("Elevation_KnowDensityUnitEnumeration", elevationUnitItem.Value.ToString());
+                    var combinedValue = GetItemMatchingName("Elevation_Knw_DensityEnumeration", elevationName + unitName);
 
-                    var result = Device.Write("Elevation_Knw_Density", itemad);
+                    var result = Device.Write("Elevation_Knw_Density", combinedValue);
                     
                     if (StatusCode.IsGood(result))
                     {

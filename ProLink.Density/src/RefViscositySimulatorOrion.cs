@@ -76,14 +76,14 @@ namespace ProLink.Density
                         currentvalue = 2;
                         return currentvalue;
                     }
-                    bool temperatureassob = TemperatureAssignedtoAnySlot(readitemvalueresults);
+                    bool temperatureAssigned = TemperatureAssignedtoAnySlot(readitemvalueresults);
 
-                    if ((temperatureassob == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
+                    if ((temperatureAssigned == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
                     {
                         currentvalue = 3;
                         return currentvalue;
                     }
-                    if ((temperatureassob == false))
+                    if ((temperatureAssigned == false))
                     {
                         currentvalue = 0;
                         return currentvalue;
@@ -105,17 +105,17 @@ namespace ProLink.Density
         /// </summary>
         private bool TemperatureAssignedtoAnySlot(ItemValueResultCollection newResultCollection)
         {
-            bool temperatureassob = false;
-            bool temperatureassob1 = false;
+            bool slot1HasTemperature = false;
+            bool slot2HasTemperature = false;
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[1].Value != null))
             {
                 if (Convert.ToInt32(newResultCollection[1].Value) == 55)
                 {
-                    temperatureassob = true;
+                    slot1HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob = false;
+                    slot1HasTemperature = false;
                 }
             }
 
@@ -124,14 +124,14 @@ namespace ProLink.Density
             {
                 if (Convert.ToInt32(newResultCollection[2].Value) == 55)
                 {
-                    temperatureassob1 = true;
+                    slot2HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob1 = false;
+                    slot2HasTemperature = false;
                 }
             }
-            if (temperatureassob || temperatureassob1)
+            if (slot1HasTemperature || slot2HasTemperature)
             {   
                 return true;
             }

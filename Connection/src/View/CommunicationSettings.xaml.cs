@@ -944,7 +944,7 @@ namespace Connection.View
                     // Selecting index 0 raises cmbOutput_SelectionChanged before the lines below
                     // run, so the converter text is rebuilt from the first output type.
                     this.cmbOutput.SelectedIndex = 0;
-                    var nsdfds = this.cmbOutput.SelectionBoxItem.ToString();
+                    var selectionBoxText = this.cmbOutput.SelectionBoxItem.ToString();
 
                     // SelectionBoxItem is read right after the index change and is expected to
                     // hold the selected definition. If it does not, the cast gives null and the
