@@ -41,7 +41,7 @@ namespace ProLink.Density
 
                 // Created before the definition check so Write can clear slots even if Initialize
                 // returns early.
-                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, 55);
+                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 if (_DataItemDefinition == null)
                 {
@@ -117,7 +117,7 @@ namespace ProLink.Density
             bool slot2HasTemperature = false;
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[1].Value != null))
             {
-                if (Convert.ToInt32(newResultCollection[1].Value) == 55)
+                if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
                     slot1HasTemperature = true;
                 }
@@ -130,7 +130,7 @@ namespace ProLink.Density
 
             if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[2].Value != null))
             {
-                if (Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
                     slot2HasTemperature = true;
                 }

@@ -464,22 +464,22 @@ namespace ProLink.Density
 			var slot1 = _DeviceWidget.GetItem("PolledVariableCode1");
 			if (slot1 != null)
 			{
-				if (Convert.ToInt32(slot1.DeviceValue) == 55) { return 0; }
+				if (Convert.ToInt32(slot1.DeviceValue) == (int)PolledVariableCodes.PVC_TEMPERATURE) { return 0; }
 			}
 			var slot2 = _DeviceWidget.GetItem("PolledVariableCode2");
 			if (slot2 != null)
 			{
-				if (Convert.ToInt32(slot2.DeviceValue) == 55) { return 1; }
+				if (Convert.ToInt32(slot2.DeviceValue) == (int)PolledVariableCodes.PVC_TEMPERATURE) { return 1; }
 			}
 			var slot3 = _DeviceWidget.GetItem("DEN_PolledVariable_Code3");
 			if (slot3 != null)
 			{
-				if (Convert.ToInt32(slot3.DeviceValue) == 55) { return 2; }
+				if (Convert.ToInt32(slot3.DeviceValue) == (int)PolledVariableCodes.PVC_TEMPERATURE) { return 2; }
 			}
 			var slot4 = _DeviceWidget.GetItem("DEN_PolledVariable_Code4");
 			if (slot4 != null)
 			{
-				if (Convert.ToInt32(slot4.DeviceValue) == 55) { return 3; }
+				if (Convert.ToInt32(slot4.DeviceValue) == (int)PolledVariableCodes.PVC_TEMPERATURE) { return 3; }
 			}
 			return -1;
 

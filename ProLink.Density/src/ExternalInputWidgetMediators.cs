@@ -398,7 +398,7 @@ namespace ProLink.Density
                     // (0). A mix, such as 251 and 53, leaves the current value unchanged.
                     if (engineVal1 == 251 && engineVal2 == 251)
                         widgetTempItem.Value = 0;
-                    else if (engineVal1 == 55 || engineVal2 == 55)
+                    else if (engineVal1 == temparatureVariableCode || engineVal2 == temparatureVariableCode)
                         widgetTempItem.Value = 1;
                     if (widgetTempItem.Value.ToString() == "1")
                     {
@@ -514,7 +514,7 @@ namespace ProLink.Density
 
                         if (engineVal1 == 251 && engineVal2 == 251)
                             widgetPressureItem.Value = 0;
-                        else if (engineVal1 == 53 || engineVal2 == 53)
+                        else if (engineVal1 == pressureVariableCode || engineVal2 == pressureVariableCode)
                             widgetPressureItem.Value = 1;
                         // Any value other than "1", including null or N/A, shows the pressure
                         // entry box.

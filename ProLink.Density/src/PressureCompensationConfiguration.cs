@@ -464,22 +464,22 @@ Device.Identity.DeviceTypeCode == (short)Peripheral.ModbusDevice.DeviceTypeCode.
         private int GetPressureAvaialableSlot()
         {
             DataItem item1 = _DeviceWidget.GetItem("PolledVariableCode1");
-            if (item1 != null && (Convert.ToInt32(item1.DeviceValue) == 53))
+            if (item1 != null && (Convert.ToInt32(item1.DeviceValue) == (int)PolledVariableCodes.PVC_PRESSURE))
             {
                 return 0;
             }
             DataItem item2 = _DeviceWidget.GetItem("PolledVariableCode2");
-            if (item2 != null && (Convert.ToInt32(item2.DeviceValue) == 53))
+            if (item2 != null && (Convert.ToInt32(item2.DeviceValue) == (int)PolledVariableCodes.PVC_PRESSURE))
             {
                 return 1;
             }
             DataItem item3 = _DeviceWidget.GetItem("DEN_PolledVariable_Code3");
-            if (item3 != null && (Convert.ToInt32(item3.DeviceValue) == 53))
+            if (item3 != null && (Convert.ToInt32(item3.DeviceValue) == (int)PolledVariableCodes.PVC_PRESSURE))
             {
                 return 2;
             }
             DataItem item4 = _DeviceWidget.GetItem("DEN_PolledVariable_Code4");
-            if (item4 != null && (Convert.ToInt32(item4.DeviceValue) == 53))
+            if (item4 != null && (Convert.ToInt32(item4.DeviceValue) == (int)PolledVariableCodes.PVC_PRESSURE))
             {
                 return 3;
             }

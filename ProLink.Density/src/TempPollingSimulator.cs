@@ -32,7 +32,7 @@ namespace ProLink.Density
             try
             {
                 InitializeDataItem();
-                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, 55);
+                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 // certain data items do not have sim data
                 if (this._DataItemDefinition == null)
@@ -97,7 +97,7 @@ namespace ProLink.Density
                         {
                             // When slots 1 and 2 both hold 55, slot 3 being nonzero picks 0, and
                             // otherwise slot 4 being nonzero picks 1.
-                            if (Convert.ToInt32(newResultCollection[0].Value) == 55 && Convert.ToInt32(newResultCollection[1].Value) == 55)
+                            if (Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                             {
                                 // Convert.ToInt16 turns a null slot 3 into 0, so the check falls
                                 // through to slot 4.
@@ -115,24 +115,24 @@ namespace ProLink.Density
             //For New Variable
             if (newResultCollection.Contains("PolledVariableCode1"))
                 if (newResultCollection[0].Value != null)
-                    if (Convert.ToInt32(newResultCollection[0].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         return 0;
 
             //For New variable
             if (newResultCollection.Contains("PolledVariableCode2"))
                 if (newResultCollection[1].Value != null)
-                    if (Convert.ToInt32(newResultCollection[1].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         return 1;
 
             //For New Variable
             if (newResultCollection.Contains("DEN_PolledVariable_Code3"))
                 if (newResultCollection[2].Value != null)
-                    if (Convert.ToInt32(newResultCollection[2].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         return 2;
             //For New Variable
             if (newResultCollection.Contains("DEN_PolledVariable_Code4"))
                 if (newResultCollection[3].Value != null)
-                    if (Convert.ToInt32(newResultCollection[3].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[3].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         return 3;
 
             // -1 means no slot holds the temperature code.
@@ -156,25 +156,25 @@ namespace ProLink.Density
                 if (Convert.ToInt32(value) == 0)
                 {
                     ItemResult itemResult = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 55), out itemResult, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResult, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 1)
                 {
                     ItemResult itemResult = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 55), out itemResult, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResult, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 2)
                 {
                     ItemResult itemResult = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", 55), out itemResult, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResult, out diagnosticInfo);
                 }
 
                 if (Convert.ToInt32(value) == 3)
                 {
                     ItemResult itemResult = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", 55), out itemResult, out diagnosticInfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", (int)PolledVariableCodes.PVC_TEMPERATURE), out itemResult, out diagnosticInfo);
                 }
                 return true;
             }

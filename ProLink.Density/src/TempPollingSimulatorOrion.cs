@@ -39,7 +39,7 @@ namespace ProLink.Density
 
                 // Built before the definition check so Write can always clear slots, even when
                 // Initialize returns early.
-                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, 55);
+                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 if (_DataItemDefinition == null)
                 {
@@ -97,7 +97,7 @@ namespace ProLink.Density
             // result, giving 0 or 1. For example, {55, 55, 7, 0} gives 0 and {55, 55, 0, 7} gives
             // 1.
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[0].Value != null) && newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[1].Value != null) &&
-                 System.Convert.ToInt32(newResultCollection[0].Value) == 55 && System.Convert.ToInt32(newResultCollection[1].Value) == 55)
+                 System.Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && System.Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 // A null here converts to 0, so the check falls through to the single-slot checks
                 // below.
@@ -114,19 +114,19 @@ namespace ProLink.Density
 
             // Checks run in slot order, so the lowest slot holding 55 wins. For example, {0, 55,
             // 55, 0} gives 1.
-            if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[0].Value != null) && System.Convert.ToInt32(newResultCollection[0].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[0].Value != null) && System.Convert.ToInt32(newResultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 0;
             }
-            if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[1].Value != null) && System.Convert.ToInt32(newResultCollection[1].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[1].Value != null) && System.Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 1;
             }
-            if (newResultCollection.Contains("DEN_PolledVariable_Code3") && (newResultCollection[2].Value != null) && System.Convert.ToInt32(newResultCollection[2].Value) == 55)
+            if (newResultCollection.Contains("DEN_PolledVariable_Code3") && (newResultCollection[2].Value != null) && System.Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 2;
             }
-            if (newResultCollection.Contains("DEN_PolledVariable_Code4") && (newResultCollection[3].Value != null) && System.Convert.ToInt32(newResultCollection[3].Value) == 55)
+            if (newResultCollection.Contains("DEN_PolledVariable_Code4") && (newResultCollection[3].Value != null) && System.Convert.ToInt32(newResultCollection[3].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
             {
                 return 3;
             }
@@ -150,22 +150,22 @@ namespace ProLink.Density
                 if (System.Convert.ToInt32(value) == 0)
                 {
                     ItemResult writeitemresultptrs = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 55), out writeitemresultptrs, out diagnosticinfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", (int)PolledVariableCodes.PVC_TEMPERATURE), out writeitemresultptrs, out diagnosticinfo);
                 }
                 if (System.Convert.ToInt32(value) == 1)
                 {
                     ItemResult writeitemresultptrs = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 55), out writeitemresultptrs, out diagnosticinfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", (int)PolledVariableCodes.PVC_TEMPERATURE), out writeitemresultptrs, out diagnosticinfo);
                 }
                 if (System.Convert.ToInt32(value) == 2)
                 {
                     ItemResult writeitemresultptrs = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", 55), out writeitemresultptrs, out diagnosticinfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code3", (int)PolledVariableCodes.PVC_TEMPERATURE), out writeitemresultptrs, out diagnosticinfo);
                 }
                 if (System.Convert.ToInt32(value) == 3)
                 {
                     ItemResult writeitemresultptrs = null;
-                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", 55), out writeitemresultptrs, out diagnosticinfo);
+                    _SimulationDataSource.Write(new OperationContext(), new ItemValue("DEN_PolledVariable_Code4", (int)PolledVariableCodes.PVC_TEMPERATURE), out writeitemresultptrs, out diagnosticinfo);
                 }                
                 return true;
             }

@@ -41,7 +41,7 @@ namespace ProLink.Density
                 InitializeDataItem();
                 // Built before the null check so that Write is never reached with a null slot
                 // clearer.
-                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, 55);
+                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 // certain data items do not have sim data
                 if (this._DataItemDefinition == null)
@@ -119,7 +119,7 @@ namespace ProLink.Density
                 {
                     // Convert.ToInt32 throws on a value it cannot convert, and Read then returns
                     // 0.
-                    if (Convert.ToInt32(newResultCollection[1].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         Slot1 = true;
                     }
@@ -132,7 +132,7 @@ namespace ProLink.Density
             if (newResultCollection.Contains("PolledVariableCode2"))
                 if (newResultCollection[2].Value != null)
                 {
-                    if (Convert.ToInt32(newResultCollection[2].Value) == 55)
+                    if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                     {
                         Slot2 = true;
                     }

@@ -34,7 +34,7 @@ namespace ProLink.Density
             try
             {
                 InitializeDataItem();
-                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, 55);
+                _ClearTemperatureSlots = new ClearSlots(_SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
 
                 // certain data items do not have sim data
                 if (this._DataItemDefinition == null)
@@ -111,7 +111,7 @@ namespace ProLink.Density
                     if (newResultCollection.Contains("DEN_PolledVariable_Code3"))
                         if (newResultCollection[3].Value != null)
                         {
-                            if (Convert.ToInt32(newResultCollection[1].Value) == 55 && Convert.ToInt32(newResultCollection[3].Value) != 0)
+                            if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && Convert.ToInt32(newResultCollection[3].Value) != 0)
                             {
 
                                 Slot1 = true;
@@ -127,7 +127,7 @@ namespace ProLink.Density
                     if (newResultCollection.Contains("DEN_PolledVariable_Code4"))
                         if (newResultCollection[4].Value != null)
                         {
-                            if (Convert.ToInt32(newResultCollection[2].Value) == 55 && Convert.ToInt32(newResultCollection[4].Value) != 0)
+                            if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE && Convert.ToInt32(newResultCollection[4].Value) != 0)
                             {
 
                                 Slot2 = true;
@@ -189,12 +189,12 @@ namespace ProLink.Density
 
                         // Zeroes a slot that held 55 in the first read, unlike ClearSlots, which
                         // writes 251.
-                        if (Convert.ToInt16(resultCollection[0].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 0), out itemResult, out diagnosticInfo);
                         }
 
-                        if (Convert.ToInt16(resultCollection[1].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 0), out itemResult, out diagnosticInfo);
                         }
@@ -208,11 +208,11 @@ namespace ProLink.Density
                         // writes below then overwrite slot 1 and slot 2 using the earlier read
                         // values.
                         _ClearTemperatureSlots.ClearSourceSlots(new OperationContext(), diagnosticInfo);
-                        if (Convert.ToInt16(resultCollection[0].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 0), out itemResult, out diagnosticInfo);
                         }
-                        if (Convert.ToInt16(resultCollection[1].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 0), out itemResult, out diagnosticInfo);
                         }
@@ -226,12 +226,12 @@ namespace ProLink.Density
                     if (Convert.ToInt32(value) == 0)                        //Enabled and unAssigned
                     {
                         _ClearTemperatureSlots.ClearSourceSlots(new OperationContext(), diagnosticInfo);
-                        if (Convert.ToInt16(resultCollection[0].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[0].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode1", 0), out itemResult, out diagnosticInfo);
                         }
 
-                        if (Convert.ToInt16(resultCollection[1].Value) == 55)
+                        if (Convert.ToInt16(resultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                         {
 
                             _SimulationDataSource.Write(new OperationContext(), new ItemValue("PolledVariableCode2", 0), out itemResult, out diagnosticInfo);
