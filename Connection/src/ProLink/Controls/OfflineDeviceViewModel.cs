@@ -192,7 +192,7 @@ namespace ProLink.Controls
                 double maxVersion = 0.0;
                 foreach (double version in Device.Versions)
                 {
-                    double rev = (double)version;
+                    double rev = version;
                     if (maxVersion < rev)
                         maxVersion = rev;
                 }

@@ -273,7 +273,7 @@ namespace ProLink.Controls
                 Double maxVersion = 0;
                 foreach (double version in Device.Versions)
                 {
-                    Double ver = (double)version;
+                    Double ver = version;
                     if (maxVersion < ver)
                     {
                         maxVersion = ver;                       

@@ -307,7 +307,7 @@ namespace ProLink.OpcUa.Client
         {
             // The properties travel as one string; the returned Uuid becomes the connection id. If
             // nothing comes back, the previous id, initially Uuid.Empty, is kept.
-            var connectionPropertiesVariant = new Variant((string)ConnectionProperties.ToString());
+            var connectionPropertiesVariant = new Variant(ConnectionProperties.ToString());
             var variantInputArgumentCollection = new VariantCollection { connectionPropertiesVariant };
 
             // Invoke the InitializeConnect method.
