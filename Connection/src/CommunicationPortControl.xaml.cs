@@ -124,8 +124,7 @@ namespace Connection
         {
             // Only the exact category "USB" maps to USB; any other value, including null or a
             // different case, maps to RS232.
-            CommPortType portTypeSource = converter == "USB" ? CommPortType.USB : CommPortType.RS232;
-            return portTypeSource;
+            return converter == "USB" ? CommPortType.USB : CommPortType.RS232;
         }
 
 

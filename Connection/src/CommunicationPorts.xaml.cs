@@ -107,8 +107,7 @@ namespace Connection
         /// </summary>
         public CommPortType GetPortType(string converter)
         {
-            CommPortType portType = converter == "USB" ? CommPortType.USB : CommPortType.SERIAL;
-            return portType;
+            return converter == "USB" ? CommPortType.USB : CommPortType.SERIAL;
         }
 
         /// <summary>

@@ -65,9 +65,7 @@ namespace Connection
         private ImageSource ImagePathConverter(String filePath)
         {
             ImageSourceConverter theImageSourceConverter = new ImageSourceConverter();
-            ImageSource img = (ImageSource)theImageSourceConverter.ConvertFrom(filePath);
-
-            return img;
+            return (ImageSource)theImageSourceConverter.ConvertFrom(filePath);
         }
         #endregion
 

@@ -85,8 +85,7 @@ namespace Connection.UserControls
         private System.Windows.Media.ImageSource ImagePathConverter(string filePath)
         {
             ImageSourceConverter imageConverter = new ImageSourceConverter();
-            ImageSource imageSrc = (ImageSource)imageConverter.ConvertFrom(filePath);
-            return imageSrc;
+            return (ImageSource)imageConverter.ConvertFrom(filePath);
         }
 
         /// <summary>

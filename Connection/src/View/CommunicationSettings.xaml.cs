@@ -1010,8 +1010,7 @@ namespace Connection.View
             // The path is converted with WPF's ImageSourceConverter, so any string that converter
             // accepts, such as a pack URI or a file path, works here.
             var converter = new ImageSourceConverter();
-            var source = (ImageSource) converter.ConvertFrom(filePath);
-            return source;
+            return (ImageSource) converter.ConvertFrom(filePath);
         }
 
         /// <summary>

@@ -133,8 +133,7 @@ namespace Connection.View
         private ImageSource ImagePathConverter(string filePath)
         {
             ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
-            ImageSource imageSource = (ImageSource)imageSourceConverter.ConvertFrom(filePath);
-            return imageSource;
+            return (ImageSource)imageSourceConverter.ConvertFrom(filePath);
 
         }
 

@@ -387,14 +387,12 @@ namespace ProLink.OpcUa.Client
 
         public StatusCode Read(OperationContext context, Item itemToRead, ItemValueResult resultValue, DiagnosticInfo diagnosticInfo)
         {
-            StatusCode result = StatusCode.Good;
-            return result;
+            return StatusCode.Good;
         }
 
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, ItemResult result, DiagnosticInfo diagnosticInfo)
         {
-            StatusCode statusCode = StatusCode.Good;
-            return statusCode;
+            return StatusCode.Good;
         }
 
         public StatusCode Read(OperationContext context, Item itemToRead, out ItemValueResult resultValue, out DiagnosticInfo diagnosticInfo)

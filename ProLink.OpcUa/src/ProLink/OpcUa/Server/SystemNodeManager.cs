@@ -522,8 +522,7 @@ namespace ProLink.OpcUa.Server
         {
             // Zero is passed as the locale argument; the other fields are copied from the device
             // diagnostic.
-            Opc.Ua.DiagnosticInfo diagnosticInfoOPCUA = new Opc.Ua.DiagnosticInfo(diagnosticInfo.SymbolicId, diagnosticInfo.NamespaceUri, 0, diagnosticInfo.LocalizedText, diagnosticInfo.AdditionalInfo);
-            return diagnosticInfoOPCUA;
+            return new Opc.Ua.DiagnosticInfo(diagnosticInfo.SymbolicId, diagnosticInfo.NamespaceUri, 0, diagnosticInfo.LocalizedText, diagnosticInfo.AdditionalInfo);
         }
 
         public override void Write(Opc.Ua.Server.OperationContext context, IList<WriteValue> nodesToWrite, IList<ServiceResult> errors)
