@@ -63,7 +63,7 @@ namespace ProLink.Shell
 
                 // The whole application dictionary is swapped in one assignment, so
                 // DynamicResource references across open windows re-resolve against the new set.
-                Application.Current.Resources = (ResourceDictionary)ThemeDict4;
+                Application.Current.Resources = ThemeDict4;
             }
             this.Close();
         }
