@@ -108,120 +108,120 @@ namespace ProLink.Density
         private void SetLabel()
         {
             var TemperatureReferralMatrix = _DeviceWidget.GetControl("Matrixrowlabel") as ProLinkStaticTextBlock;
-            var temp = _DeviceWidget.GetItem("TemperatureUnitCode") as EnumDataItem;
-            if (temp != null
-                && temp.CurrentEnumDataValue != null
+            var temperatureUnit = _DeviceWidget.GetItem("TemperatureUnitCode") as EnumDataItem;
+            if (temperatureUnit != null
+                && temperatureUnit.CurrentEnumDataValue != null
                 && TemperatureReferralMatrix != null)
             {
                 // Builds text of the form "Temperature ( °C )" from the localized word and the
                 // unit's display text, with spaces inside the parentheses.
                 TemperatureReferralMatrix.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                                       temp.CurrentEnumDataValue.Text + " )");
+                                                       temperatureUnit.CurrentEnumDataValue.Text + " )");
             }
 
             var ViscosityReferralMatrix = _DeviceWidget.GetItem("SpecialViscosityUnit") as EnumDataItem;
-            var temp1 = _DeviceWidget.GetControl("MatrixColumnlabel") as ProLinkStaticTextBlock;
+            var viscosityColumnLabel = _DeviceWidget.GetControl("MatrixColumnlabel") as ProLinkStaticTextBlock;
             if (ViscosityReferralMatrix != null
                 && ViscosityReferralMatrix.Value != null
-                && temp1 != null)
+                && viscosityColumnLabel != null)
             {
-                temp1.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                viscosityColumnLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                    ViscosityReferralMatrix.GetFormatedText() + " )");
             }
 
 
-            var tf = _DeviceWidget.GetControl("Fluidgrid1Temperature") as ProLinkStaticTextBlock;
-            var sf = _DeviceWidget.GetControl("Fluidgrid2Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid1TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid1Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid2TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid2Temperature") as ProLinkStaticTextBlock;
 
-            var tf1 = _DeviceWidget.GetControl("Fluidgrid3Temperature") as ProLinkStaticTextBlock;
-            var tf2 = _DeviceWidget.GetControl("Fluidgrid4Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid3TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid3Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid4TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid4Temperature") as ProLinkStaticTextBlock;
 
-            var tf3 = _DeviceWidget.GetControl("Fluidgrid5Temperature") as ProLinkStaticTextBlock;
-            var tf4 = _DeviceWidget.GetControl("Fluidgrid6Temperature") as ProLinkStaticTextBlock;
-            var tf5 = _DeviceWidget.GetControl("Fluidgrid7Temperature") as ProLinkStaticTextBlock;
-            var tf6 = _DeviceWidget.GetControl("Fluidgrid8Temperature") as ProLinkStaticTextBlock;
-            var fsgt = _DeviceWidget.GetControl("Fluidgrid_Single_Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid5TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid5Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid6TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid6Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid7TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid7Temperature") as ProLinkStaticTextBlock;
+            var fluidGrid8TemperatureLabel = _DeviceWidget.GetControl("Fluidgrid8Temperature") as ProLinkStaticTextBlock;
+            var singleTemperatureLabel = _DeviceWidget.GetControl("Fluidgrid_Single_Temperature") as ProLinkStaticTextBlock;
 
             // All eight grid temperature labels must exist before any of them is relabelled; if
             // one is missing, none change. The single-point label is optional and is only set
             // inside this block.
-            if (temp != null
-                && temp.CurrentEnumDataValue != null
-                && tf != null
-                && sf != null
-                && tf1 != null
-                && tf2 != null
-                && tf3 != null
-                && tf4 != null
-                && tf5 != null
-                && tf6 != null)
+            if (temperatureUnit != null
+                && temperatureUnit.CurrentEnumDataValue != null
+                && fluidGrid1TemperatureLabel != null
+                && fluidGrid2TemperatureLabel != null
+                && fluidGrid3TemperatureLabel != null
+                && fluidGrid4TemperatureLabel != null
+                && fluidGrid5TemperatureLabel != null
+                && fluidGrid6TemperatureLabel != null
+                && fluidGrid7TemperatureLabel != null
+                && fluidGrid8TemperatureLabel != null)
             {
-                tf.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                temp.CurrentEnumDataValue.Text + " )");
-                sf.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                temp.CurrentEnumDataValue.Text + " )");
-                tf1.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                tf2.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                tf3.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                tf4.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                tf5.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                tf6.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                 temp.CurrentEnumDataValue.Text + " )");
-                if (fsgt != null)
-                    fsgt.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
-                                      temp.CurrentEnumDataValue.Text + " )");
+                fluidGrid1TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid2TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid3TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid4TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid5TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid6TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid7TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                fluidGrid8TemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                 temperatureUnit.CurrentEnumDataValue.Text + " )");
+                if (singleTemperatureLabel != null)
+                    singleTemperatureLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Temperature") + " ( " +
+                                      temperatureUnit.CurrentEnumDataValue.Text + " )");
             }
 
-            var fvs = _DeviceWidget.GetControl("Fluidgrid1Viscosity") as ProLinkStaticTextBlock;
-            var svs = _DeviceWidget.GetControl("Fluidgrid2Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid1ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid1Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid2ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid2Viscosity") as ProLinkStaticTextBlock;
 
-            var f1Vs = _DeviceWidget.GetControl("Fluidgrid3Viscosity") as ProLinkStaticTextBlock;
-            var f2Vs = _DeviceWidget.GetControl("Fluidgrid4Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid3ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid3Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid4ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid4Viscosity") as ProLinkStaticTextBlock;
 
-            var f3Vs = _DeviceWidget.GetControl("Fluidgrid5Viscosity") as ProLinkStaticTextBlock;
-            var f4Vs = _DeviceWidget.GetControl("Fluidgrid6Viscosity") as ProLinkStaticTextBlock;
-            var f5Vs = _DeviceWidget.GetControl("Fluidgrid7Viscosity") as ProLinkStaticTextBlock;
-            var f6Vs = _DeviceWidget.GetControl("Fluidgrid8Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid5ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid5Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid6ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid6Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid7ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid7Viscosity") as ProLinkStaticTextBlock;
+            var fluidGrid8ViscosityLabel = _DeviceWidget.GetControl("Fluidgrid8Viscosity") as ProLinkStaticTextBlock;
 
-            var fvt = _DeviceWidget.GetControl("Fluidgrid_Single_Viscosity") as ProLinkStaticTextBlock;
+            var singleViscosityLabel = _DeviceWidget.GetControl("Fluidgrid_Single_Viscosity") as ProLinkStaticTextBlock;
 
             // This uses the same all-or-nothing rule as the temperature labels. It keys on
             // SpecialViscosityUnit having a value, not a current enum entry, and takes its text
             // from GetFormatedText.
             if (ViscosityReferralMatrix != null
                 && ViscosityReferralMatrix.Value != null
-                && fvs != null
-                && svs != null
-                && f1Vs != null
-                && f2Vs != null
-                && f3Vs != null
-                && f4Vs != null
-                && f5Vs != null
-                && f6Vs != null)
+                && fluidGrid1ViscosityLabel != null
+                && fluidGrid2ViscosityLabel != null
+                && fluidGrid3ViscosityLabel != null
+                && fluidGrid4ViscosityLabel != null
+                && fluidGrid5ViscosityLabel != null
+                && fluidGrid6ViscosityLabel != null
+                && fluidGrid7ViscosityLabel != null
+                && fluidGrid8ViscosityLabel != null)
             {
-                fvs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid1ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                  ViscosityReferralMatrix.GetFormatedText() + " )");
-                svs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid2ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                  ViscosityReferralMatrix.GetFormatedText() + " )");
-                f1Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid3ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                f2Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid4ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                f3Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid5ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                f4Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid6ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                f5Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid7ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                f6Vs.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                fluidGrid8ViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                   ViscosityReferralMatrix.GetFormatedText() + " )");
-                if (fvt != null)
-                    fvt.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
+                if (singleViscosityLabel != null)
+                    singleViscosityLabel.SetLabelText(_DeviceWidget.ResourceProvider.GetString("Viscosity") + " ( " +
                                      ViscosityReferralMatrix.GetFormatedText() + " )");
             }
         }
