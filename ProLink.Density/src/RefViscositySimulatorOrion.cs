@@ -38,7 +38,7 @@ namespace ProLink.Density
             {
                 InitializeDataItem();
                 // Created before the definition check so that Write always has a slot cleaner.
-                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, 55);
+                this._ClearTemperatureSlots = new ClearSlots(this._SimulationDataSource, (int)PolledVariableCodes.PVC_TEMPERATURE);
                 if (_DataItemDefinition == null)
                 {
                     return;
@@ -76,14 +76,14 @@ namespace ProLink.Density
                         currentvalue = 2;
                         return currentvalue;
                     }
-                    bool temperatureassob = TemperatureAssignedtoAnySlot(readitemvalueresults);
+                    bool temperatureAssigned = TemperatureAssignedtoAnySlot(readitemvalueresults);
 
-                    if ((temperatureassob == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
+                    if ((temperatureAssigned == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
                     {
                         currentvalue = 3;
                         return currentvalue;
                     }
-                    if ((temperatureassob == false))
+                    if ((temperatureAssigned == false))
                     {
                         currentvalue = 0;
                         return currentvalue;
@@ -105,33 +105,33 @@ namespace ProLink.Density
         /// </summary>
         private bool TemperatureAssignedtoAnySlot(ItemValueResultCollection newResultCollection)
         {
-            bool temperatureassob = false;
-            bool temperatureassob1 = false;
+            bool slot1HasTemperature = false;
+            bool slot2HasTemperature = false;
             if (newResultCollection.Contains("PolledVariableCode1") && (newResultCollection[1].Value != null))
             {
-                if (Convert.ToInt32(newResultCollection[1].Value) == 55)
+                if (Convert.ToInt32(newResultCollection[1].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
-                    temperatureassob = true;
+                    slot1HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob = false;
+                    slot1HasTemperature = false;
                 }
             }
 
 
             if (newResultCollection.Contains("PolledVariableCode2") && (newResultCollection[2].Value != null))
             {
-                if (Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (Convert.ToInt32(newResultCollection[2].Value) == (int)PolledVariableCodes.PVC_TEMPERATURE)
                 {
-                    temperatureassob1 = true;
+                    slot2HasTemperature = true;
                 }
                 else
                 {
-                    temperatureassob1 = false;
+                    slot2HasTemperature = false;
                 }
             }
-            if (temperatureassob || temperatureassob1)
+            if (slot1HasTemperature || slot2HasTemperature)
             {   
                 return true;
             }

@@ -944,7 +944,7 @@ namespace Connection.View
                     // Selecting index 0 raises cmbOutput_SelectionChanged before the lines below
                     // run, so the converter text is rebuilt from the first output type.
                     this.cmbOutput.SelectedIndex = 0;
-                    var nsdfds = this.cmbOutput.SelectionBoxItem.ToString();
+                    var selectionBoxText = this.cmbOutput.SelectionBoxItem.ToString();
 
                     // SelectionBoxItem is read right after the index change and is expected to
                     // hold the selected definition. If it does not, the cast gives null and the
@@ -1010,8 +1010,7 @@ namespace Connection.View
             // The path is converted with WPF's ImageSourceConverter, so any string that converter
             // accepts, such as a pack URI or a file path, works here.
             var converter = new ImageSourceConverter();
-            var source = (ImageSource) converter.ConvertFrom(filePath);
-            return source;
+            return (ImageSource) converter.ConvertFrom(filePath);
         }
 
         /// <summary>
