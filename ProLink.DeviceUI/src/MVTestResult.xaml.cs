@@ -519,7 +519,7 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                log.Error("MVTestResult.xaml.cs :: MVTestResult : LoadGraph() " + ex); //502264
+                log.Error("MVTestResult.xaml.cs :: MVTestResult : LoadGraph() " + ex);
             }
         }
 
@@ -663,7 +663,7 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                log.Error("Meter Verification Test result page UpdateView fuction error", ex); //502264
+                log.Error("Meter Verification Test result page UpdateView fuction error", ex);
             }
         }
 
@@ -687,7 +687,7 @@ namespace ProLink.DeviceUI
             }
             catch (Exception ex)
             {
-                log.Error("Meter Verification Test result page UpdateView fuction error", ex); //502264
+                log.Error("Meter Verification Test result page UpdateView fuction error", ex);
             }
         }
         /// <summary>
@@ -913,7 +913,7 @@ namespace ProLink.DeviceUI
                 headerValue[headerString] = ResourceProvider.GetString(headerString);
                 string UnitText = string.Empty;
                 string massFlowUnit = string.Empty;
-                //431863    Modifying Mass Flow Unit
+                //Modifying Mass Flow Unit
                 switch (headerString)
                 {
                     case "LiveZeroCustomer":
@@ -923,14 +923,14 @@ namespace ProLink.DeviceUI
                         if (massFlowUnit == "253")//special mass flow unit
                         {
                             string massFlowUnitStr8 = results.Contains("SpecialMassFlowUnit_Str8") && results["SpecialMassFlowUnit_Str8"].Value != null ? results["SpecialMassFlowUnit_Str8"].Value.ToString() : "0";
-                            _CSVData.Append("\"" + headerValue[headerString] + " " + massFlowUnitStr8 + "\"").Append("\t"); // 490574: MASS Units changes (Mass flow units are having the special characters and on saving in the CSV file it dosent show the unit <>)
+                            _CSVData.Append("\"" + headerValue[headerString] + " " + massFlowUnitStr8 + "\"").Append("\t"); // MASS Units changes (Mass flow units are having the special characters and on saving in the CSV file it dosent show the unit <>)
                         }
                         else
                         {
                             // An unknown or missing code (read as "0") that matches no enumeration
                             // item leaves the unit text empty.
                             UnitText = GetUnitText(massFlowUnit, "StdOrSpclMassFlowRateUnitCodeEnumeration");
-                            _CSVData.Append("\"" + headerValue[headerString] + " " + UnitText + "\"").Append("\t"); // 490574: MASS Units changes (Mass flow units are having the special characters and on saving in the CSV file it dosent show the unit <>)
+                            _CSVData.Append("\"" + headerValue[headerString] + " " + UnitText + "\"").Append("\t"); // MASS Units changes (Mass flow units are having the special characters and on saving in the CSV file it dosent show the unit <>)
                         }
                         break;
 

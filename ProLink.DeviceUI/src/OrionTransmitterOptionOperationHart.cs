@@ -31,7 +31,6 @@ namespace ProLink.DeviceUI
                 return true;
             }
 
-            //JIRA - PLII-15853
             if (DeathByStupidity() == false)
             {
                 return false;

@@ -22,7 +22,6 @@ namespace ProLink.DeviceUI
             
             //Check if there are any changed hot items
             ItemValueCollection _HotItemValueCollection = _DeviceWidget.GetHotItems();
-            //JIRA PLII-15268 - issue in HART
             ItemValueCollection hotCollection = new ItemValueCollection();
             ItemValueCollection screenHotItems = _DeviceWidget.GetHotItemsBySource("Screen");
 
@@ -53,7 +52,6 @@ namespace ProLink.DeviceUI
               return false;
           }
         
-           //PLII-15268, originally as part of JIRA - PLII-15097
 			 
             foreach (string item in _HotItemValueCollection.Select(x => x.Name))
             {
@@ -66,7 +64,6 @@ namespace ProLink.DeviceUI
                 {
                         hotCollection.Add( new ItemValue("UserEnableCM", 1));
                 }
-                    //JIRA PLII-16398
                 else if (item == "NoneButton")
                 {
                     hotCollection.Add(new ItemValue("UserEnableCM", 0));
@@ -74,7 +71,6 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {
-                    //JIRA - PLII-14983
                     bool result;
                     // Any other hot item is taken as a custody-transfer toggle. If the check item
                     // is missing from the collection, this indexer lookup runs anyway.

@@ -38,7 +38,7 @@ namespace ProLink.DeviceUI
                 return false;
             }
 
-            // code check for 4700 CSH-11492
+            // code check for 4700
             if (configFileFileName != null)
             {
                 // Limits depend on the selected type: 19 characters for type 1 and 20 for type 3
@@ -48,7 +48,7 @@ namespace ProLink.DeviceUI
                 if ((Convert.ToString(configFileFileName.Value).Length > 19 && (System.Convert.ToInt16(fileType.Value) == 1)) || //1-Backup Files
                     (Convert.ToString(configFileFileName.Value).Length > 20 && (System.Convert.ToInt16(fileType.Value) == 3)) ||  //3-Transfer files
                     (System.Convert.ToString(configFileFileName.Value).Length > 18 && (System.Convert.ToInt16(fileType.Value) == 5) && (Device.Identity.DeviceTypeCode == 0x4F || Device.Identity.DeviceTypeCode == 0x4C || Device.Identity.DeviceTypeCode == 0x52)))     //5-Matrix files
-                {//CSH-11492
+                {
                     message = _DeviceWidget.ResourceProvider.GetString("FileLengthExceedsDescription_4700C");
                 }
             }
@@ -57,7 +57,7 @@ namespace ProLink.DeviceUI
             if (configFileFileName != null && Convert.ToString(configFileFileName.Value).Length > 23)
             {
 
-                if (_DeviceWidget.Context.Device.Identity.DeviceTypeCode == 0x4E)//1600-SCH-11143
+                if (_DeviceWidget.Context.Device.Identity.DeviceTypeCode == 0x4E)//1600
                 {
                     message = _DeviceWidget.ResourceProvider.GetString("FileLengthExceedsDescription_1600");
                 }
@@ -168,7 +168,7 @@ namespace ProLink.DeviceUI
                             break;
                         case 0x4F:
                         case 0x52:
-                        case 0x4C://added 4200 CSH-11492
+                        case 0x4C://added 4200
                             // These limits count the whole name with its extension. Each one
                             // leaves 19 characters for the base name: 25 minus 6 for ".spare", 24
                             // minus 5 for ".xfer", and 26 minus 7 for ".matrix". A name between 24
@@ -185,7 +185,7 @@ namespace ProLink.DeviceUI
                             message = _DeviceWidget.ResourceProvider.GetString("FileLengthExceedsDescription");
                             break;
                     }
-                    if (isDeviceFound)//4200 CSH-11492
+                    if (isDeviceFound)//4200
                     {
                         ProLink.MessageBox.ProlinkMessageBox.Show(DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + message, DeviceIdentity.stringProvider.GetString("ProLinkIII"),
                                               ProLink.MessageBox.MessageBoxButtons.OK, System.Windows.MessageBoxImage.Exclamation);
@@ -296,7 +296,7 @@ namespace ProLink.DeviceUI
                         saveToPCConfigurationBtn.Enabled = true;
                     }
                 }
-                else//CSH-9654
+                else
                 {
                     ProLinkImageStateGrid status = widgetStatus as ProLinkImageStateGrid;
                     if (status != null)

@@ -14,7 +14,6 @@ namespace ProLink.DeviceUI
     {
         public TSeriesConfigurationMediator(string name, IDeviceWidget dataConfiguration, Core.WidgetDefinition widgetDefinition) : base(name, dataConfiguration, widgetDefinition) { }
 
-        //PLII-16633
         public override void BeforeReadItems(ItemCollection itemsToReadCollection)
         {
             base.BeforeReadItems(itemsToReadCollection);
@@ -39,7 +38,7 @@ namespace ProLink.DeviceUI
 
         public override void InitializeSubscription()
         {
-            //JIRA PLII-16003 Disabling Sensor Model for Simulation, UVP data reading
+            //Disabling Sensor Model for Simulation, UVP data reading
             if (Device.Identity.DeviceTypeCode == 24) // LNG
             {
                 // For offline data with no sensor model value yet, the item is set to the padded
@@ -57,7 +56,7 @@ namespace ProLink.DeviceUI
                 var writableSensorModelItem = _DeviceWidget.GetItem("SensorType_Model") as EnumDataItem;
                 var ComboBoxSource = this.Device.NDDADeviceConfiguration.GetEnumeration("LatestSensorModelLNGEnumeration");
 
-                    //The sensor list should be populated for LNG, ValidSensorTypeEnum -- PLII-15558:
+                    //The sensor list should be populated for LNG, ValidSensorTypeEnum
                     if ((appVersion >= 151 && Device.IsFeatureSetMatch("IsModbus Or IsModbusRTU")) 
                 || (( Device.IsFeatureSetMatch("IsSimulation Or IsOffline")) && appVersion >= 15)) 
                 {
@@ -82,13 +81,12 @@ namespace ProLink.DeviceUI
              {
                  if (Device.IsFeatureEnabled("IsHart"))
                  {
-                    //PLII-15657
                      if (Device.Identity.SoftwareRevision < 30)   
                          _DeviceWidget.HideItem("DensityFDCalibration");
                      else
                          _DeviceWidget.HideItem("DensityK3");
                  }
-                 else if (Device.Identity.SoftwareRevision < 37) //PLII-15523
+                 else if (Device.Identity.SoftwareRevision < 37)
                  {
                      _DeviceWidget.HideItem("DensityFDCalibration");
                  }
@@ -114,7 +112,6 @@ namespace ProLink.DeviceUI
             if (control != null)
             {
                 var controlValue = control as SelectControl;
-                //PLII-15795
                 if (controlValue != null)
                 {
                     controlValue.SetEditable(IsEditable);
@@ -144,7 +141,6 @@ namespace ProLink.DeviceUI
                     }
                 }
 
-            //PLII-15558:
             if (Device.Identity.DeviceTypeCode == 24)
             {
 

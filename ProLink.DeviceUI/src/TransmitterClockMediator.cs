@@ -75,7 +75,7 @@ namespace ProLink.DeviceUI
         {
             base.AfterReadItems(source, eventArgs);
 
-            // #35249: Time zones incorrectly displayed back on Transmitter Clock screen - update dropdown with local time zone in offline or sim mode only if data has not been modified
+            // Time zones incorrectly displayed back on Transmitter Clock screen - update dropdown with local time zone in offline or sim mode only if data has not been modified
             if (Device.IsFeatureEnabled("IsSimulation") || Device.IsFeatureEnabled("IsOffline"))
             {
                 // The local zone is applied only while TimeZoneChanged is still 0, so the user's

@@ -48,7 +48,6 @@ namespace ProLink.DeviceUI
 
             if (!Device.IsFeatureEnabled("IsHart")) return;
 
-            // JIRA PLII-15025
             if (Device.Identity.DeviceTypeCode == 41 || Device.Identity.DeviceTypeCode == 39 || Device.Identity.DeviceTypeCode == 37)
             {
                 // On these HART types, a write of the primary mA variable with no frequency value

@@ -37,7 +37,7 @@ namespace ProLink.DeviceUI
                 Context.Device.Read(("VolumeFlowRate"), out value);
             }
 
-            //Code Added to remove invalid format string exception refer MPI-5490
+            //Code Added to remove invalid format string exception
             double gsvVolumeFlowRate;
             // A value that does not parse leaves 0, so bad text prints as 0 instead of throwing. A
             // null read also prints as 0.
