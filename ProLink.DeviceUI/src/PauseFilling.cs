@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
             // Write True to Pause Batching
             
-            var val = (int)1;
+            var val = 1;
             // Writes 1 to PauseBatch on every device type; a write that is not good logs the
             // failure and returns false.
             if (!Device.Write("PauseBatch", val).IsGood())

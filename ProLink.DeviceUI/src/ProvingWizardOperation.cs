@@ -271,7 +271,7 @@ namespace ProLink.DeviceUI
 
                 // The DSP update rate of 100 is skipped for Gen5 devices and type code 76.
                 if (!Device.IsGen5Device && Device.Identity.DeviceTypeCode != 76
-                    && StatusCode.IsError(Device.Write("DSPBasicCalcUpdateRate", (int)100)))
+                    && StatusCode.IsError(Device.Write("DSPBasicCalcUpdateRate", 100)))
                 {
                     return false;
                 }

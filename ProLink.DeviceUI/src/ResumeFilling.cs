@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             // Write True to Resume Batching
-            var val = (int)1;
+            var val = 1;
             // Writes 1 to ResumeBatch on every device type, with no fill-type branch as in
             // StartFilling.
             if (!Device.Write("ResumeBatch", val).IsGood())

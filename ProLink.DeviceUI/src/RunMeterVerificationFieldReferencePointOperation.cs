@@ -119,7 +119,7 @@ namespace ProLink.DeviceUI
 
             // Starting the test is the single write that decides success; on failure the user sees
             // the transmitter's write-protection reason and the step returns false.
-            if (Device.Write("EnableFCFVerification", (int)mvValue) == StatusCode.Good)
+            if (Device.Write("EnableFCFVerification", mvValue) == StatusCode.Good)
             {
                 EnableDisableButtonControls("RunMeterVerificationBaseline", true);
                 _mvViewModel.IsMVFieldBaseLine = true;

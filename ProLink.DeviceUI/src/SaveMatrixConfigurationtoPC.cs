@@ -74,7 +74,7 @@ namespace ProLink.DeviceUI
                         status = Device.Write("ConfigFileFileName", configFile.Name);
                         status = _ConfigWindow.WriteConfigurationFile(configFile.Extension);
                         if (status == StatusCode.Good) {
-                            status = Device.Write("SaveConfigFile", (int)1);
+                            status = Device.Write("SaveConfigFile", 1);
                             if (StatusCode.IsGood(status) && StatusCode.IsGood(status))
                             {
                                 int status1 = 0;

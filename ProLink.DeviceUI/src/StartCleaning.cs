@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
             // Write True to Start Cleaning
             
-            var val = (int)1;
+            var val = 1;
             // StartStopCleaningOperation is one shared item: 1 starts cleaning and StopCleaning
             // writes 0.
             if (!Device.Write("StartStopCleaningOperation", val).IsGood())

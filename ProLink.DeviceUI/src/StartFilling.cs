@@ -21,7 +21,7 @@ namespace ProLink.DeviceUI
         public override bool Execute()
         {
             // Write True to Start Batching
-            var val = (int)1;
+            var val = 1;
             var result = StatusCode.Good;
 
             // Fill-type devices (70, 71, 72, 78, 79) have their own StartFill item; all other

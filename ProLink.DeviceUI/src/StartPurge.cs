@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
             // Write True to Start the clear cycle
             
-            var val = (int)1;
+            var val = 1;
             // StartStopClearCycle is one shared item: 1 starts the purge and StopPurge writes 0 to
             // stop it.
             if (!Device.Write("StartStopClearCycle", val).IsGood())

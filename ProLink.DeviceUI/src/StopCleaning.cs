@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
             // Write False to Stop Cleaning
             
-            var val = (int)0;
+            var val = 0;
             // Writing 0 to the shared StartStopCleaningOperation item ends the cleaning that
             // StartCleaning began with 1.
             if (!Device.Write("StartStopCleaningOperation", val).IsGood())

@@ -20,7 +20,7 @@ namespace ProLink.DeviceUI
 
         public override bool Execute()
         {
-            var val = (int)0;
+            var val = 0;
             var result = StatusCode.Good; ;
 
             // Fill-type devices end a fill by writing 1 to EndFill; all others stop by writing 0

@@ -22,7 +22,7 @@ namespace ProLink.DeviceUI
         {
             // Write False to Stop the clear cycle
             
-            var val = (int)0;
+            var val = 0;
             // Writing 0 to the shared StartStopClearCycle item stops the purge that StartPurge
             // began with 1.
             if (!Device.Write("StartStopClearCycle", val).IsGood())

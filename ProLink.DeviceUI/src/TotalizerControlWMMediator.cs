@@ -150,23 +150,23 @@ namespace ProLink.DeviceUI
                 {
                     case "0":
                         WriteDisplayTotalizerReset(false);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)0);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)0);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 0);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 0);
                         break;
                     case "1":
                         WriteDisplayTotalizerReset(true);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)1);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)0);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 1);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 0);
                         break;
                     case "2":
                         WriteDisplayTotalizerReset(false);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)0);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)1);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 0);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 1);
                         break;
                     case "3":
                         WriteDisplayTotalizerReset(true);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)1);
-                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)1);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 1);
+                        _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 1);
                         break;
                 }
             }
@@ -184,23 +184,23 @@ namespace ProLink.DeviceUI
             {
                 case "0":
                     WriteDisplayTotalizerReset(false);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)0);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)0);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 0);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 0);
                     break;
                 case "1":
                     WriteDisplayTotalizerReset(true);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)1);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)0);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 1);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 0);
                     break;
                 case "2":
                     WriteDisplayTotalizerReset(false);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)0);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)1);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 0);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 1);
                     break;
                 case "3":
                     WriteDisplayTotalizerReset(true);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", (int)1);
-                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", (int)1);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetCT", 1);
+                    _DeviceWidget.SetValue("EnableDisplayTotalizerResetViaDigitalcommunication", 1);
                     break;
             }
             _DeviceWidget.ClearAllHotItems();       

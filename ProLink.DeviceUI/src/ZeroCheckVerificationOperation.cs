@@ -86,7 +86,7 @@ namespace ProLink.DeviceUI
                 DeviceDataConfiguration = currentWidget;
                 progressBar = DeviceDataConfiguration.GetControl("ZeroCheckProgressBar");
                 _ProLinkProgressBar = progressBar as ProLinkProgressBar;
-                _ProLinkProgressBar.UpdateProgressBarValue((int)0);
+                _ProLinkProgressBar.UpdateProgressBarValue(0);
                 DeviceDataConfiguration.SetValue("ZeroCheckVerificationStatus", true);
 
                 try
@@ -308,7 +308,7 @@ namespace ProLink.DeviceUI
                     // over about 10 seconds.
                     for (int i = 0; i <= 100; i += 5)
                     {
-                        _ProLinkProgressBar.UpdateProgressBarValue((int)i);
+                        _ProLinkProgressBar.UpdateProgressBarValue(i);
                         Thread.Sleep(500);
                     }
                 }
@@ -1637,7 +1637,7 @@ namespace ProLink.DeviceUI
         public void StopZeroCalibration()
         {
             DeviceDataConfiguration.EnableControl(_StatusControl);
-            _ProLinkProgressBar.UpdateProgressBarValue((int)0);
+            _ProLinkProgressBar.UpdateProgressBarValue(0);
             DeviceDataConfiguration.PublishState("EnableState");
             // The view-report button stays enabled only if an earlier run set a last-run time.
             if (Device.ZeroVerificationSettings.ZVRLastRunTime != default(DateTime))
