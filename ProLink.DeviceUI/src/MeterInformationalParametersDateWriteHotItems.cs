@@ -70,8 +70,7 @@ namespace ProLink.DeviceUI
 				}
 			}
 			// Padding must happen before this call so that the padded values are the ones written.
-			bool result = await base.ExecuteAsync();
-			return result;
+			return await base.ExecuteAsync();
 		}
 
 		/// <summary>

@@ -67,8 +67,7 @@ namespace ProLink.DeviceUI
         {
             // No fallback or range check is applied here. The code is returned exactly as the
             // meter reports it.
-            int DensityUnitCode = Device.ReadValue<int>("DensityUnitCode");
-            return DensityUnitCode;
+            return Device.ReadValue<int>("DensityUnitCode");
         }
 
         /// <summary>
@@ -77,8 +76,7 @@ namespace ProLink.DeviceUI
         /// <returns>refence temperature.</returns>
         public double GetRefTemp()
         {
-            double dvalue = Device.ReadValue<double>("APIReferenceTemp");
-            return dvalue;
+            return Device.ReadValue<double>("APIReferenceTemp");
         }
         /// <summary>
         /// This function reads the Temperature unit code.

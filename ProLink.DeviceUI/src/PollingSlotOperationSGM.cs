@@ -42,56 +42,47 @@ namespace ProLink.DeviceUI
 
             if (pressureValue != null && pressureValue.IsHot)
             {
-                bool result = await PollingSlotFinder(pressureValue);
-                return result;
+                return await PollingSlotFinder(pressureValue);
             }
 
             if (tempValue != null && tempValue.IsHot)
             {
-                bool result = await PollingSlotFinder(tempValue);
-                return result;
+                return await PollingSlotFinder(tempValue);
             }
 
             if (CO2Value != null && CO2Value.IsHot)
             {
-                bool result = await PollingSlotFinder(CO2Value);
-                return result;
+                return await PollingSlotFinder(CO2Value);
             }
 
             if (PercentN2Value != null && PercentN2Value.IsHot)
             {
-                bool result = await PollingSlotFinder(PercentN2Value);
-                return result;
+                return await PollingSlotFinder(PercentN2Value);
             }
 
             if (PercentH2Value != null && PercentH2Value.IsHot)
             {
-                bool result = await PollingSlotFinder(PercentH2Value);
-                return result;
+                return await PollingSlotFinder(PercentH2Value);
             }
 
             if (PercentCOValue != null && PercentCOValue.IsHot)
             {
-                bool result = await PollingSlotFinder(PercentCOValue);
-                return result;
+                return await PollingSlotFinder(PercentCOValue);
             }
 
             if (MassFlowValue != null && MassFlowValue.IsHot)
             {
-                bool result = await PollingSlotFinder(MassFlowValue);
-                return result;
+                return await PollingSlotFinder(MassFlowValue);
             }
 
             if (VolumeFlowValue != null && VolumeFlowValue.IsHot)
             {
-                bool result = await PollingSlotFinder(VolumeFlowValue);
-                return result;
+                return await PollingSlotFinder(VolumeFlowValue);
             }
 
             if (DensityValue != null && DensityValue.IsHot)
             {
-                bool result = await PollingSlotFinder(DensityValue);
-                return result;
+                return await PollingSlotFinder(DensityValue);
             }
 
             return true;

@@ -253,8 +253,7 @@ namespace ProLink.DeviceUI
                 object newValue;
 
                 LanguageNeutralConvertor.ConvertValueToNativeType(item.DataType, Value, out newValue);
-                string formatted = Context.Device.GetFormatter(item.Formatter).Format(newValue, "");
-                return formatted;
+                return Context.Device.GetFormatter(item.Formatter).Format(newValue, "");
             }
             else
                 return Convert.ToString(Value, Info);
