@@ -536,7 +536,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 1;
+            int selectedItem = (int)PrinterConfigCode.ProcessMonitor;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -546,7 +546,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 2;
+            int selectedItem = (int)PrinterConfigCode.BatchTicket;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -556,7 +556,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 4;
+            int selectedItem = (int)PrinterConfigCode.AllConfigurationData;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -566,7 +566,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 8;
+            int selectedItem = (int)PrinterConfigCode.AlarmHistory;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -576,7 +576,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 16;
+            int selectedItem = (int)PrinterConfigCode.ActiveAlarmLog;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -586,7 +586,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 32;
+            int selectedItem = (int)PrinterConfigCode.AuditTrailEventLog;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -596,7 +596,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 64;
+            int selectedItem = (int)PrinterConfigCode.EnablePrinterTest;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -606,7 +606,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 128;
+            int selectedItem = (int)PrinterConfigCode.MonitorScreen1;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -616,7 +616,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 256;
+            int selectedItem = (int)PrinterConfigCode.MonitorScreen2;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -626,7 +626,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 512;
+            int selectedItem = (int)PrinterConfigCode.MonitorScreen3;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -636,7 +636,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 1024;
+            int selectedItem = (int)PrinterConfigCode.MonitorScreen4;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -646,7 +646,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 2048;
+            int selectedItem = (int)PrinterConfigCode.MonitorScreen5;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
@@ -656,7 +656,7 @@ namespace ProLink.DeviceUI
         public override PrintItem GetPrintableItem()
         {
             int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
-            int selectedItem = 32768;
+            int selectedItem = (int)PrinterConfigCode.AlarmEventLog;
             Value = (selectedItem & temp) == selectedItem;
             return base.GetPrintableItem();
         }
