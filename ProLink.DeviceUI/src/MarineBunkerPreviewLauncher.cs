@@ -245,24 +245,24 @@ namespace ProLink.DeviceUI
                 if (deviceValues.Contains("HeaderLine1_Str22"))
                 {
                     ItemValue deviceValue = deviceValues["HeaderLine1_Str22"];
-                    string temp = String.Empty;
+                    string headerText = String.Empty;
 
                     if (deviceValue != null && deviceValue.Value != null)
                     {
-                        temp = deviceValue.Value.ToString();
+                        headerText = deviceValue.Value.ToString();
                     }
-                    title.Add("Header1", temp.Trim());
+                    title.Add("Header1", headerText.Trim());
                 }
                 if (deviceValues.Contains("HeaderLine2_Str22"))
                 {
                     ItemValue deviceValue = deviceValues["HeaderLine2_Str22"];
-                    string temp = String.Empty;
+                    string headerText = String.Empty;
 
                     if (deviceValue != null && deviceValue.Value != null)
                     {
-                        temp = deviceValue.Value.ToString();
+                        headerText = deviceValue.Value.ToString();
                     }
-                    title.Add("Header2", temp.Trim());
+                    title.Add("Header2", headerText.Trim());
                 }
 
                 return title;

@@ -535,9 +535,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.ProcessMonitor;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -545,9 +545,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.BatchTicket;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -555,9 +555,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.AllConfigurationData;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -565,9 +565,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.AlarmHistory;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -575,9 +575,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.ActiveAlarmLog;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -585,9 +585,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.AuditTrailEventLog;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -595,9 +595,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.EnablePrinterTest;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -605,9 +605,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.MonitorScreen1;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -615,9 +615,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.MonitorScreen2;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -625,9 +625,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.MonitorScreen3;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -635,9 +635,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.MonitorScreen4;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -645,9 +645,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.MonitorScreen5;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }
@@ -655,9 +655,9 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            int temp = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
+            int printRequestConfigFlags = Context.Device.ReadValue<int>("DIPrintRequestConfigFlags");
             int selectedItem = (int)PrinterConfigCode.AlarmEventLog;
-            Value = (selectedItem & temp) == selectedItem;
+            Value = (selectedItem & printRequestConfigFlags) == selectedItem;
             return base.GetPrintableItem();
         }
     }

@@ -379,16 +379,16 @@ namespace ProLink.DeviceUI
             var processFluidMaX = _DeviceWidget.GetItem("ProveByCodeUnit");
             if (processFluidMaX != null && processFluidMaX.Value != null)
             {
-                int temp = 0;
+                int proveByCodeUnit = 0;
                 // A non-numeric value parses as 0, which is not a map key, so no label is set.
-                int.TryParse(processFluidMaX.Value.ToString(),out temp);
-                if (m_mapUnitTimeConvFactor.ContainsKey(temp))
+                int.TryParse(processFluidMaX.Value.ToString(),out proveByCodeUnit);
+                if (m_mapUnitTimeConvFactor.ContainsKey(proveByCodeUnit))
                 {
                    
 
                     if (_DeviceWidget.GetItem("ProvingPulses") != null)
                     {
-                        String final = StringProvider.GetString("PulsePer") + " " + StringProvider.GetString(m_mapUnitTimeConvFactor[temp]);
+                        String final = StringProvider.GetString("PulsePer") + " " + StringProvider.GetString(m_mapUnitTimeConvFactor[proveByCodeUnit]);
                         var txt = _DeviceWidget.GetControl("ProvingPulses");
                         if (txt is TextControl)
                         {
@@ -397,7 +397,7 @@ namespace ProLink.DeviceUI
                         }
                     }
                 }
-                else if(temp == 253 || temp == 255)
+                else if(proveByCodeUnit == 253 || proveByCodeUnit == 255)
                 {
                     DataItemDefinition DDdata = null;
                     if (provingFor.CurrentEnumDataValue != null)

@@ -466,8 +466,8 @@ namespace ProLink.DeviceUI
         {
             Bitmap bitmap = new Bitmap(control.Width, control.Height);
             control.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
-            Bitmap test = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
-            test.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\RFMVReportChart.png");
+            Bitmap bitmapCopy = new Bitmap(bitmap, bitmap.Width, bitmap.Height);
+            bitmapCopy.Save(ProLink.Core.Util.ProLinkPath.ApplicationPath + "\\RFMVReportChart.png");
         }
 
         /// <summary>
