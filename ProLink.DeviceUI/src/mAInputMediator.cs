@@ -77,28 +77,22 @@ namespace ProLink.DeviceUI
             DataItemDefinition ptmpDataItemDefinition = null;
             IProLinkStatusControl cmd_Base = _DeviceWidget.GetControl("MAOutputFlashMessage") as IProLinkStatusControl;
 
-            #region fogbugz #162169
             // Shown here on every pass because selecting source 251 hides it.
             if (cmd_Base != null)
                 cmd_Base.Visible = true;
-            #endregion
 
             if (this._DeviceWidget.GetValue<int>("MilliampInputSource") == 53)
             {
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("External_PressureInput");
                 if (Convert.ToBoolean(_DeviceWidget.GetItem("EnableCoriolisPressureComp").Value) == true)
                 {
-                    #region fogbugz #162169
                     if (cmd_Base != null)
                         cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                    #endregion
                 }
                 else
                 {
-                    #region fogbugz #162169
                     if (cmd_Base != null)
                         cmd_Base.SetStatus("MAOutputPressureFlashMessage");
-                    #endregion 
                 }
             }
             else if (this._DeviceWidget.GetValue<int>("MilliampInputSource") == 55)
@@ -106,17 +100,13 @@ namespace ProLink.DeviceUI
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("ExternalTemperatureInput");
                 if (Convert.ToBoolean(_DeviceWidget.GetItem("EnableUseExternalTempForCalcs").Value) == true)
                 {
-                    #region fogbugz #162169
                     if (cmd_Base != null)
                         cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                    #endregion
                 }
                 else
                 {
-                    #region fogbugz #162169
                     if (cmd_Base != null)
                         cmd_Base.SetStatus("MAOutputTemperatureFlashMessage");
-                    #endregion
                 }
             }
 
@@ -124,39 +114,31 @@ namespace ProLink.DeviceUI
             {
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("LoopCurrent");
 
-                #region fogbugz #162169
                 if (cmd_Base != null)
                     cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                #endregion
             }
 
             if (this._DeviceWidget.GetValue<int>("MilliampInputSource") == 74)
             {
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("WaterCutAtLine");
 
-                #region fogbugz #162169
                 if (cmd_Base != null)
                     cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                #endregion
             }
 
             if (this._DeviceWidget.GetValue<int>("MilliampInputSource") == 157)
             {
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("DEN_SuperiorCalrificVal");
-                #region fogbugz #162169
                 if (cmd_Base != null)
                     cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                #endregion
             }
 
             if (this._DeviceWidget.GetValue<int>("MilliampInputSource") == 193)
             {
                 ptmpDataItemDefinition = this.Device.GetDataItemDefinition("ExternalDensity");
 
-                #region fogbugz #162169
                 if (cmd_Base != null)
                     cmd_Base.SetStatus("MAOutputNoneFlashMessage");
-                #endregion
             }
 
             if (ptmpDataItemDefinition != null)
@@ -270,10 +252,8 @@ namespace ProLink.DeviceUI
                         _DeviceWidget.HideGroup("RangeValues");
                         _DeviceWidget.ShowOrHideItems(false, new string[] { "PressureUnitCode", "TemperatureUnitCode" });
 
-                        #region fogbugz #162169
                         if (cmd_Base != null)
                             cmd_Base.Visible = false;
-                        #endregion
 
                         break;
 
