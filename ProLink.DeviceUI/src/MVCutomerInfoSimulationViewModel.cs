@@ -59,7 +59,7 @@ namespace ProLink.DeviceUI
         {
             // 3700 devices expose the serial under the UINT32 variable name; other devices use the
             // plain name. Both are read as strings.
-            _SensorSerialNumber = _Device.Identity.DeviceTypeCode == (int)DeviceType.DTgeneric3700 ? _Device.ReadValue<string>("SensorSerialNumber_UINT32") : _Device.ReadValue<string>("SensorSerialNumber");
+            _SensorSerialNumber = _Device.Identity.DeviceTypeCode == DeviceType.DTgeneric3700 ? _Device.ReadValue<string>("SensorSerialNumber_UINT32") : _Device.ReadValue<string>("SensorSerialNumber");
             View.SetSensorSerialNumber(_SensorSerialNumber);
             Group masterVars = _Device.GetGroup("MVMasterVars");
             // Without the group, the serial number is already shown, but the sensor model is

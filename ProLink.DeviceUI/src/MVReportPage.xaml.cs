@@ -436,54 +436,54 @@ namespace ProLink.DeviceUI
             // its check, since x & 0 is always 0.
             switch (deviceType)
             {                
-                case (int)DeviceType.ModelELTMA800:
+                case DeviceType.ModelELTMA800:
                     AssignValues_800ECP();
                     break;
-                case (int)DeviceType.ModelELTMA1500:
+                case DeviceType.ModelELTMA1500:
                     AssignValues_1500();
                     break;
-                case (int)DeviceType.ModelELTMA1700:
-                case (int)DeviceType.ModelELTMA1500FRP:
+                case DeviceType.ModelELTMA1700:
+                case DeviceType.ModelELTMA1500FRP:
                     AssignValues_1700();
                     break;                
-                case (int)DeviceType.ModelELTMA2500:
-                case (int)DeviceType.ModelELTMA2700:
-                case (int)DeviceType.ModelELTMA2500FRP:
-                case (int)DeviceType.LF2XO:
+                case DeviceType.ModelELTMA2500:
+                case DeviceType.ModelELTMA2700:
+                case DeviceType.ModelELTMA2500FRP:
+                case DeviceType.LF2XO:
                     AssignValues_2700_2500();
                     break;
-                case (int)DeviceType.ModelELTMA2400A:
+                case DeviceType.ModelELTMA2400A:
                     AssignValues_2400A();
                     break;
-                case (int)DeviceType.ModelELTMA2400N:
-                case (int)DeviceType.ModelELTMA2400P:
+                case DeviceType.ModelELTMA2400N:
+                case DeviceType.ModelELTMA2400P:
                     AssignValues_2400_DN_P();
                     break;               
-                case (int)DeviceType.ModelELTMA2700F:
-                case (int)DeviceType.ModelELTMA2700P:
+                case DeviceType.ModelELTMA2700F:
+                case DeviceType.ModelELTMA2700P:
                     AssignValues_2700_F_P();
                     break;
-                case (int)DeviceType.Model5700IS:
-                case (int)DeviceType.ModelGen5FIP:
-                case (int)DeviceType.ModelELTMA2500FRPLEGACY:
-                case (int)DeviceType.ModelGen5FRP:
-                case (int)DeviceType.ModeEcoMassELTM00800:
+                case DeviceType.Model5700IS:
+                case DeviceType.ModelGen5FIP:
+                case DeviceType.ModelELTMA2500FRPLEGACY:
+                case DeviceType.ModelGen5FRP:
+                case DeviceType.ModeEcoMassELTM00800:
                     // AssignValues_gen5 sets only cmpTcndtnWrd5 and cmpOthr5590, and
                     // AssignSimilarValues5700_E_F does not touch either, so both values survive
                     // the second call.
                     AssignValues_gen5();
                     AssignSimilarValues5700_E_F();
                     break;
-                case (int)DeviceType.Model5700Fieldbus:
-                case (int)DeviceType.Model5700Profibus:
+                case DeviceType.Model5700Fieldbus:
+                case DeviceType.Model5700Profibus:
                     // The order matters here: the shared 5700 values are loaded first, then
                     // AssignValues_5700F overwrites cmpT422 and cmpOthr420 with its own values.
                     AssignSimilarValues5700_E_F();
                     AssignValues_5700F();
                     break;
 
-                case (int)DeviceType.Model5700Ethernet:
-                case (int)DeviceType.ModelELTMA1600Ethernet:
+                case DeviceType.Model5700Ethernet:
+                case DeviceType.ModelELTMA1600Ethernet:
                     // The shared 5700 values are loaded first; AssignValues_5700E then adds
                     // cmpOthr5590, which the shared set leaves at 0.
                     AssignSimilarValues5700_E_F();
@@ -1055,7 +1055,7 @@ namespace ProLink.DeviceUI
 
             // Gen5-family types use a different set of status-byte masks from all other devices. A
             // mask of 0 (cmpSenstatus1 here) turns that byte's check off.
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700IS || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelGen5FIP || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2500FRPLEGACY || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModeEcoMassELTM00800)
+            if (_Device.Identity.DeviceTypeCode == DeviceType.Model5700IS || _Device.Identity.DeviceTypeCode == DeviceType.ModelGen5FIP || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA2500FRPLEGACY || _Device.Identity.DeviceTypeCode == DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == DeviceType.ModeEcoMassELTM00800)
             {
                 cmpSenstatus0 = 8;
                 cmpSenstatus2 = 3;
@@ -1632,9 +1632,9 @@ namespace ProLink.DeviceUI
                         - ModelELTMA2400P
                         All other devices read the core processor revision from Model700SoftwareRevision.
                      */
-                    if (((Device)_Device).Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400A
-                        || ((Device)_Device).Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400N
-                        || ((Device)_Device).Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400P)
+                    if (((Device)_Device).Identity.DeviceTypeCode == DeviceType.ModelELTMA2400A
+                        || ((Device)_Device).Identity.DeviceTypeCode == DeviceType.ModelELTMA2400N
+                        || ((Device)_Device).Identity.DeviceTypeCode == DeviceType.ModelELTMA2400P)
                     {
                         coreprocessorRevision = GetData("TransmitterSoftwareVersionNumber");
                     }
@@ -1706,7 +1706,7 @@ namespace ProLink.DeviceUI
 
                     // The FRP legacy model reads its as-left values from the DB_FRF registers, not
                     // the SMV meter-factor registers.
-                    if (((Device)_Device).Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2500FRPLEGACY)
+                    if (((Device)_Device).Identity.DeviceTypeCode == DeviceType.ModelELTMA2500FRPLEGACY)
                     {
                         AsLeftLPO = GetData("DB_FRF_LPO_WATER_STIFF");
                         SetReportDatasourceFromValue(AsLeftLPO, "AsLeftInletStiffnessFactor", "", ref _FieldReferencePoint);
@@ -2079,16 +2079,16 @@ namespace ProLink.DeviceUI
                     _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("OtherAlarms"), DataValue = TestOtherAlrms() });
                     // The SD-card row appears for Gen5, Gen5 FRP and the ELTM00800 type, but never
                     // for ELTMA1600 Ethernet.
-                    if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModeEcoMassELTM00800)
+                    if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == DeviceType.ModeEcoMassELTM00800)
                     {
-                        if (_Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA1600Ethernet) _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SDCardStatus"), DataValue = TestSDCardStatus() });
+                        if (_Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA1600Ethernet) _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SDCardStatus"), DataValue = TestSDCardStatus() });
                     }
                     if (_Device.IsGen5Device || _Device.IsFRPDevice)
                     {
                         _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("Multiphase_Severity"), DataValue = TestMultiPhase() });
                         // The FRP legacy model gets the multiphase row but not the flow-range row,
                         // in line with HideFlowRangeTable in GetRecommendationAction.
-                        if (_Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA2500FRPLEGACY) _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("MCFlowRange"), DataValue = TestFlowRange() });
+                        if (_Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA2500FRPLEGACY) _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("MCFlowRange"), DataValue = TestFlowRange() });
                     }
 
                     _ConfigZeroChanges.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CalibrationCoefficientsAudit"), DataValue = ResourceProvider.GetString(configChangedAlarm) });
@@ -2846,28 +2846,28 @@ namespace ProLink.DeviceUI
             string _Model = string.Empty;
             switch (_Device.Identity.DeviceTypeCode)
             {
-                case (int)DeviceType.Model5700IS:
+                case DeviceType.Model5700IS:
                     _Model += ResourceProvider.GetString("Gen5Meter");
                     break;
-                case (int)DeviceType.Model5700Ethernet:
+                case DeviceType.Model5700Ethernet:
                     _Model += ResourceProvider.GetString("5700Ethernet");
                     break;
-                case (int)DeviceType.Model5700Fieldbus:
+                case DeviceType.Model5700Fieldbus:
                     _Model += ResourceProvider.GetString("5700Fieldbus");
                     break;
-                case (int)DeviceType.ModelGen5FIP:
+                case DeviceType.ModelGen5FIP:
                     _Model += ResourceProvider.GetString("5700IS");
                     break;
-                case (int)DeviceType.Model5700Profibus:
+                case DeviceType.Model5700Profibus:
                     _Model += ResourceProvider.GetString("5700Profibus");
                     break;
-                case (int)DeviceType.ModelELTMA1600Ethernet:
+                case DeviceType.ModelELTMA1600Ethernet:
                     _Model += ResourceProvider.GetString("1600Ethernet");
                     break;
-                case (int)DeviceType.ModelGen5FRP:
+                case DeviceType.ModelGen5FRP:
                     _Model += ResourceProvider.GetString("4700Device");
                     break;
-                case (int)DeviceType.ModeEcoMassELTM00800:
+                case DeviceType.ModeEcoMassELTM00800:
                     _Model += ResourceProvider.GetString("1600CDevice");
                     break;
                 default:
@@ -2875,10 +2875,10 @@ namespace ProLink.DeviceUI
                     break;
 
             }
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700Profibus
-                || _Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700Fieldbus
-                || _Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700Ethernet
-                || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA1600Ethernet)
+            if (_Device.Identity.DeviceTypeCode == DeviceType.Model5700Profibus
+                || _Device.Identity.DeviceTypeCode == DeviceType.Model5700Fieldbus
+                || _Device.Identity.DeviceTypeCode == DeviceType.Model5700Ethernet
+                || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA1600Ethernet)
             {
                 _DeviceIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("TransmitterTag"), DataValue = _Device.ReadValue<string>("FieldbusTag") });
             }
@@ -2887,7 +2887,7 @@ namespace ProLink.DeviceUI
                 _DeviceIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("TransmitterTag"), DataValue = _Device.ReadValue<string>("Tag_Str8") });
             }
             _DeviceIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("TransModel"), DataValue = _Model });
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA800)
+            if (_Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA800)
             {
                 _DeviceIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("TranSerialNum"), DataValue = _Device.ReadValue<string>("FinalAssemblyNumber_Int32") });
             }
@@ -2897,8 +2897,8 @@ namespace ProLink.DeviceUI
             }
 
             _ReportDatas.TagKey = ResourceProvider.GetString("TransmitterTag");
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700Profibus
-                || _Device.Identity.DeviceTypeCode == (int)DeviceType.Model5700Fieldbus)
+            if (_Device.Identity.DeviceTypeCode == DeviceType.Model5700Profibus
+                || _Device.Identity.DeviceTypeCode == DeviceType.Model5700Fieldbus)
             {
                 _ReportDatas.TagValue = _Device.ReadValue<string>("FieldbusTag");
             }
@@ -2909,7 +2909,7 @@ namespace ProLink.DeviceUI
             _ReportDatas.ModelKey = ResourceProvider.GetString("TransModel");
             _ReportDatas.ModelValue = _Model;
             _ReportDatas.TransSerialNumberKey = ResourceProvider.GetString("TranSerialNum");
-            _ReportDatas.TransSerialNumberValue = _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA800 ? _Device.ReadValue<string>("FinalAssemblyNumber_Int32") : _Device.ReadValue<string>("FinalAssemblyNumber");
+            _ReportDatas.TransSerialNumberValue = _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA800 ? _Device.ReadValue<string>("FinalAssemblyNumber_Int32") : _Device.ReadValue<string>("FinalAssemblyNumber");
             _ReportDatas.CPUniqeIDKey = ResourceProvider.GetString("CPUniqueID");
             _ReportDatas.CPUniqeIDValue = _Device.ReadValue<string>("700HartDevID_Int32");
 
@@ -2921,7 +2921,7 @@ namespace ProLink.DeviceUI
             }
 
             _SensorIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SensorModel"), DataValue = ResourceProvider.GetString("Simulation_Connection") });
-            if(_Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA800)
+            if(_Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA800)
             {
                 _SensorIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SensorSerialNum"), DataValue = _Device.ReadValue<string>("SensorSerialNumber_UINT32") });
             }
@@ -2932,7 +2932,7 @@ namespace ProLink.DeviceUI
             _ReportDatas.SensorModelKey = ResourceProvider.GetString("SensorModel");
             _ReportDatas.SensorModelValue = ResourceProvider.GetString("Simulation_Connection");
             _ReportDatas.SensorSerialNumberKey = ResourceProvider.GetString("SensorSerialNum");
-            _ReportDatas.SensorSerialNumberValue = _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA800 ? _Device.ReadValue<string>("SensorSerialNumber_UINT32") : _Device.ReadValue<string>("SensorSerialNumber");
+            _ReportDatas.SensorSerialNumberValue = _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA800 ? _Device.ReadValue<string>("SensorSerialNumber_UINT32") : _Device.ReadValue<string>("SensorSerialNumber");
             if (formatReport == "NewSmvReport" || IsMCSupported)
             {
                 _SensorIdentification.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CPUniqueID"), DataValue = _Device.ReadValue<string>("700HartDevID_Int32") });
@@ -2949,7 +2949,7 @@ namespace ProLink.DeviceUI
                 string coreprocessorRevision = string.Empty;
                 coreprocessorRevision = GetCPRevision();
                 _VersionInformations.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("TransmitterRevision"), DataValue = TransmitterRevision });
-                if (!string.IsNullOrWhiteSpace(coreprocessorRevision) && coreprocessorRevision != null && _Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA800)
+                if (!string.IsNullOrWhiteSpace(coreprocessorRevision) && coreprocessorRevision != null && _Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA800)
                 {
                     _VersionInformations.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CoreProcessorRev"), DataValue = coreprocessorRevision });
                 }
@@ -3003,7 +3003,7 @@ namespace ProLink.DeviceUI
                     AsFoundRPO = GetData("SMVRPOMeterFactorAsFound");
                     SetReportDatasourceFromValue(AsFoundRPO, "AsFoundOutletStiffnessFactor", "", ref _FieldReferencePoint);
 
-                    if (((Device)_Device).Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2500FRPLEGACY)
+                    if (((Device)_Device).Identity.DeviceTypeCode == DeviceType.ModelELTMA2500FRPLEGACY)
                     {
                         AsLeftLPO = GetData("DB_FRF_LPO_WATER_STIFF");
                         SetReportDatasourceFromValue(AsLeftLPO, "AsLeftInletStiffnessFactor", "", ref _FieldReferencePoint);
@@ -3269,14 +3269,14 @@ namespace ProLink.DeviceUI
                     _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("UserConfigCriticalAlarms"), DataValue = TestCritical() });
                     _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("MaintenanceAlarms"), DataValue = TestMaintenance() });
                     _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("OtherAlarms"), DataValue = TestOtherAlrms() });
-                    if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModeEcoMassELTM00800)
+                    if (_Device.IsGen5Device || _Device.Identity.DeviceTypeCode == DeviceType.ModelGen5FRP || _Device.Identity.DeviceTypeCode == DeviceType.ModeEcoMassELTM00800)
                     {
-                        if (_Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA1600Ethernet) _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SDCardStatus"), DataValue = TestSDCardStatus() });
+                        if (_Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA1600Ethernet) _PassOrFailResults.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("SDCardStatus"), DataValue = TestSDCardStatus() });
                     }
                     if (_Device.IsGen5Device || _Device.IsFRPDevice)
                     {
                         _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("Multiphase_Severity"), DataValue = TestMultiPhase() });
-                        if (_Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA2500FRPLEGACY) _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("MCFlowRange"), DataValue = TestFlowRange() });
+                        if (_Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA2500FRPLEGACY) _ProcessEffect.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("MCFlowRange"), DataValue = TestFlowRange() });
                     }
                     _ConfigZeroChanges.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("CalibrationCoefficientsAudit"), DataValue = ResourceProvider.GetString(configChangedAlarm) });
                     _ConfigZeroChanges.Add(new DataDictionary() { DataKey = ResourceProvider.GetString("ZeroAudit"), DataValue = ResourceProvider.GetString(zeroChangedAlarm) });
@@ -3419,7 +3419,7 @@ namespace ProLink.DeviceUI
             // 800 and 2400 family devices read their core-processor revision from the transmitter
             // version register with a three-decimal formatter. Gen5/FRP and the rest use
             // Model700SoftwareRevision with two-decimal formatters.
-            if (_Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA800 || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400A || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400Standardui || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400N || _Device.Identity.DeviceTypeCode == (int)DeviceType.ModelELTMA2400P)
+            if (_Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA800 || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA2400A || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA2400Standardui || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA2400N || _Device.Identity.DeviceTypeCode == DeviceType.ModelELTMA2400P)
             {
                 tagName = "TransmitterSoftwareVersionNumber";
                 cpformatter = _Device.GetFormatter("ThreeDecimalVersionFormatter");
@@ -3688,7 +3688,7 @@ namespace ProLink.DeviceUI
             // Gen5/FRP except FRP legacy.
             string hideSingle = _Device.IsGen5Device || _Device.IsFRPDevice ? "false" : "true";
             string hideFRP = _Device.IsFRPDevice || _Device.IsFRPLegacyDevice ? "false" : "true";
-            string hideFlowRange = (_Device.IsGen5Device || _Device.IsFRPDevice) && _Device.Identity.DeviceTypeCode != (int)DeviceType.ModelELTMA2500FRPLEGACY ? "false" : "true";
+            string hideFlowRange = (_Device.IsGen5Device || _Device.IsFRPDevice) && _Device.Identity.DeviceTypeCode != DeviceType.ModelELTMA2500FRPLEGACY ? "false" : "true";
 
             RptViewer.LocalReport.SetParameters(new ReportParameter("HideFlowRangeTable", hideFlowRange));
             RptViewer.LocalReport.SetParameters(new ReportParameter("HideFlowMultiphaseTable", hideSingle));

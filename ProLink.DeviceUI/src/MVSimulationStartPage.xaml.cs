@@ -62,7 +62,7 @@ namespace ProLink.DeviceUI
 
             // The hard cast throws InvalidCastException if context.Device is not a Core.Device.
             // Is4200 later hides the continue-measuring option on Loaded.
-            if (((Core.Device)context.Device).Identity.DeviceTypeCode == (int)DeviceType.DTgeneric4200)
+            if (((Core.Device)context.Device).Identity.DeviceTypeCode == DeviceType.DTgeneric4200)
                 Is4200 = true;
 
             // _stringProvider stays null without a container, and ApplyLabel dereferences it

@@ -373,7 +373,7 @@ namespace ProLink.DeviceUI
             _IsOnlineSupported = _MVDeviceData.IsOnlineSupported;
             _IsMeterVerificationLicensed = Device.IsFeatureEnabled("IsMeterVerificationFeatureLicensed");
             _IsMeterVerify = Device.IsFeatureEnabled("MeterVerify");
-            if (Device.Identity.DeviceTypeCode == (int)DeviceType.at410MeterDevice)
+            if (Device.Identity.DeviceTypeCode == DeviceType.at410MeterDevice)
             {
                 if (Device.IsFeatureEnabled("IsMeterVerificationCoilEnabled"))
                 {
@@ -410,7 +410,7 @@ namespace ProLink.DeviceUI
             IsBackEnabled = true;
             SubscribeGroup();
 
-            if (Context.Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700)
+            if (Context.Device.Identity.DeviceTypeCode == DeviceType.at410Device5700)
             {
                 if (Context.Device.IsFeatureEnabled("IsModbus"))
                 {
@@ -515,28 +515,28 @@ namespace ProLink.DeviceUI
 
             switch (Context.Device.Identity.DeviceTypeCode)
             {
-                case (int)DeviceType.at410LiveZeroDevice:
-                case (int)DeviceType.at410PACoriolisDevice:
-                case (int)DeviceType.at410GasUltrasonicDevice:
-                case (int)DeviceType.at410LiquidUltrasonicDevice:
-                case (int)DeviceType.at410FMDevice:
-                case (int)DeviceType.at410MeterDevice:
-                case (int)DeviceType.NCMETDevice:
-                case (int)DeviceType.at410IgnitrolDevice:
-                case (int)DeviceType.e490UltrasonicDevice:
-                case (int)DeviceType.CompactProverEmuationDevice:
-                case (int)DeviceType.at410Device5700ConfigIO:
-                case (int)DeviceType.at410Device5700IS4WIO:
-                case (int)DeviceType.at410Device5700Ethernet:
-                case (int)DeviceType.at410Device5700DP:
-                case (int)DeviceType.at410Device5700PoficubusPA:
-                case (int)DeviceType.at410Device4700:
-                case (int)DeviceType.at410Device1600Ethernet:
-                case (int)DeviceType.at410Device1600ConfigIO:
+                case DeviceType.at410LiveZeroDevice:
+                case DeviceType.at410PACoriolisDevice:
+                case DeviceType.at410GasUltrasonicDevice:
+                case DeviceType.at410LiquidUltrasonicDevice:
+                case DeviceType.at410FMDevice:
+                case DeviceType.at410MeterDevice:
+                case DeviceType.NCMETDevice:
+                case DeviceType.at410IgnitrolDevice:
+                case DeviceType.e490UltrasonicDevice:
+                case DeviceType.CompactProverEmuationDevice:
+                case DeviceType.at410Device5700ConfigIO:
+                case DeviceType.at410Device5700IS4WIO:
+                case DeviceType.at410Device5700Ethernet:
+                case DeviceType.at410Device5700DP:
+                case DeviceType.at410Device5700PoficubusPA:
+                case DeviceType.at410Device4700:
+                case DeviceType.at410Device1600Ethernet:
+                case DeviceType.at410Device1600ConfigIO:
                     _AsFoundLPO = Device.ReadValue<float>(nameof(Groups.SMVLPOMeterFactor));
                     _AsFoundRPO = Device.ReadValue<float>(nameof(Groups.SMVRPOMeterFactor));
                     break;
-                case (int)DeviceType.at410FRPDevice:
+                case DeviceType.at410FRPDevice:
                     _AsFoundLPO = Device.ReadValue<float>("DB_FRF_LPO_WATER_STIFF");
                     _AsFoundRPO = Device.ReadValue<float>("DB_FRF_RPO_WATER_STIFF");
                     break;
@@ -561,28 +561,28 @@ namespace ProLink.DeviceUI
             _DeviceInfo = new MVDeviceInfo();
             switch (Device.Identity.DeviceTypeCode)
             {
-                case (int)DeviceType.at410Device5700ConfigIO:
+                case DeviceType.at410Device5700ConfigIO:
                     _DeviceInfo.TransmitterModel = "5700 Configurable I/O";
                     break;
-                case (int)DeviceType.at410Device5700Ethernet:
+                case DeviceType.at410Device5700Ethernet:
                     _DeviceInfo.TransmitterModel = "5700 Ethernet";
                     break;
-                case (int)DeviceType.at410Device5700DP:
+                case DeviceType.at410Device5700DP:
                     _DeviceInfo.TransmitterModel = "5700 Foundation Fieldbus";
                     break;
-                case (int)DeviceType.at410Device5700IS4WIO:
+                case DeviceType.at410Device5700IS4WIO:
                     _DeviceInfo.TransmitterModel = "5700 Intrinsically Safe I/O";
                     break;
-                case (int)DeviceType.at410Device5700PoficubusPA:
+                case DeviceType.at410Device5700PoficubusPA:
                     _DeviceInfo.TransmitterModel = "5700 PROFIBUS-PA";
                     break;
-                case (int)DeviceType.at410Device1600Ethernet:
+                case DeviceType.at410Device1600Ethernet:
                     _DeviceInfo.TransmitterModel = "1600 Ethernet";
                     break;
-                case (int)DeviceType.at410Device4700:
+                case DeviceType.at410Device4700:
                     _DeviceInfo.TransmitterModel = "4700Device";
                     break;
-                case (int)DeviceType.at410Device1600ConfigIO:
+                case DeviceType.at410Device1600ConfigIO:
                     _DeviceInfo.TransmitterModel = "1600 Configurable I/O";
                     break;
                 default:
@@ -765,7 +765,7 @@ namespace ProLink.DeviceUI
                                 isMVAborted = true;
                                 Context.Device.SMVResult = (int)VerificationResult.VerificationTestFail;
                             }
-                            if (Device.Identity.DeviceTypeCode == (int)DeviceType.at410MeterDevice && isTestStarted)
+                            if (Device.Identity.DeviceTypeCode == DeviceType.at410MeterDevice && isTestStarted)
                             {
                                 // On this device type, a finished run resets the datalog index to
                                 // 0 so the newest record is read next.
@@ -1130,7 +1130,7 @@ namespace ProLink.DeviceUI
                         // devices and FRP devices are polled until MeterVerificationEnabled reads
                         // 0. All other devices wait a fixed 20 seconds for HART startup. The poll
                         // has no timeout.
-                        if (!Device.IsFeatureEnabled("IsHart") && ((Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700Ethernet) || (Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700ConfigIO) || (Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700IS4WIO) || Device.IsFRPDevice))
+                        if (!Device.IsFeatureEnabled("IsHart") && ((Device.Identity.DeviceTypeCode == DeviceType.at410Device5700Ethernet) || (Device.Identity.DeviceTypeCode == DeviceType.at410Device5700ConfigIO) || (Device.Identity.DeviceTypeCode == DeviceType.at410Device5700IS4WIO) || Device.IsFRPDevice))
                         {
                             do
                             {
@@ -1278,7 +1278,7 @@ namespace ProLink.DeviceUI
                 SetNavigationWorkFlow(WorkFlowName.AfterMVComplete);
                 DBStatusMessage = "";
                 View.SetVisiblityforAnimatedImage(false);
-                if (Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700ConfigIO || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700Ethernet || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700DP || Device.IsFRPDevice || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700PoficubusPA)
+                if (Device.Identity.DeviceTypeCode == DeviceType.at410Device5700ConfigIO || Device.Identity.DeviceTypeCode == DeviceType.at410Device5700Ethernet || Device.Identity.DeviceTypeCode == DeviceType.at410Device5700DP || Device.IsFRPDevice || Device.Identity.DeviceTypeCode == DeviceType.at410Device5700PoficubusPA)
                 {
                     if (Device.IsFeatureEnabled("IsMeasurementConfidence"))
                     {
@@ -1336,7 +1336,7 @@ namespace ProLink.DeviceUI
                 string versionString = version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString() + "." + version.Revision.ToString();
                 _TestInfo.ProlinkVersion = versionString;
 
-                if (Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700Ethernet || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700DP || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device5700PoficubusPA || Device.Identity.DeviceTypeCode == (int)DeviceType.at410Device1600Ethernet)
+                if (Device.Identity.DeviceTypeCode == DeviceType.at410Device5700Ethernet || Device.Identity.DeviceTypeCode == DeviceType.at410Device5700DP || Device.Identity.DeviceTypeCode == DeviceType.at410Device5700PoficubusPA || Device.Identity.DeviceTypeCode == DeviceType.at410Device1600Ethernet)
                 {
                     string fieldbusTag = Device.ReadValue<string>(nameof(Groups.FieldbusTag));
                     _DeviceInfo.Tag = fieldbusTag;
@@ -1746,7 +1746,7 @@ namespace ProLink.DeviceUI
                 {
                     // 5700 Modbus devices with software revision 181 skip both output-state
                     // prompts, and the output state is left unchanged.
-                    if (Context.Device.Identity.DeviceTypeCode != (int)DeviceType.at410Device5700 || SoftRev != 181 || !Context.Device.IsFeatureEnabled("IsModbus"))
+                    if (Context.Device.Identity.DeviceTypeCode != DeviceType.at410Device5700 || SoftRev != 181 || !Context.Device.IsFeatureEnabled("IsModbus"))
                     {
                         MessageBoxResults result = ProlinkMessageBox.Show(IsOnlineSupported ? ResourceProvider.GetString("IDS_FCFV_FAULT_CFG_MSG") : ResourceProvider.GetString("IDS_FCFV_FAULT_VALUE_CFG_MSG"), title, MessageBoxButtons.NoYes, MessageBoxImage.Warning);
                         if (result == MessageBoxResults.No)
@@ -1763,7 +1763,7 @@ namespace ProLink.DeviceUI
                 }
                 if (View.GetHeldatLastState())
                 {
-                    if (Context.Device.Identity.DeviceTypeCode != (int)DeviceType.at410Device5700 || SoftRev != 181 || !Context.Device.IsFeatureEnabled("IsModbus"))
+                    if (Context.Device.Identity.DeviceTypeCode != DeviceType.at410Device5700 || SoftRev != 181 || !Context.Device.IsFeatureEnabled("IsModbus"))
                     {
                         MessageBoxResults result = ProlinkMessageBox.Show(IsOnlineSupported ? ResourceProvider.GetString("IDS_FCFV_LAST_CFG_MSG") : ResourceProvider.GetString("IDS_FCFV_LAST_VALUE_CFG_MSG"), title, MessageBoxButtons.NoYes, MessageBoxImage.Warning);
                         if (result == MessageBoxResults.No)

@@ -161,11 +161,11 @@ namespace ProLink.DeviceUI
             if (((this.Device.IsFeatureEnabled(DeviceFeatures.IsHart) && this.Device.IsFeatureEnabled(DeviceFeatures.Is8XX)) ||
                  (this.Device.IsFeatureEnabled(DeviceFeatures.IsHart) && !this.Device.IsFeatureEnabled(DeviceFeatures.IsEnhancedCoreConnected))) ||
                 (this.Device.IsFeatureEnabled(DeviceFeatures.Is97XX)) 
-                || (this.Device.Identity.DeviceTypeCode == (int)DeviceType.RFT9739_FrequencyInputOnly &&this.Device.IsFeatureEnabled(DeviceFeatures.FrequencyInputOnly)))
+                || (this.Device.Identity.DeviceTypeCode == DeviceType.RFT9739_FrequencyInputOnly &&this.Device.IsFeatureEnabled(DeviceFeatures.FrequencyInputOnly)))
             {
                 version = "Not Available";
             }
-            else if ((this.Device.IsFeatureEnabled(DeviceFeatures.Is8XX)) || (this.Device.Identity.DeviceTypeCode == (int)DeviceType.RFT9739 && cpRev >= 310) )
+            else if ((this.Device.IsFeatureEnabled(DeviceFeatures.Is8XX)) || (this.Device.Identity.DeviceTypeCode == DeviceType.RFT9739 && cpRev >= 310) )
             {
                 version = String.Format("{0:#.00}", Convert.ToDouble(cpRev) / 100);
             }

@@ -10,7 +10,7 @@ namespace ProLink.DeviceUI
 
             // Enhanced Modbus density meters always print; other devices print only when their
             // sensor type code is nonzero.
-            if (((Device)base.Context.Device).Identity.DeviceTypeCode == (int)DeviceType.Enhanced_Density_Meter_Modbus)
+            if (((Device)base.Context.Device).Identity.DeviceTypeCode == DeviceType.Enhanced_Density_Meter_Modbus)
             {
                 canPrint = true;
             }
