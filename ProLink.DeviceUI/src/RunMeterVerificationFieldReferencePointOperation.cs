@@ -61,8 +61,8 @@ namespace ProLink.DeviceUI
             // the reset below clears them.
             if (Device.IsFeatureEnabled("IsFRPSuccess"))
             {
-                _RecoveredLPO = (float)Device.ReadValue<float>("SMVLPOMeterFactor");
-                _RecoveredRPO = (float)Device.ReadValue<float>("SMVRPOMeterFactor");
+                _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
+                _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
                 // A Bad status here stops the step before any output behaviour or test start is
                 // written, so the device is left as it was apart from the factors already read.
                 OutputTypeStatus = Device.Write("ResetSMVMeterFactor", 1);

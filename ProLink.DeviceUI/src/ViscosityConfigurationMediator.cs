@@ -145,8 +145,8 @@ namespace ProLink.DeviceUI
                 DataItem viscosityCalFactor = this._DeviceWidget.GetItem("ViscosityCalFactor");
                 // Each read takes the factor from the device, and the value shown is always
                 // rebuilt from the device values.
-                float factoryValue1 = (float)Device.ReadValue<float>("ViscositySlopeCalibrationFactor");
-                float factoryValue2 = (float)Device.ReadValue<float>("ViscosityOffsetCalibrationFactor");
+                float factoryValue1 = Device.ReadValue<float>("ViscositySlopeCalibrationFactor");
+                float factoryValue2 = Device.ReadValue<float>("ViscosityOffsetCalibrationFactor");
                 try
                 {
                     string valueString1 = GetFlowCalFormatData(factoryValue1, 8);
