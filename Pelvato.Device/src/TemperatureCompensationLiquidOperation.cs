@@ -57,7 +57,7 @@ namespace Pelvato.Device {
           var widget1 = this._DeviceWidget.GetItem("tcomp_liquid_measProcDensityUnits");
           var widget3 = this._DeviceWidget.GetItem("mv_liquid");
           int transmittermode = Device.ReadValue<int>("TemperatureMode");
-          int legacyVm = Device.ReadValue<int>("ProcessFluidmv");
+          int processFluid = Device.ReadValue<int>("ProcessFluidmv");
           int isUserDefinedLiquid = Device.ReadValue<int>("mv_liquid");
           // The hot items are cached in a field so CountNumber can strip the reference points from
           // the same collection before it is written.
@@ -100,7 +100,7 @@ namespace Pelvato.Device {
               {
                   // Only this combination of fluid compensation, RTD mode and user-defined liquid
                   // writes the reference points directly to the device.
-                  if (legacyVm == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
+                  if (processFluid == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
                   {
                       //HPD-Writing
                       code = Device.Write(new OperationContext(),
@@ -148,7 +148,7 @@ namespace Pelvato.Device {
                   }
                   else
                   {
-                      //FogBugz 520069 There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
+                      //There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
 
                       if (!DeathByStupidity()) return false;
                       // Reference points are removed from the hot items first, so only the other
@@ -203,7 +203,7 @@ namespace Pelvato.Device {
           #endregion
           else if (tcompNumber.Text.ToString() == tcompNumber.OldValue.ToString())
           {
-              if (legacyVm == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
+              if (processFluid == (int)ProcessFluidCompensation.None && transmittermode == (int)TemperatureMode.With_RTD && isUserDefinedLiquid == (int)UserDefinedLiquid.True)
               {
                   Ok =  base.Execute();
               }
@@ -278,7 +278,7 @@ namespace Pelvato.Device {
           return Ok;
       }
       /// <summary>
-      /// FogBugz 520069 There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
+      /// There was a bug in getting hotitem. If use clear button it cannot be cleared the hot item.
       /// </summary>
       public void CountNumber()
       {

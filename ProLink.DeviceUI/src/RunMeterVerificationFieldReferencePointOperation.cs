@@ -61,8 +61,8 @@ namespace ProLink.DeviceUI
             // the reset below clears them.
             if (Device.IsFeatureEnabled("IsFRPSuccess"))
             {
-                _RecoveredLPO = (float)Device.ReadValue<float>("SMVLPOMeterFactor");
-                _RecoveredRPO = (float)Device.ReadValue<float>("SMVRPOMeterFactor");
+                _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
+                _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
                 // A Bad status here stops the step before any output behaviour or test start is
                 // written, so the device is left as it was apart from the factors already read.
                 OutputTypeStatus = Device.Write("ResetSMVMeterFactor", 1);
@@ -119,7 +119,7 @@ namespace ProLink.DeviceUI
 
             // Starting the test is the single write that decides success; on failure the user sees
             // the transmitter's write-protection reason and the step returns false.
-            if (Device.Write("EnableFCFVerification", (int)mvValue) == StatusCode.Good)
+            if (Device.Write("EnableFCFVerification", mvValue) == StatusCode.Good)
             {
                 EnableDisableButtonControls("RunMeterVerificationBaseline", true);
                 _mvViewModel.IsMVFieldBaseLine = true;

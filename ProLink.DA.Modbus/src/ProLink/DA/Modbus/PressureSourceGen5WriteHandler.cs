@@ -16,7 +16,7 @@ namespace ProLink.DA.Modbus
             : base(dataSource)
         {
             // Slots holding code 53 are the ones ClearSourceSlots acts on for pressure.
-            _ClearPressureSlots = new ClearSlots(dataSource, 53);
+            _ClearPressureSlots = new ClearSlots(dataSource, (int)PollingVariableTypes.PressOut);
         }
 
         public StatusCode Write(
@@ -37,21 +37,21 @@ namespace ProLink.DA.Modbus
 )
         {
             StatusCode statusCode = StatusCode.Good;
-            result = new ItemResult(new ItemIdentifier(((ItemIdentifier)itemToWrite).Name));
+            result = new ItemResult(new ItemIdentifier(itemToWrite.Name));
             diagnosticInfo = new DiagnosticInfo(StatusCode.Good);
             try
             {
-                ModbusItemResult writeResult = (ModbusItemResult)null;
+                ModbusItemResult writeResult = null;
                 ItemCollection itemCollection = new ItemCollection();
                 itemCollection.Add(new Item("PolledVariableCode1"));
                 itemCollection.Add(new Item("PolledVariableCode2"));
                 // Devices 76 and 79 have no milliamp input, so results holds only two entries for
                 // them.
-                if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     itemCollection.Add(new Item("MilliampInputSource"));
-                ItemValueResultCollection results = (ItemValueResultCollection)null;
-                DiagnosticInfoCollection diagnosticInfos = (DiagnosticInfoCollection)null;
-                statusCode = m_DataSource.Read(context, (ItemCollection)itemCollection, out results, out diagnosticInfos);
+                ItemValueResultCollection results = null;
+                DiagnosticInfoCollection diagnosticInfos = null;
+                statusCode = m_DataSource.Read(context, itemCollection, out results, out diagnosticInfos);
                 ModbusDataItemDefinition defPolledVarCode1 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PollingControlCode1");
                 ModbusDataItemDefinition defPolledVarCode2 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("PollingControlCode2");
                 ModbusDataItemDefinition defpolledVar3 = m_DataSource.ModbusConfiguration.GetDataItemDefinition("MilliampInputSource");
@@ -63,21 +63,21 @@ namespace ProLink.DA.Modbus
                 // set to 53.
                 if (Convert.ToInt32(itemToWrite.Value) == 3)
                 {
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)53), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)MilliAmpSourceTypes.PressEntExternal), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
-                    if (Convert.ToInt16(results[0].Value) == 53)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
-                    if (Convert.ToInt16(results[1].Value) == 53)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        StatusCode writeStatus = m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                         if (!StatusCode.IsGood(writeStatus) && StatusCode.IsGood(statusCode))
                             statusCode = writeStatus;
                     }
@@ -86,20 +86,20 @@ namespace ProLink.DA.Modbus
                 // returned by ClearSourceSlots rather than that of the individual writes.
                 if (Convert.ToInt32(itemToWrite.Value) == 0)
                 {
-                    if (Convert.ToInt16(results[0].Value) == 53)
+                    if (Convert.ToInt16(results[0].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode1, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
-                    if (Convert.ToInt16(results[1].Value) == 53)
+                    if (Convert.ToInt16(results[1].Value) == (int)PollingVariableTypes.PressOut)
                     {
-                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (object)0), out writeResult, out diagnosticInfo);
+                        m_DataSource.Write(context, new ModbusItemValue(defPolledVarCode2, (int)PollingControlCodes.DoNotPoll), out writeResult, out diagnosticInfo);
                     }
-                    if (m_DataSource.Identity.DeviceTypeCode != 76 && m_DataSource.Identity.DeviceTypeCode != 79)
+                    if (m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.HTG && m_DataSource.Identity.DeviceTypeCode != DeviceTypeCodes.CMFF)
                     {
                         // Reading results[2] is valid only when the milliamp input was part of the
                         // read.
-                        if (Convert.ToInt16(results[2].Value) == 53)
-                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (object)251), out writeResult, out diagnosticInfo);
+                        if (Convert.ToInt16(results[2].Value) == (int)MilliAmpSourceTypes.PressEntExternal)
+                            m_DataSource.Write(context, new ModbusItemValue(defpolledVar3, (int)PolledVariableCodes.NOT_USED), out writeResult, out diagnosticInfo);
                     }
                     result.StatusCode = (StatusCode)_ClearPressureSlots.ClearSourceSlots(context, diagnosticInfo).Code;
                 }

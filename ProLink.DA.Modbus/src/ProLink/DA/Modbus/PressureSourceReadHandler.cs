@@ -41,7 +41,7 @@ namespace ProLink.DA.Modbus
 			items.Add(new Item("PolledVariableCode2"));
 			// Device type 61 has four slots, so two more codes are read; the item order must match
 			// the positions checked below.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				items.Add(new Item("DEN_PolledVariable_Code3"));
 				items.Add(new Item("DEN_PolledVariable_Code4"));
@@ -69,24 +69,24 @@ namespace ProLink.DA.Modbus
 			bool isSlotQV = false;
 			if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null)
 			{
-				isSlotPV = Convert.ToInt32(newResultCollection[0].Value) == 53;
+				isSlotPV = Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.PressOut;
 			}
 			
 			if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null)
 			{
-				isSlotSV = Convert.ToInt32(newResultCollection[1].Value) == 53;
+				isSlotSV = Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.PressOut;
 			}
 			// This must test the same device type as the request, or positions 2 and 3 would not
 			// hold the DEN_ items.
-			if (m_DataSource.Identity.DeviceTypeCode == 61)
+			if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
 			{
 				if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null)
 				{
-					isSlotTV = Convert.ToInt32(newResultCollection[2].Value) == 53;
+					isSlotTV = Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.PressOut;
 				}
 				if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null)
 				{
-					isSlotQV = Convert.ToInt32(newResultCollection[3].Value) == 53;
+					isSlotQV = Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.PressOut;
 				}
 			}
 			// Non-short-circuit OR; all four flags were already computed, so the result is the

@@ -29,7 +29,7 @@ namespace ProLink.DA.Modbus
             itemCollection.Add(new Item("PolledVariableCode2"));
             // Slots C and D are requested only for device type code 61. Other devices use two
             // slots, so their results hold only positions 0 and 1.
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 itemCollection.Add(new Item("DEN_PolledVariable_Code3"));
                 itemCollection.Add(new Item("DEN_PolledVariable_Code4"));
@@ -51,29 +51,29 @@ namespace ProLink.DA.Modbus
         private int TemperatureAssignedtoAnySlot(ItemValueResultCollection newResultCollection)
         {
             //0 = 55 Slot A TemperatureIsAssigned 
-            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode1") && newResultCollection[0].Value != null && Convert.ToInt32(newResultCollection[0].Value) == (int)PollingVariableTypes.TempOut)
             {
                 // Slots are checked in order A to D, so if several hold 55 the lowest index wins.
                 // For example, B=55 and D=55 gives 1.
                 return 0;
             }
             //1 = 55 Slot B TemperatureIsAssigned 
-            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == 55)
+            if (newResultCollection.Contains("PolledVariableCode2") && newResultCollection[1].Value != null && Convert.ToInt32(newResultCollection[1].Value) == (int)PollingVariableTypes.TempOut)
             {
                 return 1;
             }
             // This repeats the device check from Read, so indexes 2 and 3 are read only when those
             // slots were requested.
-            if (m_DataSource.Identity.DeviceTypeCode == 61)
+            if (m_DataSource.Identity.DeviceTypeCode == DeviceTypeCode.MPFM)
             {
                 //2 = 55 Slot C TemperatureIsAssigned 
-                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null && Convert.ToInt32(newResultCollection[2].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code3") && newResultCollection[2].Value != null && Convert.ToInt32(newResultCollection[2].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 2;
                 }
 
                 //3 = 55 Slot D TemperatureIsAssigned 
-                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null && Convert.ToInt32(newResultCollection[3].Value) == 55)
+                if (newResultCollection.Contains("DEN_PolledVariable_Code4") && newResultCollection[3].Value != null && Convert.ToInt32(newResultCollection[3].Value) == (int)PollingVariableTypes.TempOut)
                 {
                     return 3;
                 }
