@@ -515,20 +515,19 @@ namespace Connection.View
                     SetupSelectedDevice(terminalImageDefinition);
                 }
                 
-                // Both labels are cleared at the start of each hotspot, so after the loops they
-                // reflect only the last hotspot of the last tab for this image.
+                // Both labels are cleared once for this image, then built from all its hotspots.
                 foreach (IConfigurationElement images in deviceTerminalImageSection.Children)
                 {
                     DeviceTerminalImageDefinition imageDesifinition = (DeviceTerminalImageDefinition)images;
                     if (imageDesifinition.Name == outputTypeDefinition.ImageReference)
                     {
+                        guidedConnectionWizardViewModel.AvailableConverter = string.Empty;
+                        guidedConnectionWizardViewModel.CurrentSelectedConverter = string.Empty;
                         foreach (IConfigurationElement element in imageDesifinition.Children)
                         {
                             DeviceTerminalImageTabDefinition tabelements = (DeviceTerminalImageTabDefinition)element;
                             foreach (IConfigurationElement hotelements in tabelements.Children)
                             {
-                                guidedConnectionWizardViewModel.AvailableConverter = string.Empty;
-                                guidedConnectionWizardViewModel.CurrentSelectedConverter = string.Empty;
                                 // A hotspot named like the view model's Converter becomes the
                                 // current converter, stored unlocalized. Other hotspots are listed
                                 // as available, localized, and each at most once.
