@@ -169,11 +169,8 @@ namespace Pelvato.Device
             }
             else
             {
-                // A value that does not fit a short is still written, but the result is then
-                // replaced by a forced error with message "LargeParameter", so the device's own
-                // status is lost.
-                values.Add(itemvalue);
-                Code1 = this.Device.Write(new OperationContext(), values, out results, out debugs);
+                // A value that does not fit a short is not written; the result is a forced error
+                // with message "LargeParameter".
                 // Only the error bit matters to IsError below.
                 Code1 = (StatusCode)0x80B10000u;
                 Code1.Message = "LargeParameter";
