@@ -138,11 +138,12 @@ namespace Pelvato.Device
         private void CalculateFlowFrequencyRates()
         {
             _volumeFlowUnits = Device.ReadValue<int>("VolumeFlowUnits");
-            // Device type 115 keeps the special time base under a different item name.
-            if (Device.Identity.DeviceTypeCode != 115)
+            // The volume flow's special time base, under the item name the widget's mediator reads:
+            // the 8600D (type 63) and type 58 below field revision 3 keep it as SpecialTimeUnits.
+            if (Device.Identity.DeviceTypeCode == 63 || Device.Identity.DeviceTypeCode == 58 && Device.Identity.FieldDeviceRevision < 3)
                 _specialTimeUnits = _DeviceWidget.GetItem("SpecialTimeUnits");
             else
-                _specialTimeUnits = _DeviceWidget.GetItem("specialBaseTimeUnits_MF");
+                _specialTimeUnits = _DeviceWidget.GetItem("specialBaseTimeUnits_VF");
             // Maps each volume flow unit code to seconds in its time base: 1, 60, 3600 or 86400.
             // Unknown codes fall back to 1, treated as per second.
             switch (_volumeFlowUnits)
