@@ -62,7 +62,7 @@ namespace Pelvato.Device
             _pulseScaling = Device.ReadValue<float>("PulseScaling");
             // Devices of type 58 below field revision 3 keep the special time unit under a
             // different item name.
-            if (Device.Identity.FieldDeviceRevision < 3 && Device.Identity.DeviceTypeCode == 58)
+            if (Device.Identity.DeviceTypeCode == 58 && Device.Identity.FieldDeviceRevision < 3)
             {
                 _specialTimeUnits = Device.ReadValue<int>("SpecialTimeUnits");
             }
