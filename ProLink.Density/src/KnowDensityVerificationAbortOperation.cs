@@ -2,6 +2,7 @@ using NLog;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.Util;
 using ProLink.DeviceUI;
 using System;
 using System.Windows;
@@ -9,8 +10,8 @@ using System.Windows;
 namespace ProLink.Density
 {
     /// <summary>
-    /// Stops a running health check by writing 0 to the start item, then waits until the device
-    /// leaves the in-progress state.
+    /// Stops a running health check by writing 0 to the start item, then waits up to ten seconds
+    /// for the device to leave the in-progress state.
     /// </summary>
     internal class KnowDensityVerificationAbortOperation : OperationBase, IOperation, IDisposable
     {
@@ -40,10 +41,12 @@ namespace ProLink.Density
 
                 short diagnosticState = this.Device.ReadValue<short>("DEN_HealthCheckResult", new OperationContext(IOPriority.Low));
 
-                // This loop has no timeout or delay. If the device stays at 4, Execute never
-                // returns.
-                while (diagnosticState == 4)
+                // The device is given up to ten seconds to leave 4, polled every half second.
+                HiPerfTimer timer = new HiPerfTimer();
+                timer.Start(10000);
+                while (diagnosticState == 4 && !timer.IsExpired)
                 {
+                    System.Threading.Thread.Sleep(500);
                     diagnosticState = this.Device.ReadValue<short>("DEN_HealthCheckResult", new OperationContext(IOPriority.Low));
                 }
 
