@@ -303,8 +303,8 @@ namespace ProLink.Density
 
         /// <summary>
         /// Phase one waits up to ten seconds for the result to reach 4, which means in progress.
-        /// Phase two polls until it leaves 4. The final read becomes e.Result for the completion
-        /// handler.
+        /// Phase two polls until it leaves 4, for up to 350 seconds. The final read becomes
+        /// e.Result for the completion handler.
         /// </summary>
         protected override void _Worker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -380,10 +380,12 @@ namespace ProLink.Density
                 }
             }
 
-            // This loop has no timeout. If the device never reported 4, it leaves on the first
-            // other value; otherwise it runs until the result changes or the object is disposed.
-            // It polls with no delay between reads.
-            while (!this.IsDisposed)
+            // If the device never reported 4, this loop leaves on the first other value; otherwise
+            // it runs until the result changes, the object is disposed or 350 seconds pass,
+            // polling once a second.
+            timer = new HiPerfTimer();
+            timer.Start(350 * 1000);
+            while (!timer.IsExpired && !this.IsDisposed)
             {
                 results = null;
                 // This dereferences _DeviceWidget without the null check used in phase one.
@@ -443,6 +445,7 @@ namespace ProLink.Density
                         log.Error("Exception Captured", ex);
                     }
                 }                    
+                System.Threading.Thread.Sleep(1000);
             }
 
             if (_DeviceWidget != null)
