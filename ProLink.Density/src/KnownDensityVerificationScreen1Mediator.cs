@@ -34,7 +34,7 @@ namespace ProLink.Density
         {
             var item =_DeviceWidget.GetItem("Elevation_Knw_Density");
 
-            // Codes 0 to 6 keep their value with unit 0. Codes 7, 8 and 9 map to values 7, 1 and 2
+            // Codes 0 to 6 keep their value with unit 0. Codes 7, 8 and 9 map to values 0, 1 and 2
             // with unit 1; for example, code 8 gives value 1, unit 1.
             switch (item.DeviceValue.ToString())
             {
@@ -49,7 +49,7 @@ namespace ProLink.Density
                     _DeviceWidget.SetValue("Elevation_KnownDensityUnit", 0);
                     break;
                 case "7":
-                    _DeviceWidget.SetValue("Elevation_KnownDensity", 7);
+                    _DeviceWidget.SetValue("Elevation_KnownDensity", 0);
                     _DeviceWidget.SetValue("Elevation_KnownDensityUnit", 1);
                     break;
                 case "8":

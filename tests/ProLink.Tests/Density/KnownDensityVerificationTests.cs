@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.DataEntityLibrary;
 using ProLink.Density;
 using Xunit;
@@ -66,6 +68,45 @@ namespace ProLink.Tests.Density
                 Assert.NotEqual(passed.ID, failed.ID);
                 Assert.Equal("Fail", failed.KdvrEsult);
                 Assert.Equal("Fail", failed.TemperatureStabilityAverageFailurebit2);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void Reference_Code7_IsKnownDensityFluid0()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                // The first page of the verification, read from a meter whose reference is code 7.
+                var widget = new DeviceWidget(device.Context)
+                {
+                    Device = device,
+                    ResourceProvider = device.ResourceProvider,
+                    Definition = device.DeviceConfiguration.GetWidgetDefinition("KnownDensityVerificationScreen1"),
+                };
+                foreach (string name in new[] { "Elevation_Knw_Density", "Elevation_KnownDensity", "Elevation_KnownDensityUnit" })
+                {
+                    widget.BindableItemCollection.Add(new DataItem(device.GetDataItemDefinition(name), device, device.ResourceProvider));
+                }
+                widget.RegisterMediator(new WidgetMediatorDefinition
+                {
+                    Name = "KnownDensityVerificationScreen1Mediator",
+                    Type = "ProLink.Density.KnownDensityVerificationScreen1Mediator, ProLink.Density"
+                });
+                device.Write("Elevation_Knw_Density", 7);
+                widget.RefreshSync();
+
+                // Codes 7, 8 and 9 are the known density fluids 0, 1 and 2.
+                Assert.Equal(0, Convert.ToInt32(widget.GetValue("Elevation_KnownDensity")));
+                Assert.Equal(1, Convert.ToInt32(widget.GetValue("Elevation_KnownDensityUnit")));
+                // The page's Next joins the value's and the unit's names to find the code it writes.
+                string name0 = device.NDDADeviceConfiguration.GetEnumeration("Elevation_KnowDensityEnumeration").GetItemMatchingValue("0").Name;
+                string fluid = device.NDDADeviceConfiguration.GetEnumeration("Elevation_KnowDensityUnitEnumeration").GetItemMatchingValue("1").Name;
+                Assert.Equal("7", device.NDDADeviceConfiguration.GetEnumeration("Elevation_Knw_DensityEnumeration").GetItemMatchingName(name0 + fluid).Value);
             }
             finally
             {
