@@ -345,12 +345,10 @@ namespace ProLink.Density
                         }
                         break;
                     case "2":
-                        // These are the CO polling group names, so source 2 here hides the CO
-                        // groups.
-                        this._DeviceWidget.HideGroup("PercentCOExternalPolling1");
-                        this._DeviceWidget.HideGroup("PercentCOExternalPolling2");
-                        this._DeviceWidget.HideGroup("PercentCOExternalPolling3");
-                        this._DeviceWidget.HideGroup("PercentCOExternalPolling4");
+                        this._DeviceWidget.HideGroup("DiagnosticInputDensityExternalPolling1");
+                        this._DeviceWidget.HideGroup("DiagnosticInputDensityExternalPolling2");
+                        this._DeviceWidget.HideGroup("DiagnosticInputDensityExternalPolling3");
+                        this._DeviceWidget.HideGroup("DiagnosticInputDensityExternalPolling4");
 
                         break;
 
