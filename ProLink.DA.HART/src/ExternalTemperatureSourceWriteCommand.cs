@@ -101,9 +101,7 @@ namespace ProLink.DA.HART
                 {
                     ItemResult countSetResult = null;
 
-                    // The gas flag is written false a second time, so a failure here stops the
-                    // viscosity write.
-                    _CleanWriteStatus = _HartCommand.Write(context, new ItemValue("EnableExternalTemperatureforGasCalc", (bool)false), out countSetResult, out diagnosticInfo);
+                    _CleanWriteStatus = _HartCommand.Write(context, new ItemValue("EnableUseExternalTempForCalcs", (bool)false), out countSetResult, out diagnosticInfo);
                 }
 
                 // The statuses of the last two writes are copied to result.StatusCode once the
