@@ -55,7 +55,7 @@ namespace ProLink.DA.HART
             status = ExecuteCommand();
 
             // -1 marks a field the reply did not supply; if Day, Month or Year stays at -1, the
-            // DateTime constructor below throws.
+            // DateTime constructor below throws, and the error is logged.
             int day = -1;
             int month = -1;
             int year = -1;
@@ -98,17 +98,15 @@ namespace ProLink.DA.HART
 
             foreach (ItemValueResult curr in values)
             {
-                // This sits outside the try block, so an invalid or missing date throws out of
-                // Read instead of being logged.
-                DateTime dt = new DateTime(year, month, day);
-
-                if (curr.Name == "TransmitterDate")
-                {
-                    curr.Value = dt;
-                }
-
                 try
                 {
+                    DateTime dt = new DateTime(year, month, day);
+
+                    if (curr.Name == "TransmitterDate")
+                    {
+                        curr.Value = dt;
+                    }
+
                     if (curr.Name == "TransmitterTime")
                     {
                         // The raw time counts units of 1/32000 second since midnight, so

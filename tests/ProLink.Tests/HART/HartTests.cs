@@ -149,6 +149,34 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
+        public void TransmitterDateTimeRead_ThatTheMeterDoesNotAnswer_ReturnsTheFailure()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            var source = (HartDataSource)Connect(standIn).DataSource;
+            try
+            {
+                // Command 90 (read real-time clock), which the stand-in does not implement: no date comes back.
+                var tag = new HartCommandDefinition { Name = "C90_ReadRealTimeClock", Number = "90", FrameType = "Long" };
+                tag.Reply.Add(new HartParameterTag { Name = "Day", Length = 1, DataType = "Byte" });
+                tag.Reply.Add(new HartParameterTag { Name = "Month", Length = 1, DataType = "Byte" });
+                tag.Reply.Add(new HartParameterTag { Name = "Year", Length = 1, DataType = "Byte" });
+                tag.Reply.Add(new HartParameterTag { Name = "TransmitterTime", Length = 4, DataType = "UInt32" });
+                var command = new TransmitterDateTimeReadCommand(source, tag, source._configuration, source.Channel);
+
+                var items = new ItemCollection { new Item("TransmitterDate"), new Item("TransmitterTime") };
+                StatusCode status = command.Read(new OperationContext(), items, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+
+                Assert.False(StatusCode.IsGood(status));
+                Assert.Null(values["TransmitterDate"].Value);
+                Assert.Null(values["TransmitterTime"].Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void Int32ReplyParameter_KeepsItsSign()
         {
             // As HartCommand.Unpack hands each reply parameter its bytes (big-endian).
