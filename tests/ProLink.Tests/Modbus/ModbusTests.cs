@@ -100,6 +100,59 @@ namespace ProLink.Tests.Modbus
             }
         }
 
+        /// <summary>
+        /// Two channels to the same meter share its connection; run side by side, each still gets
+        /// the reply to its own request.
+        /// </summary>
+        [Fact]
+        public void Tcp_TwoChannelsToOneMeterEachGetTheirOwnReplies()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            NamedProperties properties = standIn.ConnectionProperties(Tcp);
+            var channels = new[] { new ModbusTcpChannelMaster(properties), new ModbusTcpChannelMaster(properties) };
+            // DeviceTypeCode (register 1000) reads 250, ManufacturerIDCode (register 1002) 31.
+            short[] registers = { 1000, 1002 };
+            byte[][] replies = { new byte[] { 0x01, 0x03, 0x02, 0x00, 0xFA }, new byte[] { 0x01, 0x03, 0x02, 0x00, 0x1F } };
+            var answered = new int[2];
+            try
+            {
+                foreach (ModbusTcpChannelMaster channel in channels)
+                {
+                    Assert.True(StatusCode.IsGood(channel.Connect(out DiagnosticInfo diagnosticInfo)));
+                }
+                Thread[] readers = Enumerable.Range(0, 2).Select(n => new Thread(() =>
+                {
+                    for (int i = 0; i < 20; i++)
+                    {
+                        var frame = new ModbusFrame { SlaveAddress = 1, FunctionCode = 0x03, Address = registers[n], Quantity = 1 };
+                        ChannelResponse response = channels[n].ExecuteQuerySync(new ChannelQuery { Data = new ModbusReadRequestMessageBuilder().BuildMessage(frame) }, 0, IOPriority.Normal);
+                        if (response.StatusCode != StatusCode.GoodCode || !replies[n].SequenceEqual(response.Data ?? new byte[0]))
+                        {
+                            break;
+                        }
+                        answered[n]++;
+                    }
+                })).ToArray();
+                foreach (Thread reader in readers)
+                {
+                    reader.Start();
+                }
+                foreach (Thread reader in readers)
+                {
+                    reader.Join();
+                }
+
+                Assert.Equal(new[] { 20, 20 }, answered);
+            }
+            finally
+            {
+                foreach (ModbusTcpChannelMaster channel in channels)
+                {
+                    channel.StopMaster = true;
+                }
+            }
+        }
+
         [Theory]
         [InlineData("galravio.modbus.serial.rtu", "rtu")]
         [InlineData("galravio.modbus.serial.ascii", "ascii")]

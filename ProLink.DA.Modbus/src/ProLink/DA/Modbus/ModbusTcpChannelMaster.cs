@@ -144,7 +144,12 @@ namespace ProLink.DA.Modbus
                                 }
 
                                 m_SendState = ModbusMasterRequestState.Send;
-                                SendAndReceiveModbusData();
+                                // Channels to the same host and port share the client, so only one
+                                // request/reply exchange runs on it at a time.
+                                lock (_Client)
+                                {
+                                    SendAndReceiveModbusData();
+                                }
 
 
                                 // Status and diagnostics are overwritten on each bulk pass, so the
