@@ -59,6 +59,26 @@ namespace ProLink.Tests.Modbus
         }
 
         [Fact]
+        public void Gen5Alarms_EachFollowsItsOwnAlertCondition()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            try
+            {
+                // OutputOptionBoard reads 2, MilliampInputSource 0.
+                new Gen5AlarmItemReadHandler(source).Read(new OperationContext(), new ItemCollection { new Item("OutputBoardAlarm"), new Item("MilliampInputAlarm") },
+                    out ItemValueResultCollection values, out DiagnosticInfoCollection diagnostics);
+
+                Assert.Equal(true, values[0].Value);
+                Assert.Equal(false, values[1].Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ApplicationManualValue_ReadsBackTheWrittenValueWithAGoodStatus()
         {
             using var standIn = ModbusStandIn.Tcp();

@@ -167,13 +167,10 @@ namespace ProLink.DA.Modbus
                             foreach (var alarmdata in elem.Children.OfType<ElementDefinition>())
                             {
                                 ModbusItemValueResult new_val = new ModbusItemValueResult(m_DataSource.ModbusConfiguration.GetDataItemDefinition(alarmdata.Name));
-                                // The lookup wraps the condition definition in a result object, so
-                                // IndexOf and Contains depend on how the result collection matches
-                                // results to definitions.
-                                var index = tempValues.IndexOf(new_val);
-                                // Contains is checked before indexing because IndexOf gives no
-                                // usable position for a condition that was not read.
-                                if (tempValues.Contains(new_val) && !Convert.ToBoolean(tempValues[index].Value))
+                                // The condition's read result is the one that carries its
+                                // definition; a condition that was not read has none.
+                                var index = tempValues.FindIndex((read) => read.Tag != null && read.Tag == new_val.Tag);
+                                if (index >= 0 && !Convert.ToBoolean(tempValues[index].Value))
                                 {
                                     isSumRetAlarmCond = false;
                                     break;
