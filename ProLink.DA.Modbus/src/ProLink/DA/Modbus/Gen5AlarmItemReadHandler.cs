@@ -170,6 +170,11 @@ namespace ProLink.DA.Modbus
                                 // The condition's read result is the one that carries its
                                 // definition; a condition that was not read has none.
                                 var index = tempValues.FindIndex((read) => read.Tag != null && read.Tag == new_val.Tag);
+                                if (index >= 0)
+                                {
+                                    temp_val = tempValues[index];
+                                    temp_diag = tempDiagnosticInfo[index];
+                                }
                                 if (index >= 0 && !Convert.ToBoolean(tempValues[index].Value))
                                 {
                                     isSumRetAlarmCond = false;
@@ -181,8 +186,8 @@ namespace ProLink.DA.Modbus
                             values[j].Timestamp = DateTime.Now;
                             values[j].TimestampSpecified = true;
                             values[j].QualitySpecified = false;
-                            // The status is taken from the device result at index i, not from a
-                            // per-condition result.
+                            // The status and diagnostic are those of the alarm's own condition
+                            // that was looked at last.
                             values[j].StatusCode = temp_val.StatusCode;
                         }
 
