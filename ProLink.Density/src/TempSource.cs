@@ -68,10 +68,12 @@ namespace ProLink.Density
                 ItemCollection itemCollection = new ItemCollection();
                 ItemValueResultCollection resultCollection = null;
                 DiagnosticInfoCollection diagnosticInfos = null;
-                // Result positions follow this order: 0 enable flag, 1 slot 1, 2 slot 2.
+                // Result positions follow this order: 0 enable flag, 1 slot 1, 2 slot 2, 3 mA input
+                // source.
                 itemCollection.Add(new Item("EnableUseExternalTempForCalcs"));
                                 itemCollection.Add(new Item("PolledVariableCode1"));
                                 itemCollection.Add(new Item("PolledVariableCode2"));
+                itemCollection.Add(new Item("MilliampInputSource"));
 
                 status = _SimulationDataSource.Read(new OperationContext(), itemCollection, out resultCollection, out diagnosticInfos);
                 // When the enable flag is missing, the last stored code is returned unchanged.
@@ -85,9 +87,8 @@ namespace ProLink.Density
                     else 
                     {
                         bool _TemparatureSlot = TemperatureAssignedtoAnySlot(resultCollection);     
-                       // Only three items are requested, so index 5 is outside the collection; the
-                       // exception goes to the catch and the method returns 0.
-                       if (!_TemparatureSlot && resultCollection[5].Value != null && Convert.ToInt16(resultCollection[5].Value) == 55)     //Not Assigned
+                       // With no slot assigned, an mA input source of 55 reports 3.
+                       if (!_TemparatureSlot && resultCollection[3].Value != null && Convert.ToInt16(resultCollection[3].Value) == 55)     //Not Assigned
                             currentvalue = 3;  
                         else if (!_TemparatureSlot)                                             //Enabled but Nothing Assigned
                             currentvalue = 0;

@@ -1,5 +1,7 @@
+using System;
 using System.Net;
 using ProLink.Core;
+using ProLink.DA.Simulation;
 using ProLink.Density;
 using Xunit;
 
@@ -82,6 +84,23 @@ namespace ProLink.Tests.Density
             Write(dataSource, "LineTemparatureSource", 0);
             Assert.Equal(true, Read(dataSource, "EnableUseExternalTempForCalcs"));
             Assert.Equal(0, Read(dataSource, "LineTemparatureSource"));
+        }
+
+        [Theory]
+        [InlineData(typeof(ProLink.Density.TempSourceSimulator), "EnableUseExternalTempForCalcs")]
+        public void TemperatureSource_EnabledWithTheMilliAmpInputOnTemperatureAndNoSlotReads3(Type simulatorType, string enableItem)
+        {
+            IDataSource dataSource = DensityMeter.Connect(0).DataSource;
+            var simulator = (IDataSimulator)Activator.CreateInstance(simulatorType);
+            simulator.DataSource = dataSource;
+            simulator.Definition = new SimulationDefinition { Name = simulatorType.Name };
+            simulator.Initialize();
+
+            // External temperature on, taken from the mA input: no polling slot carries it.
+            Write(dataSource, "MilliampInputSource", 55);
+            Write(dataSource, "PolledVariableCode1", 251);
+            Write(dataSource, enableItem, true);
+            Assert.Equal(3, simulator.Read());
         }
 
         [Fact]
