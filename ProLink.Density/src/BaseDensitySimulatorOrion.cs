@@ -65,10 +65,12 @@ namespace ProLink.Density
                 ItemValueResultCollection readitemvalueresults = null;
                 DiagnosticInfoCollection diagnosticinfo = null;
                 // The enable flag must stay at index 0, followed by slot 1 and slot 2 at indexes 1
-                // and 2; Read and TemperatureAssignedtoAnySlot depend on these indexes.
+                // and 2 and the mA input source at index 3; Read and TemperatureAssignedtoAnySlot
+                // depend on these indexes.
                 itemcollectionptrs.Add(new Item("EnableExternalTemperatureforGasCalc"));
                 itemcollectionptrs.Add(new Item("PolledVariableCode1"));
                 itemcollectionptrs.Add(new Item("PolledVariableCode2"));
+                itemcollectionptrs.Add(new Item("MilliampInputSource"));
                 _SimulationDataSource.Read(new OperationContext(), itemcollectionptrs, out readitemvalueresults, out diagnosticinfo);
 
                 if (readitemvalueresults.Contains("EnableExternalTemperatureforGasCalc") && (readitemvalueresults[0].Value != null))
@@ -80,11 +82,11 @@ namespace ProLink.Density
                         return currentvalue;
                     }
 
-                    // The flag is on here, so the result depends only on whether slot 1 or slot 2
-                    // holds 55.
+                    // The flag is on here, so the result depends on whether slot 1 or slot 2 holds
+                    // 55, and with neither, on whether the mA input source is 55.
                     bool temperatureAssigned = TemperatureAssignedtoAnySlot(readitemvalueresults);
 
-                    if ((temperatureAssigned == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
+                    if ((temperatureAssigned == false) && (readitemvalueresults[3].Value != null) && (Convert.ToInt16(readitemvalueresults[3].Value) == 55))
                     {
                         currentvalue = 3;
                         return currentvalue;

@@ -88,6 +88,7 @@ namespace ProLink.Tests.Density
 
         [Theory]
         [InlineData(typeof(ProLink.Density.TempSourceSimulator), "EnableUseExternalTempForCalcs")]
+        [InlineData(typeof(BaseDensitySimulatorOrion), "EnableExternalTemperatureforGasCalc")]
         public void TemperatureSource_EnabledWithTheMilliAmpInputOnTemperatureAndNoSlotReads3(Type simulatorType, string enableItem)
         {
             IDataSource dataSource = DensityMeter.Connect(0).DataSource;
