@@ -61,11 +61,12 @@ namespace ProLink.Density
                 ItemCollection itemcollectionptrs = new ItemCollection();
                 ItemValueResultCollection readitemvalueresults = null;
                 DiagnosticInfoCollection diagnosticinfo = null;
-                // The flag must stay at index 0, with slot 1 and slot 2 at indexes 1 and 2, to
-                // match the index lookups below.
+                // The flag must stay at index 0, with slot 1 and slot 2 at indexes 1 and 2 and the
+                // mA input source at index 3, to match the index lookups below.
                 itemcollectionptrs.Add(new Item("EnableExternalTempVisc"));
                 itemcollectionptrs.Add(new Item("PolledVariableCode1"));
                 itemcollectionptrs.Add(new Item("PolledVariableCode2"));
+                itemcollectionptrs.Add(new Item("MilliampInputSource"));
                 _SimulationDataSource.Read(new OperationContext(), itemcollectionptrs, out readitemvalueresults, out diagnosticinfo);
 
                 if (readitemvalueresults.Contains("EnableExternalTempVisc") && (readitemvalueresults[0].Value != null))
@@ -78,7 +79,7 @@ namespace ProLink.Density
                     }
                     bool temperatureAssigned = TemperatureAssignedtoAnySlot(readitemvalueresults);
 
-                    if ((temperatureAssigned == false) && (readitemvalueresults[5].Value != null) && (Convert.ToInt16(readitemvalueresults[5].Value) == 55))
+                    if ((temperatureAssigned == false) && (readitemvalueresults[3].Value != null) && (Convert.ToInt16(readitemvalueresults[3].Value) == 55))
                     {
                         currentvalue = 3;
                         return currentvalue;

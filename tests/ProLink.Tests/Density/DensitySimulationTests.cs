@@ -89,6 +89,7 @@ namespace ProLink.Tests.Density
         [Theory]
         [InlineData(typeof(ProLink.Density.TempSourceSimulator), "EnableUseExternalTempForCalcs")]
         [InlineData(typeof(BaseDensitySimulatorOrion), "EnableExternalTemperatureforGasCalc")]
+        [InlineData(typeof(RefViscositySimulatorOrion), "EnableExternalTempVisc")]
         public void TemperatureSource_EnabledWithTheMilliAmpInputOnTemperatureAndNoSlotReads3(Type simulatorType, string enableItem)
         {
             IDataSource dataSource = DensityMeter.Connect(0).DataSource;
