@@ -58,12 +58,13 @@ namespace ProLink.Density
                 ItemValueResultCollection resultCollection = null;
                 DiagnosticInfoCollection diagnosticInfos = null;
                 // Result positions follow this order: 0 flag, 1 slot 1, 2 slot 2, 3 slot 3, 4 slot
-                // 4.
+                // 4, 5 mA input source.
                 itemCollection.Add(new Item("EnableExternalTempModulusComp"));
                 itemCollection.Add(new Item("PolledVariableCode1"));
                 itemCollection.Add(new Item("PolledVariableCode2"));
                 itemCollection.Add(new Item("DEN_PolledVariable_Code3"));
                 itemCollection.Add(new Item("DEN_PolledVariable_Code4"));
+                itemCollection.Add(new Item("MilliampInputSource"));
 
                 status = _SimulationDataSource.Read(new OperationContext(), itemCollection, out resultCollection, out diagnosticInfos);
                 if (resultCollection.Contains("EnableExternalTempModulusComp"))
@@ -76,8 +77,7 @@ namespace ProLink.Density
                     else 
                     {
                        bool _TemparatureSlot = TemperatureAssignedtoAnySlot(resultCollection);     
-                       // Index 5 lies past the five requested items, so this check throws to the
-                       // catch and the method returns 0.
+                       // With no pair assigned, an mA input source of 55 reports 3.
                        if (!_TemparatureSlot && resultCollection[5].Value != null && Convert.ToInt16(resultCollection[5].Value) == 55)     //Not Assigned
                             currentvalue = 3;  
                         else if (!_TemparatureSlot)                                             //Enabled but Nothing Assigned

@@ -90,6 +90,7 @@ namespace ProLink.Tests.Density
         [InlineData(typeof(ProLink.Density.TempSourceSimulator), "EnableUseExternalTempForCalcs")]
         [InlineData(typeof(BaseDensitySimulatorOrion), "EnableExternalTemperatureforGasCalc")]
         [InlineData(typeof(RefViscositySimulatorOrion), "EnableExternalTempVisc")]
+        [InlineData(typeof(TempSourceSimulatorOrion), "EnableExternalTempModulusComp")]
         public void TemperatureSource_EnabledWithTheMilliAmpInputOnTemperatureAndNoSlotReads3(Type simulatorType, string enableItem)
         {
             IDataSource dataSource = DensityMeter.Connect(0).DataSource;
