@@ -50,9 +50,6 @@ namespace ProLink.Density
                         _DeviceWidget.SetValue("PolledVariableCode2", 251);
                         _DeviceWidget.SetHotItem("PolledVariableCode2");
                     }
-                    // Returning here skips the temperature check, so if both flags were turned off
-                    // together, any temperature slots are not reset in this run.
-                    return true;
                 }
                 
             }

@@ -1,6 +1,8 @@
 using System;
 using System.Net;
 using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
 using ProLink.DA.Simulation;
 using ProLink.Density;
 using Xunit;
@@ -104,6 +106,37 @@ namespace ProLink.Tests.Density
             Write(dataSource, "PolledVariableCode1", 251);
             Write(dataSource, enableItem, true);
             Assert.Equal(3, simulator.Read());
+        }
+
+        [Fact]
+        public void ExternalInputConfiguration_TurningPressureAndTemperatureOffTogetherFreesBothSlots()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                var widget = new DeviceWidget(device.Context)
+                {
+                    Device = device,
+                    ResourceProvider = device.ResourceProvider,
+                    Definition = device.DeviceConfiguration.GetWidgetDefinition("ExternalCompensationConfigurationPropertyGridWidget"),
+                };
+                foreach (string item in new[] { "EnableCoriolisPressureComp", "EnableUseExternalTempForCalcs", "PolledVariableCode1", "PolledVariableCode2" })
+                    Assert.NotNull(widget.GetOrCreateBindableDataItem(item));
+
+                // Slot 1 polls pressure, slot 2 temperature; the user unticks both external inputs.
+                widget.SetValue("PolledVariableCode1", 53);
+                widget.SetValue("PolledVariableCode2", 55);
+                widget.SetUserValue("EnableCoriolisPressureComp", false);
+                widget.SetUserValue("EnableUseExternalTempForCalcs", false);
+
+                Assert.True(new ExternalInputConfigurationOperation(widget).Execute());
+                Assert.Equal(251, Convert.ToInt32(widget.GetValue("PolledVariableCode1")));
+                Assert.Equal(251, Convert.ToInt32(widget.GetValue("PolledVariableCode2")));
+            }
+            finally
+            {
+                device.Stop();
+            }
         }
 
         [Fact]
