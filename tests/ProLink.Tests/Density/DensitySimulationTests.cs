@@ -1,5 +1,9 @@
+using System;
 using System.Net;
 using ProLink.Core;
+using ProLink.Core.Client;
+using ProLink.Core.UI;
+using ProLink.DA.Simulation;
 using ProLink.Density;
 using Xunit;
 
@@ -82,6 +86,57 @@ namespace ProLink.Tests.Density
             Write(dataSource, "LineTemparatureSource", 0);
             Assert.Equal(true, Read(dataSource, "EnableUseExternalTempForCalcs"));
             Assert.Equal(0, Read(dataSource, "LineTemparatureSource"));
+        }
+
+        [Theory]
+        [InlineData(typeof(ProLink.Density.TempSourceSimulator), "EnableUseExternalTempForCalcs")]
+        [InlineData(typeof(BaseDensitySimulatorOrion), "EnableExternalTemperatureforGasCalc")]
+        [InlineData(typeof(RefViscositySimulatorOrion), "EnableExternalTempVisc")]
+        [InlineData(typeof(TempSourceSimulatorOrion), "EnableExternalTempModulusComp")]
+        public void TemperatureSource_EnabledWithTheMilliAmpInputOnTemperatureAndNoSlotReads3(Type simulatorType, string enableItem)
+        {
+            IDataSource dataSource = DensityMeter.Connect(0).DataSource;
+            var simulator = (IDataSimulator)Activator.CreateInstance(simulatorType);
+            simulator.DataSource = dataSource;
+            simulator.Definition = new SimulationDefinition { Name = simulatorType.Name };
+            simulator.Initialize();
+
+            // External temperature on, taken from the mA input: no polling slot carries it.
+            Write(dataSource, "MilliampInputSource", 55);
+            Write(dataSource, "PolledVariableCode1", 251);
+            Write(dataSource, enableItem, true);
+            Assert.Equal(3, simulator.Read());
+        }
+
+        [Fact]
+        public void ExternalInputConfiguration_TurningPressureAndTemperatureOffTogetherFreesBothSlots()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                var widget = new DeviceWidget(device.Context)
+                {
+                    Device = device,
+                    ResourceProvider = device.ResourceProvider,
+                    Definition = device.DeviceConfiguration.GetWidgetDefinition("ExternalCompensationConfigurationPropertyGridWidget"),
+                };
+                foreach (string item in new[] { "EnableCoriolisPressureComp", "EnableUseExternalTempForCalcs", "PolledVariableCode1", "PolledVariableCode2" })
+                    Assert.NotNull(widget.GetOrCreateBindableDataItem(item));
+
+                // Slot 1 polls pressure, slot 2 temperature; the user unticks both external inputs.
+                widget.SetValue("PolledVariableCode1", 53);
+                widget.SetValue("PolledVariableCode2", 55);
+                widget.SetUserValue("EnableCoriolisPressureComp", false);
+                widget.SetUserValue("EnableUseExternalTempForCalcs", false);
+
+                Assert.True(new ExternalInputConfigurationOperation(widget).Execute());
+                Assert.Equal(251, Convert.ToInt32(widget.GetValue("PolledVariableCode1")));
+                Assert.Equal(251, Convert.ToInt32(widget.GetValue("PolledVariableCode2")));
+            }
+            finally
+            {
+                device.Stop();
+            }
         }
 
         [Fact]
