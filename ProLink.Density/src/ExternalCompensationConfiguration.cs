@@ -349,9 +349,9 @@ namespace ProLink.Density
         //External input 
         if (pressuresourceitem.Value.ToString() == "1")
         {
-          // The slot item and its value must be non-null here. A value outside 0 to 3 leaves the
-          // layouts unchanged.
-          switch (_DeviceWidget.GetItem("PressurePollingSlot").Value.ToString())
+          // The slot item must be non-null here. A null value, or a value outside 0 to 3, leaves
+          // the layouts unchanged.
+          switch (_DeviceWidget.GetItem("PressurePollingSlot").Value?.ToString())
           {
             case "0":
               _DeviceWidget.ShowLayout(ExternalPolling1Group);

@@ -278,9 +278,9 @@ namespace ProLink.DeviceUI
             {
                 if(itemPressureSource.Value.ToString() == "1")
                 {
-                    // This throws if the slot item or its value is null. A value outside 0 to 3
-                    // leaves both layouts unchanged.
-                    switch (((DataItem)_DeviceWidget.GetItem("PressurePollingSlot")).Value.ToString())
+                    // This throws if the slot item is null. A null value, or a value outside 0
+                    // to 3, leaves both layouts unchanged.
+                    switch (((DataItem)_DeviceWidget.GetItem("PressurePollingSlot")).Value?.ToString())
                     {
                         case "0":
                             _DeviceWidget.ShowLayout(ExternalPolling1Group);

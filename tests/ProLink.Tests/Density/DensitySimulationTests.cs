@@ -140,6 +140,28 @@ namespace ProLink.Tests.Density
         }
 
         [Fact]
+        public void ExternalCompensation_PolledPressureSourceReadBeforeItsSlot_KeepsTheScreenUpdating()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                var widget = new DeviceWidget(device.Context) { Device = device, ResourceProvider = device.ResourceProvider, Definition = new WidgetDefinition() };
+                foreach (string name in new[] { "PressureSource", "PressurePollingSlot" })
+                    widget.BindableItemCollection.Add(new DataItem(new NDDADataItemDefinition { Name = name }, device, device.ResourceProvider));
+                widget.RegisterMediator(new WidgetMediatorDefinition { Name = "ExternalCompensationConfiguration", Type = "ProLink.Density.ExternalCompensationConfiguration, ProLink.Density" });
+
+                // The source reads as polled (1) before the slot has been read.
+                widget.GetItem("PressureSource").SetDeviceValue(new ItemValueResult("PressureSource") { Value = 1 });
+                Assert.Null(Record.Exception(() =>
+                    widget._WidgetMediators[0].DeviceValueChanged(widget, new DataItemEventArgs(widget.GetItem("PressureSource")))));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
         public void Write_AValueTheMeterCannotTakeIsReportedAsFailed()
         {
             IDataSource dataSource = DensityMeter.Connect(0).DataSource;
