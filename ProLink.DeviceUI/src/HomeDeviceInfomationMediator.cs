@@ -341,10 +341,10 @@ namespace ProLink.DeviceUI
                         Device_Status.SetStatus("ErrorStatus");
                         break;
                     case DEVICE_STATUS.OUT_OF_SPEC:
-                        Device_Status.SetStatus("CheckFunction");
+                        Device_Status.SetStatus("Specification");
                         break;
                     case DEVICE_STATUS.FUNCTION_CHECK:
-                        Device_Status.SetStatus("Specification");
+                        Device_Status.SetStatus("CheckFunction");
                         break;
                     case DEVICE_STATUS.MAINTENANCE_REQUIRED:
                         Device_Status.SetStatus("Maintenance");
