@@ -195,9 +195,8 @@ namespace ProLink.DeviceUI
                 {
                     if (dataItem1.Value.ToString() == "Performed")
                     {
-                        // Value is not null-checked here, so a second output item with a null
-                        // value throws.
-                        if (dataItem2 != null && dataItem2.Value.ToString() == "Performed")
+                        // A second output item with a null value counts as not performed.
+                        if (dataItem2 != null && dataItem2.Value != null && dataItem2.Value.ToString() == "Performed")
                         {
                             IDeviceWidget currentWidget = Device.Context.GetWidget("Task6TrimmAOutputsWizard");
                             if (currentWidget != null)
