@@ -137,6 +137,24 @@ namespace ProLink.DeviceUI
             var txtEDCFilesCreated = string.Empty;
             var txtEDCFilesSize = string.Empty;
 
+            var EDCName = new ItemValueCollection();
+            EDCName.Add(new ItemValue()
+            {
+                Name = "EstimateEDCFiles",
+                Value = 1,
+            });
+
+            ItemResultCollection results = null;
+            DiagnosticInfoCollection diagnosticsInfo = null;
+
+            // Writing 1 to EstimateEDCFiles triggers the estimate on the device. If the write
+            // fails, nothing is read, the method returns false and the labels are not updated.
+            if (!StatusCode.IsGood(Device.Write(new OperationContext(), EDCName,
+                    out results, out diagnosticsInfo)))
+            {
+                return false;
+            }
+
             var UIItemCollection = new ItemCollection();
             ItemValueResultCollection itemValuesResult = null;
             DiagnosticInfoCollection diagnostics = null;
@@ -144,9 +162,8 @@ namespace ProLink.DeviceUI
             UIItemCollection.Add(new Item("EDCFilesCreated"));
             UIItemCollection.Add(new Item("EDCTotalFileSize"));
 
-            // Both counters are read before the estimate command is written. The values shown are
-            // therefore the ones the device reported before this request. If the read fails,
-            // nothing is written and the labels stay as they were.
+            // Both counters are read after the estimate command is written, so the values shown
+            // are the ones of this estimate. If the read fails, the labels stay as they were.
             if (!StatusCode.IsGood(Device.Read(new OperationContext(), UIItemCollection,
                     out itemValuesResult, out diagnostics)))
             {
@@ -160,25 +177,6 @@ namespace ProLink.DeviceUI
             // instead of being shown. Both branches are typed as UInt32, so a missing value also
             // gives 0.
             var EDCFileSizeValue = itemValuesResult.Contains("EDCTotalFileSize") && itemValuesResult["EDCTotalFileSize"].Value != null ? Convert.ToUInt32(itemValuesResult["EDCTotalFileSize"].Value) : 0;
-
-            var EDCName = new ItemValueCollection();
-            EDCName.Add(new ItemValue()
-            {
-                Name = "EstimateEDCFiles",
-                Value = 1,
-            });
-
-            ItemResultCollection results = null;
-            DiagnosticInfoCollection diagnosticsInfo = null;
-
-            // Writing 1 to EstimateEDCFiles triggers the estimate on the device. If the write
-            // fails, the method returns false and the labels are not updated, even though the read
-            // succeeded.
-            if (!StatusCode.IsGood(Device.Write(new OperationContext(), EDCName,
-                    out results, out diagnosticsInfo)))
-            {
-                return false;
-            }
 
             // The labels are only updated when both controls exist. Either one missing means
             // neither label changes, but the method still reports success.
