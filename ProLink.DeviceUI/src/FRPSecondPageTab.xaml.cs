@@ -23,6 +23,8 @@ namespace ProLink.DeviceUI
             // A new page view model replaces any earlier one on the shared wizard model, so only
             // the latest page's subscriptions are reached by RemoveSubscription.
             FRPWizardViewModel.MVFRPPageViewModel = new MVFRPPageViewModel(fRPWizardViewModel);
+            FRPWizardViewModel.MVFRPPageViewModel.Container = fRPWizardViewModel.Container;
+            FRPWizardViewModel.MVFRPPageViewModel.InitializeViewModel();
             this.BindingContext = this.FRPWizardViewModel;
             ApplyLabel();
         }
