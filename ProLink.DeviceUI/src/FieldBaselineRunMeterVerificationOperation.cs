@@ -79,9 +79,9 @@ namespace ProLink.DeviceUI
         public void MeterVerificationOperation()
         {
 
-            // The loop ends only when the bar reaches 100, since the thread is always alive while
-            // it checks itself.
-            while (thread.IsAlive)
+            // The loop ends when the bar reaches 100, or when an abort has replaced the mode 1 that
+            // Execute set (AbortMeterVerificationOperation sets 5 or 0).
+            while (Device.MVMode == 1)
             {
 
                 // Read the Update Rate from device.
