@@ -56,9 +56,8 @@ namespace ProLink.DeviceUI
 
             mvValue = (int)MVStatus.FieldReferencePoint;
 
-            // Only when a previous field reference point run succeeded: the current LPO/RPO meter
-            // factors are captured first so every abort and fail path can write them back after
-            // the reset below clears them.
+            // The current LPO/RPO meter factors are captured first so every abort and fail path
+            // can write them back; after a previous successful run the reset below clears them.
             if (Device.IsFeatureEnabled("IsFRPSuccess"))
             {
                 _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
@@ -78,6 +77,11 @@ namespace ProLink.DeviceUI
                 // Copies the device's live factors into the as-found display items; this must run
                 // after the reset and the wait above.
                 SetAsLeftValue("SMVLPOMeterFactorAsFound", "SMVRPOMeterFactorAsFound");
+            }
+            else
+            {
+                _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
+                _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
             }
 
             // ContinueMeasuring is only disabled here and never written, so with it checked
@@ -196,8 +200,7 @@ namespace ProLink.DeviceUI
             //Start abort button
             var StartAbortButton = _DeviceWidget.GetControl("RunMeterVerificationBaseline");
             _DeviceWidget.Device.MVFieldReferencePoint.FRPResult = "DeviceAbort";
-            // If no earlier successful run existed, the recovered factors were never read and are
-            // still 0, and those zeros are written.
+            // The factors read before the run started are written back.
             Device.Write("SMVLPOMeterFactor", _RecoveredLPO);
             Device.Write("SMVRPOMeterFactor", _RecoveredRPO);
             if (_mvViewModel.isManualAborted)
