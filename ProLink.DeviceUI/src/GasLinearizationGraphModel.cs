@@ -262,8 +262,8 @@ namespace ProLink.DeviceUI
                     MaxFlowRange = flowDataList.FlowRate;
                 }
 
-                //Points for the correction line - the error as a fraction plus the correction
-                double legendValue = ((flowDataList.ErrorValue) / 100 + flowDataList.Corrections);
+                //Points for the correction line - the correction in percent, the error with its sign reversed
+                double legendValue = flowDataList.Corrections * 100;
                 
                 flowData.Append(flowDataList.FlowRate, legendValue);
                 errorData.Append(flowDataList.FlowRate, flowDataList.ErrorValue);

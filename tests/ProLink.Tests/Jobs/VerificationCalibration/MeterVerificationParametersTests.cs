@@ -11,7 +11,7 @@ namespace ProLink.Tests.Jobs.VerificationCalibration
     /// The field baseline's check of the meter verification parameters, run as its wizard page runs it on Next: the
     /// page (Step2EnterOrverifyWidget of the simulated transmitter) reads the device's parameters, and
     /// CheckMeterVerificationParams sets SMVMeterParamsZero, which the firmware checks read from the page, true only
-    /// when all eight of the checked parameters are zero.
+    /// when all eight of the checked parameters are zero. Beside it, the gas linearization graph of the same job's points.
     /// </summary>
     [Collection("OfflineDatabase")]
     public class MeterVerificationParametersTests
@@ -57,6 +57,24 @@ namespace ProLink.Tests.Jobs.VerificationCalibration
 
                 Assert.True(StatusCode.IsGood(device.Write("MaxSensorCurrentDeviceValue", 30f)));
                 Assert.False(ParamsZero(page));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void GasLinearizationGraph_PlotsTheCorrectionInPercent_OppositeTheError()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            try
+            {
+                var graph = new ProLink.DeviceUI.GasLinearizationGraphModel(device.Context, null, device);
+                // The first point, at 10, has the correction 0.004: an error of -0.4 % and a correction of 0.4 %.
+                Assert.Equal(10, graph.ErrorDataSeries.XValues[0]);
+                Assert.Equal(-0.4, graph.ErrorDataSeries.YValues[0], 6);
+                Assert.Equal(0.4, graph.FlowDataSeries.YValues[0], 6);
             }
             finally
             {
