@@ -763,11 +763,11 @@ namespace ProLink.DeviceUI
                 }
 
                 // If the device returns the same run number as the previous slot, it has not yet
-                // switched to the new index. The step is undone so the same slot is read again,
-                // which can repeat without limit if the device never changes.
+                // switched to the new index. The slot index is stepped back and dataIndex is kept,
+                // so the same slot is read again, which can repeat without limit if the device
+                // never changes.
                 if (previousVal == currentRunNo && dataIndex != 0)
                 {
-                    dataIndex--;
                     lastMVRunIndexNumber++;
                     continue;
                     

@@ -216,9 +216,8 @@ namespace ProLink.DeviceUI
             break;
           else if (runCount == runNumber && feedCount != 0)
           {
-            // Both counters are stepped back, so the same slot is read again and the pass does not
-            // count.
-            --feedCount;
+            // The slot index is stepped back and feedCount is left as it is, so the same slot is
+            // read again and the pass does not count.
             ++logIndex;
           }
           else
