@@ -6,8 +6,8 @@ namespace ProLink.DeviceUI
     {
         public override PrintItem GetPrintableItem()
         {
-            // Prints the raw EnableMVDTBR flag as a boolean.
-            bool enableMVDTBR = base.Context.Device.ReadValue<bool>("EnableMVDTBR");
+            // Prints the application as enabled only when both EnableMVDTBR and EnableNOC are true.
+            bool enableMVDTBR = base.Context.Device.ReadValue<bool>("EnableMVDTBR") && base.Context.Device.ReadValue<bool>("EnableNOC");
             base.Value = enableMVDTBR;
             return base.GetPrintableItem();
         }
