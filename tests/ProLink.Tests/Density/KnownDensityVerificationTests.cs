@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SQLite;
 using ProLink.Controls;
 using ProLink.Core;
 using ProLink.Core.Client;
@@ -37,16 +39,20 @@ namespace ProLink.Tests.Density
             device.Write("DEN_HealthCheckResult", healthCheckResult);
             device.Write("2_TemperatureStabilityAverageOutofRange", temperatureUnstable);
             device.Write("DEN_K0", 1234.5f);
+            Assert.True(new KDVDataContext().FDM_AddReport(Report(device), ReadGroup(device, "KDVDeviceData"), device));
 
+            return new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "1001");
+        }
+
+        private static ItemValueResultCollection Report(ClientNDDADevice device)
+        {
             ItemValueResultCollection report = ReadGroup(device, "KDVData");
             // The customer page's fields, which the last step adds to the report.
             foreach (string name in new[] { "InstrumentOwner", "Company", "TestName", "ContactName", "Telephone", "Note" })
             {
                 report.Add(new ItemValueResult(new ItemIdentifier(name)) { Value = name + "-1" });
             }
-            Assert.True(new KDVDataContext().FDM_AddReport(report, ReadGroup(device, "KDVDeviceData"), device));
-
-            return new KDVDataContext().GetLatestReport(device.Identity.DeviceModel, "1234567", "1001");
+            return report;
         }
 
         [Fact]
@@ -68,6 +74,32 @@ namespace ProLink.Tests.Density
                 Assert.NotEqual(passed.ID, failed.ID);
                 Assert.Equal("Fail", failed.KdvrEsult);
                 Assert.Equal("Fail", failed.TemperatureStabilityAverageFailurebit2);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void Report_ThatFailedToSave_IsNotWrittenByALaterSave()
+        {
+            ClientNDDADevice device = DensityMeter.ConnectDevice();
+            try
+            {
+                var context = new KDVDataContext();
+                // Another connection holds the database's write lock while the report is saved.
+                using (var other = new SQLiteConnection(ConfigurationSettings.AppSettings["DBConnectionString"]))
+                {
+                    other.Open();
+                    using (other.BeginTransaction())
+                    {
+                        Assert.False(context.FDM_AddReport(Report(device), ReadGroup(device, "KDVDeviceData"), device));
+                    }
+                }
+                string failedId = context._kDVData.ID;
+                context.Save();
+                Assert.DoesNotContain(new KDVDataContext().GetCollection(device.Identity.DeviceModel, "1234567", "1001"), r => r.ID == failedId);
             }
             finally
             {

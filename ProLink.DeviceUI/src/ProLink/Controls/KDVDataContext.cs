@@ -140,8 +140,8 @@ namespace ProLink.Controls
                 // SubmitChanges.
                 _ProLinkDBEntities.KDVData.InsertOnSubmit(_kDVData);
                 // Stops at the first conflict. On any exception the method returns false and the
-                // rows stay queued in the shared context, so a later Save or SubmitChanges on this
-                // instance can try to write them again.
+                // context is replaced, so the rows queued here are not written by a later Save or
+                // SubmitChanges on this instance.
                 _ProLinkDBEntities.SubmitChanges(ConflictMode.FailOnFirstConflict);
                 return true;
             }
@@ -149,6 +149,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -226,6 +227,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -300,6 +302,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -370,6 +373,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -441,6 +445,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -517,6 +522,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
@@ -593,6 +599,7 @@ namespace ProLink.Controls
             catch (Exception ex)
             {
                 log.Error("Exception captured while saving report to DB", ex);
+                _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
                 return false;
             }
         }
