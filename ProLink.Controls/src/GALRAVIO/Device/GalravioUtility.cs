@@ -67,9 +67,8 @@ namespace GALRAVIO.Device
                     result = (sfpValue - 273.15f) * 1.8f + 32;
                     break;
                 case Unit_Code.TU_RANKINE:
-                    // Rankine to Fahrenheit subtracts 459.69 in ConvertTemp2Celsius, but this line
-                    // adds it.
-                    result = sfpValue + 459.69f;
+                    // Rankine minus 459.69 gives Fahrenheit, e.g. 671.69 becomes 212.
+                    result = sfpValue - 459.69f;
                     break;
                 default:
                     throw new System.NotImplementedException();
@@ -97,7 +96,7 @@ namespace GALRAVIO.Device
                     result = sfpValue * 0.5555f + 255.3722f;
                     break;
                 case Unit_Code.TU_RANKINE:
-                    result = sfpValue - 459.69f;
+                    result = sfpValue + 459.69f;
                     break;
                 default:
                     throw new System.NotImplementedException();
