@@ -272,9 +272,8 @@ namespace ProLink.Controls
 
                 if (tagContainer != null)
                 {
-                    // valueContainer_ValueChanged treats any container it receives as the device
-                    // tag, except the two write-protection names. That is why only tag-like
-                    // containers and the write-protection flag should be routed to it.
+                    // valueContainer_ValueChanged takes only the value of these tag containers as
+                    // the device tag.
                     tagContainer.ValueChanged += new ValueChangedDelegate(valueContainer_ValueChanged);
                 }
 
@@ -315,8 +314,8 @@ namespace ProLink.Controls
 
 
                 // For Micro Motion Orion HART devices, changes to the output board, fork type and
-                // gas measurement type also go through valueContainer_ValueChanged. That handler
-                // copies their value into DeviceTag.
+                // gas measurement type also go through valueContainer_ValueChanged, which leaves the
+                // device tag as it is for them.
                 if (_Device.Identity.DeviceTypeCode == DeviceTypeCode.Orion_Hart && _Device.Identity.VendorCode == VendorCode.Micro_Motion)
                 {
                     var outputOption = _Device.GetOrCreateValueContainer("OutputOptionBoard");
@@ -692,9 +691,9 @@ namespace ProLink.Controls
                 // the UI thread when the event is raised there.
                 System.Threading.Thread.Sleep(1000);//Added Sleep time because of reading values taking longer time..
 
-                // Every value except write protection is taken as the new device tag, including
-                // the Orion option containers and the Modbus address.
-                if (args.Name != "EnableWriteProtection" && args.Name != "HART_EnableWriteProtection")
+                // Only a tag container's value is taken as the new device tag; write protection,
+                // the Orion option containers and the Modbus address leave it as it is.
+                if (args.Name == "Tag_Str8" || args.Name == "Tag_Str8_9701" || args.Name == "FieldbusTag")
                 {
                     _Device.Identity.DeviceTag = args.Value.ToString();
                     SetTag();
