@@ -117,9 +117,9 @@ namespace ProLink.Controls
                 if (itemValueResult.Name.Contains("//*CurveNumber"))
                 {
                     var items = itemValueResult.Name.Split (new string []{"//*CurveNumber"}, System.StringSplitOptions.RemoveEmptyEntries);
-                    // The helper field is never assigned in this class, so reaching this call
-                    // depends on how the object was set up elsewhere.
-                    _fileToDeviceUploadHelpers.AddOrDeleteCurveNumber(itemValueResult.Name,false,true,0);
+                    // The entry takes the name without its curve marker and number, which the
+                    // transfer adds back for the current curve.
+                    result1.ItemName = items[0];
                 }
                 if(itemValueResult.Name.Contains("SensorIndexNumber"))
                 {
@@ -246,7 +246,7 @@ namespace ProLink.Controls
                 if (itemValueResult.Name.Contains("//*CurveNumber"))
                 {
                     var items = itemValueResult.Name.Split(new string[] { "//*CurveNumber" }, System.StringSplitOptions.RemoveEmptyEntries);
-                    _fileToDeviceUploadHelpers.AddOrDeleteCurveNumber(itemValueResult.Name, false, true, 0);
+                    result1.ItemName = items[0];
                 }
 
                 if (itemValueResult.Name.Contains("SensorIndexNumber"))
