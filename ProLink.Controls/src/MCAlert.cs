@@ -252,9 +252,6 @@ namespace ProLink.Controls
         {
             get
             {
-                // The getter always returns the current time, overwriting whatever the Active
-                // setter stored.
-                _IsActiveState = DateTime.Now.ToString();
                 return _IsActiveState;
             }
             set
