@@ -71,8 +71,8 @@ namespace ProLink.Controls
             ApplyLabels();
             ConfigLogProgress.Visible = true;
             ProgressStatusView.Visibility = System.Windows.Visibility.Visible;
-            // Subscriptions are resumed in DoFileTransferCompleteWork, and only when a
-            // TransferOperation exists.
+            // Subscriptions are resumed in DoFileTransferCompleteWork when a TransferOperation
+            // exists, or once the cached log is shown.
             Context.Device.PauseAllSubscription();
             this.DataContext = _MCConfigToolViewModel = new MCConfigToolViewModel(Context.Device,this);
             popupTimer = new DispatcherTimer();
@@ -156,6 +156,7 @@ namespace ProLink.Controls
                     txtFilter.IsEnabled = true;
                     ProgressStatusView.Visibility = System.Windows.Visibility.Hidden;
                     ShowConfigTags();
+                    Context.Device.StartAllSubscription();
                 }
                 else
                 {
