@@ -48,6 +48,7 @@ namespace ProLink.Controls
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         _Enabled = value;
+                        this.IsEnabled = value;
                     }));
                 
             }

@@ -88,11 +88,11 @@ namespace ProLink.Controls
             set
             {
                 // Dispatcher.Invoke is synchronous, so a call from a worker thread blocks until
-                // the UI thread has stored the flag. Only the flag changes; IsEnabled is left
-                // alone.
+                // the UI thread has stored the flag and applied it to IsEnabled.
                 Dispatcher.Invoke(new Action(() =>
                     {
                         _Enabled = value;
+                        IsEnabled = value;
                     }));
             }
         }
