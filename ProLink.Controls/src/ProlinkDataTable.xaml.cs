@@ -88,6 +88,7 @@ namespace ProLink.Controls
             // the old one.
             table = new DataTable();
             table.Columns.Add("EquationLabel");
+            table.Columns.Add("IsChecked", typeof(bool));
             DataItem.PropertyChanged += DataItem_PropertyChanged;
 
             // The device value is read once here, so the marked choice reflects the value at
@@ -106,8 +107,8 @@ namespace ProLink.Controls
                     {
                         this.EquationHeader = DeviceWidget.ResourceProvider.GetString(DataTableRowDefinition.Label);
                         // This local button hides the public field of the same name and is never
-                        // added to the visual tree. The checked state set below does not reach the
-                        // radio buttons in the list.
+                        // added to the visual tree. The checked state set below reaches the radio
+                        // buttons in the list through the row's IsChecked column.
                         RadioButton button = new RadioButton();
                         button.GroupName = DataTableRowDefinition.GroupName;
                         GroupName = DataTableRowDefinition.GroupName;
@@ -120,9 +121,9 @@ namespace ProLink.Controls
                         {
                             button.IsChecked = false;
                         }
-                        // Only the localized label is stored. The row's single column is
-                        // "EquationLabel", which the XAML cell template binds to.
-                        table.Rows.Add(this.EquationHeader);
+                        // The row holds the localized label ("EquationLabel") and the checked
+                        // state ("IsChecked"), which the XAML cell template binds to.
+                        table.Rows.Add(this.EquationHeader, button.IsChecked);
                     }
                 }
 
