@@ -130,6 +130,9 @@ namespace ProLink.Controls
                 case ControlStyle.Plain:
                      controlDefinition = new TextDefinition();
                     break;
+                case ControlStyle.TextUnit:
+                    controlDefinition = new TextUnitDefinition();
+                    break;
             }
 
             controlDefinition.Name = this.ControlName;
@@ -283,8 +286,9 @@ namespace ProLink.Controls
             }
             LineTextDefinition DefintionValue = Definition as LineTextDefinition;
            
-            // waterMark holds a resource key, not display text.
-            MahApps.Metro.Controls.TextBoxHelper.SetWatermark(TextWaterMark, Context.ResourceProvider.GetString(DefintionValue.waterMark));
+            // waterMark holds a resource key, not display text. Only a line definition has one;
+            // the others get an empty watermark.
+            MahApps.Metro.Controls.TextBoxHelper.SetWatermark(TextWaterMark, Context.ResourceProvider.GetString(DefintionValue?.waterMark));
         }
 
         /// <summary>
