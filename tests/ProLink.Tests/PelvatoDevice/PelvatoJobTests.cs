@@ -196,6 +196,25 @@ namespace ProLink.Tests.PelvatoDevice
         }
 
         [Fact]
+        public void Task8_FinishOnThePressurePageCompletesTheTask()
+        {
+            WithDevice(2, device =>
+            {
+                // The task selection as the commissioning wizard holds it (its mediator needs WPF, so it isn't subscribed).
+                var selection = new DeviceWidget(device.Context) { Definition = device.DeviceConfiguration.GetWidgetDefinition("CommissioningWizardTaskSelection") };
+                selection.Initialize();
+                device.Context.AddWidget(selection);
+                Assert.NotNull(selection.GetOrCreateBindableDataItem("Task8ConfigureIOWizardStatus"));
+                DeviceWidget page = Open(device, "PressureModeFixedWidget", "ProcessPressure");
+
+                // As the wizard's Finish runs the page's OnFinish operations.
+                Assert.True(page.ExecuteOperation("Task8Completed"));
+                Assert.Equal("Completed", selection.GetValue("Task8ConfigureIOWizardStatus"));
+                Assert.Equal("Completed", device.Settings.GetCommissioningWizardSettings("TaskStatus").Task8Status);
+            });
+        }
+
+        [Fact]
         public void LicensedOptions_FollowTheLicenceStateBitsOverHartAndTheOptionItemsOverModbus()
         {
             WithDevice(2, hart =>
