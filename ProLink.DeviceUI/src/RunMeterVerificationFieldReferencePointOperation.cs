@@ -58,10 +58,10 @@ namespace ProLink.DeviceUI
 
             // The current LPO/RPO meter factors are captured first so every abort and fail path
             // can write them back; after a previous successful run the reset below clears them.
+            _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
+            _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
             if (Device.IsFeatureEnabled("IsFRPSuccess"))
             {
-                _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
-                _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
                 // A Bad status here stops the step before any output behaviour or test start is
                 // written, so the device is left as it was apart from the factors already read.
                 OutputTypeStatus = Device.Write("ResetSMVMeterFactor", 1);
@@ -77,11 +77,6 @@ namespace ProLink.DeviceUI
                 // Copies the device's live factors into the as-found display items; this must run
                 // after the reset and the wait above.
                 SetAsLeftValue("SMVLPOMeterFactorAsFound", "SMVRPOMeterFactorAsFound");
-            }
-            else
-            {
-                _RecoveredLPO = Device.ReadValue<float>("SMVLPOMeterFactor");
-                _RecoveredRPO = Device.ReadValue<float>("SMVRPOMeterFactor");
             }
 
             // ContinueMeasuring is only disabled here and never written, so with it checked

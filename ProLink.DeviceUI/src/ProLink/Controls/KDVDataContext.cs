@@ -48,8 +48,8 @@ namespace ProLink.Controls
         /// </summary>
         public KDVDataContext()
         {
-            // Every query and save in this instance goes through this single context and
-            // connection.
+            // Every query and save in this instance goes through this context and connection,
+            // until a failed report save replaces them with new ones.
             _ProLinkDBEntities = new ProLinkDBContext(new SQLiteConnection(_DBConnectionString));
         }
 
