@@ -113,9 +113,9 @@ namespace ProLink.Controls
                     else if (((ConfigurationElement)itemValueDefinition).TypeOf == "ItemValue")
                     {
                         object valueObject = null;
-                        // Refers to the same configuration element, so the values set below also
-                        // change the loaded configuration.
-                        var valueToWrite = itemValueDefinition;
+                        // A copy of the file's value, so the values set below do not change the
+                        // loaded configuration that later items of the same name read.
+                        var valueToWrite = new ItemValueDefinition { Value = itemValueDefinition.Value };
                         var dataItemDefinition = Device.GetDataItemDefinition(item.ItemName);
                         if (isCurveNumber)
                         {
@@ -304,7 +304,7 @@ namespace ProLink.Controls
                     else if (((ConfigurationElement)itemValueDefinition).TypeOf == "ItemValue")
                     {
                         object valueObject = null;
-                        var valueToWrite = itemValueDefinition;
+                        var valueToWrite = new ItemValueDefinition { Value = itemValueDefinition.Value };
                         DataItemDefinition dataItemDefinition;
                         if (writtenStatus)
                         {

@@ -191,5 +191,29 @@ namespace ProLink.Tests.Controls
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void Restore_ACurveWithoutItsOwnEntry_TakesTheFilesValue_NotTheOtherCurves()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            string path = Path.Combine(Path.GetTempPath(), "ProLinkSaved_" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                // Curve 0 has its value in the curve list; curve 1 has none and takes the file's MassFlowUnit.
+                File.WriteAllText(path, File.ReadAllText(ProLink.Core.Util.ProLinkPath.GetAbsoultePath("Repositories/DeviceDataTemplate.xml")).Replace("<dataValueSection>",
+                    "<dataValueSection><ItemValue name=\"MassFlowUnit\" value=\"75\" CurveIndex=\"0\" /><ItemValue name=\"MassFlowUnit\" value=\"70\" />"));
+                var request = new UploadDownloadItemCollection { new UploadDownloadItem("MassFlowUnit//*CurveNumber0"), new UploadDownloadItem("MassFlowUnit//*CurveNumber1") };
+                UploadDownloadResultItemCollection values;
+                DiagnosticInfoCollection diagnostics;
+                var source = new XmlDeviceDataDownload(device, device.ResourceProvider, new FileToDeviceUploadHelpers(path));
+                Assert.True(StatusCode.IsGood(source.Read(request, out values, out diagnostics)));
+                Assert.Equal(new[] { "75", "70" }, values.Select(v => Convert.ToString(v.Value)));
+            }
+            finally
+            {
+                device.Stop();
+                File.Delete(path);
+            }
+        }
     }
 }
