@@ -25,6 +25,7 @@ namespace ProLink.Core
         /// <returns>Off/on text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 // A null value converts to 0 and is compared with the Off code like a real zero.

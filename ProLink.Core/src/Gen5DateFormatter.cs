@@ -25,12 +25,13 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             if (value != null)
             {
                 try
                 {
-                    // The short date depends on the current culture; numbers throw, and the
-                    // previous result is returned.
+                    // The short date depends on the current culture; numbers throw, and
+                    // empty text is returned.
                     formatedValue = Convert.ToDateTime(value).ToShortDateString();
                 }
                 catch (Exception ex)

@@ -26,6 +26,7 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public override string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             if (value != null)
             {
                 try
@@ -40,7 +41,7 @@ namespace ProLink.Core
                 }
             }
 
-            // A null value or a failed conversion returns the previous result.
+            // A null value or a failed conversion returns empty text.
             return formatedValue;
         }
     }

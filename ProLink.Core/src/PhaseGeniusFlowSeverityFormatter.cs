@@ -25,11 +25,12 @@ namespace ProLink.Core
         /// <returns>PhaseGenius Flow severity element enumeration</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 short val = Convert.ToInt16(value);
                 // Any code other than 0, 1, 2 or 255 gives an empty string; a failed conversion
-                // keeps the previous result.
+                // gives empty text too.
                 if (val == 0)
                 {
                     formatedValue = Context.ResourceProvider.GetString("Single");

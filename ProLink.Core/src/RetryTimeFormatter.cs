@@ -24,10 +24,11 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 // Each count is 0.00003125, which is 1/32000, so 32000 gives 1; negative input
-                // throws and keeps the previous text.
+                // throws and gives empty text.
                 double val1 = (double)Convert.ToUInt32(value) * 0.00003125;
                 formatedValue = val1.ToString();
             }

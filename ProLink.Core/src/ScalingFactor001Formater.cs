@@ -24,10 +24,11 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 // A null value converts to 0 and shows 0.00; 1234 gives 12.34. A failure returns
-                // the previous result.
+                // empty text.
                 float val = Convert.ToSingle(value) * 0.01f;
                 formatedValue = val.ToString("0.00");
             }

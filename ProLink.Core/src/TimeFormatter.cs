@@ -24,12 +24,13 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             if (value != null)
             {
                 try
                 {
-                    // Strings and DateTime values convert; numbers throw, and the previous result
-                    // is returned.
+                    // Strings and DateTime values convert; numbers throw, and empty text is
+                    // returned.
                     formatedValue = Convert.ToDateTime(value).ToLongTimeString();
                 }
                 catch (Exception ex)

@@ -9,8 +9,8 @@ namespace ProLink.Core
     public class TubePeriodFormatter : FormatterBase, IValueFormatter
     {
         /// <summary>
-        /// This field keeps the last result, so input that cannot be parsed returns the previous
-        /// value's text.
+        /// This field holds the result of the current call, so input that cannot be parsed
+        /// returns empty text.
         /// </summary>
         string formatedValue = string.Empty;
 
@@ -29,6 +29,7 @@ namespace ProLink.Core
         /// <returns>Formated text</returns>
         public string Format(object value, string formatString)
         {
+            formatedValue = string.Empty;
             try
             {
                 float val;

@@ -91,5 +91,13 @@ namespace ProLink.Tests.Core
             Assert.NotNull(DeviceRegistry.Configuration.GetSection("channelSection"));
             Assert.NotNull(DeviceRegistry.Configuration.GetSection("deviceSection"));
         }
+
+        [Fact]
+        public void MinimumMassFlowFormatter_NullAfterAValue_GivesNoText_NotThePreviousValue()
+        {
+            var formatter = new MinimumMassFlowFormatter();
+            Assert.Equal("2.50000", formatter.Format(10, ""));
+            Assert.Equal(string.Empty, formatter.Format(null, ""));
+        }
     }
 }
