@@ -15,6 +15,8 @@ namespace ProLink.Core.Client
         #region Private members
         private string FormattedText;
         private Logger log = LogManager.GetCurrentClassLogger();
+        // The containers the handler is added to, kept so that Dispose removes it from the same ones.
+        private readonly IValueContainer vc1, vc2, vc3, vc4;
         #endregion
 
         #region Constructor
@@ -30,7 +32,7 @@ namespace ProLink.Core.Client
         {
             // All four containers feed the same handler, so a change in method, matrix unit or
             // either unit list rebuilds the enumeration and text through Initialize.
-            IValueContainer vc1 = _Device.GetOrCreateValueContainer("DEN_ReferredViscMethod");
+            vc1 = _Device.GetOrCreateValueContainer("DEN_ReferredViscMethod");
             if (vc1 != null)
             {
                 // Removing before adding keeps a single handler on the container even if the same
@@ -38,19 +40,19 @@ namespace ProLink.Core.Client
                 vc1.ValueChanged -= ReferredViscMethod_ValueChanged;
                 vc1.ValueChanged += ReferredViscMethod_ValueChanged;
             }
-            IValueContainer vc2 = _Device.GetOrCreateValueContainer("MatrixDataUnit");
+            vc2 = _Device.GetOrCreateValueContainer("MatrixDataUnit");
             if (vc2 != null)
             {
                 vc2.ValueChanged -= ReferredViscMethod_ValueChanged;
                 vc2.ValueChanged += ReferredViscMethod_ValueChanged;
             }
-            IValueContainer vc3 = _Device.GetOrCreateValueContainer("DEN_KinematicViscosityUnits");
+            vc3 = _Device.GetOrCreateValueContainer("DEN_KinematicViscosityUnits");
             if (vc3 != null)
             {
                 vc3.ValueChanged -= ReferredViscMethod_ValueChanged;
                 vc3.ValueChanged += ReferredViscMethod_ValueChanged;
             }
-            IValueContainer vc4 = _Device.GetOrCreateValueContainer("DEN_DynamicViscosityUnits");
+            vc4 = _Device.GetOrCreateValueContainer("DEN_DynamicViscosityUnits");
             if (vc4 != null)
             {
                 vc4.ValueChanged -= ReferredViscMethod_ValueChanged;
@@ -180,5 +182,27 @@ namespace ProLink.Core.Client
             }
         }
         #endregion Public Overridden Methods 
+
+        #region Dispose
+        /// <summary>
+        /// Removes the handler from the containers it was added to. The device keeps those
+        /// containers, so they would otherwise keep this item alive and re-initialize it on every
+        /// change.
+        /// </summary>
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing)
+            {
+                foreach (IValueContainer vc in new[] { vc1, vc2, vc3, vc4 })
+                {
+                    if (vc != null)
+                    {
+                        vc.ValueChanged -= ReferredViscMethod_ValueChanged;
+                    }
+                }
+            }
+            base.Dispose(isDisposing);
+        }
+        #endregion Dispose
     }
 }
