@@ -35,13 +35,12 @@ namespace ProLink.Shell
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // just overide current resource dic
-            Application.Current.Resources.Clear();
-
-           
             ComboBoxItem currentSelectedItem = themeCombo.SelectedItem as ComboBoxItem;
             if (currentSelectedItem != null)
             {
+                // just overide current resource dic
+                Application.Current.Resources.Clear();
+
                 string ThemeName = currentSelectedItem.Content as string;
                 // The indexer throws KeyNotFoundException for any combo entry without a matching
                 // key here, and ArgumentNullException if Content is not a string.
