@@ -433,7 +433,7 @@ namespace ProLink.Controls
                     AlertHistoryProgressBar.Visible = false;
                     AlertHistoryProgressStatus.Visibility = Visibility.Hidden;
                     SaveAlertHistoryFromMemory.IsEnabled = true;
-                    if (FileTransferOperationSender.IsFileTransferOperationcompleted)
+                    if (FileTransferOperationSender.fileTransferStatus == FileTransferStatus.Completed)
                     {
                         ProlinkMessageBox.Show(Context.ResourceProvider.GetString("AlertHistorySaveSuccessfulMsg"), "ProLinkIII", MessageBoxButtons.OK, MessageBoxImage.Information);
                         _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;

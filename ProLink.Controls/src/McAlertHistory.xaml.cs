@@ -362,7 +362,7 @@ namespace ProLink.Controls
                     AlertHistoryProgressBar.Visible = false;
                     AlertHistoryProgressStatus.Visibility = Visibility.Collapsed;
                     SaveAlertHistoryFromMemory.IsEnabled = true;
-                    if (fileTransfer.IsFileTransferOperationcompleted)
+                    if (fileTransfer.fileTransferStatus == FileTransferStatus.Completed)
                     {
                         ProLink.MessageBox.ProlinkMessageBox.Show(Context.ResourceProvider.GetString("AlertHistorySaveSuccessfulMsg"), "ProLinkIII", ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Information);
                         _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
