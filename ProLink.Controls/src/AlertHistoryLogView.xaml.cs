@@ -339,7 +339,14 @@ namespace ProLink.Controls
                         // sleep in BeginTransfer holds the UI thread for about two seconds.
                         Context.Device.PauseAllSubscription();
                         Thread.Sleep(1000);
-                        BeginTransfer();
+                        // When no transfer starts, the subscriptions and the save button come back
+                        // at once, as a finished transfer brings them back.
+                        if (!BeginTransfer())
+                        {
+                            Context.Device.StartAllSubscription();
+                            _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
+                            SaveAlertHistoryFromMemory.IsEnabled = true;
+                        }
                     }
                 }
             }
@@ -376,8 +383,8 @@ namespace ProLink.Controls
             {
                 SDCardTreeViewItem file = LstFiles.Where(lst => lst.FileName == "AlertLog.txt").FirstOrDefault();
 
-                // True is returned when the folder has files even if AlertLog.txt is not among
-                // them, in which case no transfer is started.
+                // False is returned when AlertLog.txt is not among the files, as no transfer is
+                // started then.
                 if (file != null)
                 {
                     FileInfo Exportfile = new FileInfo(saveDialog.FileName);
@@ -393,7 +400,7 @@ namespace ProLink.Controls
                     }                    
                 }
 
-                return true;
+                return file != null;
             }
             else
             {

@@ -258,10 +258,11 @@ namespace ProLink.Controls
                         System.Threading.Thread.Sleep(1000);
                         EnableDisableControls(false);
                         // BeginTransfer returns false when the listing is empty or the device is
-                        // not a J-file device. In that case the controls are unlocked again right
-                        // away.
+                        // not a J-file device. In that case the subscriptions are started and the
+                        // controls unlocked again right away.
                         if (!BeginTransfer())
                         {
+                            Context.Device.StartAllSubscription();
                             EnableDisableControls(true);
                             _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
                         }
