@@ -85,7 +85,7 @@ namespace Pelvato.Device {
               //Collect the hot reference points that are in use
               for (int itemIndex = 0; itemIndex < count * 2; itemIndex++)
               {
-                  ItemValue itemValue = new ItemValue(tempDensityPoints[itemIndex]);
+                  ItemValue itemValue = _DeviceWidget.GetItemValue(tempDensityPoints[itemIndex]);
                   if (_DeviceWidget.GetItem(tempDensityPoints[itemIndex]).IsHot)
                       valueCollection.Add(itemValue);
               }
