@@ -33,8 +33,8 @@ namespace ProLink.Infrastructure
         TaskCompletionSource<string> _CompletionSource;
         private readonly List<TaskCompletionSource<string>> _PendingSources = new List<TaskCompletionSource<string>>();
 
-        public Task<string> Show(string message, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, null, false, null, null, null, imageType, isHtmlString);
-        public Task<string> Show(string message, string title, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, null, null, null, imageType, isHtmlString);
+        public Task<string> Show(string message, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, null, false, ProLinkMessageBoxButtonTitle.OK, null, null, imageType, isHtmlString);
+        public Task<string> Show(string message, string title, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, ProLinkMessageBoxButtonTitle.OK, null, null, imageType, isHtmlString);
         public Task<string> Show(string message, string title, string button, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, button, null, null, imageType, isHtmlString);
         public Task<string> Show(string message, string title, string button, string button2, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, button, button2, null, imageType, isHtmlString);
         public Task<string> Show(string message, string title, string button, string button2, string button3, MessageBoxImage imageType, bool isHtmlString = false) => ShowDialog(message, title, false, button, button2, button3, imageType, isHtmlString);
