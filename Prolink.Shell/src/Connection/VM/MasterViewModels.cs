@@ -697,27 +697,34 @@ namespace Prolink.Shell.Connection.VM
                 return;
             AllowSettingBtnClick = false;
 
-            // Settings opens only when storage permission is granted. Either way the button is
-            // enabled again at the end.
-            if (await ProLink.Controls.Utils.CheckPermissions(ProLink.Controls.Permissions.Abstractions.Permission.Storage))
+            // Settings opens only when storage permission is granted. Either way, and after an
+            // error too (logged), the button is enabled again at the end.
+            try
             {
-                if (NavigateToConnectionPage && !IsDeviceConnected)
+                if (await ProLink.Controls.Utils.CheckPermissions(ProLink.Controls.Permissions.Abstractions.Permission.Storage))
                 {
-                    NavigationParameters navigationParameter = new NavigationParameters();
-                    navigationParameter.Add("Navigation", this.Container);
-                    // On the connection page the settings page is pushed through the first modal
-                    // page's navigation, with no device and marked as not connected.
-                    await Application.Current.MainPage.Navigation.ModalStack[0].Navigation.PushAsync(new SettingsPage(this.Container, null, false));
-                }
-                else
-                {
-                    if (!devices.FileTransferOperation.IsFileTransferOperationStatus)
+                    if (NavigateToConnectionPage && !IsDeviceConnected)
                     {
-                        // Device subscriptions are paused before settings opens.
-                        devices.PauseAllSubscription();
-                        await Application.Current.MainPage.Navigation.PushAsync(new SettingsPage(this.Container, devices, IsDeviceConnected));
+                        NavigationParameters navigationParameter = new NavigationParameters();
+                        navigationParameter.Add("Navigation", this.Container);
+                        // On the connection page the settings page is pushed through the first modal
+                        // page's navigation, with no device and marked as not connected.
+                        await Application.Current.MainPage.Navigation.ModalStack[0].Navigation.PushAsync(new SettingsPage(this.Container, null, false));
+                    }
+                    else
+                    {
+                        if (!devices.FileTransferOperation.IsFileTransferOperationStatus)
+                        {
+                            // Device subscriptions are paused before settings opens.
+                            devices.PauseAllSubscription();
+                            await Application.Current.MainPage.Navigation.PushAsync(new SettingsPage(this.Container, devices, IsDeviceConnected));
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                log.Error("Exception Captured", ex);
             }
             AllowSettingBtnClick = true;
         }
