@@ -265,35 +265,34 @@ namespace Connection.View
         #region Resizing
 
         /// <summary>
-        /// The Canvas starts at 600 wide, so the first call takes the 550 to 650 branch. Bounds
-        /// meet at shared values and the first matching branch wins; outside 550 to 850 nothing is
-        /// changed.
+        /// The new width picks the branch. Bounds meet at shared values and the first matching
+        /// branch wins; a new width outside 550 to 850 changes nothing.
         /// </summary>
         private void SetScrollWidth(object sender, SizeChangedEventArgs e)
         {
-            if (gCanvas.Width >= 550 && gCanvas.Width <= 650)
+            if (e.NewSize.Width >= 550 && e.NewSize.Width <= 650)
             {
                 gCanvas.Width = e.NewSize.Width;
                 // For example, a new width of 620 gives a scroll width of 620 - 330 = 290.
                 scroll.Width = gCanvas.Width - 330;
             }
 
-            else if (gCanvas.Width >= 650 && gCanvas.Width <=700)
+            else if (e.NewSize.Width >= 650 && e.NewSize.Width <=700)
             {
                 gCanvas.Width = e.NewSize.Width;
                 scroll.Width = gCanvas.Width - 210;
             }
-            else if (gCanvas.Width >=700 && gCanvas.Width <= 750)
+            else if (e.NewSize.Width >=700 && e.NewSize.Width <= 750)
             {
                 gCanvas.Width = e.NewSize.Width;
                 scroll.Width = gCanvas.Width - 165;
             }
-            else if (gCanvas.Width >= 750 && gCanvas.Width <= 800)
+            else if (e.NewSize.Width >= 750 && e.NewSize.Width <= 800)
             {
                 gCanvas.Width = e.NewSize.Width;
                 scroll.Width = gCanvas.Width - 120;
             }
-            else if (gCanvas.Width >= 800 && gCanvas.Width <= 850)
+            else if (e.NewSize.Width >= 800 && e.NewSize.Width <= 850)
             {
                 gCanvas.Width = e.NewSize.Width;
                 scroll.Width = gCanvas.Width - 70;
@@ -306,43 +305,43 @@ namespace Connection.View
         /// </summary>
         private void SetScrollHeight(object sender, SizeChangedEventArgs e)
         {
-            if (gCanvas.Height >= 600 && gCanvas.Height <= 650)
+            if (e.NewSize.Height >= 600 && e.NewSize.Height <= 650)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height;
             }
 
-            else if (gCanvas.Height >= 550 && gCanvas.Height <= 600)
+            else if (e.NewSize.Height >= 550 && e.NewSize.Height <= 600)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 50;
             }
-            else if (gCanvas.Height >= 500 && gCanvas.Height <= 550)
+            else if (e.NewSize.Height >= 500 && e.NewSize.Height <= 550)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 85;
             }
-            else if (gCanvas.Height >= 450 && gCanvas.Height <= 500)
+            else if (e.NewSize.Height >= 450 && e.NewSize.Height <= 500)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 120;
             }
-            else if (gCanvas.Height >= 425 && gCanvas.Height <= 470)
+            else if (e.NewSize.Height >= 425 && e.NewSize.Height <= 470)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 170;
             }
-            else if (gCanvas.Height >= 400 && gCanvas.Height <= 425)
+            else if (e.NewSize.Height >= 400 && e.NewSize.Height <= 425)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 190;
             }
-            else if (gCanvas.Height >= 350 && gCanvas.Height <= 400)
+            else if (e.NewSize.Height >= 350 && e.NewSize.Height <= 400)
             {
                 gCanvas.Height = e.NewSize.Height;
                 scroll.Height = gCanvas.Height - 230;
             }
-            else if (gCanvas.Height >= 250 && gCanvas.Height <= 350)
+            else if (e.NewSize.Height >= 250 && e.NewSize.Height <= 350)
             {
                 gCanvas.Height = e.NewSize.Height;
                 // A new height below 305 here gives a scroll height of zero, since WPF rejects a
@@ -352,7 +351,7 @@ namespace Connection.View
         }
 
         /// <summary>
-        /// Height is set before width; each reads the gCanvas size it is about to overwrite.
+        /// Height is set before width; each picks its range by the new size.
         /// </summary>
         private void gCanvas_SizeChanged(object sender, SizeChangedEventArgs e)
         {
