@@ -62,8 +62,9 @@ namespace ProLink.DeviceUI
                 }
 
                 // A background thread keeps the UI responsive and does not hold the process open
-                // on exit.
+                // on exit. It is STA because it shows the load's message boxes.
                 var thread = new Thread(ProLinkIUploadThread) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
 
             }

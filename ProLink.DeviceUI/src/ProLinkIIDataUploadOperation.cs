@@ -66,8 +66,10 @@ namespace ProLink.DeviceUI
                 } 
 
                 // A background thread keeps the UI responsive during the writes, and as a
-                // background thread it does not keep the application alive on exit.
+                // background thread it does not keep the application alive on exit. It is STA
+                // because it shows the upload's message boxes.
                 Thread uploadfiles = new Thread(ProLinkIIUploadThread) { IsBackground = true };
+                uploadfiles.SetApartmentState(ApartmentState.STA);
                 uploadfiles.Start();
             }
             catch (Exception ex)
