@@ -282,9 +282,10 @@ namespace ProLink.DeviceUI
                                 log.Error(item + " - Notable to write");
                             }
                             i++;
-                            // Integer percentage, e.g. 3 of 8 items gives 37.
+                            // Integer percentage, e.g. 3 of 8 items gives 37, set on the
+                            // progress bar's own thread.
                             l = (i*100)/dataItem.Count;
-                            _ProLinkProgressBar.UpdateProgressBarValue(l);
+                            _ProLinkProgressBar.Dispatcher.Invoke(() => _ProLinkProgressBar.UpdateProgressBarValue(l));
                         }
                         ProlinkMessageBox.Show(ResourceProvider.GetString("FileUploadcompleted"),
                                       ResourceProvider.GetString("ProLinkIII"),

@@ -162,7 +162,8 @@ namespace ProLink.DeviceUI
                             // 8 written gives 300 / 8 = 37 percent.
                             percentage = countOfWriteVariable * 100 / dictFileContent.Count;
 
-                            _ProLinkProgressBar.UpdateProgressBarValue(percentage);
+                            // Set on the progress bar's own thread.
+                            _ProLinkProgressBar.Dispatcher.Invoke(() => _ProLinkProgressBar.UpdateProgressBarValue(percentage));
                         }
 
                         ProlinkMessageBox.Show(ResourceProvider.GetString("FileUploadcompleted"), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information);
