@@ -398,7 +398,8 @@ namespace ProLink.DeviceUI
 
                 }
                 EnableButtons();
-                // 255 is treated as the reset flag. Any other print index starts a report print.
+                // 255 is treated as the reset flag. Any other print index starts a report print
+                // and is set back to 255, so the next event does not print it again.
                 int resetFlag = 255;
                 int printIndex = 0;
                 // Falls back to a direct device read when the event does not carry the index, so
@@ -422,6 +423,7 @@ namespace ProLink.DeviceUI
                     StatusCode statusCode = SetHistoricalTransferLog("BunkerLogIndex", 1);
                     StatusCode.IsGood(statusCode);
                     SetHistoricalTransferLog("BunkerLogIndex", oldvalue);
+                    SetHistoricalTransferLog("BunkerLogIndexPrint", resetFlag);
 
                     // Set before printing; PrintReport then replaces it with the launcher's
                     // result.
