@@ -396,8 +396,8 @@ namespace ProLink.DeviceUI
                     if (((Core.Device)Device).Identity.DeviceTypeCode != 58)
                     {
                         // Every type except 58 passes the entered text along with the release
-                        // request.
-                        isExecute = _fixMilliamp1.UnFixMA(out errorStatus, SetOutputTo.Value.ToString());
+                        // request; with no set-point value none is passed.
+                        isExecute = _fixMilliamp1.UnFixMA(out errorStatus, SetOutputTo?.Value?.ToString());
                         _DeviceWidget.ClearHotItem("SetOutputTo");
 
                         if (isExecute && ((Core.Device)Device).Identity.DeviceTypeCode == 30)
