@@ -178,8 +178,10 @@ namespace ProLink.DeviceUI
             bool _ResumeFillingEnable = true;
             bool _PauseFillingEnable = true;
             bool _EndFillingEnable = true;
-            bool _StartAOCCalEnable = true;
-            bool _SaveAOCCalEnable = true;
+            // In secure mode both calibration buttons stay disabled, as
+            // EnableDisbaleAOCCalibrationButton set them, whatever the state.
+            bool _StartAOCCalEnable = !Device.IsFeatureEnabled("IsSecureModeEnabled");
+            bool _SaveAOCCalEnable = !Device.IsFeatureEnabled("IsSecureModeEnabled");
             bool _ResetFillTotalEnable = true;
             bool _ResetFillCountEnable = true;
             int CURRENT_STATE_READY = 1;
@@ -204,9 +206,8 @@ namespace ProLink.DeviceUI
                 _ResetFillCountEnable = (currentState == CURRENT_STATE_READY);
                 _PauseFillingEnable = (currentState == CURRENT_STATE_FILLING);
                 // Outside secure mode the AOC buttons change only on the Modbus type-71 path at
-                // revision 164 or later; other devices keep them enabled. In secure mode Start and
-                // Save swap with the training flag, even though EnableDisbaleAOCCalibrationButton
-                // had just disabled both.
+                // revision 164 or later; other devices keep them enabled. In secure mode both stay
+                // disabled.
                 if (!Device.IsFeatureEnabled("IsSecureModeEnabled"))
                 {
                     if (Device.Identity.DeviceTypeCode == 71 && Device.IsFeatureEnabled("IsModbus") && Device.Identity.SoftwareRevision >= 164)
@@ -219,8 +220,8 @@ namespace ProLink.DeviceUI
                 }
                 else
                 {   
-                    _StartAOCCalEnable = !aocTraining;
-                    _SaveAOCCalEnable = aocTraining;
+                    _StartAOCCalEnable = false;
+                    _SaveAOCCalEnable = false;
                 }
             }
             EnableDisableButton("BeginFilling", _BeginFillingEnable);

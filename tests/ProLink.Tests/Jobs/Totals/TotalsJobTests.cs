@@ -11,9 +11,10 @@ using Xunit;
 namespace ProLink.Tests.Jobs.Totals
 {
     /// <summary>
-    /// Two rules of the totals jobs, each on its widget of the transmitter family's menu as DeviceWidget builds it: the
-    /// run batcher screen refuses to start a batch while one is running, and the weights and measures reset option
-    /// decides whether the display and digital communication may reset the totals.
+    /// Rules of the totals jobs, each on its widget of the transmitter family's menu as DeviceWidget builds it: the
+    /// run batcher screen refuses to start a batch while one is running, the 5700's filler screen keeps its AOC
+    /// calibration buttons disabled in secure mode, and the weights and measures reset option decides whether the
+    /// display and digital communication may reset the totals.
     /// </summary>
     [Collection("OfflineDatabase")]
     public class TotalsJobTests
@@ -67,6 +68,38 @@ namespace ProLink.Tests.Jobs.Totals
                 Assert.False(Enabled(2, "ResumeBatch"));
                 Assert.True(Enabled(3, "ResumeBatch"));
                 Assert.False(Enabled(3, "StopBatch"));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void RunFiller5700_SecureModeKeepsTheCalibrationButtonsDisabled()
+        {
+            ClientNDDADevice device = SimulatedDevices.Connect(
+                "CONNECTION_TYPE=galravio.simulation;DEVICE_TYPE_CODE=70;ADDRESS=1;VERSION=63;PORT=SIMULATION;FEATURE_KEY=0;VENDOR=31;");
+            try
+            {
+                DeviceWidget widget = Open(device, "RunFiller5700PropertyGridWidget");
+                // Secure mode, as the device's write protection item tells it.
+                Assert.False(device.IsFeatureEnabled("IsSecureModeEnabled"));
+                IValueContainer writeProtection = device.GetOrCreateValueContainer("EnableWriteProtection");
+                writeProtection.UpdateValue(0);
+                writeProtection.UpdateValue(1);
+                writeProtection.FireValueChanged();
+                Assert.True(device.IsFeatureEnabled("IsSecureModeEnabled"));
+
+                // The fill state read (ready, no AOC training), then an event without it.
+                var items = new ItemCollection { new Item("DiscreteBatchState"), new Item("9_PrimaryAOCTrainning") };
+                StatusCode status = device.Read(new OperationContext(), items, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnostics);
+                foreach (ItemValueResultCollection published in new[] { values, new ItemValueResultCollection() })
+                {
+                    widget._WidgetMediators.OfType<RunFiller5700OperationMediator>().Single().AfterSubscribe(widget, new SubscriptionEvent(status, published, diagnostics, device));
+                    Assert.False(widget.GetControl("StartAOCCal").Enabled);
+                    Assert.False(widget.GetControl("SaveAOCCal").Enabled);
+                }
             }
             finally
             {
