@@ -62,8 +62,9 @@ namespace ProLink.DeviceUI
                 }
 
                 // A background thread keeps the UI responsive and does not hold the process open
-                // on exit.
+                // on exit. It is STA because it shows the load's message boxes.
                 var thread = new Thread(ProLinkIUploadThread) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
 
             }
@@ -281,9 +282,10 @@ namespace ProLink.DeviceUI
                                 log.Error(item + " - Notable to write");
                             }
                             i++;
-                            // Integer percentage, e.g. 3 of 8 items gives 37.
+                            // Integer percentage, e.g. 3 of 8 items gives 37, set on the
+                            // progress bar's own thread.
                             l = (i*100)/dataItem.Count;
-                            _ProLinkProgressBar.UpdateProgressBarValue(l);
+                            _ProLinkProgressBar.Dispatcher.Invoke(() => _ProLinkProgressBar.UpdateProgressBarValue(l));
                         }
                         ProlinkMessageBox.Show(ResourceProvider.GetString("FileUploadcompleted"),
                                       ResourceProvider.GetString("ProLinkIII"),

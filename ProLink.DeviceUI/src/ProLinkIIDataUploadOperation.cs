@@ -66,8 +66,10 @@ namespace ProLink.DeviceUI
                 } 
 
                 // A background thread keeps the UI responsive during the writes, and as a
-                // background thread it does not keep the application alive on exit.
+                // background thread it does not keep the application alive on exit. It is STA
+                // because it shows the upload's message boxes.
                 Thread uploadfiles = new Thread(ProLinkIIUploadThread) { IsBackground = true };
+                uploadfiles.SetApartmentState(ApartmentState.STA);
                 uploadfiles.Start();
             }
             catch (Exception ex)
@@ -160,7 +162,8 @@ namespace ProLink.DeviceUI
                             // 8 written gives 300 / 8 = 37 percent.
                             percentage = countOfWriteVariable * 100 / dictFileContent.Count;
 
-                            _ProLinkProgressBar.UpdateProgressBarValue(percentage);
+                            // Set on the progress bar's own thread.
+                            _ProLinkProgressBar.Dispatcher.Invoke(() => _ProLinkProgressBar.UpdateProgressBarValue(percentage));
                         }
 
                         ProlinkMessageBox.Show(ResourceProvider.GetString("FileUploadcompleted"), ResourceProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Information);
