@@ -79,9 +79,8 @@ namespace ProLink.DeviceUI
                     if (System.IO.Path.GetExtension(filePath) == ".spare" || (System.IO.Path.GetExtension(filePath) == ".xfer"))
                     {
                         // Backup and transfer file names longer than 23 characters are refused
-                        // here, including the extension. For three device codes the message
-                        // appears only past 25 characters for .spare or 24 for .xfer, but the
-                        // method still returns false for any name over 23.
+                        // here, including the extension. For three device codes the limit is 25
+                        // characters for .spare or 24 for .xfer instead.
                         if (fileInfo.Name.Length > 23)
                         {
                             var CustommessageBoxText = string.Empty;
@@ -109,12 +108,12 @@ namespace ProLink.DeviceUI
                             if (exceedStatus)
                             {
                                 ProlinkMessageBox.Show(ProLink.Core.DeviceIdentity.stringProvider.GetString("FileLengthExceedsError") + "\n" + CustommessageBoxText, ProLink.Core.DeviceIdentity.stringProvider.GetString("ProLinkIII"), MessageBoxButtons.OK, MessageBoxImage.Exclamation);
+                                if (button != null)
+                                {
+                                    button.Enabled = true;
+                                }
+                                return false;
                             }
-                            if (button != null)
-                            {
-                                button.Enabled = true;
-                            }
-                            return false;
                         }
 
                         // Backup and transfer formats are handled by the transfer window. Progress
