@@ -231,12 +231,12 @@ namespace ProLink.DeviceUI
         }
         /// <summary>
         /// Single-output rule: the buttons follow only the first output's trim status. A null value
-        /// on that item throws.
+        /// on that item counts as not performed.
         /// </summary>
         public void Checkfor2200SDevice()
         {
             DataItem dataItem1 = _DeviceWidget.GetItem("Task6TrimmAOutputs1Status");
-            if (dataItem1 != null && dataItem1.Value.ToString() != "Performed")
+            if (dataItem1 != null && dataItem1.Value?.ToString() != "Performed")
             {
                 IDeviceWidget currentWidget = Device.Context.GetWidget("Task6TrimmAOutputsWizard");
                 if (currentWidget != null)
@@ -247,7 +247,7 @@ namespace ProLink.DeviceUI
                     }
                 }
             }
-            if (dataItem1 != null && dataItem1.Value.ToString() == "Performed")
+            if (dataItem1 != null && dataItem1.Value?.ToString() == "Performed")
             {
                 IDeviceWidget currentWidget = Device.Context.GetWidget("Task6TrimmAOutputsWizard");
                 if (currentWidget != null)
