@@ -88,11 +88,11 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// The filePath argument is not used; Run reads FilePath, so that property must be set
-        /// before this call.
+        /// Sets FilePath to filePath, which Run then reads.
         /// </summary>
         public void StartUpload(string filePath)
         {
+            FilePath = filePath;
             // A background thread does not keep the process alive, so closing the application ends
             // an upload in progress.
             Thread t = new Thread(new ThreadStart(Run)) { IsBackground = true };
