@@ -38,6 +38,17 @@ namespace ProLink.DA.HART
         {
             try
             {
+                // The worker takes the next queued request once the one before it is answered or
+                // has used its retries.
+                lock (m_RequestQueue)
+                {
+                    if (_SendState == DataSendState.None && m_RequestQueue.Count > 0)
+                    {
+                        m_CurrentRequest = m_RequestQueue.Dequeue();
+                        _RetryCount = 0;
+                        _SendState = DataSendState.Ready;
+                    }
+                }
                 if (_SendState == DataSendState.Ready)
                 {
                     if (_RetryCount < MAX_RETRIES)
@@ -623,18 +634,18 @@ namespace ProLink.DA.HART
                 throw new ArgumentException("Output data buffer is empty", "query.Data");
             }
 
-            asyncResult = new AsyncQueryResult();
-            HartRequest hartRequest=new HartRequest();
-            hartRequest.Query = query;
-            hartRequest.MaxRetry = maxRetry;
-            hartRequest.AsyncResult = asyncResult;
-            hartRequest.Priority = priority;
-            m_CurrentRequest = hartRequest;
-            _RetryCount = 0;
-            _SendState = DataSendState.Ready;
-            m_RequestQueue.Enqueue(hartRequest);
+            lock (m_RequestQueue)
+            {
+                asyncResult = new AsyncQueryResult();
+                HartRequest hartRequest=new HartRequest();
+                hartRequest.Query = query;
+                hartRequest.MaxRetry = maxRetry;
+                hartRequest.AsyncResult = asyncResult;
+                hartRequest.Priority = priority;
+                m_RequestQueue.Enqueue(hartRequest);
 
-            return asyncResult;
+                return asyncResult;
+            }
         }
         private readonly Queue<HartRequest> m_RequestQueue=new Queue<HartRequest>();
 

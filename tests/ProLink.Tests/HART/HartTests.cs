@@ -177,6 +177,26 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
+        public void TwoReadsAtOnce_EachGetTheirOwnAnswer()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            IDataSource source = Connect(standIn).DataSource;
+            try
+            {
+                // Command 1 and command 13 asked for from two threads at once.
+                Task<object> rate = Task.Run(() => Read(source, "MassFlowRate").Value);
+                Task<object> tag = Task.Run(() => Read(source, "Tag_Str8").Value);
+                Assert.True(Task.WaitAll(new Task[] { rate, tag }, TimeSpan.FromSeconds(20)), "a read never ended");
+                Assert.Equal(1.2345f, rate.Result);
+                Assert.Equal("FT-101", ((string)tag.Result).Trim());
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void Int32ReplyParameter_KeepsItsSign()
         {
             // As HartCommand.Unpack hands each reply parameter its bytes (big-endian).
