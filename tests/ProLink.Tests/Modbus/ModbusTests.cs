@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading;
@@ -177,6 +178,28 @@ namespace ProLink.Tests.Modbus
             finally
             {
                 source.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void SerialConnect_ToAPortThatDoesNotOpen_ReportsTheFailure()
+        {
+            var properties = new NamedProperties
+            {
+                ["CONNECTION_TYPE"] = "galravio.modbus.serial.rtu",
+                ["PORT"] = Path.Combine(Path.GetTempPath(), "prolink-absent-port"),
+                ["BAUDRATE"] = "9600",
+                ["PARITY"] = "0",
+                ["STOP_BITS"] = "1",
+            };
+            IChannel channel = new ModbusSerialRTUChannel(properties);
+            try
+            {
+                Assert.True(StatusCode.IsError(channel.Connect(out DiagnosticInfo diagnosticInfo)));
+            }
+            finally
+            {
+                channel.Shutdown();
             }
         }
 

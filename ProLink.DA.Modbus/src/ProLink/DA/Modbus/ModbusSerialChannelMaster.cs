@@ -86,8 +86,8 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// Hides the base Connect, so it only runs when called through a reference of this type or
-        /// a derived type. Format errors in the properties are logged and rethrown. Only a
-        /// Win32Exception becomes a bad status code with diagnostics.
+        /// a derived type. Format errors in the properties are logged and rethrown. A port that
+        /// does not open, or another Win32Exception, becomes a bad status code with diagnostics.
         /// </summary>
         public new StatusCode Connect(out DiagnosticInfo diagnosticInfo)
         {
@@ -152,9 +152,11 @@ namespace ProLink.DA.Modbus
                 }
 
 
-                // OpenCOMPort swallows its own exceptions. If the open fails, m_SerialPort can
-                // still be non-null, so the next line and Startup go ahead.
+                // OpenCOMPort swallows its own exceptions, so a port it could not open is reported
+                // here, through the catch below, and the worker is not started.
                 OpenCOMPort();
+                if (!_IsPortOpened)
+                    throw new System.ComponentModel.Win32Exception("Serial port " + PortName + " could not be opened");
 
                 // Subscribes for unplug and replug events. Run removes this handler when the
                 // worker thread exits.
