@@ -79,6 +79,27 @@ namespace ProLink.Tests.Modbus
         }
 
         [Fact]
+        public void IPAddressWrites_OfTextThatIsNoAddress_FailWithTheirResult()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            try
+            {
+                foreach (IWriteHandler handler in new IWriteHandler[] { new IPAddressOctetWriteHandler(source), new PrinterIPAddressWriteHandler(source) })
+                {
+                    StatusCode status = handler.Write(new OperationContext(), new ItemValue("IPAddress", "192.168.1.256"), out ItemResult result, out DiagnosticInfo diagnosticInfo);
+
+                    Assert.True(StatusCode.IsError(status));
+                    Assert.Equal(StatusCode.BadCode, (uint)result.StatusCode);
+                }
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ApplicationManualValue_ReadsBackTheWrittenValueWithAGoodStatus()
         {
             using var standIn = ModbusStandIn.Tcp();

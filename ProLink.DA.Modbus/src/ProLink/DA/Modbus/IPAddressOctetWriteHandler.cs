@@ -69,6 +69,7 @@ namespace ProLink.DA.Modbus
             {
                 log.Error(ex.Message);
                 statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;

@@ -65,6 +65,7 @@ namespace ProLink.DA.Modbus
             {
                 log.Error(ex.Message);
                 statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;
