@@ -102,10 +102,12 @@ namespace ProLink.DA.HART
                         key = Convert.ToInt32(_dataSource.GetIndexItemValue(paramTag.Name));
                     }
 
-                    // HART 7 indexed tags are shifted down by one when the revision is "7"; key 0
-                    // is never decremented.
+                    // HART 7 indexed tags are shifted down by one when the universal mode reads "7"
+                    // (read once, at the first such tag); key 0 is never decremented.
                     if (paramTag.IsHART7Index)
                     {
+                        if (not_HART7_value_result == null)
+                            Ux.Read(context, new Item("HartUniversalMode"), out not_HART7_value_result, out DiagnosticInfo modeInfo);
                         if (not_HART7_value_result != null) //if the revision result is available
                         {
                             if (not_HART7_value_result.Value != null)  //value is not null

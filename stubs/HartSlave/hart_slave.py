@@ -11,7 +11,8 @@ Commands: 0 read unique identifier, 1 read primary variable, 13 read tag, descri
 44 write primary variable units (response code 2, invalid selection, for a unit it does not know).
 Anything else gets response code 64 (command not implemented).
 
---vendor and --device-type give the identity command 0 reports (the HART transmitter's, 31 and 54, by default).
+--vendor, --device-type and --universal-revision give the identity command 0 reports (the HART transmitter's,
+31, 54 and 5, by default).
 Lines on stdin steer it: "corrupt N" sends the next N answers with a wrong check byte.
 It prints "ready" once the port is open.
 """
@@ -155,7 +156,7 @@ def steer(device):
 
 
 def main():
-    global MANUFACTURER_ID, DEVICE_TYPE
+    global MANUFACTURER_ID, DEVICE_TYPE, UNIVERSAL_REVISION
     parser = argparse.ArgumentParser(description=__doc__.splitlines()[0])
     parser.add_argument("port", help="the device end of the serial line")
     parser.add_argument("--address", type=int, default=0, help="polling address (0-63)")
@@ -163,8 +164,9 @@ def main():
     parser.add_argument("--parity", default="O", choices="NOE")
     parser.add_argument("--vendor", type=int, default=MANUFACTURER_ID, help="manufacturer ID code")
     parser.add_argument("--device-type", type=int, default=DEVICE_TYPE, help="device type code")
+    parser.add_argument("--universal-revision", type=int, default=UNIVERSAL_REVISION, help="HART universal revision")
     args = parser.parse_args()
-    MANUFACTURER_ID, DEVICE_TYPE = args.vendor, args.device_type
+    MANUFACTURER_ID, DEVICE_TYPE, UNIVERSAL_REVISION = args.vendor, args.device_type, args.universal_revision
 
     device = Device(args.address)
     port = serial.Serial(args.port, baudrate=args.baud, bytesize=8, parity=args.parity, stopbits=1, timeout=0.02)

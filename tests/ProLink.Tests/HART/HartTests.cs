@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Threading.Tasks;
 using ProLink.Core;
 using ProLink.DA.HART;
@@ -193,6 +194,57 @@ namespace ProLink.Tests.HART
             finally
             {
                 source.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void Hart7IndexedRead_OnAMeterInHart7Mode_AsksForTheIndexBelow()
+        {
+            using var standIn = new HartStandIn(PollingAddress, "--universal-revision 7");
+            var source = (HartDataSource)Connect(standIn).DataSource;
+            string path = Path.Combine(Path.GetTempPath(), "prolink-hart7-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                // A configuration in which HartUniversalMode is command 0's universal revision byte.
+                File.WriteAllText(path, """
+                    <configuration>
+                      <configSections>
+                        <section name="typeSection" type="ProLink.Core.Configuration.ConfigurationElementSection, ProLink.Core" />
+                        <section name="commandSection" type="ProLink.Core.Configuration.ConfigurationElementSection, ProLink.Core" />
+                      </configSections>
+                      <typeSection>
+                        <add typeof="type" name="command" type="ProLink.DA.HART.HartCommandDefinition, ProLink.DA.HART" />
+                        <add typeof="type" name="reply" type="ProLink.DA.HART.HartReplyDefinition, ProLink.DA.HART" />
+                        <add typeof="type" name="param" type="ProLink.DA.HART.HartParamDefinition, ProLink.DA.HART" />
+                        <add typeof="type" name="SimpleRead" type="ProLink.DA.HART.SimpleReadHartCommand, ProLink.DA.HART" />
+                      </typeSection>
+                      <commandSection>
+                        <add typeof="command" name="C0_ReadUniversalMode" number="0" frameType="Short" access="Read" value="SimpleRead">
+                          <add typeof="reply" name="Reply">
+                            <add typeof="param" name="Identity" length="4" dataType="Int32" />
+                            <add typeof="param" name="HartUniversalMode" length="1" dataType="Byte" />
+                          </add>
+                        </add>
+                      </commandSection>
+                    </configuration>
+                    """);
+                source._configuration = new HartConfiguration(path) { DataSource = source };
+                source._configuration.Initialize();
+
+                // Index 2 of an indexed read (command 1 here, which the meter answers whatever the index).
+                var tag = new HartCommandDefinition { Name = "C1_ReadIndexed", Number = "1", FrameType = "Long" };
+                tag.Reply.Add(new HartParameterTag { Name = "IndexCodeToRead", Length = 1, DataType = "Byte" });
+                tag.ExtendedReply.Add(new HartParameterTag { Name = "IndexedUnit", Value = "2", IsHART7Index = true, Group = "IndexCodeToRead" });
+                var command = new SetReadHartCommand(source, tag, source._configuration, source.Channel);
+
+                command.Read(new OperationContext(), new ItemCollection { new Item("IndexedUnit") }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+
+                Assert.Equal(1, Assert.Single(command.Request.Parameters).Value);
+            }
+            finally
+            {
+                source.Disconnect();
+                File.Delete(path);
             }
         }
 
