@@ -198,6 +198,29 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
+        public void MinimumLowFlowCutoffUnitRead_AnswersWithTheMetersReply()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            var source = (HartDataSource)Connect(standIn).DataSource;
+            try
+            {
+                // A command whose reply starts with the unit code (command 1: kg/s, 73).
+                var tag = new HartCommandDefinition { Name = "C1_ReadCutoffUnit", Number = "1", FrameType = "Long" };
+                tag.Reply.Add(new HartParameterTag { Name = "MinimumLowFlowCutoffUnit", Length = 1, DataType = "Byte" });
+                var command = new MinimumLowFlowCutoffUnitReadCommand(source, tag, source._configuration, source.Channel);
+
+                StatusCode status = command.Read(new OperationContext(), new ItemCollection { new Item("MinimumLowFlowCutoffUnit") }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+
+                Assert.True(StatusCode.IsGood(status));
+                Assert.Equal((byte)73, values["MinimumLowFlowCutoffUnit"].Value);
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void Hart7IndexedRead_OnAMeterInHart7Mode_AsksForTheIndexBelow()
         {
             using var standIn = new HartStandIn(PollingAddress, "--universal-revision 7");
