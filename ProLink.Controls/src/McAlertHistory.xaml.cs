@@ -258,10 +258,11 @@ namespace ProLink.Controls
                         System.Threading.Thread.Sleep(1000);
                         EnableDisableControls(false);
                         // BeginTransfer returns false when the listing is empty or the device is
-                        // not a J-file device. In that case the controls are unlocked again right
-                        // away.
+                        // not a J-file device. In that case the subscriptions are started and the
+                        // controls unlocked again right away.
                         if (!BeginTransfer())
                         {
+                            Context.Device.StartAllSubscription();
                             EnableDisableControls(true);
                             _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
                         }
@@ -362,7 +363,7 @@ namespace ProLink.Controls
                     AlertHistoryProgressBar.Visible = false;
                     AlertHistoryProgressStatus.Visibility = Visibility.Collapsed;
                     SaveAlertHistoryFromMemory.IsEnabled = true;
-                    if (fileTransfer.IsFileTransferOperationcompleted)
+                    if (fileTransfer.fileTransferStatus == FileTransferStatus.Completed)
                     {
                         ProLink.MessageBox.ProlinkMessageBox.Show(Context.ResourceProvider.GetString("AlertHistorySaveSuccessfulMsg"), "ProLinkIII", ProLink.MessageBox.MessageBoxButtons.OK, MessageBoxImage.Information);
                         _AlertHistoryViewModel.IsAlertFileTransferInProgress = false;
