@@ -181,7 +181,7 @@ namespace ProLink.DeviceUI
             // In secure mode both calibration buttons stay disabled, as
             // EnableDisbaleAOCCalibrationButton set them, whatever the state.
             bool _StartAOCCalEnable = !Device.IsFeatureEnabled("IsSecureModeEnabled");
-            bool _SaveAOCCalEnable = !Device.IsFeatureEnabled("IsSecureModeEnabled");
+            bool _SaveAOCCalEnable = _StartAOCCalEnable;
             bool _ResetFillTotalEnable = true;
             bool _ResetFillCountEnable = true;
             int CURRENT_STATE_READY = 1;
