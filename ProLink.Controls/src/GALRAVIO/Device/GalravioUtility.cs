@@ -404,9 +404,9 @@ namespace GALRAVIO.Device
                 case Unit_Code.DU_DEGRESS_API:
                     if (sfpValue != -131.5)
                     {
-                        // 2.26437 is 141.3602 g/cm3 taken into lb/ft3 terms, so API -131.5 is
-                        // guarded as a division by zero.
-                        tempResult = 2.26437f / (sfpValue + 131.5);
+                        // 8824.83 is 141.3602 g/cm3 taken into lb/ft3 terms (times 62.42796), so
+                        // API 10 gives about 62.37; API -131.5 is guarded as a division by zero.
+                        tempResult = 8824.83f / (sfpValue + 131.5);
                     }
                     break;
                 default:
@@ -460,7 +460,7 @@ namespace GALRAVIO.Device
                 case Unit_Code.DU_DEGRESS_API:
                     if (sfpValue != 0)
                     {
-                        result = 2.26437f / sfpValue - 131.5;
+                        result = 8824.83f / sfpValue - 131.5;
                     }
                     break;
                 default:
