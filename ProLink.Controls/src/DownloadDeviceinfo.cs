@@ -155,8 +155,7 @@ namespace ProLink.Controls
             string result = string.Empty;
             int softRevOld, softRevNew;
             GetSoftwareRev(out softRevOld, out softRevNew);
-            // The old revision is divided by 10 here and again when formatted, so 150 becomes 1.5
-            // and then shows as "1.5x".
+            // The old revision is in tenths, so 36 becomes 3.6 and shows as "3.6x".
             double TxRev = softRevOld / 10.0;
             if (softRevNew != softRevOld)
             {
@@ -164,14 +163,14 @@ namespace ProLink.Controls
             }
             else
             {
-                result = string.Format("{0:#.0x}", TxRev / 10.0);
+                result = string.Format("{0:#.0x}", TxRev);
             }
 
             // On HART the old-style revision wins, even when a differing new version number was
             // read above.
             if (Device.IsFeatureEnabled("IsHart"))
             {
-                result = string.Format("{0:#.0x}", TxRev / 10.0);
+                result = string.Format("{0:#.0x}", TxRev);
             }
 
             if (result == ".0x")

@@ -411,13 +411,13 @@ namespace ProLink.DeviceUI
             }
             else
             {
-                strReturn = string.Format("{0:#.0x}", softwareOldRevDbl / 10);
+                strReturn = string.Format("{0:#.0x}", softwareOldRevDbl);
             }
 
             // HART devices always use the old one-decimal form, whatever was chosen above.
             if (Device.IsFeatureEnabled("IsHart"))
             {
-                strReturn = string.Format("{0:#.0x}", softwareOldRevDbl / 10);
+                strReturn = string.Format("{0:#.0x}", softwareOldRevDbl);
             }
 
             if (strReturn == ".0x")

@@ -21,7 +21,8 @@ namespace ProLink.Tests.Controls
     /// AlertWidget subscribes them), the process variable widget's default variables (GetDefaultPV's groups and
     /// priorities), and save then restore of the configuration on the save and restore widget's data path: the save
     /// through DeviceDataTransfer from LiveDeviceDataDownload to XmlDeviceDataUpload, the restore's file read by
-    /// XmlDeviceDataDownload and written as LiveDeviceDataUpload writes it (whose Write method names WPF types).
+    /// XmlDeviceDataDownload and written as LiveDeviceDataUpload writes it (whose Write method names WPF types), and the
+    /// transmitter revision as DownloadDeviceinfo gives it.
     /// </summary>
     public class DeviceSectionTests
     {
@@ -189,6 +190,23 @@ namespace ProLink.Tests.Controls
             {
                 device.Stop();
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void TransmitterRevision_ShowsTheOldStyleRevisionInTenths()
+        {
+            ClientNDDADevice device = MeterVerificationTests.Connect();
+            try
+            {
+                // A newer version number equal to the old revision: the old one-decimal form, 36 as "3.6x".
+                Assert.True(StatusCode.IsGood(device.Write("TransmitterSoftwareRevision", 36)));
+                Assert.True(StatusCode.IsGood(device.Write("TransmitterSoftwareVersionNumber", 36)));
+                Assert.Equal("3.6x", new DownloadDeviceinfo(device, device.ResourceProvider).GetTransmitterRevision());
+            }
+            finally
+            {
+                device.Stop();
             }
         }
 
