@@ -315,10 +315,6 @@ namespace ProLink.Controls
                         // its first pass.
                         foreach (MCAlertActionDefinition actionDefinition in actionsDefinition.Children.OfType<MCAlertActionDefinition>())
                         {
-                            // Reading this property overwrites Name with the action's name. Equals
-                            // and CompareTo use Name, so reading it can change equality and sort
-                            // order.
-                            Name = actionDefinition.Name;
                             if (actionDefinition.ButtonType != "" && actionDefinition.ButtonType == "Acknowledge")
                                 return Context.ResourceProvider.GetString(actionDefinition.ButtonType);
                             else
