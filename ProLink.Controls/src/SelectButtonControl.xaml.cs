@@ -266,11 +266,15 @@ namespace ProLink.Controls
         {
             ControlDefinition controlDefinition = null;
 
-            // Only SelectButton gets a definition; for any other type controlDefinition stays null
-            // and the following assignment throws.
+            // SelectButton gets its button definition; the other types (Plain, Line) a plain select
+            // definition, and their layout follows ControlType.
             if (ControlType == ControlStyle.SelectButton)
             {
                 controlDefinition = new LineSelectButtonDefinition();
+            }
+            else
+            {
+                controlDefinition = new SelectDefinition();
             }
 
             controlDefinition.Name = ControlName;
