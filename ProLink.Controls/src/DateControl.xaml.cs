@@ -66,6 +66,8 @@ namespace ProLink.Controls
                     def = new DateDefinition();
                     break;
                 default:
+                    // A style with no date definition of its own (TextUnit, SelectButton) takes the plain one.
+                    def = new DateDefinition();
                     break;
             }
             def.Name = ControlName;
