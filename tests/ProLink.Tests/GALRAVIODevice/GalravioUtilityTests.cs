@@ -25,5 +25,11 @@ namespace ProLink.Tests.GALRAVIODevice
             Assert.Equal(62.37, density, 2);
             Assert.Equal(10, GalravioUtility.ConvertLbPerCuFt2Density(density, 104), 2);
         }
+
+        [Fact]
+        public void KgPerCubicMetre_ConvertsToSpecificGravity()
+        {
+            Assert.Equal(1.0, GalravioUtility.ConvertKgPerCuM2Density(999.012, 90), 3);
+        }
     }
 }

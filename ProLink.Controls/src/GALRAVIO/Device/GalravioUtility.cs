@@ -266,7 +266,7 @@ namespace GALRAVIO.Device
             switch ((Device.Unit_Code)nUnitsCode)
             {
                 case Unit_Code.DU_SG:
-                    result = sfpValue * 0.0019f;
+                    result = sfpValue * 0.001001f;
                     break;
                 case Unit_Code.DU_GRAMS_PER_CUCENTIMETER:
                     result = sfpValue * 0.001f;
