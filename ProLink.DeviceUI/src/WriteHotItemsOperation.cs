@@ -375,14 +375,14 @@ namespace ProLink.DeviceUI
         }
 
         /// <summary>
-        /// Maps the device stop-bit code to a port setting: "0" is None, "1" is One and "2" is Two.
-        /// Any other code leaves the setting unchanged.
+        /// Maps the device stop-bit code to a port setting: "0" and "1" are One, as a port cannot be
+        /// opened with no stop bits, and "2" is Two. Any other code leaves the setting unchanged.
         /// </summary>
         public void GetUpdatedStopBits(ModbusSerialRTUChannel channel, string newStopBits)
         {
             if (newStopBits == "0")
             {
-                channel.m_PortStopBits = StopBits.None;
+                channel.m_PortStopBits = StopBits.One;
             }
             else
                if (newStopBits == "1")
@@ -512,7 +512,7 @@ namespace ProLink.DeviceUI
         {
             if (newStopBits == "0")
             {
-                channel.m_PortStopBits = StopBits.None;
+                channel.m_PortStopBits = StopBits.One;
             }
             else
                if (newStopBits == "1")

@@ -1,6 +1,9 @@
+using System.IO.Ports;
 using ProLink.Core;
 using ProLink.Core.Client;
 using ProLink.Core.UI;
+using ProLink.DA.Modbus;
+using ProLink.DeviceUI;
 using Xunit;
 
 namespace ProLink.Tests.DeviceUI
@@ -68,6 +71,26 @@ namespace ProLink.Tests.DeviceUI
             {
                 widget.Device.Stop();
             }
+        }
+
+        /// <summary>
+        /// A written stop-bit code 0 is taken to the Modbus serial channel before the port is opened again
+        /// (OpenCOMPort builds its SerialPort from these settings), where System.IO.Ports refuses StopBits.None.
+        /// </summary>
+        [Fact]
+        public void WriteHotItems_StopBitsCodeZero_GivesASettingThePortTakes()
+        {
+            var channel = new ModbusSerialRTUChannel(new NamedProperties
+            {
+                ["PORT"] = "prolink-port",
+                ["BAUDRATE"] = "9600",
+                ["PARITY"] = "0",
+                ["STOP_BITS"] = "2",
+            });
+            new WriteHotItemsOperation(null).GetUpdatedStopBits(channel, "0");
+
+            using var port = new SerialPort("prolink-port", 9600, Parity.None, 8, channel.m_PortStopBits);
+            Assert.Equal(StopBits.One, port.StopBits);
         }
     }
 }
