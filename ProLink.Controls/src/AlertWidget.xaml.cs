@@ -572,20 +572,21 @@ namespace ProLink.Controls
                             List<Alert> alerts = new List<Alert>();
 
 
-                            // One malformed resolution text stops the whole loop. The conditions
-                            // already added are still kept and sorted below.
-                            try
+                            foreach (ItemValueResult itemResult in conditionsSet)
                             {
-                                foreach (ItemValueResult itemResult in conditionsSet)
+                                AlertConditionDefinition alertConditionDefinition = alertConditionsDefinition.GetElement(itemResult.Name) as AlertConditionDefinition;
+                                if (alertConditionDefinition != null)
                                 {
-                                    AlertConditionDefinition alertConditionDefinition = alertConditionsDefinition.GetElement(itemResult.Name) as AlertConditionDefinition;
-                                    if (alertConditionDefinition != null)
+                                    Alert alert_ = new Alert(alertConditionDefinition, this.Context);
+                                    if(alertConditionDefinition.NeedHyperlink)
                                     {
-                                        Alert alert_ = new Alert(alertConditionDefinition, this.Context);
-                                        if(alertConditionDefinition.NeedHyperlink)
+                                        alert_.NeedsHyperlink = true;
+                                       
+                                        // A malformed resolution text stops only the filling of
+                                        // this condition's option texts; the condition is still
+                                        // listed and the loop goes on.
+                                        try
                                         {
-                                            alert_.NeedsHyperlink = true;
-                                           
                                             if (!string.IsNullOrEmpty(alertConditionDefinition.Resolution))
                                             {
                                                 if (alertConditionDefinition.Name.ToString() == "Register5592Bit3")
@@ -597,7 +598,7 @@ namespace ProLink.Controls
                                                     // parts cover characters 0 to 30, 32 to 78 and 80 to
                                                     // 124, so characters 31 and 79 are skipped. If the
                                                     // line is too short, Substring throws and the catch
-                                                    // below ends the loop for every remaining condition.
+                                                    // below leaves the rest of the texts unset.
                                                     alert_.OptionText1 = ResolutionArr[0].Substring(0, ResolutionArr[0].Length - 1).Substring(0,31);
                                                     alert_.OptionText11 = ResolutionArr[0].Substring(0, ResolutionArr[0].Length - 1).Substring(32,47);
                                                     alert_.OptionText12 = ResolutionArr[0].Substring(0, ResolutionArr[0].Length - 1).Substring(80, 45);
@@ -609,32 +610,31 @@ namespace ProLink.Controls
                                                     // Drops the last character of the first resolution
                                                     // line, then splits it at index 54 into two parts of
                                                     // 54 and 67 characters. The second and third lines
-                                                    // must also exist, or the catch below ends the loop
-                                                    // for every remaining condition.
+                                                    // must also exist, or the catch below leaves the rest
+                                                    // of the texts unset.
                                                     alert_.OptionText1 = ResolutionArr[0].Substring(0, ResolutionArr[0].Length - 1).Substring(0, 54);
                                                     alert_.OptionText11 = ResolutionArr[0].Substring(0, ResolutionArr[0].Length - 1).Substring(54, 67);
                                                     alert_.OptionText2 = ResolutionArr[1].Substring(0, ResolutionArr[1].Length - 1);
                                                     alert_.OptionText3 = ResolutionArr[2];
                                                 }
                                             }
-
-                                           
                                         }
-                                        alerts.Add(alert_);
+                                        catch (Exception ex)
+                                        {
+                                            this.log.Error("Exception Captured in AlertWidget::Update Alert Condition: " + ex.Message);
+                                        }
 
-
+                                       
                                     }
+                                    alerts.Add(alert_);
+
+
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                this.log.Error("Exception Captured in AlertWidget::Update Alert Condition: " + ex.Message);
                             }
 
                             // The conditions are sorted by their localized text, so the order
                             // shown follows the current language and not the order they were
-                            // defined in. This assignment runs even when the loop above stopped
-                            // early.
+                            // defined in.
                             alert.LstAlertCondition = alerts.OrderBy(al => this.Context.ResourceProvider.GetString(al.Text)).ToList();
                         }
                     }

@@ -553,17 +553,20 @@ private void CheckBox_Checked(object sender, RoutedEventArgs e)
 
                             List<Alert> alertList = new List<Alert>();
 
-                            try
+                            foreach (var itemValue in lst)
                             {
-                                foreach (var itemValue in lst)
+                                var alertCondition = alertConDefinition.GetElement(itemValue.Name) as AlertConditionDefinition;
+                                if (alertCondition != null)
                                 {
-                                    var alertCondition = alertConDefinition.GetElement(itemValue.Name) as AlertConditionDefinition;
-                                    if (alertCondition != null)
+                                    Alert Conditionalert = new Alert(alertCondition, Context);
+                                    if (alertCondition.NeedHyperlink)
                                     {
-                                        Alert Conditionalert = new Alert(alertCondition, Context);
-                                        if (alertCondition.NeedHyperlink)
+                                        Conditionalert.NeedsHyperlink = true;
+                                        // A malformed resolution text stops only the filling of this
+                                        // condition's option texts; the condition is still listed and the
+                                        // loop goes on.
+                                        try
                                         {
-                                            Conditionalert.NeedsHyperlink = true;
                                             if (!string.IsNullOrEmpty(alertCondition.Resolution))
                                             {
                                                 // The resolution text is cut at fixed character
@@ -595,14 +598,13 @@ private void CheckBox_Checked(object sender, RoutedEventArgs e)
                                                 }
                                             }
                                         }
-                                        alertList.Add(Conditionalert);
+                                        catch (Exception e)
+                                        {
+                                            log.Error("Exception Captured in MCAlertWidget::Update Alert Condition: " + e.Message);
+                                        }
                                     }
+                                    alertList.Add(Conditionalert);
                                 }
-
-                            }
-                            catch (Exception e)
-                            {
-                                log.Error("Exception Captured in MCAlertWidget::Update Alert Condition: " + e.Message);
                             }
 
                             // The list is sorted by localized text, so the order follows the
