@@ -198,11 +198,12 @@ namespace ProLink.Controls
         /// <summary>
         /// callback method from file continuous read method.
         /// </summary>
-        private void LoadConfigFileCompleted()
+        private async void LoadConfigFileCompleted()
         {
             //if file read is completed even after progres bar never completes later then callback will not complete with proper status, 
             //so creating wait here not more than 3 sec can create to show user 100%, then the dock completed.
-            Thread.Sleep(3000);
+            // The wait does not hold the UI thread, so the progress bar repaints during it.
+            await System.Threading.Tasks.Task.Delay(3000);
             // Hides the progress bar and resumes subscriptions before the file is parsed.
             DoFileTransferCompleteWork();
             if (File.Exists(_Filepath))

@@ -238,11 +238,11 @@ namespace ProLink.Controls
                 }
             }
         }
-        private void LoadSMVHistoryCompleted()
+        private async void LoadSMVHistoryCompleted()
         {
-            // The UI thread waits 3 seconds after ReadCompleted before the transfer is closed and
-            // the downloaded file is checked.
-            Thread.Sleep(3000);
+            // The screen waits 3 seconds after ReadCompleted before the transfer is closed and
+            // the downloaded file is checked; the wait does not hold the UI thread.
+            await System.Threading.Tasks.Task.Delay(3000);
             DoFileTransferCompleteWork();
             //Check if history log is downloaded
             if (File.Exists(_Filepath))
