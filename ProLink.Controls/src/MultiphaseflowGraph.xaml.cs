@@ -179,10 +179,11 @@ namespace ProLink.Controls
 
                     // The X range limit follows the view model's time window, so it must be set
                     // after ReadPhaseFlowData has refreshed Initial and Current; the 60 second
-                    // minimum stops a rubber-band zoom from collapsing to a sliver.
+                    // minimum stops a rubber-band zoom from collapsing to a sliver. The axis fits the
+                    // data once; later fits are the ZoomExtentsX calls below, so a zoom is kept.
                     xAxis.VisibleRangeLimit = new DateRange(_ViewModel.Initial, _ViewModel.Current);
                     xAxis.MinimalZoomConstrain = TimeSpan.FromSeconds(60);
-                    xAxis.AutoRange = AutoRange.Always;
+                    xAxis.AutoRange = AutoRange.Once;
                     SciChartMultiPhase.YAxes.Add(numericAxis);
                     
                     var SolidColorBrushConvertor = new BrushConverter();
@@ -274,7 +275,7 @@ namespace ProLink.Controls
                         // Zoom to full extents only when the user has not zoomed, or when there
                         // are fewer than three flow points, so a manual zoom survives the ten
                         // second refresh.
-                        if (SciChartMultiPhase.ZoomState == ZoomStates.UnZoomed || _ViewModel.FLowSeries.Count < 3)
+                        if (SciChartMultiPhase.ZoomState != ZoomStates.UserZooming || _ViewModel.FLowSeries.Count < 3)
                             SciChartMultiPhase.ZoomExtentsX();
 
                         //Show the scrollbar for the full data range
