@@ -133,6 +133,9 @@ namespace ProLink.Controls
                             WorkerReportsProgress = true,
                             WorkerSupportsCancellation = true
                         };
+                        // The same work and completion as the thirty-day or one-day transfer started last.
+                        bw.DoWork += _IsThirtyDaysFiles ? new DoWorkEventHandler(_Worker_DoWork) : new DoWorkEventHandler(_OneDayWorker_DoWork);
+                        bw.RunWorkerCompleted += _IsThirtyDaysFiles ? new RunWorkerCompletedEventHandler(_Worker_RunWorkerCompleted) : new RunWorkerCompletedEventHandler(_Worker_OneDayRunWorkerCompleted);
                         bw.RunWorkerAsync(); //calling worker thread   
                     }
                 }
