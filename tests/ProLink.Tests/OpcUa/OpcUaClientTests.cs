@@ -145,5 +145,15 @@ namespace ProLink.Tests.OpcUa
             Assert.All(_Session.Calls, call => Assert.Equal(new object[] { DeviceId }, call.Item3));
             Assert.All(_Session.Calls, call => Assert.Equal("GetDeviceCommunicationStatus", call.Item1));
         }
+
+        [Fact]
+        public void GetPortStatus_OnAServerWithoutThePortStatusMethod_FailsWithTheMethodsStatus()
+        {
+            // The scripted server has no GetSerialPortsStatus: the call's service succeeds, the method call fails.
+            StatusCode status = _Connection.GetPortStatus(out PortStatusList portStatusList);
+
+            Assert.True(status == StatusCodes.BadMethodInvalid);
+            Assert.Empty(portStatusList);
+        }
     }
 }

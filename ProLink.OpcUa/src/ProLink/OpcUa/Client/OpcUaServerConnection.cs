@@ -480,6 +480,11 @@ namespace ProLink.OpcUa.Client
                 {
                     outputArgumentCollection = results[0].OutputArguments;
                 }
+                else if (Opc.Ua.StatusCode.IsGood(rh.ServiceResult) && results.Count > 0)
+                {
+                    // A method call that fails is reported in the header, as a failed service is.
+                    rh.ServiceResult = results[0].StatusCode;
+                }
             }
             catch (Exception e)
             {
