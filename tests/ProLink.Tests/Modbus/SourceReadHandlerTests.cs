@@ -100,6 +100,28 @@ namespace ProLink.Tests.Modbus
         }
 
         [Fact]
+        public void DefaultGateWayWrites_OfTextThatIsNoAddress_FailTheirResult()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            try
+            {
+                foreach (IWriteHandler handler in new IWriteHandler[] { new DefaultGateWayOctetWriteHandler(source), new DefaultGateWayOctetWriteHandlerPortB(source) })
+                {
+                    // The handlers rethrow; the data source that calls them returns Bad with this result.
+                    ItemResult result = null;
+                    Assert.Throws<System.FormatException>(() => handler.Write(new OperationContext(), new ItemValue("DefaultGateWay", "192.168.1.256"), out result, out DiagnosticInfo diagnosticInfo));
+
+                    Assert.Equal(StatusCode.BadCode, (uint)result.StatusCode);
+                }
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ApplicationManualValue_ReadsBackTheWrittenValueWithAGoodStatus()
         {
             using var standIn = ModbusStandIn.Tcp();

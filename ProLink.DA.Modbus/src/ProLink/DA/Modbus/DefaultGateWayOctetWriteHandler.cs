@@ -28,7 +28,8 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// Writes octets 1 to 4 in order, stopping at the first write that does not return Good.
-        /// The returned status comes from the last write attempted. Every error is logged and rethrown.
+        /// The returned status comes from the last write attempted. Every error is logged, fails the
+        /// item's result and is rethrown.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -64,6 +65,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                result.StatusCode = StatusCode.Bad;
                 throw;
             }
 

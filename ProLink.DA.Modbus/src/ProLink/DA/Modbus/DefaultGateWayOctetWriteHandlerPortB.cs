@@ -29,7 +29,8 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// Writes the four octets in order. The returned status reflects the first failing write, after
-        /// which the remaining octets are skipped, and every exception is logged and rethrown.
+        /// which the remaining octets are skipped, and every exception is logged,
+        /// fails the item's result and is rethrown.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -65,6 +66,7 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                result.StatusCode = StatusCode.Bad;
                 throw;
             }
 
