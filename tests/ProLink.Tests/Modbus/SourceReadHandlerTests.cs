@@ -122,6 +122,37 @@ namespace ProLink.Tests.Modbus
         }
 
         [Fact]
+        public void RFT9739AddressWrite_OfAnAddressOutOfRange_FailsAndKeepsTheAddress()
+        {
+            using var standIn = ModbusStandIn.Tcp();
+            IModbusDataSource source = ModbusStandIn.OpenDataSource(standIn.ConnectionProperties("galravio.modbus.serial.tcp"), 1);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prolink-rft9739-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                // The register map gets the meter's Modbus address register.
+                System.IO.File.WriteAllText(path, """
+                    <configuration>
+                      <dataItemSection>
+                        <add typeof="modbusItem" name="ModbusSlaveAddress" location="HoldingRegister" address="313" length="2" dataType="UInt16" />
+                      </dataItemSection>
+                    </configuration>
+                    """);
+                ((ModbusDeviceConfiguration)source.ModbusConfiguration).Load(path);
+
+                StatusCode status = new RFT9739ModbusAddressWriteHandler(source).Write(new OperationContext(), new ItemValue("ModbusSlaveAddress", "70000"), out ItemResult result, out DiagnosticInfo diagnosticInfo);
+
+                Assert.True(StatusCode.IsError(status));
+                Assert.Equal(StatusCode.BadCode, (uint)result.StatusCode);
+                Assert.Equal(1, source.Address);
+            }
+            finally
+            {
+                source.Disconnect();
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ApplicationManualValue_ReadsBackTheWrittenValueWithAGoodStatus()
         {
             using var standIn = ModbusStandIn.Tcp();

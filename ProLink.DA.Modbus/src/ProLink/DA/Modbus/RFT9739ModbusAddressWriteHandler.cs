@@ -28,7 +28,7 @@ namespace ProLink.DA.Modbus
 
         /// <summary>
         /// If ModbusSlaveAddress is not defined, nothing is written and Good is returned.
-        /// Exceptions are only logged.
+        /// An exception is logged and fails the write and its result.
         /// </summary>
         public StatusCode Write(OperationContext context, ItemValue itemToWrite, out ItemResult result,
             out DiagnosticInfo diagnosticInfo)
@@ -87,6 +87,8 @@ namespace ProLink.DA.Modbus
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                statusCode = StatusCode.Bad;
+                result.StatusCode = statusCode;
             }
 
             return statusCode;
