@@ -191,8 +191,9 @@ namespace ProLink.DA.HART
             }
             catch (Exception ex)
             {
-                // The exception is logged only, so the returned values may be partial.
+                // The exception is logged and fails the read, whose values may be partial.
                 log.Error("Exception captured in SetReadHartLRVURVCommand::  Read(): " + ex.Message);
+                status = StatusCode.Bad;
             }
             return status;
         }

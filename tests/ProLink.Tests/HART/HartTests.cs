@@ -272,6 +272,27 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
+        public void RangeValuesRead_OfAnItemItsCommandDoesNotReply_Fails()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            var source = (HartDataSource)Connect(standIn).DataSource;
+            try
+            {
+                var tag = new HartCommandDefinition { Name = "C15_ReadRangeValues", Number = "15", FrameType = "Long" };
+                tag.Reply.Add(new HartParameterTag { Name = "UpperRangeValue", Length = 4, DataType = "Float" });
+                var command = new SetReadHartLRVURVCommand(source, tag, source._configuration, source.Channel);
+
+                StatusCode status = command.Read(new OperationContext(), new ItemCollection { new Item("LowerRangeValue") }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
+
+                Assert.True(StatusCode.IsError(status), status.ToString());
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void Int32ReplyParameter_KeepsItsSign()
         {
             // As HartCommand.Unpack hands each reply parameter its bytes (big-endian).
