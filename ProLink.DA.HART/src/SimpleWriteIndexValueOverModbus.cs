@@ -49,8 +49,9 @@ namespace ProLink.DA.HART
 
                 var dataItem = this.Configuration.GetDataItemDefinition(paramTag.Name);
 
-                // Items without a data item definition send nothing to the device and report the
-                // status left over from the previous item, or Good for the first one.
+                // Items without a data item definition send nothing to the device. One that set a
+                // data source property above reports the status left over from the previous item,
+                // or Good for the first one; one that nothing takes fails.
                 if (dataItem != null)
                 {
                     var dataItemResults = new ItemResultCollection();
@@ -85,6 +86,10 @@ namespace ProLink.DA.HART
                     {
                         result = DataSource.Write(new OperationContext(IOPriority.High), writeCollection, out dataItemResults, out diagnosticInfo);
                     }
+                }
+                else if (propertyInfo == null)
+                {
+                    result = StatusCode.Bad;
                 }
 
                 var dataItemResult = new ItemResult(new ItemIdentifier(item.Name));

@@ -27,8 +27,8 @@ namespace ProLink.DA.HART
 
         /// <summary>
         /// Each item is handled on its own, and there is one result per input item, in input order.
-        /// The method returns the status left by the last Modbus write, or Good if no write took
-        /// place.
+        /// The method returns the status left by the last Modbus write or by the last item that
+        /// nothing takes, or Good if there was neither.
         /// </summary>
         public override StatusCode Write(OperationContext context, ItemValueCollection itemsToWrite, out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo)
         {
@@ -52,8 +52,9 @@ namespace ProLink.DA.HART
                 // an item with no matching tag throws on the next line.
                 HartParameterTag tag = _tag.Request.Find(item.Name);
                 DataItemDefinition definition = Configuration.GetDataItemDefinition(tag.Name);
-                // Items with no definition are not sent over Modbus. Their result then carries the
-                // status from the previous item's write, or Good for the first item.
+                // Items with no definition are not sent over Modbus. One that set a data source
+                // property above carries the status from the previous item's write, or Good for the
+                // first item; one that nothing takes fails.
                 if (definition != null)
                 {
                     ItemResultCollection responses = new ItemResultCollection();
@@ -75,6 +76,10 @@ namespace ProLink.DA.HART
                     // A new InUserCommand context is used here, so the priority in the caller's
                     // context does not apply to these writes.
                     status = _datasource.Write(new OperationContext(IOPriority.InUserCommand), valuesToWrite, out responses, out diagnosticInfo);
+                }
+                else if (pi == null)
+                {
+                    status = StatusCode.Bad;
                 }
                 ItemResult result = new ItemResult(new ItemIdentifier(item.Name));
                 // The data source's status code is copied into the result as a

@@ -293,6 +293,32 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
+        public void WritesOverModbus_OfAnItemWithoutARegisterDefinition_FailItsResult()
+        {
+            using var standIn = new HartStandIn(PollingAddress);
+            var source = (HartDataSource)Connect(standIn).DataSource;
+            try
+            {
+                // The configuration defines no data item of this name, so nothing gives its Modbus register.
+                var tag = new HartCommandDefinition { Name = "WriteOverModbus", Number = "111", FrameType = "Long" };
+                tag.Request.Add(new HartParameterTag { Name = "UndefinedRegisterValue", Length = 4, DataType = "Float" });
+                foreach (HartCommand command in new HartCommand[] { new SimpleWriteValueOverModbus(source, tag, source._configuration, source.Channel),
+                    new SimpleWriteIndexValueOverModbus(source, tag, source._configuration, source.Channel) })
+                {
+                    StatusCode status = command.Write(new OperationContext(), new ItemValueCollection { new ItemValue("UndefinedRegisterValue", 1.5f) },
+                        out ItemResultCollection results, out DiagnosticInfoCollection diagnosticInfo);
+
+                    Assert.True(StatusCode.IsError(Assert.Single(results).StatusCode));
+                    Assert.True(StatusCode.IsError(status));
+                }
+            }
+            finally
+            {
+                source.Disconnect();
+            }
+        }
+
+        [Fact]
         public void Int32ReplyParameter_KeepsItsSign()
         {
             // As HartCommand.Unpack hands each reply parameter its bytes (big-endian).
