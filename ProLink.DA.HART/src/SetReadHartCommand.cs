@@ -206,9 +206,10 @@ namespace ProLink.DA.HART
             }
             catch (Exception ex)
             {
-                // Exceptions are logged and not rethrown. The caller gets the status reached so
-                // far, and values may be only partly filled.
+                // Exceptions are logged and not rethrown. The caller gets Bad, and values may be
+                // only partly filled.
                 log.Error("Exception captured in SetReadHartCommand::  Read(): " + ex.Message);
+                status = StatusCode.Bad;
             }
             return status;
         }

@@ -272,7 +272,7 @@ namespace ProLink.Tests.HART
         }
 
         [Fact]
-        public void RangeValuesRead_OfAnItemItsCommandDoesNotReply_Fails()
+        public void Reads_OfAnItemTheirCommandDoesNotReply_Fail()
         {
             using var standIn = new HartStandIn(PollingAddress);
             var source = (HartDataSource)Connect(standIn).DataSource;
@@ -280,11 +280,13 @@ namespace ProLink.Tests.HART
             {
                 var tag = new HartCommandDefinition { Name = "C15_ReadRangeValues", Number = "15", FrameType = "Long" };
                 tag.Reply.Add(new HartParameterTag { Name = "UpperRangeValue", Length = 4, DataType = "Float" });
-                var command = new SetReadHartLRVURVCommand(source, tag, source._configuration, source.Channel);
+                foreach (HartCommand command in new HartCommand[] { new SetReadHartLRVURVCommand(source, tag, source._configuration, source.Channel),
+                    new SetReadHartCommand(source, tag, source._configuration, source.Channel) })
+                {
+                    StatusCode status = command.Read(new OperationContext(), new ItemCollection { new Item("LowerRangeValue") }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
 
-                StatusCode status = command.Read(new OperationContext(), new ItemCollection { new Item("LowerRangeValue") }, out ItemValueResultCollection values, out DiagnosticInfoCollection diagnosticInfo);
-
-                Assert.True(StatusCode.IsError(status), status.ToString());
+                    Assert.True(StatusCode.IsError(status), status.ToString());
+                }
             }
             finally
             {
