@@ -23,6 +23,7 @@ namespace GALRAVIO.Device
         {
             IValueContainer valueContainer = _Device.GetOrCreateValueContainer("OutputOptionBoard");
             valueContainer.ValueChanged += new ValueChangedDelegate(outputOptionBoard_ValueChanged);
+            _optionBoardKey = _Device.ReadValue<uint>("OutputOptionBoard");
         }
         /// <summary>
         /// A null value leaves the previous key in place; a value that does not convert is logged
@@ -47,8 +48,8 @@ namespace GALRAVIO.Device
         }
         public bool IsFeatureEnabled(string name)
         {
-            // A key of 0 reports OptionBoard9, so this board reads as fitted until the first
-            // change notification arrives, since the field starts at zero.
+            // A key of 0 reports OptionBoard9, so this board reads as fitted when the first read
+            // of the board fails, since that read gives zero.
             if ((name == "OptionBoard9") && (_optionBoardKey == 0))
             {
                 return true;

@@ -60,6 +60,24 @@ namespace ProLink.Tests.GALRAVIODevice
         }
 
         [Fact]
+        public void OptionBoard_FittedBoardIsReportedBeforeAnyChangeNotification()
+        {
+            ClientNDDADevice device = Connect(2);
+            try
+            {
+                // Board 14 is fitted before the handler subscribes, so only its first read can see it.
+                Assert.True(StatusCode.IsGood(device.Write("OutputOptionBoard", 1)));
+                var handler = new GALRAVIO.Device.OptionBoardFeatureHandler(null, device);
+                Assert.True(handler.IsFeatureEnabled("OptionBoard14"));
+                Assert.False(handler.IsFeatureEnabled("OptionBoard9"));
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
         public void FeatureNameTheDefinitionLacks_IsReportedDisabled()
         {
             ClientNDDADevice device = Connect(2);
