@@ -70,13 +70,13 @@ namespace Connection
             // Returns one connection string per combination of the selected protocol and every
             // baud rate, parity and stop-bits value that applies. A "DontKnow" choice expands to
             // every other entry of its collection, so with baud, parity and stop bits all unknown
-            // this yields 6 × 3 × 2 = 36 strings. If GuidedConnectionType is null the protocol
-            // list stays empty and the result is empty.
+            // this yields 6 × 3 × 2 = 36 strings. If GuidedConnectionType or GuidedPort (no serial
+            // port found) is null the protocol list stays empty and the result is empty.
             List<String> connectionStrings = new List<string>();
             List<SelectionModel> protocols = new List<SelectionModel>();
             SelectionModel _Protocol = GuidedConnectionType;
 
-            if (_Protocol != null)
+            if (_Protocol != null && GuidedPort != null)
             {
                 protocols.Add(_Protocol);
             }

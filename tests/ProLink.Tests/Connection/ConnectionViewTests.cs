@@ -95,6 +95,15 @@ namespace ProLink.Tests.Connection
         }
 
         [Fact]
+        public void GuidedView_NoSerialPortFound_ComposesNoConnectionStrings()
+        {
+            var model = new global::Connection.GuidedConnectionViewModel(LocalConnectionService.Register(out _));
+            // A machine with no serial port leaves the port unselected.
+            model.GuidedPort = null;
+            Assert.Empty(model.ComposeConnectionString());
+        }
+
+        [Fact]
         public void RefusedConnect_NoMeterAnswering_IsReportedAsNoDeviceConnectedNorCancelled()
         {
             using var line = ModbusStandIn.Serial(null);
