@@ -323,6 +323,8 @@ namespace Prolink.Shell.Connection.VM
                     SelectedMenuItem = SideMenuItems.Last();
                     ShowNewConnection = true;
                 }
+                // The devices field moves to the most recently connected device still open.
+                devices = SideMenuItems.LastOrDefault()?.Device;
                 // The device is disposed only after its menu item has been removed and another
                 // item selected.
                 device?.Dispose();
@@ -373,7 +375,7 @@ namespace Prolink.Shell.Connection.VM
             }
 
             // Each connection registers a new file explorer helper whose handlers use the devices
-            // field, which always holds the most recently connected device.
+            // field, which always holds the most recently connected device still open.
             FileExplorerNavigation fileExplorer = new FileExplorerNavigation();
             fileExplorer.Navigate += FileExplorerNavigation_Navigate;
             fileExplorer.ShowDialog += FileExplorerNavigation_ShowDialog;
