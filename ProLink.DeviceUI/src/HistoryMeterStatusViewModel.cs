@@ -342,9 +342,10 @@ namespace ProLink.DeviceUI
 
                 if (baseLineJoin != null)
                 {
-                    // If any report had no run number, the row counts differ and the method
-                    // returns before the view is refreshed or any device sync is run.
-                    if (baseLineJoin.Count != lstHistoryLog.Count)
+                    // Reports without a run number get no row, so only the reports with one are
+                    // counted; any other difference returns before the view is refreshed or any
+                    // device sync is run.
+                    if (baseLineJoin.Count(r => r.RunNumber != null) != lstHistoryLog.Count)
                     {
                         return;
                     }
