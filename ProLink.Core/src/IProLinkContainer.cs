@@ -94,9 +94,8 @@ namespace ProLink.Core
         {
             try
             {
-                // Registers under the name returned by instance.ToString(). A null instance throws
-                // inside the try, and the error is only logged at Debug level.
-                this._Container.RegisterInstance(type, instance.ToString(), instance);
+                // Registers without a name, so Resolve(type) returns this instance.
+                this._Container.RegisterInstance(type, instance);
             }
             catch (Exception exc)
             {
@@ -108,7 +107,7 @@ namespace ProLink.Core
         {
             try
             {
-                this._Container.RegisterInstance(type, instance.ToString(), instance);
+                this._Container.RegisterInstance(type, instance);
             }
             catch (Exception exc)
             {

@@ -99,5 +99,14 @@ namespace ProLink.Tests.Core
             Assert.Equal("2.50000", formatter.Format(10, ""));
             Assert.Equal(string.Empty, formatter.Format(null, ""));
         }
+
+        [Fact]
+        public void ProLinkContainer_InstanceRegisteredByType_ResolvesByTypeWithoutAName()
+        {
+            var container = new ProLinkContainer(new Unity.UnityContainer());
+            var instance = new MemoryStream();
+            container.RegisterInstance(typeof(IDisposable), (object)instance);
+            Assert.Same(instance, container.Resolve(typeof(IDisposable)));
+        }
     }
 }
